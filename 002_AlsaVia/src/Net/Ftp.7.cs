@@ -1,0 +1,106 @@
+namespace AlsaVia.Net {
+    using System;
+    using System.Threading.Tasks;
+
+    /// <summary>
+    /// Provides a TLS-aware implementation of File Transfer Protocol.
+    /// </summary>
+    public partial class Ftp : NetConnection, IDisposable, IFtpSession, IFtpClient {
+        /// <summary>
+        /// Bridges one begin/end call to a task. OnCompleted serves as the AsyncCallback and
+        /// settles completionSource once.
+        /// </summary>
+        private sealed class AsyncOperationState<T, U> {
+            public TaskCompletionSource<T> completionSource;
+            public bool observeException;
+            public Ftp server;
+            public FtpOperation operation;
+            public AsyncOperationDelegate<T, U> converter;
+
+            public void OnCompleted(IAsyncResult asyncResult) {
+                try {
+                    Exception error;
+                    // Failures come back through the out parameter. Anything thrown here or by the
+                    // converter is handled by the catch blocks below.
+                    object result = Ftp.EndAsyncOperation(asyncResult, server, null, out error, new Enum[] { operation });
+                    if (error == null) {
+                        T value;
+                        if (converter != null) {
+                            value = converter((U)result);
+                        } else {
+                            // Without a converter the raw result must already be a T. A failed
+                            // cast faults the task through the catch.
+                            value = (T)result;
+                        }
+                        completionSource.TrySetResult(value);
+                    } else if (error is OperationCanceledException) {
+                        completionSource.TrySetCanceled();
+                    } else {
+                        completionSource.TrySetException(error);
+                    }
+                } catch (OperationCanceledException) {
+                    completionSource.TrySetCanceled();
+                } catch (Exception ex) {
+                    completionSource.TrySetException(ex);
+                }
+                // Reading Task.Exception marks a fault as observed. Under .NET 4.0's policy, an
+                // unawaited faulted task would otherwise end the process when finalized.
+                if (observeException) {
+                    Exception observed = completionSource.Task.Exception;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Maps the end call's raw result of type U to the task's result of type T.
+        /// </summary>
+        private delegate T AsyncOperationDelegate<out T, U>(U source);
+
+        private enum FtpOperation {
+            Operation0,
+            Operation1,
+            Operation2,
+            Operation3,
+            Operation4,
+            Operation5,
+            Operation6,
+            Operation7,
+            Operation8,
+            Operation9,
+            Operation10,
+            Operation11,
+            Operation12,
+            Operation13,
+            Operation14,
+            Operation15,
+            Operation16,
+            Operation17,
+            Operation18,
+            Operation19,
+            Operation20,
+            Operation21,
+            Operation22,
+            Operation23,
+            Operation24,
+            Operation25,
+            Operation26,
+            Operation27,
+            Operation28,
+            Operation29,
+            Operation30,
+            Operation31,
+            Operation32,
+            Operation33,
+            Operation34,
+            Operation35,
+            Operation36,
+            Operation37,
+            Operation38,
+            Operation39,
+            Operation40,
+            Operation41,
+            Operation42,
+            Operation43,
+        }
+    }
+}

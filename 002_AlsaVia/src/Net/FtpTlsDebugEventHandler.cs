@@ -1,0 +1,7 @@
+namespace AlsaVia.Net
+{
+    /// <summary>
+    /// Represents a method that handles the FtpClient.DebugEvent.
+    /// </summary>
+    public delegate void FtpTlsDebugEventHandler(object sender, FtpTlsDebugEventArgs e);
+}

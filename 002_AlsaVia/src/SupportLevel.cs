@@ -1,0 +1,16 @@
+using AlsaVia.Util;
+
+namespace AlsaVia
+{
+    /// <summary>
+    /// Members take implicit values 0 to 3 in declaration order, so reordering changes stored
+    /// values.
+    /// </summary>
+    internal enum SupportLevel
+    {
+        Low,
+        Medium,
+        High,
+        Critical
+    }
+}

@@ -1,0 +1,17 @@
+namespace AlsaVia
+{
+    internal enum ReadMode
+    {
+        Off,
+        Partial,
+        Full
+    }
+
+    internal enum WriteMode
+    {
+        Off,
+        Text,
+        Binary,
+        Both
+    }
+}

@@ -1,0 +1,14 @@
+namespace AlsaVia.Net
+{
+    internal interface ISslHandler
+    {
+        /// <summary>
+        /// Shows whether a certificate has passed ValidateCertificate.
+        /// </summary>
+        bool IsValidated { get; }
+
+        void ValidateCertificate(SslCertificateValidationEventArgs e);
+
+        SslSettings Settings2 { get; }
+    }
+}

@@ -1,0 +1,445 @@
+using System;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+
+using AlsaVia;
+using AlsaVia.SecureCom;
+using AlsaVia.Net.Transforms;
+
+namespace AlsaVia.Net
+{
+	internal class ImapConnection
+	{
+		private bool disposed;
+		private ISocket socket;
+		private EndPoint remoteEndPoint;
+		private int bufferedCount;
+
+		private const int BufferSize = 32768;
+		private byte[] buffer;
+
+		private Imap imap;
+
+		private TlsSocket tlsSocket;
+		private TlsDebugLevel tlsDebugLevel = TlsDebugLevel.BeforeCrypto;
+		private TlsDebugEventHandler tlsDebugHandler;
+
+		// Repeater event handler
+		private TlsDebugEventHandler tlsDebugRepeater;
+
+		private Compressor compressor;
+		private Decompressor decompressor;
+
+		private byte[] receiveBuffer;
+		private byte[] sendBuffer;
+
+		public ImapConnection(Imap owner, ISocketFactory socketFactory, 
+			string host, int port)
+		{
+			socketFactory = DnsResolver.smethod_15(socketFactory, owner.LogWriter);
+
+			buffer = new byte[32768];
+
+			imap = owner;
+
+			ISocket iSocket = socketFactory.CreateSocket();
+
+			// Set buffer sizes
+			if (owner.Settings.UseLargeBuffers)
+			{
+				ProxySocket proxySocket = iSocket as ProxySocket;
+				if (proxySocket != null)
+				{
+					proxySocket.SendBufferSize = 0x40000;
+					proxySocket.ReceiveBufferSize = 0x400000;
+				}
+			}
+
+			IAsyncResult asyncResult = iSocket.BeginConnect(host, port, null, null);
+
+			try
+			{
+				// Wait for connect to complete
+				this.WaitForCompletion(asyncResult);
+
+				// Finish connect (may throw exception)
+				iSocket.EndConnect(asyncResult);
+
+				remoteEndPoint = iSocket.RemoteEndPoint;
+				socket = iSocket;
+			}
+			catch
+			{
+				iSocket.Close();
+				throw;
+			}
+
+			imap.method_11(LogLevel.Message, "Info", "Connection succeeded.", new object[0]);
+		}
+
+		public ISocket Socket
+		{
+			get
+			{
+				return socket;
+			}
+		}
+
+		public EndPoint LocalEndPoint
+		{
+			get
+			{
+				return socket.LocalEndPoint;
+			}
+		}
+
+		public EndPoint RemoteEndPoint
+		{
+			get
+			{
+				return remoteEndPoint;
+			}
+		}
+
+		public TlsSocket SecureSocket
+		{
+			get
+			{
+				return tlsSocket;
+			}
+		}
+
+		public void Close()
+		{
+			if (disposed)
+				return;
+
+			if (tlsSocket != null)
+			{
+				tlsSocket.Close();
+
+				disposed = true;
+				System.GC.SuppressFinalize(this);
+			}
+			else
+			{
+				socket.Close();
+				disposed = true;
+				System.GC.SuppressFinalize(this);
+			}
+		}
+
+		public void SetTlsDebug(TlsDebugLevel level, TlsDebugEventHandler handler)
+		{
+			tlsDebugHandler = handler;
+			tlsDebugLevel = level;
+
+			if (tlsSocket == null)
+				return;
+
+			if (tlsDebugRepeater == null)
+			{
+				// Setting handler
+				if (handler == null)
+					return;
+
+				tlsDebugRepeater = new TlsDebugEventHandler(OnTlsDebug);
+
+				tlsSocket.DebugLevel = level;
+				tlsSocket.Debug += tlsDebugRepeater;
+			}
+			else
+			{
+				// Handler already set
+				if (handler != null)
+				{
+					// Repeater
+					tlsSocket.DebugLevel = level;
+					return;
+				}
+
+				tlsSocket.DebugLevel = TlsDebugLevel.NoDebug;
+				tlsSocket.Debug -= tlsDebugRepeater;
+				tlsDebugRepeater = null;
+			}
+		}
+
+		private void OnTlsDebug(object sender, TlsDebugEventArgs e)
+		{
+			TlsDebugEventHandler tlsDebugEventHandler = tlsDebugHandler;
+			if (tlsDebugEventHandler == null)
+				return;
+
+			tlsDebugEventHandler(imap, e);
+			return;
+		}
+
+		public void StartTls(TlsParameters parameters)
+		{
+			imap.method_11(LogLevel.Message, "Info", "Upgrading connection to TLS/SSL.", new object[0]);
+
+			tlsSocket = new TlsSocket(this.socket);
+			SetTlsDebug(tlsDebugLevel, tlsDebugHandler);
+
+			tlsSocket.Parameters = parameters;
+			tlsSocket.Timeout = imap.Timeout;
+			
+			IVerboseLogger iverboseLogger = imap.LogWriter;
+			if (iverboseLogger != null)
+			{
+				tlsSocket.LogWriter = new PrefixedVerboseLogger(iverboseLogger, imap.GetType(), 
+					imap.CommandCount, null);
+			}
+
+			try
+			{
+				tlsSocket.Negotiate();
+			}
+			catch
+			{
+				tlsSocket.Close();
+				tlsSocket = null;
+
+				throw;
+			}
+
+			imap.method_11(LogLevel.Message, "Info", "Connection upgraded to TLS/SSL.", new object[0]);
+		}
+
+		private void WaitForCompletion(IAsyncResult asyncResult)
+		{
+			while (!asyncResult.IsCompleted)
+			{
+				imap.method_21();
+				Thread.Sleep(1);
+			}
+		}
+
+		internal bool HasPendingData(int microSeconds)
+		{
+			if (bufferedCount > 0)
+				return true;
+
+			ISocket iSocket = this.socket;
+			if (tlsSocket != null)
+			{
+				iSocket = tlsSocket;
+			}
+
+			return iSocket.Poll(microSeconds, SocketSelectMode.SelectRead);
+		}
+
+		public int ReadIntoBuffer()
+		{
+			int num = ReceiveData(buffer, bufferedCount, buffer.Length - bufferedCount);
+			bufferedCount += num;
+
+			return num;
+		}
+
+		public string ReadLine(out int bytesRead)
+		{
+			bytesRead = 0;
+
+			// Check buffer
+			int num = FindLineEnd(buffer, 0, bufferedCount);
+			while (num < 0)
+			{
+				bytesRead += ReadIntoBuffer();
+
+				// Check buffer again
+				num = FindLineEnd(buffer, 0, bufferedCount);
+				if (num >= 0)
+				{
+					break;
+				}
+
+				if (bufferedCount >= buffer.Length)
+				{
+					// Increase buffer size
+					byte[] larger = new byte[buffer.Length * 2];
+					buffer.CopyTo(larger, 0);
+
+					buffer = larger;
+				}
+			}
+
+			string result = imap.Encoding.GetString(buffer, 0, num - 2);
+			bufferedCount -= num;
+			Array.Copy(buffer, num, buffer, 0, bufferedCount);
+
+			return result;
+		}
+
+		public int ReadBytes(byte[] destination, int offset, int count)
+		{
+			int num = Math.Min(count, bufferedCount);
+			if (num > 0)
+			{
+				Array.Copy(buffer, 0, destination, offset, num);
+				bufferedCount -= num;
+				Array.Copy(buffer, num, buffer, 0, bufferedCount);
+
+				return num;
+			}
+
+			// There is not anything in tempbuf
+			return ReceiveData(destination, offset, count);
+		}
+
+		private int ReceiveData(byte[] destination, int offset, int count)
+		{
+			int num;
+			while (true)
+			{
+				// Wait for data unless decompressed output is already available
+				if (decompressor == null || decompressor.Enum96_0 != OutputKind.HasOutput)
+				{
+					while (!HasPendingData(1000000))
+					{
+						imap.method_21();
+					}
+				}
+
+				if (decompressor == null)
+				{
+					if (tlsSocket != null)
+					{
+						num = tlsSocket.Receive(destination, offset, count, SocketFlags.None);
+					}
+					else
+					{
+						num = socket.Receive(destination, offset, count, SocketFlags.None);
+					}
+
+					if (num > 0)
+					{
+						imap.method_10(LogLevel.Trace, "Info", "Received data: ", destination, offset, num);
+					}
+					break;
+				}
+
+				if (decompressor.Enum96_0 == OutputKind.NeedInput)
+				{
+					// Get input and process it
+					while (true)
+					{
+						if (tlsSocket == null)
+						{
+							num = socket.Receive(receiveBuffer, 0, receiveBuffer.Length, SocketFlags.None);
+						}
+						else
+						{
+							num = tlsSocket.Receive(receiveBuffer, 0, receiveBuffer.Length, SocketFlags.None);
+						}
+
+						if (num == 0)
+						{
+							break;
+						}
+
+						decompressor.imethod_0(receiveBuffer, 0, num, TransformFlags.Partial);
+
+						// There may be no (enough) output
+						if (decompressor.Enum96_0 != OutputKind.NeedInput)
+						{
+							break;
+						}
+
+						imap.method_21();
+					}
+				}
+
+				switch (decompressor.Enum96_0)
+				{
+				case OutputKind.NeedInput:
+					num = 0;
+					break;
+
+				case OutputKind.HasOutput:
+					num = decompressor.imethod_1(destination, offset, count);
+					break;
+
+				default:
+					decompressor.imethod_2();
+					decompressor = null;
+					continue;
+				}
+				break;
+			}
+
+			if (num != 0)
+				return num;
+
+			imap.method_11(LogLevel.Message, "Info", 
+				"Connection closed by the server.", new object[0]);
+
+			throw new ImapException(ErrorMessages.ConnectionClosedByServer, 
+				ImapExceptionStatus.ConnectionClosed);
+		}
+
+		public void InitializeCompression()
+		{
+			compressor = new Compressor();
+			decompressor = new Decompressor();
+
+			receiveBuffer = new byte[49152];
+			sendBuffer = new byte[4096];
+		}
+
+		public void SendBytes(byte[] data, int offset, int count)
+		{
+			if (this.compressor == null)
+			{
+				SendRaw(data, offset, count);
+				return;
+			}
+
+			compressor.imethod_0(data, offset, count, TransformFlags.Finish);
+
+			while (compressor.Enum96_0 == OutputKind.HasOutput)
+			{
+				int num = compressor.imethod_1(sendBuffer, 0, sendBuffer.Length);
+
+				SendRaw(sendBuffer, 0, num);
+			}
+		}
+
+		private void SendRaw(byte[] data, int offset, int count)
+		{
+			while (count > 0)
+			{
+				int num;
+				if (tlsSocket != null)
+				{
+					num = tlsSocket.Send(data, offset, count, SocketFlags.None);
+				}
+				else
+				{
+					num = socket.Send(data, offset, count, SocketFlags.None);
+				}
+
+				imap.method_10(LogLevel.Trace, "Info", "Sent data: ", data, offset, num);
+
+				offset += num;
+				count -= num;
+			}
+		}
+
+		private static int FindLineEnd(byte[] data, int offset, int count)
+		{
+			int num = offset + count;
+
+			for (int i = offset + 1; i < num; i++)
+			{
+				if (data[i] == '\n' && data[i - 1] == '\r')
+				{
+					return i + 1;
+				}
+			}
+
+			return -1;
+		}
+	}
+}

@@ -1,0 +1,63 @@
+namespace AlsaVia.Net;
+
+
+/// <summary>
+/// Each name carries its value in decimal: Code26 is 0x1A. The last four are single bits 2^24 to
+/// 2^27, far above the small codes; absent numbers have no member.
+/// </summary>
+internal enum StatusCode
+{
+	Code15 = 0xF,
+	Code16 = 0x10,
+	Code18 = 0x12,
+	Code19 = 0x13,
+	Code20 = 0x14,
+	Code21 = 0x15,
+	Code22 = 0x16,
+	Code23 = 0x17,
+	Code24 = 0x18,
+	Code25 = 0x19,
+	Code26 = 0x1A,
+	Code28 = 0x1C,
+	Code29 = 0x1D,
+	Code30 = 0x1E,
+	Code31 = 0x1F,
+	Code32 = 0x20,
+	Code33 = 0x21,
+	Code34 = 0x22,
+	Code35 = 0x23,
+	Code36 = 0x24,
+	Code37 = 0x25,
+	Code38 = 0x26,
+	Code43 = 0x2B,
+	Code44 = 0x2C,
+	Code45 = 0x2D,
+	Code46 = 0x2E,
+	Code47 = 0x2F,
+	Code48 = 0x30,
+	Code50 = 0x32,
+	Code54 = 0x36,
+	Code58 = 0x3A,
+	Code59 = 0x3B,
+	Code63 = 0x3F,
+	Code65 = 0x41,
+	Code66 = 0x42,
+	Code69 = 0x45,
+	Code71 = 0x47,
+	Code72 = 0x48,
+	Code74 = 0x4A,
+	Code75 = 0x4B,
+	Code76 = 0x4C,
+	Code77 = 0x4D,
+	Code78 = 0x4E,
+	Code81 = 0x51,
+	Code82 = 0x52,
+	Code83 = 0x53,
+	Code84 = 0x54,
+	Code85 = 0x55,
+	Code86 = 0x56,
+	Code16777216 = 0x1000000,
+	Code33554432 = 0x2000000,
+	Code67108864 = 0x4000000,
+	Code134217728 = 0x8000000
+}

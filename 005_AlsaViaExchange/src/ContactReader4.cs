@@ -1,0 +1,54 @@
+using System;
+using System.Xml;
+
+namespace AlsaVia.Exchange
+{
+	internal class ContactReader4 : ElementReader<ResponseKindXXXII>
+	{
+		ResponseBodyReader bodyReader;
+
+		public ContactReader4( string name ) : base( name )
+		{
+			bodyReader = ResponseBodyReader.GetInstance( null );
+		}
+
+		/// <summary>
+		/// Returns the reader already registered under this name, or creates and registers one, so
+		/// later lookups by the same name reuse a single shared instance.
+		/// </summary>
+		public static ContactReader4 Instance( string name )
+		{
+			ContactReader4 instance = ElementObjectRegistry.FindElement<ContactReader4>( name );
+			if ( instance == null )
+			{
+				instance = new ContactReader4( name );
+				ElementObjectRegistry.RegisterElement( instance );
+			}
+			return instance;
+		}
+
+		/// <summary>
+		/// Moves to the first element, then passes each element or attribute node to the shared
+		/// body reader. The loop body runs once before CanReadElement is checked.
+		/// </summary>
+		public override void ReadContent( System.Xml.XmlReader reader, ResponseKindXXXII response )
+		{
+			if ( ReadUntilElement( reader ) )
+			{
+				AdvanceReader( reader );
+			}
+			do
+			{
+				if ( reader.NodeType == System.Xml.XmlNodeType.Element || reader.NodeType == System.Xml.XmlNodeType.Attribute )
+				{
+					bodyReader.ReadContent( reader, response );
+				}
+				if ( HasElementName )
+				{
+					AdvanceReader( reader );
+				}
+			}
+			while ( CanReadElement( reader ) );
+		}
+	}
+}

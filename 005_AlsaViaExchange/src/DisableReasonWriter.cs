@@ -1,0 +1,47 @@
+using System.Xml;
+using System.Xml.Schema;
+using AlsaVia.Common;
+using AlsaVia.Common.Interfaces;
+using AlsaVia.Exchange.Converters;
+
+namespace AlsaVia.Exchange
+{
+/// <summary>
+/// Writes a DisableAppRequest: AppId as ID, then DisableReason as a DisableReason child.
+/// </summary>
+internal class DisableReasonWriter:ElementWriter<DisableAppRequest>
+{
+	private BaseRequestWriter baseWriter;
+	public DisableReasonWriter(string elementName,string xmlNamespace) : base(elementName,xmlNamespace)
+	{
+		this.baseWriter=BaseRequestWriter.smethod_0(null,xmlNamespace);
+	}
+	public static DisableReasonWriter Create(string elementName,string xmlNamespace)
+	{
+		// Cached per namespace + "/" + element name, created and registered on the first miss.
+		DisableReasonWriter instance=NamespacedObjectRegistry.FindObject<DisableReasonWriter>(xmlNamespace+"/"+elementName);
+		if(instance==null)
+		{
+			instance=new DisableReasonWriter(elementName,xmlNamespace);
+			NamespacedObjectRegistry.RegisterObject(instance);
+		}
+		return instance;
+	}
+	public override void WriteXml(System.Xml.XmlWriter writer, DisableAppRequest value)
+	{
+		if(this.ElementName!=null)
+		{
+			writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace),this.ElementName,this.XmlNamespace);
+		}
+		this.baseWriter.method_0(writer,value);
+		// ID comes before DisableReason, so this order is fixed in the output.
+		ValueWriter.method_6(writer,value.AppId,"ID","http://schemas.microsoft.com/exchange/services/2006/messages",WriteOptions.Default2);
+		// DisableReason goes through method_8 while ID uses method_6, so the two values are
+		// written by different value writers.
+		ValueWriter.method_8(writer,value.DisableReason,"DisableReason","http://schemas.microsoft.com/exchange/services/2006/messages",WriteOptions.Default2);
+		if(this.ElementName!=null)
+		{
+			writer.WriteEndElement();
+		}
+	}
+}}

@@ -1,0 +1,19 @@
+using System;
+using System.Xml;
+
+namespace AlsaVia.Exchange {
+    internal abstract class ElementWriter<T> : ElementSerializerBase {
+        public ElementWriter(string name, string namespaceUri) : base(name, namespaceUri) {
+        }
+        public override void WriteContent(XmlWriter writer, object instance) {
+            // Exact type match, so a subclass of T is rejected too; a null instance throws
+            // NullReferenceException from GetType.
+            if (instance.GetType() != typeof (T)) {
+                throw new ArgumentException(string.Format("Expected instance type '{0}' but it was {1}.", typeof (T), instance.GetType()),
+                    "instance");
+            }
+            this.WriteValue(writer, (T)instance);
+        }
+        public abstract void WriteValue(XmlWriter writer, T value);
+    }
+}

@@ -1,0 +1,54 @@
+using System.Xml;
+
+namespace AlsaVia.Exchange
+{
+	/// <summary>
+	/// Writes one e-mail address entry. Key goes out with NameOnly options, unlike the Default2
+	/// used by most contact fields.
+	/// </summary>
+	class EmailAddressWriter : ElementWriter<EmailAddressEntry>
+	{
+		public EmailAddressWriter(string elementName, string xmlNamespace) : base(elementName, xmlNamespace)
+		{
+		}
+		/// <summary>
+		/// Cached per "namespace/elementName". ContactWriter asks for "Entry" in the types
+		/// namespace.
+		/// </summary>
+		public static EmailAddressWriter GetOrCreate(string elementName, string xmlNamespace)
+		{
+			EmailAddressWriter instance;
+			instance = NamespacedObjectRegistry.FindObject<EmailAddressWriter>(xmlNamespace + "/" + elementName);
+			if (instance == null)
+			{
+				instance = new EmailAddressWriter(elementName, xmlNamespace);
+				NamespacedObjectRegistry.RegisterObject(instance);
+			}
+			return instance;
+		}
+		public override void WriteContents(XmlWriter writer, EmailAddressEntry entry)
+		{
+			if (ElementName != null)
+			{
+				writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName, XmlNamespace);
+			}
+			// Key is written before the child elements, and every call here passes NameOnly.
+			ValueWriter.method_8(writer, entry.Key, "Key", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
+			ValueWriter.method_6(writer, entry.Name, "Name", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
+			ValueWriter.method_6(writer, entry.Address, "RoutingType", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
+			// MailboxType is written only when IsRouting is set, so entries without that flag
+			// carry no MailboxType element.
+			if (entry.IsRouting)
+			{
+				ValueWriter.method_8(writer, entry.MailboxType, "MailboxType", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
+			}
+			// RoutingType goes through method_0, a different call from the named child elements
+			// above. It is written last, after the optional MailboxType.
+			ValueWriter.method_0(writer, entry.RoutingType);
+			if (ElementName != null)
+			{
+				writer.WriteEndElement();
+			}
+		}
+	}
+}

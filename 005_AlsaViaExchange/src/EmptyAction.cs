@@ -1,0 +1,11 @@
+using System.Xml.Serialization;
+
+namespace AlsaVia.Exchange
+{
+    /// <summary>
+    /// Adds no members; only its type marks an empty action.
+    /// </summary>
+    internal class EmptyAction : ActionBase
+    {
+    }
+}

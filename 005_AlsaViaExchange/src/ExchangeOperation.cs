@@ -1,0 +1,11 @@
+using System.Xml.Serialization;
+
+namespace AlsaVia.Exchange
+{
+    /// <summary>
+    /// Abstract base with no members; each subclass is one operation kind.
+    /// </summary>
+    internal abstract class ExchangeOperation
+    {
+    }
+}

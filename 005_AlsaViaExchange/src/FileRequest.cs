@@ -1,0 +1,10 @@
+namespace AlsaVia.Exchange
+{
+    internal class FileRequest : ResponseBase
+    {
+        /// <summary>
+        /// Names the file by an EmailAddress value.
+        /// </summary>
+        public EmailAddress File;
+    }
+}

@@ -1,0 +1,11 @@
+using System.Xml.Serialization;
+
+namespace AlsaVia.Exchange
+{
+	/// <summary>
+	/// Adds no members of its own beyond ResponseBase.
+	/// </summary>
+	internal class FlushResponse : ResponseBase
+    {
+    }
+}

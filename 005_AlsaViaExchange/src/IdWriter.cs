@@ -1,0 +1,45 @@
+using System.Xml;
+using System.Xml.Schema;
+using AlsaVia.Common;
+using AlsaVia.Common.Interfaces;
+using AlsaVia.Exchange.Converters;
+
+namespace AlsaVia.Exchange
+{
+/// <summary>
+/// Writes a GetAppManifestRequest with a single ID child taken from AppId.
+/// </summary>
+internal class IdWriter:ElementWriter<GetAppManifestRequest>
+{
+	private BaseRequestWriter baseWriter;
+	public IdWriter(string elementName,string xmlNamespace) : base(elementName,xmlNamespace)
+	{
+		this.baseWriter=BaseRequestWriter.smethod_0(null,xmlNamespace);
+	}
+	public static IdWriter Create(string elementName,string xmlNamespace)
+	{
+		// Cached under namespace + "/" + element name.
+		IdWriter instance=NamespacedObjectRegistry.FindObject<IdWriter>(xmlNamespace+"/"+elementName);
+		if(instance==null)
+		{
+			instance=new IdWriter(elementName,xmlNamespace);
+			NamespacedObjectRegistry.RegisterObject(instance);
+		}
+		return instance;
+	}
+	public override void WriteXml(System.Xml.XmlWriter writer, GetAppManifestRequest value)
+	{
+		// With a null element name, the base fields and ID go straight into the caller's open
+		// element.
+		if(this.ElementName!=null)
+		{
+			writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace),this.ElementName,this.XmlNamespace);
+		}
+		this.baseWriter.method_0(writer,value);
+		ValueWriter.method_6(writer,value.AppId,"ID","http://schemas.microsoft.com/exchange/services/2006/messages",WriteOptions.Default2);
+		if(this.ElementName!=null)
+		{
+			writer.WriteEndElement();
+		}
+	}
+}}

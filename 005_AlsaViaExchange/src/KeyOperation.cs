@@ -1,0 +1,10 @@
+namespace AlsaVia.Exchange
+{
+	internal class KeyOperation : ExchangeOperation
+    {
+		/// <summary>
+		/// The only member; Key may be null.
+		/// </summary>
+		public string Key;
+	}
+}

@@ -1,0 +1,38 @@
+using System;
+
+namespace AlsaVia.Exchange
+{
+    // Parses strings to LegacyFreeBusyType enums
+    internal class LegacyFreeBusyParser
+    {
+        public LegacyFreeBusyParser() { }
+
+        /// <summary>
+        /// Five of the texts map to the member of the same name.
+        /// </summary>
+        public static LegacyFreeBusyType ParseLegacyFreeBusy(string string_0)
+        {
+            switch (string_0)
+            {
+                case "Free":
+                    return LegacyFreeBusyType.Free;
+                case "Tentative":
+                    return LegacyFreeBusyType.Tentative;
+                case "Busy":
+                    return LegacyFreeBusyType.Busy;
+                // The text "OOF" maps to const_3, whose name differs from the text. Renaming
+                // either side needs this case kept in step.
+                case "OOF":
+                    return LegacyFreeBusyType.const_3;
+                case "WorkingElsewhere":
+                    return LegacyFreeBusyType.WorkingElsewhere;
+                case "NoData":
+                    return LegacyFreeBusyType.NoData;
+                default:
+                    // Null or unlisted text throws. "NoData" is returned only when the server
+                    // sends it.
+                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'LegacyFreeBusyType'.", string_0));
+            }
+        }
+    }
+}

@@ -1,0 +1,45 @@
+using System.Xml;
+using System.Xml.Schema;
+using AlsaVia.Common;
+using AlsaVia.Common.Interfaces;
+using AlsaVia.Exchange.Converters;
+
+namespace AlsaVia.Exchange
+{
+/// <summary>
+/// Writes an UploadAttachmentRequest with its Content as a single Manifest child.
+/// </summary>
+internal class ManifestWriter:ElementWriter<UploadAttachmentRequest>
+{
+	private BaseRequestWriter baseWriter;
+	public ManifestWriter(string elementName,string xmlNamespace) : base(elementName,xmlNamespace)
+	{
+		this.baseWriter=BaseRequestWriter.smethod_0(null,xmlNamespace);
+	}
+	public static ManifestWriter Create(string elementName,string xmlNamespace)
+	{
+		// One instance per namespace + "/" + element name, reused after the first call.
+		ManifestWriter instance=NamespacedObjectRegistry.FindObject<ManifestWriter>(xmlNamespace+"/"+elementName);
+		if(instance==null)
+		{
+			instance=new ManifestWriter(elementName,xmlNamespace);
+			NamespacedObjectRegistry.RegisterObject(instance);
+		}
+		return instance;
+	}
+	public override void WriteXml(System.Xml.XmlWriter writer, UploadAttachmentRequest value)
+	{
+		if(this.ElementName!=null)
+		{
+			writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace),this.ElementName,this.XmlNamespace);
+		}
+		this.baseWriter.method_0(writer,value);
+		// Content goes through method_7, unlike the text fields in the other writers, which use
+		// method_6.
+		ValueWriter.method_7(writer,value.Content,"Manifest","http://schemas.microsoft.com/exchange/services/2006/messages",WriteOptions.Default2);
+		if(this.ElementName!=null)
+		{
+			writer.WriteEndElement();
+		}
+	}
+}}

@@ -1,0 +1,9 @@
+namespace AlsaVia.Exchange
+{
+    /// <summary>
+    /// Adds no members; carries only what ResponseBase holds.
+    /// </summary>
+    internal class PingResponse : ResponseBase
+    {
+    }
+}

@@ -1,0 +1,25 @@
+using System;
+
+namespace AlsaVia.Exchange
+{
+    // Parses strings to PredictedMessageActionType enums
+    internal class PredictedMessageActionParser
+    {
+        public PredictedMessageActionParser() { }
+
+        /// <summary>
+        /// Only "None" is accepted, so every other action text the server sends throws here.
+        /// </summary>
+        public static PredictedMessageActionType ParsePredictedMessageAction(string string_0)
+        {
+            switch (string_0)
+            {
+                case "None":
+                    return PredictedMessageActionType.None;
+                default:
+                    // Null or empty input also ends here.
+                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'PredictedMessageActionType'.", string_0));
+            }
+        }
+    }
+}

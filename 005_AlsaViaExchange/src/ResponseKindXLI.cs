@@ -1,0 +1,9 @@
+namespace AlsaVia.Exchange
+{
+    /// <summary>
+    /// Adds no members; only the type sets it apart from siblings.
+    /// </summary>
+    internal class ResponseKindXLI : ResponseMessageContainer
+    {
+    }
+}

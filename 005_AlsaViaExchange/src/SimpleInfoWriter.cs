@@ -1,0 +1,44 @@
+using System.Xml;
+using System.Xml.Schema;
+using AlsaVia.Common;
+using AlsaVia.Common.Interfaces;
+using AlsaVia.Exchange.Converters;
+
+namespace AlsaVia.Exchange
+{
+/// <summary>
+/// Writes a GetRoomsRequest, which has only the base request fields and no children of its own.
+/// </summary>
+internal class SimpleInfoWriter:ElementWriter<GetRoomsRequest>
+{
+	private BaseRequestWriter baseWriter;
+	public SimpleInfoWriter(string elementName,string xmlNamespace) : base(elementName,xmlNamespace)
+	{
+		this.baseWriter=BaseRequestWriter.smethod_0(null,xmlNamespace);
+	}
+	public static SimpleInfoWriter Create(string elementName,string xmlNamespace)
+	{
+		// Cached per namespace + "/" + element name pair.
+		SimpleInfoWriter instance=NamespacedObjectRegistry.FindObject<SimpleInfoWriter>(xmlNamespace+"/"+elementName);
+		if(instance==null)
+		{
+			instance=new SimpleInfoWriter(elementName,xmlNamespace);
+			NamespacedObjectRegistry.RegisterObject(instance);
+		}
+		return instance;
+	}
+	public override void WriteXml(System.Xml.XmlWriter writer, GetRoomsRequest value)
+	{
+		// A null element name skips both the start and the end call, so only the base fields are
+		// written.
+		if(this.ElementName!=null)
+		{
+			writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace),this.ElementName,this.XmlNamespace);
+		}
+		this.baseWriter.method_0(writer,value);
+		if(this.ElementName!=null)
+		{
+			writer.WriteEndElement();
+		}
+	}
+}}

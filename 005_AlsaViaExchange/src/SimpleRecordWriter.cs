@@ -1,0 +1,51 @@
+using System.Xml;
+
+namespace AlsaVia.Exchange
+{
+	#region Using Directives
+
+	using AlsaVia.Exchange.ValueAdapters;
+
+	#endregion Using Directives
+
+	/// <summary>
+	/// Writes an export-items response as its wrapper around the shared response status content,
+	/// with no other children.
+	/// </summary>
+	internal class SimpleRecordWriter : ElementWriter<ExportItemsResponse>	{
+		private ResponseMessageSerializer2 responseSerializer;
+
+		public SimpleRecordWriter(string elementName, string xmlNamespace)
+			: base(elementName, xmlNamespace)
+		{
+			this.responseSerializer = ResponseMessageSerializer2.GetOrCreate(null, xmlNamespace);
+		}
+
+		/// <summary>
+		/// Keyed by "namespace/elementName", so each pair gets one shared instance for the life of
+		/// the registry.
+		/// </summary>
+		public static SimpleRecordWriter GetCached(string elementName, string xmlNamespace)
+		{
+			SimpleRecordWriter writer = NamespacedObjectRegistry.FindObject<SimpleRecordWriter>(xmlNamespace + "/" + elementName);
+			if (writer == null)
+			{
+				writer = new SimpleRecordWriter(elementName, xmlNamespace);
+				NamespacedObjectRegistry.RegisterObject(writer);
+			}
+			return writer;
+		}
+
+		public override void WriteXml(XmlWriter xmlWriter, ExportItemsResponse response)
+		{
+			if (this.ElementName != null)
+			{
+				xmlWriter.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace), this.ElementName, this.XmlNamespace);
+			}
+			this.responseSerializer.WriteContent(xmlWriter, response);
+			if (this.ElementName != null)
+			{
+				xmlWriter.WriteEndElement();
+			}
+		}	}
+}

@@ -1,0 +1,12 @@
+namespace AlsaVia.Net
+{
+	/// <summary>
+	/// Basic is 0 and therefore the default.
+	/// </summary>
+	public enum ProxyAuthenticationType
+	{
+		Basic,
+		Ntlm,
+		Digest
+	}
+}

@@ -1,0 +1,12 @@
+namespace AlsaVia.Net
+{
+	/// <summary>
+	/// Open is 0 and the default.
+	/// </summary>
+	internal enum TlsRecordKind
+	{
+		Open,
+		Active,
+		Closing
+	}
+}

@@ -1,0 +1,46 @@
+using System;
+using FileSystem;
+using AlsaVia.Net.Protocols.Ssh;
+
+namespace AlsaVia.Net.Protocols.Ssh.Packets
+{
+	internal class BinaryDataPacket : SshMessage
+	{
+		private byte[] data;
+
+		public byte[] Data
+		{
+			get
+			{
+				return this.data;
+			}
+		}
+
+		/// <summary>
+		/// The body is a single length-prefixed byte block.
+		/// </summary>
+		public BinaryDataPacket(FileSystem.ByteBuffer buffer) : base(MessageType.KexGexRequest)
+		{
+			try
+			{
+				this.data = buffer.ReadSizedBytes();
+			}
+			catch (Exception exception)
+			{
+				SshException sshException = new SshException(false, SftpPacketType.Version, "Error while parsing packet.", exception);
+				throw sshException;
+			}
+		}
+
+		public BinaryDataPacket(byte[] data) : base(MessageType.KexGexRequest)
+		{
+			// The array is stored as given, not copied.
+			this.data = data;
+		}
+
+		protected override void WriteTo(FileSystem.ByteBuffer buffer)
+		{
+			buffer.WriteSizedBytes(this.data);
+		}
+	}
+}

@@ -1,0 +1,18 @@
+using AlsaVia.Net.Protocols.Ssh;
+
+namespace AlsaVia.Net.Protocols.Ssh.Packets
+{
+	internal class ChannelSuccessPacket : SshMessage
+	{
+		/// <summary>
+		/// Carries no body; WriteTo writes nothing after the message type.
+		/// </summary>
+		public ChannelSuccessPacket() : base(MessageType.ChannelOpenFailure)
+		{
+		}
+
+		protected override void WriteTo(FileSystem.ByteBuffer buffer)
+		{
+		}
+	}
+}

@@ -1,0 +1,20 @@
+using FileSystem;
+using AlsaVia.Net.Protocols.Ssh;
+
+namespace AlsaVia.Net.Protocols.Ssh.Packets
+{
+	/// <summary>
+	/// Parsing and writing of the three blobs are left to DhExchangeBase; this type only fixes the
+	/// message type.
+	/// </summary>
+	internal class ExtendedKeyExchangeInitPacket : DhExchangeBase
+	{
+		public ExtendedKeyExchangeInitPacket(ByteBuffer buffer) : base(buffer, MessageType.KexDhReply)
+		{
+		}
+
+		public ExtendedKeyExchangeInitPacket(byte[] firstBlob, byte[] secondBlob, byte[] thirdBlob) : base(firstBlob, secondBlob, thirdBlob, MessageType.KexDhReply)
+		{
+		}
+	}
+}

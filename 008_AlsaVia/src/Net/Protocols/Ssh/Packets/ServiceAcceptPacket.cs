@@ -1,0 +1,42 @@
+using System;
+using AlsaVia.Net.Protocols.Ssh;
+
+namespace AlsaVia.Net.Protocols.Ssh.Packets
+{
+	internal class ServiceAcceptPacket : SshMessage
+	{
+		private readonly string serviceName;
+
+		public string ServiceName
+		{
+			get
+			{
+				return this.serviceName;
+			}
+		}
+
+		public ServiceAcceptPacket(FileSystem.ByteBuffer buffer) : base(MessageType.ServiceAccept)
+		{
+			try
+			{
+				// The body is only the accepted service name string.
+				this.serviceName = buffer.ReadString();
+			}
+			catch (Exception exception)
+			{
+				SshException sshException = new SshException(false, SftpPacketType.Version, "Error while parsing packet.", exception);
+				throw sshException;
+			}
+		}
+
+		public ServiceAcceptPacket(string serviceName) : base(MessageType.ServiceAccept)
+		{
+			this.serviceName = serviceName;
+		}
+
+		protected override void WriteTo(FileSystem.ByteBuffer buffer)
+		{
+			buffer.WriteString(this.serviceName);
+		}
+	}
+}

@@ -1,0 +1,40 @@
+using FileSystem;
+
+namespace AlsaVia.Net.Protocols.Ssh.Packets {
+    abstract class SshMessage : IRequestSink {
+        MessageType messageType;
+
+        protected abstract void WriteBody(ByteBuffer buffer);
+
+        public SshMessage(MessageType messageType) {
+            this.messageType = messageType;
+        }
+
+        public MessageType MessageType {
+            get {
+                return this.messageType;
+            }
+            set {
+                this.messageType = value;
+            }
+        }
+
+        /// <summary>
+        /// The type byte always goes first, then the body, so WriteBody must not write the type
+        /// itself.
+        /// </summary>
+        void IRequestSink.Notify(ByteBuffer buffer) {
+            buffer.WriteByte((byte)this.messageType);
+            this.WriteBody(buffer);
+        }
+
+        /// <summary>
+        /// Enabled unless a subclass overrides this.
+        /// </summary>
+        public virtual bool IsEnabled {
+            get {
+                return true;
+            }
+        }
+    }
+}

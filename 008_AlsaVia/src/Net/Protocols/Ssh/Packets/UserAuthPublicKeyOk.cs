@@ -1,0 +1,40 @@
+namespace AlsaVia.Net.Protocols.Ssh.Packets
+{
+    /// <summary>
+    /// Carries a public key algorithm name and key blob, written in that order.
+    /// </summary>
+    internal class UserAuthPublicKeyOk : SshMessage
+    {
+        private string algorithm;
+
+        private byte[] publicKeyBlob;
+
+        public UserAuthPublicKeyOk(FileSystem.ByteBuffer buffer)
+            : base(MessageType.UserAuthInfoResponse)
+        {
+            try
+            {
+                this.algorithm = buffer.ReadString();
+                this.publicKeyBlob = buffer.ReadSizedBytes();
+            }
+            catch (System.Exception ex)
+            {
+                throw new SshException(
+                    false, SftpPacketType.Version, "Error while parsing packet.", ex);
+            }
+        }
+
+        public UserAuthPublicKeyOk(string algorithm, byte[] publicKeyBlob)
+            : base(MessageType.UserAuthInfoResponse)
+        {
+            this.algorithm = algorithm;
+            this.publicKeyBlob = publicKeyBlob;
+        }
+
+        protected override void WriteBody(FileSystem.ByteBuffer buffer)
+        {
+            buffer.WriteString(this.algorithm);
+            buffer.WriteSizedBytes(this.publicKeyBlob);
+        }
+    }
+}

@@ -1,0 +1,19 @@
+using System.Net.Security;
+using System.Security.Authentication;
+using System.Security.Cryptography.X509Certificates;
+using Rb = AlsaVia;
+using AlsaVia.Util;
+
+namespace AlsaVia
+{
+	/// <summary>
+	/// The stages are declared in order from None through Basic and Standard to Extended.
+	/// </summary>
+	internal enum ConversionStage
+	{
+		None,
+		Basic,
+		Standard,
+		Extended
+	}
+}

@@ -1,0 +1,11 @@
+using System.Runtime.CompilerServices;
+
+namespace AlsaVia
+{
+	enum ParseState
+	{
+		Idle,
+		Active,
+		Closed
+	}
+}

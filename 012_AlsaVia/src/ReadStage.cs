@@ -1,0 +1,12 @@
+using System.Runtime.CompilerServices;
+
+namespace AlsaVia
+{
+	enum ReadStage
+	{
+		Idle,
+		Started,
+		Running,
+		Stopped
+	}
+}

@@ -1,0 +1,4 @@
+namespace AlsaVia.TerminalEmulation
+{
+	public delegate void ActionRequestEventHandler(object sender, ActionRequestEventArgs e);
+}

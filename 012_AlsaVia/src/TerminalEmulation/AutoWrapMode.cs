@@ -1,0 +1,9 @@
+namespace AlsaVia.TerminalEmulation
+{
+	public enum AutoWrapMode
+	{
+		Off,
+		On,
+		Dos
+	}
+}

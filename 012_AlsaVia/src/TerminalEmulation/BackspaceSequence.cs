@@ -1,0 +1,8 @@
+namespace AlsaVia.TerminalEmulation
+{
+	public enum BackspaceSequence
+	{
+		Backspace,
+		Del
+	}
+}

@@ -1,0 +1,13 @@
+namespace AlsaVia.TerminalEmulation
+{
+	public enum BreakSequence
+	{
+		Default,
+		TelnetBreakCommand,
+		TelnetBreakCode,
+		SshBreakCommand,
+		ControlC,
+		ControlX,
+		ControlZ
+	}
+}

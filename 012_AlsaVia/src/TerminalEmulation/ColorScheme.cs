@@ -1,0 +1,9 @@
+namespace AlsaVia.TerminalEmulation
+{
+	public enum ColorScheme
+	{
+		Color,
+		Monochrome,
+		Custom
+	}
+}

@@ -1,0 +1,11 @@
+using System.Runtime.CompilerServices;
+
+namespace AlsaVia.TerminalEmulation
+{
+	enum CursorStyle
+	{
+		Block,
+		Underscore,
+		Bar
+	}
+}

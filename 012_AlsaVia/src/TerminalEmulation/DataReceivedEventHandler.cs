@@ -1,0 +1,4 @@
+namespace AlsaVia.TerminalEmulation
+{
+	public delegate void DataReceivedEventHandler(object sender, DataReceivedEventArgs e);
+}

@@ -1,0 +1,4 @@
+namespace AlsaVia.TerminalEmulation
+{
+	public delegate void ErrorEventHandler(object sender, ErrorEventArgs e);
+}

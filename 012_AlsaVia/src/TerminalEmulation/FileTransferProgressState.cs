@@ -1,0 +1,10 @@
+namespace AlsaVia.TerminalEmulation
+{
+	public enum FileTransferProgressState
+	{
+		FileTransferring,
+		DataBlockTransferred,
+		FileTransferred,
+		TransferCompleted
+	}
+}

@@ -1,0 +1,20 @@
+namespace AlsaVia.TerminalEmulation
+{
+	public enum FunctionKeysMode
+	{
+		CommonExtended,
+		Common,
+		Linux,
+		XtermR6,
+		VT400,
+		VT100Plus,
+		Sco,
+		CommonAlternative,
+		VT52,
+		LinuxAlternative,
+		ScoAlternative,
+		Wyse60,
+		HpUx,
+		Pick
+	}
+}

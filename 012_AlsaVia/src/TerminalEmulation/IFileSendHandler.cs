@@ -1,0 +1,7 @@
+namespace AlsaVia.TerminalEmulation
+{
+	interface IFileSendHandler
+	{
+		void OnFileSending2(FileSendingEventArgs e);
+	}
+}

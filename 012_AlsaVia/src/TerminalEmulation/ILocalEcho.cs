@@ -1,0 +1,7 @@
+namespace AlsaVia.TerminalEmulation
+{
+	interface ILocalEcho
+	{
+		bool IsLocalEchoEnabled { get; set; }
+	}
+}

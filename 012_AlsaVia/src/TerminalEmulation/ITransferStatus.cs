@@ -1,0 +1,7 @@
+namespace AlsaVia.TerminalEmulation
+{
+	interface ITransferStatus
+	{
+		bool IsFinished { get; }
+	}
+}

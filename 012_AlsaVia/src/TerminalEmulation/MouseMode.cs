@@ -1,0 +1,11 @@
+using System.Runtime.CompilerServices;
+
+namespace AlsaVia.TerminalEmulation
+{
+	enum MouseMode
+	{
+		Disabled,
+		Normal,
+		Tracking
+	}
+}

@@ -1,0 +1,4 @@
+namespace AlsaVia.TerminalEmulation
+{
+	public delegate void RemoteResizeEventHandler(object sender, RemoteResizeEventArgs e);
+}

@@ -1,0 +1,10 @@
+using System.Runtime.CompilerServices;
+
+namespace AlsaVia.TerminalEmulation
+{
+	enum ReplyMode
+	{
+		Off,
+		On
+	}
+}

@@ -1,0 +1,12 @@
+namespace AlsaVia.TerminalEmulation
+{
+	public enum RequestedAction
+	{
+		DisconnectRequest,
+		RingBell,
+		ResizeScreen,
+		ExecuteCommand,
+		IconName,
+		WindowTitle
+	}
+}

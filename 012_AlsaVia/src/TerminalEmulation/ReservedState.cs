@@ -1,0 +1,9 @@
+using System.Runtime.CompilerServices;
+
+namespace AlsaVia.TerminalEmulation
+{
+	enum ReservedState
+	{
+		Unused
+	}
+}

@@ -1,0 +1,11 @@
+using System.Runtime.CompilerServices;
+
+namespace AlsaVia
+{
+	enum WriteMode
+	{
+		Ready,
+		Busy,
+		Done
+	}
+}

@@ -1,0 +1,9 @@
+namespace ns13
+{
+	class AssemblyInfoAttribute : System.Attribute
+	{
+		public AssemblyInfoAttribute(string str)
+		{
+		}
+	}
+}

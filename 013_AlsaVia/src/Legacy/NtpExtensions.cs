@@ -1,0 +1,23 @@
+using System;
+
+namespace AlsaVia.Legacy
+{
+    /// <summary>
+    /// Begin/End wrappers over Ntp; each pair must be used together on the same instance.
+    /// </summary>
+    public static class NtpExtensions
+    {
+        public static IAsyncResult BeginGetTime(this AlsaVia.Net.Ntp instance, AsyncCallback callback, object state)
+        {
+            return instance.method_17(callback, state);
+        }
+
+        /// <summary>
+        /// Pass the IAsyncResult returned by BeginGetTime on this same instance.
+        /// </summary>
+        public static AlsaVia.Net.NtpResponse EndGetTime(this AlsaVia.Net.Ntp instance, IAsyncResult asyncResult)
+        {
+            return instance.method_18(asyncResult);
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace AlsaVia.Net
+{
+    /// <summary>
+    /// Single member with value zero, which is also the default.
+    /// </summary>
+    internal enum ProtocolKind
+    {
+        Default = 0
+    }
+}

@@ -1,0 +1,7 @@
+namespace AlsaVia
+{
+    /// <summary>
+    /// Parameterless callback with no return value.
+    /// </summary>
+    internal delegate void VoidCallback();
+}

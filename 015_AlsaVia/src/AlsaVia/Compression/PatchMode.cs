@@ -1,0 +1,12 @@
+namespace AlsaVia.Compression
+{
+	/// <summary>
+	/// Primary is the default value.
+	/// </summary>
+	internal enum PatchMode
+	{
+		Primary,
+		Secondary,
+		Tertiary
+	}
+}

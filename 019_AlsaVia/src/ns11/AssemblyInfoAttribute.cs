@@ -1,0 +1,14 @@
+using System;
+
+namespace ns11
+{
+    /// <summary>
+    /// The constructor argument is accepted and discarded; the attribute carries no data.
+    /// </summary>
+    internal class AssemblyInfoAttribute : Attribute
+    {
+        public AssemblyInfoAttribute(string str)
+        {
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using System;
+
+namespace ns22 {
+	/// <summary>
+	/// The constructor argument is accepted and discarded; the attribute carries no data at
+	/// runtime.
+	/// </summary>
+	class AssemblyInfoAttribute : Attribute {
+		public AssemblyInfoAttribute(string str) {
+		}
+	}
+}
