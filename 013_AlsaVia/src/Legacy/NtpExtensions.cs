@@ -9,7 +9,7 @@ namespace AlsaVia.Legacy
     {
         public static IAsyncResult BeginGetTime(this AlsaVia.Net.Ntp instance, AsyncCallback callback, object state)
         {
-            return instance.method_17(callback, state);
+            return instance.BeginGetNtpTime(callback, state);
         }
 
         /// <summary>
@@ -17,7 +17,7 @@ namespace AlsaVia.Legacy
         /// </summary>
         public static AlsaVia.Net.NtpResponse EndGetTime(this AlsaVia.Net.Ntp instance, IAsyncResult asyncResult)
         {
-            return instance.method_18(asyncResult);
+            return instance.EndGetNtpTime(asyncResult);
         }
     }
 }

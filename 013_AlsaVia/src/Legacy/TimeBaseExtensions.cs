@@ -10,17 +10,17 @@ namespace AlsaVia.Legacy
     {
         public static IAsyncResult BeginGetTime(this AlsaVia.Net.TimeBase instance, AsyncCallback callback, object state)
         {
-            return instance.method_10(callback, state);
+            return instance.BeginGetTime(callback, state);
         }
 
         public static DateTime EndGetTime(this AlsaVia.Net.TimeBase instance, IAsyncResult asyncResult)
         {
-            return instance.method_11(asyncResult);
+            return instance.EndGetTime(asyncResult);
         }
 
         public static IAsyncResult BeginSynchronizeSystemClock(this AlsaVia.Net.TimeBase instance, AsyncCallback callback, object state)
         {
-            return instance.method_12(callback, state);
+            return instance.BeginSynchronizeSystemClock(callback, state);
         }
 
         /// <summary>
@@ -28,7 +28,7 @@ namespace AlsaVia.Legacy
         /// </summary>
         public static void EndSynchronizeSystemClock(this AlsaVia.Net.TimeBase instance, IAsyncResult asyncResult)
         {
-            instance.method_13(asyncResult);
+            instance.EndSynchronizeSystemClock(asyncResult);
             return;
         }
     }

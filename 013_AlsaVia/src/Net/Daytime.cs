@@ -30,19 +30,19 @@ namespace AlsaVia.Net
         /// <summary>Indicates if the protocol should use TCP or UDP.</summary>
         public bool UseTcp
         {
-            get { return TcpEnabled; }
-            set { TcpEnabled = value; }
+            get { return base.UseTcp; }
+            set { base.UseTcp = value; }
         }
 
-        internal override DateTime ReadDateTime(SocketChannel channel)
+        internal override DateTime ParseTimeResponse(SocketChannel channel)
         {
             // A reply longer than 1024 bytes can't fit in this buffer, and bytesReceived bounds
             // the text decoded below.
             byte[] timeData = new byte[1024];
-            int bytesReceived = Receive(channel, timeData, null);
+            int bytesReceived = ReceivePacket(channel, timeData, null);
 
             // Assume ASCII encoding, throw away any extraneous data
-            string timeString = CharMap.ASCII.GetString(timeData, 0, bytesReceived);
+            string timeString = Encoding.ASCII.GetString(timeData, 0, bytesReceived);
 
             return Parse(timeString);
         }

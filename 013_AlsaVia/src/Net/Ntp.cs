@@ -86,7 +86,7 @@ namespace AlsaVia.Net
 		///
 		///		<para>Server is probably down or couldn't otherwise be contacted.</para>
 		/// </exception>
-		[Attribute33]
+		[AsyncMethod]
 		public NtpResponse GetTime()
 		{
 			return GetNtpResponse();
@@ -94,9 +94,9 @@ namespace AlsaVia.Net
 
 		private NtpResponse GetNtpResponse()
 		{
-			using (Class554 channel = CreateChannel())
+			using (SocketChannel channel = CreateChannel())
 			{
-				channel.method_0();
+				channel.Connect();
 				SendRequest(channel);
 				NtpPacket packet = ReceiveResponse(channel);
 				return new NtpResponse(packet);
@@ -113,16 +113,16 @@ namespace AlsaVia.Net
 			return (new NtpTimestamp(DateTime.Now) + ntpResponse.TimeOffset).ToLocalTime();
 		}
 
-		private void SendRequest(Class554 channel)
+		private void SendRequest(SocketChannel channel)
 		{
 			NtpPacket ntpPacket = new NtpPacket(NtpMode.Client, versionNumber, NtpTimestamp.Now);
-			SendPacket(channel, ntpPacket.Byte_0);
+			SendPacket(channel, ntpPacket.Bytes);
 		}
 
-		private NtpPacket ReceiveResponse(Class554 channel)
+		private NtpPacket ReceiveResponse(SocketChannel channel)
 		{
 			NtpPacket ntpPacket = new NtpPacket();
-			int num = ReceivePacket(channel, ntpPacket.Byte_0, ntpPacket);
+			int num = ReceivePacket(channel, ntpPacket.Bytes, ntpPacket);
 			// 48 bytes is the fixed NTP header; shorter replies cannot hold the required fields.
 			if (num < 48)
 			{
@@ -139,7 +139,7 @@ namespace AlsaVia.Net
 			// ASCII reason code instead of a reference id.
 			if (!skipStratumCheck && ntpPacket.Stratum == 0)
 			{
-				string message = string.Format("Server returned an error (reason {0}). It is recommended to stop synchronizing with this server for some time.", CharMap.ASCII.GetString(ntpPacket.Byte_0, 12, 4));
+				string message = string.Format("Server returned an error (reason {0}). It is recommended to stop synchronizing with this server for some time.", System.Text.Encoding.ASCII.GetString(ntpPacket.Bytes, 12, 4));
 				throw new NtpException(message);
 			}
 			return ntpPacket;
@@ -151,7 +151,7 @@ namespace AlsaVia.Net
 		/// </summary>
 		internal override void OnResponseReceived(object state)
 		{
-			((NtpPacket)state).method_0(NtpTimestamp.Now);
+			((NtpPacket)state).SetDestinationTimestamp(NtpTimestamp.Now);
 		}
 
 		/// <summary>
@@ -256,6 +256,11 @@ namespace AlsaVia.Net
 		public Task<NtpResponse> GetTimeAsync(object state = null)
 		{
 			return RunAsTask<NtpResponse>(this, NtpMethodId.GetTime, state);
+		}
+
+		internal IAsyncResult BeginGetNtpTime(AsyncCallback callback, object state)
+		{
+			return BeginAsyncCall(false, this, NtpMethodId.GetTime, callback, state);
 		}
 
 		internal NtpResponse EndGetNtpTime(IAsyncResult asyncResult)

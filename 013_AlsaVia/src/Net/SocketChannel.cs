@@ -73,7 +73,7 @@ namespace AlsaVia.Net
                     if ((!task.Wait(timeout)))
                     {
                         streamSocket.Dispose();
-                        throw new AlsaVia.Net.Exception35(10060);
+                        throw new AlsaVia.Net.ErrorCodeException(10060);
                     }
                     CommonExtensions.WaitForCompletion(task);
                 }
@@ -86,7 +86,7 @@ namespace AlsaVia.Net
         }
 
         /// <summary>
-        /// Turns Win32-style HRESULTs into Exception35 and otherwise returns, so the caller
+        /// Turns Win32-style HRESULTs into ErrorCodeException and otherwise returns, so the caller
         /// rethrows the original exception. Task.Wait wraps failures in AggregateException, hence
         /// the unwrap.
         /// </summary>
@@ -102,7 +102,7 @@ namespace AlsaVia.Net
             {
                 // 0x80070005 minus 0x80070000 gives 5.
                 int errorCode = (int)num - unchecked((int)Win32ErrorMask);
-                throw new AlsaVia.Net.Exception35(errorCode);
+                throw new AlsaVia.Net.ErrorCodeException(errorCode);
             }
         }
 
@@ -177,10 +177,10 @@ namespace AlsaVia.Net
             try {
                 if ((datagramSocket != null))
                 {
-                    // Both timeout paths throw Exception35 with the same code.
+                    // Both timeout paths throw ErrorCodeException with the same code.
                     if ((!messageReceived.WaitOne(timeout)))
                     {
-                        throw new AlsaVia.Net.Exception35(10060);
+                        throw new AlsaVia.Net.ErrorCodeException(10060);
                     }
                     // The reset and the handler run under the receive lock. A datagram arriving
                     // meanwhile waits, then sets the event for the next Receive.
@@ -198,7 +198,7 @@ namespace AlsaVia.Net
                     System.Threading.Tasks.Task task = System.WindowsRuntimeSystemExtensions.AsTask(streamSocket.InputStream.ReadAsync(buffer, buffer.Capacity, Windows.Storage.Streams.InputStreamOptions.None));
                     if ((!task.Wait(timeout)))
                     {
-                        throw new AlsaVia.Net.Exception35(10060);
+                        throw new AlsaVia.Net.ErrorCodeException(10060);
                     }
                     CommonExtensions.WaitForCompletion(task);
                     handler(buffer);

@@ -22,22 +22,22 @@ namespace AlsaVia.Net
         {
             get
             {
-                return Boolean_0;
+                return base.UseTcp;
             }
             set
             {
-                Boolean_0 = value;
+                base.UseTcp = value;
             }
         }
 
-        internal override DateTime ConvertResponse(SocketChannel channel)
+        internal override DateTime ParseTimeResponse(SocketChannel channel)
         {
             byte[] array = new byte[4];
-            int num = method_4(channel, array, null);
+            int num = ReceivePacket(channel, array, null);
             // A reply under four bytes cannot hold a timestamp.
             if (num < 4)
             {
-                throw vmethod_3("Time response was too short.", null);
+                throw CreateException("Time response was too short.", null);
             }
             uint seconds = ReadBigEndianUInt32(array);
             // Seconds count from 1900 UTC, so 86400 gives 2 January 1900 before local conversion.

@@ -33,9 +33,9 @@ namespace AlsaVia.Net
 
 		private object syncRoot = new object();
 
-		private Class535 pendingOperation;
+		private AsyncOperationResult pendingOperation;
 
-		private Class530 operationContext;
+		private SyncContextDispatcher operationContext;
 
 		private bool operationPending;
 
@@ -84,7 +84,7 @@ namespace AlsaVia.Net
 				// -1 and 0 both mean no limit; anything below -1 is rejected.
 				if (value < -1)
 				{
-					throw Class534.smethod_1("value", value, "Timeout is out of range of valid values.");
+					throw ValidationHelper.OutOfRange("value", value, "Timeout is out of range of valid values.");
 				}
 				if (value < 1)
 				{
@@ -124,8 +124,8 @@ namespace AlsaVia.Net
 			{
 				return client.BeginOperation(useTask, method, callback, state, arguments);
 			}
-			Class535 operation = new Class535(useTask, DispatchAsyncCall, null, method, null, callback, state, arguments);
-			operation.method_0();
+			AsyncOperationResult operation = new AsyncOperationResult(useTask, DispatchAsyncCall, null, method, null, callback, state, arguments);
+			operation.Start();
 			return operation;
 		}
 
@@ -141,13 +141,13 @@ namespace AlsaVia.Net
 				{
 					try
 					{
-						Class535 operation = new Class535(useTask, DispatchAsyncCall, this, method, null, callback, state, arguments);
+						AsyncOperationResult operation = new AsyncOperationResult(useTask, DispatchAsyncCall, this, method, null, callback, state, arguments);
 						// State is set before the operation starts so a fast completion finds the
 						// slot occupied and clears it.
 						operationPending = true;
 						pendingOperation = operation;
-						operationContext = new Class530();
-						operation.method_0();
+						operationContext = new SyncContextDispatcher();
+						operation.Start();
 						IAsyncResult asyncResult = operation;
 						return asyncResult;
 					}
@@ -176,7 +176,7 @@ namespace AlsaVia.Net
 		/// </summary>
 		internal static object CompleteAsyncCall(IAsyncResult asyncResult, TimeBase client, string methodName, out Exception error, params Enum[] methods)
 		{
-			Class535 result = Class535.smethod_0(asyncResult, client, methodName, methods);
+			AsyncOperationResult result = AsyncOperationResult.Finish(asyncResult, client, methodName, methods);
 			if (client != null)
 			{
 				bool lockTaken = false;
@@ -199,8 +199,8 @@ namespace AlsaVia.Net
 					}
 				}
 			}
-			error = result.Exception_0;
-			return result.Object_1;
+			error = result.Error;
+			return result.Result;
 		}
 
 		internal static object EndAsyncCall(IAsyncResult asyncResult, TimeBase client, string methodName, params Enum[] methods)
@@ -233,7 +233,7 @@ namespace AlsaVia.Net
 		/// Retrieves the current server time.
 		/// </summary>
 		/// <returns>The current server time in the local time zone.</returns>
-		[Attribute33]
+		[AsyncMethod]
 		public DateTime GetTime()
 		{
 			return GetTimeInternal();
@@ -244,15 +244,15 @@ namespace AlsaVia.Net
 			return QueryTime();
 		}
 
-		internal Class554 CreateChannel()
+		internal SocketChannel CreateChannel()
 		{
-			Class554 channel = new Class554(serverName, serverPort, 2048, useTcp, timeout);
+			SocketChannel channel = new SocketChannel(serverName, serverPort, 2048, useTcp, timeout);
 			return channel;
 		}
 
-		internal void SendPacket(Class554 channel, byte[] packet)
+		internal void SendPacket(SocketChannel channel, byte[] packet)
 		{
-			channel.method_4(packet);
+			channel.Send(packet);
 		}
 
 		/// <summary>
@@ -261,18 +261,18 @@ namespace AlsaVia.Net
 		/// </summary>
 		internal virtual DateTime QueryTime()
 		{
-			using (Class554 channel = CreateChannel())
+			using (SocketChannel channel = CreateChannel())
 			{
 				try
 				{
-					channel.method_0();
+					channel.Connect();
 					if (!useTcp)
 					{
 						SendPacket(channel, new byte[1]);
 					}
 					return ParseTimeResponse(channel);
 				}
-				catch (Exception35 exception)
+				catch (ErrorCodeException exception)
 				{
 					ThrowSocketError(exception);
 					throw;
@@ -280,7 +280,7 @@ namespace AlsaVia.Net
 			}
 		}
 
-		internal virtual DateTime ParseTimeResponse(Class554 channel)
+		internal virtual DateTime ParseTimeResponse(SocketChannel channel)
 		{
 			throw new NotSupportedException();
 		}
@@ -289,13 +289,13 @@ namespace AlsaVia.Net
 		/// Copies one received datagram into the caller's buffer and returns its length; a reply
 		/// longer than the buffer fails rather than being truncated.
 		/// </summary>
-		internal int ReceivePacket(Class554 channel, byte[] buffer, object state)
+		internal int ReceivePacket(SocketChannel channel, byte[] buffer, object state)
 		{
 			int num = 0;
 			bool flag = false;
 			try
 			{
-				channel.method_5(delegate(IBuffer received)
+				channel.Receive(delegate(IBuffer received)
 				{
 					if (received.Length > buffer.Length)
 					{
@@ -308,7 +308,7 @@ namespace AlsaVia.Net
 					OnResponseReceived(state);
 				});
 			}
-			catch (Exception35 exception)
+			catch (ErrorCodeException exception)
 			{
 				ThrowSocketError(exception);
 			}
@@ -331,9 +331,9 @@ namespace AlsaVia.Net
 		/// Maps Winsock codes to messages: 10061 connection refused, 10054 and 10060 reset or timed
 		/// out, 10040 message too long; other codes use a generic text.
 		/// </summary>
-		internal void ThrowSocketError(Exception35 socketError)
+		internal void ThrowSocketError(ErrorCodeException socketError)
 		{
-			switch (Class549.smethod_0(socketError))
+			switch (socketError.ErrorCode)
 			{
 			case 10061:
 				throw CreateException("Connection could not be established. The server at '" + ServerAddress + "' is probably down.", socketError);
@@ -345,8 +345,8 @@ namespace AlsaVia.Net
 				throw CreateException("Time response was too long.", socketError);
 			default:
 				{
-					int errorCode = Class549.smethod_0(socketError);
-					throw CreateException(Class549.smethod_3(errorCode, socketError.Message), socketError);
+					int errorCode = socketError.ErrorCode;
+					throw CreateException(ErrorMessages.FormatSocketError(errorCode, socketError.Message), socketError);
 				}
 			}
 		}
@@ -382,7 +382,7 @@ namespace AlsaVia.Net
 			{
 				throw new ArgumentException("Invalid port", "serverPort");
 			}
-			Class531.smethod_7();
+			CommonExtensions.ReportPlatformMismatch();
 			EnsureAvailable();
 		}
 
@@ -390,12 +390,12 @@ namespace AlsaVia.Net
 		{
 			try
 			{
-				if (!Class533.smethod_0())
+				if (!LicenseChecker.ActivateLicense())
 				{
-					throw CreateException(Class534.smethod_0("Time"), null);
+					throw CreateException(ValidationHelper.NotLicensedMessage("Time"), null);
 				}
 			}
-			catch (Exception32 ex)
+			catch (LicensingException ex)
 			{
 				throw CreateException(ex.Message, ex);
 			}
@@ -477,6 +477,21 @@ namespace AlsaVia.Net
 		internal DateTime EndGetTime(IAsyncResult asyncResult)
 		{
 			return (DateTime)EndAsyncCall(asyncResult, this, "GetTime", MethodId.GetTime);
+		}
+
+		internal IAsyncResult BeginGetTime(AsyncCallback callback, object state)
+		{
+			return BeginAsyncCall(false, this, MethodId.GetTime, callback, state);
+		}
+
+		internal IAsyncResult BeginSynchronizeSystemClock(AsyncCallback callback, object state)
+		{
+			return BeginAsyncCall(false, this, MethodId.SynchronizeSystemClock, callback, state);
+		}
+
+		internal void EndSynchronizeSystemClock(IAsyncResult asyncResult)
+		{
+			EndAsyncCall(asyncResult, this, "SynchronizeSystemClock", MethodId.SynchronizeSystemClock);
 		}
 	}
 }

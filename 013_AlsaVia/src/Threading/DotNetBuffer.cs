@@ -3,6 +3,7 @@ using AlsaVia.Threading;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using AlsaVia.FileSystem;
 
 namespace AlsaVia.Threading
 {
@@ -638,7 +639,7 @@ namespace AlsaVia
                     value2 = value2.Date;
                     break;
                 default:
-                    throw ValidationHelper.smethod_1("granularity", granularity, "Invalid enum value.");
+                    throw ValidationHelper.OutOfRange("granularity", granularity, "Invalid enum value.");
             }
             return new int?(value.CompareTo(value2));
         }
@@ -946,7 +947,7 @@ namespace AlsaVia
         /// </summary>
         public void Start()
         {
-            if (!WorkItemQueue.smethod_0(new Action<object>(this.Run)))
+            if (!System.Threading.ThreadPool.QueueUserWorkItem(new System.Threading.WaitCallback(this.Run)))
             {
                 throw new NotSupportedException("Unable to start asynchronous operation.");
             }
@@ -955,7 +956,7 @@ namespace AlsaVia
         private void Run(object state)
         {
             // ThreadId stays 0 until Run starts on the worker.
-            this.threadId = WorkerThreads.Class539_0.ManagedThreadId;
+            this.threadId = System.Threading.Thread.CurrentThread.ManagedThreadId;
             try
             {
                 this.result = this.operation(this.owner, this.operationId, this.arguments);
