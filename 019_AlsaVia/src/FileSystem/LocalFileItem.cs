@@ -1,0 +1,81 @@
+using System;
+using System.IO;
+
+namespace AlsaVia.FileSystem
+{
+	/// <summary>
+	/// A file or directory on the local disk.
+	/// </summary>
+	public class LocalFileItem : FileItem
+	{
+		private readonly FileSystemInfo info;
+
+		public LocalFileItem(string path)
+			: this(Directory.Exists(path) ? (FileSystemInfo)new DirectoryInfo(path) : new FileInfo(path))
+		{
+		}
+
+		public LocalFileItem(FileSystemInfo info)
+		{
+			if (info == null)
+				throw new ArgumentNullException("info");
+			this.info = info;
+		}
+
+		/// <summary>True when the file or directory stands on the disk.</summary>
+		public bool Exists
+		{
+			get { info.Refresh(); return info.Exists; }
+		}
+
+		public override string Name
+		{
+			get { return info.Name; }
+		}
+
+		public override string Path
+		{
+			get { return info.FullName; }
+		}
+
+		public string FullPath
+		{
+			get { return info.FullName; }
+		}
+
+		public override long Length
+		{
+			get { return IsFile ? ((FileInfo)info).Length : 0; }
+		}
+
+		public override bool IsFile
+		{
+			get { return info is FileInfo && !IsLink; }
+		}
+
+		public override bool IsDirectory
+		{
+			get { return info is DirectoryInfo && !IsLink; }
+		}
+
+		public override bool IsLink
+		{
+			get { return info.LinkTarget != null; }
+		}
+
+		protected override DateTime? GetLastWriteTime()
+		{
+			return info.LastWriteTime;
+		}
+
+		protected override DateTime? GetLastAccessTime()
+		{
+			return info.LastAccessTime;
+		}
+
+		protected override DateTime? GetCreationTime()
+		{
+			return info.CreationTime;
+		}
+	}
+}
