@@ -1,10 +1,11 @@
+using AlsaVia.FileSystem;
 using AlsaVia.IO;
 
 /// <summary>
 /// This set matches remote paths that are separated by slashes and compared without regard to case.
 /// </summary>
 internal class ___ddS5C : ___ddEAC {
-    public ___ddS5C(TransferFileSet set)
+    public ___ddS5C(TransferFileList set)
         : base(set) {
     }
 

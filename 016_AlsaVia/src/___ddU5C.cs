@@ -1,9 +1,10 @@
+using AlsaVia.FileSystem;
 using System;
 using System.IO;
 using AlsaVia.IO;
 using AlsaVia.Net;
 
-internal class ___ddU5C : ___ddNAC
+internal class ___ddU5C : BaseFileTransferAdapter
 {
     #region Fields
 
@@ -36,12 +37,12 @@ internal class ___ddU5C : ___ddNAC
 
     #region Item collection methods
 
-    public void ___ddRGC(TransferAction action, ___ddEAC source, string target, TransferMethod method, MoveMode moveMode, LinkProcessingMode linkMode, ActionOnExistingFiles existingFilesAction)
+    public void ___ddRGC(TransferAction action, ___ddEAC source, string target, FileCopyType method, FileModeMode moveMode, LinkFollowMode linkMode, OverwriteMode existingFilesAction)
     {
         ___ddRGC(action, new ___ddHAC(source), target, method, moveMode, linkMode, existingFilesAction, null);
     }
 
-    public FtpItemCollection ___ddV5C(___ddEAC source, LinkProcessingMode linkMode)
+    public FtpItemCollection ___ddV5C(___ddEAC source, LinkFollowMode linkMode)
     {
         ___ddRGC(TransferAction.Find, new ___ddHAC(source), null, 0, 0, linkMode, 0, null);
         FtpItemCollection items = new FtpItemCollection();
@@ -300,7 +301,7 @@ internal class ___ddU5C : ___ddNAC
         checksumType = ___ddQE;
         if (checksumType < 0)
         {
-            throw new ___ddLAC(string.Format("Cannot calculate checksum of remote file ('{0}') - The server doesn't support any available checksum method.", remoteItem.Path), null);
+            throw new BatchItemException(string.Format("Cannot calculate checksum of remote file ('{0}') - The server doesn't support any available checksum method.", remoteItem.Path), null);
         }
 
         FtpChecksumType type = (FtpChecksumType)___ddQE.Value;
@@ -326,7 +327,7 @@ internal class ___ddU5C : ___ddNAC
             error = ex;
         }
 
-        throw new ___ddLAC(string.Format("Cannot calculate checksum of {0} file ('{1}').", isLocal ? "local" : "remote", isLocal ? localItem.Path : remoteItem.Path), error);
+        throw new BatchItemException(string.Format("Cannot calculate checksum of {0} file ('{1}').", isLocal ? "local" : "remote", isLocal ? localItem.Path : remoteItem.Path), error);
     }
 
     protected override void ___ddQAC(string format, params object[] args)
@@ -374,7 +375,7 @@ internal class ___ddU5C : ___ddNAC
             // unchanged.
             if (ex.Status == FtpExceptionStatus.ProtocolError)
             {
-                throw new ___ddLAC(ex);
+                throw new BatchItemException(ex);
             }
             throw;
         }
@@ -427,7 +428,7 @@ internal class ___ddU5C : ___ddNAC
                 }
 
                 string message = string.Format(___ddLGC, "Error when retrieving items from a remote directory ('{0}'). {1}", directory.___ddUDC, ex.Message);
-                throw new ___ddLAC(message, ex);
+                throw new BatchItemException(message, ex);
             }
             throw;
         }
@@ -501,7 +502,7 @@ internal class ___ddU5C : ___ddNAC
         {
             if (ex.Status == FtpExceptionStatus.ProtocolError)
             {
-                throw new ___ddLAC(
+                throw new BatchItemException(
                                    string.Format(___ddLGC, "Cannot create remote directory ('{0}'). {1}", path, ex.Message),
                                    ex
                                   );
@@ -524,7 +525,7 @@ internal class ___ddU5C : ___ddNAC
         }
         catch (IOException ex)
         {
-            throw new ___ddLAC(string.Format(___ddLGC, "Cannot read file ('{0}'). {1}", localPath, ex.Message), ex);
+            throw new BatchItemException(string.Format(___ddLGC, "Cannot read file ('{0}'). {1}", localPath, ex.Message), ex);
         }
         catch (FtpException ex)
         {
@@ -532,7 +533,7 @@ internal class ___ddU5C : ___ddNAC
             // item. Other statuses abort the batch.
             if (ex.Status == FtpExceptionStatus.ProtocolError || ex.Status == FtpExceptionStatus.OperationFailure)
             {
-                throw new ___ddLAC(string.Format(___ddLGC, "Cannot upload file ('{0}'). {1}", localPath, ex.Message), ex);
+                throw new BatchItemException(string.Format(___ddLGC, "Cannot upload file ('{0}'). {1}", localPath, ex.Message), ex);
             }
             throw;
         }
@@ -552,13 +553,13 @@ internal class ___ddU5C : ___ddNAC
         }
         catch (IOException ex)
         {
-            throw new ___ddLAC(string.Format(___ddLGC, "Cannot write file ('{0}'). {1}", localPath, ex.Message), ex);
+            throw new BatchItemException(string.Format(___ddLGC, "Cannot write file ('{0}'). {1}", localPath, ex.Message), ex);
         }
         catch (FtpException ex)
         {
             if (ex.Status == FtpExceptionStatus.ProtocolError || ex.Status == FtpExceptionStatus.OperationFailure)
             {
-                throw new ___ddLAC(string.Format(___ddLGC, "Cannot download file ('{0}'). {1}", remotePath, ex.Message), ex);
+                throw new BatchItemException(string.Format(___ddLGC, "Cannot download file ('{0}'). {1}", remotePath, ex.Message), ex);
             }
             throw;
         }
@@ -583,13 +584,13 @@ internal class ___ddU5C : ___ddNAC
             if (ex.Status == FtpExceptionStatus.ProtocolError)
             {
                 string message = string.Format(___ddLGC, "Cannot delete remote {2} ('{0}'). {1}", path, ex.Message, remoteItem.IsFile ? "file" : "directory");
-                throw new ___ddLAC(message, ex);
+                throw new BatchItemException(message, ex);
             }
             throw;
         }
     }
 
-    protected override void ___ddVCC(___ddO problem, ___ddJAC sourceItem, ___ddJAC targetItem)
+    protected override void ___ddVCC(FileProblemArgs problem, ___ddJAC sourceItem, ___ddJAC targetItem)
     {
         // Runs only when the FTP object reports that the caller should be asked. The caller's
         // reaction, overwrite condition and new name are then copied back into the problem before
@@ -605,12 +606,12 @@ internal class ___ddU5C : ___ddNAC
         }
     }
 
-    protected override void ___ddSAC(___ddZ operation)
+    protected override void ___ddSAC(TransferOperation operation)
     {
         base.___ddSAC(operation);
         // One operation kind is never forwarded, and the others are forwarded only when the FTP
         // object's flag is set. The cast relies on the two operation enums lining up.
-        if (_ftp.___ddLAD && operation != ___ddZ.___ddPC)
+        if (_ftp.___ddLAD && operation != TransferOperation.___ddPC)
         {
             _ftp.___ddR5C((FtpBatchTransferOperation)operation, ___ddVEC);
         }

@@ -1,3 +1,4 @@
+using AlsaVia.FileSystem;
 using System;
 using System.IO;
 
@@ -6,7 +7,7 @@ namespace AlsaVia.IO.Compression
 	/// <summary>
 	/// This is a base class for all archive items.
 	/// </summary>
-	public abstract class ArchiveItem : FileItemBase
+	public abstract class ArchiveItem : FileItem
 	{
 		/// <summary>
 		/// Gets a value indicating whether this item is root directory.
@@ -152,7 +153,7 @@ namespace AlsaVia.IO.Compression
 		{
 			// The single-argument form extracts only the current directory level, with default
 			// action 0 on existing files.
-			return ExtractToDirectory(targetDirectoryPath, SearchMode.CurrentDirectoryOnly, 0);
+			return ExtractToDirectory(targetDirectoryPath, SearchMode.Single, 0);
 		}
 
 		/// <summary>
@@ -163,7 +164,7 @@ namespace AlsaVia.IO.Compression
 		/// <param name="mode">The traversal mode used to extract child items.</param>
 		/// <param name="defaultActionOnExistingFiles"></param>
 		/// <returns>The operation result.</returns>
-		[Obsolete("This method overload is obsolete. Please use the ExtractToDirectory(string, AlsaVia.IO.TraversalMode, AlsaVia.IO.ActionOnExistingFiles) instead.")]
+		[Obsolete("This method overload is obsolete. Please use the ExtractToDirectory(string, AlsaVia.FileSystem.SearchMode, AlsaVia.FileSystem.OverwriteMode) instead.")]
 		[System.ComponentModel.Browsable(false)]
 		[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
 		public virtual ArchiveOperationResult ExtractToDirectory(string targetDirectoryPath, ArchiveTraversalMode mode, ArchiveActionOnExistingFile defaultActionOnExistingFiles)
@@ -181,20 +182,20 @@ namespace AlsaVia.IO.Compression
 		/// <param name="mode">The traversal mode used to extract child items.</param>
 		/// <param name="defaultActionOnExistingFiles"></param>
 		/// <returns>The operation result.</returns>
-		public abstract ArchiveOperationResult ExtractToDirectory(string targetDirectoryPath, SearchMode mode, ActionOnExistingFiles defaultActionOnExistingFiles);
+		public abstract ArchiveOperationResult ExtractToDirectory(string targetDirectoryPath, SearchMode mode, OverwriteMode defaultActionOnExistingFiles);
 
 		/// <summary>
 		/// Marks the item as deleted. The file will not be deleted until the archive is saved.
 		/// If the item is a directory it is only recommended to use the full-featured overload of this method
 		/// which allows to specify the traversal mode. Using this overload is equal to calling the full version
-		/// with the SearchMode.SelfWithChildren value and ArchiveSaveAction.Auto:
+		/// with the SearchMode.Recurse value and ArchiveSaveAction.Auto:
 		/// this means all child items will be recursively marked as deleted.
 		/// </summary>
 		public virtual ArchiveOperationResult Delete()
 		{
 			// By default a directory is deleted together with all of its children, and the save
 			// action is left to Auto.
-			return Delete(SearchMode.SelfWithChildren, ArchiveSaveAction.Auto);
+			return Delete(SearchMode.Recurse, ArchiveSaveAction.Auto);
 		}
 
 		/// <summary>
@@ -203,7 +204,7 @@ namespace AlsaVia.IO.Compression
 		/// </summary>
 		/// <param name="mode">The traversal mode used to mark child items as deleted, if current item is a directory.</param>
 		[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
-		[Obsolete("This method overload is obsolete. Please use the Delete(AlsaVia.IO.TraversalMode) instead.")]
+		[Obsolete("This method overload is obsolete. Please use the Delete(AlsaVia.FileSystem.SearchMode) instead.")]
 		[System.ComponentModel.Browsable(false)]
 		public virtual ArchiveOperationResult Delete(ArchiveTraversalMode mode)
 		{
@@ -218,7 +219,7 @@ namespace AlsaVia.IO.Compression
 		public virtual ArchiveOperationResult Delete(ArchiveSaveAction action)
 		{
 			// The traversal mode is always SelfWithChildren here; only the save action varies.
-			return Delete(SearchMode.SelfWithChildren, action);
+			return Delete(SearchMode.Recurse, action);
 		}
 
 		/// <summary>
@@ -229,7 +230,7 @@ namespace AlsaVia.IO.Compression
 		/// <param name="action">The action on archive save.</param>
 		[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
 		[System.ComponentModel.Browsable(false)]
-		[Obsolete("This method overload is obsolete. Please use the Delete(AlsaVia.IO.TraversalMode, AlsaVia.IO.Compression.ArchiveSaveAction) instead.")]
+		[Obsolete("This method overload is obsolete. Please use the Delete(AlsaVia.FileSystem.SearchMode, AlsaVia.IO.Compression.ArchiveSaveAction) instead.")]
 		public virtual ArchiveOperationResult Delete(ArchiveTraversalMode mode, ArchiveSaveAction action)
 		{
 			// Converts the legacy traversal mode and keeps the caller's save action.

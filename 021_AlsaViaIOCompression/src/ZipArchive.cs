@@ -1,3 +1,4 @@
+using AlsaVia.FileSystem;
 using System;
 using System.ComponentModel;
 using System.IO;
@@ -817,7 +818,7 @@ namespace AlsaVia.IO.Compression
 
         #region File sets
 
-        private FileSetEnumerator CreateFileSetEnumerator(TransferFileSet set)
+        private FileSetEnumerator CreateFileSetEnumerator(TransferFileList set)
         {
             return new FileSetEnumerator((FileSetSource)new TransferFileSetEnumerator(set));
         }
@@ -889,7 +890,7 @@ namespace AlsaVia.IO.Compression
 
                 // In match modes, a path that mixes separators and wildcards ambiguously is
                 // rejected.
-                if (mode == SearchMode.DeepMatch || mode == SearchMode.ShallowMatch)
+                if (mode == SearchMode.RecurseBackward || mode == SearchMode.Backward)
                 {
                     if (WildcardHelper.IsAmbiguous(path, separators))
                         throw new ArgumentException("Ambiguous usage of path and mode.", paramName);
@@ -928,7 +929,7 @@ namespace AlsaVia.IO.Compression
             ValidateDelete(action);
         }
 
-        private void ValidateDelete(TransferFileSet set, ArchiveSaveAction action)
+        private void ValidateDelete(TransferFileList set, ArchiveSaveAction action)
         {
             if (set == null)
                 throw new ArgumentNullException("set", "Set cannot be null.");
@@ -947,13 +948,13 @@ namespace AlsaVia.IO.Compression
                 throw new InvalidOperationException("Cannot delete items because the ZIP archive is not open for writing.");
         }
 
-        private void ValidateAdd(string sourcePathOrMask, string archiveDirectoryPath, SearchMode mode, TransferMethod transferMethod, ActionOnExistingFiles defaultActionOnExistingFiles)
+        private void ValidateAdd(string sourcePathOrMask, string archiveDirectoryPath, SearchMode mode, FileCopyType transferMethod, OverwriteMode defaultActionOnExistingFiles)
         {
             ValidateArchivePath("sourcePathOrMask", sourcePathOrMask, mode, ArchivePath.LocalSeparators);
             ValidateAdd(archiveDirectoryPath, transferMethod, defaultActionOnExistingFiles);
         }
 
-        private void ValidateAdd(Legacy.FileSet pathCollection, string archiveDirectoryPath, TransferMethod transferMethod, ActionOnExistingFiles defaultActionOnExistingFiles)
+        private void ValidateAdd(Legacy.FileSet pathCollection, string archiveDirectoryPath, FileCopyType transferMethod, OverwriteMode defaultActionOnExistingFiles)
         {
             if (pathCollection == null)
                 throw new ArgumentNullException("pathCollection", "Set cannot be null.");
@@ -964,7 +965,7 @@ namespace AlsaVia.IO.Compression
             ValidateAdd(archiveDirectoryPath, transferMethod, defaultActionOnExistingFiles);
         }
 
-        private void ValidateAdd(TransferFileSet set, string archiveDirectoryPath, TransferMethod transferMethod, ActionOnExistingFiles defaultActionOnExistingFiles)
+        private void ValidateAdd(TransferFileList set, string archiveDirectoryPath, FileCopyType transferMethod, OverwriteMode defaultActionOnExistingFiles)
         {
             if (set == null)
                 throw new ArgumentNullException("set", "Set cannot be null.");
@@ -972,7 +973,7 @@ namespace AlsaVia.IO.Compression
             ValidateAdd(archiveDirectoryPath, transferMethod, defaultActionOnExistingFiles);
         }
 
-        private void ValidateAdd(string archiveDirectoryPath, TransferMethod transferMethod, ActionOnExistingFiles defaultActionOnExistingFiles)
+        private void ValidateAdd(string archiveDirectoryPath, FileCopyType transferMethod, OverwriteMode defaultActionOnExistingFiles)
         {
             if (_isDeleted)
                 throw new ObjectDisposedException(ObjectName, "ZipArchive object was disposed.");
@@ -995,13 +996,13 @@ namespace AlsaVia.IO.Compression
                 throw new InvalidOperationException("Cannot add files because the ZIP archive is not open for writing.");
         }
 
-        private void ValidateExtract(string archivePathOrMask, string targetDirectoryPath, SearchMode mode, TransferMethod transferMethod, ActionOnExistingFiles defaultActionOnExistingFiles)
+        private void ValidateExtract(string archivePathOrMask, string targetDirectoryPath, SearchMode mode, FileCopyType transferMethod, OverwriteMode defaultActionOnExistingFiles)
         {
             ValidateArchivePath("archivePathOrMask", archivePathOrMask, mode, Options.DirectorySeparators);
             ValidateExtract(targetDirectoryPath, transferMethod, defaultActionOnExistingFiles);
         }
 
-        private void ValidateExtract(Legacy.FileSet pathCollection, string targetDirectoryPath, TransferMethod transferMethod, ActionOnExistingFiles defaultActionOnExistingFiles)
+        private void ValidateExtract(Legacy.FileSet pathCollection, string targetDirectoryPath, FileCopyType transferMethod, OverwriteMode defaultActionOnExistingFiles)
         {
             if (pathCollection == null)
                 throw new ArgumentNullException("pathCollection", "Set cannot be null.");
@@ -1012,7 +1013,7 @@ namespace AlsaVia.IO.Compression
             ValidateExtract(targetDirectoryPath, transferMethod, defaultActionOnExistingFiles);
         }
 
-        private void ValidateExtract(TransferFileSet set, string targetDirectoryPath, TransferMethod transferMethod, ActionOnExistingFiles defaultActionOnExistingFiles)
+        private void ValidateExtract(TransferFileList set, string targetDirectoryPath, FileCopyType transferMethod, OverwriteMode defaultActionOnExistingFiles)
         {
             if (set == null)
                 throw new ArgumentNullException("set", "Set cannot be null.");
@@ -1020,7 +1021,7 @@ namespace AlsaVia.IO.Compression
             ValidateExtract(targetDirectoryPath, transferMethod, defaultActionOnExistingFiles);
         }
 
-        private void ValidateExtract(string targetDirectoryPath, TransferMethod transferMethod, ActionOnExistingFiles defaultActionOnExistingFiles)
+        private void ValidateExtract(string targetDirectoryPath, FileCopyType transferMethod, OverwriteMode defaultActionOnExistingFiles)
         {
             if (_isDeleted)
                 throw new ObjectDisposedException(ObjectName, "ZipArchive object was disposed.");
@@ -1052,7 +1053,7 @@ namespace AlsaVia.IO.Compression
             ValidateGetItems(types);
         }
 
-        private void ValidateGetItems(TransferFileSet set, ArchiveItemTypes types)
+        private void ValidateGetItems(TransferFileList set, ArchiveItemTypes types)
         {
             if (set == null)
                 throw new ArgumentNullException("set", "Set cannot be null.");
@@ -1481,7 +1482,7 @@ namespace AlsaVia.IO.Compression
         [ApiEntry(Tracked = true)]
         public ArchiveOperationResult DeleteFile(string archiveFilePath, ArchiveSaveAction action)
         {
-            ValidateDelete(archiveFilePath, SearchMode.TopDirectoryOnly, action);
+            ValidateDelete(archiveFilePath, SearchMode.Single, action);
             return DeleteFileCore(archiveFilePath, action);
         }
 
@@ -1517,16 +1518,16 @@ namespace AlsaVia.IO.Compression
         /// <summary>Deletes a file or directory item(s) within the ZIP archive.</summary>
         /// <param name="archivePathOrMask">Path to a file or directory within the ZIP archive, or wildcard string with a mask.</param>
         [EditorBrowsable(EditorBrowsableState.Never)]
-        [Obsolete("This method overload is obsolete. Please use the Delete(string, AlsaVia.IO.TraversalMode) instead.")]
+        [Obsolete("This method overload is obsolete. Please use the Delete(string, AlsaVia.FileSystem.SearchMode) instead.")]
         public ArchiveOperationResult Delete(string archivePathOrMask)
         {
-            return Delete(archivePathOrMask, SearchMode.TopDirectoryOnly, ArchiveSaveAction.Auto);
+            return Delete(archivePathOrMask, SearchMode.Single, ArchiveSaveAction.Auto);
         }
 
         /// <summary>Deletes a file or directory item(s) within the ZIP archive.</summary>
         /// <param name="archivePathOrMask">Path to a file or directory within the ZIP archive, or wildcard string with a mask.</param>
         /// <param name="mode">One of the TraversalMode values that determines how to enumerate the items within the specified ZIP archive.</param>
-        [Obsolete("This method overload is obsolete. Please use the Delete(string, AlsaVia.IO.TraversalMode) instead.")]
+        [Obsolete("This method overload is obsolete. Please use the Delete(string, AlsaVia.FileSystem.SearchMode) instead.")]
         [EditorBrowsable(EditorBrowsableState.Never)]
         public ArchiveOperationResult Delete(string archivePathOrMask, ArchiveTraversalMode mode)
         {
@@ -1544,11 +1545,11 @@ namespace AlsaVia.IO.Compression
         /// <summary>Deletes a file or directory item(s) within the ZIP archive.</summary>
         /// <param name="archivePathOrMask">Path to a file or directory within the ZIP archive, or wildcard string with a mask.</param>
         /// <param name="action">One of the ArchiveSaveAction values that specifies whether to perform save operation immediately after this operation is completed.</param>
-        [Obsolete("This method overload is obsolete. Please use the Delete(string, AlsaVia.IO.TraversalMode, AlsaVia.IO.Compression.ArchiveSaveAction) instead.")]
+        [Obsolete("This method overload is obsolete. Please use the Delete(string, AlsaVia.FileSystem.SearchMode, AlsaVia.IO.Compression.ArchiveSaveAction) instead.")]
         [EditorBrowsable(EditorBrowsableState.Never)]
         public ArchiveOperationResult Delete(string archivePathOrMask, ArchiveSaveAction action)
         {
-            return Delete(archivePathOrMask, SearchMode.TopDirectoryOnly, action);
+            return Delete(archivePathOrMask, SearchMode.Single, action);
         }
 
         /// <summary>Deletes a file or directory item(s) within the ZIP archive.</summary>
@@ -1556,7 +1557,7 @@ namespace AlsaVia.IO.Compression
         /// <param name="mode">One of the TraversalMode values that determines how to enumerate the items within the specified ZIP archive.</param>
         /// <param name="action">One of the ArchiveSaveAction values that specifies whether to perform save operation immediately after this operation is completed.</param>
         [EditorBrowsable(EditorBrowsableState.Never)]
-        [Obsolete("This method overload is obsolete. Please use the Delete(string, AlsaVia.IO.TraversalMode, AlsaVia.IO.Compression.ArchiveSaveAction) instead.")]
+        [Obsolete("This method overload is obsolete. Please use the Delete(string, AlsaVia.FileSystem.SearchMode, AlsaVia.IO.Compression.ArchiveSaveAction) instead.")]
         [ApiEntry(Tracked = true)]
         public ArchiveOperationResult Delete(string archivePathOrMask, ArchiveTraversalMode mode, ArchiveSaveAction action)
         {
@@ -1583,7 +1584,7 @@ namespace AlsaVia.IO.Compression
 
         /// <summary>Deletes a collection of file or directory items within the ZIP archive.</summary>
         /// <param name="pathCollection">The collection of file or directory paths to be processed.</param>
-        [Obsolete("This method overload is obsolete. Please use the Delete(AlsaVia.IO.FileSet) instead.")]
+        [Obsolete("This method overload is obsolete. Please use the Delete(AlsaVia.FileSystem.TransferFileList) instead.")]
         [EditorBrowsable(EditorBrowsableState.Never)]
         public ArchiveOperationResult Delete(Legacy.FileSet pathCollection)
         {
@@ -1594,7 +1595,7 @@ namespace AlsaVia.IO.Compression
         /// <param name="pathCollection">The collection of file or directory paths to be processed.</param>
         /// <param name="action">One of the ArchiveSaveAction values that specifies whether to perform save operation immediately after this operation is completed.</param>
         [EditorBrowsable(EditorBrowsableState.Never)]
-        [Obsolete("This method overload is obsolete. Please use the Delete(AlsaVia.IO.FileSet, AlsaVia.IO.Compression.ArchiveSaveAction) instead.")]
+        [Obsolete("This method overload is obsolete. Please use the Delete(AlsaVia.FileSystem.TransferFileList, AlsaVia.IO.Compression.ArchiveSaveAction) instead.")]
         [ApiEntry(Tracked = true)]
         public ArchiveOperationResult Delete(Legacy.FileSet pathCollection, ArchiveSaveAction action)
         {
@@ -1605,7 +1606,7 @@ namespace AlsaVia.IO.Compression
 
         /// <summary>Deletes a collection of file or directory items within the ZIP archive.</summary>
         /// <param name="set">The collection of files or wildcard strings to delete.</param>
-        public ArchiveOperationResult Delete(TransferFileSet set)
+        public ArchiveOperationResult Delete(TransferFileList set)
         {
             return Delete(set, ArchiveSaveAction.Auto);
         }
@@ -1614,7 +1615,7 @@ namespace AlsaVia.IO.Compression
         /// <param name="set">The collection of files or wildcard strings to delete.</param>
         /// <param name="action">One of the ArchiveSaveAction values that specifies whether to perform save operation immediately after this operation is completed.</param>
         [ApiEntry(Tracked = true)]
-        public ArchiveOperationResult Delete(TransferFileSet set, ArchiveSaveAction action)
+        public ArchiveOperationResult Delete(TransferFileList set, ArchiveSaveAction action)
         {
             ValidateDelete(set, action);
             var set2 = CreateFileSetEnumerator(set);
@@ -1986,13 +1987,13 @@ namespace AlsaVia.IO.Compression
         /// <param name="sourcePathOrMask">Path to a file, path to a directory, or wildcard string with a mask.</param>
         public ArchiveOperationResult Add(string sourcePathOrMask)
         {
-            return Add(sourcePathOrMask, null, SearchMode.AllDirectories, TransferMethod.Default, ActionOnExistingFiles.Default);
+            return Add(sourcePathOrMask, null, SearchMode.Recurse, FileCopyType.Copy, OverwriteMode.ThrowException);
         }
 
         /// <summary>Adds a collection of files into the root directory of the ZIP archive.</summary>
         /// <param name="pathCollection">The collection of file or directory paths to be processed.</param>
         [EditorBrowsable(EditorBrowsableState.Never)]
-        [Obsolete("This method overload is obsolete. Please use the Add(AlsaVia.IO.FileSet) instead.")]
+        [Obsolete("This method overload is obsolete. Please use the Add(AlsaVia.FileSystem.TransferFileList) instead.")]
         public ArchiveOperationResult Add(Legacy.FileSet pathCollection)
         {
             return Add(pathCollection, null, ArchiveActionOnExistingFile.ThrowException);
@@ -2000,9 +2001,9 @@ namespace AlsaVia.IO.Compression
 
         /// <summary>Adds a collection of files into the root directory of the ZIP archive.</summary>
         /// <param name="set">The collection of files or wildcard strings to be added.</param>
-        public ArchiveOperationResult Add(TransferFileSet set)
+        public ArchiveOperationResult Add(TransferFileList set)
         {
-            return Add(set, null, TransferMethod.Default, ActionOnExistingFiles.Default);
+            return Add(set, null, FileCopyType.Copy, OverwriteMode.ThrowException);
         }
 
         /// <summary>Adds a file or files into the ZIP archive.</summary>
@@ -2010,13 +2011,13 @@ namespace AlsaVia.IO.Compression
         /// <param name="archiveDirectoryPath">Path to a directory within the ZIP archive specifying where the new file or files should be stored.</param>
         public ArchiveOperationResult Add(string sourcePathOrMask, string archiveDirectoryPath)
         {
-            return Add(sourcePathOrMask, archiveDirectoryPath, SearchMode.AllDirectories, TransferMethod.Default, ActionOnExistingFiles.Default);
+            return Add(sourcePathOrMask, archiveDirectoryPath, SearchMode.Recurse, FileCopyType.Copy, OverwriteMode.ThrowException);
         }
 
         /// <summary>Adds a collection of files into the ZIP archive.</summary>
         /// <param name="pathCollection">The collection of file or directory paths to be processed.</param>
         /// <param name="archiveDirectoryPath">Path to a directory within the ZIP archive specifying where the new file or files should be stored.</param>
-        [Obsolete("This method overload is obsolete. Please use the Add(AlsaVia.IO.FileSet, string) instead.")]
+        [Obsolete("This method overload is obsolete. Please use the Add(AlsaVia.FileSystem.TransferFileList, string) instead.")]
         [EditorBrowsable(EditorBrowsableState.Never)]
         public ArchiveOperationResult Add(Legacy.FileSet pathCollection, string archiveDirectoryPath)
         {
@@ -2026,9 +2027,9 @@ namespace AlsaVia.IO.Compression
         /// <summary>Adds a collection of files into the ZIP archive.</summary>
         /// <param name="set">The collection of files or wildcard strings to be added.</param>
         /// <param name="archiveDirectoryPath">Path to a directory within the ZIP archive specifying where the new file or files should be stored.</param>
-        public ArchiveOperationResult Add(TransferFileSet set, string archiveDirectoryPath)
+        public ArchiveOperationResult Add(TransferFileList set, string archiveDirectoryPath)
         {
-            return Add(set, archiveDirectoryPath, TransferMethod.Default, ActionOnExistingFiles.Default);
+            return Add(set, archiveDirectoryPath, FileCopyType.Copy, OverwriteMode.ThrowException);
         }
 
         /// <summary>Adds a file or files into the ZIP archive.</summary>
@@ -2037,7 +2038,7 @@ namespace AlsaVia.IO.Compression
         /// <param name="mode">One of the TraversalMode values that determines how to enumerate the source items.</param>
         public ArchiveOperationResult Add(string sourcePathOrMask, string archiveDirectoryPath, SearchMode mode)
         {
-            return Add(sourcePathOrMask, archiveDirectoryPath, mode, TransferMethod.Default, ActionOnExistingFiles.Default);
+            return Add(sourcePathOrMask, archiveDirectoryPath, mode, FileCopyType.Copy, OverwriteMode.ThrowException);
         }
 
         /// <summary>Adds a collection of files into the ZIP archive.</summary>
@@ -2046,12 +2047,12 @@ namespace AlsaVia.IO.Compression
         /// <param name="defaultActionOnExistingFiles">The action to be performed when a file being added already exists within the destination.</param>
         [EditorBrowsable(EditorBrowsableState.Never)]
         [ApiEntry(Tracked = true)]
-        [Obsolete("This method overload is obsolete. Please use the Add(AlsaVia.IO.FileSet, string, AlsaVia.IO.TransferMethod, AlsaVia.IO.ActionOnExistingFiles) instead.")]
+        [Obsolete("This method overload is obsolete. Please use the Add(AlsaVia.FileSystem.TransferFileList, string, AlsaVia.FileSystem.FileCopyType, AlsaVia.FileSystem.OverwriteMode) instead.")]
         public ArchiveOperationResult Add(Legacy.FileSet pathCollection, string archiveDirectoryPath, ArchiveActionOnExistingFile defaultActionOnExistingFiles)
         {
-            ValidateAdd(pathCollection, archiveDirectoryPath, TransferMethod.Default, defaultActionOnExistingFiles);
+            ValidateAdd(pathCollection, archiveDirectoryPath, FileCopyType.Copy, defaultActionOnExistingFiles);
             var set = CreateFileSetEnumerator(pathCollection, ArchiveOperation.Add);
-            return AddSet(set, archiveDirectoryPath, TransferMethod.Default, defaultActionOnExistingFiles);
+            return AddSet(set, archiveDirectoryPath, FileCopyType.Copy, defaultActionOnExistingFiles);
         }
 
         /// <summary>Adds a file or files into the ZIP archive.</summary>
@@ -2061,26 +2062,26 @@ namespace AlsaVia.IO.Compression
         /// <param name="defaultActionOnExistingFiles">The action to be performed when a file being added already exists within the destination.</param>
         [ApiEntry(Tracked = true)]
         [EditorBrowsable(EditorBrowsableState.Never)]
-        [Obsolete("This method overload is obsolete. Please use the Add(string, string, AlsaVia.IO.TraversalMode, AlsaVia.IO.TransferMethod, AlsaVia.IO.ActionOnExistingFiles) instead.")]
+        [Obsolete("This method overload is obsolete. Please use the Add(string, string, AlsaVia.FileSystem.SearchMode, AlsaVia.FileSystem.FileCopyType, AlsaVia.FileSystem.OverwriteMode) instead.")]
         public ArchiveOperationResult Add(string sourcePathOrMask, string archiveDirectoryPath, ArchiveTraversalMode mode, ArchiveActionOnExistingFile defaultActionOnExistingFiles)
         {
-            return Add(sourcePathOrMask, archiveDirectoryPath, EnumHelper.ToSearchMode(mode), TransferMethod.Default, defaultActionOnExistingFiles, true);
+            return Add(sourcePathOrMask, archiveDirectoryPath, EnumHelper.ToSearchMode(mode), FileCopyType.Copy, defaultActionOnExistingFiles, true);
         }
 
         /// <summary>Adds a file or files into the ZIP archive.</summary>
         /// <param name="sourcePathOrMask">Path to a file, path to a directory, or wildcard string with a mask.</param>
         /// <param name="archiveDirectoryPath">Path to a directory within the ZIP archive specifying where the new file or files should be stored.</param>
         /// <param name="mode">One of the TraversalMode values that determines how to enumerate the source items.</param>
-        /// <param name="transferMethod">One of TransferMethod values that determine how files are added into the ZIP archive.</param>
+        /// <param name="transferMethod">One of FileCopyType values that determine how files are added into the ZIP archive.</param>
         /// <param name="defaultActionOnExistingFiles">The action to be performed when a file being added already exists within the destination.</param>
         [ApiEntry(Tracked = true)]
-        public ArchiveOperationResult Add(string sourcePathOrMask, string archiveDirectoryPath, SearchMode mode, TransferMethod transferMethod, ActionOnExistingFiles defaultActionOnExistingFiles)
+        public ArchiveOperationResult Add(string sourcePathOrMask, string archiveDirectoryPath, SearchMode mode, FileCopyType transferMethod, OverwriteMode defaultActionOnExistingFiles)
         {
             return Add(sourcePathOrMask, archiveDirectoryPath, mode, transferMethod, defaultActionOnExistingFiles, false);
         }
 
         [ApiEntry(Tracked = true)]
-        private ArchiveOperationResult Add(string sourcePathOrMask, string archiveDirectoryPath, SearchMode mode, TransferMethod transferMethod, ActionOnExistingFiles defaultActionOnExistingFiles, bool fromOldApi)
+        private ArchiveOperationResult Add(string sourcePathOrMask, string archiveDirectoryPath, SearchMode mode, FileCopyType transferMethod, OverwriteMode defaultActionOnExistingFiles, bool fromOldApi)
         {
             ValidateAdd(sourcePathOrMask, archiveDirectoryPath, mode, transferMethod, defaultActionOnExistingFiles);
             var set = CreateFileSetEnumerator(sourcePathOrMask, mode, ArchiveOperation.Add, fromOldApi);
@@ -2090,17 +2091,17 @@ namespace AlsaVia.IO.Compression
         /// <summary>Adds a collection of files into the ZIP archive.</summary>
         /// <param name="set">The collection of files or wildcard strings to be added.</param>
         /// <param name="archiveDirectoryPath">Path to a directory within the ZIP archive specifying where the new file or files should be stored.</param>
-        /// <param name="transferMethod">One of TransferMethod values that determine how files are added into the ZIP archive.</param>
+        /// <param name="transferMethod">One of FileCopyType values that determine how files are added into the ZIP archive.</param>
         /// <param name="defaultActionOnExistingFiles">The action to be performed when a file being added already exists within the destination.</param>
         [ApiEntry(Tracked = true)]
-        public ArchiveOperationResult Add(TransferFileSet set, string archiveDirectoryPath, TransferMethod transferMethod, ActionOnExistingFiles defaultActionOnExistingFiles)
+        public ArchiveOperationResult Add(TransferFileList set, string archiveDirectoryPath, FileCopyType transferMethod, OverwriteMode defaultActionOnExistingFiles)
         {
             ValidateAdd(set, archiveDirectoryPath, transferMethod, defaultActionOnExistingFiles);
             var set2 = CreateFileSetEnumerator(set);
             return AddSet(set2, archiveDirectoryPath, transferMethod, defaultActionOnExistingFiles);
         }
 
-        private ArchiveOperationResult AddSet(FileSetEnumerator set, string archiveDirectoryPath, TransferMethod transferMethod, ActionOnExistingFiles defaultActionOnExistingFiles)
+        private ArchiveOperationResult AddSet(FileSetEnumerator set, string archiveDirectoryPath, FileCopyType transferMethod, OverwriteMode defaultActionOnExistingFiles)
         {
             CheckIsBusy();
             try
@@ -2635,26 +2636,26 @@ namespace AlsaVia.IO.Compression
         /// <param name="targetDirectoryPath">The path of the directory that will contain the extracted items.</param>
         public ArchiveOperationResult ExtractAll(string targetDirectoryPath)
         {
-            return Extract(Options.RootDirectoryName, targetDirectoryPath, SearchMode.AllDirectories, TransferMethod.Default, ActionOnExistingFiles.Default);
+            return Extract(Options.RootDirectoryName, targetDirectoryPath, SearchMode.Recurse, FileCopyType.Copy, OverwriteMode.ThrowException);
         }
 
         /// <summary>Extracts the entire contents of the ZIP archive to a specified directory.</summary>
         /// <param name="targetDirectoryPath">The path of the directory that will contain the extracted items.</param>
         /// <param name="defaultActionOnExistingFiles">The action to be performed when a file being extracted already exists within the destination.</param>
         [EditorBrowsable(EditorBrowsableState.Never)]
-        [Obsolete("This method overload is obsolete. Please use the ExtractAll(string, AlsaVia.IO.TransferMethod, AlsaVia.IO.ActionOnExistingFiles) instead.")]
+        [Obsolete("This method overload is obsolete. Please use the ExtractAll(string, AlsaVia.FileSystem.FileCopyType, AlsaVia.FileSystem.OverwriteMode) instead.")]
         public ArchiveOperationResult ExtractAll(string targetDirectoryPath, ArchiveActionOnExistingFile defaultActionOnExistingFiles)
         {
-            return Extract(Options.RootDirectoryName, targetDirectoryPath, SearchMode.AllDirectories, TransferMethod.Default, defaultActionOnExistingFiles, true);
+            return Extract(Options.RootDirectoryName, targetDirectoryPath, SearchMode.Recurse, FileCopyType.Copy, defaultActionOnExistingFiles, true);
         }
 
         /// <summary>Extracts the entire contents of the ZIP archive to a specified directory.</summary>
         /// <param name="targetDirectoryPath">The path of the directory that will contain the extracted items.</param>
-        /// <param name="transferMethod">One of TransferMethod values that determine how files are extracted from the ZIP archive.</param>
+        /// <param name="transferMethod">One of FileCopyType values that determine how files are extracted from the ZIP archive.</param>
         /// <param name="defaultActionOnExistingFiles">The action to be performed when a file being extracted already exists within the destination.</param>
-        public ArchiveOperationResult ExtractAll(string targetDirectoryPath, TransferMethod transferMethod, ActionOnExistingFiles defaultActionOnExistingFiles)
+        public ArchiveOperationResult ExtractAll(string targetDirectoryPath, FileCopyType transferMethod, OverwriteMode defaultActionOnExistingFiles)
         {
-            return Extract(Options.RootDirectoryName, targetDirectoryPath, SearchMode.AllDirectories, transferMethod, defaultActionOnExistingFiles);
+            return Extract(Options.RootDirectoryName, targetDirectoryPath, SearchMode.Recurse, transferMethod, defaultActionOnExistingFiles);
         }
 
         /// <summary>Extracts a file or directory item(s) from the ZIP archive.</summary>
@@ -2662,13 +2663,13 @@ namespace AlsaVia.IO.Compression
         /// <param name="targetDirectoryPath">The path of the directory that will contain the extracted items.</param>
         public ArchiveOperationResult Extract(string archivePathOrMask, string targetDirectoryPath)
         {
-            return Extract(archivePathOrMask, targetDirectoryPath, SearchMode.AllDirectories, TransferMethod.Default, ActionOnExistingFiles.Default);
+            return Extract(archivePathOrMask, targetDirectoryPath, SearchMode.Recurse, FileCopyType.Copy, OverwriteMode.ThrowException);
         }
 
         /// <summary>Extracts a collection of items from the ZIP archive.</summary>
         /// <param name="pathCollection">The collection of file or directory paths to be processed.</param>
         /// <param name="targetDirectoryPath">The path of the directory that will contain the extracted items.</param>
-        [Obsolete("This method overload is obsolete. Please use the Extract(AlsaVia.IO.FileSet, string) instead.")]
+        [Obsolete("This method overload is obsolete. Please use the Extract(AlsaVia.FileSystem.TransferFileList, string) instead.")]
         [EditorBrowsable(EditorBrowsableState.Never)]
         public ArchiveOperationResult Extract(Legacy.FileSet pathCollection, string targetDirectoryPath)
         {
@@ -2678,9 +2679,9 @@ namespace AlsaVia.IO.Compression
         /// <summary>Extracts a collection of items from the ZIP archive.</summary>
         /// <param name="set">The collection of files or wildcard strings to be extracted.</param>
         /// <param name="targetDirectoryPath">The path of the directory that will contain the extracted items.</param>
-        public ArchiveOperationResult Extract(TransferFileSet set, string targetDirectoryPath)
+        public ArchiveOperationResult Extract(TransferFileList set, string targetDirectoryPath)
         {
-            return Extract(set, targetDirectoryPath, TransferMethod.Default, ActionOnExistingFiles.Default);
+            return Extract(set, targetDirectoryPath, FileCopyType.Copy, OverwriteMode.ThrowException);
         }
 
         /// <summary>Extracts a file or directory item(s) from the ZIP archive.</summary>
@@ -2689,7 +2690,7 @@ namespace AlsaVia.IO.Compression
         /// <param name="mode">One of the TraversalMode values that determines how to enumerate the items within the specified ZIP archive.</param>
         public ArchiveOperationResult Extract(string archivePathOrMask, string targetDirectoryPath, SearchMode mode)
         {
-            return Extract(archivePathOrMask, targetDirectoryPath, mode, TransferMethod.Default, ActionOnExistingFiles.Default);
+            return Extract(archivePathOrMask, targetDirectoryPath, mode, FileCopyType.Copy, OverwriteMode.ThrowException);
         }
 
         /// <summary>Extracts a collection of items from the ZIP archive.</summary>
@@ -2698,12 +2699,12 @@ namespace AlsaVia.IO.Compression
         /// <param name="defaultActionOnExistingFiles">The action to be performed when a file being extracted already exists within the destination.</param>
         [ApiEntry(Tracked = true)]
         [EditorBrowsable(EditorBrowsableState.Never)]
-        [Obsolete("This method overload is obsolete. Please use the Extract(AlsaVia.IO.FileSet, string, AlsaVia.IO.TransferMethod, AlsaVia.IO.ActionOnExistingFiles) instead.")]
+        [Obsolete("This method overload is obsolete. Please use the Extract(AlsaVia.FileSystem.TransferFileList, string, AlsaVia.FileSystem.FileCopyType, AlsaVia.FileSystem.OverwriteMode) instead.")]
         public ArchiveOperationResult Extract(Legacy.FileSet pathCollection, string targetDirectoryPath, ArchiveActionOnExistingFile defaultActionOnExistingFiles)
         {
-            ValidateExtract(pathCollection, targetDirectoryPath, TransferMethod.Default, defaultActionOnExistingFiles);
+            ValidateExtract(pathCollection, targetDirectoryPath, FileCopyType.Copy, defaultActionOnExistingFiles);
             var set = CreateFileSetEnumerator(pathCollection, ArchiveOperation.Extract);
-            return ExtractSet(set, targetDirectoryPath, TransferMethod.Default, defaultActionOnExistingFiles);
+            return ExtractSet(set, targetDirectoryPath, FileCopyType.Copy, defaultActionOnExistingFiles);
         }
 
         /// <summary>Extracts a file or directory item(s) from the ZIP archive.</summary>
@@ -2712,27 +2713,27 @@ namespace AlsaVia.IO.Compression
         /// <param name="mode">One of the TraversalMode values that determines how to enumerate the items within the specified ZIP archive.</param>
         /// <param name="defaultActionOnExistingFiles">The action to be performed when a file being extracted already exists within the destination.</param>
         [EditorBrowsable(EditorBrowsableState.Never)]
-        [Obsolete("This method overload is obsolete. Please use the Extract(string, string, AlsaVia.IO.TraversalMode, AlsaVia.IO.TransferMethod, AlsaVia.IO.ActionOnExistingFiles) instead.")]
+        [Obsolete("This method overload is obsolete. Please use the Extract(string, string, AlsaVia.FileSystem.SearchMode, AlsaVia.FileSystem.FileCopyType, AlsaVia.FileSystem.OverwriteMode) instead.")]
         [ApiEntry(Tracked = true)]
         public ArchiveOperationResult Extract(string archivePathOrMask, string targetDirectoryPath, ArchiveTraversalMode mode, ArchiveActionOnExistingFile defaultActionOnExistingFiles)
         {
-            return Extract(archivePathOrMask, targetDirectoryPath, EnumHelper.ToSearchMode(mode), TransferMethod.Default, defaultActionOnExistingFiles, true);
+            return Extract(archivePathOrMask, targetDirectoryPath, EnumHelper.ToSearchMode(mode), FileCopyType.Copy, defaultActionOnExistingFiles, true);
         }
 
         /// <summary>Extracts a file or directory item(s) from the ZIP archive.</summary>
         /// <param name="archivePathOrMask">Path to a file or directory within the ZIP archive, or wildcard string with a mask.</param>
         /// <param name="targetDirectoryPath">The path of the directory that will contain the extracted items.</param>
         /// <param name="mode">One of the TraversalMode values that determines how to enumerate the items within the specified ZIP archive.</param>
-        /// <param name="transferMethod">One of TransferMethod values that determine how files are extracted from the ZIP archive.</param>
+        /// <param name="transferMethod">One of FileCopyType values that determine how files are extracted from the ZIP archive.</param>
         /// <param name="defaultActionOnExistingFiles">The action to be performed when a file being extracted already exists within the destination.</param>
         [ApiEntry(Tracked = true)]
-        public ArchiveOperationResult Extract(string archivePathOrMask, string targetDirectoryPath, SearchMode mode, TransferMethod transferMethod, ActionOnExistingFiles defaultActionOnExistingFiles)
+        public ArchiveOperationResult Extract(string archivePathOrMask, string targetDirectoryPath, SearchMode mode, FileCopyType transferMethod, OverwriteMode defaultActionOnExistingFiles)
         {
             return Extract(archivePathOrMask, targetDirectoryPath, mode, transferMethod, defaultActionOnExistingFiles, false);
         }
 
         [ApiEntry(Tracked = true)]
-        private ArchiveOperationResult Extract(string archivePathOrMask, string targetDirectoryPath, SearchMode mode, TransferMethod transferMethod, ActionOnExistingFiles defaultActionOnExistingFiles, bool fromOldApi)
+        private ArchiveOperationResult Extract(string archivePathOrMask, string targetDirectoryPath, SearchMode mode, FileCopyType transferMethod, OverwriteMode defaultActionOnExistingFiles, bool fromOldApi)
         {
             ValidateExtract(archivePathOrMask, targetDirectoryPath, mode, transferMethod, defaultActionOnExistingFiles);
             var set = CreateFileSetEnumerator(archivePathOrMask, mode, ArchiveOperation.Extract, fromOldApi);
@@ -2742,17 +2743,17 @@ namespace AlsaVia.IO.Compression
         /// <summary>Extracts a collection of items from the ZIP archive.</summary>
         /// <param name="set">The collection of files or wildcard strings to be extracted.</param>
         /// <param name="targetDirectoryPath">The path of the directory that will contain the extracted items.</param>
-        /// <param name="transferMethod">One of TransferMethod values that determine how files are extracted from the ZIP archive.</param>
+        /// <param name="transferMethod">One of FileCopyType values that determine how files are extracted from the ZIP archive.</param>
         /// <param name="defaultActionOnExistingFiles">The action to be performed when a file being extracted already exists within the destination.</param>
         [ApiEntry(Tracked = true)]
-        public ArchiveOperationResult Extract(TransferFileSet set, string targetDirectoryPath, TransferMethod transferMethod, ActionOnExistingFiles defaultActionOnExistingFiles)
+        public ArchiveOperationResult Extract(TransferFileList set, string targetDirectoryPath, FileCopyType transferMethod, OverwriteMode defaultActionOnExistingFiles)
         {
             ValidateExtract(set, targetDirectoryPath, transferMethod, defaultActionOnExistingFiles);
             var set2 = CreateFileSetEnumerator(set);
             return ExtractSet(set2, targetDirectoryPath, transferMethod, defaultActionOnExistingFiles);
         }
 
-        private ArchiveOperationResult ExtractSet(FileSetEnumerator set, string targetDirectoryPath, TransferMethod transferMethod, ActionOnExistingFiles defaultActionOnExistingFiles)
+        private ArchiveOperationResult ExtractSet(FileSetEnumerator set, string targetDirectoryPath, FileCopyType transferMethod, OverwriteMode defaultActionOnExistingFiles)
         {
             CheckIsBusy();
             try
@@ -2886,7 +2887,7 @@ namespace AlsaVia.IO.Compression
                 throw new ZipException(error.Message, error);
         }
 
-        internal ArchiveOperationResult ExtractItem(ZipItem zipitem, string destinationDirectory, SearchMode mode, ActionOnExistingFiles defaultActionOnExistingFiles)
+        internal ArchiveOperationResult ExtractItem(ZipItem zipitem, string destinationDirectory, SearchMode mode, OverwriteMode defaultActionOnExistingFiles)
         {
             _opResult = new ArchiveOperationResult();
 
@@ -3188,7 +3189,7 @@ namespace AlsaVia.IO.Compression
         [ApiEntry(Tracked = true)]
         public ZipItemCollection GetItems()
         {
-            return GetItems((string)null, SearchMode.AllDirectories, ArchiveItemTypes.All);
+            return GetItems((string)null, SearchMode.Recurse, ArchiveItemTypes.All);
         }
 
         /// <summary>
@@ -3222,7 +3223,7 @@ namespace AlsaVia.IO.Compression
         /// <seealso cref="ZipArchiveOptions.GetItemsMode"/>
         /// <seealso cref="ZipArchiveOptions.MaxNumberOfItemsPerDirectory"/>
         [EditorBrowsable(EditorBrowsableState.Never)]
-        [Obsolete("This method overload is obsolete. Please use the GetItems(string, AlsaVia.IO.TraversalMode) instead.")]
+        [Obsolete("This method overload is obsolete. Please use the GetItems(string, AlsaVia.FileSystem.SearchMode) instead.")]
         public ZipItemCollection GetItems(string archivePathOrMask, ArchiveTraversalMode mode)
         {
             return GetItems(archivePathOrMask, mode, ArchiveItemTypes.All);
@@ -3243,7 +3244,7 @@ namespace AlsaVia.IO.Compression
         /// <seealso cref="ZipArchiveOptions.MaxNumberOfItemsPerDirectory"/>
         [EditorBrowsable(EditorBrowsableState.Never)]
         [ApiEntry(Tracked = true)]
-        [Obsolete("This method overload is obsolete. Please use the GetItems(string, AlsaVia.IO.TraversalMode, AlsaVia.IO.Compression.ArchiveItemTypes) instead.")]
+        [Obsolete("This method overload is obsolete. Please use the GetItems(string, AlsaVia.FileSystem.SearchMode, AlsaVia.IO.Compression.ArchiveItemTypes) instead.")]
         public ZipItemCollection GetItems(string archivePathOrMask, ArchiveTraversalMode mode, ArchiveItemTypes types)
         {
             ValidateGetItems(archivePathOrMask, EnumHelper.ToSearchMode(mode), types);
@@ -3342,7 +3343,7 @@ namespace AlsaVia.IO.Compression
         /// <exception cref="ZipException"><see cref="ZipException"/> class for more information about errors that can occur.</exception>
         /// <seealso cref="ZipArchiveOptions.GetItemsMode"/>
         /// <seealso cref="ZipArchiveOptions.MaxNumberOfItemsPerDirectory"/>
-        public ZipItemCollection GetItems(TransferFileSet set)
+        public ZipItemCollection GetItems(TransferFileList set)
         {
             return GetItems(set, ArchiveItemTypes.All);
         }
@@ -3360,7 +3361,7 @@ namespace AlsaVia.IO.Compression
         /// <seealso cref="ZipArchiveOptions.GetItemsMode"/>
         /// <seealso cref="ZipArchiveOptions.MaxNumberOfItemsPerDirectory"/>
         [ApiEntry(Tracked = true)]
-        public ZipItemCollection GetItems(TransferFileSet set, ArchiveItemTypes types)
+        public ZipItemCollection GetItems(TransferFileList set, ArchiveItemTypes types)
         {
             ValidateGetItems(set, types);
 
@@ -3674,7 +3675,7 @@ namespace AlsaVia.IO.Compression
         /// <seealso cref="ArchiveOperationResult"/>
         public static ArchiveOperationResult Delete(string zipFilePath, string archivePathOrMask)
         {
-            return Delete(zipFilePath, archivePathOrMask, SearchMode.TopDirectoryOnly, ArchiveSaveAction.Auto);
+            return Delete(zipFilePath, archivePathOrMask, SearchMode.Single, ArchiveSaveAction.Auto);
         }
 
         /// <summary>
@@ -3725,7 +3726,7 @@ namespace AlsaVia.IO.Compression
         /// </remarks>
         /// <seealso cref="ArchiveOperationResult"/>
         [EditorBrowsable(EditorBrowsableState.Never)]
-        [Obsolete("This method overload is obsolete. Please use the Delete(string, string, AlsaVia.IO.TraversalMode) instead.")]
+        [Obsolete("This method overload is obsolete. Please use the Delete(string, string, AlsaVia.FileSystem.SearchMode) instead.")]
         public static ArchiveOperationResult Delete(string zipFilePath, string archivePathOrMask, ArchiveTraversalMode mode)
         {
             return Delete(zipFilePath, archivePathOrMask, mode, ArchiveSaveAction.Auto);
@@ -3827,7 +3828,7 @@ namespace AlsaVia.IO.Compression
         /// <seealso cref="ArchiveOperationResult"/>
         public static ArchiveOperationResult Delete(string zipFilePath, string archivePathOrMask, ArchiveSaveAction action)
         {
-            return Delete(zipFilePath, archivePathOrMask, SearchMode.TopDirectoryOnly, action);
+            return Delete(zipFilePath, archivePathOrMask, SearchMode.Single, action);
         }
 
         /// <summary>
@@ -3886,7 +3887,7 @@ namespace AlsaVia.IO.Compression
         /// </remarks>
         /// <seealso cref="ArchiveOperationResult"/>
         [EditorBrowsable(EditorBrowsableState.Never)]
-        [Obsolete("This method overload is obsolete. Please use the Delete(string, string, AlsaVia.IO.TraversalMode, AlsaVia.IO.Compression.ArchiveSaveAction) instead.")]
+        [Obsolete("This method overload is obsolete. Please use the Delete(string, string, AlsaVia.FileSystem.SearchMode, AlsaVia.IO.Compression.ArchiveSaveAction) instead.")]
         public static ArchiveOperationResult Delete(string zipFilePath, string archivePathOrMask, ArchiveTraversalMode mode, ArchiveSaveAction action)
         {
             return DeleteInternal(zipFilePath, archivePathOrMask, EnumHelper.ToSearchMode(mode), action, true);
@@ -4089,8 +4090,8 @@ namespace AlsaVia.IO.Compression
         /// <seealso cref="ArchiveOperationResult"/>
         public static ArchiveOperationResult Add(string zipFilePath, string sourcePathOrMask, string archiveDirectoryPath)
         {
-            return Add(zipFilePath, sourcePathOrMask, archiveDirectoryPath, SearchMode.AllDirectories,
-                TransferMethod.Default, ActionOnExistingFiles.Default);
+            return Add(zipFilePath, sourcePathOrMask, archiveDirectoryPath, SearchMode.Recurse,
+                FileCopyType.Copy, OverwriteMode.ThrowException);
         }
 
         /// <summary>
@@ -4167,10 +4168,10 @@ namespace AlsaVia.IO.Compression
         /// </remarks>
         /// <seealso cref="ArchiveOperationResult"/>
         [EditorBrowsable(EditorBrowsableState.Never)]
-        [Obsolete("This method overload is obsolete. Please use the Add(string, string, string, AlsaVia.IO.TraversalMode, AlsaVia.IO.TransferMethod, AlsaVia.IO.ActionOnExistingFiles) instead.")]
+        [Obsolete("This method overload is obsolete. Please use the Add(string, string, string, AlsaVia.FileSystem.SearchMode, AlsaVia.FileSystem.FileCopyType, AlsaVia.FileSystem.OverwriteMode) instead.")]
         public static ArchiveOperationResult Add(string zipFilePath, string sourcePathOrMask, string archiveDirectoryPath, ArchiveTraversalMode mode, ArchiveActionOnExistingFile defaultActionOnExistingFiles)
         {
-            return AddToFile(zipFilePath, sourcePathOrMask, archiveDirectoryPath, EnumHelper.ToSearchMode(mode), TransferMethod.Default, defaultActionOnExistingFiles, true);
+            return AddToFile(zipFilePath, sourcePathOrMask, archiveDirectoryPath, EnumHelper.ToSearchMode(mode), FileCopyType.Copy, defaultActionOnExistingFiles, true);
         }
 
         /// <summary>
@@ -4180,7 +4181,7 @@ namespace AlsaVia.IO.Compression
         /// <param name="sourcePathOrMask">Path to a file, path to a directory (in which case all files within the directory will be added), or wildcard string with a mask.</param>
         /// <param name="archiveDirectoryPath">Path to a directory within the ZIP archive specifying where the new file or files should be stored.</param>
         /// <param name="mode">One of the TraversalMode values that determines how to enumerate the source items.</param>
-        /// <param name="transferMethod">One of TransferMethod values that determine how files are added into the ZIP archive.</param>
+        /// <param name="transferMethod">One of FileCopyType values that determine how files are added into the ZIP archive.</param>
         /// <param name="defaultActionOnExistingFiles">One of ActionOnExistingFile values that determines the action to be performed when a file being added already exists within the destination.</param>
         /// <exception cref="ArgumentNullException">
         /// <para>
@@ -4195,13 +4196,13 @@ namespace AlsaVia.IO.Compression
         /// -or-
         /// </para>
         /// <para>
-        /// The <paramref name="transferMethod"/> is not one of the TransferMethod values.
+        /// The <paramref name="transferMethod"/> is not one of the FileCopyType values.
         /// </para>
         /// <para>
         /// -or-
         /// </para>
         /// <para>
-        /// The <paramref name="defaultActionOnExistingFiles"/> is not one of the ActionOnExistingFiles values.
+        /// The <paramref name="defaultActionOnExistingFiles"/> is not one of the OverwriteMode values.
         /// </para>
         /// </exception>
         /// <exception cref="ArgumentException">
@@ -4253,12 +4254,12 @@ namespace AlsaVia.IO.Compression
         /// </para>
         /// </remarks>
         /// <seealso cref="ArchiveOperationResult"/>
-        public static ArchiveOperationResult Add(string zipFilePath, string sourcePathOrMask, string archiveDirectoryPath, SearchMode mode, TransferMethod transferMethod, ActionOnExistingFiles defaultActionOnExistingFiles)
+        public static ArchiveOperationResult Add(string zipFilePath, string sourcePathOrMask, string archiveDirectoryPath, SearchMode mode, FileCopyType transferMethod, OverwriteMode defaultActionOnExistingFiles)
         {
             return AddToFile(zipFilePath, sourcePathOrMask, archiveDirectoryPath, mode, transferMethod, defaultActionOnExistingFiles, false);
         }
 
-        private static ArchiveOperationResult AddToFile(string zipFilePath, string sourcePathOrMask, string archiveDirectoryPath, SearchMode mode, TransferMethod transferMethod, ActionOnExistingFiles defaultActionOnExistingFiles, bool fromOldApi)
+        private static ArchiveOperationResult AddToFile(string zipFilePath, string sourcePathOrMask, string archiveDirectoryPath, SearchMode mode, FileCopyType transferMethod, OverwriteMode defaultActionOnExistingFiles, bool fromOldApi)
         {
             ValidateZipFilePath(zipFilePath, "sourcePathOrMask", sourcePathOrMask, mode, ArchivePath.LocalSeparators); // throws
             if (archiveDirectoryPath != null)
@@ -4311,7 +4312,7 @@ namespace AlsaVia.IO.Compression
         /// <seealso cref="ArchiveOperationResult"/>
         public static ArchiveOperationResult ExtractAll(string zipFilePath, string targetDirectoryPath)
         {
-            return ExtractAll(zipFilePath, targetDirectoryPath, TransferMethod.Default, ActionOnExistingFiles.Default);
+            return ExtractAll(zipFilePath, targetDirectoryPath, FileCopyType.Copy, OverwriteMode.ThrowException);
         }
 
         /// <summary>
@@ -4327,7 +4328,7 @@ namespace AlsaVia.IO.Compression
         /// </exception>
         /// <exception cref="ArgumentOutOfRangeException">
         /// <para>
-        /// The <paramref name="defaultActionOnExistingFiles"/> is not one of the ActionOnExistingFiles values.
+        /// The <paramref name="defaultActionOnExistingFiles"/> is not one of the OverwriteMode values.
         /// </para>
         /// </exception>
         /// <exception cref="ArgumentException">
@@ -4353,10 +4354,10 @@ namespace AlsaVia.IO.Compression
         /// </remarks>
         /// <seealso cref="ArchiveOperationResult"/>
         [EditorBrowsable(EditorBrowsableState.Never)]
-        [Obsolete("This method overload is obsolete. Please use the Add(string, string, AlsaVia.IO.TransferMethod, AlsaVia.IO.ActionOnExistingFiles) instead.")]
+        [Obsolete("This method overload is obsolete. Please use the Add(string, string, AlsaVia.FileSystem.FileCopyType, AlsaVia.FileSystem.OverwriteMode) instead.")]
         public static ArchiveOperationResult ExtractAll(string zipFilePath, string targetDirectoryPath, ArchiveActionOnExistingFile defaultActionOnExistingFiles)
         {
-            return ExtractFromFile(zipFilePath, ZipArchiveOptions.Get().RootDirectoryName, targetDirectoryPath, SearchMode.AllDirectories, TransferMethod.Default, defaultActionOnExistingFiles, true);
+            return ExtractFromFile(zipFilePath, ZipArchiveOptions.Get().RootDirectoryName, targetDirectoryPath, SearchMode.Recurse, FileCopyType.Copy, defaultActionOnExistingFiles, true);
         }
 
         /// <summary>
@@ -4364,7 +4365,7 @@ namespace AlsaVia.IO.Compression
         /// </summary>
         /// <param name="zipFilePath">The path of the ZIP archive to extract.</param>
         /// <param name="targetDirectoryPath">The path of the directory that will contain the items once they are extracted from the archive.</param>
-        /// <param name="transferMethod">One of TransferMethod values that determine how files are extracted from the ZIP archive.</param>
+        /// <param name="transferMethod">One of FileCopyType values that determine how files are extracted from the ZIP archive.</param>
         /// <param name="defaultActionOnExistingFiles">One of ActionOnExistingFile values that determines the action to be performed when a file being extracted already exists within the destination.</param>
         /// <exception cref="ArgumentNullException">
         /// <para>
@@ -4373,13 +4374,13 @@ namespace AlsaVia.IO.Compression
         /// </exception>
         /// <exception cref="ArgumentOutOfRangeException">
         /// <para>
-        /// The <paramref name="transferMethod"/> is not one of the TransferMethod values.
+        /// The <paramref name="transferMethod"/> is not one of the FileCopyType values.
         /// </para>
         /// <para>
         /// -or-
         /// </para>
         /// <para>
-        /// The <paramref name="defaultActionOnExistingFiles"/> is not one of the ActionOnExistingFiles values.
+        /// The <paramref name="defaultActionOnExistingFiles"/> is not one of the OverwriteMode values.
         /// </para>
         /// </exception>
         /// <exception cref="ArgumentException">
@@ -4404,9 +4405,9 @@ namespace AlsaVia.IO.Compression
         /// argument specifies the action to be performed when a file being extracted already exists within the destination.
         /// </remarks>
         /// <seealso cref="ArchiveOperationResult"/>
-        public static ArchiveOperationResult ExtractAll(string zipFilePath, string targetDirectoryPath, TransferMethod transferMethod, ActionOnExistingFiles defaultActionOnExistingFiles)
+        public static ArchiveOperationResult ExtractAll(string zipFilePath, string targetDirectoryPath, FileCopyType transferMethod, OverwriteMode defaultActionOnExistingFiles)
         {
-            return ExtractFromFile(zipFilePath, ZipArchiveOptions.Get().RootDirectoryName, targetDirectoryPath, SearchMode.AllDirectories, transferMethod, defaultActionOnExistingFiles, false);
+            return ExtractFromFile(zipFilePath, ZipArchiveOptions.Get().RootDirectoryName, targetDirectoryPath, SearchMode.Recurse, transferMethod, defaultActionOnExistingFiles, false);
         }
 
         /// <summary>
@@ -4455,7 +4456,7 @@ namespace AlsaVia.IO.Compression
         /// <seealso cref="ArchiveOperationResult"/>
         public static ArchiveOperationResult Extract(string zipFilePath, string archivePathOrMask, string targetDirectoryPath)
         {
-            return Extract(zipFilePath, archivePathOrMask, targetDirectoryPath, SearchMode.AllDirectories, TransferMethod.Default, ActionOnExistingFiles.Default);
+            return Extract(zipFilePath, archivePathOrMask, targetDirectoryPath, SearchMode.Recurse, FileCopyType.Copy, OverwriteMode.ThrowException);
         }
 
         /// <summary>
@@ -4479,7 +4480,7 @@ namespace AlsaVia.IO.Compression
         /// -or-
         /// </para>
         /// <para>
-        /// The <paramref name="defaultActionOnExistingFiles"/> is not one of the ActionOnExistingFiles values.
+        /// The <paramref name="defaultActionOnExistingFiles"/> is not one of the OverwriteMode values.
         /// </para>
         /// </exception>
         /// <exception cref="ArgumentException">
@@ -4527,10 +4528,10 @@ namespace AlsaVia.IO.Compression
         /// </remarks>
         /// <seealso cref="ArchiveOperationResult"/>
         [EditorBrowsable(EditorBrowsableState.Never)]
-        [Obsolete("This method overload is obsolete. Please use the Extract(string, string, string, AlsaVia.IO.TraversalMode, AlsaVia.IO.TransferMethod, AlsaVia.IO.ActionOnExistingFiles) instead.")]
+        [Obsolete("This method overload is obsolete. Please use the Extract(string, string, string, AlsaVia.FileSystem.SearchMode, AlsaVia.FileSystem.FileCopyType, AlsaVia.FileSystem.OverwriteMode) instead.")]
         public static ArchiveOperationResult Extract(string zipFilePath, string archivePathOrMask, string targetDirectoryPath, ArchiveTraversalMode mode, ArchiveActionOnExistingFile defaultActionOnExistingFiles)
         {
-            return ExtractFromFile(zipFilePath, archivePathOrMask, targetDirectoryPath, EnumHelper.ToSearchMode(mode), TransferMethod.Default, defaultActionOnExistingFiles, true);
+            return ExtractFromFile(zipFilePath, archivePathOrMask, targetDirectoryPath, EnumHelper.ToSearchMode(mode), FileCopyType.Copy, defaultActionOnExistingFiles, true);
         }
 
         /// <summary>
@@ -4539,7 +4540,7 @@ namespace AlsaVia.IO.Compression
         /// <param name="zipFilePath">The path of the ZIP archive to extract.</param>
         /// <param name="archivePathOrMask">Path to a file or directory within the ZIP archive, path to a directory that contains wildcard characters (recursively searched), or wildcard string with a mask.</param>
         /// <param name="targetDirectoryPath">The path of the directory that will contain the items once they are extracted from the archive.</param>
-        /// <param name="transferMethod">One of TransferMethod values that determine how files are extracted from the ZIP archive.</param>
+        /// <param name="transferMethod">One of FileCopyType values that determine how files are extracted from the ZIP archive.</param>
         /// <param name="defaultActionOnExistingFiles">One of ActionOnExistingFile values that determines the action to be performed when a file being extracted already exists within the destination.</param>
         /// <param name="mode">One of the TraversalMode values that determines how to enumerate the items within the specified ZIP archive.</param>
         /// <exception cref="ArgumentNullException">
@@ -4555,13 +4556,13 @@ namespace AlsaVia.IO.Compression
         /// -or-
         /// </para>
         /// <para>
-        /// The <paramref name="transferMethod"/> is not one of the TransferMethod values.
+        /// The <paramref name="transferMethod"/> is not one of the FileCopyType values.
         /// </para>
         /// <para>
         /// -or-
         /// </para>
         /// <para>
-        /// The <paramref name="defaultActionOnExistingFiles"/> is not one of the ActionOnExistingFiles values.
+        /// The <paramref name="defaultActionOnExistingFiles"/> is not one of the OverwriteMode values.
         /// </para>
         /// </exception>
         /// <exception cref="ArgumentException">
@@ -4613,12 +4614,12 @@ namespace AlsaVia.IO.Compression
         /// </para>
         /// </remarks>
         /// <seealso cref="ArchiveOperationResult"/>
-        public static ArchiveOperationResult Extract(string zipFilePath, string archivePathOrMask, string targetDirectoryPath, SearchMode mode, TransferMethod transferMethod, ActionOnExistingFiles defaultActionOnExistingFiles)
+        public static ArchiveOperationResult Extract(string zipFilePath, string archivePathOrMask, string targetDirectoryPath, SearchMode mode, FileCopyType transferMethod, OverwriteMode defaultActionOnExistingFiles)
         {
             return ExtractFromFile(zipFilePath, archivePathOrMask, targetDirectoryPath, mode, transferMethod, defaultActionOnExistingFiles, false);
         }
 
-        private static ArchiveOperationResult ExtractFromFile(string zipFilePath, string archivePathOrMask, string targetDirectoryPath, SearchMode mode, TransferMethod transferMethod, ActionOnExistingFiles defaultActionOnExistingFiles, bool fromOldApi)
+        private static ArchiveOperationResult ExtractFromFile(string zipFilePath, string archivePathOrMask, string targetDirectoryPath, SearchMode mode, FileCopyType transferMethod, OverwriteMode defaultActionOnExistingFiles, bool fromOldApi)
         {
             ValidateZipFilePath(zipFilePath, "archivePathOrMask", archivePathOrMask, mode, ZipArchiveOptions.Get().DirectorySeparators); // throws
             if (targetDirectoryPath == null)
@@ -4663,13 +4664,13 @@ namespace AlsaVia.IO.Compression
                 case AsyncOperationMethod.AddFileStrSync:
                     return arc.AddCore((Stream)args[0], (string)args[1]);
                 case AsyncOperationMethod.AddFileSet:
-                    return arc.AddSet((FileSetEnumerator)args[0], (string)args[1], (TransferMethod)args[2], (ActionOnExistingFiles)args[3]);
+                    return arc.AddSet((FileSetEnumerator)args[0], (string)args[1], (FileCopyType)args[2], (OverwriteMode)args[3]);
                 case AsyncOperationMethod.ExtractFileSync:
                     return arc.ExtractCore((string)args[0], (string)args[1]);
                 case AsyncOperationMethod.ExtractFileStrSync:
                     return arc.ExtractCore((string)args[0], (Stream)args[1]);
                 case AsyncOperationMethod.ExtractFileSet:
-                    return arc.ExtractSet((FileSetEnumerator)args[0], (string)args[1], (TransferMethod)args[2], (ActionOnExistingFiles)args[3]);
+                    return arc.ExtractSet((FileSetEnumerator)args[0], (string)args[1], (FileCopyType)args[2], (OverwriteMode)args[3]);
                 case AsyncOperationMethod.GetItemsSet:
                     return arc.GetItemsCore((FileSetEnumerator)args[0], (ArchiveItemTypes)args[1]);
             }
@@ -4755,7 +4756,7 @@ namespace AlsaVia.IO.Compression
         /// <param name="state">A user-provided object that distinguishes this particular asynchronous request from other requests.</param>
         public System.Threading.Tasks.Task<ArchiveOperationResult> DeleteFileAsync(string archiveFilePath, ArchiveSaveAction action, object state = null)
         {
-            ValidateDelete(archiveFilePath, SearchMode.TopDirectoryOnly, action); // throws
+            ValidateDelete(archiveFilePath, SearchMode.Single, action); // throws
             return AsyncOperationWrapper<ArchiveOperationResult>(this, AsyncOperationMethod.DeleteSync, state, archiveFilePath, action);
         }
 
@@ -4767,7 +4768,7 @@ namespace AlsaVia.IO.Compression
         /// <param name="action">One of the ArchiveSaveAction values that specifies whether to perform save operation immediately after this operation is completed.</param>
         /// <param name="state">A user-provided object that distinguishes this particular asynchronous request from other requests.</param>
         [EditorBrowsable(EditorBrowsableState.Never)]
-        [Obsolete("This method overload is obsolete. Please use the Delete(string, AlsaVia.IO.TraversalMode, AlsaVia.IO.Compression.ArchiveSaveAction) instead.")]
+        [Obsolete("This method overload is obsolete. Please use the Delete(string, AlsaVia.FileSystem.SearchMode, AlsaVia.IO.Compression.ArchiveSaveAction) instead.")]
         public System.Threading.Tasks.Task<ArchiveOperationResult> DeleteAsync(string archivePathOrMask, ArchiveTraversalMode mode, ArchiveSaveAction action, object state = null)
         {
             return DeleteAsyncCore(archivePathOrMask, EnumHelper.ToSearchMode(mode), action, true, state);
@@ -4799,7 +4800,7 @@ namespace AlsaVia.IO.Compression
         /// <param name="action">One of the ArchiveSaveAction values that specifies whether to perform save operation immediately after this operation is completed.</param>
         /// <param name="state">A user-provided object that distinguishes this particular asynchronous request from other requests.</param>
         [EditorBrowsable(EditorBrowsableState.Never)]
-        [Obsolete("This method overload is obsolete. Please use the Delete(AlsaVia.IO.FileSet, AlsaVia.IO.Compression.ArchiveSaveAction) instead.")]
+        [Obsolete("This method overload is obsolete. Please use the Delete(AlsaVia.FileSystem.TransferFileList, AlsaVia.IO.Compression.ArchiveSaveAction) instead.")]
         public System.Threading.Tasks.Task<ArchiveOperationResult> DeleteAsync(Legacy.FileSet pathCollection, ArchiveSaveAction action, object state = null)
         {
             ValidateDelete(pathCollection, action); // throws
@@ -4813,7 +4814,7 @@ namespace AlsaVia.IO.Compression
         /// <param name="set">The collection of files or wildcard strings to delete.</param>
         /// <param name="action">One of the ArchiveSaveAction values that specifies whether to perform save operation immediately after this operation is completed.</param>
         /// <param name="state">A user-provided object that distinguishes this particular asynchronous request from other requests.</param>
-        public System.Threading.Tasks.Task<ArchiveOperationResult> DeleteAsync(TransferFileSet set, ArchiveSaveAction action, object state = null)
+        public System.Threading.Tasks.Task<ArchiveOperationResult> DeleteAsync(TransferFileList set, ArchiveSaveAction action, object state = null)
         {
             ValidateDelete(set, action); // throws
             var set2 = CreateFileSetEnumerator(set);
@@ -4865,10 +4866,10 @@ namespace AlsaVia.IO.Compression
         /// <param name="defaultActionOnExistingFiles">One of ActionOnExistingFile values that determines the action to be performed when a file being added already exists within the destination.</param>
         /// <param name="state">A user-provided object that distinguishes this particular asynchronous request from other requests.</param>
         [EditorBrowsable(EditorBrowsableState.Never)]
-        [Obsolete("This method overload is obsolete. Please use the Add(string, string, AlsaVia.IO.TraversalMode, AlsaVia.IO.TransferMethod, AlsaVia.IO.ActionOnExistingFiles) instead.")]
+        [Obsolete("This method overload is obsolete. Please use the Add(string, string, AlsaVia.FileSystem.SearchMode, AlsaVia.FileSystem.FileCopyType, AlsaVia.FileSystem.OverwriteMode) instead.")]
         public System.Threading.Tasks.Task<ArchiveOperationResult> AddAsync(string sourcePathOrMask, string archiveDirectoryPath, ArchiveTraversalMode mode, ArchiveActionOnExistingFile defaultActionOnExistingFiles, object state = null)
         {
-            return AddAsyncCore(sourcePathOrMask, archiveDirectoryPath, EnumHelper.ToSearchMode(mode), TransferMethod.Default, defaultActionOnExistingFiles, true, state);
+            return AddAsyncCore(sourcePathOrMask, archiveDirectoryPath, EnumHelper.ToSearchMode(mode), FileCopyType.Copy, defaultActionOnExistingFiles, true, state);
         }
 
         /// <summary>
@@ -4877,15 +4878,15 @@ namespace AlsaVia.IO.Compression
         /// <param name="sourcePathOrMask">Path to a file, path to a directory (in which case all files within the directory will be added), or wildcard string with a mask.</param>
         /// <param name="archiveDirectoryPath">Path to a directory within the ZIP archive specifying where the new file or files should be stored.</param>
         /// <param name="mode">One of the TraversalMode values that determines how to enumerate the source items.</param>
-        /// <param name="transferMethod">One of TransferMethod values that determine how files are added into the ZIP archive.</param>
+        /// <param name="transferMethod">One of FileCopyType values that determine how files are added into the ZIP archive.</param>
         /// <param name="defaultActionOnExistingFiles">One of ActionOnExistingFile values that determines the action to be performed when a file being added already exists within the destination.</param>
         /// <param name="state">A user-provided object that distinguishes this particular asynchronous request from other requests.</param>
-        public System.Threading.Tasks.Task<ArchiveOperationResult> AddAsync(string sourcePathOrMask, string archiveDirectoryPath, SearchMode mode, TransferMethod transferMethod, ActionOnExistingFiles defaultActionOnExistingFiles, object state = null)
+        public System.Threading.Tasks.Task<ArchiveOperationResult> AddAsync(string sourcePathOrMask, string archiveDirectoryPath, SearchMode mode, FileCopyType transferMethod, OverwriteMode defaultActionOnExistingFiles, object state = null)
         {
             return AddAsyncCore(sourcePathOrMask, archiveDirectoryPath, mode, transferMethod, defaultActionOnExistingFiles, false, state);
         }
 
-        private System.Threading.Tasks.Task<ArchiveOperationResult> AddAsyncCore(string sourcePathOrMask, string archiveDirectoryPath, SearchMode mode, TransferMethod transferMethod, ActionOnExistingFiles defaultActionOnExistingFiles, bool fromOldApi, object state = null)
+        private System.Threading.Tasks.Task<ArchiveOperationResult> AddAsyncCore(string sourcePathOrMask, string archiveDirectoryPath, SearchMode mode, FileCopyType transferMethod, OverwriteMode defaultActionOnExistingFiles, bool fromOldApi, object state = null)
         {
             ValidateAdd(sourcePathOrMask, archiveDirectoryPath, mode, transferMethod, defaultActionOnExistingFiles); // throws
             var set = CreateFileSetEnumerator(sourcePathOrMask, mode, ArchiveOperation.Add, fromOldApi);
@@ -4897,10 +4898,10 @@ namespace AlsaVia.IO.Compression
         /// </summary>
         /// <param name="set">The collection of files or wildcard strings to be added.</param>
         /// <param name="archiveDirectoryPath">Path to a directory within the ZIP archive specifying where the new file or files should be stored.</param>
-        /// <param name="transferMethod">One of TransferMethod values that determine how files are added into the ZIP archive.</param>
+        /// <param name="transferMethod">One of FileCopyType values that determine how files are added into the ZIP archive.</param>
         /// <param name="defaultActionOnExistingFiles">One of ActionOnExistingFile values that determines the action to be performed when a file being added already exists within the destination.</param>
         /// <param name="state">A user-provided object that distinguishes this particular asynchronous request from other requests.</param>
-        public System.Threading.Tasks.Task<ArchiveOperationResult> AddAsync(TransferFileSet set, string archiveDirectoryPath, TransferMethod transferMethod, ActionOnExistingFiles defaultActionOnExistingFiles, object state = null)
+        public System.Threading.Tasks.Task<ArchiveOperationResult> AddAsync(TransferFileList set, string archiveDirectoryPath, FileCopyType transferMethod, OverwriteMode defaultActionOnExistingFiles, object state = null)
         {
             ValidateAdd(set, archiveDirectoryPath, transferMethod, defaultActionOnExistingFiles); // throws
             var set2 = CreateFileSetEnumerator(set);
@@ -4942,10 +4943,10 @@ namespace AlsaVia.IO.Compression
         /// <param name="defaultActionOnExistingFiles">One of ActionOnExistingFile values that determines the action to be performed when a file being extracted already exists within the destination.</param>
         /// <param name="state">A user-provided object that distinguishes this particular asynchronous request from other requests.</param>
         [EditorBrowsable(EditorBrowsableState.Never)]
-        [Obsolete("This method overload is obsolete. Please use the Extract(string, string, AlsaVia.IO.TraversalMode, AlsaVia.IO.TransferMethod, AlsaVia.IO.ActionOnExistingFiles) instead.")]
+        [Obsolete("This method overload is obsolete. Please use the Extract(string, string, AlsaVia.FileSystem.SearchMode, AlsaVia.FileSystem.FileCopyType, AlsaVia.FileSystem.OverwriteMode) instead.")]
         public System.Threading.Tasks.Task<ArchiveOperationResult> ExtractAsync(string archivePathOrMask, string targetDirectoryPath, ArchiveTraversalMode mode, ArchiveActionOnExistingFile defaultActionOnExistingFiles, object state = null)
         {
-            return ExtractAsyncCore(archivePathOrMask, targetDirectoryPath, EnumHelper.ToSearchMode(mode), TransferMethod.Default, defaultActionOnExistingFiles, true, state);
+            return ExtractAsyncCore(archivePathOrMask, targetDirectoryPath, EnumHelper.ToSearchMode(mode), FileCopyType.Copy, defaultActionOnExistingFiles, true, state);
         }
 
         /// <summary>
@@ -4954,15 +4955,15 @@ namespace AlsaVia.IO.Compression
         /// <param name="archivePathOrMask">Path to a file or directory within the ZIP archive, wildcard string with a mask.</param>
         /// <param name="targetDirectoryPath">The path of the directory that will contain the items once they are extracted from the archive.</param>
         /// <param name="mode">One of the TraversalMode values that determines how to enumerate the items within the specified ZIP archive.</param>
-        /// <param name="transferMethod">One of TransferMethod values that determine how files are extracted from the ZIP archive.</param>
+        /// <param name="transferMethod">One of FileCopyType values that determine how files are extracted from the ZIP archive.</param>
         /// <param name="defaultActionOnExistingFiles">One of ActionOnExistingFile values that determines the action to be performed when a file being extracted already exists within the destination.</param>
         /// <param name="state">A user-provided object that distinguishes this particular asynchronous request from other requests.</param>
-        public System.Threading.Tasks.Task<ArchiveOperationResult> ExtractAsync(string archivePathOrMask, string targetDirectoryPath, SearchMode mode, TransferMethod transferMethod, ActionOnExistingFiles defaultActionOnExistingFiles, object state = null)
+        public System.Threading.Tasks.Task<ArchiveOperationResult> ExtractAsync(string archivePathOrMask, string targetDirectoryPath, SearchMode mode, FileCopyType transferMethod, OverwriteMode defaultActionOnExistingFiles, object state = null)
         {
             return ExtractAsyncCore(archivePathOrMask, targetDirectoryPath, mode, transferMethod, defaultActionOnExistingFiles, false, state);
         }
 
-        private System.Threading.Tasks.Task<ArchiveOperationResult> ExtractAsyncCore(string archivePathOrMask, string targetDirectoryPath, SearchMode mode, TransferMethod transferMethod, ActionOnExistingFiles defaultActionOnExistingFiles, bool fromOldApi, object state = null)
+        private System.Threading.Tasks.Task<ArchiveOperationResult> ExtractAsyncCore(string archivePathOrMask, string targetDirectoryPath, SearchMode mode, FileCopyType transferMethod, OverwriteMode defaultActionOnExistingFiles, bool fromOldApi, object state = null)
         {
             ValidateExtract(archivePathOrMask, targetDirectoryPath, mode, transferMethod, defaultActionOnExistingFiles); // throws
             var set = CreateFileSetEnumerator(archivePathOrMask, mode, ArchiveOperation.Extract, fromOldApi);
@@ -4974,10 +4975,10 @@ namespace AlsaVia.IO.Compression
         /// </summary>
         /// <param name="set">The collection of files or wildcard strings to be extracted.</param>
         /// <param name="targetDirectoryPath">The path of the directory that will contain the items once they are extracted from the archive.</param>
-        /// <param name="transferMethod">One of TransferMethod values that determine how files are extracted from the ZIP archive.</param>
+        /// <param name="transferMethod">One of FileCopyType values that determine how files are extracted from the ZIP archive.</param>
         /// <param name="defaultActionOnExistingFiles">One of ActionOnExistingFile values that determines the action to be performed when a file being extracted already exists within the destination.</param>
         /// <param name="state">A user-provided object that distinguishes this particular asynchronous request from other requests.</param>
-        public System.Threading.Tasks.Task<ArchiveOperationResult> ExtractAsync(TransferFileSet set, string targetDirectoryPath, TransferMethod transferMethod, ActionOnExistingFiles defaultActionOnExistingFiles, object state = null)
+        public System.Threading.Tasks.Task<ArchiveOperationResult> ExtractAsync(TransferFileList set, string targetDirectoryPath, FileCopyType transferMethod, OverwriteMode defaultActionOnExistingFiles, object state = null)
         {
             ValidateExtract(set, targetDirectoryPath, transferMethod, defaultActionOnExistingFiles); // throws
             var set2 = CreateFileSetEnumerator(set);
@@ -4990,7 +4991,7 @@ namespace AlsaVia.IO.Compression
         /// <param name="state">A user-provided object that distinguishes this particular asynchronous request from other requests.</param>
         public System.Threading.Tasks.Task<ZipItemCollection> GetItemsAsync(object state = null)
         {
-            return GetItemsAsync((string)null, SearchMode.AllDirectories, ArchiveItemTypes.All, state);
+            return GetItemsAsync((string)null, SearchMode.Recurse, ArchiveItemTypes.All, state);
         }
 
         /// <summary>
@@ -5001,7 +5002,7 @@ namespace AlsaVia.IO.Compression
         /// <param name="types">One of the ArchiveItemTypes value that determines how to filter items within the specified ZIP archive.</param>
         /// <param name="state">A user-provided object that distinguishes this particular asynchronous request from other requests.</param>
         [EditorBrowsable(EditorBrowsableState.Never)]
-        [Obsolete("This method overload is obsolete. Please use the GetItems(string, AlsaVia.IO.TraversalMode, AlsaVia.IO.Compression.ArchiveItemTypes) instead.")]
+        [Obsolete("This method overload is obsolete. Please use the GetItems(string, AlsaVia.FileSystem.SearchMode, AlsaVia.IO.Compression.ArchiveItemTypes) instead.")]
         public System.Threading.Tasks.Task<ZipItemCollection> GetItemsAsync(string archivePathOrMask, ArchiveTraversalMode mode, ArchiveItemTypes types, object state = null)
         {
             ValidateGetItems(archivePathOrMask, EnumHelper.ToSearchMode(mode), types); // throws
@@ -5033,7 +5034,7 @@ namespace AlsaVia.IO.Compression
         /// <param name="set">The collection of files or wildcard strings to list.</param>
         /// <param name="types">One of the ArchiveItemTypes value that determines how to filter items within the specified ZIP archive.</param>
         /// <param name="state">A user-provided object that distinguishes this particular asynchronous request from other requests.</param>
-        public System.Threading.Tasks.Task<ZipItemCollection> GetItemsAsync(TransferFileSet set, ArchiveItemTypes types, object state = null)
+        public System.Threading.Tasks.Task<ZipItemCollection> GetItemsAsync(TransferFileList set, ArchiveItemTypes types, object state = null)
         {
             ValidateGetItems(set, types); // throws
             var set2 = CreateFileSetEnumerator(set);

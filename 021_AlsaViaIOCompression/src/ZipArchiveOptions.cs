@@ -1,3 +1,4 @@
+using AlsaVia.FileSystem;
 namespace AlsaVia.IO.Compression
 {
     using System;
@@ -12,8 +13,8 @@ namespace AlsaVia.IO.Compression
     /// </summary>
     public class ZipArchiveOptions
     {
-        private MoveMode multiFileMoveMode_;
-        private LinkProcessingMode multiFileLinkMode_;
+        private FileModeMode multiFileMoveMode_;
+        private LinkFollowMode multiFileLinkMode_;
         private ItemDateTimes restoreDateTime_;
         private ArchiveUnsupportedFeatureExtractMode unsupportedFeatureExtractMode_;
         private Zip64Mode zip64Mode_;
@@ -40,7 +41,7 @@ namespace AlsaVia.IO.Compression
             }
         }
 
-        public LinkProcessingMode MultiFileLinkMode
+        public LinkFollowMode MultiFileLinkMode
         {
             get
             {
@@ -56,7 +57,7 @@ namespace AlsaVia.IO.Compression
             }
         }
 
-        public MoveMode MultiFileMoveMode
+        public FileModeMode MultiFileMoveMode
         {
             get
             {
@@ -271,7 +272,7 @@ namespace AlsaVia.IO.Compression
             private set;
         }
 
-        private ZipArchiveOptions(LinkProcessingMode multiFileLinkMode, MoveMode multiFileMoveMode,
+        private ZipArchiveOptions(LinkFollowMode multiFileLinkMode, FileModeMode multiFileMoveMode,
             ItemDateTimes restoreDateTime, bool restoreFileAttributes, bool changingArchiveComment,
             bool deleteUnfinishedFileOnError, ZipArchiveOptionsFlags optionsFlags,
             int maxPasswordRetryCount, ArchiveUnsupportedFeatureExtractMode unsupportedFeatureExtractMode,
@@ -325,7 +326,7 @@ namespace AlsaVia.IO.Compression
             // restored. Attributes are not restored and the comment is not changed. Unfinished
             // files are deleted on error, passwords get five retries, unsupported features throw,
             // and Zip64 is automatic.
-            return new ZipArchiveOptions(LinkProcessingMode.CreateFile, MoveMode.CopyDelete, DefaultRestoreDateTime, false, false, true, optionsFlags, 5,
+            return new ZipArchiveOptions(LinkFollowMode.FollowLinks, FileModeMode.None, DefaultRestoreDateTime, false, false, true, optionsFlags, 5,
                 ArchiveUnsupportedFeatureExtractMode.ThrowException, Zip64Mode.Auto);
         }
 

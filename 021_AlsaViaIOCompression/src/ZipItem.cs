@@ -1,3 +1,4 @@
+using AlsaVia.FileSystem;
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.IO;
@@ -523,7 +524,7 @@ namespace AlsaVia.IO.Compression
 
 		/// <inheritdoc />
 		[SuppressMessage ( "Microsoft.Design", "CA1062:Validate arguments of public methods" )]
-		public override ArchiveOperationResult ExtractToDirectory ( String targetDirectoryPath, SearchMode mode, ActionOnExistingFiles defaultActionOnExistingFiles )
+		public override ArchiveOperationResult ExtractToDirectory ( String targetDirectoryPath, SearchMode mode, OverwriteMode defaultActionOnExistingFiles )
 		{
 			if ( targetDirectoryPath == null ) { throw new ArgumentNullException ( "targetDirectoryPath", "Path cannot be null." ) ; }
 			if ( targetDirectoryPath.Trim().Length == 0 ) { throw new ArgumentException ( "Path cannot be empty." , "targetDirectoryPath" ) ; }

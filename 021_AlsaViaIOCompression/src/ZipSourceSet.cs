@@ -1,3 +1,4 @@
+using AlsaVia.FileSystem;
 // Opt out Visual Studio code analysis (StyleCop) information, warnings, and errors, applicable within this code file only.
 #pragma warning disable 1591
 
@@ -7,7 +8,7 @@ namespace AlsaVia.IO.Compression
     {
         private ZipArchiveOptions _options;
 
-        public ZipSourceSet(TransferFileSet fileSet)
+        public ZipSourceSet(TransferFileList fileSet)
             : base(fileSet)
         {
         }
@@ -23,10 +24,10 @@ namespace AlsaVia.IO.Compression
 
             switch (operation)
             {
-                case ArchiveOperation.Add: ___ddLW(sourcePath, searchMode, TransferAction.Add); break;
-                case ArchiveOperation.Extract: ___ddLW(sourcePath, searchMode, TransferAction.Extract); break;
-                case ArchiveOperation.Delete: ___ddLW(sourcePath, searchMode, TransferAction.Delete); break;
-                case ArchiveOperation.GetItems: ___ddLW(sourcePath, searchMode, TransferAction.Touch); break;
+                case ArchiveOperation.Add: ___ddLW(sourcePath, searchMode, FileTransferType.Upload); break;
+                case ArchiveOperation.Extract: ___ddLW(sourcePath, searchMode, FileTransferType.Download); break;
+                case ArchiveOperation.Delete: ___ddLW(sourcePath, searchMode, FileTransferType.Delete); break;
+                case ArchiveOperation.GetItems: ___ddLW(sourcePath, searchMode, FileTransferType.List); break;
 
                 default: throw new ZipException("Invalid operation ID.", ArchiveProblemType.InternalError);
             }

@@ -1,3 +1,4 @@
+using AlsaVia.FileSystem;
 using System;
 using System.IO;
 
@@ -7,7 +8,7 @@ using System.IO;
 namespace AlsaVia.IO.Compression
 {
     // Manager Engine
-    internal partial class ZipTransferEngine : ___ddNAC
+    internal partial class ZipTransferEngine : BaseFileTransferAdapter
     {
         private ZipArchive _archive;
 
@@ -122,27 +123,27 @@ namespace AlsaVia.IO.Compression
                             string destinationPath = ___ddRAC(transferTask.___ddXD, items[i].Name, false);
                             ___ddVEC.___ddF(items[i], itemPath, destinationPath);
 
-                            Exception ex = ___ddPBC(string.Format(___ddNAC.___ddLGC, "Item cannot be extracted ('{0}'). Item type or compression method or encryption method is not supported.", 
+                            Exception ex = ___ddPBC(string.Format(BaseFileTransferAdapter.___ddLGC, "Item cannot be extracted ('{0}'). Item type or compression method or encryption method is not supported.", 
                                 itemPath), null, ActionRequiredReason.FileNotSupported);
 
-                            ___ddP actionOptions;
+                            BatchProblemReactions actionOptions;
                             switch (_archive.Options.UnsupportedFeatureExtractMode)
                             {
                                 case ArchiveUnsupportedFeatureExtractMode.ThrowException:
-                                    actionOptions = ___ddP.___ddPA;
+                                    actionOptions = BatchProblemReactions.___ddPA;
                                     break;
 
                                 case ArchiveUnsupportedFeatureExtractMode.SkipAll:
-                                    actionOptions = ___ddP.___ddQA;
+                                    actionOptions = BatchProblemReactions.___ddQA;
                                     break;
 
                                 default:
                                     throw new ZipException("Invalid ArchiveUnsupportedFeatureExtractMode.", ArchiveProblemType.InternalError);
                             }
 
-                            ___ddP unused;
+                            BatchProblemReactions unused;
                             ___ddQBC(ex, ActionRequiredReason.ItemNotSupported, transferTask.___ddPB, null,
-                                     actionOptions, ___ddP.___ddQA, out unused);
+                                     actionOptions, BatchProblemReactions.___ddQA, out unused);
 
                             continue;
                         }
@@ -235,12 +236,12 @@ namespace AlsaVia.IO.Compression
             }
             catch (UnauthorizedAccessException inner)
             {
-                throw new ___ddLAC(string.Format(___ddNAC.___ddLGC, "Cannot add file ('{0}'). " + inner.Message,
+                throw new BatchItemException(string.Format(BaseFileTransferAdapter.___ddLGC, "Cannot add file ('{0}'). " + inner.Message,
                                                   destinationPath), inner);
             }
             catch (IOException inner)
             {
-                throw new ___ddLAC(string.Format(___ddNAC.___ddLGC, "Cannot add file ('{0}'). " + inner.Message,
+                throw new BatchItemException(string.Format(BaseFileTransferAdapter.___ddLGC, "Cannot add file ('{0}'). " + inner.Message,
                                                   destinationPath), inner);
             }
         }
@@ -267,12 +268,12 @@ namespace AlsaVia.IO.Compression
             }
             catch (UnauthorizedAccessException inner)
             {
-                throw new ___ddLAC(string.Format(___ddNAC.___ddLGC, "Cannot extract file ('{0}'). " + inner.Message,
+                throw new BatchItemException(string.Format(BaseFileTransferAdapter.___ddLGC, "Cannot extract file ('{0}'). " + inner.Message,
                                                   sourcePath), inner);
             }
             catch (IOException inner)
             {
-                throw new ___ddLAC(string.Format(___ddNAC.___ddLGC, "Cannot extract file ('{0}'). " + inner.Message,
+                throw new BatchItemException(string.Format(BaseFileTransferAdapter.___ddLGC, "Cannot extract file ('{0}'). " + inner.Message,
                                                   sourcePath), inner);
             }
             catch (ZipException inner)
@@ -282,7 +283,7 @@ namespace AlsaVia.IO.Compression
                     inner.ProblemType == ArchiveProblemType.IncorrectPasswordOrCorruptedData ||
                     inner.ProblemType == ArchiveProblemType.CrcCheckFailed)
                 {
-                    throw new ___ddLAC(string.Format(___ddNAC.___ddLGC, "Cannot extract file ('{0}'). " + inner.Message,
+                    throw new BatchItemException(string.Format(BaseFileTransferAdapter.___ddLGC, "Cannot extract file ('{0}'). " + inner.Message,
                                                       sourcePath), inner);
                 }
 
@@ -304,10 +305,10 @@ namespace AlsaVia.IO.Compression
                 throw new ZipException("Invalid item to extract.", ArchiveProblemType.InternalError);
 
             // The second argument is true only while the active task is a Delete.
-            _archive.___ddF6K(item, ___ddVEC.___ddWA == TransferAction.Delete);
+            _archive.___ddF6K(item, ___ddVEC.___ddWA == FileTransferType.Delete);
         }
 
-        protected override void ___ddVCC(___ddO failureInfo, ___ddJAC source, ___ddJAC destination)
+        protected override void ___ddVCC(FileProblemArgs failureInfo, ___ddJAC source, ___ddJAC destination)
         {
             // The problem event is raised only when ___ddTAD is set; otherwise failureInfo keeps
             // the action it already had. A missing source or destination is reported with size -1
@@ -342,25 +343,25 @@ namespace AlsaVia.IO.Compression
 
                 ZipProblemDetectedEventArgs e = new ZipProblemDetectedEventArgs(itemEx, failureInfo,
                     ToArchiveOperation(___ddVEC.___ddWA), sourceSize, sourceTime, destinationSize, destinationTime,
-                    ___ddPFC ? ___ddCJC : ___ddNAC.___ddDJC);
+                    ___ddPFC ? ___ddCJC : BaseFileTransferAdapter.___ddDJC);
 
                 // Invoke the event.
                 _archive.___ddU9B(new ___ddR9B<ZipProblemDetectedEventArgs>(_archive.___ddRAD), e);
 
                 // The handler's chosen action and new name are written back to failureInfo, so the
                 // framework goes on as the handler decided.
-                failureInfo.___ddOE = (___ddP) e.Action;
+                failureInfo.___ddOE = (BatchProblemReactions) e.Action;
                 failureInfo.___ddKB = e.NewName;
             }
         }
 
-        protected override void ___ddSAC(___ddZ processState)
+        protected override void ___ddSAC(TransferOperation processState)
         {
             base.___ddSAC(processState);
 
             // State ___ddPC is excluded from progress events. Every other state is cast straight
             // to ArchiveOperationStep, so the two enums must share values.
-            if (_archive.___ddL9K && processState != ___ddZ.___ddPC)
+            if (_archive.___ddL9K && processState != TransferOperation.___ddPC)
             {
                 ArchiveOperationStep step = (ArchiveOperationStep) processState;
 

@@ -1,3 +1,4 @@
+using AlsaVia.FileSystem;
 using System.IO;
 
 // Opt out Visual Studio code analysis (StyleCop) information, warnings, and errors, applicable within this code file only.
@@ -8,7 +9,7 @@ namespace AlsaVia.IO.Compression
     // Helper tasks
     internal partial class ZipTransferEngine
     {
-        public void ProcessOperation(ArchiveOperation operation, ___ddHAC source, string destinationPath, TransferMethod transferMethod, ActionOnExistingFiles actionOnExistingFiles)
+        public void ProcessOperation(ArchiveOperation operation, ___ddHAC source, string destinationPath, FileCopyType transferMethod, OverwriteMode actionOnExistingFiles)
         {
             ___ddRGC(ToTransferAction(operation), source, destinationPath, transferMethod, _archive.Options.MultiFileMoveMode, _archive.Options.MultiFileLinkMode,
                      actionOnExistingFiles, null);
@@ -18,8 +19,8 @@ namespace AlsaVia.IO.Compression
         public ZipItemCollection GetItems(___ddHAC source, ArchiveItemTypes itemTypes)
         {
             ___ddRGC(
-                TransferAction.Touch, source, null, TransferMethod.RelocateFileOrDirectory, 
-                MoveMode.KeepDestinationDirectory, _archive.Options.MultiFileLinkMode, ActionOnExistingFiles.OverwriteAll, null);
+                FileTransferType.List, source, null, FileCopyType.Copy, 
+                FileModeMode.None, _archive.Options.MultiFileLinkMode, OverwriteMode.Overwrite, null);
 
             ZipItemCollection collection = new ZipItemCollection();
 
@@ -48,13 +49,13 @@ namespace AlsaVia.IO.Compression
         {
             // When item is null, the delete runs with no local item and relies on the source set
             // alone.
-            ___ddRGC(TransferAction.Delete, source, null, TransferMethod.RelocateFileOrDirectory, 
-                MoveMode.KeepDestinationDirectory, _archive.Options.MultiFileLinkMode, ActionOnExistingFiles.OverwriteAll, 
+            ___ddRGC(FileTransferType.Delete, source, null, FileCopyType.Copy, 
+                FileModeMode.None, _archive.Options.MultiFileLinkMode, OverwriteMode.Overwrite, 
                 item != null ? CreateLocalItem(item) : null);
         }
 
         public void ExtractItem(
-            ZipItem item, string destinationPath, SearchMode searchMode, ActionOnExistingFiles actionOnExistingFiles)
+            ZipItem item, string destinationPath, SearchMode searchMode, OverwriteMode actionOnExistingFiles)
         {
             // Normalize the path name of a directory by appending '.'.
             string sourcePath = item.IsDirectory ? Path.Combine(item.Path, ".") : item.Path;
@@ -62,10 +63,10 @@ namespace AlsaVia.IO.Compression
             // Extraction builds its own source set with retry-on-error turned off. The item itself
             // is also passed as the local item, so the job starts from that entry.
             ___ddRGC(
-                TransferAction.Extract,
+                FileTransferType.Download,
                 new ___ddHAC(new ZipSourceSet(_archive.Options, sourcePath, searchMode, ArchiveOperation.Extract, false)),
-                destinationPath, TransferMethod.RelocateFileOrDirectory,
-                MoveMode.KeepDestinationDirectory, _archive.Options.MultiFileLinkMode, actionOnExistingFiles, CreateLocalItem(item));
+                destinationPath, FileCopyType.Copy,
+                FileModeMode.None, _archive.Options.MultiFileLinkMode, actionOnExistingFiles, CreateLocalItem(item));
         }
 
         // Creates a new local item that represents ZipItem.
@@ -75,31 +76,31 @@ namespace AlsaVia.IO.Compression
         }
 
         // Converts archive operation to region processing task.
-        static TransferAction ToTransferAction(ArchiveOperation operation)
+        static FileTransferType ToTransferAction(ArchiveOperation operation)
         {
             // This switch must stay in step with ToArchiveOperation and the ZipSourceSet
             // constructor. An operation added in one place but not the others throws an internal
             // error at run time.
             switch (operation)
             {
-                case ArchiveOperation.Add: return TransferAction.Add;
-                case ArchiveOperation.Extract: return TransferAction.Extract;
-                case ArchiveOperation.Delete: return TransferAction.Delete;
-                case ArchiveOperation.GetItems: return TransferAction.Touch;
+                case ArchiveOperation.Add: return FileTransferType.Upload;
+                case ArchiveOperation.Extract: return FileTransferType.Download;
+                case ArchiveOperation.Delete: return FileTransferType.Delete;
+                case ArchiveOperation.GetItems: return FileTransferType.List;
 
                 default: throw new ZipException("Invalid operation ID.", ArchiveProblemType.InternalError);
             }
         }
 
         // Converts internal task to archive operation.
-        static ArchiveOperation ToArchiveOperation(TransferAction action)
+        static ArchiveOperation ToArchiveOperation(FileTransferType action)
         {
             switch (action)
             {
-                case TransferAction.Add: return ArchiveOperation.Add;
-                case TransferAction.Extract: return ArchiveOperation.Extract;
-                case TransferAction.Delete: return ArchiveOperation.Delete;
-                case TransferAction.Touch: return ArchiveOperation.GetItems;
+                case FileTransferType.Upload: return ArchiveOperation.Add;
+                case FileTransferType.Download: return ArchiveOperation.Extract;
+                case FileTransferType.Delete: return ArchiveOperation.Delete;
+                case FileTransferType.List: return ArchiveOperation.GetItems;
 
                 default: throw new ZipException("Invalid action.", ArchiveProblemType.InternalError);
             }

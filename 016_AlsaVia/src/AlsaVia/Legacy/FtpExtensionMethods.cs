@@ -1,3 +1,4 @@
+using AlsaVia.FileSystem;
 using System;
 using System.ComponentModel;
 using AlsaVia.Net;
@@ -165,14 +166,14 @@ namespace AlsaVia.Legacy {
         }
 
         /// <summary>
-        /// Items are chosen either by a path with a SearchMode or by a prepared TransferFileSet.
+        /// Items are chosen either by a path with a SearchMode or by a prepared TransferFileList.
         /// Both overloads finish with EndGetItems.
         /// </summary>
         public static IAsyncResult BeginGetItems(this AlsaVia.Net.Ftp instance, string remotePath, SearchMode traversalMode, AsyncCallback callback, object state) {
             return instance.___ddJMD(remotePath, traversalMode, callback, state);
         }
 
-        public static IAsyncResult BeginGetItems(this AlsaVia.Net.Ftp instance, TransferFileSet set, AsyncCallback callback, object state) {
+        public static IAsyncResult BeginGetItems(this AlsaVia.Net.Ftp instance, TransferFileList set, AsyncCallback callback, object state) {
             return instance.___ddJMD(set, callback, state);
         }
 
@@ -209,7 +210,7 @@ namespace AlsaVia.Legacy {
 
         /// <summary>
         /// This hidden pair takes FtpBatchTransferOptions and FtpActionOnExistingFiles. BeginUpload
-        /// takes SearchMode, TransferMethod and ActionOnExistingFiles instead. Finish this call
+        /// takes SearchMode, FileCopyType and OverwriteMode instead. Finish this call
         /// with EndPutFiles, because EndUpload forwards to a different Ftp member.
         /// </summary>
         [Browsable(false)]
@@ -225,14 +226,14 @@ namespace AlsaVia.Legacy {
         }
 
         /// <summary>
-        /// Either a local path with a SearchMode or a TransferFileSet selects what is sent. Both
+        /// Either a local path with a SearchMode or a TransferFileList selects what is sent. Both
         /// overloads finish with EndUpload.
         /// </summary>
-        public static IAsyncResult BeginUpload(this AlsaVia.Net.Ftp instance, string localPath, string remoteDirectoryPath, SearchMode traversalMode, TransferMethod transferMethod, ActionOnExistingFiles existingFileMode, AsyncCallback callback, object state) {
+        public static IAsyncResult BeginUpload(this AlsaVia.Net.Ftp instance, string localPath, string remoteDirectoryPath, SearchMode traversalMode, FileCopyType transferMethod, OverwriteMode existingFileMode, AsyncCallback callback, object state) {
             return instance.___ddMKD(localPath, remoteDirectoryPath, traversalMode, transferMethod, existingFileMode, callback, state);
         }
 
-        public static IAsyncResult BeginUpload(this AlsaVia.Net.Ftp instance, TransferFileSet set, string remoteDirectoryPath, TransferMethod transferMethod, ActionOnExistingFiles existingFileMode, AsyncCallback callback, object state) {
+        public static IAsyncResult BeginUpload(this AlsaVia.Net.Ftp instance, TransferFileList set, string remoteDirectoryPath, FileCopyType transferMethod, OverwriteMode existingFileMode, AsyncCallback callback, object state) {
             return instance.___ddMKD(set, remoteDirectoryPath, transferMethod, existingFileMode, callback, state);
         }
 
@@ -257,14 +258,14 @@ namespace AlsaVia.Legacy {
         }
 
         /// <summary>
-        /// Either a remote path with a SearchMode or a TransferFileSet selects what is fetched.
+        /// Either a remote path with a SearchMode or a TransferFileList selects what is fetched.
         /// Both overloads finish with EndDownload.
         /// </summary>
-        public static IAsyncResult BeginDownload(this AlsaVia.Net.Ftp instance, string remotePath, string localDirectoryPath, SearchMode traversalMode, TransferMethod transferMethod, ActionOnExistingFiles existingFileMode, AsyncCallback callback, object state) {
+        public static IAsyncResult BeginDownload(this AlsaVia.Net.Ftp instance, string remotePath, string localDirectoryPath, SearchMode traversalMode, FileCopyType transferMethod, OverwriteMode existingFileMode, AsyncCallback callback, object state) {
             return instance.___ddLKD(remotePath, localDirectoryPath, traversalMode, transferMethod, existingFileMode, callback, state);
         }
 
-        public static IAsyncResult BeginDownload(this AlsaVia.Net.Ftp instance, TransferFileSet set, string localDirectoryPath, TransferMethod transferMethod, ActionOnExistingFiles existingFileMode, AsyncCallback callback, object state) {
+        public static IAsyncResult BeginDownload(this AlsaVia.Net.Ftp instance, TransferFileList set, string localDirectoryPath, FileCopyType transferMethod, OverwriteMode existingFileMode, AsyncCallback callback, object state) {
             return instance.___ddLKD(set, localDirectoryPath, transferMethod, existingFileMode, callback, state);
         }
 
@@ -416,14 +417,14 @@ namespace AlsaVia.Legacy {
         }
 
         /// <summary>
-        /// BeginDelete selects items by SearchMode or by TransferFileSet and finishes with
+        /// BeginDelete selects items by SearchMode or by TransferFileList and finishes with
         /// EndDelete. BeginDeleteFile takes one path and finishes with EndDeleteFile.
         /// </summary>
         public static IAsyncResult BeginDelete(this AlsaVia.Net.Ftp instance, string remotePath, SearchMode traversalMode, AsyncCallback callback, object state) {
             return instance.___ddWLD(remotePath, traversalMode, callback, state);
         }
 
-        public static IAsyncResult BeginDelete(this AlsaVia.Net.Ftp instance, TransferFileSet set, AsyncCallback callback, object state) {
+        public static IAsyncResult BeginDelete(this AlsaVia.Net.Ftp instance, TransferFileList set, AsyncCallback callback, object state) {
             return instance.___ddWLD(set, callback, state);
         }
 

@@ -1,3 +1,4 @@
+using AlsaVia.FileSystem;
 namespace AlsaVia.Net
 {
 	using System;
@@ -466,7 +467,7 @@ namespace AlsaVia.Net
 				throw new FtpException("Ftp object was disposed while an operation was in progress.", ex, FtpExceptionStatus.OperationFailure);
 		}
 		
-		private LinkProcessingMode FilterBatchTransferOptions(FtpBatchTransferOptions options)
+		private LinkFollowMode FilterBatchTransferOptions(FtpBatchTransferOptions options)
 		{
 			// SkipLinks and ThrowExceptionOnLinks exclude each other; with neither set, links are
 			// followed.
@@ -477,12 +478,12 @@ namespace AlsaVia.Net
 				throw new ArgumentException("Cannot set both SkipLinks and ThrowExceptionOnLinks.", "transferOptions");
 			
 			if(skipLinks)
-				return LinkProcessingMode.SkipLinks;
+				return LinkFollowMode.SkipLinks;
 			
 			if(throwOnLinks)
-				return LinkProcessingMode.ThrowException;
+				return LinkFollowMode.ThrowException;
 			
-			return LinkProcessingMode.FollowLinks;
+			return LinkFollowMode.FollowLinks;
 		}
 		
 		#region *Async() methods

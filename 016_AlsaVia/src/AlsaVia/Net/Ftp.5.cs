@@ -1,3 +1,4 @@
+using AlsaVia.FileSystem;
 using System;
 using System.Collections;
 using System.IO;
@@ -550,7 +551,7 @@ namespace AlsaVia.Net
 		/// <exception cref="SocketException"/>
 		/// <exception cref="FtpException"/>
 		[___ddUG]
-		public FtpItemCollection GetItems(TransferFileSet set)
+		public FtpItemCollection GetItems(TransferFileList set)
 		{
 			if (set == null)
 			{
@@ -783,7 +784,7 @@ namespace AlsaVia.Net
 		{
 			// Old-API batch uploads always use the Copy transfer method. Move and link modes come
 			// from settings and options.
-			Upload(localPath, remoteDirectoryPath, ___ddZ5C(options), TransferMethod.Copy, Settings.MultiFileMoveMode, ___ddA6C(options), existingFileMode, true);
+			Upload(localPath, remoteDirectoryPath, ___ddZ5C(options), FileCopyType.Copy, Settings.MultiFileMoveMode, ___ddA6C(options), existingFileMode, true);
 		}
 
 
@@ -802,7 +803,7 @@ namespace AlsaVia.Net
 		/// <exception cref="IOException"/>
 		public void Upload(string localPath, string remoteDirectoryPath)
 		{
-			Upload(localPath, remoteDirectoryPath, SearchMode.None, TransferMethod.Default, ActionOnExistingFiles.Default);
+			Upload(localPath, remoteDirectoryPath, SearchMode.None, FileCopyType.Copy, OverwriteMode.ThrowException);
 		}
 
 		/// <summary>
@@ -821,7 +822,7 @@ namespace AlsaVia.Net
 		/// <exception cref="IOException"/>
 		public void Upload(string localPath, string remoteDirectoryPath, SearchMode traversalMode)
 		{
-			Upload(localPath, remoteDirectoryPath, traversalMode, TransferMethod.Default, ActionOnExistingFiles.Default);
+			Upload(localPath, remoteDirectoryPath, traversalMode, FileCopyType.Copy, OverwriteMode.ThrowException);
 		}
 
 		/// <summary>
@@ -830,8 +831,8 @@ namespace AlsaVia.Net
 		/// <param name="localPath">The path, absolute or relative, of the files on the local file system to upload.</param>
 		/// <param name="remoteDirectoryPath">The path, absolute or relative, of the remote directory in which to save the uploaded files.</param>
 		/// <param name="traversalMode"><see cref="AlsaVia.IO.SearchMode.None"/> or <see cref="AlsaVia.IO.SearchMode.Recursive"/>.</param>
-		/// <param name="transferMethod"><see cref="AlsaVia.IO.TransferMethod.Default"/> or <see cref="AlsaVia.IO.TransferMethod.Copy"/>.</param>
-		/// <param name="existingFileMode"><see cref="AlsaVia.IO.ActionOnExistingFiles.Default"/>, <see cref="AlsaVia.IO.ActionOnExistingFiles.ThrowException"/> or <see cref="AlsaVia.IO.ActionOnExistingFiles.SkipEntry"/>.</param>
+		/// <param name="transferMethod"><see cref="AlsaVia.IO.FileCopyType.Copy"/> or <see cref="AlsaVia.IO.FileCopyType.Copy"/>.</param>
+		/// <param name="existingFileMode"><see cref="AlsaVia.IO.OverwriteMode.ThrowException"/>, <see cref="AlsaVia.IO.OverwriteMode.ThrowException"/> or <see cref="AlsaVia.IO.OverwriteMode.Skip"/>.</param>
 		/// <exception cref="ArgumentNullException"/>
 		/// <exception cref="ArgumentException"/>
 		/// <exception cref="ArgumentOutOfRangeException"/>
@@ -841,9 +842,9 @@ namespace AlsaVia.Net
 		/// <exception cref="FtpException"/>
 		/// <exception cref="IOException"/>
 		[___ddUG]
-		public void Upload(string localPath, string remoteDirectoryPath, SearchMode traversalMode, TransferMethod transferMethod, ActionOnExistingFiles existingFileMode)
+		public void Upload(string localPath, string remoteDirectoryPath, SearchMode traversalMode, FileCopyType transferMethod, OverwriteMode existingFileMode)
 		{
-			___ddQAC(LogLevel.Debug, "Batch", "Calling Upload(string = '{0}', string = '{1}', TraversalMode = '{2}', TransferMethod = '{3}', ActionOnExistingFiles = '{4}').", localPath, remoteDirectoryPath, traversalMode, transferMethod, existingFileMode);
+			___ddQAC(LogLevel.Debug, "Batch", "Calling Upload(string = '{0}', string = '{1}', TraversalMode = '{2}', FileCopyType = '{3}', OverwriteMode = '{4}').", localPath, remoteDirectoryPath, traversalMode, transferMethod, existingFileMode);
 			Upload(localPath, remoteDirectoryPath, traversalMode, transferMethod, Settings.MultiFileMoveMode, Settings.MultiFileLinkMode, existingFileMode, false);
 		}
 
@@ -858,9 +859,9 @@ namespace AlsaVia.Net
 		/// <exception cref="SocketException"/>
 		/// <exception cref="FtpException"/>
 		/// <exception cref="IOException"/>
-		public void Upload(TransferFileSet set, string remoteDirectoryPath)
+		public void Upload(TransferFileList set, string remoteDirectoryPath)
 		{
-			Upload(set, remoteDirectoryPath, TransferMethod.Default, ActionOnExistingFiles.Default);
+			Upload(set, remoteDirectoryPath, FileCopyType.Copy, OverwriteMode.ThrowException);
 		}
 
 		/// <summary>
@@ -868,8 +869,8 @@ namespace AlsaVia.Net
 		/// </summary>
 		/// <param name="set">The file set object to upload to the remote server.</param>
 		/// <param name="remoteDirectoryPath">The path, absolute or relative, of the remote directory in which to save the uploaded files.</param>
-		/// <param name="transferMethod"><see cref="AlsaVia.IO.TransferMethod.Default"/> or <see cref="AlsaVia.IO.TransferMethod.Copy"/>.</param>
-		/// <param name="existingFileMode"><see cref="AlsaVia.IO.ActionOnExistingFiles.Default"/>, <see cref="AlsaVia.IO.ActionOnExistingFiles.ThrowException"/> or <see cref="AlsaVia.IO.ActionOnExistingFiles.SkipEntry"/>.</param>
+		/// <param name="transferMethod"><see cref="AlsaVia.IO.FileCopyType.Copy"/> or <see cref="AlsaVia.IO.FileCopyType.Copy"/>.</param>
+		/// <param name="existingFileMode"><see cref="AlsaVia.IO.OverwriteMode.ThrowException"/>, <see cref="AlsaVia.IO.OverwriteMode.ThrowException"/> or <see cref="AlsaVia.IO.OverwriteMode.Skip"/>.</param>
 		/// <exception cref="ArgumentNullException"/>
 		/// <exception cref="ArgumentOutOfRangeException"/>
 		/// <exception cref="ArgumentException"/>
@@ -879,7 +880,7 @@ namespace AlsaVia.Net
 		/// <exception cref="FtpException"/>
 		/// <exception cref="IOException"/>
 		[___ddUG]
-		public void Upload(TransferFileSet set, string remoteDirectoryPath, TransferMethod transferMethod, ActionOnExistingFiles existingFileMode)
+		public void Upload(TransferFileList set, string remoteDirectoryPath, FileCopyType transferMethod, OverwriteMode existingFileMode)
 		{
 			if (set == null)
 			{
@@ -890,7 +891,7 @@ namespace AlsaVia.Net
 			___ddMQC.___ddZ0(transferMethod, "transferMethod");
 			___ddMQC.___ddZ0(existingFileMode, "existingFileMode", true);
 
-			___ddQAC(LogLevel.Debug, "Batch", "Calling Upload(FileSet = '{0}', string = '{1}', TransferMethod = '{2}', ActionOnExistingFiles = '{3}').", set.BasePath, remoteDirectoryPath, transferMethod, existingFileMode);
+			___ddQAC(LogLevel.Debug, "Batch", "Calling Upload(FileSet = '{0}', string = '{1}', FileCopyType = '{2}', OverwriteMode = '{3}').", set.BasePath, remoteDirectoryPath, transferMethod, existingFileMode);
 			UploadCore(new ___ddS5C(set), remoteDirectoryPath, transferMethod, Settings.MultiFileMoveMode, Settings.MultiFileLinkMode, existingFileMode);
 		}
 
@@ -907,10 +908,10 @@ namespace AlsaVia.Net
 			string localPath,
 			string remoteDirectoryPath,
 			SearchMode traversalMode,
-			TransferMethod transferMethod,
-			MoveMode moveMode,
-			LinkProcessingMode linkMode,
-			ActionOnExistingFiles existingFileMode,
+			FileCopyType transferMethod,
+			FileModeMode moveMode,
+			LinkFollowMode linkMode,
+			OverwriteMode existingFileMode,
 			bool fromOldApi
 		)
 		{
@@ -930,7 +931,7 @@ namespace AlsaVia.Net
 		/// <exception cref="ArgumentNullException"/>
 		/// <exception cref="FtpException"/>
 		/// <exception cref="IOException"/>
-		private void UploadCore(___ddEAC source, string remoteDirectoryPath /* TO */, TransferMethod transferMethod, MoveMode moveMode, LinkProcessingMode linkMode, ActionOnExistingFiles existingFileMode)
+		private void UploadCore(___ddEAC source, string remoteDirectoryPath /* TO */, FileCopyType transferMethod, FileModeMode moveMode, LinkFollowMode linkMode, OverwriteMode existingFileMode)
 		{
 			___ddZ2C();
 
@@ -964,8 +965,8 @@ namespace AlsaVia.Net
 		/// <exception cref="ArgumentException"/>
 		private void DownloadWithBatchOptions(string remotePath /* FROM */, string localDirectoryPath /* TO */, FtpBatchTransferOptions options, FtpActionOnExistingFiles existingFileMode)
 		{
-			// Old-API batch downloads always use Copy with MoveMode.After, regardless of settings.
-			Download(remotePath, localDirectoryPath, ___ddZ5C(options), TransferMethod.Copy, MoveMode.After, ___ddA6C(options), existingFileMode, true);
+			// Old-API batch downloads always use Copy with FileModeMode.DeleteDirectories, regardless of settings.
+			Download(remotePath, localDirectoryPath, ___ddZ5C(options), FileCopyType.Copy, FileModeMode.DeleteDirectories, ___ddA6C(options), existingFileMode, true);
 		}
 
 
@@ -984,7 +985,7 @@ namespace AlsaVia.Net
 		/// <exception cref="IOException"/>
 		public void Download(string remotePath, string localDirectoryPath)
 		{
-			Download(remotePath, localDirectoryPath, SearchMode.None, TransferMethod.Default, ActionOnExistingFiles.Default);
+			Download(remotePath, localDirectoryPath, SearchMode.None, FileCopyType.Copy, OverwriteMode.ThrowException);
 		}
 
 		/// <summary>
@@ -1003,7 +1004,7 @@ namespace AlsaVia.Net
 		/// <exception cref="IOException"/>
 		public void Download(string remotePath, string localDirectoryPath, SearchMode traversalMode)
 		{
-			Download(remotePath, localDirectoryPath, traversalMode, TransferMethod.Default, ActionOnExistingFiles.Default) ;
+			Download(remotePath, localDirectoryPath, traversalMode, FileCopyType.Copy, OverwriteMode.ThrowException) ;
 		}
 
 		/// <summary>
@@ -1012,8 +1013,8 @@ namespace AlsaVia.Net
 		/// <param name="remotePath">The path, absolute or relative, of the remote file or directory that is to be downloaded.</param>
 		/// <param name="localDirectoryPath">The path, absolute or relative, of the directory on the local file system to save the downloaded files.</param>
 		/// <param name="traversalMode"><see cref="AlsaVia.IO.SearchMode.None"/> or <see cref="AlsaVia.IO.SearchMode.Recursive"/>.</param>
-		/// <param name="transferMethod"><see cref="AlsaVia.IO.TransferMethod.Default"/> or <see cref="AlsaVia.IO.TransferMethod.Copy"/>.</param>
-		/// <param name="existingFileMode"><see cref="AlsaVia.IO.ActionOnExistingFiles.Default"/>, <see cref="AlsaVia.IO.ActionOnExistingFiles.ThrowException"/> or <see cref="AlsaVia.IO.ActionOnExistingFiles.SkipEntry"/>.</param>
+		/// <param name="transferMethod"><see cref="AlsaVia.IO.FileCopyType.Copy"/> or <see cref="AlsaVia.IO.FileCopyType.Copy"/>.</param>
+		/// <param name="existingFileMode"><see cref="AlsaVia.IO.OverwriteMode.ThrowException"/>, <see cref="AlsaVia.IO.OverwriteMode.ThrowException"/> or <see cref="AlsaVia.IO.OverwriteMode.Skip"/>.</param>
 		/// <exception cref="ArgumentNullException"/>
 		/// <exception cref="ArgumentOutOfRangeException"/>
 		/// <exception cref="ArgumentException"/>
@@ -1023,9 +1024,9 @@ namespace AlsaVia.Net
 		/// <exception cref="FtpException"/>
 		/// <exception cref="IOException"/>
 		[___ddUG]
-		public void Download(string remotePath, string localDirectoryPath, SearchMode traversalMode, TransferMethod transferMethod, ActionOnExistingFiles existingFileMode)
+		public void Download(string remotePath, string localDirectoryPath, SearchMode traversalMode, FileCopyType transferMethod, OverwriteMode existingFileMode)
 		{
-			___ddQAC(LogLevel.Debug, "Batch", "Calling Download(string = '{0}', string = '{1}', TraversalMode = '{2}', TransferMethod = '{3}', ActionOnExistingFiles = '{4}').", remotePath, localDirectoryPath, traversalMode, transferMethod, existingFileMode);
+			___ddQAC(LogLevel.Debug, "Batch", "Calling Download(string = '{0}', string = '{1}', TraversalMode = '{2}', FileCopyType = '{3}', OverwriteMode = '{4}').", remotePath, localDirectoryPath, traversalMode, transferMethod, existingFileMode);
 			Download(remotePath, localDirectoryPath, traversalMode, transferMethod, Settings.MultiFileMoveMode, Settings.MultiFileLinkMode, existingFileMode, false);
 		}
 
@@ -1040,9 +1041,9 @@ namespace AlsaVia.Net
 		/// <exception cref="SocketException"/>
 		/// <exception cref="FtpException"/>
 		/// <exception cref="IOException"/>
-		public void Download(TransferFileSet set, string localDirectoryPath)
+		public void Download(TransferFileList set, string localDirectoryPath)
 		{
-			Download(set, localDirectoryPath, TransferMethod.Default, ActionOnExistingFiles.Default);
+			Download(set, localDirectoryPath, FileCopyType.Copy, OverwriteMode.ThrowException);
 		}
 
 		/// <summary>
@@ -1050,8 +1051,8 @@ namespace AlsaVia.Net
 		/// </summary>
 		/// <param name="set">The file set object to download from the remote server.</param>
 		/// <param name="localDirectoryPath">The path, absolute or relative, of the directory on the local file system to save the downloaded files.</param>
-		/// <param name="transferMethod"><see cref="AlsaVia.IO.TransferMethod.Default"/> or <see cref="AlsaVia.IO.TransferMethod.Copy"/>.</param>
-		/// <param name="existingFileMode"><see cref="AlsaVia.IO.ActionOnExistingFiles.Default"/>, <see cref="AlsaVia.IO.ActionOnExistingFiles.ThrowException"/> or <see cref="AlsaVia.IO.ActionOnExistingFiles.SkipEntry"/>.</param>
+		/// <param name="transferMethod"><see cref="AlsaVia.IO.FileCopyType.Copy"/> or <see cref="AlsaVia.IO.FileCopyType.Copy"/>.</param>
+		/// <param name="existingFileMode"><see cref="AlsaVia.IO.OverwriteMode.ThrowException"/>, <see cref="AlsaVia.IO.OverwriteMode.ThrowException"/> or <see cref="AlsaVia.IO.OverwriteMode.Skip"/>.</param>
 		/// <exception cref="ArgumentNullException"/>
 		/// <exception cref="ArgumentException"/>
 		/// <exception cref="InvalidOperationException"/>
@@ -1060,7 +1061,7 @@ namespace AlsaVia.Net
 		/// <exception cref="FtpException"/>
 		/// <exception cref="IOException"/>
 		[___ddUG]
-		public void Download(TransferFileSet set, string localDirectoryPath, TransferMethod transferMethod, ActionOnExistingFiles existingFileMode)
+		public void Download(TransferFileList set, string localDirectoryPath, FileCopyType transferMethod, OverwriteMode existingFileMode)
 		{
 			if (set == null)
 			{
@@ -1071,7 +1072,7 @@ namespace AlsaVia.Net
 			___ddMQC.___ddZ0(transferMethod, "transferMethod");
 			___ddMQC.___ddZ0(existingFileMode, "existingFileMode", true);
 
-			___ddQAC(LogLevel.Debug, "Batch", "Calling Download(FileSet = '{0}', string = '{1}', TransferMethod = '{2}', ActionOnExistingFiles = '{3}').", set.BasePath, localDirectoryPath, transferMethod, existingFileMode);
+			___ddQAC(LogLevel.Debug, "Batch", "Calling Download(FileSet = '{0}', string = '{1}', FileCopyType = '{2}', OverwriteMode = '{3}').", set.BasePath, localDirectoryPath, transferMethod, existingFileMode);
 			DownloadCore(new ___ddS5C(set), localDirectoryPath, transferMethod, Settings.MultiFileMoveMode, Settings.MultiFileLinkMode, existingFileMode);
 		}
 
@@ -1089,10 +1090,10 @@ namespace AlsaVia.Net
 			string remotePath,
 			string localDirectoryPath,
 			SearchMode traversalMode,
-			TransferMethod transferMethod,
-			MoveMode moveMode,
-			LinkProcessingMode linkMode,
-			ActionOnExistingFiles existingFileMode,
+			FileCopyType transferMethod,
+			FileModeMode moveMode,
+			LinkFollowMode linkMode,
+			OverwriteMode existingFileMode,
 			bool fromOldApi
 		)
 		{
@@ -1111,7 +1112,7 @@ namespace AlsaVia.Net
 		/// <exception cref="ArgumentNullException"/>
 		/// <exception cref="FtpException"/>
 		/// <exception cref="IOException"/>
-		private void DownloadCore(___ddEAC source, string localDirectoryPath /* TO */, TransferMethod transferMethod, MoveMode moveMode, LinkProcessingMode linkMode, ActionOnExistingFiles existingFileMode)
+		private void DownloadCore(___ddEAC source, string localDirectoryPath /* TO */, FileCopyType transferMethod, FileModeMode moveMode, LinkFollowMode linkMode, OverwriteMode existingFileMode)
 		{
 			___ddZ2C();
 

@@ -1,3 +1,4 @@
+using AlsaVia.FileSystem;
 using System;
 using System.Collections;
 using System.Diagnostics.CodeAnalysis;
@@ -516,16 +517,16 @@ namespace AlsaVia.Net
 		}
 
 		///<exclude/>
-		FileItemBase IFileTransferClient.GetInfo(string remotePath, bool failIfNotFound)
+		FileItem IFileTransferClient.GetInfo(string remotePath, bool failIfNotFound)
 		{
 			return GetItemInfo(remotePath, failIfNotFound);
 		}
 
 		///<exclude/>
-		Task<FileItemBase> IFileTransferClient.GetInfoAsync(string remotePath, bool failIfNotFound, Object state)
+		Task<FileItem> IFileTransferClient.GetInfoAsync(string remotePath, bool failIfNotFound, Object state)
 		{
 			return GetItemInfoAsync(remotePath, failIfNotFound, state).
-				DeriveConvert<FileItemBase, FtpItem>();
+				DeriveConvert<FileItem, FtpItem>();
 		}
 
 		///<exclude/>
@@ -575,13 +576,13 @@ namespace AlsaVia.Net
 		}
 
 		///<exclude/>
-		FileItemCollection IFileTransferClient.Search(TransferFileSet set)
+		FileItemCollection IFileTransferClient.Search(TransferFileList set)
 		{
 			return GetItems(set);
 		}
 
 		///<exclude/>
-		Task<FileItemCollection> IFileTransferClient.GetItemsAsync(TransferFileSet set, Object state)
+		Task<FileItemCollection> IFileTransferClient.GetItemsAsync(TransferFileList set, Object state)
 		{
 			Task<FtpItemCollection> t = GetItemsAsync(set, state);
 			return t.DeriveConvert<FileItemCollection, FtpItemCollection>();
@@ -733,7 +734,7 @@ namespace AlsaVia.Net
 
 		/// <include file='ApiDoc.xml' path='api/type[@name="Ftp"]/delete2/*'/>
 		[UnlockDisconnectedOperation]
-		public void Delete(TransferFileSet set)
+		public void Delete(TransferFileList set)
 		{
 			if (set == null) throw new ArgumentNullException("set", "Set cannot be null.");
 
@@ -753,8 +754,8 @@ namespace AlsaVia.Net
 				FtpFileSetEnumerator setIterator = new FtpFileSetEnumerator(this,
 					___ddU8C == null ? null : ((IAsyncResult)___ddU8C).AsyncState);
 				setIterator.PerformEnumeration(TransferAction.Deleting, set, null,
-					TransferMethod.Copy, MoveMode.None, Settings.MultiFileLinkMode,
-					ActionOnExistingFiles.ThrowException);
+					FileCopyType.Copy, FileModeMode.None, Settings.MultiFileLinkMode,
+					OverwriteMode.ThrowException);
 			}
 			catch (Exception ex) { ProcessException(ex); throw; }
 			finally { Unlock(); }

@@ -1,3 +1,4 @@
+using AlsaVia.FileSystem;
 using System;
 using System.ComponentModel;
 using System.IO;
@@ -1013,13 +1014,13 @@ namespace AlsaVia.Net
                     ftp.DownloadFilesCore((string)args[0], (string)args[1], (FtpBatchTransferOptions)args[2], (FtpActionOnExistingFiles)args[3]);
                     return null;
                 case AsyncMethod.DownloadFileSet:
-                    ftp.DownloadFileSetCore((FileSet)args[0], (string)args[1], (TransferMethod)args[2], (MoveMode)args[3], (LinkProcessingMode)args[4], (ActionOnExistingFiles)args[5]);
+                    ftp.DownloadFileSetCore((FileSet)args[0], (string)args[1], (FileCopyType)args[2], (FileModeMode)args[3], (LinkFollowMode)args[4], (OverwriteMode)args[5]);
                     return null;
                 case AsyncMethod.UploadFiles:
                     ftp.UploadFilesCore((string)args[0], (string)args[1], (FtpBatchTransferOptions)args[2], (FtpActionOnExistingFiles)args[3]);
                     return null;
                 case AsyncMethod.UploadFileSet:
-                    ftp.UploadFileSetCore((FileSet)args[0], (string)args[1], (TransferMethod)args[2], (MoveMode)args[3], (LinkProcessingMode)args[4], (ActionOnExistingFiles)args[5]);
+                    ftp.UploadFileSetCore((FileSet)args[0], (string)args[1], (FileCopyType)args[2], (FileModeMode)args[3], (LinkFollowMode)args[4], (OverwriteMode)args[5]);
                     return null;
                 case AsyncMethod.CreateDirectory:
                     return ftp.CreateDirectoryCore((string)args[0]);

@@ -1,3 +1,4 @@
+using AlsaVia.FileSystem;
 using System;
 using System.ComponentModel;
 using System.IO;
@@ -289,7 +290,7 @@ namespace AlsaVia.Net
             return ___ddEKD<FtpItemCollection>(this, ___ddX0C.GetItems, state, new ___ddS5C(remotePath, traversalMode, TransferAction.List, false));
         }
 
-        internal IAsyncResult BeginGetItems(TransferFileSet set, AsyncCallback callback, object state)
+        internal IAsyncResult BeginGetItems(TransferFileList set, AsyncCallback callback, object state)
         {
             // The null check must precede the log line, since that line reads set.BasePath.
             if (set is null)
@@ -302,7 +303,7 @@ namespace AlsaVia.Net
             return ___ddY0C(false, this, ___ddX0C.GetItems, callback, state, new ___ddS5C(set));
         }
 
-        public Task<FtpItemCollection> GetItemsAsync(TransferFileSet set, object state = null)
+        public Task<FtpItemCollection> GetItemsAsync(TransferFileList set, object state = null)
         {
             if (set is null)
             {
@@ -423,11 +424,11 @@ namespace AlsaVia.Net
             ___ddXBD(asyncResult, this, "PutFiles", ___ddX0C.PutFiles);
         }
 
-        internal IAsyncResult BeginUpload(string localPath, string remoteDirectoryPath, SearchMode traversalMode, TransferMethod transferMethod, ActionOnExistingFiles existingFileMode, AsyncCallback callback, object state)
+        internal IAsyncResult BeginUpload(string localPath, string remoteDirectoryPath, SearchMode traversalMode, FileCopyType transferMethod, OverwriteMode existingFileMode, AsyncCallback callback, object state)
         {
             // The log line runs before any check, because checks live in the private overload.
             // Invalid arguments are therefore logged before they throw.
-            ___ddQAC(LogLevel.Debug, "Batch", "Calling Upload(string = '{0}', string = '{1}', TraversalMode = '{2}', TransferMethod = '{3}', ActionOnExistingFiles = '{4}').",
+            ___ddQAC(LogLevel.Debug, "Batch", "Calling Upload(string = '{0}', string = '{1}', TraversalMode = '{2}', FileCopyType = '{3}', OverwriteMode = '{4}').",
                 localPath, remoteDirectoryPath, traversalMode, transferMethod, existingFileMode);
 
             // Move mode and link mode come from Settings as they are at call time. fromOldApi is
@@ -436,9 +437,9 @@ namespace AlsaVia.Net
                 Settings.MultiFileMoveMode, Settings.MultiFileLinkMode, existingFileMode, false, callback, state);
         }
 
-        public Task UploadAsync(string localPath, string remoteDirectoryPath, SearchMode traversalMode, TransferMethod transferMethod, ActionOnExistingFiles existingFileMode, object state = null)
+        public Task UploadAsync(string localPath, string remoteDirectoryPath, SearchMode traversalMode, FileCopyType transferMethod, OverwriteMode existingFileMode, object state = null)
         {
-            ___ddQAC(LogLevel.Debug, "Batch", "Calling Upload(string = '{0}', string = '{1}', TraversalMode = '{2}', TransferMethod = '{3}', ActionOnExistingFiles = '{4}').",
+            ___ddQAC(LogLevel.Debug, "Batch", "Calling Upload(string = '{0}', string = '{1}', TraversalMode = '{2}', FileCopyType = '{3}', OverwriteMode = '{4}').",
                 localPath, remoteDirectoryPath, traversalMode, transferMethod, existingFileMode);
 
             return this.UploadAsync(localPath, remoteDirectoryPath, traversalMode, transferMethod,
@@ -449,7 +450,7 @@ namespace AlsaVia.Net
         /// Here checks run before logging, unlike the path-based Upload. A null set or bad
         /// directory throws without a log entry.
         /// </summary>
-        internal IAsyncResult BeginUpload(TransferFileSet set, string remoteDirectoryPath, TransferMethod transferMethod, ActionOnExistingFiles existingFileMode, AsyncCallback callback, object state)
+        internal IAsyncResult BeginUpload(TransferFileList set, string remoteDirectoryPath, FileCopyType transferMethod, OverwriteMode existingFileMode, AsyncCallback callback, object state)
         {
             if (set is null)
             {
@@ -462,7 +463,7 @@ namespace AlsaVia.Net
             // pass. The rules for this parameter differ from those for transferMethod.
             global::___ddMQC.___ddZ0(existingFileMode, "existingFileMode", true);
 
-            ___ddQAC(LogLevel.Debug, "Batch", "Calling Upload(FileSet = '{0}', string = '{1}', TransferMethod = '{2}', ActionOnExistingFiles = '{3}').",
+            ___ddQAC(LogLevel.Debug, "Batch", "Calling Upload(FileSet = '{0}', string = '{1}', FileCopyType = '{2}', OverwriteMode = '{3}').",
                 set.BasePath, remoteDirectoryPath, transferMethod, existingFileMode);
 
             return ___ddY0C(false, this, ___ddX0C.Upload, callback, state, new ___ddS5C(set),
@@ -470,7 +471,7 @@ namespace AlsaVia.Net
                 existingFileMode);
         }
 
-        public Task UploadAsync(TransferFileSet set, string remoteDirectoryPath, TransferMethod transferMethod, ActionOnExistingFiles existingFileMode, object state = null)
+        public Task UploadAsync(TransferFileList set, string remoteDirectoryPath, FileCopyType transferMethod, OverwriteMode existingFileMode, object state = null)
         {
             if (set is null)
             {
@@ -481,7 +482,7 @@ namespace AlsaVia.Net
             global::___ddMQC.___ddZ0(transferMethod, "transferMethod");
             global::___ddMQC.___ddZ0(existingFileMode, "existingFileMode", true);
 
-            ___ddQAC(LogLevel.Debug, "Batch", "Calling Upload(FileSet = '{0}', string = '{1}', TransferMethod = '{2}', ActionOnExistingFiles = '{3}').",
+            ___ddQAC(LogLevel.Debug, "Batch", "Calling Upload(FileSet = '{0}', string = '{1}', FileCopyType = '{2}', OverwriteMode = '{3}').",
                 set.BasePath, remoteDirectoryPath, transferMethod, existingFileMode);
 
             return ___ddEKD<object>(this, ___ddX0C.Upload, state, new ___ddS5C(set), remoteDirectoryPath,
@@ -492,7 +493,7 @@ namespace AlsaVia.Net
         /// Shared body of the path-based uploads. Callers pass the mode settings and the fromOldApi
         /// flag explicitly.
         /// </summary>
-        private IAsyncResult BeginUpload(string localPath, string remoteDirectoryPath, SearchMode traversalMode, TransferMethod transferMethod, MoveMode moveMode, LinkProcessingMode linkMode, ActionOnExistingFiles existingFileMode, bool fromOldApi, AsyncCallback callback, object state)
+        private IAsyncResult BeginUpload(string localPath, string remoteDirectoryPath, SearchMode traversalMode, FileCopyType transferMethod, FileModeMode moveMode, LinkFollowMode linkMode, OverwriteMode existingFileMode, bool fromOldApi, AsyncCallback callback, object state)
         {
             ___ddM4C(localPath);
             ___ddB6C(remoteDirectoryPath);
@@ -511,7 +512,7 @@ namespace AlsaVia.Net
         /// <summary>
         /// Must keep the same checks in the same order as the private BeginUpload above.
         /// </summary>
-        private Task UploadAsync(string localPath, string remoteDirectoryPath, SearchMode traversalMode, TransferMethod transferMethod, MoveMode moveMode, LinkProcessingMode linkMode, ActionOnExistingFiles existingFileMode, bool fromOldApi, object state = null)
+        private Task UploadAsync(string localPath, string remoteDirectoryPath, SearchMode traversalMode, FileCopyType transferMethod, FileModeMode moveMode, LinkFollowMode linkMode, OverwriteMode existingFileMode, bool fromOldApi, object state = null)
         {
             ___ddM4C(localPath);
             ___ddB6C(remoteDirectoryPath);
@@ -548,9 +549,9 @@ namespace AlsaVia.Net
             ___ddXBD(asyncResult, this, "GetFiles", ___ddX0C.GetFiles);
         }
 
-        internal IAsyncResult BeginDownload(string remotePath, string localDirectoryPath, SearchMode traversalMode, TransferMethod transferMethod, ActionOnExistingFiles existingFileMode, AsyncCallback callback, object state)
+        internal IAsyncResult BeginDownload(string remotePath, string localDirectoryPath, SearchMode traversalMode, FileCopyType transferMethod, OverwriteMode existingFileMode, AsyncCallback callback, object state)
         {
-            ___ddQAC(LogLevel.Debug, "Batch", "Calling Download(string = '{0}', string = '{1}', TraversalMode = '{2}', TransferMethod = '{3}', ActionOnExistingFiles = '{4}').",
+            ___ddQAC(LogLevel.Debug, "Batch", "Calling Download(string = '{0}', string = '{1}', TraversalMode = '{2}', FileCopyType = '{3}', OverwriteMode = '{4}').",
                 remotePath, localDirectoryPath, traversalMode, transferMethod, existingFileMode);
 
             // Move mode and link mode are taken from Settings at call time. fromOldApi is false.
@@ -558,9 +559,9 @@ namespace AlsaVia.Net
                 Settings.MultiFileMoveMode, Settings.MultiFileLinkMode, existingFileMode, false, callback, state);
         }
 
-        public Task DownloadAsync(string remotePath, string localDirectoryPath, SearchMode traversalMode, TransferMethod transferMethod, ActionOnExistingFiles existingFileMode, object state = null)
+        public Task DownloadAsync(string remotePath, string localDirectoryPath, SearchMode traversalMode, FileCopyType transferMethod, OverwriteMode existingFileMode, object state = null)
         {
-            ___ddQAC(LogLevel.Debug, "Batch", "Calling Download(string = '{0}', string = '{1}', TraversalMode = '{2}', TransferMethod = '{3}', ActionOnExistingFiles = '{4}').",
+            ___ddQAC(LogLevel.Debug, "Batch", "Calling Download(string = '{0}', string = '{1}', TraversalMode = '{2}', FileCopyType = '{3}', OverwriteMode = '{4}').",
                 remotePath, localDirectoryPath, traversalMode, transferMethod,existingFileMode);
 
             return this.DownloadAsync(remotePath, localDirectoryPath, traversalMode, transferMethod,
@@ -570,7 +571,7 @@ namespace AlsaVia.Net
         /// <summary>
         /// Checks run before logging, so a null set never reaches set.BasePath.
         /// </summary>
-        internal IAsyncResult BeginDownload(TransferFileSet set, string localDirectoryPath, TransferMethod transferMethod, ActionOnExistingFiles existingFileMode, AsyncCallback callback, object state)
+        internal IAsyncResult BeginDownload(TransferFileList set, string localDirectoryPath, FileCopyType transferMethod, OverwriteMode existingFileMode, AsyncCallback callback, object state)
         {
             if (set is null)
             {
@@ -581,7 +582,7 @@ namespace AlsaVia.Net
             global::___ddMQC.___ddZ0(transferMethod, "transferMethod");
             global::___ddMQC.___ddZ0(existingFileMode, "existingFileMode", true);
 
-            ___ddQAC(LogLevel.Debug, "Batch", "Calling Download(FileSet = '{0}', string = '{1}', TransferMethod = '{2}', ActionOnExistingFiles = '{3}').",
+            ___ddQAC(LogLevel.Debug, "Batch", "Calling Download(FileSet = '{0}', string = '{1}', FileCopyType = '{2}', OverwriteMode = '{3}').",
                 set.BasePath, localDirectoryPath, transferMethod, existingFileMode);
 
             return ___ddY0C(false, this, ___ddX0C.Download, callback, state, new ___ddS5C(set),
@@ -589,7 +590,7 @@ namespace AlsaVia.Net
                 existingFileMode);
         }
 
-        public Task DownloadAsync(TransferFileSet set, string localDirectoryPath, TransferMethod transferMethod, ActionOnExistingFiles existingFileMode, object state = null)
+        public Task DownloadAsync(TransferFileList set, string localDirectoryPath, FileCopyType transferMethod, OverwriteMode existingFileMode, object state = null)
         {
             if (set is null)
             {
@@ -600,7 +601,7 @@ namespace AlsaVia.Net
             global::___ddMQC.___ddZ0(transferMethod, "transferMethod");
             global::___ddMQC.___ddZ0(existingFileMode, "existingFileMode", true);
 
-            ___ddQAC(LogLevel.Debug, "Batch", "Calling Download(FileSet = '{0}', string = '{1}', TransferMethod = '{2}', ActionOnExistingFiles = '{3}').",
+            ___ddQAC(LogLevel.Debug, "Batch", "Calling Download(FileSet = '{0}', string = '{1}', FileCopyType = '{2}', OverwriteMode = '{3}').",
                 set.BasePath, localDirectoryPath, transferMethod, existingFileMode);
 
             return ___ddEKD<object>(this, ___ddX0C.Download, state, new ___ddS5C(set), localDirectoryPath,
@@ -611,7 +612,7 @@ namespace AlsaVia.Net
         /// Shared body of the path-based downloads. The remote path check uses ___ddC3C() as
         /// Download does with GetItems.
         /// </summary>
-        private IAsyncResult BeginDownload(string remotePath, string localDirectoryPath, SearchMode traversalMode, TransferMethod transferMethod, MoveMode moveMode, LinkProcessingMode linkMode, ActionOnExistingFiles existingFileMode, bool fromOldApi, AsyncCallback callback, object state)
+        private IAsyncResult BeginDownload(string remotePath, string localDirectoryPath, SearchMode traversalMode, FileCopyType transferMethod, FileModeMode moveMode, LinkFollowMode linkMode, OverwriteMode existingFileMode, bool fromOldApi, AsyncCallback callback, object state)
         {
             ___ddW2C(remotePath);
             ___ddD6C(localDirectoryPath);
@@ -629,7 +630,7 @@ namespace AlsaVia.Net
         /// Keep in step with the private BeginDownload above. Both queue the Download operation
         /// with the same argument order.
         /// </summary>
-        private Task DownloadAsync(string remotePath, string localDirectoryPath, SearchMode traversalMode, TransferMethod transferMethod, MoveMode moveMode, LinkProcessingMode linkMode, ActionOnExistingFiles existingFileMode, bool fromOldApi, object state = null)
+        private Task DownloadAsync(string remotePath, string localDirectoryPath, SearchMode traversalMode, FileCopyType transferMethod, FileModeMode moveMode, LinkFollowMode linkMode, OverwriteMode existingFileMode, bool fromOldApi, object state = null)
         {
             ___ddW2C(remotePath);
             ___ddD6C(localDirectoryPath);

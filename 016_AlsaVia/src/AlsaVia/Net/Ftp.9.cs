@@ -1,3 +1,4 @@
+using AlsaVia.FileSystem;
 using System;
 using System.ComponentModel;
 using System.IO;
@@ -431,9 +432,9 @@ namespace AlsaVia.Net
 		}
 
 		#endregion
-		#region Delete(TransferFileSet)
+		#region Delete(TransferFileList)
 
-		internal IAsyncResult __BeginDelete( TransferFileSet set, AsyncCallback callback, object state )
+		internal IAsyncResult __BeginDelete( TransferFileList set, AsyncCallback callback, object state )
 		{
 			// Unlike the single-path overload, no traversal mode or encoding check runs for a file
 			// set.
@@ -453,7 +454,7 @@ namespace AlsaVia.Net
 		/// </summary>
 		/// <param name="set">The file set that contains the base path and the remote file path collection that resides beneath the base path.</param>
 		/// <param name="state">An object that contains any additional user-defined data.</param>
-		public Task DeleteAsync( TransferFileSet set, object state = null )
+		public Task DeleteAsync( TransferFileList set, object state = null )
 		{
 			if ( set == null )
 				throw new ArgumentNullException( nameof( set ), "Set cannot be null." );

@@ -1,3 +1,4 @@
+using AlsaVia.FileSystem;
 using System;
 using System.ComponentModel;
 using AlsaVia.IO;
@@ -5,7 +6,7 @@ using AlsaVia.IO;
 namespace AlsaVia.Net
 {
 	[Serializable]
-	public class FtpItem : FileItemBase
+	public class FtpItem : FileItem
 	{
 		string _name;
 		string _path;

@@ -1,3 +1,4 @@
+using AlsaVia.FileSystem;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -46,7 +47,7 @@ namespace AlsaVia.Net
 		/// Only FtpItem instances are accepted, so the FtpItem casts in the indexers and enumerator
 		/// hold.
 		/// </summary>
-		protected override void CheckItem(FileItemBase item)
+		protected override void CheckItem(FileItem item)
 		{
 			if (item is FtpItem)
 				return;
@@ -94,28 +95,28 @@ namespace AlsaVia.Net
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		[Browsable(false)]
-		public new void AddRange(IEnumerable<FileItemBase> collection)
+		public new void AddRange(IEnumerable<FileItem> collection)
 		{
 			base.AddRange(collection);
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		[Browsable(false)]
-		public new void Add(FileItemBase item)
+		public new void Add(FileItem item)
 		{
 			base.Add(item);
 		}
 
 		[Browsable(false)]
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		public new bool Remove(FileItemBase item)
+		public new bool Remove(FileItem item)
 		{
 			return base.Remove(item);
 		}
 
 		[Browsable(false)]
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		public new bool Contains(FileItemBase item)
+		public new bool Contains(FileItem item)
 		{
 			if (item == null)
 				throw new ArgumentNullException("item");
@@ -128,7 +129,7 @@ namespace AlsaVia.Net
 			if (collection == null)
 				throw new ArgumentNullException("collection");
 
-			base.AddRange(CollectionHelper.CastEnumerable<FileItemBase>(collection));
+			base.AddRange(CollectionHelper.CastEnumerable<FileItem>(collection));
 		}
 
 		public void Add(FtpItem item)
@@ -193,7 +194,7 @@ namespace AlsaVia.Net
 			// receive the items.
 			lock (this.SyncRoot)
 			{
-				var items = new FileItemBase[base.Count];
+				var items = new FileItem[base.Count];
 				base.CopyTo(items, 0);
 				items.CopyTo(array, index);
 			}
