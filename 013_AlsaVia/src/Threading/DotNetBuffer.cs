@@ -621,20 +621,20 @@ namespace AlsaVia
             {
                 case TimeComparisonType.Exact:
                     break;
-                case TimeComparisonType.Granular:
-                    // Granular drops everything below whole seconds, so 10:00:05.900 equals
+                case TimeComparisonType.Second:
+                    // Second drops everything below whole seconds, so 10:00:05.900 equals
                     // 10:00:05.100.
                     value = new DateTime(value.Year, value.Month, value.Day, value.Hour, value.Minute, value.Second);
                     value2 = new DateTime(value2.Year, value2.Month, value2.Day, value2.Hour, value2.Minute, value2.Second);
                     break;
-                case TimeComparisonType.Faux:
-                    // Faux clears the lowest bit of the seconds, which rounds down to an even
+                case TimeComparisonType.TwoSeconds:
+                    // TwoSeconds clears the lowest bit of the seconds, which rounds down to an even
                     // second. 13 and 12 both become 12, so times within the same two-second step
                     // compare equal.
                     value = new DateTime(value.Year, value.Month, value.Day, value.Hour, value.Minute, value.Second & -2);
                     value2 = new DateTime(value2.Year, value2.Month, value2.Day, value2.Hour, value2.Minute, value2.Second & -2);
                     break;
-                case TimeComparisonType.DateOnly:
+                case TimeComparisonType.Date:
                     value = value.Date;
                     value2 = value2.Date;
                     break;

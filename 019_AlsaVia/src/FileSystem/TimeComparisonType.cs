@@ -1,14 +1,20 @@
 namespace AlsaVia.FileSystem
 {
 	/// <summary>
-	/// How finely two file times are compared: Exact to the tick, Granular to whole seconds,
-	/// Faux to two-second steps (FAT times), DateOnly to the day.
+	/// The precision at which file times are compared (e.g. for OverwriteMode.OverwriteIfOlder).
 	/// </summary>
 	public enum TimeComparisonType
 	{
-		Exact,
-		Granular,
-		Faux,
-		DateOnly
+		/// <summary>Times are compared to the tick.</summary>
+		Exact = 0,
+
+		/// <summary>Fractions of a second are ignored.</summary>
+		Second = 1,
+
+		/// <summary>Seconds are rounded down to an even number (FAT file times).</summary>
+		TwoSeconds = 2,
+
+		/// <summary>Only the dates are compared.</summary>
+		Date = 3
 	}
 }
