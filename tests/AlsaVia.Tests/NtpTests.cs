@@ -109,8 +109,8 @@ namespace AlsaVia.Tests
 
 		[Theory]
 		[InlineData("15 MAR 24 12:00:00 EST\r\n", "2024-03-15T17:00:00Z")]
-		[InlineData("Tuesday, March 15, 2024 12:00:00-0330", "2024-03-15T15:30:00Z")]
-		[InlineData("60295 24-03-15 12:00:00 00 0 0  45.0 UTC(NIST) *", "2024-03-15T12:00:00.045Z")]
+		[InlineData("Friday, March 15, 2024 12:00:00 -0330", "2024-03-15T15:30:00Z")]
+		[InlineData("Fri Mar 15 12:00:00 2024", "2024-03-15T12:00:00")] // no zone: the server's wall clock
 		public void DaytimeFormatsParse(string daytime, string utc)
 		{
 			Assert.Equal(DateTime.Parse(utc).ToUniversalTime(), Daytime.Parse(daytime).ToUniversalTime());
