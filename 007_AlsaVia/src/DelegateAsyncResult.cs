@@ -76,7 +76,7 @@ namespace AlsaVia
 					methodName = "Async";
 				}
 				// With no method name given, the message reads "EndAsync"/"BeginAsync".
-				throw new ArgumentException(string.Format(Class2773.CultureInfo_0, "The IAsyncResult object supplied to End{0} was not returned from the corresponding Begin{0} method on this class.", new object[]
+				throw new ArgumentException(string.Format(System.Globalization.CultureInfo.InvariantCulture, "The IAsyncResult object supplied to End{0} was not returned from the corresponding Begin{0} method on this class.", new object[]
 				{
 					methodName
 				}), "asyncResult");

@@ -34,7 +34,7 @@ namespace AlsaVia
 			// method is invoked on the pool thread.
 			if (this.method.GetParameters().Length != this.args.Length)
 			{
-				throw new NotSupportedException(string.Format(Class2773.CultureInfo_0, "Unable to asynchronously call non-existent method {0}.", new object[]
+				throw new NotSupportedException(string.Format(System.Globalization.CultureInfo.InvariantCulture, "Unable to asynchronously call non-existent method {0}.", new object[]
 				{
 					this.methodName
 				}));
@@ -127,7 +127,7 @@ namespace AlsaVia
 			// reference.
 			if (this.method.Name != method.Name || this.method.ReturnType != method.ReturnType || this.target != target)
 			{
-				throw new ArgumentException(string.Format(Class2773.CultureInfo_0, "The IAsyncResult object supplied to End{0} was not returned from the corresponding Begin{0} method on this class.", new object[]
+				throw new ArgumentException(string.Format(System.Globalization.CultureInfo.InvariantCulture, "The IAsyncResult object supplied to End{0} was not returned from the corresponding Begin{0} method on this class.", new object[]
 				{
 					method.Name
 				}));
@@ -154,7 +154,7 @@ namespace AlsaVia
 			// returned.
 			if (Interlocked.Exchange(ref this.ended, 1) != 0)
 			{
-				throw new InvalidOperationException(string.Format(Class2773.CultureInfo_0, "End{0} can only be called once for each asynchronous operation.", new object[]
+				throw new InvalidOperationException(string.Format(System.Globalization.CultureInfo.InvariantCulture, "End{0} can only be called once for each asynchronous operation.", new object[]
 				{
 					this.methodName
 				}));

@@ -280,7 +280,7 @@ namespace AlsaVia.Net
 				// Snapshot taken before the signature is appended, so only the flag, algorithm and
 				// key are hashed.
 				byte[] array = stream.ToArray();
-				IHashTransform hashTransform = new HashingAlgorithm(HashingAlgorithmId.SHA1).CreateTransform();
+				IHashTransform hashTransform = new HashingAlgorithm(HashingAlgorithmId.Sha1).CreateTransform();
 				PacketStream stream2 = new PacketStream(CharMap.ASCII);
 				SshPacket.smethod_5(stream2, sessionId, false);
 				SshPacket.smethod_0(stream2, 50);

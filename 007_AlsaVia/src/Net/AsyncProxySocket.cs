@@ -1,7 +1,6 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
-using AlsaVia.Util;
 using System.Security.Cryptography.X509Certificates;
 using System.Net.Security;
 using System.Security.Authentication;
@@ -165,7 +164,7 @@ namespace AlsaVia.Net
                 //Resolve the destination host name via Dns:
                 try
                 {
-                    hostEntry = NetworkHelper.GetHostEntry(serverName);
+                    hostEntry = Dns.GetHostEntry(serverName);
                 }
                 catch (Exception e)
                 {
@@ -175,7 +174,7 @@ namespace AlsaVia.Net
 
                 // The socket is created for the resolved end point's address family, so both IPv4
                 // and IPv6 targets work.
-                dest = NetworkHelper.CreateEndPoint(hostEntry, serverPort);
+                dest = ToEndPoint(hostEntry, serverPort);
             }
             else
             {

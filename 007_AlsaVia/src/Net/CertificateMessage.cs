@@ -12,7 +12,7 @@ namespace AlsaVia.Net
 			int num = offset + 4;
 			if (offset + dataLen < num + 3)
 			{
-				throw new TlsException(AlertDescription.DecodeError, string.Format("Invalid {0} message.", "Certificate"));
+				throw new TlsException(AlertDescription.Aead50, string.Format("Invalid {0} message.", "Certificate"));
 			}
 			int num2 = (int)dataBuffer[num] * 65536 + (int)dataBuffer[num + 1] * 256 + (int)dataBuffer[num + 2];
 			this.length = num2;
@@ -23,12 +23,12 @@ namespace AlsaVia.Net
 			{
 				if (offset + dataLen < num + 3)
 				{
-					throw new TlsException(AlertDescription.DecodeError, string.Format("Invalid {0} message.", "Certificate"));
+					throw new TlsException(AlertDescription.Aead50, string.Format("Invalid {0} message.", "Certificate"));
 				}
 				num2 = (int)dataBuffer[num] * 65536 + (int)dataBuffer[num + 1] * 256 + (int)dataBuffer[num + 2];
 				if (offset + dataLen < num + 3 + num2)
 				{
-					throw new TlsException(AlertDescription.DecodeError, string.Format("Invalid {0} message.", "Certificate"));
+					throw new TlsException(AlertDescription.Aead50, string.Format("Invalid {0} message.", "Certificate"));
 				}
 				byte[] array = new byte[num2];
 				System.Array.Copy(dataBuffer, num + 3, array, 0, num2);

@@ -53,7 +53,7 @@ namespace AlsaVia.Net
 
 			// Without SHA-256 support, the sha256 key exchange and the sha256 host key names are
 			// left out of the offer.
-			if (!HashingAlgorithm.IsSupported(HashingAlgorithmId.SHA256))
+			if (!HashingAlgorithm.IsSupported(HashingAlgorithmId.Sha256))
 			{
 				m_keyExchangeAlgorithms = GetAlgorithmNames(keyExchangeAlgorithms, new[] { "diffie-hellman-group-exchange-sha1", "diffie-hellman-group14-sha1", "diffie-hellman-group1-sha1" }, new System.Enum[] { SshKeyExchangeAlgorithm.DiffieHellmanGroupExchangeSHA1, SshKeyExchangeAlgorithm.DiffieHellmanGroup14SHA1, SshKeyExchangeAlgorithm.DiffieHellmanGroup1SHA1 });
 
@@ -145,7 +145,7 @@ namespace AlsaVia.Net
 
 			// The MAC lists follow the same rules: SHA-2 names appear only with SHA-256 support,
 			// and MD5 and the 96-bit truncated forms appear only outside FIPS-only mode.
-			if (!HashingAlgorithm.IsSupported(HashingAlgorithmId.SHA256))
+			if (!HashingAlgorithm.IsSupported(HashingAlgorithmId.Sha256))
 			{
 				if (!CryptoHelper.UseFipsAlgorithmsOnly)
 				{
@@ -312,7 +312,7 @@ namespace AlsaVia.Net
 			}
 
 			// SHA1 is the default, and only the sha256 group exchange changes it.
-			HashingAlgorithmId hashingAlgorithmId = HashingAlgorithmId.SHA1;
+			HashingAlgorithmId hashingAlgorithmId = HashingAlgorithmId.Sha1;
 			// A groupId of 0 marks group exchange, where the group is agreed later. Any other
 			// value selects a fixed group that is handed to DiffieHellmanKeyExchange as is.
 			int groupId = 0;
@@ -331,7 +331,7 @@ namespace AlsaVia.Net
 					break;
 				case "diffie-hellman-group-exchange-sha256":
 					keyExchangeAlgorithm = SshKeyExchangeAlgorithm.DiffieHellmanGroupExchangeSHA256;
-					hashingAlgorithmId = HashingAlgorithmId.SHA256;
+					hashingAlgorithmId = HashingAlgorithmId.Sha256;
 					break;
 				default:
 					keyExchangeAlgorithm = SshKeyExchangeAlgorithm.None;
@@ -431,17 +431,17 @@ namespace AlsaVia.Net
 			switch (commonAuthenticationCodeAlgorithm)
 			{
 				case "hmac-md5":
-					return new SshMacDescriptor(commonAuthenticationCodeAlgorithm, HashingAlgorithmId.MD5, SshMacAlgorithm.MD5, 16, 16);
+					return new SshMacDescriptor(commonAuthenticationCodeAlgorithm, HashingAlgorithmId.Md5, SshMacAlgorithm.MD5, 16, 16);
 				case "hmac-md5-96":
-					return new SshMacDescriptor(commonAuthenticationCodeAlgorithm, HashingAlgorithmId.MD5, SshMacAlgorithm.MD5, 16, 12);
+					return new SshMacDescriptor(commonAuthenticationCodeAlgorithm, HashingAlgorithmId.Md5, SshMacAlgorithm.MD5, 16, 12);
 				case "hmac-sha1":
-					return new SshMacDescriptor(commonAuthenticationCodeAlgorithm, HashingAlgorithmId.SHA1, SshMacAlgorithm.SHA1, 20, 20);
+					return new SshMacDescriptor(commonAuthenticationCodeAlgorithm, HashingAlgorithmId.Sha1, SshMacAlgorithm.SHA1, 20, 20);
 				case "hmac-sha1-96":
-					return new SshMacDescriptor(commonAuthenticationCodeAlgorithm, HashingAlgorithmId.SHA1, SshMacAlgorithm.SHA1, 20, 12);
+					return new SshMacDescriptor(commonAuthenticationCodeAlgorithm, HashingAlgorithmId.Sha1, SshMacAlgorithm.SHA1, 20, 12);
 				case "hmac-sha2-256":
-					return new SshMacDescriptor(commonAuthenticationCodeAlgorithm, HashingAlgorithmId.SHA256, SshMacAlgorithm.SHA256, 32, 32);
+					return new SshMacDescriptor(commonAuthenticationCodeAlgorithm, HashingAlgorithmId.Sha256, SshMacAlgorithm.SHA256, 32, 32);
 				case "hmac-sha2-512":
-					return new SshMacDescriptor(commonAuthenticationCodeAlgorithm, HashingAlgorithmId.SHA512, SshMacAlgorithm.SHA512, 64, 64);
+					return new SshMacDescriptor(commonAuthenticationCodeAlgorithm, HashingAlgorithmId.Sha512, SshMacAlgorithm.SHA512, 64, 64);
 				default:
 					return null;
 			}

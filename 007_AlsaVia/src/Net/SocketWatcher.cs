@@ -6,7 +6,7 @@ namespace AlsaVia.Net
 {
 	internal class SocketWatcher : IDisposable
 	{
-		public SocketWatcher(Interface36 owner, string threadName)
+		public SocketWatcher(ISocketHolder owner, string threadName)
 		{
 			this.worker = new SocketWatcher.PollWorker(owner, threadName);
 			this.threadId = this.worker.thread.ManagedThreadId;
@@ -50,7 +50,7 @@ namespace AlsaVia.Net
 
 		private class PollWorker
 		{
-			public PollWorker(Interface36 owner, string threadName)
+			public PollWorker(ISocketHolder owner, string threadName)
 			{
 				this.socket = owner.Socket;
 				// The owner is held weakly so this thread does not keep it alive; when it is
@@ -64,8 +64,8 @@ namespace AlsaVia.Net
 
 			private bool NotifyOwner()
 			{
-				Interface36 @interface = this.owner.Target as Interface36;
-				return @interface != null && @interface.imethod_0();
+				ISocketHolder @interface = this.owner.Target as ISocketHolder;
+				return @interface != null && @interface.IsActive();
 			}
 
 			private void Run()

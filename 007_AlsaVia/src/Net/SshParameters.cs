@@ -163,10 +163,10 @@ namespace AlsaVia.Net {
 		internal SshKeyExchangeAlgorithm GetEffectiveKeyExchangeAlgorithms() {
 			SshKeyExchangeAlgorithm result = this.keyExchangeAlgorithms;
 			if (this.minimumDiffieHellmanKeySize > 1024) {
-				result &= ~SshKeyExchangeAlgorithm.DHGroup1;
+				result &= ~SshKeyExchangeAlgorithm.DiffieHellmanGroup1SHA1;
 			}
 			if (this.minimumDiffieHellmanKeySize > 2048) {
-				result &= ~SshKeyExchangeAlgorithm.DHGroup14;
+				result &= ~SshKeyExchangeAlgorithm.DiffieHellmanGroup14SHA1;
 			}
 			return result;
 		}
@@ -214,7 +214,7 @@ namespace AlsaVia.Net {
 			set {
 				// Bounds are inclusive, so 512 and 16384 are both accepted.
 				if (value < 512 || value > 16384) {
-					throw ArgumentErrors.smethod_1("value", value, "Unsupported key size.");
+					throw ArgumentErrors.ArgumentOutOfRange("value", value, "Unsupported key size.");
 				}
 				this.minimumDiffieHellmanKeySize = value;
 			}

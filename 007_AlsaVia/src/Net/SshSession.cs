@@ -279,7 +279,7 @@ namespace AlsaVia.Net {
 			session.method_7(LogLevel.Debug, "Validating signature.");
 			// Fields must be hashed in exactly this order. Any other order gives a different hash,
 			// and the server's signature check fails.
-			IHashTransform transform = new HashingAlgorithm(HashingAlgorithmId.SHA1).CreateTransform();
+			IHashTransform transform = new HashingAlgorithm(HashingAlgorithmId.Sha1).CreateTransform();
 			KeyExchange.HashWithLengthPrefix(transform, clientVersion);
 			KeyExchange.HashWithLengthPrefix(transform, serverVersion);
 			KeyExchange.HashWithLengthPrefix(transform, clientKexInit);

@@ -25,18 +25,18 @@ namespace AlsaVia.Security
 		{
 			// MD5 runs for the combined mode or TLS; SHA-1 runs for the combined mode or when
 			// includeSha1 is requested.
-			if (selectedHash == HashingAlgorithmId._MD5SHA1 || isTls)
+			if (selectedHash == HashingAlgorithmId.Md5Sha1 || isTls)
 			{
-				md5Transform	= new HashingAlgorithm(HashingAlgorithmId._MD5Ex).CreateTransform();
+				md5Transform	= new HashingAlgorithm(HashingAlgorithmId.Md5).CreateTransform();
 			}
-			if (selectedHash == HashingAlgorithmId._MD5SHA1 || includeSha1)
+			if (selectedHash == HashingAlgorithmId.Md5Sha1 || includeSha1)
 			{
-				sha1Transform	= new HashingAlgorithm(HashingAlgorithmId._SHA1).CreateTransform();
+				sha1Transform	= new HashingAlgorithm(HashingAlgorithmId.Sha1).CreateTransform();
 			}
 			
 			// In combined mode there is no separate selected transform, and selectedAlgorithm
 			// keeps its default value.
-			if (selectedHash != HashingAlgorithmId._MD5SHA1)	
+			if (selectedHash != HashingAlgorithmId.Md5Sha1)	
 			{
 				selectedAlgorithm	= selectedHash;
 				selectedTransform	= new HashingAlgorithm(selectedHash).CreateTransform();
@@ -92,12 +92,12 @@ namespace AlsaVia.Security
 		byte[] IHashTransform.GetHash()
 		{
 			// Returns null unless both MD5 and SHA-1 are still present.
-			return GetHashById(HashingAlgorithmId._MD5SHA1);
+			return GetHashById(HashingAlgorithmId.Md5Sha1);
 		}
 		
 		public byte[] GetHashById(HashingAlgorithmId algorithmId)
 		{
-			if (algorithmId == HashingAlgorithmId._MD5SHA1)
+			if (algorithmId == HashingAlgorithmId.Md5Sha1)
 			{
 				if (md5Transform != null && sha1Transform != null)
 				{
@@ -115,7 +115,7 @@ namespace AlsaVia.Security
 			// mismatch gives null.
 			if (algorithmId != selectedAlgorithm)
 			{
-				if (algorithmId == HashingAlgorithmId._SHA1 && sha1Transform != null)
+				if (algorithmId == HashingAlgorithmId.Sha1 && sha1Transform != null)
 				{
 					return sha1Transform.GetHash();
 				}
@@ -130,13 +130,13 @@ namespace AlsaVia.Security
 			byte[] array = new byte[36];
 			if (md5Transform != null)
 			{
-				HmacTransform md5Hmac = new HmacTransform(HashingAlgorithmId._MD5, secret, SecurityState.Enabled);
+				HmacTransform md5Hmac = new HmacTransform(HashingAlgorithmId.Md5, secret, SecurityState.Enabled);
 				byte[] value = md5Hmac.FinishHmac(md5Transform);
 				Array.Copy(value, 0, array, 0, 16);
 			}
 			if (sha1Transform != null )
 			{
-				HmacTransform sha1Hmac = new HmacTransform(HashingAlgorithmId._SHA1, secret, SecurityState.Enabled);
+				HmacTransform sha1Hmac = new HmacTransform(HashingAlgorithmId.Sha1, secret, SecurityState.Enabled);
 				byte[] value = sha1Hmac.FinishHmac(sha1Transform);
 				Array.Copy(value, 0, array, 16, 20);
 			}

@@ -43,14 +43,14 @@ namespace AlsaVia.Security
 
 			switch (algorithmId)
 			{
-				case HashingAlgorithmId._SHA1:
+				case HashingAlgorithmId.Sha1:
 				{	 
 					// SSL 3.0 uses 40 pad bytes for SHA-1 and 48 for MD5.
 					padLength = 40;
 					HashSize = 160;
 					break;
 				}
-				case HashingAlgorithmId._MD5:
+				case HashingAlgorithmId.Md5:
 				{
 					padLength = 48;
 					HashSize = 128;

@@ -31,8 +31,8 @@ namespace AlsaVia.Security
 		{
 			this.secret					= secret;
 			this.seed					= seed;
-			md5Transform				= new HashingAlgorithm(HashingAlgorithmId._MD5).CreateTransform();
-			sha1Transform				= new HashingAlgorithm(HashingAlgorithmId._SHA1).CreateTransform();
+			md5Transform				= new HashingAlgorithm(HashingAlgorithmId.Md5).CreateTransform();
+			sha1Transform				= new HashingAlgorithm(HashingAlgorithmId.Sha1).CreateTransform();
 			labelBuffer					= new byte[26];
 
 			Reset();

@@ -1,6 +1,5 @@
 using System;
 using System.Security.Cryptography;
-using AlsaVia.CharMap;
 
 namespace AlsaVia.Security
 {
@@ -29,7 +28,7 @@ namespace AlsaVia.Security
 		public TlsPrfDeriveBytes(HashingAlgorithmId algorithmId, byte[] secret, string label, byte[] seed)
 		{
 			// The label is converted byte for byte as ASCII before being joined to the seed.
-			Initialize(algorithmId, secret, ASCII.GetBytes(label), seed);
+			Initialize(algorithmId, secret, System.Text.Encoding.ASCII.GetBytes(label), seed);
 		}
 
 		public TlsPrfDeriveBytes(HashingAlgorithmId algorithmId, byte[] secret, byte[] label, byte[] seed)
@@ -47,7 +46,7 @@ namespace AlsaVia.Security
 		/// </summary>
 		public override void Reset()
 		{
-			if (hashingAlgorithm != HashingAlgorithmId._MD5SHA1)
+			if (hashingAlgorithm != HashingAlgorithmId.Md5Sha1)
 			{
 				singleHash.Reset();
 			}
@@ -65,7 +64,7 @@ namespace AlsaVia.Security
 		/// <returns>Key bytes</returns>
 		public override byte[] GetBytes(int cb)
 		{
-			if (hashingAlgorithm != HashingAlgorithmId._MD5SHA1)
+			if (hashingAlgorithm != HashingAlgorithmId.Md5Sha1)
 			{
 				return singleHash.GetBytes(cb);
 			}
@@ -94,7 +93,7 @@ namespace AlsaVia.Security
 			byte[] labelAndSeed = new byte[label.Length + seed.Length];
 			Array.Copy(label, 0, labelAndSeed, 0, label.Length);
 			Array.Copy(seed, 0, labelAndSeed, label.Length, seed.Length);
-			if (hashingAlgorithm != HashingAlgorithmId._MD5SHA1)
+			if (hashingAlgorithm != HashingAlgorithmId.Md5Sha1)
 			{
 				singleHash	= new PHashDeriveBytes(algorithmId, secret, labelAndSeed);
 				return;
@@ -107,8 +106,8 @@ namespace AlsaVia.Security
 			byte[] secondHalf	= new byte[halfLength];
 			Array.Copy(secret, 0, firstHalf, 0, halfLength);
 			Array.Copy(secret, secret.Length - halfLength, secondHalf, 0, halfLength);
-			md5Hash		= new PHashDeriveBytes(HashingAlgorithmId._MD5Ex, firstHalf, labelAndSeed);
-			sha1Hash	= new PHashDeriveBytes(HashingAlgorithmId._SHA1, secondHalf, labelAndSeed);
+			md5Hash		= new PHashDeriveBytes(HashingAlgorithmId.Md5, firstHalf, labelAndSeed);
+			sha1Hash	= new PHashDeriveBytes(HashingAlgorithmId.Sha1, secondHalf, labelAndSeed);
 		}
 
 		public void Cleanup()

@@ -1,0 +1,266 @@
+using System;
+using System.IO;
+using System.Net.Security;
+using System.Net.Sockets;
+using System.Security.Authentication;
+using System.Security.Cryptography.X509Certificates;
+using AlsaVia.Security;
+
+namespace AlsaVia.Net
+{
+	/// <summary>
+	/// TLS client over a connected ISocket; .NET's SslStream does the protocol. The server
+	/// certificate goes to Parameters.CertificateVerifier (the standard validator when null),
+	/// which can refuse it; Negotiate then fails with a TlsException.
+	/// </summary>
+	public class TlsSocket
+	{
+		private readonly ISocket socket;
+		private TlsParameters parameters = new TlsParameters();
+		private SslStream stream;
+		private SysCertificateChain serverCertificate;
+		private TlsSession session;
+		private TlsException rejection;
+
+		public TlsSocket(ISocket socket)
+		{
+			if (socket == null)
+				throw new ArgumentNullException("socket");
+			this.socket = socket;
+		}
+
+		public event TlsDebugEventHandler Debug;
+
+		public TlsDebugLevel DebugLevel { get; set; }
+
+		public IVerboseLogger LogWriter { get; set; }
+
+		public TlsParameters Parameters
+		{
+			get { return parameters; }
+			set
+			{
+				if (stream != null)
+					throw new InvalidOperationException(TlsErrorMessages.CannotChangeParametersInUse);
+				parameters = value ?? new TlsParameters();
+			}
+		}
+
+		/// <summary>
+		/// In milliseconds, shared with the underlying socket.
+		/// </summary>
+		public int Timeout
+		{
+			get { return socket.Timeout; }
+			set { socket.Timeout = value; }
+		}
+
+		public SysCertificateChain ServerCertificate
+		{
+			get { return serverCertificate; }
+		}
+
+		public TlsSession Session
+		{
+			get { return session; }
+		}
+
+		public void Negotiate()
+		{
+			if (stream != null)
+				throw new InvalidOperationException(TlsErrorMessages.SocketAlreadySecured);
+			SslClientAuthenticationOptions options = new SslClientAuthenticationOptions();
+			options.TargetHost = parameters.CommonName ?? "";
+			options.EnabledSslProtocols = ToProtocols(parameters.Version);
+			options.CertificateRevocationCheckMode = X509RevocationMode.NoCheck;
+			options.RemoteCertificateValidationCallback = ValidateServerCertificate;
+			stream = new SslStream(new SocketStream(socket), false);
+			rejection = null;
+			try
+			{
+				stream.AuthenticateAsClient(options);
+			}
+			catch (AuthenticationException e)
+			{
+				throw rejection ?? new TlsException(e.Message, e);
+			}
+			catch (IOException e)
+			{
+				throw Wrap(e);
+			}
+			session = new TlsSession(null, null, null, null, new CertificateMessage(serverCertificate), (int)stream.NegotiatedCipherSuite);
+			string info = string.Format("Negotiated {0} with {1}.", stream.SslProtocol, stream.NegotiatedCipherSuite);
+			if (LogWriter != null)
+				LogWriter.Write(LogLevel.Debug, GetType(), 0, "TLS", info);
+			TlsDebugEventHandler handler = Debug;
+			if (handler != null && DebugLevel != TlsDebugLevel.None)
+				handler(this, new TlsDebugEventArgs(TlsDebugEventGroup.StateChange, TlsDebugEventSource.Unspecified, info, null));
+		}
+
+		private bool ValidateServerCertificate(object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors errors)
+		{
+			if (certificate == null)
+			{
+				rejection = new TlsException("The server sent no certificate.");
+				return false;
+			}
+			SysCertificateChain certificateChain = new SysCertificateChain();
+			if (chain != null && chain.ChainElements.Count > 0)
+			{
+				foreach (X509ChainElement element in chain.ChainElements)
+					certificateChain.Add(new SysCertificate(element.Certificate));
+			}
+			else
+			{
+				certificateChain.Add(new SysCertificate(certificate));
+			}
+			IServerCertificateValidator verifier = parameters.CertificateVerifier ?? new StandardCertificateValidator();
+			TlsCertificateAcceptance acceptance = verifier.Verify(this, parameters.CommonName, certificateChain);
+			if (acceptance != TlsCertificateAcceptance.Accept)
+			{
+				rejection = new TlsException(string.Format("Server certificate was rejected by the verifier ({0}).", acceptance));
+				return false;
+			}
+			serverCertificate = certificateChain;
+			return true;
+		}
+
+		private static SslProtocols ToProtocols(TlsVersion version)
+		{
+			if ((version & TlsVersion.Any) == TlsVersion.Any)
+				return SslProtocols.None;
+			SslProtocols protocols = SslProtocols.None;
+			if ((version & TlsVersion.SSL30) != 0)
+				protocols |= SslProtocols.Ssl3;
+			if ((version & TlsVersion.TLS10) != 0)
+				protocols |= SslProtocols.Tls;
+			if ((version & TlsVersion.TLS11) != 0)
+				protocols |= SslProtocols.Tls11;
+			if ((version & TlsVersion.TLS12) != 0)
+				protocols |= SslProtocols.Tls12;
+			if (protocols == SslProtocols.None)
+				throw new TlsException(TlsErrorMessages.ProtocolVersionNotSpecified);
+			return protocols;
+		}
+
+		private static TlsException Wrap(IOException e)
+		{
+			SocketException se = e.InnerException as SocketException;
+			if (se != null && se.SocketErrorCode == SocketError.TimedOut)
+				return new TlsException("The operation was not completed within the specified time limit.", e, NetConnectionExceptionStatus.Timeout);
+			return new TlsException(e.Message, e, NetConnectionExceptionStatus.ConnectionClosed);
+		}
+
+		private SslStream Secured
+		{
+			get
+			{
+				if (stream == null || !stream.IsAuthenticated)
+					throw new InvalidOperationException(TlsErrorMessages.SocketNotSecuredYet);
+				return stream;
+			}
+		}
+
+		public int Send(byte[] buffer, int offset, int count, SocketFlags socketFlags)
+		{
+			try
+			{
+				Secured.Write(buffer, offset, count);
+				Secured.Flush();
+				return count;
+			}
+			catch (IOException e)
+			{
+				throw Wrap(e);
+			}
+		}
+
+		/// <summary>
+		/// Returns 0 once the server has closed the connection.
+		/// </summary>
+		public int Receive(byte[] buffer, int offset, int count, SocketFlags socketFlags)
+		{
+			try
+			{
+				return Secured.Read(buffer, offset, count);
+			}
+			catch (IOException e)
+			{
+				throw Wrap(e);
+			}
+		}
+
+		/// <summary>
+		/// Sends the TLS close notification (unless the connection already failed) and closes
+		/// the socket.
+		/// </summary>
+		public void Close()
+		{
+			if (stream != null)
+			{
+				try
+				{
+					if (stream.IsAuthenticated)
+						stream.ShutdownAsync().Wait(1000);
+				}
+				catch (Exception)
+				{
+				}
+				stream.Dispose();
+			}
+			socket.Close();
+		}
+
+		/// <summary>
+		/// The Stream the SslStream reads and writes: the ISocket's Send and Receive.
+		/// </summary>
+		private sealed class SocketStream : Stream
+		{
+			private readonly ISocket socket;
+
+			public SocketStream(ISocket socket)
+			{
+				this.socket = socket;
+			}
+
+			public override bool CanRead { get { return true; } }
+			public override bool CanWrite { get { return true; } }
+			public override bool CanSeek { get { return false; } }
+			public override long Length { get { throw new NotSupportedException(); } }
+			public override long Position { get { throw new NotSupportedException(); } set { throw new NotSupportedException(); } }
+
+			public override int Read(byte[] buffer, int offset, int count)
+			{
+				try
+				{
+					return socket.Receive(buffer, offset, count, SocketFlags.None);
+				}
+				catch (SocketException e)
+				{
+					throw new IOException(e.Message, e);
+				}
+			}
+
+			public override void Write(byte[] buffer, int offset, int count)
+			{
+				try
+				{
+					while (count > 0)
+					{
+						int sent = socket.Send(buffer, offset, count, SocketFlags.None);
+						offset += sent;
+						count -= sent;
+					}
+				}
+				catch (SocketException e)
+				{
+					throw new IOException(e.Message, e);
+				}
+			}
+
+			public override void Flush() { }
+			public override long Seek(long offset, SeekOrigin origin) { throw new NotSupportedException(); }
+			public override void SetLength(long value) { throw new NotSupportedException(); }
+		}
+	}
+}
