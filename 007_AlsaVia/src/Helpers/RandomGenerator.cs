@@ -47,7 +47,7 @@ namespace AlsaVia.Helpers
 					if (generator == null)
 					{
 						pool = new byte[PoolSize];
-						generator = CryptoHelper.CreateRandomNumberGenerator();
+						generator = RandomNumberGenerator.Create();
 					}
 				}
 			}

@@ -75,7 +75,7 @@ namespace AlsaVia.Security
 			if (secret == null)
 			{
 				// Without a given secret, a random 64-byte one is used.
-				RandomNumberGenerator randomNumberGenerator	= CryptoHelper.CreateRandomNumberGenerator();
+				RandomNumberGenerator randomNumberGenerator	= RandomNumberGenerator.Create();
 				this.secret = new byte[64];
 				randomNumberGenerator.GetBytes(this.secret);
 			}
