@@ -79,15 +79,20 @@ namespace AlsaVia.Mime
 			}
 		}
 
-		private static void CheckHeaders(MK.MimeEntity entity)
+		private static void CheckHeaders(MK.HeaderList headers)
 		{
-			foreach (MimeHeader header in new MimeHeaderCollection(entity.Headers))
+			foreach (MimeHeader header in new MimeHeaderCollection(headers))
 			{
 				if (header.IsUnparsable)
 				{
 					throw new MimeException("Unable to parse header '" + header.Name + "': " + header.Raw);
 				}
 			}
+		}
+
+		private static void CheckHeaders(MK.MimeEntity entity)
+		{
+			CheckHeaders(entity.Headers);
 			MK.Multipart multipart = entity as MK.Multipart;
 			if (multipart != null)
 			{
@@ -99,13 +104,7 @@ namespace AlsaVia.Mime
 			MK.MessagePart message = entity as MK.MessagePart;
 			if (message != null && message.Message != null)
 			{
-				foreach (MimeHeader header in new MimeHeaderCollection(message.Message.Headers))
-				{
-					if (header.IsUnparsable)
-					{
-						throw new MimeException("Unable to parse header '" + header.Name + "': " + header.Raw);
-					}
-				}
+				CheckHeaders(message.Message.Headers);
 				if (message.Message.Body != null)
 				{
 					CheckHeaders(message.Message.Body);
