@@ -66,11 +66,12 @@ namespace AlsaVia.Tests
 		sealed class RecordingVerifier : IServerCertificateValidator
 		{
 			public TlsCertificateAcceptance Answer;
-			public string SeenThumbprint, SeenName;
+			public byte[] SeenCertificate;
+			public string SeenName;
 
 			public TlsCertificateAcceptance Verify(TlsSocket socket, string commonName, SysCertificateChain certificateChain)
 			{
-				SeenThumbprint = certificateChain.LeafCertificate.Thumbprint;
+				SeenCertificate = certificateChain.LeafCertificate.GetRawCertData();
 				SeenName = commonName;
 				return Answer;
 			}
@@ -120,9 +121,9 @@ namespace AlsaVia.Tests
 			var tls = OpenTls(server.Port, verifier);
 			tls.Negotiate();
 
-			Assert.Equal(certificate.Thumbprint, verifier.SeenThumbprint);
+			Assert.Equal(certificate.RawData, verifier.SeenCertificate);
 			Assert.Equal("localhost", verifier.SeenName);
-			Assert.Equal(certificate.Thumbprint, tls.ServerCertificate.LeafCertificate.Thumbprint);
+			Assert.Equal(certificate.RawData, tls.ServerCertificate.LeafCertificate.GetRawCertData());
 			Assert.Equal("secure hello", Exchange(b => tls.Send(b, 0, b.Length, SocketFlags.None), b => tls.Receive(b, 0, b.Length, SocketFlags.None), "secure hello"));
 			tls.Close();
 		}
@@ -137,7 +138,7 @@ namespace AlsaVia.Tests
 			var tls = OpenTls(server.Port, refusing);
 			var e = Assert.Throws<TlsException>(() => tls.Negotiate());
 			Assert.Contains("UnknownAuthority", e.Message);
-			Assert.Equal(certificate.Thumbprint, refusing.SeenThumbprint);
+			Assert.Equal(certificate.RawData, refusing.SeenCertificate);
 			tls.Close();
 
 			// Without a verifier of its own, the standard one refuses a self-signed certificate.

@@ -13,9 +13,9 @@ namespace AlsaVia.Net
 	{
 		public TlsCertificateAcceptance Verify(TlsSocket socket, string commonName, SysCertificateChain certificateChain)
 		{
-			SysCertificate leaf = certificateChain.LeafCertificate;
-			if (leaf == null)
+			if (certificateChain.LeafCertificate == null)
 				return TlsCertificateAcceptance.Bad;
+			X509Certificate2 leaf = X509CertificateLoader.LoadCertificate(certificateChain.LeafCertificate.GetRawCertData());
 			DateTime now = DateTime.Now;
 			if (now < leaf.NotBefore || now > leaf.NotAfter)
 				return TlsCertificateAcceptance.Expired;
@@ -23,7 +23,7 @@ namespace AlsaVia.Net
 			{
 				chain.ChainPolicy.RevocationMode = X509RevocationMode.NoCheck;
 				for (int i = 1; i < certificateChain.Count; i++)
-					chain.ChainPolicy.ExtraStore.Add(certificateChain[i]);
+					chain.ChainPolicy.ExtraStore.Add(X509CertificateLoader.LoadCertificate(certificateChain[i].GetRawCertData()));
 				if (!chain.Build(leaf))
 					return TlsCertificateAcceptance.UnknownAuthority;
 			}

@@ -108,11 +108,11 @@ namespace AlsaVia.Net
 			if (chain != null && chain.ChainElements.Count > 0)
 			{
 				foreach (X509ChainElement element in chain.ChainElements)
-					certificateChain.Add(new SysCertificate(element.Certificate));
+					certificateChain.Add(new SysCertificate(element.Certificate.RawData));
 			}
 			else
 			{
-				certificateChain.Add(new SysCertificate(certificate));
+				certificateChain.Add(new SysCertificate(certificate.GetRawCertData()));
 			}
 			IServerCertificateValidator verifier = parameters.CertificateVerifier ?? new StandardCertificateValidator();
 			TlsCertificateAcceptance acceptance = verifier.Verify(this, parameters.CommonName, certificateChain);

@@ -10,9 +10,5 @@ namespace AlsaVia.Security
 		public SysCertificate(byte[] rawData) : base(rawData)
 		{
 		}
-
-		public SysCertificate(X509Certificate certificate) : base(certificate)
-		{
-		}
 	}
 }
