@@ -15,7 +15,7 @@ namespace AlsaVia
 		[System.Security.SecuritySafeCritical]
 		public static string[] GetDnsServers()
 		{
-			if (PathUtils.IsUnixOrMacOS)
+			if (!OperatingSystem.IsWindows())
 				throw new NotSupportedException("This method is not supported on Mono.");			
 
 			int buflen = 0;

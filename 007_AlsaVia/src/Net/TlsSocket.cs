@@ -191,6 +191,14 @@ namespace AlsaVia.Net
 		}
 
 		/// <summary>
+		/// Whether data waits to be read on the socket underneath.
+		/// </summary>
+		public bool Poll(int microSeconds, SocketSelectMode mode)
+		{
+			return socket.Poll(microSeconds, mode);
+		}
+
+		/// <summary>
 		/// Sends the TLS close notification (unless the connection already failed) and closes
 		/// the socket.
 		/// </summary>

@@ -7,7 +7,6 @@ using AlsaVia.Mime.Headers;
 using AlsaVia.Net;
 using AlsaVia.Security;
 using AlsaVia.Threading;
-using AlsaVia.Util;
 using SNM = System.Net.Mail;
 
 namespace AlsaVia.Mail
@@ -58,7 +57,7 @@ namespace AlsaVia.Mail
 			// Reloading with BareLineFeed lets the parser accept lines that end in a lone LF.
 			message.Options = MimeOptions.BareLineFeed;
 			message.Load(mimeStream);
-			Smtp.smethod_8(message);
+			Smtp.PrepareMessage(message);
 			var mailMessage = new SNM.MailMessage();
 			this.Log(LogLevel.Verbose, "Info", "Converting message headers.", new object[0]);
 			// The framework message needs exactly one From address. The configured From is used
@@ -138,7 +137,7 @@ namespace AlsaVia.Mail
 				// the framework builds them from its own properties. Adding them again would
 				// duplicate them. A header is copied only when it passes the name check and has
 				// both a name and a raw value.
-				if (!header.Name.Equals("from", StringComparison.OrdinalIgnoreCase) && !header.Name.Equals("to", StringComparison.OrdinalIgnoreCase) && !header.Name.Equals("cc", StringComparison.OrdinalIgnoreCase) && !header.Name.Equals("bcc", StringComparison.OrdinalIgnoreCase) && !header.Name.Equals("content-type", StringComparison.OrdinalIgnoreCase) && !header.Name.Equals("content-transfer-encoding", StringComparison.OrdinalIgnoreCase) && !header.Name.Equals("date", StringComparison.OrdinalIgnoreCase) && !header.Name.Equals("mime-version", StringComparison.OrdinalIgnoreCase) && !header.Name.Equals("importance", StringComparison.OrdinalIgnoreCase) && !header.Name.Equals("reply-to", StringComparison.OrdinalIgnoreCase) && !header.Name.Equals("sender", StringComparison.OrdinalIgnoreCase) && !header.Name.Equals("subject", StringComparison.OrdinalIgnoreCase) && !header.Name.Equals("x-priority", StringComparison.OrdinalIgnoreCase) && !header.Name.Equals("priority", StringComparison.OrdinalIgnoreCase) && Class3030.smethod_0(header.Name, false) && !string.IsNullOrEmpty(header.Name) && !string.IsNullOrEmpty(header.Raw))
+				if (!header.Name.Equals("from", StringComparison.OrdinalIgnoreCase) && !header.Name.Equals("to", StringComparison.OrdinalIgnoreCase) && !header.Name.Equals("cc", StringComparison.OrdinalIgnoreCase) && !header.Name.Equals("bcc", StringComparison.OrdinalIgnoreCase) && !header.Name.Equals("content-type", StringComparison.OrdinalIgnoreCase) && !header.Name.Equals("content-transfer-encoding", StringComparison.OrdinalIgnoreCase) && !header.Name.Equals("date", StringComparison.OrdinalIgnoreCase) && !header.Name.Equals("mime-version", StringComparison.OrdinalIgnoreCase) && !header.Name.Equals("importance", StringComparison.OrdinalIgnoreCase) && !header.Name.Equals("reply-to", StringComparison.OrdinalIgnoreCase) && !header.Name.Equals("sender", StringComparison.OrdinalIgnoreCase) && !header.Name.Equals("subject", StringComparison.OrdinalIgnoreCase) && !header.Name.Equals("x-priority", StringComparison.OrdinalIgnoreCase) && !header.Name.Equals("priority", StringComparison.OrdinalIgnoreCase) && MailHeaderUtilities.IsValidHeaderName(header.Name, false) && !string.IsNullOrEmpty(header.Name) && !string.IsNullOrEmpty(header.Raw))
 				{
 					mailMessage.Headers.Add(header.Name, header.Raw);
 				}

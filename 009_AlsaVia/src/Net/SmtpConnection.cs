@@ -31,7 +31,7 @@ namespace AlsaVia.Net
 		private string pending = "";
 		private SmtpResponse response = new SmtpResponse();
 		private TlsDebugEventHandler debugHandler;
-		private TlsDebugLevel debugLevel = TlsDebugLevel.Info;
+		private TlsDebugLevel debugLevel = TlsDebugLevel.Important;
 		private TlsDebugEventHandler debugForwarder;
 		public ISocket Socket
 		{
@@ -63,10 +63,10 @@ namespace AlsaVia.Net
 		}
 		public SmtpConnection(Smtp smtp, ISocketFactory socketFactory, string host, int port)
 		{
-			socketFactory = SocketLogging.smethod_15(socketFactory, smtp.LogWriter);
+			socketFactory = SocketLogging.AttachLogWriter(socketFactory, smtp.LogWriter);
 			this.smtp = smtp;
 			ISocket iSocket = socketFactory.CreateSocket();
-			// Connects asynchronously and polls, so smtp.method_21 runs between checks while the
+			// Connects asynchronously and polls, so smtp.CheckAbortOrTimeout runs between checks while the
 			// connect is pending.
 			IAsyncResult iAsyncResult = iSocket.BeginConnect(host, port, null, null);
 			try
@@ -83,7 +83,7 @@ namespace AlsaVia.Net
 				iSocket.Close();
 				throw;
 			}
-			this.smtp.method_12(LogLevel.Info, "Info", "Connection succeeded.", new object[0]);
+			this.smtp.WriteLog(LogLevel.Info, "Info", "Connection succeeded.", new object[0]);
 		}
 		public void Close()
 		{
@@ -152,7 +152,7 @@ namespace AlsaVia.Net
 		}
 		public void UpgradeToTls(TlsParameters parameters)
 		{
-			this.smtp.method_12(LogLevel.Info, "Info", "Upgrading connection to TLS/SSL.", new object[0]);
+			this.smtp.WriteLog(LogLevel.Info, "Info", "Upgrading connection to TLS/SSL.", new object[0]);
 			this.tlsSocket = new TlsSocket(this.socket);
 			// Must come after tlsSocket is created, because SetDebug attaches only when tlsSocket
 			// is non-null.
@@ -162,7 +162,7 @@ namespace AlsaVia.Net
 			IVerboseLogger logWriter = this.smtp.LogWriter;
 			if (logWriter != null)
 			{
-				this.tlsSocket.LogWriter = new PrefixedLogger(logWriter, this.smtp.GetType(), this.smtp.Int32_0, null);
+				this.tlsSocket.LogWriter = new PrefixedLogger(logWriter, this.smtp.GetType(), this.smtp.ObjectId, null);
 			}
 			try
 			{
@@ -176,7 +176,7 @@ namespace AlsaVia.Net
 				this.tlsSocket = null;
 				throw;
 			}
-			this.smtp.method_12(LogLevel.Info, "Info", "Connection upgraded to TLS/SSL.", new object[0]);
+			this.smtp.WriteLog(LogLevel.Info, "Info", "Connection upgraded to TLS/SSL.", new object[0]);
 		}
 		private void WaitForCompletion(IAsyncResult asyncResult)
 		{
@@ -184,7 +184,7 @@ namespace AlsaVia.Net
 			// completes.
 			while (!asyncResult.IsCompleted)
 			{
-				this.smtp.method_21();
+				this.smtp.CheckAbortOrTimeout();
 				Thread.Sleep(1);
 			}
 		}
@@ -204,7 +204,7 @@ namespace AlsaVia.Net
 				{
 					num = this.socket.Send(array, offset, count, SocketFlags.None);
 				}
-				this.smtp.method_11(LogLevel.Verbose, "Info", "Sent data: ", array, offset, count);
+				this.smtp.WriteLogData(LogLevel.Verbose, "Info", "Sent data: ", array, offset, count);
 				offset += num;
 				count -= num;
 			}
@@ -222,20 +222,19 @@ namespace AlsaVia.Net
 			}
 			if (num == 0)
 			{
-				this.smtp.method_12(LogLevel.Info, "Info", "Connection closed.", new object[0]);
+				this.smtp.WriteLog(LogLevel.Info, "Info", "Connection closed.", new object[0]);
 				throw new SmtpException("The server has closed the connection.", SmtpExceptionStatus.ConnectionClosed);
 			}
-			this.smtp.method_11(LogLevel.Verbose, "Info", "Received data: ", this.receiveBuffer, 0, num);
+			this.smtp.WriteLogData(LogLevel.Verbose, "Info", "Received data: ", this.receiveBuffer, 0, num);
 			return num;
 		}
 		private bool IsDataAvailable()
 		{
-			ISocket activeSocket = this.socket;
 			if (this.tlsSocket != null)
 			{
-				activeSocket = this.tlsSocket;
+				return this.tlsSocket.Poll(1000, SocketSelectMode.SelectRead);
 			}
-			return activeSocket.Poll(1000, SocketSelectMode.Read);
+			return this.socket.Poll(1000, SocketSelectMode.SelectRead);
 		}
 		/// <summary>
 		/// Appends one complete line, CRLF included, to text and returns true. Returns false when
@@ -251,7 +250,7 @@ namespace AlsaVia.Net
 					if (num2 >= 0)
 					{
 						string line = this.pending.Substring(0, num2);
-						this.smtp.method_7(line);
+						this.smtp.OnResponseLineRead(line);
 						text = text + line + "\r\n";
 						this.pending = this.pending.Substring(num2 + 2);
 						if (this.readState == 0)
@@ -280,7 +279,7 @@ namespace AlsaVia.Net
 				this.responseText = "";
 				this.lineEnd = 0;
 				this.terminator = null;
-				this.response.method_4();
+				this.response.Reset();
 			}
 			while (this.ReadLine(ref this.responseText))
 			{
@@ -292,7 +291,7 @@ namespace AlsaVia.Net
 					{
 						throw new SmtpException("Invalid SMTP response.", SmtpExceptionStatus.ServerProtocolViolation);
 					}
-					this.response.method_1(this.responseText, this.lineEnd);
+					this.response.SetFirstLine(this.responseText, this.lineEnd);
 					// Position 3 is ' ' for a single-line reply or '-' when more lines follow.
 					char c = this.responseText[3];
 					if (c == ' ')
@@ -316,7 +315,7 @@ namespace AlsaVia.Net
 					if (num3 >= 0)
 					{
 						this.readState = 0;
-						this.response.method_2(this.responseText, num3 + 2);
+						this.response.SetLastLine(this.responseText, num3 + 2);
 						return this.response;
 					}
 				}

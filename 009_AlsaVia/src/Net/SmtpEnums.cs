@@ -2,7 +2,6 @@ using Rb = AlsaVia;
 using AlsaVia.Mail;
 using AlsaVia.Mime;
 using AlsaVia.Net;
-using AlsaVia.Util;
 using System;
 using System.ComponentModel;
 using System.Security.Authentication;
