@@ -14,8 +14,8 @@ namespace AlsaVia.Net
 		private bool escapeDots;
 		private int lastTwoBytes;
 		/// <summary>
-		/// Reads a message body from source. With stuffDots, a '.' that follows LF is doubled so no
-		/// line starts with a single dot.
+		/// Reads a message body from source. With stuffDots, a '.' that starts the data or follows
+		/// LF is doubled so no line starts with a single dot.
 		/// </summary>
 		public SmtpDataStream(Stream stream, bool stuffDots)
 		{
@@ -26,6 +26,7 @@ namespace AlsaVia.Net
 			this.bufferPosition = this.pushbackBuffer.Length;
 			this.peekedByte = -1;
 			this.escapeDots = stuffDots;
+			this.atLineStart = true;
 		}
 		public bool AtStreamEnd
 		{
