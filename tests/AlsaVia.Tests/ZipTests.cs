@@ -1,0 +1,112 @@
+using System.Diagnostics;
+using AlsaVia.IO.Compression;
+using AlsaVia.IO.Compression.Streams;
+using Xunit;
+
+namespace AlsaVia.Tests
+{
+    // Part 021: ZIP archives and the gzip/deflate/zlib streams, on temp folders, checked against
+    // Debian's zip, unzip and gzip.
+    public class ZipTests : IDisposable
+    {
+        private readonly string _dir = Directory.CreateTempSubdirectory("zip-tests").FullName;
+
+        public void Dispose() => Directory.Delete(_dir, true);
+
+        private static byte[] Sample(int size)
+        {
+            var data = new byte[size];
+            for (int i = 0; i < size; i++) data[i] = (byte)("The quick brown fox "[i % 20] ^ (i / 997));
+            return data;
+        }
+
+        private static (int code, string output) Run(string file, string args)
+        {
+            var psi = new ProcessStartInfo(file, args) { RedirectStandardOutput = true, RedirectStandardError = true };
+            using var p = Process.Start(psi);
+            string output = p.StandardOutput.ReadToEnd() + p.StandardError.ReadToEnd();
+            p.WaitForExit();
+            return (p.ExitCode, output);
+        }
+
+        [Theory]
+        [InlineData(CompressionFormat.Deflate)]
+        [InlineData(CompressionFormat.Zlib)]
+        [InlineData(CompressionFormat.Gzip)]
+        public void StreamsRoundTrip(CompressionFormat format)
+        {
+            byte[] data = Sample(300_000);
+            var packed = new MemoryStream();
+            using (var c = new CompressionStream(packed, OpenMode.Write, format, CompressionMethod.Deflate, 9))
+            {
+                c.Write(data, 0, 1000);
+                c.Write(data, 1000, data.Length - 1000);
+            }
+            Assert.True(packed.ToArray().Length < data.Length / 2);
+            using var d = new DecompressionStream(new MemoryStream(packed.ToArray()), OpenMode.Read, format, CompressionMethod.Deflate);
+            var result = new MemoryStream();
+            d.CopyTo(result);
+            Assert.Equal(data, result.ToArray());
+        }
+
+        [Fact]
+        public void GzipIsReadByDebianGzipAndBack()
+        {
+            byte[] data = Sample(100_000);
+            string gz = Path.Combine(_dir, "data.gz");
+            using (var c = new GzipCompressionStream(File.Create(gz), OpenMode.Write, 6, "data.bin", new DateTime(2024, 5, 1, 12, 0, 0), null))
+                c.Write(data, 0, data.Length);
+            Assert.Equal(0, Run("gzip", "-t " + gz).code);
+            Assert.Equal("data.bin", Run("gzip", "-lN --name " + gz).output.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries)[^1].Split('/')[^1]);
+
+            string plain = Path.Combine(_dir, "other.txt");
+            File.WriteAllBytes(plain, data);
+            Assert.Equal(0, Run("gzip", "-N " + plain).code);
+            using var d = new GzipDecompressionStream(File.OpenRead(plain + ".gz"), OpenMode.Read);
+            var result = new MemoryStream();
+            d.CopyTo(result);
+            Assert.Equal(data, result.ToArray());
+            Assert.Equal("other.txt", d.FileName);
+        }
+
+        [Fact]
+        public void GzipMembersAreReadOneByOne()
+        {
+            var packed = new MemoryStream();
+            using (var c = new GzipCompressionStream(packed, OpenMode.Write))
+            {
+                c.Write(Sample(5000), 0, 5000);
+                c.StartNextFile("second", null, "note");
+                c.Write(Sample(70), 0, 70);
+            }
+            var d = new GzipDecompressionStream(new MemoryStream(packed.ToArray()), OpenMode.Read);
+            Assert.Equal(5000, ReadAll(d).Length);
+            Assert.True(d.ReadNextFileHeader());
+            Assert.Equal(("second", "note"), (d.FileName, d.Comment));
+            Assert.Equal(Sample(70), ReadAll(d));
+            Assert.False(d.ReadNextFileHeader());
+        }
+
+        [Fact]
+        public void DamagedOrTruncatedDataIsRefused()
+        {
+            var packed = new MemoryStream();
+            using (var c = new GzipCompressionStream(packed, OpenMode.Write))
+                c.Write(Sample(5000), 0, 5000);
+            byte[] bytes = packed.ToArray();
+            byte[] badCrc = (byte[])bytes.Clone();
+            badCrc[^6] ^= 1;
+            Assert.Throws<InvalidDataException>(() => ReadAll(new GzipDecompressionStream(new MemoryStream(badCrc), OpenMode.Read)));
+            Assert.Throws<InvalidOperationException>(() => ReadAll(new GzipDecompressionStream(new MemoryStream(bytes, 0, bytes.Length - 3), OpenMode.Read)));
+        }
+
+        private static byte[] ReadAll(Stream s)
+        {
+            var m = new MemoryStream();
+            var buf = new byte[4096];
+            int n;
+            while ((n = s.Read(buf, 0, buf.Length)) > 0) m.Write(buf, 0, n);
+            return m.ToArray();
+        }
+    }
+}
