@@ -100,6 +100,34 @@ namespace AlsaVia.Tests
             Assert.Throws<InvalidOperationException>(() => ReadAll(new GzipDecompressionStream(new MemoryStream(bytes, 0, bytes.Length - 3), OpenMode.Read)));
         }
 
+        // 015's cipher streams are internal: made through reflection (the library's
+        // InternalsVisibleTo item is not emitted while GenerateAssemblyInfo is off).
+        private static Stream Cipher(string name, params object[] args) =>
+            (Stream)Activator.CreateInstance(typeof(CompressionStream).Assembly.GetType("AlsaVia.IO.Compression." + name),
+                System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic, null, args, null);
+
+        [Fact]
+        public void ZipCryptoStreamsRoundTripAndRefuseWrongPasswords()
+        {
+            byte[] data = Sample(10_000), pw = "secret"u8.ToArray();
+            const uint check = 0xA1B2C3D4;
+            var packed = new MemoryStream();
+            using (var e = Cipher("ZipCryptoEncryptStream", packed, OpenMode.Write, pw, check, true))
+                e.Write(data, 0, data.Length);
+            byte[] bytes = packed.ToArray();
+            Assert.Equal(data.Length + 12, bytes.Length);
+            using (var d = Cipher("ZipCryptoDecryptStream", new MemoryStream(bytes), OpenMode.Read, pw, (long)bytes.Length, check, false))
+                Assert.Equal(data, ReadAll(d));
+            // The header holds one check byte, so one wrong password in 256 gets past it.
+            int refused = 0;
+            foreach (string wrong in new[] { "Secret", "secret1", "guess" })
+            {
+                try { Cipher("ZipCryptoDecryptStream", new MemoryStream(bytes), OpenMode.Read, System.Text.Encoding.ASCII.GetBytes(wrong), (long)bytes.Length, check, false); }
+                catch (System.Reflection.TargetInvocationException ex) when (ex.InnerException is System.Security.Cryptography.CryptographicException) { refused++; }
+            }
+            Assert.True(refused >= 2);
+        }
+
         private static byte[] ReadAll(Stream s)
         {
             var m = new MemoryStream();

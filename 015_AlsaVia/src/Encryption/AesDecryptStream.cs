@@ -3,8 +3,10 @@ using AlsaVia.Compression;
 using AlsaVia.Security;
 using System;
 using System.IO;
+using System.Security.Cryptography;
+using AlsaVia.IO.Compression.Streams;
 
-namespace Encryption
+namespace AlsaVia.IO.Compression
 {
 	internal class AesDecryptStream : DecryptionStreamBase
 	{
@@ -27,7 +29,7 @@ namespace Encryption
 			switch (algorithm)
 			{
 			default:
-				throw Class587.smethod_1("algorithm", algorithm, "Invalid encryption algorithm.");
+				throw Check.Argument.ArgumentOutOfRange("algorithm", algorithm, "Invalid encryption algorithm.");
 			case EncryptionAlgorithm.Aes128:
 				keyLength = 16;
 				break;
@@ -103,7 +105,7 @@ namespace Encryption
 			hashingAlgorithm.KeyMode = HashingAlgorithmKeyMode.Hmac;
 			hashingAlgorithm.SetKey(macKey);
 			mac = hashingAlgorithm.CreateTransform();
-			cipher = new Class593(encryptionKey, 16);
+			cipher = new AesCtrTransform(encryptionKey, 16);
 			password = null;
 		}
 

@@ -3,8 +3,10 @@ using AlsaVia.Compression;
 using AlsaVia.Security;
 using System;
 using System.IO;
+using System.Security.Cryptography;
+using AlsaVia.IO.Compression.Streams;
 
-namespace Encryption
+namespace AlsaVia.IO.Compression
 {
 	internal class AesEncryptStream : EncryptionStreamBase
 	{
@@ -20,7 +22,7 @@ namespace Encryption
 			switch (algorithm)
 			{
 			default:
-				throw Class587.smethod_1("algorithm", algorithm, "Invalid encryption algorithm.");
+				throw Check.Argument.ArgumentOutOfRange("algorithm", algorithm, "Invalid encryption algorithm.");
 			case EncryptionAlgorithm.Aes128:
 				keyLength = 16;
 				break;
@@ -46,7 +48,7 @@ namespace Encryption
 			mac = hashingAlgorithm.CreateTransform();
 			// The MAC covers the ciphertext, not the plaintext, which is why ProcessBlock hashes
 			// the output.
-			cipher = new Class593(encryptionKey, 16);
+			cipher = new AesCtrTransform(encryptionKey, 16);
 			header = new byte[saltLength + 2];
 			Array.Copy(salt, 0, header, 0, saltLength);
 			Array.Copy(verifier, 0, header, saltLength, 2);

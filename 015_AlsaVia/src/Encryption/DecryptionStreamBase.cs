@@ -1,10 +1,11 @@
 using AlsaVia;
 using AlsaVia.Security;
-using ns18;
 using System;
 using System.IO;
+using System.Security.Cryptography;
+using AlsaVia.IO.Compression.Streams;
 
-namespace Encryption
+namespace AlsaVia.IO.Compression
 {
 	/// <summary>
 	/// Counterpart of EncryptionStreamBase. It strips and checks a header and a footer around
@@ -64,7 +65,7 @@ namespace Encryption
 			switch (mode)
 			{
 			default:
-				throw Class587.smethod_1("mode", mode, "Specified mode is invalid.");
+				throw Check.Argument.ArgumentOutOfRange("mode", mode, "Specified mode is invalid.");
 			case OpenMode.Read:
 			case OpenMode.Write:
 				this.inner = inner;
@@ -79,7 +80,7 @@ namespace Encryption
 		protected void ReadFully(byte[] buffer, int offset, int count)
 		{
 			// Loops until count bytes have arrived; fewer bytes means the data was truncated.
-			int num = StreamHelper.smethod_0(inner, buffer, offset, count);
+			int num = inner.ReadAtLeast(new Span<byte>(buffer, offset, count), count, false);
 			if (num < count)
 			{
 				throw new CryptographicException("Not enough data within the encrypted stream.");
@@ -148,7 +149,7 @@ namespace Encryption
 			}
 			if (offset < 0 || offset > buffer.Length)
 			{
-				throw Class587.smethod_1("offset", offset, "Offset is outside the bounds of an array.");
+				throw Check.Argument.ArgumentOutOfRange("offset", offset, "Offset is outside the bounds of an array.");
 			}
 			if (count < 0 || offset + count > buffer.Length)
 			{
@@ -228,7 +229,7 @@ namespace Encryption
 			}
 			if (offset < 0 || offset > buffer.Length)
 			{
-				throw Class587.smethod_1("offset", offset, "Offset is outside the bounds of an array.");
+				throw Check.Argument.ArgumentOutOfRange("offset", offset, "Offset is outside the bounds of an array.");
 			}
 			if (count < 0 || offset + count > buffer.Length)
 			{
@@ -356,11 +357,11 @@ namespace Encryption
 			{
 				if (leaveOpen)
 				{
-					inner = AlsaVia.Compression.Stream47.Stream47_0;
+					inner = Stream.Null;
 				}
 				else
 				{
-					Class568.smethod_19(inner);
+					inner.Close();
 				}
 			}
 		}

@@ -1,8 +1,10 @@
 using AlsaVia;
 using System;
 using System.IO;
+using System.Security.Cryptography;
+using AlsaVia.IO.Compression.Streams;
 
-namespace Encryption
+namespace AlsaVia.IO.Compression
 {
 	/// <summary>
 	/// Pipes plaintext through ProcessBlock and frames the result with a header before the data and
@@ -60,7 +62,7 @@ namespace Encryption
 			switch (mode)
 			{
 			default:
-				throw Class587.smethod_1("mode", mode, "Specified mode is invalid.");
+				throw Check.Argument.ArgumentOutOfRange("mode", mode, "Specified mode is invalid.");
 			case OpenMode.Read:
 			case OpenMode.Write:
 				this.inner = inner;
@@ -116,7 +118,7 @@ namespace Encryption
 			}
 			if (offset < 0 || offset > buffer.Length)
 			{
-				throw Class587.smethod_1("offset", offset, "Offset is outside the bounds of an array.");
+				throw Check.Argument.ArgumentOutOfRange("offset", offset, "Offset is outside the bounds of an array.");
 			}
 			if (count < 0 || offset + count > buffer.Length)
 			{
@@ -190,7 +192,7 @@ namespace Encryption
 			}
 			if (offset < 0 || offset > buffer.Length)
 			{
-				throw Class587.smethod_1("offset", offset, "Offset is outside the bounds of an array.");
+				throw Check.Argument.ArgumentOutOfRange("offset", offset, "Offset is outside the bounds of an array.");
 			}
 			if (count < 0 || offset + count > buffer.Length)
 			{
@@ -321,11 +323,11 @@ namespace Encryption
 				{
 					// The inner reference is swapped rather than closed, so later calls cannot
 					// reach the caller's stream.
-					inner = AlsaVia.Compression.Stream47.Stream47_0;
+					inner = Stream.Null;
 				}
 				else
 				{
-					Class568.smethod_19(inner);
+					inner.Close();
 				}
 			}
 			base.Dispose2();

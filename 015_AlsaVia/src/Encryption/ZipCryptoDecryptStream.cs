@@ -3,8 +3,10 @@ using AlsaVia.Compression;
 using AlsaVia.Security;
 using System;
 using System.IO;
+using System.Security.Cryptography;
+using AlsaVia.IO.Compression.Streams;
 
-namespace Encryption
+namespace AlsaVia.IO.Compression
 {
 	internal class ZipCryptoDecryptStream : DecryptionStreamBase
 	{
@@ -19,7 +21,7 @@ namespace Encryption
 				throw new CryptographicException("Encrypted data is too short.");
 			}
 			// Must be constructed before ReadBlock below, because ReadHeader decrypts with it.
-			this.cipher = new Class607(password);
+			this.cipher = new PkwareDecryptor(password);
 			this.checkValue = checkValue;
 			if (base.CanRead)
 			{

@@ -2,8 +2,10 @@ using AlsaVia;
 using AlsaVia.Compression;
 using AlsaVia.Security;
 using System.IO;
+using System.Security.Cryptography;
+using AlsaVia.IO.Compression.Streams;
 
-namespace Encryption
+namespace AlsaVia.IO.Compression
 {
 	internal class ZipCryptoEncryptStream : EncryptionStreamBase
 	{
@@ -16,7 +18,7 @@ namespace Encryption
 			// Ten random bytes plus two check bytes make the 12-byte header that the decryptor
 			// expects.
 			byte[] randomBytes = CryptoHelper.GetRandomBytes(10);
-			cipher = new Class606(password);
+			cipher = new PkwareEncryptor(password);
 			header = new byte[12];
 			cipher.TransformBlock(randomBytes, 0, 10, header, 0);
 			// Only the top two bytes of checkValue are stored. Bytes 10 and 11 are then encrypted
