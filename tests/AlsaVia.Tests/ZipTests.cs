@@ -57,7 +57,7 @@ namespace AlsaVia.Tests
             using (var c = new GzipCompressionStream(File.Create(gz), OpenMode.Write, 6, "data.bin", new DateTime(2024, 5, 1, 12, 0, 0), null))
                 c.Write(data, 0, data.Length);
             Assert.Equal(0, Run("gzip", "-t " + gz).code);
-            Assert.Equal("data.bin", Run("gzip", "-lN --name " + gz).output.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries)[^1].Split('/')[^1]);
+            Assert.Equal("data.bin", Run("gzip", "-lN " + gz).output.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries)[^1].Split('/')[^1]);
 
             string plain = Path.Combine(_dir, "other.txt");
             File.WriteAllBytes(plain, data);
