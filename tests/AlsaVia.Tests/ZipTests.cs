@@ -75,12 +75,12 @@ namespace AlsaVia.Tests
             var packed = new MemoryStream();
             using (var c = new GzipCompressionStream(packed, OpenMode.Write))
             {
-                c.Write(Sample(5000), 0, 5000);
+                c.Write(Sample(300_000), 0, 300_000);
                 c.StartNextFile("second", null, "note");
                 c.Write(Sample(70), 0, 70);
             }
             var d = new GzipDecompressionStream(new MemoryStream(packed.ToArray()), OpenMode.Read);
-            Assert.Equal(5000, ReadAll(d).Length);
+            Assert.Equal(Sample(300_000), ReadAll(d));
             Assert.True(d.ReadNextFileHeader());
             Assert.Equal(("second", "note"), (d.FileName, d.Comment));
             Assert.Equal(Sample(70), ReadAll(d));

@@ -205,9 +205,10 @@ namespace AlsaVia.IO.Compression.Internal
 
 	/// <summary>
 	/// Decompressing codec over System.IO.Compression's raw deflate. Input is queued and handed to
-	/// the inflater one byte a read, so that when it finishes no byte past the compressed data has
-	/// been taken: the trailer and any following member stay in the queue. Subclasses parse the
-	/// zlib or gzip header and trailer around it.
+	/// the inflater FeedSize bytes a read. The inflater keeps what it took past the end of the
+	/// compressed data, so a subclass whose trailer must be found either feeds one byte a read
+	/// (zlib) or looks for its trailer in the last bytes fed (gzip). Subclasses parse the zlib or
+	/// gzip header and trailer around the deflate data.
 	/// </summary>
 	internal class DeflateDecompressorBase : IZipCodec
 	{
@@ -220,6 +221,7 @@ namespace AlsaVia.IO.Compression.Internal
 		private DeflateStream inflate_;
 		private State state_;
 		private bool starved_;
+		private int lastFeed_, lastFeedCount_;
 
 		public DeflateDecompressorBase(bool enhanced)
 		{
@@ -247,6 +249,15 @@ namespace AlsaVia.IO.Compression.Internal
 
 		internal bool HeaderRead { get { return state_ != State.Header; } }
 
+		/// <summary>Most bytes handed to the inflater in one read.</summary>
+		protected virtual int FeedSize { get { return 16384; } }
+
+		/// <summary>
+		/// Called when the deflate data has ended, with the queue offset and count of the last
+		/// bytes fed (the end lies among them); a subclass may move back to search its trailer.
+		/// </summary>
+		protected virtual void OnBodyEnd(int lastFeedOffset, int lastFeedCount) { }
+
 		internal byte Peek(int index) { return in_[inStart_ + index]; }
 
 		internal void Skip(int count) { inStart_ += count; }
@@ -261,11 +272,13 @@ namespace AlsaVia.IO.Compression.Internal
 
 		public void SetInput(byte[] inBuf, int offset, int count, CompressorFlushMode flush)
 		{
-			if (inStart_ > 0)
+			int keep = state_ == State.Trailer ? inStart_ : Math.Min(inStart_, lastFeed_);
+			if (keep > 0)
 			{
-				Array.Copy(in_, inStart_, in_, 0, inEnd_ - inStart_);
-				inEnd_ -= inStart_;
-				inStart_ = 0;
+				Array.Copy(in_, keep, in_, 0, inEnd_ - keep);
+				inEnd_ -= keep;
+				inStart_ -= keep;
+				lastFeed_ -= keep;
 			}
 			if (inEnd_ + count > in_.Length)
 				Array.Resize(ref in_, Math.Max(in_.Length * 2, inEnd_ + count));
@@ -306,6 +319,7 @@ namespace AlsaVia.IO.Compression.Internal
 					}
 					if (starved_) return;
 					state_ = State.Trailer;
+					OnBodyEnd(lastFeed_ - inStart_, lastFeedCount_);
 					break;
 				case State.Trailer:
 					if (!TryReadTrailer()) return;
@@ -321,6 +335,8 @@ namespace AlsaVia.IO.Compression.Internal
 		{
 			state_ = State.Header;
 			outPos_ = outLen_ = 0;
+			lastFeed_ = inStart_;
+			lastFeedCount_ = 0;
 			inflate_ = new DeflateStream(new Feeder(this), CompressionMode.Decompress);
 			return 0;
 		}
@@ -334,6 +350,7 @@ namespace AlsaVia.IO.Compression.Internal
 		/// <summary>The inflater's source: one queued byte a read, nothing when the queue is empty.</summary>
 		private sealed class Feeder : Stream
 		{
+			private const int Reserve = 64;
 			private readonly DeflateDecompressorBase owner_;
 			public Feeder(DeflateDecompressorBase owner) { owner_ = owner; }
 			public override int Read(byte[] buffer, int offset, int count)
@@ -343,8 +360,15 @@ namespace AlsaVia.IO.Compression.Internal
 					owner_.starved_ = true;
 					return 0;
 				}
-				buffer[offset] = owner_.in_[owner_.inStart_++];
-				return 1;
+				// The last Reserve queued bytes go one a read, so that where the data ends among
+				// them the end is exact, and where it ends before them its trailer is queued.
+				int available = owner_.inEnd_ - owner_.inStart_;
+				int n = Math.Min(count, available > Reserve ? Math.Min(owner_.FeedSize, available - Reserve) : 1);
+				Array.Copy(owner_.in_, owner_.inStart_, buffer, offset, n);
+				owner_.lastFeed_ = owner_.inStart_;
+				owner_.lastFeedCount_ = n;
+				owner_.inStart_ += n;
+				return n;
 			}
 			public override bool CanRead { get { return true; } }
 			public override bool CanSeek { get { return false; } }
@@ -367,6 +391,9 @@ namespace AlsaVia.IO.Compression.Internal
 			: base(enhanced)
 		{
 		}
+
+		/// <summary>One byte a read: the inflater then stops right at the end of the data.</summary>
+		protected override int FeedSize { get { return 1; } }
 
 		protected override bool TryReadHeader()
 		{
@@ -408,6 +435,7 @@ namespace AlsaVia.IO.Compression.Internal
 		internal string comment_;
 		private Crc32 crc_;
 		private uint size_;
+		private int searchCount_;
 
 		public GzipDecompressorBase()
 			: base(false)
@@ -458,15 +486,31 @@ namespace AlsaVia.IO.Compression.Internal
 			size_ += (uint)count;
 		}
 
+		/// <summary>The inflater took part of the last bytes fed past the data's end: go back to them.</summary>
+		protected override void OnBodyEnd(int lastFeedOffset, int lastFeedCount)
+		{
+			Skip(lastFeedOffset);
+			searchCount_ = lastFeedCount;
+		}
+
+		/// <summary>
+		/// The trailer (CRC-32 and size of the data) starts where the deflate data ended, somewhere
+		/// in the last bytes fed: it is the first place there that holds these 8 bytes.
+		/// </summary>
 		protected override bool TryReadTrailer()
 		{
-			if (Available < 8) return false;
-			uint crc = (uint)(Peek(0) | Peek(1) << 8 | Peek(2) << 16 | Peek(3) << 24);
-			uint size = (uint)(Peek(4) | Peek(5) << 8 | Peek(6) << 16 | Peek(7) << 24);
-			Skip(8);
-			if (crc != (uint)crc_.Value || size != size_)
-				throw new InvalidDataException("CRC-32 check of the gzip data failed.");
-			return true;
+			uint crc = (uint)crc_.Value;
+			for (int p = 0; p <= searchCount_ && p + 8 <= Available; p++)
+			{
+				if ((uint)(Peek(p) | Peek(p + 1) << 8 | Peek(p + 2) << 16 | Peek(p + 3) << 24) == crc &&
+					(uint)(Peek(p + 4) | Peek(p + 5) << 8 | Peek(p + 6) << 16 | Peek(p + 7) << 24) == size_)
+				{
+					Skip(p + 8);
+					return true;
+				}
+			}
+			if (Available < searchCount_ + 8) return false;
+			throw new InvalidDataException("CRC-32 check of the gzip data failed.");
 		}
 
 		public override int Reset()
