@@ -123,6 +123,24 @@ namespace AlsaVia.Tests
             Assert.True(refused >= 2);
         }
 
+        [Fact]
+        public void AesStreamsRoundTripAndRefuseWrongPasswords()
+        {
+            byte[] data = Sample(70_000), pw = "secret"u8.ToArray();
+            var packed = new MemoryStream();
+            using (var e = new AesEncryptStream(packed, OpenMode.Write, EncryptionAlgorithm.Aes256, pw, true))
+                e.Write(data, 0, data.Length);
+            byte[] bytes = packed.ToArray();
+            Assert.Equal(16 + 2 + data.Length + 10, bytes.Length);
+            using (var d = new AesDecryptStream(new MemoryStream(bytes), OpenMode.Read, EncryptionAlgorithm.Aes256, pw, bytes.Length, false))
+                Assert.Equal(data, ReadAll(d));
+            Assert.Throws<System.Security.Cryptography.CryptographicException>(() =>
+                ReadAll(new AesDecryptStream(new MemoryStream(bytes), OpenMode.Read, EncryptionAlgorithm.Aes256, "Secret"u8.ToArray(), bytes.Length, false)));
+            bytes[30] ^= 1;
+            Assert.Throws<System.Security.Cryptography.CryptographicException>(() =>
+                ReadAll(new AesDecryptStream(new MemoryStream(bytes), OpenMode.Read, EncryptionAlgorithm.Aes256, pw, bytes.Length, false)));
+        }
+
         private static byte[] ReadAll(Stream s)
         {
             var m = new MemoryStream();
