@@ -127,6 +127,7 @@ namespace AlsaVia.Tests
 				run();
 			Assert.Equal(1, problems);
 			Assert.Equal(uploaded, Tree(Remote));
+			Assert.Equal(uploaded.Length, engine.FilesTransferred);
 		}
 
 		[Fact]

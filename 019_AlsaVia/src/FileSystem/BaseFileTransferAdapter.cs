@@ -39,6 +39,8 @@ namespace AlsaVia.FileSystem
 		private FileTransferType action;
 		private TimeComparisonType timeComparisonGranularity;
 		private HashSet<string> createdDirectories;
+		private int filesTotal, filesProcessed, filesTransferred;
+		private long bytesTotal, bytesTransferred;
 
 		/// <summary>Raised for each problem; the handler answers through FileProblemArgs.Reaction.</summary>
 		public event EventHandler<FileProblemArgs> ProblemDetected;
@@ -51,6 +53,18 @@ namespace AlsaVia.FileSystem
 			get { return timeComparisonGranularity; }
 			set { timeComparisonGranularity = value; }
 		}
+
+		/// <summary>Files selected by the run, and their bytes.</summary>
+		public int FilesTotal { get { return filesTotal; } }
+
+		public long BytesTotal { get { return bytesTotal; } }
+
+		/// <summary>Files done so far (transferred, skipped or deleted).</summary>
+		public int FilesProcessed { get { return filesProcessed; } }
+
+		public int FilesTransferred { get { return filesTransferred; } }
+
+		public long BytesTransferred { get { return bytesTransferred; } }
 
 		/// <summary>The items the last run selected, parents before their children.</summary>
 		public IList<TransferEntry> ProcessedItems
@@ -176,11 +190,21 @@ namespace AlsaVia.FileSystem
 
 			this.action = action;
 			processedItems.Clear();
+			filesTotal = filesProcessed = filesTransferred = 0;
+			bytesTotal = bytesTransferred = 0;
 			createdDirectories = new HashSet<string>(StringComparer.Ordinal);
 			BeginOperation();
 
 			bool localSource = action == FileTransferType.Upload;
 			Collect(fileSet, localSource, linkMode);
+			foreach (TransferEntry entry in processedItems)
+			{
+				if (!entry.Item.IsDirectory)
+				{
+					filesTotal++;
+					bytesTotal += entry.Item.Length;
+				}
+			}
 
 			switch (action)
 			{
@@ -336,6 +360,7 @@ namespace AlsaVia.FileSystem
 					}
 					if (!ShouldOverwrite(reaction, entry.Item, existing))
 					{
+						filesProcessed++;
 						Step(entry, TransferOperation.FileSkipped);
 						return;
 					}
@@ -355,6 +380,9 @@ namespace AlsaVia.FileSystem
 						else
 							DeleteRemoteItem(entry.Item, entry.SourcePath);
 					}
+					filesProcessed++;
+					filesTransferred++;
+					bytesTransferred += entry.BytesTransferred;
 					Step(entry, TransferOperation.FileProcessed);
 					return;
 				}
@@ -369,6 +397,7 @@ namespace AlsaVia.FileSystem
 						continue;
 					if (reaction == BatchProblemReactions.Skip)
 					{
+						filesProcessed++;
 						Step(entry, TransferOperation.FileSkipped);
 						return;
 					}
@@ -456,6 +485,8 @@ namespace AlsaVia.FileSystem
 					}
 					else
 						DeleteRemoteItem(entry.Item, entry.SourcePath);
+					if (!entry.Item.IsDirectory)
+						filesProcessed++;
 					Step(entry, entry.Item.IsDirectory ? TransferOperation.DirectoryDeleted : TransferOperation.FileDeleted);
 					return;
 				}
