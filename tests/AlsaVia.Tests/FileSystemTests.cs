@@ -31,9 +31,11 @@ namespace AlsaVia.Tests
 		private sealed class FolderAdapter : BaseFileTransferAdapter
 		{
 			public int FailuresLeft;
-			protected override FileItem GetRemoteItem(string path) => File.Exists(path) || Directory.Exists(path) ? new LocalFileItem(path) : null;
-			protected override IEnumerable<FileItem> ListRemoteItems(string path) => new DirectoryInfo(path).GetFileSystemInfos().Select(i => (FileItem)new LocalFileItem(i));
-			protected override void CreateRemoteDirectory(string path) => Directory.CreateDirectory(path);
+			public readonly List<FileTransferProgressEventArgs> Progress = new();
+			protected override void RaiseTransferProgress(object args) => Progress.Add(new FileTransferProgressEventArgs(args));
+			protected override FileItem GetItem(string path) => File.Exists(path) || Directory.Exists(path) ? new LocalFileItem(path) : null;
+			protected override IEnumerable<FileItem> EnumerateItems(string path) => new DirectoryInfo(path).GetFileSystemInfos().Select(i => (FileItem)new LocalFileItem(i));
+			protected override void CreateDirectory(string path) => Directory.CreateDirectory(path);
 			protected override long UploadFile(FileItem source, FileItem destination, string sourcePath, string destinationPath)
 			{
 				if (FailuresLeft-- > 0)
@@ -42,7 +44,7 @@ namespace AlsaVia.Tests
 				return source.Length;
 			}
 			protected override long DownloadFile(FileItem source, FileItem destination, string sourcePath, string destinationPath) => UploadFile(source, destination, sourcePath, destinationPath);
-			protected override void DeleteRemoteItem(FileItem item, string path) { if (item.IsDirectory) Directory.Delete(path); else File.Delete(path); }
+			protected override void DeleteItem(FileItem item, string path) { if (item.IsDirectory) Directory.Delete(path); else File.Delete(path); }
 		}
 
 		private static string[] Tree(string dir) =>
@@ -128,6 +130,14 @@ namespace AlsaVia.Tests
 			Assert.Equal(1, problems);
 			Assert.Equal(uploaded, Tree(Remote));
 			Assert.Equal(uploaded.Length, engine.FilesTransferred);
+			if (answer == BatchProblemReactions.Skip)
+			{
+				// Progress events: a.txt started and skipped, b.log started and done with the totals.
+				Assert.Equal(new[] { FileTransferProgressState.InitializingTransfer, FileTransferProgressState.Skipping, FileTransferProgressState.InitializingTransfer, FileTransferProgressState.TransferComplete },
+					engine.Progress.Select(p => p.State));
+				var last = engine.Progress.Last();
+				Assert.Equal(("b.log", 2, 2, 1, 100d), (last.Item.Name, last.FilesTotal, last.FilesProcessed, last.FilesTransferred, last.TotalPercentage));
+			}
 		}
 
 		[Fact]

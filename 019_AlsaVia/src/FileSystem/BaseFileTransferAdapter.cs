@@ -37,10 +37,9 @@ namespace AlsaVia.FileSystem
 
 		protected readonly List<TransferEntry> processedItems = new List<TransferEntry>();
 		private FileTransferType action;
-		private TimeComparisonType timeComparisonGranularity;
 		private HashSet<string> createdDirectories;
 		private int filesTotal, filesProcessed, filesTransferred;
-		private long bytesTotal, bytesTransferred;
+		private long bytesTotal, bytesTransferred, bytesProcessed;
 
 		/// <summary>Raised for each problem; the handler answers through FileProblemArgs.Reaction.</summary>
 		public event EventHandler<FileProblemArgs> ProblemDetected;
@@ -48,10 +47,37 @@ namespace AlsaVia.FileSystem
 		/// <summary>Raised at each step (traversing, file checked, transferred, skipped, deleted, …).</summary>
 		public event EventHandler<TransferEntry> StepChanged;
 
-		public TimeComparisonType TimeComparisonGranularity
+		/// <summary>The precision of the time comparison behind OverwriteMode.OverwriteIfOlder.</summary>
+		protected virtual TimeComparisonType TimeComparisonGranularity
 		{
-			get { return timeComparisonGranularity; }
-			set { timeComparisonGranularity = value; }
+			get { return TimeComparisonType.Exact; }
+		}
+
+		/// <summary>Handed to the events as their UserState.</summary>
+		protected virtual object UserState
+		{
+			get { return null; }
+		}
+
+		protected virtual bool TraversalEventsEnabled { get { return true; } }
+
+		protected virtual bool TransferEventsEnabled { get { return true; } }
+
+		protected virtual bool DeleteEventsEnabled { get { return true; } }
+
+		/// <summary>Raises the client's Traversing event; args is the payload of DirectoryTraversingEventArgs.</summary>
+		protected virtual void RaiseTraversing(object args)
+		{
+		}
+
+		/// <summary>Raises the client's progress event; args is the payload of FileTransferProgressEventArgs.</summary>
+		protected virtual void RaiseTransferProgress(object args)
+		{
+		}
+
+		/// <summary>Raises the client's delete progress event; args is the payload of DeleteProgressChangedEventArgs.</summary>
+		protected virtual void RaiseDeleteProgress(object args)
+		{
 		}
 
 		/// <summary>Files selected by the run, and their bytes.</summary>
@@ -75,11 +101,11 @@ namespace AlsaVia.FileSystem
 		#region The remote side, written by the adapter
 
 		/// <summary>The remote item at path, or null when there is none.</summary>
-		protected abstract FileItem GetRemoteItem(string path);
+		protected abstract FileItem GetItem(string path);
 
-		protected abstract IEnumerable<FileItem> ListRemoteItems(string directoryPath);
+		protected abstract IEnumerable<FileItem> EnumerateItems(string directoryPath);
 
-		protected abstract void CreateRemoteDirectory(string path);
+		protected abstract void CreateDirectory(string path);
 
 		/// <summary>Copies the local file to the remote path; returns the bytes written.</summary>
 		protected abstract long UploadFile(FileItem source, FileItem destination, string sourcePath, string destinationPath);
@@ -87,7 +113,7 @@ namespace AlsaVia.FileSystem
 		/// <summary>Copies the remote file to the local path; returns the bytes written.</summary>
 		protected abstract long DownloadFile(FileItem source, FileItem destination, string sourcePath, string destinationPath);
 
-		protected abstract void DeleteRemoteItem(FileItem item, string path);
+		protected abstract void DeleteItem(FileItem item, string path);
 
 		protected virtual char RemoteSeparator
 		{
@@ -105,12 +131,14 @@ namespace AlsaVia.FileSystem
 		{
 		}
 
-		protected virtual Exception CreateNotFoundException(string message)
+		/// <summary>The exception that ends a run as a whole (e.g. its base path is not found).</summary>
+		protected virtual Exception CreateOperationException(string message)
 		{
 			return new FileNotFoundException(message);
 		}
 
-		protected virtual Exception CreateItemException(string message, Exception innerException)
+		/// <summary>The exception that ends a run on a failed item.</summary>
+		protected virtual Exception CreateTransferException(string message, Exception innerException, FileTransferIssueType problemType)
 		{
 			return new BatchItemException(message, innerException);
 		}
@@ -125,11 +153,12 @@ namespace AlsaVia.FileSystem
 
 		#region Events
 
-		protected virtual void OnProblem(FileProblemArgs args)
+		/// <summary>Reports a problem; the answer is left in e.Reaction (and e.NewName).</summary>
+		protected virtual void OnProblemDetected(FileProblemArgs e, FileItem localItem, FileItem remoteItem)
 		{
 			EventHandler<FileProblemArgs> handler = ProblemDetected;
 			if (handler != null)
-				handler(this, args);
+				handler(this, e);
 		}
 
 		protected virtual void OnStep(TransferEntry entry)
@@ -143,6 +172,56 @@ namespace AlsaVia.FileSystem
 		{
 			entry.State = state;
 			OnStep(entry);
+			switch (state)
+			{
+				case TransferOperation.DirectoryRetrievalStarted: Traversing(entry, DirectoryScanningState.StartRecursing); break;
+				case TransferOperation.DirectoryRetrieved: Traversing(entry, DirectoryScanningState.RecurseBackward); break;
+				case TransferOperation.DirectoryRetrievalFailed: Traversing(entry, DirectoryScanningState.Failure); break;
+				case TransferOperation.HierarchyRetrieved: Traversing(entry, DirectoryScanningState.Success); break;
+				case TransferOperation.FileProcessing: Progress(entry, FileTransferProgressState.InitializingTransfer); break;
+				case TransferOperation.FileProcessed: Progress(entry, FileTransferProgressState.TransferComplete); break;
+				case TransferOperation.FileSkipped: Progress(entry, FileTransferProgressState.Skipping); break;
+				case TransferOperation.FileDeleted:
+				case TransferOperation.DirectoryDeleted: DeleteProgress(entry, DeleteProgressState.Success); break;
+			}
+		}
+
+		private Dictionary<int, object> Payload(object state, TransferEntry entry)
+		{
+			Dictionary<int, object> values = new Dictionary<int, object>();
+			values[(int)ProgressKey.State] = state;
+			values[(int)ProgressKey.Action] = action;
+			values[(int)ProgressKey.Item] = entry.Item;
+			values[(int)ProgressKey.FilesTotal] = filesTotal;
+			values[(int)ProgressKey.FilesProcessed] = filesProcessed;
+			values[(int)ProgressKey.FilesTransferred] = filesTransferred;
+			values[(int)ProgressKey.BytesTotal] = bytesTotal;
+			values[(int)ProgressKey.BytesTransferred] = bytesTransferred;
+			values[(int)ProgressKey.UserState] = UserState;
+			return values;
+		}
+
+		private void Traversing(TransferEntry entry, DirectoryScanningState state)
+		{
+			if (TraversalEventsEnabled)
+				RaiseTraversing(Payload(state, entry));
+		}
+
+		private void Progress(TransferEntry entry, FileTransferProgressState state)
+		{
+			if (!TransferEventsEnabled)
+				return;
+			Dictionary<int, object> values = Payload(state, entry);
+			values[(int)ProgressKey.CurrentFileBytesTotal] = entry.Item.Length;
+			values[(int)ProgressKey.CurrentFileBytesTransferred] = entry.BytesTransferred;
+			values[(int)ProgressKey.TotalPercent] = bytesTotal <= 0 ? 100d : Math.Min(100d, 100d * bytesProcessed / bytesTotal);
+			RaiseTransferProgress(values);
+		}
+
+		private void DeleteProgress(TransferEntry entry, DeleteProgressState state)
+		{
+			if (DeleteEventsEnabled)
+				RaiseDeleteProgress(Payload(state, entry));
 		}
 
 		/// <summary>Asks the handler; an answer outside the possible ones counts as Fail.</summary>
@@ -161,7 +240,8 @@ namespace AlsaVia.FileSystem
 			args.PossibleReactions = possible;
 			args.Reaction = BatchProblemReactions.Fail;
 			args.InvalidFileNameChars = Path.GetInvalidFileNameChars();
-			OnProblem(args);
+			args.UserState = UserState;
+			OnProblemDetected(args, args.LocalItem, args.RemoteItem);
 			newName = args.NewName;
 			BatchProblemReactions reaction = args.Reaction;
 			if (reaction == 0 || (reaction & possible) != reaction || (reaction & (reaction - 1)) != 0)
@@ -191,7 +271,7 @@ namespace AlsaVia.FileSystem
 			this.action = action;
 			processedItems.Clear();
 			filesTotal = filesProcessed = filesTransferred = 0;
-			bytesTotal = bytesTransferred = 0;
+			bytesTotal = bytesTransferred = bytesProcessed = 0;
 			createdDirectories = new HashSet<string>(StringComparer.Ordinal);
 			BeginOperation();
 
@@ -247,7 +327,7 @@ namespace AlsaVia.FileSystem
 			string basePath = fileSet.BasePath;
 			FileItem root = GetItem(basePath, localSource);
 			if (root == null)
-				throw CreateNotFoundException(string.Format(FormatCulture, "Path '{0}' not found.", basePath));
+				throw CreateOperationException(string.Format(FormatCulture, "Path '{0}' not found.", basePath));
 
 			TransferEntry rootEntry = new TransferEntry { Item = root, SourcePath = basePath, RelativePath = "" };
 			Step(rootEntry, TransferOperation.HierarchyRetrieving);
@@ -267,7 +347,7 @@ namespace AlsaVia.FileSystem
 				Step(directory, TransferOperation.DirectoryRetrievalStarted);
 				try
 				{
-					children = new List<FileItem>(localSource ? ListLocalItems(directory.SourcePath) : ListRemoteItems(directory.SourcePath));
+					children = new List<FileItem>(localSource ? ListLocalItems(directory.SourcePath) : EnumerateItems(directory.SourcePath));
 					break;
 				}
 				catch (Exception ex)
@@ -286,7 +366,7 @@ namespace AlsaVia.FileSystem
 					}
 					if (reaction == BatchProblemReactions.Cancel)
 						throw Canceled();
-					throw CreateItemException(string.Format(FormatCulture, "Cannot list directory ('{0}'). {1}", directory.SourcePath, ex.Message), ex);
+					throw CreateTransferException(string.Format(FormatCulture, "Cannot list directory ('{0}'). {1}", directory.SourcePath, ex.Message), ex, FileTransferIssueType.FileProcessingProblem);
 				}
 			}
 			Step(directory, TransferOperation.DirectoryRetrieved);
@@ -313,7 +393,7 @@ namespace AlsaVia.FileSystem
 						if (reaction == BatchProblemReactions.Cancel)
 							throw Canceled();
 						if (reaction == BatchProblemReactions.Fail)
-							throw CreateItemException(string.Format(FormatCulture, "Symbolic link found ('{0}').", entry.SourcePath), null);
+							throw CreateTransferException(string.Format(FormatCulture, "Symbolic link found ('{0}').", entry.SourcePath), null, FileTransferIssueType.LinkFound);
 					}
 				}
 
@@ -350,7 +430,7 @@ namespace AlsaVia.FileSystem
 					if (reaction == BatchProblemReactions.Cancel)
 						throw Canceled();
 					if (reaction == BatchProblemReactions.Fail)
-						throw CreateItemException(string.Format(FormatCulture, "File already exists ('{0}').", entry.DestinationPath), null);
+						throw CreateTransferException(string.Format(FormatCulture, "File already exists ('{0}').", entry.DestinationPath), null, FileTransferIssueType.FileExists);
 					if (reaction == BatchProblemReactions.Rename)
 					{
 						entry.DestinationPath = newName != null
@@ -361,6 +441,7 @@ namespace AlsaVia.FileSystem
 					if (!ShouldOverwrite(reaction, entry.Item, existing))
 					{
 						filesProcessed++;
+						bytesProcessed += entry.Item.Length;
 						Step(entry, TransferOperation.FileSkipped);
 						return;
 					}
@@ -378,11 +459,12 @@ namespace AlsaVia.FileSystem
 						if (localSource)
 							File.Delete(entry.SourcePath);
 						else
-							DeleteRemoteItem(entry.Item, entry.SourcePath);
+							DeleteItem(entry.Item, entry.SourcePath);
 					}
 					filesProcessed++;
 					filesTransferred++;
 					bytesTransferred += entry.BytesTransferred;
+					bytesProcessed += entry.Item.Length;
 					Step(entry, TransferOperation.FileProcessed);
 					return;
 				}
@@ -394,16 +476,20 @@ namespace AlsaVia.FileSystem
 					string unused;
 					BatchProblemReactions reaction = Ask(FileTransferIssueType.FileProcessingProblem, ex, entry, existing, ItemReactions, out unused);
 					if (reaction == BatchProblemReactions.Retry)
+					{
+						Progress(entry, FileTransferProgressState.Retrying);
 						continue;
+					}
 					if (reaction == BatchProblemReactions.Skip)
 					{
 						filesProcessed++;
+						bytesProcessed += entry.Item.Length;
 						Step(entry, TransferOperation.FileSkipped);
 						return;
 					}
 					if (reaction == BatchProblemReactions.Cancel)
 						throw Canceled();
-					throw ex is BatchItemException ? ex : CreateItemException(string.Format(FormatCulture, "Cannot transfer file ('{0}'). {1}", entry.SourcePath, ex.Message), ex);
+					throw ex is BatchItemException ? ex : CreateTransferException(string.Format(FormatCulture, "Cannot transfer file ('{0}'). {1}", entry.SourcePath, ex.Message), ex, FileTransferIssueType.FileProcessingProblem);
 				}
 			}
 		}
@@ -430,7 +516,7 @@ namespace AlsaVia.FileSystem
 				case BatchProblemReactions.Overwrite:
 					return true;
 				case BatchProblemReactions.OverwriteIfOlder:
-					int? order = CompareTimes(source.LastWriteTime, existing.LastWriteTime, timeComparisonGranularity);
+					int? order = CompareTimes(source.LastWriteTime, existing.LastWriteTime, TimeComparisonGranularity);
 					return order == null || order > 0;
 				case BatchProblemReactions.OverwriteIfDifferentSize:
 					return source.Length != existing.Length;
@@ -474,6 +560,7 @@ namespace AlsaVia.FileSystem
 		{
 			while (true)
 			{
+				DeleteProgress(entry, entry.Item.IsDirectory ? DeleteProgressState.StartDirectoryBackward : DeleteProgressState.StartFile);
 				try
 				{
 					if (local)
@@ -484,7 +571,7 @@ namespace AlsaVia.FileSystem
 							File.Delete(entry.SourcePath);
 					}
 					else
-						DeleteRemoteItem(entry.Item, entry.SourcePath);
+						DeleteItem(entry.Item, entry.SourcePath);
 					if (!entry.Item.IsDirectory)
 						filesProcessed++;
 					Step(entry, entry.Item.IsDirectory ? TransferOperation.DirectoryDeleted : TransferOperation.FileDeleted);
@@ -497,12 +584,15 @@ namespace AlsaVia.FileSystem
 					string unused;
 					BatchProblemReactions reaction = Ask(FileTransferIssueType.FileProcessingProblem, ex, entry, null, ItemReactions, out unused);
 					if (reaction == BatchProblemReactions.Retry)
+					{
+						DeleteProgress(entry, DeleteProgressState.Retrying);
 						continue;
+					}
 					if (reaction == BatchProblemReactions.Skip)
 						return;
 					if (reaction == BatchProblemReactions.Cancel)
 						throw Canceled();
-					throw CreateItemException(string.Format(FormatCulture, "Cannot delete '{0}'. {1}", entry.SourcePath, ex.Message), ex);
+					throw CreateTransferException(string.Format(FormatCulture, "Cannot delete '{0}'. {1}", entry.SourcePath, ex.Message), ex, FileTransferIssueType.FileProcessingProblem);
 				}
 			}
 		}
@@ -514,7 +604,7 @@ namespace AlsaVia.FileSystem
 		private FileItem GetItem(string path, bool local)
 		{
 			if (!local)
-				return GetRemoteItem(path);
+				return GetItem(path);
 			if (File.Exists(path) || Directory.Exists(path))
 				return new LocalFileItem(path);
 			return null;
@@ -540,7 +630,7 @@ namespace AlsaVia.FileSystem
 					string parent = ParentOf(path, false);
 					if (parent != path)
 						EnsureDirectory(null, parent, false);
-					CreateRemoteDirectory(path);
+					CreateDirectory(path);
 				}
 				if (entry != null)
 					Step(entry, TransferOperation.DirectoryCreated);
