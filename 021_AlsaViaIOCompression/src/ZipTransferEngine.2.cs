@@ -21,7 +21,7 @@ namespace AlsaVia.IO.Compression
         /// The engine reports these capabilities to the base class: no move, copy or link,
         /// extraction is supported, and appending to items is not.
         /// </summary>
-        protected override Nullable<int> ___ddQE { get { return 1; } }
+        protected override Nullable<int> PreferredChecksumIndex { get { return 1; } }
         protected override bool ___ddNGC { get { return false; } }      // The engine does not support to move, copy, or link items.
         protected override bool ___ddEHC { get { return true; } }       // The engine support item extraction. (provides item data)
         protected override bool ___ddHHC { get { return false; } }      // The engine does not support to append data to items.
@@ -32,20 +32,20 @@ namespace AlsaVia.IO.Compression
             return "Cannot add the file that represents the ZIP archive itself.";
         }
 
-        protected override string ___ddTAC(string path)
+        protected override string NormalizePath(string path)
         {
             // A path that trims down to nothing, such as the archive root, becomes a single
             // directory separator, so the root still has a non-empty name.
             string normalizedPath = _archive.___ddFM(path).TrimEnd(___ddYDC);
-            return normalizedPath.Length == 0 ? ___ddFGC.ToString() : normalizedPath;
+            return normalizedPath.Length == 0 ? ForwardSlashChar.ToString() : normalizedPath;
         }
 
-        protected override void ___ddJBC()
+        protected override void BeginOperation()
         {
             _archive.___ddH5K();
         }
 
-        protected override Exception ___ddUCC(Exception sourceExcept)
+        protected override Exception TranslateAbortException(Exception sourceExcept)
         {
             if (sourceExcept == null)
                 return null;
@@ -59,7 +59,7 @@ namespace AlsaVia.IO.Compression
             return null;
         }
 
-        protected override bool ___ddJCC(___ddJAC source, ___ddJAC destination)
+        protected override bool ChecksumsMatch(___ddJAC source, ___ddJAC destination)
         {
             LocalItem localItem = source.___ddPB as LocalItem;
             if (localItem == null || localItem.IsDirectory)
@@ -74,12 +74,12 @@ namespace AlsaVia.IO.Compression
             return zipItem.Crc32 == localItem.ComputeCrc32();
         }
 
-        protected override ___ddJAC ___ddXBC(string path, bool sourcePath, ___ddJAC linkItem)
+        protected override ___ddJAC GetItemOrLink(string path, bool sourcePath, ___ddJAC linkItem)
         {
             throw new ZipException("ResolveLink method not supported.", ArchiveProblemType.InternalError);
         }
 
-        protected override ___ddJAC ___ddABC(string path, ___ddJAC linkItem)
+        protected override ___ddJAC GetItem(string path, ___ddJAC linkItem)
         {
             // Search item by path.
             ZipItem zipItem = _archive.___ddWAC(path, false);
@@ -100,7 +100,7 @@ namespace AlsaVia.IO.Compression
             return zip.___ddKXK == zipItem.___ddKXK ? new ___ddJAC(zip, zip.Name, path) : null;
         }
 
-        protected override int ___ddRBC(___ddKAC transferTask, bool addItemsToActiveRegion)
+        protected override int EnumerateItems(___ddKAC transferTask, bool addItemsToActiveRegion)
         {
             ZipItemCollection items = _archive.___ddOCM(transferTask.___ddUDC);
 
@@ -123,18 +123,18 @@ namespace AlsaVia.IO.Compression
                             string destinationPath = ___ddRAC(transferTask.___ddXD, items[i].Name, false);
                             ___ddVEC.___ddF(items[i], itemPath, destinationPath);
 
-                            Exception ex = ___ddPBC(string.Format(BaseFileTransferAdapter.___ddLGC, "Item cannot be extracted ('{0}'). Item type or compression method or encryption method is not supported.", 
+                            Exception ex = CreateTransferException(string.Format(BaseFileTransferAdapter.FormatCulture, "Item cannot be extracted ('{0}'). Item type or compression method or encryption method is not supported.", 
                                 itemPath), null, ActionRequiredReason.FileNotSupported);
 
                             BatchProblemReactions actionOptions;
                             switch (_archive.Options.UnsupportedFeatureExtractMode)
                             {
                                 case ArchiveUnsupportedFeatureExtractMode.ThrowException:
-                                    actionOptions = BatchProblemReactions.___ddPA;
+                                    actionOptions = BatchProblemReactions.Fail;
                                     break;
 
                                 case ArchiveUnsupportedFeatureExtractMode.SkipAll:
-                                    actionOptions = BatchProblemReactions.___ddQA;
+                                    actionOptions = BatchProblemReactions.Skip;
                                     break;
 
                                 default:
@@ -143,7 +143,7 @@ namespace AlsaVia.IO.Compression
 
                             BatchProblemReactions unused;
                             ___ddQBC(ex, ActionRequiredReason.ItemNotSupported, transferTask.___ddPB, null,
-                                     actionOptions, BatchProblemReactions.___ddQA, out unused);
+                                     actionOptions, BatchProblemReactions.Skip, out unused);
 
                             continue;
                         }
@@ -169,18 +169,18 @@ namespace AlsaVia.IO.Compression
             return items.Count;
         }
 
-        protected override char ___ddFGC { get { return Path.DirectorySeparatorChar; } }
+        protected override char ForwardSlashChar { get { return Path.DirectorySeparatorChar; } }
 
-        protected override char ___ddXGC { get { return Path.AltDirectorySeparatorChar; } }
+        protected override char BackslashChar { get { return Path.AltDirectorySeparatorChar; } }
 
-        protected override char[] ___ddCJC { get { return _archive.Options.___ddPE; } }
+        protected override char[] InvalidNameChars { get { return _archive.Options.___ddPE; } }
 
-        protected override bool ___ddTCC()
+        protected override bool IsRecheckRequired()
         {
             return true;
         }
 
-        protected override Exception ___ddYAC(string text)
+        protected override Exception CreateOperationException(string text)
         {
             return new ZipException(text);
         }
@@ -190,12 +190,12 @@ namespace AlsaVia.IO.Compression
             return new ZipException(text, ArchiveProblemType.ItemNotFound);
         }
 
-        protected override Exception ___ddPBC(string text, Exception sourceExcept, ActionRequiredReason type)
+        protected override Exception CreateTransferException(string text, Exception sourceExcept, ActionRequiredReason type)
         {
             return new ZipException(text, sourceExcept, type, ___ddVEC.___ddBB, ___ddVEC.___ddZA);
         }
 
-        protected override void ___ddFCC(string destinationPath)
+        protected override void CreateDirectory(string destinationPath)
         {
             // In file-and-directory mode an empty directory is always created. Otherwise it is
             // skipped when the active task's item is a file.
@@ -214,7 +214,7 @@ namespace AlsaVia.IO.Compression
             }
         }
 
-        protected override long ___ddMCC(___ddJAC source, ___ddJAC destination, string sourcePath, string destinationPath, bool notify)
+        protected override long UploadFile(___ddJAC source, ___ddJAC destination, string sourcePath, string destinationPath, bool notify)
         {
             try
             {
@@ -236,22 +236,22 @@ namespace AlsaVia.IO.Compression
             }
             catch (UnauthorizedAccessException inner)
             {
-                throw new BatchItemException(string.Format(BaseFileTransferAdapter.___ddLGC, "Cannot add file ('{0}'). " + inner.Message,
+                throw new BatchItemException(string.Format(BaseFileTransferAdapter.FormatCulture, "Cannot add file ('{0}'). " + inner.Message,
                                                   destinationPath), inner);
             }
             catch (IOException inner)
             {
-                throw new BatchItemException(string.Format(BaseFileTransferAdapter.___ddLGC, "Cannot add file ('{0}'). " + inner.Message,
+                throw new BatchItemException(string.Format(BaseFileTransferAdapter.FormatCulture, "Cannot add file ('{0}'). " + inner.Message,
                                                   destinationPath), inner);
             }
         }
 
-        protected override long ___ddMCC(___ddJAC source, ___ddJAC destination, string sourcePath, string destinationPath, long offset, long size)
+        protected override long UploadFile(___ddJAC source, ___ddJAC destination, string sourcePath, string destinationPath, long offset, long size)
         {
             throw new ZipException("Appending data to archive items is not supported.", ArchiveProblemType.InternalError);
         }
 
-        protected override long ___ddE(___ddJAC source, ___ddJAC destination, string sourcePath, string destinationPath, bool notify)
+        protected override long DownloadFile(___ddJAC source, ___ddJAC destination, string sourcePath, string destinationPath, bool notify)
         {
             long processedByteCount;
 
@@ -268,12 +268,12 @@ namespace AlsaVia.IO.Compression
             }
             catch (UnauthorizedAccessException inner)
             {
-                throw new BatchItemException(string.Format(BaseFileTransferAdapter.___ddLGC, "Cannot extract file ('{0}'). " + inner.Message,
+                throw new BatchItemException(string.Format(BaseFileTransferAdapter.FormatCulture, "Cannot extract file ('{0}'). " + inner.Message,
                                                   sourcePath), inner);
             }
             catch (IOException inner)
             {
-                throw new BatchItemException(string.Format(BaseFileTransferAdapter.___ddLGC, "Cannot extract file ('{0}'). " + inner.Message,
+                throw new BatchItemException(string.Format(BaseFileTransferAdapter.FormatCulture, "Cannot extract file ('{0}'). " + inner.Message,
                                                   sourcePath), inner);
             }
             catch (ZipException inner)
@@ -283,7 +283,7 @@ namespace AlsaVia.IO.Compression
                     inner.ProblemType == ArchiveProblemType.IncorrectPasswordOrCorruptedData ||
                     inner.ProblemType == ArchiveProblemType.CrcCheckFailed)
                 {
-                    throw new BatchItemException(string.Format(BaseFileTransferAdapter.___ddLGC, "Cannot extract file ('{0}'). " + inner.Message,
+                    throw new BatchItemException(string.Format(BaseFileTransferAdapter.FormatCulture, "Cannot extract file ('{0}'). " + inner.Message,
                                                       sourcePath), inner);
                 }
 
@@ -293,12 +293,12 @@ namespace AlsaVia.IO.Compression
             return processedByteCount;
         }
 
-        protected override long ___ddE(___ddJAC source, ___ddJAC destination, string sourcePath, string destinationPath, long offset, long size)
+        protected override long DownloadFile(___ddJAC source, ___ddJAC destination, string sourcePath, string destinationPath, long offset, long size)
         {
             throw new ZipException("Appending data from archive items is not supported.", ArchiveProblemType.InternalError);
         }
 
-        protected override void ___ddRCC(___ddJAC source, string destinationPath)
+        protected override void DeleteItem(___ddJAC source, string destinationPath)
         {
             ZipItem item = source.___ddPB as ZipItem;
             if (item == null)
@@ -308,7 +308,7 @@ namespace AlsaVia.IO.Compression
             _archive.___ddF6K(item, ___ddVEC.___ddWA == FileTransferType.Delete);
         }
 
-        protected override void ___ddVCC(FileProblemArgs failureInfo, ___ddJAC source, ___ddJAC destination)
+        protected override void OnProblemDetected(FileProblemArgs failureInfo, ___ddJAC source, ___ddJAC destination)
         {
             // The problem event is raised only when ___ddTAD is set; otherwise failureInfo keeps
             // the action it already had. A missing source or destination is reported with size -1
@@ -317,7 +317,7 @@ namespace AlsaVia.IO.Compression
             {
                 long sourceSize, destinationSize;
 				DateTime sourceTime = DateTime.MinValue, destinationTime = DateTime.MinValue;
-                ZipException itemEx = failureInfo.___ddXA as ZipException;
+                ZipException itemEx = failureInfo.Exception as ZipException;
 
                 if (source == null)
                 {
@@ -343,15 +343,15 @@ namespace AlsaVia.IO.Compression
 
                 ZipProblemDetectedEventArgs e = new ZipProblemDetectedEventArgs(itemEx, failureInfo,
                     ToArchiveOperation(___ddVEC.___ddWA), sourceSize, sourceTime, destinationSize, destinationTime,
-                    ___ddPFC ? ___ddCJC : BaseFileTransferAdapter.___ddDJC);
+                    ___ddPFC ? InvalidNameChars : BaseFileTransferAdapter.___ddDJC);
 
                 // Invoke the event.
                 _archive.___ddU9B(new ___ddR9B<ZipProblemDetectedEventArgs>(_archive.___ddRAD), e);
 
                 // The handler's chosen action and new name are written back to failureInfo, so the
                 // framework goes on as the handler decided.
-                failureInfo.___ddOE = (BatchProblemReactions) e.Action;
-                failureInfo.___ddKB = e.NewName;
+                failureInfo.Reaction = (BatchProblemReactions) e.Action;
+                failureInfo.NewName = e.NewName;
             }
         }
 
@@ -387,25 +387,25 @@ namespace AlsaVia.IO.Compression
 
         // We need not to perform these actions at times when we move items.
 
-        protected override object ___ddNB { get { return null; } }
+        protected override object UserState { get { return null; } }
 
-        protected override bool ___ddNJC { get { return false; } }
+        protected override bool TraversalEventsEnabled { get { return false; } }
 
-        protected override bool ___ddOJC { get { return false; } }
+        protected override bool TransferEventsEnabled { get { return false; } }
 
-        protected override bool ___ddPJC { get { return false; } }
+        protected override bool DeleteEventsEnabled { get { return false; } }
 
-        protected override void ___ddYCC(object vSource)
+        protected override void RaiseTraversing(object vSource)
         {
             throw new NotSupportedException();
         }
 
-        protected override void ___ddADC(object value)
+        protected override void RaiseTransferProgress(object value)
         {
             throw new NotSupportedException();
         }
 
-        protected override void ___ddCDC(object value)
+        protected override void RaiseDeleteProgress(object value)
         {
             throw new NotSupportedException();
         }
