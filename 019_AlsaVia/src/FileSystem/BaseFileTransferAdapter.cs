@@ -249,6 +249,22 @@ namespace AlsaVia.FileSystem
 			return reaction;
 		}
 
+		/// <summary>Asks about a failed item: true to retry it, false to skip it; Cancel and Fail throw.</summary>
+		private bool RetryAfter(Exception ex, TransferEntry entry, FileItem destination, string failMessage)
+		{
+			string unused;
+			BatchProblemReactions reaction = Ask(FileTransferIssueType.FileProcessingProblem, ex, entry, destination, ItemReactions, out unused);
+			if (reaction == BatchProblemReactions.Retry)
+				return true;
+			if (reaction == BatchProblemReactions.Skip)
+				return false;
+			if (reaction == BatchProblemReactions.Cancel)
+				throw Canceled();
+			if (ex is BatchItemException)
+				throw ex;
+			throw CreateTransferException(string.Format(FormatCulture, failMessage, entry.SourcePath, ex.Message), ex, FileTransferIssueType.FileProcessingProblem);
+		}
+
 		private static Exception Canceled()
 		{
 			return new OperationCanceledException("The operation was canceled.");
@@ -355,18 +371,10 @@ namespace AlsaVia.FileSystem
 					if (!IsItemError(ex))
 						throw;
 					Step(directory, TransferOperation.DirectoryRetrievalFailed);
-					string unused;
-					BatchProblemReactions reaction = Ask(FileTransferIssueType.FileProcessingProblem, ex, directory, null, ItemReactions, out unused);
-					if (reaction == BatchProblemReactions.Retry)
+					if (RetryAfter(ex, directory, null, "Cannot list directory ('{0}'). {1}"))
 						continue;
-					if (reaction == BatchProblemReactions.Skip)
-					{
-						Step(directory, TransferOperation.DirectoryRetrievalSkipped);
-						return;
-					}
-					if (reaction == BatchProblemReactions.Cancel)
-						throw Canceled();
-					throw CreateTransferException(string.Format(FormatCulture, "Cannot list directory ('{0}'). {1}", directory.SourcePath, ex.Message), ex, FileTransferIssueType.FileProcessingProblem);
+					Step(directory, TransferOperation.DirectoryRetrievalSkipped);
+					return;
 				}
 			}
 			Step(directory, TransferOperation.DirectoryRetrieved);
@@ -473,23 +481,15 @@ namespace AlsaVia.FileSystem
 					if (!IsItemError(ex))
 						throw;
 					Step(entry, TransferOperation.FileProcessingFailed);
-					string unused;
-					BatchProblemReactions reaction = Ask(FileTransferIssueType.FileProcessingProblem, ex, entry, existing, ItemReactions, out unused);
-					if (reaction == BatchProblemReactions.Retry)
+					if (RetryAfter(ex, entry, existing, "Cannot transfer file ('{0}'). {1}"))
 					{
 						Progress(entry, FileTransferProgressState.Retrying);
 						continue;
 					}
-					if (reaction == BatchProblemReactions.Skip)
-					{
-						filesProcessed++;
-						bytesProcessed += entry.Item.Length;
-						Step(entry, TransferOperation.FileSkipped);
-						return;
-					}
-					if (reaction == BatchProblemReactions.Cancel)
-						throw Canceled();
-					throw ex is BatchItemException ? ex : CreateTransferException(string.Format(FormatCulture, "Cannot transfer file ('{0}'). {1}", entry.SourcePath, ex.Message), ex, FileTransferIssueType.FileProcessingProblem);
+					filesProcessed++;
+					bytesProcessed += entry.Item.Length;
+					Step(entry, TransferOperation.FileSkipped);
+					return;
 				}
 			}
 		}
@@ -581,18 +581,12 @@ namespace AlsaVia.FileSystem
 				{
 					if (!IsItemError(ex))
 						throw;
-					string unused;
-					BatchProblemReactions reaction = Ask(FileTransferIssueType.FileProcessingProblem, ex, entry, null, ItemReactions, out unused);
-					if (reaction == BatchProblemReactions.Retry)
+					if (RetryAfter(ex, entry, null, "Cannot delete '{0}'. {1}"))
 					{
 						DeleteProgress(entry, DeleteProgressState.Retrying);
 						continue;
 					}
-					if (reaction == BatchProblemReactions.Skip)
-						return;
-					if (reaction == BatchProblemReactions.Cancel)
-						throw Canceled();
-					throw CreateTransferException(string.Format(FormatCulture, "Cannot delete '{0}'. {1}", entry.SourcePath, ex.Message), ex, FileTransferIssueType.FileProcessingProblem);
+					return;
 				}
 			}
 		}
