@@ -31,6 +31,8 @@ namespace AlsaVia.Tests
 		private sealed class FolderAdapter : BaseFileTransferAdapter
 		{
 			public int FailuresLeft;
+			public FileItemDateTimeType Restore;
+			protected override FileItemDateTimeType RestoreDateTime => Restore;
 			public readonly List<FileTransferProgressEventArgs> Progress = new();
 			protected override void RaiseTransferProgress(object args) => Progress.Add(new FileTransferProgressEventArgs(args));
 			protected override FileItem GetItem(string path) => File.Exists(path) || Directory.Exists(path) ? new LocalFileItem(path) : null;
@@ -141,12 +143,19 @@ namespace AlsaVia.Tests
 		}
 
 		[Fact]
-		public void MoveDeletesSourcesAndDeleteRemovesChildrenFirst()
+		public void MoveDeleteAndDownloadWithTimes()
 		{
 			var engine = new FolderAdapter();
 			engine.RunTransfer(FileTransferType.Upload, Set(Local, "sub", SearchMode.Recurse), Remote, FileCopyType.Move, FileModeMode.DeleteDirectories, LinkFollowMode.FollowLinks, OverwriteMode.ThrowException);
 			Assert.Equal(new[] { "a.txt", "b.log" }, Tree(Local));
 			Assert.Equal(new[] { "sub", "sub/c.txt", "sub/deep", "sub/deep/d.txt", "sub/deep/e.log" }, Tree(Remote));
+
+			// Download back with the remote write time restored on the local copy.
+			var stamp = new DateTime(2020, 1, 2, 3, 4, 6, DateTimeKind.Utc);
+			File.SetLastWriteTimeUtc(Path.Combine(Remote, "sub/c.txt"), stamp);
+			engine.Restore = FileItemDateTimeType.LastWriteTime;
+			engine.RunTransfer(FileTransferType.Download, Set(Remote, "sub/c.txt", SearchMode.Single), Local, FileCopyType.Copy, FileModeMode.None, LinkFollowMode.FollowLinks, OverwriteMode.ThrowException);
+			Assert.Equal(stamp, File.GetLastWriteTimeUtc(Path.Combine(Local, "sub/c.txt")));
 
 			engine.RunTransfer(FileTransferType.Delete, Set(Remote, "sub", SearchMode.Recurse), null, FileCopyType.Copy, FileModeMode.None, LinkFollowMode.FollowLinks, OverwriteMode.ThrowException);
 			Assert.Empty(Tree(Remote));

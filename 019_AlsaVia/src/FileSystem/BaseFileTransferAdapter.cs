@@ -53,6 +53,12 @@ namespace AlsaVia.FileSystem
 			get { return TimeComparisonType.Exact; }
 		}
 
+		/// <summary>Which times of a downloaded file are set from the remote file.</summary>
+		protected virtual FileItemDateTimeType RestoreDateTime
+		{
+			get { return FileItemDateTimeType.None; }
+		}
+
 		/// <summary>Handed to the events as their UserState.</summary>
 		protected virtual object UserState
 		{
@@ -462,6 +468,8 @@ namespace AlsaVia.FileSystem
 					entry.BytesTransferred = localSource
 						? UploadFile(entry.Item, existing, entry.SourcePath, entry.DestinationPath)
 						: DownloadFile(entry.Item, existing, entry.SourcePath, entry.DestinationPath);
+					if (!localSource)
+						RestoreTimes(entry.Item, entry.DestinationPath);
 					if (transferMethod == FileCopyType.Move)
 					{
 						if (localSource)
@@ -492,6 +500,17 @@ namespace AlsaVia.FileSystem
 					return;
 				}
 			}
+		}
+
+		private void RestoreTimes(FileItem source, string localPath)
+		{
+			FileItemDateTimeType times = RestoreDateTime;
+			if ((times & FileItemDateTimeType.CreationTime) != 0 && source.CreationTime != null)
+				File.SetCreationTime(localPath, source.CreationTime.Value);
+			if ((times & FileItemDateTimeType.LastWriteTime) != 0 && source.LastWriteTime != null)
+				File.SetLastWriteTime(localPath, source.LastWriteTime.Value);
+			if ((times & FileItemDateTimeType.LastAccessTime) != 0 && source.LastAccessTime != null)
+				File.SetLastAccessTime(localPath, source.LastAccessTime.Value);
 		}
 
 		private static BatchProblemReactions ToReaction(OverwriteMode mode)
