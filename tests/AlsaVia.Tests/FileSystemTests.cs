@@ -38,14 +38,14 @@ namespace AlsaVia.Tests
 			protected override FileItem GetItem(string path) => File.Exists(path) || Directory.Exists(path) ? new LocalFileItem(path) : null;
 			protected override IEnumerable<FileItem> EnumerateItems(string path) => new DirectoryInfo(path).GetFileSystemInfos().Select(i => (FileItem)new LocalFileItem(i));
 			protected override void CreateDirectory(string path) => Directory.CreateDirectory(path);
-			protected override long UploadFile(FileItem source, FileItem destination, string sourcePath, string destinationPath)
+			protected override long UploadFile(FileItem source, FileItem destination, string sourcePath, string destinationPath, bool overwrite)
 			{
 				if (FailuresLeft-- > 0)
 					throw new IOException("write failed");
-				File.Copy(sourcePath, destinationPath, true);
+				File.Copy(sourcePath, destinationPath, overwrite);
 				return source.Length;
 			}
-			protected override long DownloadFile(FileItem source, FileItem destination, string sourcePath, string destinationPath) => UploadFile(source, destination, sourcePath, destinationPath);
+			protected override long DownloadFile(FileItem source, FileItem destination, string sourcePath, string destinationPath, bool overwrite) => UploadFile(source, destination, sourcePath, destinationPath, overwrite);
 			protected override void DeleteItem(FileItem item, string path) { if (item.IsDirectory) Directory.Delete(path); else File.Delete(path); }
 		}
 

@@ -113,11 +113,14 @@ namespace AlsaVia.FileSystem
 
 		protected abstract void CreateDirectory(string path);
 
-		/// <summary>Copies the local file to the remote path; returns the bytes written.</summary>
-		protected abstract long UploadFile(FileItem source, FileItem destination, string sourcePath, string destinationPath);
+		/// <summary>
+		/// Copies the local file to the remote path; returns the bytes written. destination is the
+		/// existing remote file (null when there is none), and overwrite says it is being replaced.
+		/// </summary>
+		protected abstract long UploadFile(FileItem source, FileItem destination, string sourcePath, string destinationPath, bool overwrite);
 
-		/// <summary>Copies the remote file to the local path; returns the bytes written.</summary>
-		protected abstract long DownloadFile(FileItem source, FileItem destination, string sourcePath, string destinationPath);
+		/// <summary>Copies the remote file to the local path, as UploadFile does the other way.</summary>
+		protected abstract long DownloadFile(FileItem source, FileItem destination, string sourcePath, string destinationPath, bool overwrite);
 
 		protected abstract void DeleteItem(FileItem item, string path);
 
@@ -466,8 +469,8 @@ namespace AlsaVia.FileSystem
 					EnsureDirectory(null, ParentOf(entry.DestinationPath, !localSource), !localSource);
 					Step(entry, TransferOperation.FileProcessing);
 					entry.BytesTransferred = localSource
-						? UploadFile(entry.Item, existing, entry.SourcePath, entry.DestinationPath)
-						: DownloadFile(entry.Item, existing, entry.SourcePath, entry.DestinationPath);
+						? UploadFile(entry.Item, existing, entry.SourcePath, entry.DestinationPath, existing != null)
+						: DownloadFile(entry.Item, existing, entry.SourcePath, entry.DestinationPath, existing != null);
 					if (!localSource)
 						RestoreTimes(entry.Item, entry.DestinationPath);
 					if (transferMethod == FileCopyType.Move)
