@@ -79,6 +79,28 @@ namespace AlsaVia.Tests
 			Assert.Equal(new[] { "a.txt", "sub" }, engine.ProcessedItems.Select(e => e.RelativePath));
 		}
 
+		[Fact]
+		public void LinksAreFollowedSkippedOrReported()
+		{
+			File.CreateSymbolicLink(Path.Combine(Local, "l.txt"), Path.Combine(Local, "a.txt"));
+			Directory.CreateSymbolicLink(Path.Combine(Local, "sub", "loop"), Local);
+			var set = Set(Local, "*.txt", SearchMode.RecurseBackward);
+			var engine = new FolderAdapter();
+			engine.RunTransfer(FileTransferType.Upload, set, Remote, FileCopyType.Copy, FileModeMode.None, LinkFollowMode.FollowLinks, OverwriteMode.ThrowException);
+			Assert.Equal("a.txt", File.ReadAllText(Path.Combine(Remote, "l.txt")));
+			Assert.False(Directory.Exists(Path.Combine(Remote, "sub", "loop")));
+
+			Directory.Delete(Remote, true);
+			engine.RunTransfer(FileTransferType.Upload, set, Remote, FileCopyType.Copy, FileModeMode.None, LinkFollowMode.SkipLinks, OverwriteMode.ThrowException);
+			Assert.Equal(new[] { "a.txt", "sub", "sub/c.txt", "sub/deep", "sub/deep/d.txt" }, Tree(Remote));
+
+			var asked = new List<string>();
+			engine.ProblemDetected += (s, e) => { asked.Add(e.LocalPath); e.Reaction = BatchProblemReactions.Skip; };
+			engine.RunTransfer(FileTransferType.List, set, null, FileCopyType.Copy, FileModeMode.None, LinkFollowMode.ThrowException, OverwriteMode.ThrowException);
+			Assert.Equal(2, asked.Count);
+			Assert.DoesNotContain(engine.ProcessedItems, e => e.Item.IsLink);
+		}
+
 		[Theory]
 		[InlineData(OverwriteMode.Overwrite, "new", false)]
 		[InlineData(OverwriteMode.Skip, "old!", false)]

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 
 namespace AlsaVia.FileSystem
 {
@@ -14,6 +15,7 @@ namespace AlsaVia.FileSystem
 		public string RelativePath;
 		public string SourcePath;
 		public string DestinationPath;
+		public string RealPath;
 		public TransferOperation State;
 		public long BytesTransferred;
 	}
@@ -355,6 +357,8 @@ namespace AlsaVia.FileSystem
 				throw CreateOperationException(string.Format(FormatCulture, "Path '{0}' not found.", basePath));
 
 			TransferEntry rootEntry = new TransferEntry { Item = root, SourcePath = basePath, RelativePath = "" };
+			if (localSource)
+				rootEntry.RealPath = Path.GetFullPath(basePath);
 			Step(rootEntry, TransferOperation.HierarchyRetrieving);
 			if (root.IsDirectory)
 				CollectDirectory(fileSet, rootEntry, localSource, linkMode);
@@ -412,6 +416,15 @@ namespace AlsaVia.FileSystem
 						if (reaction == BatchProblemReactions.Fail)
 							throw CreateTransferException(string.Format(FormatCulture, "Symbolic link found ('{0}').", entry.SourcePath), null, FileTransferIssueType.LinkFound);
 					}
+				}
+
+				// A followed link back to a directory being listed would never end.
+				if (localSource)
+				{
+					FileSystemInfo target = child.IsDirectory && child.IsLink ? Directory.ResolveLinkTarget(entry.SourcePath, true) : null;
+					entry.RealPath = target != null ? target.FullName : Combine(directory.RealPath, child.Name, separator);
+					if (target != null && (directory.RealPath + separator).StartsWith(Path.TrimEndingDirectorySeparator(target.FullName) + separator, StringComparison.Ordinal))
+						continue;
 				}
 
 				if (child.IsDirectory)
@@ -585,6 +598,12 @@ namespace AlsaVia.FileSystem
 				DeleteProgress(entry, entry.Item.IsDirectory ? DeleteProgressState.StartDirectoryBackward : DeleteProgressState.StartFile);
 				try
 				{
+					// A directory still holding items (one skipped or left out) stays.
+					if (entry.Item.IsDirectory && (local ? Directory.EnumerateFileSystemEntries(entry.SourcePath).Any() : EnumerateItems(entry.SourcePath).Any()))
+					{
+						DeleteProgress(entry, DeleteProgressState.DirectoryNotEmpty);
+						return;
+					}
 					if (local)
 					{
 						if (entry.Item.IsDirectory)

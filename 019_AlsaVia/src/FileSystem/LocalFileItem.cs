@@ -48,14 +48,16 @@ namespace AlsaVia.FileSystem
 			get { return IsFile ? ((FileInfo)info).Length : 0; }
 		}
 
+		/// <summary>For a link, whether it points to a file.</summary>
 		public override bool IsFile
 		{
-			get { return info is FileInfo && !IsLink; }
+			get { return info is FileInfo; }
 		}
 
+		/// <summary>For a link, whether it points to a directory.</summary>
 		public override bool IsDirectory
 		{
-			get { return info is DirectoryInfo && !IsLink; }
+			get { return info is DirectoryInfo; }
 		}
 
 		public override bool IsLink
