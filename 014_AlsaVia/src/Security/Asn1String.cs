@@ -28,11 +28,11 @@ namespace AlsaVia.Security
 				this.encoding = Encoding.BigEndianUnicode;
 				break;
 			case Asn1Type.T61String:
-				this.encoding = CharMap.GetEncoding("iso-8859-1");
+				this.encoding = Encoding.GetEncoding("iso-8859-1");
 				break;
 			case Asn1Type.PrintableString:
 			case Asn1Type.IA5String:
-				this.encoding = CharMap.ASCII;
+				this.encoding = Encoding.ASCII;
 				break;
 			case Asn1Type.Utf8String:
 				this.encoding = Encoding.UTF8;

@@ -20,7 +20,7 @@ namespace AlsaVia.Security
 		}
 		public byte[] Contents { get { return this.contents; } }
 		public int UnusedBits { get { return this.unusedBits; } set {  this.unusedBits = value; } }
-		public virtual void Open(Asn1Type type, bool constructed, int length)
+		public virtual void Start(Asn1Type type, bool constructed, int length)
 		{
 			this.buffer = new MemoryStream();
 			if (constructed)
@@ -28,11 +28,11 @@ namespace AlsaVia.Security
 				this.builder = new ConstructedBitStringBuilder(this);
 			}
 		}
-		public virtual IAsn1Component GetChild(Asn1Type type, bool constructed, int length)
+		public virtual IAsn1Component StartConstructed(Asn1Type type, bool constructed, int length)
 		{
 			return this.builder;
 		}
-		public virtual void AppendContent(byte[] data, int offset, int count)
+		public virtual void WriteContent(byte[] data, int offset, int count)
 		{
 			if (count > 0 && this.buffer.Length == 0L)
 			{
@@ -78,7 +78,7 @@ namespace AlsaVia.Security
 		protected virtual void OnEncodeHeader(Asn1Writer writer, byte tag)
 		{
 		}
-		void IAsn1Component.Encode(Asn1Writer writer)
+		void IAsn1Component.WriteTo(Asn1Writer writer)
 		{
 			byte[] i = new byte[this.contents.Length + 1];
 			i[0] = (byte)this.unusedBits;
@@ -97,7 +97,7 @@ namespace AlsaVia.Security
 			{
 				this.owner = owner;
 			}
-			public void Open(Asn1Type type, bool constructed, int length)
+			public void Start(Asn1Type type, bool constructed, int length)
 			{
 				// Segments may only be collected while the owner still holds a zero unused-bit
 				// count.
@@ -107,12 +107,12 @@ namespace AlsaVia.Security
 				}
 				this.buffer = new MemoryStream();
 			}
-			public IAsn1Component GetChild(Asn1Type type, bool constructed, int length)
+			public IAsn1Component StartConstructed(Asn1Type type, bool constructed, int length)
 			{
 				// Segments inside a constructed bit string must be primitive.
 				throw new CryptographicException("Constructed node encountered within constructed primitive node.");
 			}
-			public void AppendContent(byte[] data, int offset, int count)
+			public void WriteContent(byte[] data, int offset, int count)
 			{
 				this.buffer.Write(data, offset, count);
 			}
@@ -126,11 +126,11 @@ namespace AlsaVia.Security
 				// stream's length, not the array's.
 				byte[] i = this.buffer.GetBuffer();
 				// The joined segments start with the count byte; it is set here and then read
-				// again by AppendContent while the owner's buffer is still empty.
+				// again by WriteContent while the owner's buffer is still empty.
 				this.owner.UnusedBits = (int)i[0];
-				this.owner.AppendContent(i, 0, (int)this.buffer.Length);
+				this.owner.WriteContent(i, 0, (int)this.buffer.Length);
 			}
-			void IAsn1Component.Encode(Asn1Writer writer)
+			void IAsn1Component.WriteTo(Asn1Writer writer)
 			{
 			}
 		}

@@ -3,7 +3,7 @@ using System.Security.Cryptography;
 
 namespace AlsaVia.Security
 {
-	internal class BooleanNode : Asn1Primitive
+	internal class BooleanNode : Asn1Object
 	{
 		public BooleanNode()
 		{
@@ -18,15 +18,15 @@ namespace AlsaVia.Security
 			i[0] = (value ? byte.MaxValue : (byte)0);
 			return i;
 		}
-		public override void Open(Asn1Type type, bool constructed, int length)
+		public override void Start(Asn1Type type, bool constructed, int length)
 		{
 			// Rejects anything but a primitive Boolean before the content is read.
 			Asn1Encoder.CheckType(Asn1Type.Boolean, type, constructed);
-			base.Open(type, constructed, length);
+			base.Start(type, constructed, length);
 		}
 		public bool IsTrue()
 		{
-			byte[] i = this.Contents;
+			byte[] i = this.Content;
 			// Only the single byte 0xFF counts as true; any other content, including a missing
 			// one, reads as false.
 			return i != null && i.Length == 1 && i[0] == 255;
@@ -34,7 +34,7 @@ namespace AlsaVia.Security
 		public static BooleanNode Decode(byte[] data)
 		{
 			BooleanNode i = new BooleanNode();
-			Asn1Encoder.Parse(i, data, 0, data.Length);
+			Asn1Encoder.Decode(i, data, 0, data.Length);
 			return i;
 		}
 	}

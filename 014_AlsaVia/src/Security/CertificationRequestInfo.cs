@@ -43,7 +43,7 @@ namespace AlsaVia.Security
 			{
 				// Reading requires a subject, because it is dereferenced without a check after
 				// being set to null.
-				return this.subject.DistinguishedName;
+				return this.subject.Name;
 			}
 			set 
 			{
@@ -79,7 +79,7 @@ namespace AlsaVia.Security
 
 		void IAsn1Component.Start(Asn1Type tagContext, bool tagConstructed, int tagNumber)
 		{
-			Asn1Encoder.VerifyTag(Asn1Type.Sequence, tagContext, tagConstructed);
+			Asn1Encoder.CheckType(Asn1Type.Sequence, tagContext, tagConstructed);
 		}
 
 		/// <summary>
@@ -135,7 +135,7 @@ namespace AlsaVia.Security
 			this.attributes.Validate();
 		}
 
-		void IAsn1Component.Encode(Asn1Writer asn1Stream)
+		void IAsn1Component.WriteTo(Asn1Writer asn1Stream)
 		{
 			// CertificationRequestInfo ::= SEQUENCE {
 			// 		version       INTEGER,

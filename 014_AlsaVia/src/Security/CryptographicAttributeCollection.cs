@@ -8,7 +8,7 @@ namespace AlsaVia.Security {
         internal CryptographicAttributeCollection() : base(Asn1Type.Set) {
         }
 
-        IAsn1Component IAsn1Component.GetChild(Asn1Type type, bool isConstructed, int index) {
+        IAsn1Component IAsn1Component.StartConstructed(Asn1Type type, bool isConstructed, int index) {
             IAsn1Component i = new CryptographicAttributeNode();
             this.AddItem(i);
             return i;

@@ -7,7 +7,7 @@ namespace AlsaVia.Security {
     /// One attribute: an object identifier followed by a set of encoded values.
     /// </summary>
     public class CryptographicAttributeNode : IAsn1Component {
-        private AttributeType attributeType;
+        private Asn1ObjectIdentifier attributeType;
         private readonly CryptographicAttributeValueCollection attributeValues = new CryptographicAttributeValueCollection();
 
         internal CryptographicAttributeNode() {
@@ -27,9 +27,9 @@ namespace AlsaVia.Security {
             if (values == null) {
                 throw new ArgumentNullException("values");
             }
-            this.attributeType = new AttributeType(oid);
+            this.attributeType = new Asn1ObjectIdentifier(oid);
             for (int i = 0; i < values.Length; i++) {
-                EncodedBlock objInListFromByte = new EncodedBlock();
+                Asn1Container objInListFromByte = new Asn1Container();
                 Asn1Encoder.Decode(objInListFromByte, (byte[]) values[i]);
                 this.attributeValues.AddItem(objInListFromByte);
             }
@@ -44,12 +44,12 @@ namespace AlsaVia.Security {
             node.attributeType = this.attributeType;
             for (int i = 0; i < this.attributeValues.Count; i++) {
                 byte[] b = this.attributeValues[i];
-                node.attributeValues.AddItem(new EncodedBlock(b));
+                node.attributeValues.AddItem(new Asn1Container(b));
             }
             return node;
         }
 
-        void IAsn1Component.Open(Asn1Type type, bool isConstructed, int index) {
+        void IAsn1Component.Start(Asn1Type type, bool isConstructed, int index) {
             Asn1Encoder.CheckType(Asn1Type.Sequence, type, isConstructed);
         }
 
@@ -57,10 +57,10 @@ namespace AlsaVia.Security {
         /// The type is created only when index 0 appears, so Finish can detect an attribute decoded
         /// without one.
         /// </summary>
-        IAsn1Component IAsn1Component.GetChild(Asn1Type type, bool isConstructed, int index) {
+        IAsn1Component IAsn1Component.StartConstructed(Asn1Type type, bool isConstructed, int index) {
             switch (index) {
             case 0:
-                this.attributeType = new AttributeType();
+                this.attributeType = new Asn1ObjectIdentifier();
                 return this.attributeType;
 
             case 1:
@@ -69,7 +69,7 @@ namespace AlsaVia.Security {
             return null;
         }
 
-        void IAsn1Component.AppendContent(byte[] buffer, int offset, int count) {
+        void IAsn1Component.WriteContent(byte[] buffer, int offset, int count) {
         }
 
         void IAsn1Component.Finish() {
@@ -81,8 +81,8 @@ namespace AlsaVia.Security {
         /// <summary>
         /// Writes only the two children; no sequence wrapper is written here.
         /// </summary>
-        void IAsn1Component.Encode(Asn1Writer writer) {
-            writer.WriteItems(new IAsn1Component[] { this.attributeType, this.attributeValues });
+        void IAsn1Component.WriteTo(Asn1Writer writer) {
+            writer.WriteSequence(new IAsn1Component[] { this.attributeType, this.attributeValues });
         }
 
         /// <summary>

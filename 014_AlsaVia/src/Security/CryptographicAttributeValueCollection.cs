@@ -11,15 +11,15 @@ namespace AlsaVia.Security {
         /// <summary>
         /// Each decoded child is stored as raw encoded bytes in order.
         /// </summary>
-        IAsn1Component IAsn1Component.GetChild(Asn1Type type, bool isConstructed, int index) {
-            IAsn1Component i = new EncodedBlock();
+        IAsn1Component IAsn1Component.StartConstructed(Asn1Type type, bool isConstructed, int index) {
+            IAsn1Component i = new Asn1Container();
             this.AddItem(i);
             return i;
         }
 
         public byte[] this[int index] {
             get {
-                return ((EncodedBlock) base[index]).Data;
+                return ((Asn1Container) base[index]).Content;
             }
         }
 

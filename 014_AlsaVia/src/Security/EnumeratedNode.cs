@@ -3,7 +3,7 @@ using System.Security.Cryptography;
 
 namespace AlsaVia.Security
 {
-	internal class EnumeratedNode : Asn1Primitive
+	internal class EnumeratedNode : Asn1Object
 	{
 		internal EnumeratedNode()
 		{
@@ -25,16 +25,16 @@ namespace AlsaVia.Security
 			}
 			return (byte[])data.Clone();
 		}
-		public override void Open(Asn1Type type, bool constructed, int length)
+		public override void Start(Asn1Type type, bool constructed, int length)
 		{
 			// Rejects anything but a primitive Enumerated before the content is read.
 			Asn1Encoder.CheckType(Asn1Type.Enumerated, type, constructed);
-			base.Open(type, constructed, length);
+			base.Start(type, constructed, length);
 		}
 		public static EnumeratedNode Decode(byte[] data)
 		{
 			EnumeratedNode i = new EnumeratedNode();
-			Asn1Encoder.Parse(i, data, 0, data.Length);
+			Asn1Encoder.Decode(i, data, 0, data.Length);
 			return i;
 		}
 	}

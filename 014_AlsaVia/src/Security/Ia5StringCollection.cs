@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Text;
 
 namespace AlsaVia.Security
 {
@@ -13,7 +14,7 @@ namespace AlsaVia.Security
         {
         }
 
-        IAsn1Component IAsn1Component.GetChild(Asn1Type type, bool constructed, int tag)
+        IAsn1Component IAsn1Component.StartConstructed(Asn1Type type, bool constructed, int tag)
         {
             IAsn1Component entry;
 
@@ -25,8 +26,8 @@ namespace AlsaVia.Security
                 case 65538:
                 case 65542:
                     {
-                        entry = new TaggedElement(new Ia5StringElement(), tag - 65536, Asn1Type.IA5String);
-                        method_2(entry);
+                        entry = new Asn1Tagged(new Asn1String(), tag - 65536, Asn1Type.IA5String);
+                        AddItem(entry);
                         return entry;
                     }
             }
@@ -37,7 +38,7 @@ namespace AlsaVia.Security
         public void AddEntry(string value, AttributeKind kind)
         {
             // The value is converted with the ASCII map; a null value is not checked here.
-            method_2(new TaggedElement(new Ia5StringElement(Asn1Type.IA5String, CharMap.ASCII.GetBytes(value)), (int)kind, Asn1Type.IA5String));
+            AddItem(new Asn1Tagged(new Asn1String(Asn1Type.IA5String, Encoding.ASCII.GetBytes(value)), (int)kind, Asn1Type.IA5String));
         }
 
         /// <summary>
@@ -48,12 +49,12 @@ namespace AlsaVia.Security
         {
             int val = (int)kind;
             ArrayList arrayList = new ArrayList();
-            foreach (TaggedElement tag in this)
+            foreach (Asn1Tagged tag in this)
             {
-                Int32 num = (Int32)tag.Int32_0;
+                Int32 num = (Int32)tag.Tag;
                 if (num.Equals(val))
                 {
-                    arrayList.Add(((Ia5StringElement)tag.Interface1_0).String_0);
+                    arrayList.Add(((Asn1String)tag.Component).Text);
                 }
             }
             return (string[])arrayList.ToArray(typeof(string));

@@ -5,7 +5,7 @@ namespace AlsaVia.Security
 	/// <summary>
 	/// Keeps an issuer name both as encoded bytes and as a DistinguishedName built from them.
 	/// </summary>
-	internal class IssuerName : EncodedBlock
+	internal class IssuerName : Asn1Container
 	{
 		// Members
 		//
@@ -46,7 +46,7 @@ namespace AlsaVia.Security
 		{
 			base.Finish( );
 			// The name is rebuilt from the decoded bytes after the base has collected them.
-			this.distinguishedName = new DistinguishedName( this.Contents );
+			this.distinguishedName = new DistinguishedName( this.Content );
 		}
 	}
 }

@@ -188,7 +188,7 @@ namespace AlsaVia.Security
 
         public static readonly LargeInteger Two = FromInt(2);
 
-        private static RandomNumberGenerator rng = CryptoHelper.CreateRandomNumberGenerator();
+        private static RandomNumberGenerator rng = RandomNumberGenerator.Create();
 
         #endregion
 

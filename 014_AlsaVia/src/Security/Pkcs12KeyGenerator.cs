@@ -47,7 +47,7 @@ namespace AlsaVia.Security
 			{
 				throw new ArgumentNullException("salt");
 			}
-			this.hashTransform = HashingAlgorithm.smethod_2((HashAlgorithm)Activator.CreateInstance(alg));
+			this.hashTransform = HashingAlgorithm.CreateTransform((HashAlgorithm)Activator.CreateInstance(alg));
 			this.Initialize(password, salt, iterations, id);
 		}
 

@@ -66,7 +66,7 @@ namespace AlsaVia.Security
 
 		void IAsn1Component.Start(Asn1Type tagContext, bool tagConstructed, int tagNumber)
 		{
-			Asn1Encoder.VerifyTag(Asn1Type.Sequence, tagContext, tagConstructed);
+			Asn1Encoder.CheckType(Asn1Type.Sequence, tagContext, tagConstructed);
 		}
 
 		/// <summary>
@@ -113,7 +113,7 @@ namespace AlsaVia.Security
 		/// The write order must stay key then challenge, matching the numbering 0 and 1 in
 		/// StartConstructed.
 		/// </summary>
-		void IAsn1Component.Encode(Asn1Writer asn1Stream)
+		void IAsn1Component.WriteTo(Asn1Writer asn1Stream)
 		{
 			//	PublicKeyAndChallenge ::= SEQUENCE {
 			//	SubjectPublicKeyInfo  PublicKeyInfo,

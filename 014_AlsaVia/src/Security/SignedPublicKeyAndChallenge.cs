@@ -55,11 +55,11 @@ namespace AlsaVia.Security
 		public bool Validate(string challenge) 
 		{
 			// Validate the certificate signature
-			SignatureHashAlgorithm signatureAlgorithm = this.algorithmIdentifierSignature.GetSignatureAlgorithm();
+			SignatureHashAlgorithm signatureAlgorithm = this.algorithmIdentifierSignature.GetSignatureHashAlgorithm();
 			// The signature algorithm is mapped back to an AlgorithmId to reach its hash. A null
 			// hash means no hasher is available, and this throws instead of returning false.
-			AlgorithmId ai = AlgorithmId.GetAlgorithmIdentifier(signatureAlgorithm);
-			HashingAlgorithm ha = ai.GetHashAlgorithm();
+			AlgorithmId ai = AlgorithmId.CreateHashAlgorithm(signatureAlgorithm);
+			HashingAlgorithm ha = ai.CreateHashingAlgorithm();
 			if (ha == null)
 			{
 				throw new CryptographicException("Unsupported hash algorithm.");
@@ -111,14 +111,14 @@ namespace AlsaVia.Security
 		[Obsolete("This property is deprecated. Use PublicKey property instead.", false)]
 		public SubjectPublicKeyInfo PublicKeyInfo
 		{
-			get { return this.publicKeyAndChallenge.KeyInfo.GetSubjectPublicKeyInfo(); }
+			get { return this.publicKeyAndChallenge.KeyInfo.ToSubjectPublicKeyInfo(); }
 		}
 
 		#region ASN1Stream Interface
 
 		void IAsn1Component.Start(Asn1Type tagContext, bool tagConstructed, int tagNumber)
 		{
-			Asn1Encoder.VerifyTag(Asn1Type.Sequence, tagContext, tagConstructed);
+			Asn1Encoder.CheckType(Asn1Type.Sequence, tagContext, tagConstructed);
 		}
 
 		/// <summary>
@@ -172,7 +172,7 @@ namespace AlsaVia.Security
 			Asn1Encoder.Decode(this.publicKeyAndChallenge, this.octetStringPublicKeyChallenge.Content);
 		}
 
-		void IAsn1Component.Encode(Asn1Writer asn1Stream)
+		void IAsn1Component.WriteTo(Asn1Writer asn1Stream)
 		{
 			// SignedPublicKeyAndChallenge ::= SEQUENCE {
 			// 		publicKeyAndChallenge PublicKeyAndChallenge,

@@ -41,7 +41,7 @@ namespace AlsaVia.Security
 		// Members
 		//
 
-		private EncodedBlock					encodedCertificateRequestInfo = null;
+		private Asn1Container					encodedCertificateRequestInfo = null;
 		private AlgorithmId				signatureAlgorithmIdentifier = null;
 		private BitStringNode				signatureBits = null;
 
@@ -123,7 +123,7 @@ namespace AlsaVia.Security
 				}
 			}
 
-			string requestString = CharMap.ASCII.GetString( request, 0, request.Length );
+			string requestString = Encoding.ASCII.GetString( request, 0, request.Length );
 			// Trailing NULs are trimmed first so a zero-padded buffer still ends with the END
 			// marker after whitespace is trimmed.
 			requestString = requestString.TrimEnd( '\0' ).Trim( );
@@ -204,7 +204,7 @@ namespace AlsaVia.Security
 			HashingAlgorithm hashingAlgorithm = this.GetHashingAlgorithm( out signatureHashAlgorithm );
 
 			// hash encoded certificate request info
-			byte[] requestInfoHash = hashingAlgorithm.ComputeHash( this.encodedCertificateRequestInfo.Contents );
+			byte[] requestInfoHash = hashingAlgorithm.ComputeHash( this.encodedCertificateRequestInfo.Content );
 
 			using ( AsymmetricKeyAlgorithm algorithm = new AsymmetricKeyAlgorithm( ) )
 			{
@@ -378,7 +378,7 @@ namespace AlsaVia.Security
 			byte[] encodedCertificateRequestInfoBytes = Asn1Writer.Encode( this.certificationRequestInfo );
 
 			// The encoded bytes are kept so Validate and WriteTo use exactly what was signed.
-			this.encodedCertificateRequestInfo = new EncodedBlock( encodedCertificateRequestInfoBytes );
+			this.encodedCertificateRequestInfo = new Asn1Container( encodedCertificateRequestInfoBytes );
 			#endregion
 
 			// hash encoded certificate request info
@@ -570,17 +570,17 @@ namespace AlsaVia.Security
 		// Decoding interface methods
 		//
 
-		void IAsn1Component.Open( Asn1Type tag, bool constructed, int index )
+		void IAsn1Component.Start( Asn1Type tag, bool constructed, int index )
 		{
 			// read and check sequence tag in optimal way
 			// ------
-			Asn1Encoder.CheckTag( Asn1Type.Sequence, tag, constructed );
+			Asn1Encoder.CheckType( Asn1Type.Sequence, tag, constructed );
 		}
 
 		/// <summary>
 		/// Children are taken by position: request info, signature algorithm, then signature bits.
 		/// </summary>
-		IAsn1Component IAsn1Component.GetChild( Asn1Type tag, bool constructed, int index )
+		IAsn1Component IAsn1Component.StartConstructed( Asn1Type tag, bool constructed, int index )
 		{
 			// create children
 			// ------
@@ -589,7 +589,7 @@ namespace AlsaVia.Security
 				case 0:
 					// The request info is kept as raw encoded bytes so the signature can be
 					// checked over them unchanged.
-					this.encodedCertificateRequestInfo = new EncodedBlock( );
+					this.encodedCertificateRequestInfo = new Asn1Container( );
 					return this.encodedCertificateRequestInfo;
 
 				case 1:
@@ -603,7 +603,7 @@ namespace AlsaVia.Security
 			return null;
 		}
 
-		void IAsn1Component.AppendContent( byte[] buffer, int index, int length )
+		void IAsn1Component.WriteContent( byte[] buffer, int index, int length )
 		{
 			// children already did all the stuff, just return
 		}
@@ -627,7 +627,7 @@ namespace AlsaVia.Security
 
 			// Request info is decoded only after all three parts are present.
 			this.certificationRequestInfo = new CertificationRequestInfo( );
-			Asn1Encoder.Decode( this.certificationRequestInfo, this.encodedCertificateRequestInfo.Contents );
+			Asn1Encoder.Decode( this.certificationRequestInfo, this.encodedCertificateRequestInfo.Content );
 
 			this.subject = this.certificationRequestInfo.Subject.Clone( );
 
@@ -654,7 +654,7 @@ namespace AlsaVia.Security
 
 		void IAsn1Component.WriteTo( Asn1Writer writer )
 		{
-			writer.Write( this.encodedCertificateRequestInfo, this.signatureAlgorithmIdentifier, this.signatureBits );
+			writer.WriteSequence( this.encodedCertificateRequestInfo, this.signatureAlgorithmIdentifier, this.signatureBits );
 		}
 	}
 }

@@ -1,0 +1,73 @@
+using System;
+using System.Security.Cryptography;
+
+namespace AlsaVia.Security
+{
+	/// <summary>A hash algorithm by id; .NET's hash classes do the work.</summary>
+	public class HashingAlgorithm
+	{
+		private readonly HashingAlgorithmId id;
+
+		public HashingAlgorithm(HashingAlgorithmId id)
+		{
+			this.id = id;
+		}
+
+		private HashAlgorithm Create()
+		{
+			switch (this.id)
+			{
+				case HashingAlgorithmId.MD5: return MD5.Create();
+				case HashingAlgorithmId.SHA1: return SHA1.Create();
+				case HashingAlgorithmId.SHA256: return SHA256.Create();
+				case HashingAlgorithmId.SHA384: return SHA384.Create();
+				case HashingAlgorithmId.SHA512: return SHA512.Create();
+			}
+			throw new CryptographicException("Unsupported hash algorithm.");
+		}
+
+		public byte[] ComputeHash(byte[] data)
+		{
+			using (HashAlgorithm algorithm = this.Create())
+			{
+				return algorithm.ComputeHash(data);
+			}
+		}
+
+		internal IHashTransform CreateTransform()
+		{
+			return CreateTransform(this.Create());
+		}
+
+		internal static IHashTransform CreateTransform(HashAlgorithm algorithm)
+		{
+			return new Transform(algorithm);
+		}
+
+		private sealed class Transform : IHashTransform
+		{
+			private readonly HashAlgorithm algorithm;
+
+			public Transform(HashAlgorithm algorithm)
+			{
+				this.algorithm = algorithm;
+			}
+
+			public void Process(byte[] buffer, int offset, int count)
+			{
+				this.algorithm.TransformBlock(buffer, offset, count, null, 0);
+			}
+
+			public byte[] GetHash()
+			{
+				this.algorithm.TransformFinalBlock(Array.Empty<byte>(), 0, 0);
+				return this.algorithm.Hash;
+			}
+
+			public void Reset()
+			{
+				this.algorithm.Initialize();
+			}
+		}
+	}
+}
