@@ -1,0 +1,111 @@
+#pragma warning disable SYSLIB0021 // SHA1Managed: Pkcs12KeyGenerator takes a HashAlgorithm type it can create
+using System.Diagnostics;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+using AlsaVia.Security;
+using Xunit;
+
+namespace AlsaVia.Tests
+{
+	// Part 014 (security). No host: Debian's openssl command makes and checks the other side.
+	public class SecurityTests
+	{
+		private static string Openssl(string arguments, string dir)
+		{
+			var info = new ProcessStartInfo("openssl", arguments) { WorkingDirectory = dir, RedirectStandardOutput = true, RedirectStandardError = true };
+			using var p = Process.Start(info);
+			string output = p.StandardOutput.ReadToEnd() + p.StandardError.ReadToEnd();
+			p.WaitForExit();
+			Assert.True(p.ExitCode == 0, "openssl " + arguments + ": " + output);
+			return output;
+		}
+
+		private static string TempDir()
+		{
+			return Directory.CreateTempSubdirectory("alsavia-sec").FullName;
+		}
+
+		private static DistinguishedName Name(string name)
+		{
+			return new DistinguishedName(new X500DistinguishedName(name).RawData);
+		}
+
+		[Fact]
+		public void CertificationRequest_SignReadBack_OpensslVerifies()
+		{
+			using RSA rsa = RSA.Create(2048);
+			DistinguishedName subject = Name("CN=alsavia.test, O=AlsaVia");
+			var request = new SysCertificationRequest(subject, new PublicKeyInfo(rsa.ExportParameters(false)));
+			request.Sign(rsa, SignatureHashAlgorithm.Sha256);
+			byte[] der = request.Encode();
+
+			var back = new SysCertificationRequest(der);
+			Assert.True(back.Validate(subject));
+			Assert.False(back.Validate(Name("CN=other.test")));
+
+			string dir = TempDir();
+			File.WriteAllBytes(Path.Combine(dir, "req.der"), der);
+			string output = Openssl("req -inform DER -in req.der -verify -noout -subject", dir);
+			Assert.Contains("verify OK", output);
+			Assert.Contains("alsavia.test", output);
+		}
+
+		[Fact]
+		public void CertificationRequest_FromOpensslPem_ValidatesAndGivesHostnames()
+		{
+			string dir = TempDir();
+			Openssl("req -new -newkey rsa:2048 -nodes -keyout key.pem -out req.pem -subj /CN=host.test -addext subjectAltName=DNS:a.test,DNS:b.test,IP:127.0.0.1", dir);
+			var request = new SysCertificationRequest(File.ReadAllBytes(Path.Combine(dir, "req.pem")));
+			Assert.True(request.Validate());
+			Assert.Equal(new[] { "a.test", "b.test" }, request.GetAlternativeHostnames());
+
+			// One byte of the signed request info changed: the signature no longer holds.
+			byte[] der = request.Encode();
+			int at = Array.IndexOf(der, (byte)'h', 20);
+			der[at] = (byte)'x';
+			Assert.False(new SysCertificationRequest(der).Validate());
+		}
+
+		[Fact]
+		public void SignedPublicKeyAndChallenge_FromOpenssl_Verifies()
+		{
+			string dir = TempDir();
+			Openssl("genrsa -out key.pem 2048", dir);
+			string spkac = Openssl("spkac -key key.pem -challenge hello -digest sha256", dir).Trim();
+			byte[] der = Convert.FromBase64String(spkac.Substring(spkac.IndexOf('=') + 1));
+
+			var signed = new SignedPublicKeyAndChallenge(der);
+			Assert.True(signed.Validate("hello"));
+			Assert.False(signed.Validate("Hello"));
+			Assert.Equal(KeyAlgorithm.RSA, signed.PublicKey.GetKeyAlgorithm());
+		}
+
+		[Fact]
+		public void Pkcs12KeyGenerator_DerivesAsRfc7292AppendixB()
+		{
+			// Known PKCS#12 (RFC 7292 appendix B) vectors: SHA-1, password "queeg", 1000 iterations.
+			byte[] salt = Convert.FromHexString("05DEC959ACFF72F7");
+			var key = new Pkcs12KeyGenerator(typeof(SHA1Managed), "queeg", salt, 1000, Pkcs12KeyGenerator.KeyMaterial);
+			Assert.Equal("ED2034E36328830FF09DF1E1A07DD357185DAC0D4F9EB3D4", Convert.ToHexString(key.GetBytes(24)));
+			var iv = new Pkcs12KeyGenerator(typeof(SHA1Managed), "queeg", salt, 1000, Pkcs12KeyGenerator.IVMaterial);
+			Assert.Equal("11DEDAD7758D4860", Convert.ToHexString(iv.GetBytes(8)));
+
+			// Taken in pieces across a block boundary, the bytes are the same.
+			var pieces = new Pkcs12KeyGenerator(typeof(SHA1Managed), "smeg", Convert.FromHexString("0A58CF64530D823F"), 1, 1);
+			Assert.Equal("8AAAE6297B6CB04642AB5B077851284EB7128F1A2A7FBCA3",
+				Convert.ToHexString(pieces.GetBytes(7)) + Convert.ToHexString(pieces.GetBytes(17)));
+		}
+
+		[Theory]
+		[InlineData("3082")]                 // length bytes missing
+		[InlineData("300A020101")]           // length longer than the data
+		[InlineData("3003020101FF")]         // data after the end
+		[InlineData("3003310100")]           // a SET where the request info SEQUENCE stands
+		[InlineData("30800201010000")]       // indefinite form closed too early for the parts
+		public void MalformedDer_EndsInCryptographicException(string hex)
+		{
+			Assert.ThrowsAny<CryptographicException>(() => new SysCertificationRequest(Convert.FromHexString(hex)));
+			Assert.ThrowsAny<CryptographicException>(() => new SignedPublicKeyAndChallenge(Convert.FromHexString(hex)));
+		}
+	}
+}
