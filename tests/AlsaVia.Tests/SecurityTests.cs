@@ -96,6 +96,58 @@ namespace AlsaVia.Tests
 				Convert.ToHexString(pieces.GetBytes(7)) + Convert.ToHexString(pieces.GetBytes(17)));
 		}
 
+		private static X509Certificate2 Issue(string name, X509Certificate2 issuer, RSA key, bool ca, int days)
+		{
+			var request = new CertificateRequest(name, key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+			request.CertificateExtensions.Add(new X509BasicConstraintsExtension(ca, false, 0, true));
+			request.CertificateExtensions.Add(new X509SubjectKeyIdentifierExtension(request.PublicKey, false));
+			DateTimeOffset now = DateTimeOffset.UtcNow;
+			if (issuer == null)
+				return request.CreateSelfSigned(now.AddDays(-10), now.AddDays(days));
+			return request.Create(issuer, now.AddDays(days < 0 ? -5 : -1), now.AddDays(days), Guid.NewGuid().ToByteArray()[..8]).CopyWithPrivateKey(key);
+		}
+
+		[Fact]
+		public void CertificateSearch_FindsIssuerChainInStore_AndValidates()
+		{
+			using RSA k1 = RSA.Create(2048), k2 = RSA.Create(2048), k3 = RSA.Create(2048);
+			X509Certificate2 root = Issue("CN=AlsaVia Test Root", null, k1, true, 30);
+			X509Certificate2 inter = Issue("CN=AlsaVia Test CA", root, k2, true, 20);
+			X509Certificate2 leaf = Issue("CN=leaf.test", inter, k3, false, 10);
+			var store = new SysCertificateStore();
+			foreach (X509Certificate2 c in new[] { leaf, root, inter })
+				store.Add(new SysCertificate(c.RawData));
+
+			var byIssuer = new SubjectIdentifier(Name(inter.Subject), leaf.SerialNumberBytes.ToArray());
+			SysCertificateChain chain = SysCertificateSearch.Default.Find(byIssuer, store);
+			Assert.Equal(3, chain.Count);
+			Assert.Equal(inter.Subject, chain[1].GetSubject().ToString());
+			Assert.Equal(root.Subject, chain[2].GetSubject().ToString());
+
+			byte[] ski = new SysCertificate(leaf.RawData).GetSubjectKeyIdentifier();
+			Assert.Equal(3, SysCertificateSearch.CreateFinder(chain).Find(new SubjectIdentifier(ski), null).Count);
+
+			// Signatures and times hold; only the test root is not trusted by this machine.
+			SysCertValidationResult result = chain.Validate();
+			Assert.False(result.Valid);
+			Assert.Equal(SysCertValidationStatus.UntrustedRoot, result.Status);
+		}
+
+		[Fact]
+		public void CertificateSearch_UnknownSerialAndExpiredCertificate()
+		{
+			using RSA k1 = RSA.Create(2048), k2 = RSA.Create(2048);
+			X509Certificate2 root = Issue("CN=AlsaVia Test Root", null, k1, true, 30);
+			X509Certificate2 expired = Issue("CN=old.test", root, k2, false, -2);
+			var store = new SysCertificateStore();
+			store.Add(new SysCertificate(root.RawData));
+			store.Add(new SysCertificate(expired.RawData));
+
+			Assert.Null(SysCertificateSearch.Default.Find(new SubjectIdentifier(Name(root.Subject), new byte[] { 1, 2, 3 }), store));
+			SysCertificateChain chain = SysCertificateSearch.Default.Find(new SubjectIdentifier(Name(root.Subject), expired.SerialNumberBytes.ToArray()), store);
+			Assert.True(chain.Validate().Status.HasFlag(SysCertValidationStatus.TimeNotValid));
+		}
+
 		[Theory]
 		[InlineData("3082")]                 // length bytes missing
 		[InlineData("300A020101")]           // length longer than the data

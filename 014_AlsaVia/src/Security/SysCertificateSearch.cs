@@ -1,6 +1,5 @@
 using System;
 using System.Security.Cryptography;
-using AlsaVia.Security.X509;
 
 namespace AlsaVia.Security {
 	/// <summary>
@@ -48,14 +47,14 @@ namespace AlsaVia.Security {
 								case SubjectIdentifierType.IssuerAndSerialNumber:
 									// Issuers are compared by their string form, so two names that
 									// render the same text count as equal.
-									if (subjectIdentifier.Issuer.ToString() == chains[i][j].GetIssuer().ToString() && DsaInteger.smethod_8(subjectIdentifier.SerialNumber, chains[i][j].GetSerialNumber())) {
+									if (subjectIdentifier.Issuer.ToString() == chains[i][j].GetIssuer().ToString() && DsaInteger.ArraysEqual(subjectIdentifier.SerialNumber, chains[i][j].GetSerialNumber())) {
 										return chains[i];
 									}
 									continue;
 								case SubjectIdentifierType.SubjectKeyIdentifier: {
 										byte[] ski = chains[i][j].GetSubjectKeyIdentifier();
 										byte[] byteToCompare = subjectIdentifier.SubjectKeyIdentifier;
-										if (DsaInteger.smethod_8(byteToCompare, ski)) {
+										if (DsaInteger.ArraysEqual(byteToCompare, ski)) {
 											return chains[i];
 										}
 										// When a certificate carries no subject key identifier, a
@@ -65,13 +64,13 @@ namespace AlsaVia.Security {
 										if (ski == null) {
 											var hashAlgo = new HashingAlgorithm(HashingAlgorithmId.SHA1);
 											ski = hashAlgo.ComputeHash(chains[i][j].GetPublicKey());
-											if (DsaInteger.smethod_8(byteToCompare, ski)) {
+											if (DsaInteger.ArraysEqual(byteToCompare, ski)) {
 												return chains[i];
 											}
 											RSAParameters rsaParams = chains[i][j].GetRSAParameters(false, true);
 											PublicKeyInfo pki = new PublicKeyInfo(rsaParams);
 											ski = hashAlgo.ComputeHash(pki.Encode());
-											if (DsaInteger.smethod_8(byteToCompare, ski)) {
+											if (DsaInteger.ArraysEqual(byteToCompare, ski)) {
 												return chains[i];
 											}
 										}
@@ -149,7 +148,7 @@ namespace AlsaVia.Security {
 				}
 				// Only the first certificate found is used; the additional store is passed on to
 				// build its chain.
-				SysCertificateChain certificateChain = SysCertificateChain.smethod_0(foundCertificate[0], additional);
+				SysCertificateChain certificateChain = SysCertificateChain.BuildChain(foundCertificate[0], additional);
 				return certificateChain;
 			}
 		}
