@@ -148,6 +148,38 @@ namespace AlsaVia.Tests
 			Assert.True(chain.Validate().Status.HasFlag(SysCertValidationStatus.TimeNotValid));
 		}
 
+		[Fact]
+		public void EnvelopedData_EncryptDecrypt_OpensslReadsIt()
+		{
+			using RSA key = RSA.Create(2048);
+			X509Certificate2 cert = Issue("CN=recipient.test", null, key, false, 30);
+			string dir = TempDir();
+			File.WriteAllText(Path.Combine(dir, "cert.pem"), cert.ExportCertificatePem());
+			File.WriteAllText(Path.Combine(dir, "key.pem"), key.ExportPkcs8PrivateKeyPem());
+			byte[] content = System.Text.Encoding.UTF8.GetBytes("enveloped for recipient.test");
+
+			var envelope = new EnvelopedData(new EnvelopedContentInfo(content));
+			envelope.Recipients.Add(new KeyTransRecipientInfo(new SysCertificate(cert)));
+			File.WriteAllBytes(Path.Combine(dir, "env.der"), envelope.Encode());
+			Openssl("cms -decrypt -inform DER -in env.der -recip cert.pem -inkey key.pem -out plain.bin", dir);
+			Assert.Equal(content, File.ReadAllBytes(Path.Combine(dir, "plain.bin")));
+
+			var store = new SysCertificateStore();
+			store.Add(new SysCertificate(cert));
+			var back = new EnvelopedData(File.ReadAllBytes(Path.Combine(dir, "env.der")));
+			back.Decrypt(store);
+			Assert.Equal(content, back.ContentInfo.Content);
+
+			// What openssl encrypts (3DES here) the library decrypts too.
+			Openssl("cms -encrypt -binary -des3 -outform DER -in plain.bin -out ossl.der cert.pem", dir);
+			var fromOpenssl = new EnvelopedData(File.ReadAllBytes(Path.Combine(dir, "ossl.der")));
+			fromOpenssl.Decrypt(store);
+			Assert.Equal(content, fromOpenssl.ContentInfo.Content);
+
+			// Without the recipient's certificate and key nothing decrypts.
+			Assert.ThrowsAny<CryptographicException>(() => new EnvelopedData(File.ReadAllBytes(Path.Combine(dir, "ossl.der"))).Decrypt(new SysCertificateStore()));
+		}
+
 		[Theory]
 		[InlineData("3082")]                 // length bytes missing
 		[InlineData("300A020101")]           // length longer than the data
@@ -158,6 +190,7 @@ namespace AlsaVia.Tests
 		{
 			Assert.ThrowsAny<CryptographicException>(() => new SysCertificationRequest(Convert.FromHexString(hex)));
 			Assert.ThrowsAny<CryptographicException>(() => new SignedPublicKeyAndChallenge(Convert.FromHexString(hex)));
+			Assert.ThrowsAny<CryptographicException>(() => new EnvelopedData(Convert.FromHexString(hex)));
 		}
 	}
 }

@@ -89,6 +89,29 @@ namespace AlsaVia.Security
 			return null;
 		}
 
+		/// <summary>The content cipher this identifier names (AES or 3DES in CBC mode), with its IV from the parameters.</summary>
+		internal SymmetricKeyAlgorithm CreateSymmetricAlgorithm()
+		{
+			SymmetricAlgorithm algorithm;
+			int keySize;
+			switch (this.oid.Oid.Value)
+			{
+				case "2.16.840.1.101.3.4.1.2": algorithm = Aes.Create(); keySize = 128; break;
+				case "2.16.840.1.101.3.4.1.22": algorithm = Aes.Create(); keySize = 192; break;
+				case "2.16.840.1.101.3.4.1.42": algorithm = Aes.Create(); keySize = 256; break;
+				case Asn1ObjectIdentifier.Des3CbcOid: algorithm = TripleDES.Create(); keySize = 192; break;
+				default:
+					throw new CryptographicException("Unsupported content encryption algorithm " + this.oid.Oid.Value + ".");
+			}
+			if (this.parameters == null)
+			{
+				algorithm.Dispose();
+				throw new CryptographicException("The content encryption algorithm has no IV.");
+			}
+			byte[] iv = Asn1OctetString.FromEncoding(Asn1Writer.Encode(this.parameters)).Content;
+			return new SymmetricKeyAlgorithm(algorithm, keySize, iv);
+		}
+
 		void IAsn1Component.Start(Asn1Type type, bool constructed, int length)
 		{
 			Asn1Encoder.CheckType(Asn1Type.Sequence, type, constructed);

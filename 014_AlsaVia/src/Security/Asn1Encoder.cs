@@ -15,6 +15,10 @@ namespace AlsaVia.Security
 					match = type == Asn1Type.Utf8String || type == Asn1Type.PrintableString || type == Asn1Type.T61String
 						|| type == Asn1Type.IA5String || type == Asn1Type.BmpString;
 					break;
+				case Asn1Type.Tagged:
+					// A CHOICE or a tag's content: the node itself checks what it finds.
+					match = true;
+					break;
 				case Asn1Type.Sequence:
 				case Asn1Type.Set:
 					match = type == expected && constructed;
@@ -52,7 +56,7 @@ namespace AlsaVia.Security
 				throw new ArgumentNullException("component");
 			}
 			int end = offset + count;
-			if (Parse(component, data, offset, end) != end)
+			if (Parse(component, data, offset, end, 0) != end)
 			{
 				throw new CryptographicException("Unexpected data after the end of the ASN.1 encoding.");
 			}
@@ -136,22 +140,23 @@ namespace AlsaVia.Security
 		}
 
 		// Decodes the node at pos into component (null skips it) and returns the position after it.
-		private static int Parse(IAsn1Component component, byte[] data, int pos, int end)
+		// key is the node's number in its parent, as StartConstructed was given it.
+		private static int Parse(IAsn1Component component, byte[] data, int pos, int end, int key)
 		{
 			int start = pos;
 			Header h = ReadHeader(data, ref pos, end);
 			if (component is Asn1Container)
 			{
 				// A container keeps the node's whole encoding.
-				int stop = Parse(null, data, start, end);
-				component.Start(h.Type, h.Constructed, stop - start);
+				int stop = Parse(null, data, start, end, key);
+				component.Start(h.Type, h.Constructed, key);
 				component.WriteContent(data, start, stop - start);
 				component.Finish();
 				return stop;
 			}
 			if (component != null)
 			{
-				component.Start(h.Type, h.Constructed, h.Length);
+				component.Start(h.Type, h.Constructed, key);
 			}
 			if (!h.Constructed)
 			{
@@ -182,12 +187,12 @@ namespace AlsaVia.Security
 					int childPos = pos;
 					Header child = ReadHeader(data, ref childPos, limit);
 					IAsn1Component node = null;
+					int childKey = child.Class == 0 ? index++ : 65536 + child.Number;
 					if (component != null)
 					{
-						int key = child.Class == 0 ? index++ : 65536 + child.Number;
-						node = component.StartConstructed(child.Type, child.Constructed, key);
+						node = component.StartConstructed(child.Type, child.Constructed, childKey);
 					}
-					pos = Parse(node, data, pos, limit);
+					pos = Parse(node, data, pos, limit, childKey);
 				}
 			}
 			if (component != null)

@@ -71,7 +71,7 @@ namespace AlsaVia.Security
 						if (expectedContentType.Value != contentTypeId.Oid.Value)
 							throw new CryptographicException ("Unexpected content type.");
 					}
-					return new ExplicitTagEncoder (content, 0);
+					return new ExplicitTaggedElement (content, 0);
 				case 0:
 					return contentTypeId;
 			}
@@ -95,7 +95,7 @@ namespace AlsaVia.Security
 			Asn1Writer target = writer;
 			IAsn1Component[] items = new IAsn1Component[2];
 			items [0] = contentTypeId;
-			items [1] = new ExplicitTagEncoder (content, 0);
+			items [1] = new ExplicitTaggedElement (content, 0);
 			target.WriteSequence (items);
 		}
 		#endregion	

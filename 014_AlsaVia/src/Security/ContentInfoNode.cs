@@ -10,7 +10,7 @@ namespace AlsaVia.Security
 		// Members
 		//
 
-		private AttributeType contentType;
+		private Asn1ObjectIdentifier contentType;
 		private Asn1OctetString content;
 
 
@@ -27,11 +27,11 @@ namespace AlsaVia.Security
 			{
 				// Without content info the type defaults to OID 1.2.840.113549.1.7.1 and no
 				// content is written.
-				contentType = new AttributeType( "1.2.840.113549.1.7.1" );
+				contentType = new Asn1ObjectIdentifier( "1.2.840.113549.1.7.1" );
 				return;
 			}
 
-			this.contentType = new AttributeType( contentInfo.ContentType );
+			this.contentType = new Asn1ObjectIdentifier( contentInfo.ContentType );
 			if ( !excludeContent )
 			{
 				this.content = new Asn1OctetString( contentInfo.Content, false );
@@ -42,7 +42,7 @@ namespace AlsaVia.Security
 		// Properties
 		//
 
-		public AttributeType ContentType
+		public Asn1ObjectIdentifier ContentType
 		{
 			get { return this.contentType; }
 		}
@@ -55,7 +55,7 @@ namespace AlsaVia.Security
 				{
 					return null;
 				}
-				return this.content.Contents;
+				return this.content.Content;
 			}
 
 			set
@@ -83,7 +83,7 @@ namespace AlsaVia.Security
 			{
 				// The content bytes are copied with true, so the clone does not share them; the
 				// content type is shared.
-				result.content = new Asn1OctetString( this.content.Contents, true );
+				result.content = new Asn1OctetString( this.content.Content, true );
 			}
 
 			return result;
@@ -93,14 +93,14 @@ namespace AlsaVia.Security
 		// Decoding interface methods
 		//
 
-		void IAsn1Component.Open( Asn1Type tag, bool constructed, int index )
+		void IAsn1Component.Start( Asn1Type tag, bool constructed, int index )
 		{
 			// read and check sequence tag in optimal way
 			// ------
-			Asn1Encoder.CheckTag( Asn1Type.Sequence, tag, constructed );
+			Asn1Encoder.CheckType( Asn1Type.Sequence, tag, constructed );
 		}
 
-		IAsn1Component IAsn1Component.GetChild( Asn1Type tag, bool constructed, int index )
+		IAsn1Component IAsn1Component.StartConstructed( Asn1Type tag, bool constructed, int index )
 		{
 			// create content info
 			// ------
@@ -114,14 +114,14 @@ namespace AlsaVia.Security
 					return new ExplicitTaggedElement( this.content, 0 );
 
 				case 0:
-					this.contentType = new AttributeType( );
+					this.contentType = new Asn1ObjectIdentifier( );
 					return this.contentType;
 			}
 
 			return null;
 		}
 
-		void IAsn1Component.AppendContent( byte[] buffer, int index, int length )
+		void IAsn1Component.WriteContent( byte[] buffer, int index, int length )
 		{
 			// children already did all the stuff, just return
 		}
@@ -140,11 +140,11 @@ namespace AlsaVia.Security
 			// With no content only the type is written, omitting the optional [0] element.
 			if ( this.content == null )
 			{
-				writer.Write( this.contentType );
+				writer.WriteSequence( this.contentType );
 			}
 			else
 			{
-				writer.Write( this.contentType, new ExplicitTaggedElement( this.content, 0 ) );
+				writer.WriteSequence( this.contentType, new ExplicitTaggedElement( this.content, 0 ) );
 			}
 		}
 	}

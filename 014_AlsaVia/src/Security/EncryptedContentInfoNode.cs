@@ -11,7 +11,7 @@ namespace AlsaVia.Security
 		// Members
 		//
 
-		private AttributeType contentType;
+		private Asn1ObjectIdentifier contentType;
 		private AlgorithmId algorithmIdentifier;
 
 		// encrypted content
@@ -31,7 +31,7 @@ namespace AlsaVia.Security
 		public EncryptedContentInfoNode( EnvelopedContentInfo contentInfo, AlgorithmId algorithm )
 		{
 			// contentInfo must not be null here, unlike ContentInfoNode, which accepts null.
-			this.contentType = new AttributeType( contentInfo.ContentType );
+			this.contentType = new Asn1ObjectIdentifier( contentInfo.ContentType );
 
 			this.content = new Asn1OctetString( contentInfo.Content, false );
 
@@ -50,7 +50,7 @@ namespace AlsaVia.Security
 			result.algorithmIdentifier = this.algorithmIdentifier;
 			// Throws NullReferenceException when content is null; only the content bytes are
 			// copied, type and algorithm are shared.
-			result.content = new Asn1OctetString( this.content.Contents, true );
+			result.content = new Asn1OctetString( this.content.Content, true );
 
 			return result;
 		}
@@ -59,7 +59,7 @@ namespace AlsaVia.Security
 		// Properties
 		//
 
-		public AttributeType ContentType
+		public Asn1ObjectIdentifier ContentType
 		{
 			get { return this.contentType; }
 		}
@@ -78,7 +78,7 @@ namespace AlsaVia.Security
 					return null;
 				}
 
-				return this.content.Contents;
+				return this.content.Content;
 			}
 
 			set
@@ -91,14 +91,14 @@ namespace AlsaVia.Security
 		// Decoding interface methods
 		//
 
-		void IAsn1Component.Open( Asn1Type tag, bool constructed, int index )
+		void IAsn1Component.Start( Asn1Type tag, bool constructed, int index )
 		{
 			// read and check sequence tag in optimal way
 			// ------
-			Asn1Encoder.CheckTag( Asn1Type.Sequence, tag, constructed );
+			Asn1Encoder.CheckType( Asn1Type.Sequence, tag, constructed );
 		}
 
-		IAsn1Component IAsn1Component.GetChild( Asn1Type tag, bool constructed, int index )
+		IAsn1Component IAsn1Component.StartConstructed( Asn1Type tag, bool constructed, int index )
 		{
 			// create children
 			// ------
@@ -108,10 +108,10 @@ namespace AlsaVia.Security
 				case 0x10000:
 					this.content = new Asn1OctetString( );
 
-					return new TaggedElement( this.content, 0, Asn1Type.OctetString );
+					return new Asn1Tagged( this.content, 0, Asn1Type.OctetString );
 
 				case 0:
-					this.contentType = new AttributeType( );
+					this.contentType = new Asn1ObjectIdentifier( );
 					return this.contentType;
 
 				case 1:
@@ -121,7 +121,7 @@ namespace AlsaVia.Security
 			return null;
 		}
 
-		void IAsn1Component.AppendContent( byte[] buffer, int index, int length )
+		void IAsn1Component.WriteContent( byte[] buffer, int index, int length )
 		{
 			// children already did all the stuff, just return
 		}
@@ -142,14 +142,14 @@ namespace AlsaVia.Security
 		{
 			if ( this.content == null )
 			{
-				writer.Write( this.contentType, this.algorithmIdentifier );
+				writer.WriteSequence( this.contentType, this.algorithmIdentifier );
 			}
 			else
 			{
 				// The content is written through OctetStringWrapper under tag [0] with the
 				// Sequence type.
-				writer.Write( this.contentType, this.algorithmIdentifier, new
-					TaggedElement( new OctetStringWrapper( this.content ), 0, Asn1Type.Sequence ) );
+				writer.WriteSequence( this.contentType, this.algorithmIdentifier, new
+					Asn1Tagged( new OctetStringWrapper( this.content ), 0, Asn1Type.Sequence ) );
 			}
 		}
 

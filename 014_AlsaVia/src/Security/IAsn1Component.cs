@@ -7,7 +7,8 @@ namespace AlsaVia.Security
 	/// </summary>
 	internal interface IAsn1Component
 	{
-		void Start(Asn1Type type, bool constructed, int length);
+		/// <summary>index: the node's number in its parent, as StartConstructed was given it (0 at the top).</summary>
+		void Start(Asn1Type type, bool constructed, int index);
 
 		/// <summary>
 		/// Returns the node that takes the child, or null to skip it. Universal children are

@@ -27,7 +27,7 @@ namespace AlsaVia.Security
             {
                 // Throws if read before the issuer was set, for example on an instance made by the
                 // empty constructor and never decoded.
-                return issuer.DistinguishedName_0;
+                return issuer.Name;
             }
         }
 
@@ -35,20 +35,20 @@ namespace AlsaVia.Security
         {
             get
             {
-                return serialNumber.Byte_0;
+                return serialNumber.Content;
             }
         }
 
-        void IAsn1Component.WriteHeader(Asn1Type type, bool constructed, int tag)
+        void IAsn1Component.Start(Asn1Type type, bool constructed, int tag)
         {
-            Asn1Encoder.smethod_3(Asn1Type.Sequence, type, constructed);
+            Asn1Encoder.CheckType(Asn1Type.Sequence, type, constructed);
         }
 
         /// <summary>
         /// Children arrive in order: position 0 is the issuer, position 1 the serial number;
         /// anything else is ignored by returning null.
         /// </summary>
-        IAsn1Component IAsn1Component.GetChild(Asn1Type type, bool constructed, int tag)
+        IAsn1Component IAsn1Component.StartConstructed(Asn1Type type, bool constructed, int tag)
         {
             switch (tag)
             {
@@ -69,14 +69,14 @@ namespace AlsaVia.Security
             }
         }
 
-        void IAsn1Component.SetContent(byte[] data, int offset, int count)
+        void IAsn1Component.WriteContent(byte[] data, int offset, int count)
         {
         }
 
         /// <summary>
         /// Both parts are required; decoding fails if either child was absent.
         /// </summary>
-        void IAsn1Component.Validate()
+        void IAsn1Component.Finish()
         {
             if (issuer == null)
             {
@@ -89,11 +89,11 @@ namespace AlsaVia.Security
             }
         }
 
-        void IAsn1Component.Encode(Asn1Writer writer)
+        void IAsn1Component.WriteTo(Asn1Writer writer)
         {
             // Order matters: the issuer must precede the serial number to match what GetChild
             // expects on decode.
-            writer.method_5(Asn1Type.Sequence, new IAsn1Component[]
+            writer.WriteConstructed(Asn1Type.Sequence, new IAsn1Component[]
 			{
 				issuer,
 				serialNumber

@@ -27,17 +27,17 @@ namespace AlsaVia.Security
 		// Decoding interface methods
 		//
 
-		void IAsn1Component.Open( Asn1Type tag, bool constructed, int index )
+		void IAsn1Component.Start( Asn1Type tag, bool constructed, int index )
 		{
 			throw new NotSupportedException( );
 		}
 
-		IAsn1Component IAsn1Component.GetChild( Asn1Type tag, bool constructed, int index )
+		IAsn1Component IAsn1Component.StartConstructed( Asn1Type tag, bool constructed, int index )
 		{
 			throw new NotSupportedException( );
 		}
 
-		void IAsn1Component.AppendContent( byte[] buffer, int index, int length )
+		void IAsn1Component.WriteContent( byte[] buffer, int index, int length )
 		{
 			throw new NotSupportedException( );
 		}
@@ -49,7 +49,7 @@ namespace AlsaVia.Security
 
 		void IAsn1Component.WriteTo( Asn1Writer writer )
 		{
-			writer.Write( this.content );
+			writer.WriteSequence( this.content );
 		}
 	}
 }

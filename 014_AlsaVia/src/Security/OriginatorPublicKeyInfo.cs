@@ -9,7 +9,7 @@ namespace AlsaVia.Security
     {
         private AlgorithmId algorithm;
 
-        private EncodedBlock publicKey;
+        private Asn1Container publicKey;
 
         public OriginatorPublicKeyInfo()
         {
@@ -28,19 +28,19 @@ namespace AlsaVia.Security
             get
             {
                 // Throws if read before a public key was decoded.
-                return publicKey.Byte_0;
+                return publicKey.Content;
             }
         }
 
-        void IAsn1Component.WriteHeader(Asn1Type type, bool constructed, int tag)
+        void IAsn1Component.Start(Asn1Type type, bool constructed, int tag)
         {
-            Asn1Encoder.smethod_3(Asn1Type.Sequence, type, constructed);
+            Asn1Encoder.CheckType(Asn1Type.Sequence, type, constructed);
         }
 
         /// <summary>
         /// Position 0 is the algorithm, position 1 the key; other children are ignored.
         /// </summary>
-        IAsn1Component IAsn1Component.GetChild(Asn1Type type, bool constructed, int tag)
+        IAsn1Component IAsn1Component.StartConstructed(Asn1Type type, bool constructed, int tag)
         {
             switch (tag)
             {
@@ -51,7 +51,7 @@ namespace AlsaVia.Security
                     }
                 case 1:
                     {
-                        publicKey = new EncodedBlock();
+                        publicKey = new Asn1Container();
                         return publicKey;
                     }
                 default:
@@ -61,14 +61,14 @@ namespace AlsaVia.Security
             }
         }
 
-        void IAsn1Component.SetContent(byte[] data, int offset, int count)
+        void IAsn1Component.WriteContent(byte[] data, int offset, int count)
         {
         }
 
         /// <summary>
         /// Both parts must have been decoded, otherwise the identifier is rejected.
         /// </summary>
-        void IAsn1Component.Validate()
+        void IAsn1Component.Finish()
         {
             if (algorithm == null)
             {
@@ -81,9 +81,9 @@ namespace AlsaVia.Security
             }
         }
 
-        void IAsn1Component.Encode(Asn1Writer writer)
+        void IAsn1Component.WriteTo(Asn1Writer writer)
         {
-            writer.method_5(Asn1Type.Sequence, new IAsn1Component[]
+            writer.WriteConstructed(Asn1Type.Sequence, new IAsn1Component[]
 			{
 				algorithm,
 				publicKey

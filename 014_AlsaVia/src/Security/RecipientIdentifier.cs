@@ -38,9 +38,9 @@ namespace AlsaVia.Security
             return null;
         }
 
-        void IAsn1Component.WriteHeader(Asn1Type type, bool constructed, int tag)
+        void IAsn1Component.Start(Asn1Type type, bool constructed, int tag)
         {
-            Asn1Encoder.smethod_3(Asn1Type.Tagged, type, constructed);
+            Asn1Encoder.CheckType(Asn1Type.Tagged, type, constructed);
             // An untagged issuer and serial sequence arrives as tag 0; context tags arrive offset
             // by 65536, so 65536 is key identifier tag 0 and 65537 is originator key tag 1.
             switch (tag)
@@ -48,13 +48,13 @@ namespace AlsaVia.Security
                 case 65536:
                     {
                         subjectKeyIdentifier = new Asn1OctetString();
-                        inner = new TaggedElement(subjectKeyIdentifier, 0, Asn1Type.OctetString);
+                        inner = new Asn1Tagged(subjectKeyIdentifier, 0, Asn1Type.OctetString);
                         break;
                     }
                 case 65537:
                     {
                         originatorKey = new OriginatorPublicKeyInfo();
-                        inner = new TaggedElement(originatorKey, 1, Asn1Type.Sequence);
+                        inner = new Asn1Tagged(originatorKey, 1, Asn1Type.Sequence);
                         break;
                     }
                 case 0:
@@ -64,45 +64,45 @@ namespace AlsaVia.Security
                     }
                 default:
                     {
-                        inner = EmptyElement.class41_0;
+                        inner = EmptyElement.Instance;
                         break;
                     }
             }
             // The header is forwarded so the chosen element checks its own expected type.
-            inner.WriteHeader(type, constructed, tag);
+            inner.Start(type, constructed, tag);
         }
 
-        IAsn1Component IAsn1Component.GetChild(Asn1Type type, bool constructed, int tag)
+        IAsn1Component IAsn1Component.StartConstructed(Asn1Type type, bool constructed, int tag)
         {
             if (inner != null)
             {
-                return inner.GetChild(type, constructed, tag);
+                return inner.StartConstructed(type, constructed, tag);
             }
             return null;
         }
 
-        void IAsn1Component.SetContent(byte[] data, int offset, int count)
+        void IAsn1Component.WriteContent(byte[] data, int offset, int count)
         {
             if (inner != null)
             {
-                inner.SetContent(data, offset, count);
+                inner.WriteContent(data, offset, count);
             }
         }
 
-        void IAsn1Component.Validate()
+        void IAsn1Component.Finish()
         {
             if (inner != null)
             {
-                inner.Validate();
+                inner.Finish();
             }
         }
 
         /// <summary>
         /// Throws if no header was read first, because inner is set only by WriteHeader.
         /// </summary>
-        void IAsn1Component.Encode(Asn1Writer writer)
+        void IAsn1Component.WriteTo(Asn1Writer writer)
         {
-            inner.Encode(writer);
+            inner.WriteTo(writer);
         }
     }
 }

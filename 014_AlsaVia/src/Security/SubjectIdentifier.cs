@@ -5,43 +5,79 @@ namespace AlsaVia.Security
 	public enum SubjectIdentifierType
 	{
 		IssuerAndSerialNumber,
-		SubjectKeyIdentifier
+		SubjectKeyIdentifier,
+		OriginatorPublicKey
 	}
 
-	/// <summary>Names a certificate by issuer and serial number, or by subject key identifier.</summary>
+	/// <summary>Names a certificate by issuer and serial number or by subject key identifier (or an originator by its public key).</summary>
 	public class SubjectIdentifier
 	{
 		private readonly SubjectIdentifierType type;
 
-		private readonly DistinguishedName issuer;
+		private readonly IssuerAndSerialNumber2 issuerAndSerialNumber;
 
-		private readonly byte[] serialNumber;
+		private readonly Asn1OctetString subjectKeyIdentifier;
 
-		private readonly byte[] subjectKeyIdentifier;
+		private readonly OriginatorPublicKeyInfo originatorKey;
 
 		public SubjectIdentifier(DistinguishedName issuer, byte[] serialNumber)
+			: this(new IssuerAndSerialNumber2(issuer, serialNumber))
 		{
-			if (issuer == null)
-			{
-				throw new ArgumentNullException("issuer");
-			}
-			if (serialNumber == null)
-			{
-				throw new ArgumentNullException("serialNumber");
-			}
-			this.type = SubjectIdentifierType.IssuerAndSerialNumber;
-			this.issuer = issuer;
-			this.serialNumber = serialNumber;
 		}
 
 		public SubjectIdentifier(byte[] subjectKeyIdentifier)
+			: this(new Asn1OctetString(subjectKeyIdentifier))
 		{
-			if (subjectKeyIdentifier == null)
-			{
-				throw new ArgumentNullException("subjectKeyIdentifier");
-			}
+		}
+
+		internal SubjectIdentifier(IssuerAndSerialNumber2 issuerAndSerialNumber)
+		{
+			this.type = SubjectIdentifierType.IssuerAndSerialNumber;
+			this.issuerAndSerialNumber = issuerAndSerialNumber;
+		}
+
+		internal SubjectIdentifier(Asn1OctetString subjectKeyIdentifier)
+		{
 			this.type = SubjectIdentifierType.SubjectKeyIdentifier;
 			this.subjectKeyIdentifier = subjectKeyIdentifier;
+		}
+
+		internal SubjectIdentifier(OriginatorPublicKeyInfo originatorKey)
+		{
+			this.type = SubjectIdentifierType.OriginatorPublicKey;
+			this.originatorKey = originatorKey;
+		}
+
+		/// <summary>An identifier of the given kind whose node is still to be decoded (see GetComponent).</summary>
+		internal SubjectIdentifier(SubjectIdentifierType type)
+		{
+			this.type = type;
+			switch (type)
+			{
+				case SubjectIdentifierType.IssuerAndSerialNumber:
+					this.issuerAndSerialNumber = new IssuerAndSerialNumber2();
+					break;
+				case SubjectIdentifierType.SubjectKeyIdentifier:
+					this.subjectKeyIdentifier = new Asn1OctetString();
+					break;
+				default:
+					this.originatorKey = new OriginatorPublicKeyInfo();
+					break;
+			}
+		}
+
+		/// <summary>The node that encodes (and decodes) this identifier.</summary>
+		internal IAsn1Component GetComponent()
+		{
+			if (this.issuerAndSerialNumber != null)
+			{
+				return this.issuerAndSerialNumber;
+			}
+			if (this.subjectKeyIdentifier != null)
+			{
+				return this.subjectKeyIdentifier;
+			}
+			return this.originatorKey;
 		}
 
 		public SubjectIdentifierType Type
@@ -51,17 +87,17 @@ namespace AlsaVia.Security
 
 		public DistinguishedName Issuer
 		{
-			get { return this.issuer; }
+			get { return this.issuerAndSerialNumber == null ? null : this.issuerAndSerialNumber.Issuer; }
 		}
 
 		public byte[] SerialNumber
 		{
-			get { return this.serialNumber; }
+			get { return this.issuerAndSerialNumber == null ? null : this.issuerAndSerialNumber.SerialNumber; }
 		}
 
 		public byte[] SubjectKeyIdentifier
 		{
-			get { return this.subjectKeyIdentifier; }
+			get { return this.subjectKeyIdentifier == null ? null : this.subjectKeyIdentifier.Content; }
 		}
 	}
 

@@ -16,13 +16,13 @@ namespace AlsaVia.Security
             issuerAndSerialNumber = issuerAndSerial;
             // The issuer and serial choice is written under tag 0; the key identifier choice below
             // uses tag 2.
-            encodable = new TaggedElement(issuerAndSerialNumber, 0, Asn1Type.Sequence);
+            encodable = new Asn1Tagged(issuerAndSerialNumber, 0, Asn1Type.Sequence);
         }
 
         public SubjectIdentifierBuilder(Asn1OctetString keyIdentifier)
         {
             subjectKeyIdentifier = keyIdentifier;
-            encodable = new TaggedElement(subjectKeyIdentifier, 2, Asn1Type.OctetString);
+            encodable = new Asn1Tagged(subjectKeyIdentifier, 2, Asn1Type.OctetString);
         }
 
         /// <summary>
@@ -36,18 +36,18 @@ namespace AlsaVia.Security
                 case 65536:
                     {
                         issuerAndSerialNumber = new IssuerAndSerialNumber2();
-                        encodable = new TaggedElement(issuerAndSerialNumber, 0, Asn1Type.Sequence);
+                        encodable = new Asn1Tagged(issuerAndSerialNumber, 0, Asn1Type.Sequence);
                         return;
                     }
                 case 65538:
                     {
                         subjectKeyIdentifier = new Asn1OctetString();
-                        encodable = new TaggedElement(subjectKeyIdentifier, 2, Asn1Type.OctetString);
+                        encodable = new Asn1Tagged(subjectKeyIdentifier, 2, Asn1Type.OctetString);
                         return;
                     }
                 default:
                     {
-                        encodable = EmptyElement.class41_0;
+                        encodable = EmptyElement.Instance;
                         return;
                     }
             }

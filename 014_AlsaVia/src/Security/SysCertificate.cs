@@ -18,7 +18,7 @@ namespace AlsaVia.Security
 			this.certificate = X509CertificateLoader.LoadCertificate(data);
 		}
 
-		internal SysCertificate(X509Certificate2 certificate)
+		public SysCertificate(X509Certificate2 certificate)
 		{
 			this.certificate = certificate;
 		}
