@@ -3,7 +3,7 @@ using System.Security.Cryptography;
 
 namespace AlsaVia.Security
 {
-	/// <summary>A hash algorithm by id; .NET's hash classes do the work.</summary>
+	/// <summary>A hash algorithm by id; .NET's hash classes do the work, and 014's Md4Transform MD4, which .NET lacks.</summary>
 	public class HashingAlgorithm
 	{
 		private readonly HashingAlgorithmId id;
@@ -28,14 +28,17 @@ namespace AlsaVia.Security
 
 		public byte[] ComputeHash(byte[] data)
 		{
-			using (HashAlgorithm algorithm = this.Create())
-			{
-				return algorithm.ComputeHash(data);
-			}
+			IHashTransform transform = this.CreateTransform();
+			transform.Process(data, 0, data.Length);
+			return transform.GetHash();
 		}
 
 		internal IHashTransform CreateTransform()
 		{
+			if (this.id == HashingAlgorithmId.MD4)
+			{
+				return new Md4Transform();
+			}
 			return CreateTransform(this.Create());
 		}
 

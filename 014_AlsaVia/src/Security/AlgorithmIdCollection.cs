@@ -11,7 +11,7 @@ namespace AlsaVia.Security {
         /// Every child met while decoding becomes a new AlgorithmId added in arrival order; type
         /// and index are not checked.
         /// </summary>
-        IAsn1Component IAsn1Component.GetChild(Asn1Type type, bool isConstructed, int index) {
+        IAsn1Component IAsn1Component.StartConstructed(Asn1Type type, bool isConstructed, int index) {
             IAsn1Component i = new AlgorithmId();
             this.AddItem(i);
             return i;

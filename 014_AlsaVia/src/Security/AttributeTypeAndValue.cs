@@ -10,8 +10,8 @@ namespace AlsaVia.Security
 		// Members
 		//
 
-		private readonly AttributeType attributeType;
-		private readonly EncodedBlock attributeValue;
+		private readonly Asn1ObjectIdentifier attributeType;
+		private readonly Asn1Container attributeValue;
 
 
 		// Constructors
@@ -19,17 +19,17 @@ namespace AlsaVia.Security
 
 		public AttributeTypeAndValue( )
 		{
-			this.attributeType = new AttributeType( );
+			this.attributeType = new Asn1ObjectIdentifier( );
 			// Both parts exist before decoding, so GetChild hands back these instances rather than
 			// creating new ones.
-			this.attributeValue = new EncodedBlock( );
+			this.attributeValue = new Asn1Container( );
 		}
 
 		public AttributeTypeAndValue( ObjectIdentifier oid, IAsn1Component component )
 		{
-			this.attributeType = new AttributeType( oid );
+			this.attributeType = new Asn1ObjectIdentifier( oid );
 			// The component is encoded once here; later changes to it are not reflected in Value.
-			this.attributeValue = new EncodedBlock( Asn1Writer.Encode( component ) );
+			this.attributeValue = new Asn1Container( Asn1Writer.Encode( component ) );
 		}
 
 
@@ -38,27 +38,27 @@ namespace AlsaVia.Security
 
 		public ObjectIdentifier Oid
 		{
-			get { return this.attributeType.Identifier; }
+			get { return this.attributeType.Oid; }
 		}
 
 		public byte[] Value
 		{
 			// Returns the encoded value bytes unparsed; callers decode it according to the OID.
-			get { return this.attributeValue.Contents; }
+			get { return this.attributeValue.Content; }
 		}
 
 
 		// Decoding interface methods
 		//
 
-		void IAsn1Component.Open( Asn1Type tag, bool constructed, int index )
+		void IAsn1Component.Start( Asn1Type tag, bool constructed, int index )
 		{
 			// read and check sequence tag in optimal way
 			// ------
-			Asn1Encoder.CheckTag( Asn1Type.Sequence, tag, constructed );
+			Asn1Encoder.CheckType( Asn1Type.Sequence, tag, constructed );
 		}
 
-		IAsn1Component IAsn1Component.GetChild( Asn1Type tag, bool constructed, int index )
+		IAsn1Component IAsn1Component.StartConstructed( Asn1Type tag, bool constructed, int index )
 		{
 			// create children
 			// ------
@@ -74,7 +74,7 @@ namespace AlsaVia.Security
 			return null;
 		}
 
-		void IAsn1Component.AppendContent( byte[] buffer, int index, int length )
+		void IAsn1Component.WriteContent( byte[] buffer, int index, int length )
 		{
 			// children already did all the stuff, just return
 		}
@@ -86,7 +86,7 @@ namespace AlsaVia.Security
 
 		void IAsn1Component.WriteTo( Asn1Writer writer )
 		{
-			writer.Write( this.attributeType, this.attributeValue );
+			writer.WriteSequence( this.attributeType, this.attributeValue );
 		}
 	}
 }

@@ -19,11 +19,11 @@ namespace AlsaVia.Security
 		/// <summary>
 		/// Tag and index are ignored; every child is added as a RelativeDistinguishedName.
 		/// </summary>
-		IAsn1Component IAsn1Component.GetChild( Asn1Type tag, bool constructed, int index )
+		IAsn1Component IAsn1Component.StartConstructed( Asn1Type tag, bool constructed, int index )
 		{
 			// create child
 			IAsn1Component result = new RelativeDistinguishedName( );
-			this.AddChild( result );
+			this.AddItem( result );
 
 			return result;
 		}

@@ -19,11 +19,11 @@ namespace AlsaVia.Security
 		/// <summary>
 		/// Every child is added as an AttributeTypeAndValue regardless of its tag.
 		/// </summary>
-		IAsn1Component IAsn1Component.GetChild( Asn1Type tag, bool constructed, int index )
+		IAsn1Component IAsn1Component.StartConstructed( Asn1Type tag, bool constructed, int index )
 		{
 			// create child
 			IAsn1Component result = new AttributeTypeAndValue( );
-			this.AddChild( result );
+			this.AddItem( result );
 
 			return result;
 		}
