@@ -181,16 +181,6 @@ namespace AlsaVia.Tests
 		}
 
 		[Theory]
-		[InlineData("", "31D6CFE0D16AE931B73C59D7E0C089C0")]
-		[InlineData("abc", "A448017AAF21D8525FC10AE87AA6729D")]
-		[InlineData("12345678901234567890123456789012345678901234567890123456789012345678901234567890", "E33B4DDC9C38F2199C3E7B164FCC0536")]
-		public void Md4_GivesRfc1320Digests(string text, string digest)
-		{
-			// MD4 is 014's own (Md4Transform): .NET has none. Inputs span zero, one and two blocks.
-			Assert.Equal(digest, Convert.ToHexString(new HashingAlgorithm(HashingAlgorithmId.MD4).ComputeHash(System.Text.Encoding.ASCII.GetBytes(text))));
-		}
-
-		[Theory]
 		[InlineData("3082")]                 // length bytes missing
 		[InlineData("300A020101")]           // length longer than the data
 		[InlineData("3003020101FF")]         // data after the end

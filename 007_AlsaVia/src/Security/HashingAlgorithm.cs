@@ -30,7 +30,7 @@ namespace AlsaVia.Security
 	/// Chooses a hash (or HMAC) by id and creates incremental transforms for it. .NET does the work,
 	/// except MD4 (no .NET class), which is Md4Transform.
 	/// </summary>
-	internal class HashingAlgorithm
+	internal partial class HashingAlgorithm
 	{
 		private readonly HashingAlgorithmId id;
 		private byte[] key;

@@ -5,7 +5,7 @@ namespace AlsaVia.Security
 	/// <summary>
 	/// A certificate chain, leaf (end-entity) certificate first.
 	/// </summary>
-	public class SysCertificateChain : Collection<SysCertificate>
+	public partial class SysCertificateChain : Collection<SysCertificate>
 	{
 		public SysCertificate LeafCertificate
 		{

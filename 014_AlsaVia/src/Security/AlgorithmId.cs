@@ -9,11 +9,11 @@ namespace AlsaVia.Security
 		// Hash, its digest OID, its signature OID with RSA and with DSA (null: none).
 		private static readonly object[][] Table = new object[][]
 		{
-			new object[] { SignatureHashAlgorithm.Md5, HashingAlgorithmId.MD5, "1.2.840.113549.2.5", "1.2.840.113549.1.1.4", null },
-			new object[] { SignatureHashAlgorithm.Sha1, HashingAlgorithmId.SHA1, "1.3.14.3.2.26", "1.2.840.113549.1.1.5", "1.2.840.10040.4.3" },
-			new object[] { SignatureHashAlgorithm.Sha256, HashingAlgorithmId.SHA256, "2.16.840.1.101.3.4.2.1", "1.2.840.113549.1.1.11", "2.16.840.1.101.3.4.3.2" },
-			new object[] { SignatureHashAlgorithm.Sha384, HashingAlgorithmId.SHA384, "2.16.840.1.101.3.4.2.2", "1.2.840.113549.1.1.12", null },
-			new object[] { SignatureHashAlgorithm.Sha512, HashingAlgorithmId.SHA512, "2.16.840.1.101.3.4.2.3", "1.2.840.113549.1.1.13", null },
+			new object[] { SignatureHashAlgorithm.Md5, HashingAlgorithmId.Md5, "1.2.840.113549.2.5", "1.2.840.113549.1.1.4", null },
+			new object[] { SignatureHashAlgorithm.Sha1, HashingAlgorithmId.Sha1, "1.3.14.3.2.26", "1.2.840.113549.1.1.5", "1.2.840.10040.4.3" },
+			new object[] { SignatureHashAlgorithm.Sha256, HashingAlgorithmId.Sha256, "2.16.840.1.101.3.4.2.1", "1.2.840.113549.1.1.11", "2.16.840.1.101.3.4.3.2" },
+			new object[] { SignatureHashAlgorithm.Sha384, HashingAlgorithmId.Sha384, "2.16.840.1.101.3.4.2.2", "1.2.840.113549.1.1.12", null },
+			new object[] { SignatureHashAlgorithm.Sha512, HashingAlgorithmId.Sha512, "2.16.840.1.101.3.4.2.3", "1.2.840.113549.1.1.13", null },
 		};
 
 		private Asn1ObjectIdentifier oid;

@@ -35,7 +35,7 @@ namespace AlsaVia.Security
 			}
 			this.certificate = certificate;
 			this.version = new DsaInteger(0);
-			this.identifier = new SubjectIdentifier(certificate.GetIssuer(), certificate.GetSerialNumber());
+			this.identifier = new SubjectIdentifier(certificate.GetIssuer(), certificate.SerialNumberBytes.ToArray());
 			this.keyEncryptionAlgorithm = new AlgorithmId(new ObjectIdentifier(Asn1ObjectIdentifier.RsaEncryptionOid), new Asn1Null());
 		}
 
@@ -95,13 +95,13 @@ namespace AlsaVia.Security
 			{
 				return false;
 			}
-			return !requirePrivateKey || (this.certificate != null && this.certificate.Certificate.HasPrivateKey);
+			return !requirePrivateKey || (this.certificate != null && this.certificate.HasPrivateKey);
 		}
 
 		/// <summary>The content key, or null (when throwOnError is false) if it cannot be decrypted.</summary>
 		internal override byte[] DecryptKey(bool throwOnError)
 		{
-			using (RSA rsa = this.certificate == null ? null : this.certificate.Certificate.GetRSAPrivateKey())
+			using (RSA rsa = this.certificate == null ? null : this.certificate.GetRSAPrivateKey())
 			{
 				if (rsa == null)
 				{
@@ -128,7 +128,7 @@ namespace AlsaVia.Security
 
 		internal void EncryptKey(byte[] key)
 		{
-			using (RSA rsa = this.certificate.Certificate.GetRSAPublicKey())
+			using (RSA rsa = this.certificate.GetRSAPublicKey())
 			{
 				if (rsa == null)
 				{

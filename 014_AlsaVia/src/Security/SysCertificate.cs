@@ -1,60 +1,31 @@
-using System;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 
 namespace AlsaVia.Security
 {
-	/// <summary>An X.509 certificate; .NET's X509Certificate2 reads it.</summary>
-	public class SysCertificate
+	/// <summary>What 014 asks of a certificate (007's SysCertificate holds the rest).</summary>
+	public partial class SysCertificate
 	{
-		private readonly X509Certificate2 certificate;
-
-		public SysCertificate(byte[] data)
+		/// <summary>Wraps a .NET certificate, with its private key if it has one.</summary>
+		public SysCertificate(X509Certificate2 certificate) : base(certificate)
 		{
-			if (data == null)
-			{
-				throw new ArgumentNullException("data");
-			}
-			this.certificate = X509CertificateLoader.LoadCertificate(data);
-		}
-
-		public SysCertificate(X509Certificate2 certificate)
-		{
-			this.certificate = certificate;
-		}
-
-		internal X509Certificate2 Certificate
-		{
-			get { return this.certificate; }
 		}
 
 		public DistinguishedName GetIssuer()
 		{
-			return new DistinguishedName(this.certificate.IssuerName.RawData);
+			return new DistinguishedName(this.IssuerName.RawData);
 		}
 
 		public DistinguishedName GetSubject()
 		{
-			return new DistinguishedName(this.certificate.SubjectName.RawData);
-		}
-
-		/// <summary>The serial number as encoded (big-endian).</summary>
-		public byte[] GetSerialNumber()
-		{
-			return this.certificate.SerialNumberBytes.ToArray();
+			return new DistinguishedName(this.SubjectName.RawData);
 		}
 
 		/// <summary>The subject key identifier extension's value, or null when there is none.</summary>
 		public byte[] GetSubjectKeyIdentifier()
 		{
-			X509SubjectKeyIdentifierExtension extension = this.certificate.Extensions["2.5.29.14"] as X509SubjectKeyIdentifierExtension;
+			X509SubjectKeyIdentifierExtension extension = this.Extensions["2.5.29.14"] as X509SubjectKeyIdentifierExtension;
 			return extension == null ? null : extension.SubjectKeyIdentifierBytes.ToArray();
-		}
-
-		/// <summary>The subject public key: the content of the certificate's key BIT STRING.</summary>
-		public byte[] GetPublicKey()
-		{
-			return this.certificate.PublicKey.EncodedKeyValue.RawData;
 		}
 
 		/// <summary>
@@ -63,9 +34,9 @@ namespace AlsaVia.Security
 		/// </summary>
 		public RSAParameters GetRSAParameters(bool includePrivateParameters, bool publicKeyFallback)
 		{
-			if (includePrivateParameters && (this.certificate.HasPrivateKey || !publicKeyFallback))
+			if (includePrivateParameters && (this.HasPrivateKey || !publicKeyFallback))
 			{
-				using (RSA privateKey = this.certificate.GetRSAPrivateKey())
+				using (RSA privateKey = this.GetRSAPrivateKey())
 				{
 					if (privateKey == null)
 					{
@@ -74,7 +45,7 @@ namespace AlsaVia.Security
 					return privateKey.ExportParameters(true);
 				}
 			}
-			using (RSA publicKey = this.certificate.GetRSAPublicKey())
+			using (RSA publicKey = this.GetRSAPublicKey())
 			{
 				if (publicKey == null)
 				{
@@ -82,11 +53,6 @@ namespace AlsaVia.Security
 				}
 				return publicKey.ExportParameters(false);
 			}
-		}
-
-		public byte[] GetRawCertData()
-		{
-			return this.certificate.RawData;
 		}
 	}
 }

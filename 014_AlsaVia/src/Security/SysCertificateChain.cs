@@ -1,42 +1,11 @@
 using System;
-using System.Collections.Generic;
 using System.Security.Cryptography.X509Certificates;
 
 namespace AlsaVia.Security
 {
-	/// <summary>A certificate and its issuers, leaf first.</summary>
-	public class SysCertificateChain
+	/// <summary>Building and validating a chain (007's SysCertificateChain holds the list).</summary>
+	public partial class SysCertificateChain
 	{
-		private readonly List<SysCertificate> certificates = new List<SysCertificate>();
-
-		public SysCertificateChain()
-		{
-		}
-
-		public int Count
-		{
-			get { return this.certificates.Count; }
-		}
-
-		public SysCertificate this[int index]
-		{
-			get { return this.certificates[index]; }
-		}
-
-		public SysCertificate LeafCertificate
-		{
-			get { return this.certificates.Count == 0 ? null : this.certificates[0]; }
-		}
-
-		public void Add(SysCertificate certificate)
-		{
-			if (certificate == null)
-			{
-				throw new ArgumentNullException("certificate");
-			}
-			this.certificates.Add(certificate);
-		}
-
 		private static X509Chain CreateChain(X509Certificate2Collection extra)
 		{
 			X509Chain chain = new X509Chain();
@@ -53,7 +22,7 @@ namespace AlsaVia.Security
 		{
 			using (X509Chain chain = CreateChain(additional == null ? new X509Certificate2Collection() : additional.Certificates))
 			{
-				chain.Build(certificate.Certificate);
+				chain.Build(certificate);
 				SysCertificateChain result = new SysCertificateChain();
 				result.Add(certificate);
 				for (int i = 1; i < chain.ChainElements.Count; i++)
@@ -67,18 +36,18 @@ namespace AlsaVia.Security
 		/// <summary>Validates the chain (signatures, validity times, trust of its root) against the system's trusted roots.</summary>
 		public SysCertValidationResult Validate()
 		{
-			if (this.certificates.Count == 0)
+			if (this.Count == 0)
 			{
 				throw new InvalidOperationException("The chain is empty.");
 			}
 			X509Certificate2Collection extra = new X509Certificate2Collection();
-			for (int i = 1; i < this.certificates.Count; i++)
+			for (int i = 1; i < this.Count; i++)
 			{
-				extra.Add(this.certificates[i].Certificate);
+				extra.Add(this[i]);
 			}
 			using (X509Chain chain = CreateChain(extra))
 			{
-				bool valid = chain.Build(this.certificates[0].Certificate);
+				bool valid = chain.Build(this[0]);
 				long status = 0;
 				foreach (X509ChainElement element in chain.ChainElements)
 				{

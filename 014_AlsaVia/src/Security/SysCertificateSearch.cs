@@ -47,7 +47,7 @@ namespace AlsaVia.Security {
 								case SubjectIdentifierType.IssuerAndSerialNumber:
 									// Issuers are compared by their string form, so two names that
 									// render the same text count as equal.
-									if (subjectIdentifier.Issuer.ToString() == chains[i][j].GetIssuer().ToString() && DsaInteger.ArraysEqual(subjectIdentifier.SerialNumber, chains[i][j].GetSerialNumber())) {
+									if (subjectIdentifier.Issuer.ToString() == chains[i][j].GetIssuer().ToString() && DsaInteger.ArraysEqual(subjectIdentifier.SerialNumber, chains[i][j].SerialNumberBytes.ToArray())) {
 										return chains[i];
 									}
 									continue;
@@ -62,7 +62,7 @@ namespace AlsaVia.Security {
 										// over the encoded public key info built from its RSA
 										// parameters.
 										if (ski == null) {
-											var hashAlgo = new HashingAlgorithm(HashingAlgorithmId.SHA1);
+											var hashAlgo = new HashingAlgorithm(HashingAlgorithmId.Sha1);
 											ski = hashAlgo.ComputeHash(chains[i][j].GetPublicKey());
 											if (DsaInteger.ArraysEqual(byteToCompare, ski)) {
 												return chains[i];

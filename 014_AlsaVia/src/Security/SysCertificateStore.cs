@@ -81,7 +81,7 @@ namespace AlsaVia.Security
 			{
 				throw new InvalidOperationException("A system store is opened read-only.");
 			}
-			this.certificates.Add(certificate.Certificate);
+			this.certificates.Add(certificate);
 		}
 
 		/// <summary>Certificates with the given issuer name and serial number.</summary>
@@ -91,7 +91,7 @@ namespace AlsaVia.Security
 			foreach (X509Certificate2 item in this.certificates)
 			{
 				SysCertificate certificate = new SysCertificate(item);
-				if (certificate.GetIssuer().ToString() == issuer.ToString() && DsaInteger.ArraysEqual(certificate.GetSerialNumber(), serialNumber))
+				if (certificate.GetIssuer().ToString() == issuer.ToString() && DsaInteger.ArraysEqual(certificate.SerialNumberBytes.ToArray(), serialNumber))
 				{
 					found.Add(certificate);
 				}
