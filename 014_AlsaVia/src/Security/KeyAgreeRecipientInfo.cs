@@ -69,12 +69,8 @@ namespace AlsaVia.Security
 			{
 				return;
 			}
-			SysCertificateChain chain = (certificateFinder ?? SysCertificateSearch.Default).Find(identifier, certificateStore);
-			if (chain != null && chain.Count > 0)
-			{
-				this.certificateChain = chain;
-				this.certificate = chain[0];
-			}
+			this.certificateChain = KeyTransRecipientInfo.FindChain(identifier, certificateStore, certificateFinder);
+			this.certificate = this.certificateChain == null ? null : this.certificateChain[0];
 		}
 
 		internal override bool IsSupported(bool requirePrivateKey)

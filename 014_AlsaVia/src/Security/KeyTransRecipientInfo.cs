@@ -80,12 +80,15 @@ namespace AlsaVia.Security
 			{
 				return;
 			}
-			SysCertificateChain chain = (certificateFinder ?? SysCertificateSearch.Default).Find(this.identifier, certificateStore);
-			if (chain != null && chain.Count > 0)
-			{
-				this.certificateChain = chain;
-				this.certificate = chain[0];
-			}
+			this.certificateChain = FindChain(this.identifier, certificateStore, certificateFinder);
+			this.certificate = this.certificateChain == null ? null : this.certificateChain[0];
+		}
+
+		/// <summary>The recipient's chain through the finder (the default search when null), or null.</summary>
+		internal static SysCertificateChain FindChain(SubjectIdentifier identifier, SysCertificateStore certificateStore, ICertificateFinder certificateFinder)
+		{
+			SysCertificateChain chain = (certificateFinder ?? SysCertificateSearch.Default).Find(identifier, certificateStore);
+			return chain != null && chain.Count > 0 ? chain : null;
 		}
 
 		/// <summary>Only RSA key transport is supported; with requirePrivateKey, the certificate must hold the key too.</summary>
