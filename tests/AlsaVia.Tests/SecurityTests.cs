@@ -170,8 +170,8 @@ namespace AlsaVia.Tests
 			back.Decrypt(store);
 			Assert.Equal(content, back.ContentInfo.Content);
 
-			// What openssl encrypts (3DES here) the library decrypts too.
-			Openssl("cms -encrypt -binary -des3 -outform DER -in plain.bin -out ossl.der cert.pem", dir);
+			// What openssl encrypts (3DES; streamed: BER with indefinite lengths and segmented content) the library decrypts too.
+			Openssl("cms -encrypt -binary -des3 -stream -outform DER -in plain.bin -out ossl.der cert.pem", dir);
 			var fromOpenssl = new EnvelopedData(File.ReadAllBytes(Path.Combine(dir, "ossl.der")));
 			fromOpenssl.Decrypt(store);
 			Assert.Equal(content, fromOpenssl.ContentInfo.Content);
