@@ -28,7 +28,7 @@ namespace AlsaVia.Security
 
 	/// <summary>
 	/// Chooses a hash (or HMAC) by id and creates incremental transforms for it. .NET does the work,
-	/// except MD4 (no .NET class), which is Md4Transform.
+	/// except MD4 (no .NET class), which is 014's Md4Transform.
 	/// </summary>
 	internal partial class HashingAlgorithm
 	{
