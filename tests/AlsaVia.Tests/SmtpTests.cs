@@ -19,7 +19,7 @@ namespace AlsaVia.Tests
 		static Smtp Connect(SslMode security = SslMode.Explicit)
 		{
 			var smtp = new Smtp();
-			smtp.Settings.SslAcceptAllCertificates = true;
+			smtp.SslSettings.SslAcceptAllCertificates = true;
 			smtp.ConnectInternal("127.0.0.1", 10025, security);
 			return smtp;
 		}
@@ -101,6 +101,21 @@ namespace AlsaVia.Tests
 				var e = Assert.Throws<SmtpException>(() => smtp.Secure());
 				Assert.Contains("disabled at the client", e.Message);
 				smtp.Login("mailuser2", Password); // Auto picks the first offered: CRAM-MD5
+			}
+		}
+
+		[Fact]
+		public void SelfSignedCertificateNeedsTheValidatingEvent()
+		{
+			using (var smtp = new Smtp())
+				Assert.Throws<TlsException>(() => smtp.ConnectInternal("127.0.0.1", 10025, SslMode.Explicit));
+			using (var smtp = new Smtp())
+			{
+				string commonName = null;
+				smtp.ValidatingCertificate += (sender, e) => { commonName = e.CertificateChain.LeafCertificate.Subject; e.Accept(); };
+				smtp.ConnectInternal("127.0.0.1", 10025, SslMode.Explicit);
+				Assert.True(smtp.IsSecured);
+				Assert.Contains("mail.alsavia.test", commonName);
 			}
 		}
 

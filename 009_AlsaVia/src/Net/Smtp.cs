@@ -85,11 +85,6 @@ namespace AlsaVia.Net
 			set { this.proxy = value ?? new NetProxy(); }
 		}
 
-		public SslSettings Settings
-		{
-			get { return this.sslSettings; }
-		}
-
 		public SslSettings SslSettings
 		{
 			get { return this.sslSettings; }
