@@ -209,6 +209,15 @@ namespace AlsaVia.Tests
 		}
 
 		[Fact]
+		public void SystemEngineSendsThroughTheFrameworkClient()
+		{
+			string marker = Marker();
+			var configuration = new SmtpConfiguration { ServerName = "127.0.0.1", ServerPort = 10025, DeliveryEngine = SmtpDeliveryEngine.System };
+			Smtp.Deliver(Message(marker, "mailuser2@alsavia.test").ToMimeMessage(), configuration);
+			Assert.Contains("Hello from " + marker, Delivered("mailuser2", marker));
+		}
+
+		[Fact]
 		public void DirectDeliveryFindsTheMailExchangerByMx()
 		{
 			string marker = Marker();
