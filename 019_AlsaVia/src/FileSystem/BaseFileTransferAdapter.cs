@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 
 namespace AlsaVia.FileSystem
 {
@@ -14,6 +15,7 @@ namespace AlsaVia.FileSystem
 		public string RelativePath;
 		public string SourcePath;
 		public string DestinationPath;
+		public string RealPath;
 		public TransferOperation State;
 		public long BytesTransferred;
 	}
@@ -37,8 +39,9 @@ namespace AlsaVia.FileSystem
 
 		protected readonly List<TransferEntry> processedItems = new List<TransferEntry>();
 		private FileTransferType action;
-		private TimeComparisonType timeComparisonGranularity;
 		private HashSet<string> createdDirectories;
+		private int filesTotal, filesProcessed, filesTransferred;
+		private long bytesTotal, bytesTransferred, bytesProcessed;
 
 		/// <summary>Raised for each problem; the handler answers through FileProblemArgs.Reaction.</summary>
 		public event EventHandler<FileProblemArgs> ProblemDetected;
@@ -46,11 +49,56 @@ namespace AlsaVia.FileSystem
 		/// <summary>Raised at each step (traversing, file checked, transferred, skipped, deleted, …).</summary>
 		public event EventHandler<TransferEntry> StepChanged;
 
-		public TimeComparisonType TimeComparisonGranularity
+		/// <summary>The precision of the time comparison behind OverwriteMode.OverwriteIfOlder.</summary>
+		protected virtual TimeComparisonType TimeComparisonGranularity
 		{
-			get { return timeComparisonGranularity; }
-			set { timeComparisonGranularity = value; }
+			get { return TimeComparisonType.Exact; }
 		}
+
+		/// <summary>Which times of a downloaded file are set from the remote file.</summary>
+		protected virtual FileItemDateTimeType RestoreDateTime
+		{
+			get { return FileItemDateTimeType.None; }
+		}
+
+		/// <summary>Handed to the events as their UserState.</summary>
+		protected virtual object UserState
+		{
+			get { return null; }
+		}
+
+		protected virtual bool TraversalEventsEnabled { get { return true; } }
+
+		protected virtual bool TransferEventsEnabled { get { return true; } }
+
+		protected virtual bool DeleteEventsEnabled { get { return true; } }
+
+		/// <summary>Raises the client's Traversing event; args is the payload of DirectoryTraversingEventArgs.</summary>
+		protected virtual void RaiseTraversing(object args)
+		{
+		}
+
+		/// <summary>Raises the client's progress event; args is the payload of FileTransferProgressEventArgs.</summary>
+		protected virtual void RaiseTransferProgress(object args)
+		{
+		}
+
+		/// <summary>Raises the client's delete progress event; args is the payload of DeleteProgressChangedEventArgs.</summary>
+		protected virtual void RaiseDeleteProgress(object args)
+		{
+		}
+
+		/// <summary>Files selected by the run, and their bytes.</summary>
+		public int FilesTotal { get { return filesTotal; } }
+
+		public long BytesTotal { get { return bytesTotal; } }
+
+		/// <summary>Files done so far (transferred, skipped or deleted).</summary>
+		public int FilesProcessed { get { return filesProcessed; } }
+
+		public int FilesTransferred { get { return filesTransferred; } }
+
+		public long BytesTransferred { get { return bytesTransferred; } }
 
 		/// <summary>The items the last run selected, parents before their children.</summary>
 		public IList<TransferEntry> ProcessedItems
@@ -61,19 +109,22 @@ namespace AlsaVia.FileSystem
 		#region The remote side, written by the adapter
 
 		/// <summary>The remote item at path, or null when there is none.</summary>
-		protected abstract FileItem GetRemoteItem(string path);
+		protected abstract FileItem GetItem(string path);
 
-		protected abstract IEnumerable<FileItem> ListRemoteItems(string directoryPath);
+		protected abstract IEnumerable<FileItem> EnumerateItems(string directoryPath);
 
-		protected abstract void CreateRemoteDirectory(string path);
+		protected abstract void CreateDirectory(string path);
 
-		/// <summary>Copies the local file to the remote path; returns the bytes written.</summary>
-		protected abstract long UploadFile(FileItem source, FileItem destination, string sourcePath, string destinationPath);
+		/// <summary>
+		/// Copies the local file to the remote path; returns the bytes written. destination is the
+		/// existing remote file (null when there is none), and overwrite says it is being replaced.
+		/// </summary>
+		protected abstract long UploadFile(FileItem source, FileItem destination, string sourcePath, string destinationPath, bool overwrite);
 
-		/// <summary>Copies the remote file to the local path; returns the bytes written.</summary>
-		protected abstract long DownloadFile(FileItem source, FileItem destination, string sourcePath, string destinationPath);
+		/// <summary>Copies the remote file to the local path, as UploadFile does the other way.</summary>
+		protected abstract long DownloadFile(FileItem source, FileItem destination, string sourcePath, string destinationPath, bool overwrite);
 
-		protected abstract void DeleteRemoteItem(FileItem item, string path);
+		protected abstract void DeleteItem(FileItem item, string path);
 
 		protected virtual char RemoteSeparator
 		{
@@ -91,12 +142,14 @@ namespace AlsaVia.FileSystem
 		{
 		}
 
-		protected virtual Exception CreateNotFoundException(string message)
+		/// <summary>The exception that ends a run as a whole (e.g. its base path is not found).</summary>
+		protected virtual Exception CreateOperationException(string message)
 		{
 			return new FileNotFoundException(message);
 		}
 
-		protected virtual Exception CreateItemException(string message, Exception innerException)
+		/// <summary>The exception that ends a run on a failed item.</summary>
+		protected virtual Exception CreateTransferException(string message, Exception innerException, FileTransferIssueType problemType)
 		{
 			return new BatchItemException(message, innerException);
 		}
@@ -111,11 +164,12 @@ namespace AlsaVia.FileSystem
 
 		#region Events
 
-		protected virtual void OnProblem(FileProblemArgs args)
+		/// <summary>Reports a problem; the answer is left in e.Reaction (and e.NewName).</summary>
+		protected virtual void OnProblemDetected(FileProblemArgs e, FileItem localItem, FileItem remoteItem)
 		{
 			EventHandler<FileProblemArgs> handler = ProblemDetected;
 			if (handler != null)
-				handler(this, args);
+				handler(this, e);
 		}
 
 		protected virtual void OnStep(TransferEntry entry)
@@ -129,6 +183,56 @@ namespace AlsaVia.FileSystem
 		{
 			entry.State = state;
 			OnStep(entry);
+			switch (state)
+			{
+				case TransferOperation.DirectoryRetrievalStarted: Traversing(entry, DirectoryScanningState.StartRecursing); break;
+				case TransferOperation.DirectoryRetrieved: Traversing(entry, DirectoryScanningState.RecurseBackward); break;
+				case TransferOperation.DirectoryRetrievalFailed: Traversing(entry, DirectoryScanningState.Failure); break;
+				case TransferOperation.HierarchyRetrieved: Traversing(entry, DirectoryScanningState.Success); break;
+				case TransferOperation.FileProcessing: Progress(entry, FileTransferProgressState.InitializingTransfer); break;
+				case TransferOperation.FileProcessed: Progress(entry, FileTransferProgressState.TransferComplete); break;
+				case TransferOperation.FileSkipped: Progress(entry, FileTransferProgressState.Skipping); break;
+				case TransferOperation.FileDeleted:
+				case TransferOperation.DirectoryDeleted: DeleteProgress(entry, DeleteProgressState.Success); break;
+			}
+		}
+
+		private Dictionary<int, object> Payload(object state, TransferEntry entry)
+		{
+			Dictionary<int, object> values = new Dictionary<int, object>();
+			values[(int)ProgressKey.State] = state;
+			values[(int)ProgressKey.Action] = action;
+			values[(int)ProgressKey.Item] = entry.Item;
+			values[(int)ProgressKey.FilesTotal] = filesTotal;
+			values[(int)ProgressKey.FilesProcessed] = filesProcessed;
+			values[(int)ProgressKey.FilesTransferred] = filesTransferred;
+			values[(int)ProgressKey.BytesTotal] = bytesTotal;
+			values[(int)ProgressKey.BytesTransferred] = bytesTransferred;
+			values[(int)ProgressKey.UserState] = UserState;
+			return values;
+		}
+
+		private void Traversing(TransferEntry entry, DirectoryScanningState state)
+		{
+			if (TraversalEventsEnabled)
+				RaiseTraversing(Payload(state, entry));
+		}
+
+		private void Progress(TransferEntry entry, FileTransferProgressState state)
+		{
+			if (!TransferEventsEnabled)
+				return;
+			Dictionary<int, object> values = Payload(state, entry);
+			values[(int)ProgressKey.CurrentFileBytesTotal] = entry.Item.Length;
+			values[(int)ProgressKey.CurrentFileBytesTransferred] = entry.BytesTransferred;
+			values[(int)ProgressKey.TotalPercent] = bytesTotal <= 0 ? 100d : Math.Min(100d, 100d * bytesProcessed / bytesTotal);
+			RaiseTransferProgress(values);
+		}
+
+		private void DeleteProgress(TransferEntry entry, DeleteProgressState state)
+		{
+			if (DeleteEventsEnabled)
+				RaiseDeleteProgress(Payload(state, entry));
 		}
 
 		/// <summary>Asks the handler; an answer outside the possible ones counts as Fail.</summary>
@@ -147,12 +251,29 @@ namespace AlsaVia.FileSystem
 			args.PossibleReactions = possible;
 			args.Reaction = BatchProblemReactions.Fail;
 			args.InvalidFileNameChars = Path.GetInvalidFileNameChars();
-			OnProblem(args);
+			args.UserState = UserState;
+			OnProblemDetected(args, args.LocalItem, args.RemoteItem);
 			newName = args.NewName;
 			BatchProblemReactions reaction = args.Reaction;
 			if (reaction == 0 || (reaction & possible) != reaction || (reaction & (reaction - 1)) != 0)
 				return BatchProblemReactions.Fail;
 			return reaction;
+		}
+
+		/// <summary>Asks about a failed item: true to retry it, false to skip it; Cancel and Fail throw.</summary>
+		private bool RetryAfter(Exception ex, TransferEntry entry, FileItem destination, string failMessage)
+		{
+			string unused;
+			BatchProblemReactions reaction = Ask(FileTransferIssueType.FileProcessingProblem, ex, entry, destination, ItemReactions, out unused);
+			if (reaction == BatchProblemReactions.Retry)
+				return true;
+			if (reaction == BatchProblemReactions.Skip)
+				return false;
+			if (reaction == BatchProblemReactions.Cancel)
+				throw Canceled();
+			if (ex is BatchItemException)
+				throw ex;
+			throw CreateTransferException(string.Format(FormatCulture, failMessage, entry.SourcePath, ex.Message), ex, FileTransferIssueType.FileProcessingProblem);
 		}
 
 		private static Exception Canceled()
@@ -176,11 +297,21 @@ namespace AlsaVia.FileSystem
 
 			this.action = action;
 			processedItems.Clear();
+			filesTotal = filesProcessed = filesTransferred = 0;
+			bytesTotal = bytesTransferred = bytesProcessed = 0;
 			createdDirectories = new HashSet<string>(StringComparer.Ordinal);
 			BeginOperation();
 
 			bool localSource = action == FileTransferType.Upload;
 			Collect(fileSet, localSource, linkMode);
+			foreach (TransferEntry entry in processedItems)
+			{
+				if (!entry.Item.IsDirectory)
+				{
+					filesTotal++;
+					bytesTotal += entry.Item.Length;
+				}
+			}
 
 			switch (action)
 			{
@@ -223,9 +354,11 @@ namespace AlsaVia.FileSystem
 			string basePath = fileSet.BasePath;
 			FileItem root = GetItem(basePath, localSource);
 			if (root == null)
-				throw CreateNotFoundException(string.Format(FormatCulture, "Path '{0}' not found.", basePath));
+				throw CreateOperationException(string.Format(FormatCulture, "Path '{0}' not found.", basePath));
 
 			TransferEntry rootEntry = new TransferEntry { Item = root, SourcePath = basePath, RelativePath = "" };
+			if (localSource)
+				rootEntry.RealPath = Path.GetFullPath(basePath);
 			Step(rootEntry, TransferOperation.HierarchyRetrieving);
 			if (root.IsDirectory)
 				CollectDirectory(fileSet, rootEntry, localSource, linkMode);
@@ -243,7 +376,7 @@ namespace AlsaVia.FileSystem
 				Step(directory, TransferOperation.DirectoryRetrievalStarted);
 				try
 				{
-					children = new List<FileItem>(localSource ? ListLocalItems(directory.SourcePath) : ListRemoteItems(directory.SourcePath));
+					children = new List<FileItem>(localSource ? ListLocalItems(directory.SourcePath) : EnumerateItems(directory.SourcePath));
 					break;
 				}
 				catch (Exception ex)
@@ -251,18 +384,10 @@ namespace AlsaVia.FileSystem
 					if (!IsItemError(ex))
 						throw;
 					Step(directory, TransferOperation.DirectoryRetrievalFailed);
-					string unused;
-					BatchProblemReactions reaction = Ask(FileTransferIssueType.FileProcessingProblem, ex, directory, null, ItemReactions, out unused);
-					if (reaction == BatchProblemReactions.Retry)
+					if (RetryAfter(ex, directory, null, "Cannot list directory ('{0}'). {1}"))
 						continue;
-					if (reaction == BatchProblemReactions.Skip)
-					{
-						Step(directory, TransferOperation.DirectoryRetrievalSkipped);
-						return;
-					}
-					if (reaction == BatchProblemReactions.Cancel)
-						throw Canceled();
-					throw CreateItemException(string.Format(FormatCulture, "Cannot list directory ('{0}'). {1}", directory.SourcePath, ex.Message), ex);
+					Step(directory, TransferOperation.DirectoryRetrievalSkipped);
+					return;
 				}
 			}
 			Step(directory, TransferOperation.DirectoryRetrieved);
@@ -289,8 +414,17 @@ namespace AlsaVia.FileSystem
 						if (reaction == BatchProblemReactions.Cancel)
 							throw Canceled();
 						if (reaction == BatchProblemReactions.Fail)
-							throw CreateItemException(string.Format(FormatCulture, "Symbolic link found ('{0}').", entry.SourcePath), null);
+							throw CreateTransferException(string.Format(FormatCulture, "Symbolic link found ('{0}').", entry.SourcePath), null, FileTransferIssueType.LinkFound);
 					}
+				}
+
+				// A followed link back to a directory being listed would never end.
+				if (localSource)
+				{
+					FileSystemInfo target = child.IsDirectory && child.IsLink ? Directory.ResolveLinkTarget(entry.SourcePath, true) : null;
+					entry.RealPath = target != null ? target.FullName : Combine(directory.RealPath, child.Name, separator);
+					if (target != null && (directory.RealPath + separator).StartsWith(Path.TrimEndingDirectorySeparator(target.FullName) + separator, StringComparison.Ordinal))
+						continue;
 				}
 
 				if (child.IsDirectory)
@@ -326,7 +460,7 @@ namespace AlsaVia.FileSystem
 					if (reaction == BatchProblemReactions.Cancel)
 						throw Canceled();
 					if (reaction == BatchProblemReactions.Fail)
-						throw CreateItemException(string.Format(FormatCulture, "File already exists ('{0}').", entry.DestinationPath), null);
+						throw CreateTransferException(string.Format(FormatCulture, "File already exists ('{0}').", entry.DestinationPath), null, FileTransferIssueType.FileExists);
 					if (reaction == BatchProblemReactions.Rename)
 					{
 						entry.DestinationPath = newName != null
@@ -336,6 +470,8 @@ namespace AlsaVia.FileSystem
 					}
 					if (!ShouldOverwrite(reaction, entry.Item, existing))
 					{
+						filesProcessed++;
+						bytesProcessed += entry.Item.Length;
 						Step(entry, TransferOperation.FileSkipped);
 						return;
 					}
@@ -346,15 +482,21 @@ namespace AlsaVia.FileSystem
 					EnsureDirectory(null, ParentOf(entry.DestinationPath, !localSource), !localSource);
 					Step(entry, TransferOperation.FileProcessing);
 					entry.BytesTransferred = localSource
-						? UploadFile(entry.Item, existing, entry.SourcePath, entry.DestinationPath)
-						: DownloadFile(entry.Item, existing, entry.SourcePath, entry.DestinationPath);
+						? UploadFile(entry.Item, existing, entry.SourcePath, entry.DestinationPath, existing != null)
+						: DownloadFile(entry.Item, existing, entry.SourcePath, entry.DestinationPath, existing != null);
+					if (!localSource)
+						RestoreTimes(entry.Item, entry.DestinationPath);
 					if (transferMethod == FileCopyType.Move)
 					{
 						if (localSource)
 							File.Delete(entry.SourcePath);
 						else
-							DeleteRemoteItem(entry.Item, entry.SourcePath);
+							DeleteItem(entry.Item, entry.SourcePath);
 					}
+					filesProcessed++;
+					filesTransferred++;
+					bytesTransferred += entry.BytesTransferred;
+					bytesProcessed += entry.Item.Length;
 					Step(entry, TransferOperation.FileProcessed);
 					return;
 				}
@@ -363,20 +505,28 @@ namespace AlsaVia.FileSystem
 					if (!IsItemError(ex))
 						throw;
 					Step(entry, TransferOperation.FileProcessingFailed);
-					string unused;
-					BatchProblemReactions reaction = Ask(FileTransferIssueType.FileProcessingProblem, ex, entry, existing, ItemReactions, out unused);
-					if (reaction == BatchProblemReactions.Retry)
-						continue;
-					if (reaction == BatchProblemReactions.Skip)
+					if (RetryAfter(ex, entry, existing, "Cannot transfer file ('{0}'). {1}"))
 					{
-						Step(entry, TransferOperation.FileSkipped);
-						return;
+						Progress(entry, FileTransferProgressState.Retrying);
+						continue;
 					}
-					if (reaction == BatchProblemReactions.Cancel)
-						throw Canceled();
-					throw ex is BatchItemException ? ex : CreateItemException(string.Format(FormatCulture, "Cannot transfer file ('{0}'). {1}", entry.SourcePath, ex.Message), ex);
+					filesProcessed++;
+					bytesProcessed += entry.Item.Length;
+					Step(entry, TransferOperation.FileSkipped);
+					return;
 				}
 			}
+		}
+
+		private void RestoreTimes(FileItem source, string localPath)
+		{
+			FileItemDateTimeType times = RestoreDateTime;
+			if ((times & FileItemDateTimeType.CreationTime) != 0 && source.CreationTime != null)
+				File.SetCreationTime(localPath, source.CreationTime.Value);
+			if ((times & FileItemDateTimeType.LastWriteTime) != 0 && source.LastWriteTime != null)
+				File.SetLastWriteTime(localPath, source.LastWriteTime.Value);
+			if ((times & FileItemDateTimeType.LastAccessTime) != 0 && source.LastAccessTime != null)
+				File.SetLastAccessTime(localPath, source.LastAccessTime.Value);
 		}
 
 		private static BatchProblemReactions ToReaction(OverwriteMode mode)
@@ -401,7 +551,7 @@ namespace AlsaVia.FileSystem
 				case BatchProblemReactions.Overwrite:
 					return true;
 				case BatchProblemReactions.OverwriteIfOlder:
-					int? order = CompareTimes(source.LastWriteTime, existing.LastWriteTime, timeComparisonGranularity);
+					int? order = CompareTimes(source.LastWriteTime, existing.LastWriteTime, TimeComparisonGranularity);
 					return order == null || order > 0;
 				case BatchProblemReactions.OverwriteIfDifferentSize:
 					return source.Length != existing.Length;
@@ -445,8 +595,15 @@ namespace AlsaVia.FileSystem
 		{
 			while (true)
 			{
+				DeleteProgress(entry, entry.Item.IsDirectory ? DeleteProgressState.StartDirectoryBackward : DeleteProgressState.StartFile);
 				try
 				{
+					// A directory still holding items (one skipped or left out) stays.
+					if (entry.Item.IsDirectory && (local ? Directory.EnumerateFileSystemEntries(entry.SourcePath).Any() : EnumerateItems(entry.SourcePath).Any()))
+					{
+						DeleteProgress(entry, DeleteProgressState.DirectoryNotEmpty);
+						return;
+					}
 					if (local)
 					{
 						if (entry.Item.IsDirectory)
@@ -455,7 +612,9 @@ namespace AlsaVia.FileSystem
 							File.Delete(entry.SourcePath);
 					}
 					else
-						DeleteRemoteItem(entry.Item, entry.SourcePath);
+						DeleteItem(entry.Item, entry.SourcePath);
+					if (!entry.Item.IsDirectory)
+						filesProcessed++;
 					Step(entry, entry.Item.IsDirectory ? TransferOperation.DirectoryDeleted : TransferOperation.FileDeleted);
 					return;
 				}
@@ -463,15 +622,12 @@ namespace AlsaVia.FileSystem
 				{
 					if (!IsItemError(ex))
 						throw;
-					string unused;
-					BatchProblemReactions reaction = Ask(FileTransferIssueType.FileProcessingProblem, ex, entry, null, ItemReactions, out unused);
-					if (reaction == BatchProblemReactions.Retry)
+					if (RetryAfter(ex, entry, null, "Cannot delete '{0}'. {1}"))
+					{
+						DeleteProgress(entry, DeleteProgressState.Retrying);
 						continue;
-					if (reaction == BatchProblemReactions.Skip)
-						return;
-					if (reaction == BatchProblemReactions.Cancel)
-						throw Canceled();
-					throw CreateItemException(string.Format(FormatCulture, "Cannot delete '{0}'. {1}", entry.SourcePath, ex.Message), ex);
+					}
+					return;
 				}
 			}
 		}
@@ -483,7 +639,7 @@ namespace AlsaVia.FileSystem
 		private FileItem GetItem(string path, bool local)
 		{
 			if (!local)
-				return GetRemoteItem(path);
+				return GetItem(path);
 			if (File.Exists(path) || Directory.Exists(path))
 				return new LocalFileItem(path);
 			return null;
@@ -509,7 +665,7 @@ namespace AlsaVia.FileSystem
 					string parent = ParentOf(path, false);
 					if (parent != path)
 						EnsureDirectory(null, parent, false);
-					CreateRemoteDirectory(path);
+					CreateDirectory(path);
 				}
 				if (entry != null)
 					Step(entry, TransferOperation.DirectoryCreated);
