@@ -8,6 +8,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
+using AlsaVia.FileSystem;
 
 namespace AlsaVia
 {
@@ -330,22 +331,22 @@ namespace AlsaVia
 
             switch (timeComparisonGranularity)
             {
-                case TimeComparisonType.NoTime:
+                case TimeComparisonType.Date:
                     d1 = d1.Date;
                     d2 = d2.Date;
                     break;
                 // Drops only the fraction of a second. For example, 10:05:30.700 becomes 10:05:30.
-                case TimeComparisonType.MinuteLevel:
+                case TimeComparisonType.Second:
                     d1 = new DateTime(d1.Year, d1.Month, d1.Day, d1.Hour, d1.Minute, d1.Second);
                     d2 = new DateTime(d2.Year, d2.Month, d2.Day, d2.Hour, d2.Minute, d2.Second);
                     break;
-                case TimeComparisonType.EvenSecond:
+                case TimeComparisonType.TwoSeconds:
                     // Clearing bit 0 rounds the second down to an even number (31 to 30, 30 stays
                     // 30), so times within the same two-second slot compare equal.
                     d1 = new DateTime(d1.Year, d1.Month, d1.Day, d1.Hour, d1.Minute, d1.Second & ~1);
                     d2 = new DateTime(d2.Year, d2.Month, d2.Day, d2.Hour, d2.Minute, d2.Second & ~1);
                     break;
-                case TimeComparisonType.FullTime:
+                case TimeComparisonType.Exact:
                     break;
                 default:
                     throw ArgumentChecks.CreateArgumentOutOfRange("granularity", timeComparisonGranularity,

@@ -6,7 +6,6 @@ using AlsaVia.FileSystem;
 using Windows.Foundation;
 using Windows.Storage;
 using Windows.Storage.Streams;
-using Windows.Storage.FileProperties;
 
 namespace AlsaVia
 {

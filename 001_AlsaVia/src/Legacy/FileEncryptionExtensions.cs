@@ -20,7 +20,7 @@ namespace AlsaVia.Legacy
 		{
 			// The Begin overloads hand back the instance's IAsyncResult unchanged; pass it to the
 			// matching End method on the same instance.
-			return instance.method_13(sourceFile, targetFile, 
+			return instance.BeginDecryptFile(sourceFile, targetFile, 
 				callback, state);
 		}
 
@@ -29,7 +29,7 @@ namespace AlsaVia.Legacy
 			Stream sourceStream, Stream targetStream,
 			AsyncCallback callback, object state)
 		{
-			return instance.method_14(sourceStream, targetStream,
+			return instance.BeginDecryptStream(sourceStream, targetStream,
 				callback, state);
 		}
 
@@ -41,7 +41,7 @@ namespace AlsaVia.Legacy
 			this FileEncryption instance, 
 			IAsyncResult asyncResult)
 		{
-			instance.method_15(asyncResult);
+			instance.EndDecryptOperation(asyncResult);
 		}
 
 		public static IAsyncResult BeginEncrypt(
@@ -49,7 +49,7 @@ namespace AlsaVia.Legacy
 			string sourceFile, string targetFile,
 			AsyncCallback callback, object state)
 		{
-			return instance.method_16(sourceFile, targetFile,
+			return instance.BeginEncryptFile(sourceFile, targetFile,
 				callback, state);
 		}
 
@@ -58,7 +58,7 @@ namespace AlsaVia.Legacy
 			Stream sourceStream, Stream targetStream,
 			AsyncCallback callback, object state)
 		{
-			return instance.method_17(sourceStream, targetStream,
+			return instance.BeginEncryptStream(sourceStream, targetStream,
 				callback, state);
 		}
 
@@ -70,7 +70,7 @@ namespace AlsaVia.Legacy
 			this FileEncryption instance,
 			IAsyncResult asyncResult)
 		{
-			instance.method_18(asyncResult);
+			instance.EndEncryptOperation(asyncResult);
 		}
 	}
 }

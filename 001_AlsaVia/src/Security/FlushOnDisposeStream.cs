@@ -25,7 +25,7 @@ namespace AlsaVia.Security
 			// Flushes the inner stream only once, even if Dispose is called repeatedly.
 			if (disposing && !this.disposed)
 			{
-				this.Stream_0.Flush();
+				this.InnerStream.Flush();
 			}
 			// Base Dispose is not called, so the inner stream is flushed but never closed here.
 			this.disposed = true;
