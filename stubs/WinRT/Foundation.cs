@@ -1,32 +1,25 @@
-// Stand-in for WinRT's asynchronous operation (Windows.Foundation.IAsyncOperation<TResult>) and
-// its AsTask adapter (System.WindowsRuntimeSystemExtensions), which can't be had here: a
-// System.Threading.Tasks task underneath. Only what 001's storage calls use.
+// Stand-in for the WinRT foundation pieces the parts call (Windows.Foundation.TypedEventHandler and
+// System.WindowsRuntimeSystemExtensions.AsTask), which exist only on Windows. The stand-in WinRT
+// calls already return Tasks, so AsTask hands the task back.
 using System.Threading.Tasks;
 
 namespace Windows.Foundation
 {
-	internal interface IAsyncOperation<TResult>
-	{
-	}
-
-	internal sealed class TaskAsyncOperation<TResult> : IAsyncOperation<TResult>
-	{
-		internal readonly Task<TResult> Task;
-
-		internal TaskAsyncOperation(Task<TResult> task)
-		{
-			Task = task;
-		}
-	}
+	internal delegate void TypedEventHandler<TSender, TResult>(TSender sender, TResult args);
 }
 
 namespace System
 {
 	internal static class WindowsRuntimeSystemExtensions
 	{
-		public static Task<TResult> AsTask<TResult>(this global::Windows.Foundation.IAsyncOperation<TResult> source)
+		public static Task AsTask(this Task source)
 		{
-			return ((global::Windows.Foundation.TaskAsyncOperation<TResult>)source).Task;
+			return source;
+		}
+
+		public static Task<TResult> AsTask<TResult>(this Task<TResult> source)
+		{
+			return source;
 		}
 	}
 }

@@ -1,12 +1,12 @@
 // Stand-in for WinRT storage (Windows.Storage: ApplicationData, StorageFolder, StorageFile,
 // CreationCollisionOption, FileAccessMode), which can't be had here, over System.IO; and for the
 // storage members that LocalFileItem has on that platform (GetStorageFolder, GetStorageItem).
-// Only the members 001's LocalStorageHelpers calls. The local folder is the current directory.
+// Only the members 001's LocalStorageHelpers calls. The local folder is the current directory;
+// asynchronous calls return Tasks (see Foundation.cs for AsTask).
 using System;
 using System.IO;
 using System.Threading.Tasks;
 using AlsaVia.FileSystem;
-using Windows.Foundation;
 using Windows.Storage.Streams;
 
 namespace Windows.Storage
@@ -59,9 +59,9 @@ namespace Windows.Storage
 			get { return path; }
 		}
 
-		public IAsyncOperation<StorageFolder> CreateFolderAsync(string desiredName, CreationCollisionOption options)
+		public Task<StorageFolder> CreateFolderAsync(string desiredName, CreationCollisionOption options)
 		{
-			return AsyncOperation.Run(() =>
+			return Task.Run(() =>
 			{
 				string target = Resolve(desiredName, options, Directory.Exists);
 				Directory.CreateDirectory(target);
@@ -69,9 +69,9 @@ namespace Windows.Storage
 			});
 		}
 
-		public IAsyncOperation<StorageFile> CreateFileAsync(string desiredName, CreationCollisionOption options)
+		public Task<StorageFile> CreateFileAsync(string desiredName, CreationCollisionOption options)
 		{
-			return AsyncOperation.Run(() =>
+			return Task.Run(() =>
 			{
 				string target = Resolve(desiredName, options, File.Exists);
 				if (options != CreationCollisionOption.OpenIfExists || !File.Exists(target))
@@ -119,9 +119,9 @@ namespace Windows.Storage
 			get { return path; }
 		}
 
-		public IAsyncOperation<IRandomAccessStream> OpenAsync(FileAccessMode accessMode)
+		public Task<IRandomAccessStream> OpenAsync(FileAccessMode accessMode)
 		{
-			return AsyncOperation.Run<IRandomAccessStream>(() => new FileRandomAccessStream(
+			return Task.Run<IRandomAccessStream>(() => new FileRandomAccessStream(
 				accessMode == FileAccessMode.Read ?
 					new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read) :
 					new FileStream(path, FileMode.Open, FileAccess.ReadWrite, FileShare.Read)));
@@ -148,14 +148,6 @@ namespace Windows.Storage
 			if (Directory.Exists(item.Path))
 				return new StorageFolder(item.Path);
 			return null;
-		}
-	}
-
-	internal static class AsyncOperation
-	{
-		public static IAsyncOperation<T> Run<T>(Func<T> operation)
-		{
-			return new TaskAsyncOperation<T>(Task.Run(operation));
 		}
 	}
 }
