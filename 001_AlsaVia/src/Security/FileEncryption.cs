@@ -26,7 +26,7 @@ namespace AlsaVia.Security
 		public FileEncryption()
 		{
 			if (!LicenseChecker.ActivateLicense())
-				throw new LicenseException("The component is not licensed.");
+				throw new LibraryException("FileEncryption is not licensed.");
 		}
 
 		public string Password { get; set; }
