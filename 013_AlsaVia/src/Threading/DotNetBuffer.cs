@@ -173,7 +173,7 @@ namespace AlsaVia.Threading
         {
             if (disposing && this.completionEvent != null)
             {
-                this.completionEvent.DisposeWaitHandle();
+                CommonExtensions.DisposeWaitHandle(this.completionEvent);
             }
             this.completionEvent = null;
         }
