@@ -47,6 +47,21 @@ namespace AlsaVia.Security
 			this.key = key == null ? null : (byte[])key.Clone();
 		}
 
+		/// <summary>Whether this platform has the hash (all ids are served here).</summary>
+		public static bool IsSupported(HashingAlgorithmId id)
+		{
+			return Enum.IsDefined(typeof(HashingAlgorithmId), id);
+		}
+
+		public byte[] ComputeHash(byte[] data)
+		{
+			using (IHashTransform transform = CreateTransform())
+			{
+				transform.Process(data, 0, data.Length);
+				return transform.GetHash();
+			}
+		}
+
 		internal IHashTransform CreateTransform()
 		{
 			bool hmac = KeyMode != HashingAlgorithmKeyMode.None;

@@ -16,7 +16,7 @@ namespace AlsaVia.Commands
 	{
 		private readonly ICommandContext context;
 		private readonly string commandName;
-		private readonly CommandOptions options;
+		private readonly CommandLineSplitter options;
 		private readonly IProtocolSession session;
 		private readonly string workingDirectory;
 		private readonly IFileSystem fileSystem;
@@ -26,7 +26,7 @@ namespace AlsaVia.Commands
 
 		private static readonly char[] wildcards = new char[] { '*', '?' };
 
-		public FileCommand(ICommandContext commandContext, string name, CommandOptions commandOptions)
+		public FileCommand(ICommandContext commandContext, string name, CommandLineSplitter commandOptions)
 			: base(commandContext)
 		{
 			context = commandContext;

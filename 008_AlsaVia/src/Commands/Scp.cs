@@ -56,7 +56,7 @@ public ScpSinkCommand(ICommandContext context, CommandLineSplitter commandPacket
 	delimiters_ =
 		new char[] { p.DirectorySeparatorChar, p.AltDirectorySeparatorChar };
 
-	wrongChars_ = p.GetInvalidChars();
+	wrongChars_ = p.GetInvalidPathChars();
 
 	wildcards_ = new char[] { '?', '*' };
 }
@@ -606,7 +606,7 @@ bool ProcessFileSystemEntry(FileEntry entry, string filename,
 							// System entries and reparse points are skipped, which keeps linked
 							// directories from being followed.
 							if (((entry.Attributes &
-									(ItemAttributes.System | ItemAttributes.ReparsePoint)) != 0) ||
+									(ItemAttributes.SystemFile | ItemAttributes.ReparsePoint)) != 0) ||
 								ProcessFileSystemEntry(entry,
 									fileSystem.GetRelativePath(filename, entry.Name),
 									null, false))
@@ -651,7 +651,7 @@ bool ProcessFileEntry(FileEntry entry, string filename)
 		if (preserveAttributes_)
 		{
 			dateTimeA_ = entry.ModifiedTime;
-			dateTimeB_ = entry.AccessTime;
+			dateTimeB_ = entry.AccessedTime;
 
 			if (winScp_)
 			{
@@ -674,7 +674,7 @@ bool ProcessFileEntry(FileEntry entry, string filename)
 
 		try
 		{
-			length = entry.Length;
+			length = entry.Size;
 
 			WriteDebug("C0700 {0} {1}", length, entry.Name);
 			ProcessAnswer();

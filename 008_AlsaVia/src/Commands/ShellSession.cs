@@ -32,7 +32,7 @@ namespace AlsaVia.Commands
 			fileSystem = commandContext.FileSystem;
 
 			hostName = session.Localize(ShellInfoField.HostName, "localhost");
-			systemName = session.Localize(ShellInfoField.SystemName, "AlsaVia Virtual Shell");
+			systemName = session.Localize(ShellInfoField.SystemType, "AlsaVia Virtual Shell");
 			promptFormat = session.Localize(ShellInfoField.Prompt, "{USERNAME}@{HOSTNAME}:{CURRENTPATH}$ ");
 			// The named placeholders become composite-format indexes 0, 1 and 2 so WriteInfo can
 			// fill in user, host and path.
@@ -187,7 +187,7 @@ namespace AlsaVia.Commands
 					char c = commandLine[position];
 					position++;
 					bool endOfCommand = false;
-					// Quotes are kept in the arguments for CommandOptions to parse. A ';' outside
+					// Quotes are kept in the arguments for CommandLineSplitter to parse. A ';' outside
 					// quotes ends this command, so the next loop pass parses the next one.
 					switch (c)
 					{
@@ -210,7 +210,7 @@ namespace AlsaVia.Commands
 				int result = 0;
 				// Registered handlers receive the unexpanded options; built-ins use the expanded
 				// form.
-				CommandOptions expanded = new CommandOptions(arguments, context.Variables, true), raw = new CommandOptions(arguments, context.Variables, false);
+				CommandLineSplitter expanded = new CommandLineSplitter(arguments, context.Variables, true), raw = new CommandLineSplitter(arguments, context.Variables, false);
 				ICommand handler = null;
 				if (!session.TryExecuteCommand(context, this, name, raw, out result, out handler))
 				{
@@ -299,7 +299,7 @@ namespace AlsaVia.Commands
 			return true;
 		}
 
-		private void ShowVariables(CommandOptions options)
+		private void ShowVariables(CommandLineSplitter options)
 		{
 			if (options.Arguments.Count != 0)
 			{
@@ -311,7 +311,7 @@ namespace AlsaVia.Commands
 			}
 		}
 
-		private void Echo(CommandOptions options)
+		private void Echo(CommandLineSplitter options)
 		{
 			for (int i = 0; i < options.Arguments.Count; i++)
 			{
@@ -325,7 +325,7 @@ namespace AlsaVia.Commands
 			WriteDebug("");
 		}
 
-		private int ChangeDirectory(CommandOptions options)
+		private int ChangeDirectory(CommandLineSplitter options)
 		{
 			try
 			{

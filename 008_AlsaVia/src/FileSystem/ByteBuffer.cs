@@ -215,7 +215,7 @@ namespace FileSystem {
 
 		public void WriteBytes(byte[] data, int offset, int count) {
 			// The arguments pass through this call before any copying happens.
-			AlsaVia.AssemblyVersionHelper.smethod_3(data, offset, count);
+			AlsaVia.AssemblyVersionHelper.ValidateBufferArguments(data, offset, count);
 			EnsureWritable(count);
 			Array.Copy(data, offset, buffer, position, count);
 			position += count;
@@ -368,7 +368,7 @@ namespace FileSystem {
 			}
 			string result;
 			if (strict) {
-				result = AlsaVia.EncodingHelper.smethod_2(encoding, buffer, position, count);
+				result = encoding.GetString(buffer, position, count);
 			} else {
 				result = encoding.GetString(buffer, position, count);
 			}

@@ -67,11 +67,11 @@ namespace AlsaVia.Net.Protocols
                 this.workingDirectory = "/";
             }
             this.variables["USER"] = this.session.UserName;
-            this.variables["SHELL"] = this.session.Localize(ShellInfoField.Shell, "bash");
+            this.variables["SHELL"] = this.session.Localize(ShellInfoField.ShellName, "bash");
             this.variables["HOSTNAME"] = this.session.Localize(ShellInfoField.HostName, "localhost");
             this.variables["PWD"] = this.workingDirectory;
-            this.variables["OSTYPE"] = this.session.Localize(ShellInfoField.OsType, "AlsaVia Virtual Shell");
-            this.variables["OSVERSION"] = this.session.Localize(ShellInfoField.OsVersion, "1.0");
+            this.variables["OSTYPE"] = this.session.Localize(ShellInfoField.SystemType, "AlsaVia Virtual Shell");
+            this.variables["OSVERSION"] = this.session.Localize(ShellInfoField.SystemVersion, "1.0");
         }
 
         public IProtocolSession Session
@@ -282,9 +282,9 @@ namespace AlsaVia.Net.Protocols
                     ICommand command = this.currentCommand;
                     if (command != null)
                     {
-                        command.Stop();
+                        command.Shutdown();
                     }
-                    this.shell.Stop();
+                    this.shell.Shutdown();
                     // Everything is stopped gracefully first. After one second without exit, the
                     // command and shell are aborted.
                     bool finished = this.shell.WaitForExit(SenderStopTimeout);
@@ -310,16 +310,16 @@ namespace AlsaVia.Net.Protocols
                     {
                         if (command != null)
                         {
-                            command.Abort();
+                            command.Close();
                         }
-                        this.shell.Abort();
+                        this.shell.Close();
                         // A null value is passed when the shell did not exit, and the shell's exit
                         // code is passed when it did.
                         this.channel.SetTimeout(null);
                     }
                     else
                     {
-                        this.channel.SetTimeout(new int?(this.shell.ExitCode));
+                        this.channel.SetTimeout(new int?(this.shell.ExitStatus));
                     }
                 }
             }
@@ -327,7 +327,7 @@ namespace AlsaVia.Net.Protocols
             {
                 // An SshException with this packet type is not reported, and all other exceptions
                 // are.
-                if (exception.PacketType != AlsaVia.Net.Protocols.Ssh.Packets.SftpPacketType.Fsetstat)
+                if (exception.Reason != AlsaVia.Net.Protocols.Ssh.Packets.SftpPacketType.Fsetstat)
                 {
                     this.session.ReportException(this.channel, exception);
                 }
@@ -340,7 +340,7 @@ namespace AlsaVia.Net.Protocols
 
         void AlsaVia.Net.Protocols.Ssh.ISshChannel.Write(byte[] buffer, int offset, int count)
         {
-            AlsaVia.AssemblyVersionHelper.ValidateBuffer(buffer, offset, count);
+            AlsaVia.AssemblyVersionHelper.ValidateBufferArguments(buffer, offset, count);
             bool lockTaken = false;
             Stream stream = null;
             try
@@ -406,9 +406,9 @@ namespace AlsaVia.Net.Protocols
             AlsaVia.Commands.ICommand command = this.currentCommand;
             if (command != null)
             {
-                command.Stop();
+                command.Shutdown();
             }
-            this.shell.Stop();
+            this.shell.Shutdown();
             bool finished = this.shell.WaitForExit(CloseStopTimeout);
             this.inputPipe.Close();
             this.outputPipe.Close();
@@ -416,9 +416,9 @@ namespace AlsaVia.Net.Protocols
             {
                 if (command != null)
                 {
-                    command.Abort();
+                    command.Close();
                 }
-                this.shell.Abort();
+                this.shell.Close();
             }
         }
 
@@ -443,7 +443,7 @@ namespace AlsaVia.Net.Protocols
             }
         }
 
-        IFileSystem AlsaVia.Commands.ICommandContext.VirtualFileSystem
+        IFileSystem AlsaVia.Commands.ICommandContext.FileSystem
         {
             get
             {
@@ -500,7 +500,7 @@ namespace AlsaVia.Net.Protocols
                     command.Start(this.inputReader, this.outputWriter, this.outputWriter);
                 }
                 command.WaitForExit(-1);
-                exitCode = command.ExitCode;
+                exitCode = command.ExitStatus;
             }
             finally
             {

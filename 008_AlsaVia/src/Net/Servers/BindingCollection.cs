@@ -46,7 +46,7 @@ namespace AlsaVia.Net.Servers {
 
 		public BindingCollection GetBindings(int port) {
 			if (port <= 0 || port > 65535) {
-				throw ArgumentChecks.smethod_1("port", port, "Invalid port.");
+				throw ArgumentErrors.ArgumentOutOfRange("port", port, "Invalid port.");
 			}
 			return Filter(null, port, null);
 		}

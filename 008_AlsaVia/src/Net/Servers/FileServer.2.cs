@@ -48,7 +48,7 @@ namespace AlsaVia.Net.Servers
 			{
 				throw new FileSystem.FileSystemException(FileSystem.FileErrorCode.InvalidHandle, "Invalid handle.");
 			}
-			return node.InnerHandle;
+			return node.Enumerator;
 		}
 
 		private static FileSystem.IEntryEnumerator UnwrapHandle(FileSystem.IEntryEnumerator handle)
@@ -714,7 +714,7 @@ namespace AlsaVia.Commands
 			get;
 		}
 
-		Net.Protocols.Ssh.ISshStream Stream
+		Net.Protocols.Ssh.ISshStream Channel
 		{
 			get;
 		}
@@ -747,7 +747,7 @@ namespace AlsaVia.Commands
 
 	internal interface ICommandFactory
 	{
-		ICommand Create(ICommandContext context, string name, CommandOptions options);
+		ICommand Create(ICommandContext context, string name, CommandLineSplitter options);
 	}
 }
 

@@ -55,7 +55,7 @@ namespace AlsaVia.Net.Servers
 
             // Any value outside the four cases, such as a cast integer, ends here and throws
             // instead of binding nothing.
-            throw ArgumentChecks.smethod_1("module", protocol, "Invalid module.");
+            throw ArgumentErrors.ArgumentOutOfRange("module", protocol, "Invalid module.");
         }
 
         public void Bind(FileServerProtocol module)
@@ -343,13 +343,13 @@ namespace AlsaVia.Net.Servers
                     return settings.ShellName;
 
                 case ShellInfoField.HostName:
-                    return (settings.ShellHostName ?? HostInfo.smethod_4());
+                    return (settings.ShellHostName ?? System.Net.Dns.GetHostName());
 
                 case ShellInfoField.SystemType:
                     return settings.ShellSystemType;
 
                 case ShellInfoField.SystemVersion:
-                    return (settings.ShellSystemVersion ?? AssemblyVersionHelper.smethod_5(GetType()).ToString());
+                    return (settings.ShellSystemVersion ?? AssemblyVersionHelper.GetVersion(GetType()).ToString());
 
                 case ShellInfoField.WelcomeMessage:
                     return settings.ShellWelcomeMessage;
@@ -395,7 +395,7 @@ namespace AlsaVia.Net.Servers
                     return settings.ShellEncoding;
             }
 
-            return CharMap.GetEncoding("iso-8859-1");
+            return Encoding.GetEncoding("iso-8859-1");
         }
 
         public FileServerUserCollection Users

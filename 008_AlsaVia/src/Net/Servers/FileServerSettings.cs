@@ -34,7 +34,7 @@ namespace AlsaVia.Net.Servers
 
             // The platform default charset is used only if it passes the same check as the setter.
             // Otherwise UTF-8 is used, so the constructor cannot throw from the setter.
-            ShellEncoding = (IsSupportedEncoding(AlsaVia.CharMap.Default) ? AlsaVia.CharMap.Default : Encoding.UTF8);
+            ShellEncoding = (IsSupportedEncoding(Encoding.Default) ? Encoding.Default : Encoding.UTF8);
             SftpEncoding = Encoding.UTF8;
 
             ShowHiddenItems = true;
@@ -139,7 +139,7 @@ namespace AlsaVia.Net.Servers
 
         private static Boolean IsSupportedEncoding(Encoding encoding)
         {
-            return (AlsaVia.EncodingHelper.smethod_8(encoding) || AlsaVia.EncodingHelper.smethod_7(encoding));
+            return (encoding.IsSingleByte || encoding.CodePage == Encoding.UTF8.CodePage);
         }
 
         public Encoding SftpEncoding

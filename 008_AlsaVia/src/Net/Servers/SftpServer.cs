@@ -1,5 +1,4 @@
 using System.Net.Sockets;
-using AlsaVia.Util;
 
 namespace AlsaVia.Net.Servers
 {

@@ -10,7 +10,7 @@ namespace AlsaVia.Net.Servers
     /// Host keys are stored by algorithm, so the collection holds at most one RSA key, one DSS key
     /// and one certificate.
     /// </summary>
-    internal class SshPrivateKeyCollection : ICollection<SshPrivateKey>, IEnumerable<SshPrivateKey>, System.Collections.IEnumerable
+    public class SshPrivateKeyCollection : ICollection<SshPrivateKey>, IEnumerable<SshPrivateKey>, System.Collections.IEnumerable
     {
         private readonly Dictionary<SshHostKeyAlgorithm, SshPrivateKey> keys;
         private bool readOnly;

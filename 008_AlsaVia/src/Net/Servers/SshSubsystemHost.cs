@@ -2,11 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
+using System.Security.Cryptography.X509Certificates;
 using AlsaVia.Net.Protocols.Ssh;
 using AlsaVia.Net.Servers.Core;
 using AlsaVia.Security;
 using AlsaVia.Security.Cryptography;
-using AlsaVia.Util;
 using FileSystem;
 using Streams;
 
@@ -305,8 +305,8 @@ namespace AlsaVia.Net.Servers
                 // peer. They are logged as a client-side abort rather than reported as a server
                 // error.
                 if (socketError != null && (
-                    HostInfo.smethod_0(socketError) == 10053 ||
-                    HostInfo.smethod_0(socketError) == 10054))
+                    (int)socketError.SocketErrorCode == 10053 ||
+                    (int)socketError.SocketErrorCode == 10054))
                 {
                     _server.method_8(
                         LogLevel.Error,
@@ -333,8 +333,8 @@ namespace AlsaVia.Net.Servers
                 _sessions.Remove(sessionId);
 
             // Handle any error.
-            if (e.Prop_0 != null)
-                _server.method_4(sessionId, _serverType, e.Prop_0);
+            if (e.Data != null)
+                _server.method_4(sessionId, _serverType, e.Data);
 
             // Raise client disconnected event.
             var endpoint = session.LocalEndPoint;
@@ -412,32 +412,32 @@ namespace AlsaVia.Net.Servers
                 {
                     case "ssh-rsa-sha256@ssh.com":
                         signatureHashAlgorithm = SignatureHashAlgorithm.Sha256;
-                        return _host.FindPrivateKey(SshHostKeyAlgorithm.Rsa);
+                        return _host.FindPrivateKey(SshHostKeyAlgorithm.RSA);
                     case "ssh-rsa":
-                        return _host.FindPrivateKey(SshHostKeyAlgorithm.Rsa);
+                        return _host.FindPrivateKey(SshHostKeyAlgorithm.RSA);
 
                     case "ssh-dss":
-                        return _host.FindPrivateKey(SshHostKeyAlgorithm.Dsa);
+                        return _host.FindPrivateKey(SshHostKeyAlgorithm.DSS);
 
                     case "x509v3-sign-rsa-sha256@ssh.com":
                         signatureHashAlgorithm = SignatureHashAlgorithm.Sha256;
-                        return _host.FindPrivateKey(SshHostKeyAlgorithm.X509v3);
+                        return _host.FindPrivateKey(SshHostKeyAlgorithm.Certificate);
                     case "x509v3-sign-rsa":
                     case "x509v3-sign-dss":
-                        return _host.FindPrivateKey(SshHostKeyAlgorithm.X509v3);
+                        return _host.FindPrivateKey(SshHostKeyAlgorithm.Certificate);
 
                     default:
                         return null;
                 }
             }
 
-            ISshClient IAlgorithmProviderFactory.imethod_1(ISshServer session)
+            ISshClient IAlgorithmProviderFactory.CreateClient(ISshServer session)
             {
                 // Each session gets its own SshServerAuth bound to that session.
                 return new SshServerAuth(_server, _host, session);
             }
 
-            ISshAlgorithmRegistry IAlgorithmProviderFactory.imethod_0()
+            ISshAlgorithmRegistry IAlgorithmProviderFactory.GetAlgorithmRegistry()
             {
                 return this;
             }
@@ -545,18 +545,18 @@ namespace AlsaVia.Net.Servers
                     _buffer.Reset();
                     // The input is fed from the current position, so any header bytes just
                     // consumed are excluded.
-                    _inflater.imethod_0(buffer.GetBuffer(), buffer.Position, buffer.Length - buffer.Position, TransformFlags.None);
+                    _inflater.Transform(buffer.GetBuffer(), buffer.Position, buffer.Length - buffer.Position, TransformFlags.None);
                     int read;
                     while (true)
                     {
                         // This drains inflated output into the shared buffer, appending after what
                         // earlier iterations wrote.
-                        read = _inflater.imethod_1(_buffer.GetBuffer(), _buffer.Position, _buffer.Capacity - _buffer.Position);
+                        read = _inflater.Read(_buffer.GetBuffer(), _buffer.Position, _buffer.Capacity - _buffer.Position);
                         _buffer.Position += read;
                         // Once the inflater reports Open, all pending output has been produced.
                         // Otherwise the buffer was filled, so it grows by 4096 bytes and the loop
                         // drains again.
-                        if (_inflater.Enum38_0 == StreamState.Open)
+                        if (_inflater.State == StreamState.Open)
                             break;
                         _buffer.EnsureCapacity(_buffer.Capacity + 4096);
                     }
@@ -585,16 +585,16 @@ namespace AlsaVia.Net.Servers
                     sink.Notify(_buffer);
                     // Flush makes the deflater emit everything it has been given, so each packet
                     // can be inflated by the peer on its own arrival.
-                    _deflater.imethod_0(_buffer.GetBuffer(), 0, _buffer.Length, TransformFlags.Flush);
+                    _deflater.Transform(_buffer.GetBuffer(), 0, _buffer.Length, TransformFlags.Flush);
                     int written;
                     while (true)
                     {
-                        written = _deflater.imethod_1(output.GetBuffer(), output.Position, output.Capacity - output.Position);
+                        written = _deflater.Read(output.GetBuffer(), output.Position, output.Capacity - output.Position);
                         output.Position += written;
                         // As on the inflate side, Open means the output is complete. A full output
                         // buffer is grown by 4096 bytes and writing continues at the current
                         // position.
-                        if (_deflater.Enum38_0 == StreamState.Open)
+                        if (_deflater.State == StreamState.Open)
                             break;
                         output.EnsureCapacity(output.Capacity + 4096);
                     }
@@ -609,13 +609,13 @@ namespace AlsaVia.Net.Servers
                 // Names are added in preference order, most preferred first. The SHA-256 exchange
                 // is offered only when the platform supports SHA-256.
                 if (HashingAlgorithm.IsSupported(HashingAlgorithmId.Sha256) &&
-                    (parameters.KeyExchangeAlgorithms & SshKeyExchangeAlgorithms.DiffieHellmanGroupExchangeSha256) != 0)
+                    (parameters.KeyExchangeAlgorithms & SshKeyExchangeAlgorithm.DiffieHellmanGroupExchangeSHA256) != 0)
                     authenticationMethods.Add("diffie-hellman-group-exchange-sha256");
-                if ((parameters.KeyExchangeAlgorithms & SshKeyExchangeAlgorithms.DiffieHellmanGroupExchangeSha1) != 0)
+                if ((parameters.KeyExchangeAlgorithms & SshKeyExchangeAlgorithm.DiffieHellmanGroupExchangeSHA1) != 0)
                     authenticationMethods.Add("diffie-hellman-group-exchange-sha1");
-                if ((parameters.KeyExchangeAlgorithms & SshKeyExchangeAlgorithms.DiffieHellmanGroup14Sha1) != 0)
+                if ((parameters.KeyExchangeAlgorithms & SshKeyExchangeAlgorithm.DiffieHellmanGroup14SHA1) != 0)
                     authenticationMethods.Add("diffie-hellman-group14-sha1");
-                if ((parameters.KeyExchangeAlgorithms & SshKeyExchangeAlgorithms.DiffieHellmanGroup1Sha1) != 0)
+                if ((parameters.KeyExchangeAlgorithms & SshKeyExchangeAlgorithm.DiffieHellmanGroup1SHA1) != 0)
                     authenticationMethods.Add("diffie-hellman-group1-sha1");
 
                 return authenticationMethods.ToArray();
@@ -656,30 +656,30 @@ namespace AlsaVia.Net.Servers
                     // in HostKeyAlgorithms still suppresses later keys of the same kind.
                     algorithm &= parameters.HostKeyAlgorithms;
 
-                    if ((algorithm & SshHostKeyAlgorithm.Rsa) != 0)
+                    if ((algorithm & SshHostKeyAlgorithm.RSA) != 0)
                     {
                         result.Add("ssh-rsa");
                         if (isSha256Supported)
                             result.Add("ssh-rsa-sha256@ssh.com");
                     }
-                    if ((algorithm & SshHostKeyAlgorithm.Dsa) != 0)
+                    if ((algorithm & SshHostKeyAlgorithm.DSS) != 0)
                         result.Add("ssh-dss");
 
-                    if ((algorithm & SshHostKeyAlgorithm.X509v3) != 0)
+                    if ((algorithm & SshHostKeyAlgorithm.Certificate) != 0)
                     {
                         // Add all X.509 algorithms.
                         SysCertificate certificate = key.GetCertificate();
                         // The X.509 names depend on the certificate's own key type. Other key
                         // types add nothing.
-                        switch (certificate.KeyAlgorithm)
+                        switch (certificate.GetRSAPublicKey() != null ? KeyAlgorithm.RSA : certificate.GetDSAPublicKey() != null ? KeyAlgorithm.DSA : KeyAlgorithm.Unsupported)
                         {
-                            case KeyAlgorithm.Rsa:
+                            case KeyAlgorithm.RSA:
                                 result.Add("x509v3-sign-rsa");
                                 if (isSha256Supported)
                                     result.Add("x509v3-sign-rsa-sha256@ssh.com");
                                 break;
 
-                            case KeyAlgorithm.Dsa:
+                            case KeyAlgorithm.DSA:
                                 result.Add("x509v3-sign-dss");
                                 break;
                         }
@@ -696,29 +696,29 @@ namespace AlsaVia.Net.Servers
                 List<string> result = new List<string>();
                 // CTR names are added before CBC names, so with no engine list, CTR modes come
                 // first in preference order.
-                if ((parameters.EncryptionModes & SshEncryptionModes.Ctr) != 0)
+                if ((parameters.EncryptionModes & SshEncryptionMode.CTR) != 0)
                 {
-                    if ((parameters.EncryptionAlgorithms & SshEncryptionAlgorithms.Rijndael) != 0)
+                    if ((parameters.EncryptionAlgorithms & SshEncryptionAlgorithm.AES) != 0)
                         result.AddRange(new string[] { "aes256-ctr", "aes192-ctr", "aes128-ctr" });
-                    if ((parameters.EncryptionAlgorithms & SshEncryptionAlgorithms.TripleDes) != 0)
+                    if ((parameters.EncryptionAlgorithms & SshEncryptionAlgorithm.TripleDES) != 0)
                         result.AddRange(new string[] { "3des-ctr" });
-                    if ((parameters.EncryptionAlgorithms & SshEncryptionAlgorithms.Twofish) != 0)
+                    if ((parameters.EncryptionAlgorithms & SshEncryptionAlgorithm.Twofish) != 0)
                         result.AddRange(new string[] { "twofish256-ctr", "twofish192-ctr", "twofish128-ctr" });
-                    if ((parameters.EncryptionAlgorithms & SshEncryptionAlgorithms.Blowfish) != 0)
+                    if ((parameters.EncryptionAlgorithms & SshEncryptionAlgorithm.Blowfish) != 0)
                         result.AddRange(new string[] { "blowfish-ctr" });
                 }
-                if ((parameters.EncryptionModes & SshEncryptionModes.Cbc) != 0)
+                if ((parameters.EncryptionModes & SshEncryptionMode.CBC) != 0)
                 {
-                    if ((parameters.EncryptionAlgorithms & SshEncryptionAlgorithms.Rijndael) != 0)
+                    if ((parameters.EncryptionAlgorithms & SshEncryptionAlgorithm.AES) != 0)
                         result.AddRange(new string[] { "aes256-cbc", "aes192-cbc", "aes128-cbc" });
-                    if ((parameters.EncryptionAlgorithms & SshEncryptionAlgorithms.TripleDes) != 0)
+                    if ((parameters.EncryptionAlgorithms & SshEncryptionAlgorithm.TripleDES) != 0)
                         result.AddRange(new string[] { "3des-cbc" });
-                    if ((parameters.EncryptionAlgorithms & SshEncryptionAlgorithms.Twofish) != 0)
+                    if ((parameters.EncryptionAlgorithms & SshEncryptionAlgorithm.Twofish) != 0)
                         result.AddRange(new string[] { "twofish256-cbc", "twofish192-cbc", "twofish128-cbc", "twofish-cbc" });
-                    if ((parameters.EncryptionAlgorithms & SshEncryptionAlgorithms.Blowfish) != 0)
+                    if ((parameters.EncryptionAlgorithms & SshEncryptionAlgorithm.Blowfish) != 0)
                         result.AddRange(new string[] { "blowfish-cbc" });
                 }
-                if ((parameters.EncryptionAlgorithms & SshEncryptionAlgorithms.Arcfour) != 0)
+                if ((parameters.EncryptionAlgorithms & SshEncryptionAlgorithm.RC4) != 0)
                 {
                     result.AddRange(new string[] { "arcfour256", "arcfour128" });
                     // Plain "arcfour" is offered only when the engine list names it explicitly.
@@ -751,18 +751,18 @@ namespace AlsaVia.Net.Servers
             {
                 SshParameters parameters = _host.SshOptions;
                 List<string> result = new List<string>();
-                if ((parameters.MacAlgorithms & SshMacAlgorithms.Sha1) != 0)
+                if ((parameters.MacAlgorithms & SshMacAlgorithm.SHA1) != 0)
                     result.Add("hmac-sha1");
                 // MD5 and SHA-2 MACs depend on platform support as well as the configured flags.
                 // hmac-sha1 depends only on the flag.
                 if (HashingAlgorithm.IsSupported(HashingAlgorithmId.Md5) &&
-                    (parameters.MacAlgorithms & SshMacAlgorithms.Md5) != 0)
+                    (parameters.MacAlgorithms & SshMacAlgorithm.MD5) != 0)
                     result.Add("hmac-md5");
                 if (HashingAlgorithm.IsSupported(HashingAlgorithmId.Sha256))
                 {
-                    if ((parameters.MacAlgorithms & SshMacAlgorithms.Sha256) != 0)
+                    if ((parameters.MacAlgorithms & SshMacAlgorithm.SHA256) != 0)
                         result.Add("hmac-sha2-256");
-                    if ((parameters.MacAlgorithms & SshMacAlgorithms.Sha512) != 0)
+                    if ((parameters.MacAlgorithms & SshMacAlgorithm.SHA512) != 0)
                         result.Add("hmac-sha2-512");
                 }
                 return result.ToArray();

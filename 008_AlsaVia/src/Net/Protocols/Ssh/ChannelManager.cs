@@ -148,7 +148,7 @@ namespace AlsaVia.Net.Protocols.Ssh
         private readonly Dictionary<int, PendingChannelOpen> pendingOpens;
 
         public ChannelManager()
-            : base((SshConnectionService)null)
+            : base((ISshSessionHandle)null)
         {
             pendingLock = new object();
             pendingOpens = new Dictionary<int, PendingChannelOpen>();
@@ -209,7 +209,7 @@ namespace AlsaVia.Net.Protocols.Ssh
             this.session = session;
         }
 
-        protected internal override void HandlePacket(MessageType type, ByteBuffer buffer)
+        protected internal override void HandleMessage(MessageType type, ByteBuffer buffer)
         {
             switch (type)
             {

@@ -54,7 +54,7 @@ namespace AlsaVia.Net.Protocols.Ssh
                         this.transport.SendPacket(new StringListPacket(new string[0]));
                         return true;
                     }
-                    else if ((infoRequest.Prompts.Length == 1) && (infoRequest.Prompts[0].IndexOf("assword:") >= 0) && !infoRequest.Echo[0])
+                    else if ((infoRequest.Prompts.Length == 1) && (infoRequest.Prompts[0].IndexOf("assword:") >= 0) && !infoRequest.IsEnabled[0])
                     {
                         this.transport.SendPacket(new SingleStringListPacket(this.password));
                         return true;
@@ -108,7 +108,7 @@ namespace AlsaVia.Net.Protocols.Ssh
                             signedData.WriteBool(true);
                             signedData.WriteString(keyAlgorithm);
                             signedData.WriteSizedBytes(publicKey);
-                            byte[] signature = key.CreateSignature(signedData.ToArray(), AlsaVia.Security.SignatureHashAlgorithm.SHA1);
+                            byte[] signature = key.CreateSignature(signedData.ToArray(), AlsaVia.Security.SignatureHashAlgorithm.Sha1);
                             UserAuthRequest packet = new UserAuthRequest(this.userName, this.serviceName, keyAlgorithm, publicKey, signature);
                             this.transport.SendPacket(packet);
                             this.publicKeyTried = true;
@@ -161,7 +161,7 @@ namespace AlsaVia.Net.Protocols.Ssh
                 case MessageType.UserAuthInfoRequest:
                 {
                     UserAuthBanner banner = new UserAuthBanner(buffer);
-                    this.transport.RaiseMessageReceived(banner.Message);
+                    this.transport.RaiseMessageReceived(banner.ServiceName);
                     return true;
                 }
                 case MessageType.UserAuthPkOk:

@@ -152,7 +152,7 @@ namespace AlsaVia.Net.Protocols.Ssh
                     throw new SshException(true, SftpPacketType.Open, "Unexpected server key algorithm.");
                 // The signature over H is checked before the transport is asked to accept the host
                 // key.
-                if (!pubKey.VerifySignature(signature, ExchangeHash, SignatureHashAlgorithm.SHA1))
+                if (!pubKey.VerifySignature(signature, ExchangeHash, SignatureHashAlgorithm.Sha1))
                     throw new SshException(true, SftpPacketType.Open, "Server signature is not valid.");
                 
                 this.transport.VerifyServerKey(pubKey);

@@ -64,7 +64,7 @@ namespace AlsaVia.Net.Protocols.Ssh {
 				// Random padding comes from a pool refilled with block size × 256 bytes when it
 				// cannot cover this packet.
 				if (paddingOffset + padding > paddingPool.Length) {
-					paddingPool = (CryptoHelper.GetRandomBytes(cipherBlockSize * 256));
+					paddingPool = (System.Security.Cryptography.RandomNumberGenerator.GetBytes(cipherBlockSize * 256));
 					paddingOffset = 0;
 				}
 

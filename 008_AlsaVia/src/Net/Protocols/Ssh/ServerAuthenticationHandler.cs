@@ -118,7 +118,7 @@ namespace AlsaVia.Net.Protocols.Ssh
                 }
                 this.bannerSent = true;
             }
-            string method = request.MethodName;
+            string method = request.AuthMethod;
             // A method that is not allowed becomes "", which gets a plain failure and does not use
             // up an attempt. A null method does count as a failed attempt.
             if ((method != null) && (Array.IndexOf<string>(this.methods, method) < 0))
@@ -175,13 +175,13 @@ namespace AlsaVia.Net.Protocols.Ssh
                 {
                     // Only ssh-rsa and ssh-dss are handled. Other algorithms get a plain failure
                     // that does not count as an attempt.
-                    if ((request.KeyAlgorithm == "ssh-rsa") || (request.KeyAlgorithm == "ssh-dss"))
+                    if ((request.PublicKeyAlgorithm == "ssh-rsa") || (request.PublicKeyAlgorithm == "ssh-dss"))
                     {
-                        byte[] keyData = request.PublicKey;
+                        byte[] keyData = request.PublicKeyBlob;
                         SshPublicKey sshPublicKey = new SshPublicKey(keyData);
                         // The key blob must declare the same algorithm as the request, otherwise
                         // the connection ends.
-                        if (sshPublicKey.KeyAlgorithmId != request.KeyAlgorithm)
+                        if (sshPublicKey.KeyAlgorithmId != request.PublicKeyAlgorithm)
                         {
                             throw new SshException(true, SftpPacketType.Version, "Unexpected key algorithm.");
                         }
@@ -202,7 +202,7 @@ namespace AlsaVia.Net.Protocols.Ssh
                             // acceptable, so it is answered with PK_OK and no session is opened.
                             if (signature == null)
                             {
-                                this.transport.SendPacket(new UserAuthPublicKeyOk(request.KeyAlgorithm, keyData));
+                                this.transport.SendPacket(new UserAuthPublicKeyOk(request.PublicKeyAlgorithm, keyData));
                                 return true;
                             }
                             // This must match the layout the client signs, field for field.
@@ -211,12 +211,12 @@ namespace AlsaVia.Net.Protocols.Ssh
                             signedData.WriteByte(50);
                             signedData.WriteString(this.userName);
                             signedData.WriteString(this.serviceName);
-                            signedData.WriteString(request.MethodName);
+                            signedData.WriteString(request.AuthMethod);
                             signedData.WriteBool(true);
-                            signedData.WriteString(request.KeyAlgorithm);
+                            signedData.WriteString(request.PublicKeyAlgorithm);
                             signedData.WriteSizedBytes(keyData);
                             byte[] dataToVerify = signedData.ToArray();
-                            if (!sshPublicKey.VerifySignature(dataToVerify, signature, AlsaVia.Security.SignatureHashAlgorithm.SHA1))
+                            if (!sshPublicKey.VerifySignature(dataToVerify, signature, AlsaVia.Security.SignatureHashAlgorithm.Sha1))
                             {
                                 this.transport.LogFormat(LogLevel.Debug, "Invalid signature of '{0}'.", new object[] { this.userName });
                                 this.RegisterFailedAttempt();

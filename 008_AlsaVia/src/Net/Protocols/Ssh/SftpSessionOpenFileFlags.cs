@@ -193,13 +193,8 @@ namespace AlsaVia.Net.Protocols.Ssh
 					return new DiffieHellmanServerExchange(this, registry, privateKey, sigHashAlg, 1024);
 				case "diffie-hellman-group14-sha1":
 					return new DiffieHellmanServerExchange(this, registry, privateKey, sigHashAlg, 2048);
-				case "gss-gex-sha256-toWM5Slw5Ew8Mqkay+al2g==":
-				case "gss-gex-sha1-toWM5Slw5Ew8Mqkay+al2g==":
-					return new SspiKeyExchange(this, credentialHolder, registry, privateKey, sigHashAlg);
-				case "gss-group1-sha1-toWM5Slw5Ew8Mqkay+al2g==":
-					return new SspiKeyExchange(this, credentialHolder, registry, privateKey, sigHashAlg, 1024);
-				case "gss-group14-sha1-toWM5Slw5Ew8Mqkay+al2g==":
-					return new SspiKeyExchange(this, credentialHolder, registry, privateKey, sigHashAlg, 2048);
+				// The GSS-API (Kerberos) key exchanges need Windows SSPI, which is not built here; the
+				// server never offers them (see SshSubsystemHost's key exchange list).
 			}
 			// unknown algorithm
 			return null;

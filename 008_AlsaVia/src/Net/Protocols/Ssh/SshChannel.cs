@@ -3,6 +3,7 @@ using AlsaVia.Net.Protocols.Ssh.Packets;
 namespace AlsaVia.Net.Protocols.Ssh;
 
 using System;
+using SshPacket = AlsaVia.Net.Protocols.Ssh.Packets.SshPacket;
 using System.Collections.Generic;
 
 using FileSystem;
@@ -178,7 +179,7 @@ internal partial class SshChannel : ISshStream, IChannel
 
 	public int WriteData(int dataType, byte[] buffer, int offset, int count)
 	{
-		AssemblyVersionHelper.CheckBuffer(buffer, offset, count); // Check input buffer
+		AssemblyVersionHelper.ValidateBufferArguments(buffer, offset, count); // Check input buffer
 		var isw = 0;
 		while (count > 0)
 		{

@@ -18,7 +18,7 @@ partial class SshChannel
 			this.channelId = channelId;
 		}
 
-		protected override void WriteBody(FileSystem.ByteBuffer buffer)
+		protected override void WriteTo(FileSystem.ByteBuffer buffer)
 		{
 			buffer.WriteInt32(channelId);
 			if (packet != null)
@@ -42,19 +42,19 @@ partial class SshChannel
 			// call.
 			packet = newPacket;
 			data = null;
-			Type = newPacket.Type;
+			MessageType = newPacket.Code;
 		}
 
 		public void SetType(AlsaVia.Net.Protocols.Ssh.Packets.MessageType type)
 		{
 			packet = null;
 			data = null;
-			Type = type;
+			MessageType = type;
 		}
 
 		public void SetData(int newDataType, byte[] buffer, int newOffset, int newCount)
 		{
-			AlsaVia.AssemblyVersionHelper.CheckBuffer(buffer, newOffset, newCount);
+			AlsaVia.AssemblyVersionHelper.ValidateBufferArguments(buffer, newOffset, newCount);
 			packet = null;
 			dataType = newDataType;
 			data = buffer;
@@ -63,11 +63,11 @@ partial class SshChannel
 			// -1 selects plain channel data; any other value selects the typed form.
 			if (newDataType == (-1))
 			{
-				Type = AlsaVia.Net.Protocols.Ssh.Packets.MessageType.ChannelClose;
+				MessageType = AlsaVia.Net.Protocols.Ssh.Packets.MessageType.ChannelClose;
 			}
 			else
 			{
-				Type = AlsaVia.Net.Protocols.Ssh.Packets.MessageType.ChannelRequest;
+				MessageType = AlsaVia.Net.Protocols.Ssh.Packets.MessageType.ChannelRequest;
 			}
 		}
 
@@ -75,7 +75,7 @@ partial class SshChannel
 		/// Plain messages and non-request packets always report true; only request packets carry
 		/// their own flag.
 		/// </summary>
-		public override bool WantReply
+		public override bool IsReplyExpected
 		{
 			get
 			{

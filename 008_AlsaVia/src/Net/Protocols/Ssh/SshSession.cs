@@ -31,7 +31,7 @@ namespace AlsaVia.Net.Protocols.Ssh {
 
         private readonly object syncRoot;
         private readonly ManualResetEvent keyExchangeDone;
-        private readonly SocketTransport transport;
+        private readonly AsyncSocket transport;
         private readonly Type ownerType;
         private readonly int ownerId;
         private readonly ChannelType mode;
@@ -103,7 +103,7 @@ namespace AlsaVia.Net.Protocols.Ssh {
             startedAt = DateTime.Now.ToUniversalTime();
             lastActivity = Environment.TickCount;
 
-            transport = new SocketTransport(socket);
+            transport = new AsyncSocket(socket);
             this.ownerType = ownerType;
             this.ownerId = ownerId;
             mode = kind;
@@ -126,7 +126,7 @@ namespace AlsaVia.Net.Protocols.Ssh {
 
         #region ISshServer members
 
-        internal SocketTransport Transport {
+        internal AsyncSocket Transport {
             get {
                 return this.transport;
             }
@@ -173,7 +173,7 @@ namespace AlsaVia.Net.Protocols.Ssh {
             }
         }
 
-        ConnectionPhase ISshServer.State {
+        ConnectionPhase ISshServer.Phase {
             get {
                 return this.phase;
             }
@@ -420,7 +420,7 @@ namespace AlsaVia.Net.Protocols.Ssh {
                 throw new SshException(ex);
             } catch (SocketException ex2) {
                 if (this.workerThread != Thread.CurrentThread) {
-                    if (HostInfo.GetErrorCode(ex2) == 10053) {
+                    if ((int)ex2.SocketErrorCode == 10053) {
                         Log(LogLevel.Warning, ex2.Message);
                     } else {
                         LogFormat(LogLevel.Error, "Error while sending packet data: {0}", ex2);
@@ -493,7 +493,7 @@ namespace AlsaVia.Net.Protocols.Ssh {
             var array = this.receiveBuffer.GetBuffer();
             // The receive fills the whole free tail of the buffer, so one read may bring in
             // several packets. The callback gets the start and end values captured at this moment.
-            this.transport.Receive(array, end, array.Length - end, delegate(SocketException error, int count)
+            this.transport.BeginReceive(array, end, array.Length - end, delegate(SocketException error, int count)
             {
                 this.OnReceived(start, end, bytesNeeded, count, error);
             });
@@ -506,7 +506,7 @@ namespace AlsaVia.Net.Protocols.Ssh {
                     string text;
                     // Common disconnect codes are logged as warnings and close the session
                     // quietly. Any other socket error is rethrown and handled through HandleError.
-                    switch (HostInfo.GetErrorCode(error)) {
+                    switch ((int)error.SocketErrorCode) {
                     case 10053:
                         text = "Connection aborted.";
                         break;
@@ -612,7 +612,7 @@ namespace AlsaVia.Net.Protocols.Ssh {
                     num--;
                 }
                 array = receiveBuffer.ReadBytes(num);
-                str = EncodingHelper.GetString(Encoding.UTF8, array, 0, num);
+                str = Encoding.UTF8.GetString(array, 0, num);
                 if (str.StartsWith("SSH-")) {
                     // Skips the line ending that follows the version text: the LF, plus the CR
                     // when there is one.
@@ -784,7 +784,7 @@ namespace AlsaVia.Net.Protocols.Ssh {
                     if (this.keyExchange == null) {
                         throw new SshException(true, SftpPacketType.Version, "No negotiation in progress.");
                     }
-                    this.keyExchange.ProcessPacket(messageType, payload);
+                    this.keyExchange.HandlePacket(messageType, payload);
                     result = true;
                     break;
                 case 5:
@@ -822,7 +822,7 @@ namespace AlsaVia.Net.Protocols.Ssh {
                 // Non-fatal handler errors are wrapped as non-fatal with the packet type added to
                 // the message. Fatal ones keep their reason code so Close sends it in the
                 // disconnect.
-                throw new SshException(false, sshException.ReasonCode, text + " " + sshException.Message, (Exception)sshException);
+                throw new SshException(false, sshException.Reason, text + " " + sshException.Message, (Exception)sshException);
             } finally {
                 workerThread = null;
                 receiveBuffer.Length = savedLength;
@@ -846,7 +846,7 @@ namespace AlsaVia.Net.Protocols.Ssh {
                 if (this.keyExchange == null) {
                     throw new SshException(true, SftpPacketType.Version, "No negotiation in progress.");
                 }
-                this.keyExchange.ProcessPacket(messageType, buffer);
+                this.keyExchange.HandlePacket(messageType, buffer);
                 this.OnKeyExchangeFinished();
                 break;
             case MessageType.Disconnect:
@@ -936,7 +936,7 @@ namespace AlsaVia.Net.Protocols.Ssh {
         /// </summary>
         void OnKexInitReceived() {
             this.StartKeyExchange();
-            this.keyExchange.Start(this.localVersion, this.remoteVersion, this.localKexInit, this.remoteKexInit);
+            this.keyExchange.StartKeyExchange(this.localVersion, this.remoteVersion, this.localKexInit, this.remoteKexInit);
         }
 
         void OnKeyExchangeFinished() {
@@ -946,7 +946,7 @@ namespace AlsaVia.Net.Protocols.Ssh {
                 // The session identifier is the exchange hash of the first key exchange only.
                 // Rekeys keep it.
                 if (this.sessionIdentifier == null) {
-                    this.sessionIdentifier = this.keyExchange.ExchangeHash;
+                    this.sessionIdentifier = this.keyExchange.SessionId;
                 }
                 this.keyExchange = null;
                 this.remoteKexInit = null;
@@ -1064,7 +1064,7 @@ namespace AlsaVia.Net.Protocols.Ssh {
             }
             if (this.keepAliveInterval >= 10 && num >= this.keepAliveInterval) {
                 Log(LogLevel.Info, "Sending keep-alive packet.");
-                SendPacket(new OptionalDataPacket(CryptoHelper.GetRandomBytes(4)));
+                SendPacket(new OptionalDataPacket(System.Security.Cryptography.RandomNumberGenerator.GetBytes(4)));
             }
         }
 
@@ -1105,7 +1105,7 @@ namespace AlsaVia.Net.Protocols.Ssh {
                 } catch (ObjectDisposedException) {
                     Log(LogLevel.Info, "Disconnect message not sent, session already closed.");
                 } catch (SocketException ex3) {
-                    int num = HostInfo.GetErrorCode(ex3);
+                    int num = (int)ex3.SocketErrorCode;
                     if (num != 10053) {
                         throw new SocketException(num);
                     }
@@ -1137,7 +1137,7 @@ namespace AlsaVia.Net.Protocols.Ssh {
                     if (exception != null) {
                         var sshException = exception as SshException;
                         if (sshException != null && sshException.IsFatal) {
-                            Disconnect(sshException.Message, sshException.ReasonCode);
+                            Disconnect(sshException.Message, sshException.Reason);
                         } else if (!(exception is SocketException)) {
                             Disconnect("Internal server error.", SftpPacketType.Opendir);
                         }

@@ -64,7 +64,7 @@ namespace AlsaVia.Net.Servers.Core
                 // 0 or -1.
                 if ((value < 16777216) && (maxSessionDuration != 0) && (maxSessionDuration != -1))
                 {
-                    throw AlsaVia.ArgumentChecks.smethod_1("value", value, "Invalid value.");
+                    throw ArgumentErrors.ArgumentOutOfRange("value", value, "Invalid value.");
                 }
 
                 maxSessionTransferredBytes = value;
@@ -83,7 +83,7 @@ namespace AlsaVia.Net.Servers.Core
                 // -1, so the value already stored decides whether a small value is accepted.
                 if ((value < 300) && (maxSessionDuration != 0) && (maxSessionDuration != -1))
                 {
-                    throw AlsaVia.ArgumentChecks.smethod_1("value", value, "Invalid value.");
+                    throw ArgumentErrors.ArgumentOutOfRange("value", value, "Invalid value.");
                 }
 
                 maxSessionDuration = value;

@@ -4,7 +4,6 @@ using System;
 namespace AlsaVia.Net.Servers.Core
 {
 	using AlsaVia.Net.Protocols.Ssh;
-	using AlsaVia.Util;
 
 	internal class ChannelStream : System.IO.Stream, ISshStream
 	{

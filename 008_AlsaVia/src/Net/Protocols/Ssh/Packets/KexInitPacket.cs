@@ -99,7 +99,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
 		{
 			// A fresh random cookie per outgoing message makes each one differ even with identical
 			// lists.
-			this.cookie = CryptoHelper.GetRandomBytes(16);
+			this.cookie = System.Security.Cryptography.RandomNumberGenerator.GetBytes(16);
 			this.kexAlgorithms = kexAlgorithms;
 			this.hostKeyAlgorithms = hostKeyAlgorithms;
 			// The same list is used for both directions, so outgoing ciphers, MACs and

@@ -44,7 +44,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets {
 		/// <summary>
 		/// Fills in package content.
 		/// </summary>
-		protected override void WriteBody(ByteBuffer writer) {
+		protected override void WriteTo(ByteBuffer writer) {
 			writer.WriteNameList(this.methods);
 			writer.WriteBool(this.partialSuccess);
 		}
@@ -79,7 +79,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets {
 		/// <summary>
 		/// Fills in package content.
 		/// </summary>
-		protected override void WriteBody(ByteBuffer writer) {
+		protected override void WriteTo(ByteBuffer writer) {
 		}
 	}
 
@@ -127,7 +127,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets {
 		/// <summary>
 		/// Fills in package content.
 		/// </summary>
-		protected override void WriteBody(ByteBuffer writer) {
+		protected override void WriteTo(ByteBuffer writer) {
 			writer.WriteUInt32((uint)names.Length);
 			for (int i = 0; i < names.Length; ++i) {
 				writer.WriteString(names[i]);
@@ -161,7 +161,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets {
 		/// <summary>
 		/// Fills in package content.
 		/// </summary>
-		protected override void WriteBody(ByteBuffer writer) {
+		protected override void WriteTo(ByteBuffer writer) {
 			writer.WriteUInt32(1);
 			writer.WriteString(this.singleName);
 		}

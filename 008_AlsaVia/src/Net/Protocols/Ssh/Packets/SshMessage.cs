@@ -4,7 +4,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets {
     abstract class SshMessage : IRequestSink {
         MessageType messageType;
 
-        protected abstract void WriteBody(ByteBuffer buffer);
+        protected abstract void WriteTo(ByteBuffer buffer);
 
         public SshMessage(MessageType messageType) {
             this.messageType = messageType;
@@ -25,13 +25,13 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets {
         /// </summary>
         void IRequestSink.Notify(ByteBuffer buffer) {
             buffer.WriteByte((byte)this.messageType);
-            this.WriteBody(buffer);
+            this.WriteTo(buffer);
         }
 
         /// <summary>
         /// Enabled unless a subclass overrides this.
         /// </summary>
-        public virtual bool IsEnabled {
+        public virtual bool IsReplyExpected {
             get {
                 return true;
             }

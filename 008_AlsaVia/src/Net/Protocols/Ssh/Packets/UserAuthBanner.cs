@@ -29,7 +29,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
             this.serviceName = serviceName;
         }
 
-        protected override void WriteBody(FileSystem.ByteBuffer buffer)
+        protected override void WriteTo(FileSystem.ByteBuffer buffer)
         {
             buffer.WriteString(this.serviceName);
             // The second field is always written empty.

@@ -70,7 +70,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
             }
         }
 
-        protected override void WriteBody(FileSystem.ByteBuffer buffer)
+        protected override void WriteTo(FileSystem.ByteBuffer buffer)
         {
             buffer.WriteString(this.name);
             buffer.WriteString(this.instruction);

@@ -31,7 +31,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
             this.publicKeyBlob = publicKeyBlob;
         }
 
-        protected override void WriteBody(FileSystem.ByteBuffer buffer)
+        protected override void WriteTo(FileSystem.ByteBuffer buffer)
         {
             buffer.WriteString(this.algorithm);
             buffer.WriteSizedBytes(this.publicKeyBlob);

@@ -132,7 +132,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
         /// Any method name not matched below, including "none", is written as "none" with no
         /// further fields.
         /// </summary>
-        protected override void WriteBody(FileSystem.ByteBuffer buffer)
+        protected override void WriteTo(FileSystem.ByteBuffer buffer)
         {
             buffer.WriteString(this.userName);
             buffer.WriteString(this.serviceName);
