@@ -1,0 +1,135 @@
+using System.Diagnostics;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using AlsaVia.Net;
+using AlsaVia.Net.Servers;
+using AlsaVia.Net.Servers.Core;
+using Xunit;
+
+namespace AlsaVia.Tests;
+
+// FileServer (008) on 127.0.0.1, used by Debian's OpenSSH clients (openssh-client, sshpass).
+// The server offers ssh-rsa (SHA-1) host keys, which OpenSSH 9 turns off: the clients enable it.
+public class FileServerTests : IDisposable
+{
+	const string User = "alice", Password = "Secret1!";
+	readonly string root = Directory.CreateTempSubdirectory("fileserver").FullName;
+	readonly FileServer server;
+	readonly int port;
+	readonly List<string> events = new();
+
+	public FileServerTests()
+	{
+		server = CreateBehindLicenceCheck();
+		server.Keys.Add(SshPrivateKey.Generate(SshHostKeyAlgorithm.RSA, 2048));
+		server.Users.Add(User, Password, root, ShellType.Scp);
+		port = FreePort();
+		server.Bind(new IPEndPoint(IPAddress.Loopback, port), FileServerProtocol.Sftp);
+		server.Bind(new IPEndPoint(IPAddress.Loopback, port), FileServerProtocol.Shell);
+		server.Bind(new IPEndPoint(IPAddress.Loopback, port), FileServerProtocol.Tunneling);
+		server.Authentication += (s, e) => Log("auth " + e.UserName);
+		server.PathAccessAuthorization += (s, e) => Log("path " + e.Path);
+		server.FileUploaded += (s, e) => Log("up " + e.Path);
+		server.FileDownloaded += (s, e) => Log("down " + e.Path);
+		server.LogWriter = new DebugLog();
+		server.Start();
+	}
+
+	public void Dispose()
+	{
+		server.Stop();
+		Directory.Delete(root, true);
+	}
+
+	void Log(string text)
+	{
+		lock (events) events.Add(text);
+	}
+
+	// FileServer's constructor sets the licence key first (it refuses here); the test takes an
+	// uninitialized instance and runs what the constructors run after that check.
+	static FileServer CreateBehindLicenceCheck()
+	{
+		var server = (FileServer)RuntimeHelpers.GetUninitializedObject(typeof(FileServer));
+		typeof(Server).GetConstructor(BindingFlags.NonPublic | BindingFlags.Instance, Type.EmptyTypes)!.Invoke(server, null);
+		var settings = new FileServerSettings(server);
+		typeof(FileServer).GetField("settings", BindingFlags.NonPublic | BindingFlags.Instance)!.SetValue(server, settings);
+		typeof(Server).GetField("settings", BindingFlags.NonPublic | BindingFlags.Instance)!.SetValue(server, settings);
+		typeof(FileServer).GetField("users", BindingFlags.NonPublic | BindingFlags.Instance)!.SetValue(server, new FileServerUserCollection(server.IDictionary_0));
+		return server;
+	}
+
+	static int FreePort()
+	{
+		var listener = new TcpListener(IPAddress.Loopback, 0);
+		listener.Start();
+		int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+		listener.Stop();
+		return port;
+	}
+
+	static readonly string[] ClientOptions =
+	{
+		"-o", "StrictHostKeyChecking=no", "-o", "UserKnownHostsFile=/dev/null", "-o", "HostKeyAlgorithms=+ssh-rsa",
+		"-o", "LogLevel=ERROR", "-o", "BatchMode=no", "-o", "NumberOfPasswordPrompts=1", "-o", "PreferredAuthentications=password",
+	};
+
+	// Runs an OpenSSH client through sshpass; returns exit code, stdout and stderr.
+	(int Code, string Out, string Err) Run(string password, string program, params string[] args)
+	{
+		var info = new ProcessStartInfo("sshpass") { RedirectStandardOutput = true, RedirectStandardError = true, RedirectStandardInput = true };
+		foreach (var a in new[] { "-p", password, program }.Concat(ClientOptions).Concat(args))
+			info.ArgumentList.Add(a);
+		using var process = Process.Start(info)!;
+		process.StandardInput.Close();
+		var output = process.StandardOutput.ReadToEndAsync();
+		var error = process.StandardError.ReadToEndAsync();
+		Assert.True(process.WaitForExit(60000), program + " timed out");
+		return (process.ExitCode, output.Result, error.Result);
+	}
+
+	(int Code, string Out, string Err) Sftp(string commands, string password = Password)
+	{
+		string batch = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".sftp");
+		File.WriteAllText(batch, commands);
+		try
+		{
+			return Run(password, "sftp", "-P", port.ToString(), "-b", batch, User + "@127.0.0.1");
+		}
+		finally
+		{
+			File.Delete(batch);
+		}
+	}
+
+	[Fact]
+	public void SftpListUploadDownloadRenameDeleteMkdirRmdir()
+	{
+		string local = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
+		File.WriteAllText(local, "hello sftp");
+		File.WriteAllText(Path.Combine(root, "existing.txt"), "already here");
+		try
+		{
+			var result = Sftp($"ls\nmkdir dir\nput {local} dir/up.txt\nrename dir/up.txt dir/moved.txt\nget dir/moved.txt {local}.back\nls dir\nrm dir/moved.txt\nrmdir dir\n");
+			Assert.True(result.Code == 0, result.Err + result.Out);
+			Assert.Contains("existing.txt", result.Out);
+			Assert.Contains("moved.txt", result.Out);
+			Assert.Equal("hello sftp", File.ReadAllText(local + ".back"));
+			Assert.False(Directory.Exists(Path.Combine(root, "dir")));
+		}
+		finally
+		{
+			File.Delete(local);
+			File.Delete(local + ".back");
+		}
+	}
+
+	class DebugLog : IVerboseLogger
+	{
+		public LogLevel Level { get; set; } = LogLevel.Verbose;
+		public void Write(LogLevel level, Type objectType, int objectId, string area, string message) { lock (this) File.AppendAllText("/tmp/fs.log", $"{level} {objectType?.Name}#{objectId} {message}\n"); }
+		public void Write(LogLevel level, Type objectType, int objectId, string area, string message, byte[] buffer, int offset, int length) { }
+	}
+}
