@@ -33,7 +33,6 @@ public class FileServerTests : IDisposable
 		server.PathAccessAuthorization += (s, e) => Log("path " + e.Path);
 		server.FileUploaded += (s, e) => Log("up " + e.Path);
 		server.FileDownloaded += (s, e) => Log("down " + e.Path);
-		server.LogWriter = new DebugLog();
 		server.Start();
 	}
 
@@ -126,10 +125,124 @@ public class FileServerTests : IDisposable
 		}
 	}
 
-	class DebugLog : IVerboseLogger
+	[Fact]
+	public void SftpPathOutsideRootIsRefused()
 	{
-		public LogLevel Level { get; set; } = LogLevel.Verbose;
-		public void Write(LogLevel level, Type objectType, int objectId, string area, string message) { lock (this) File.AppendAllText("/tmp/fs.log", $"{level} {objectType?.Name}#{objectId} {message}\n"); }
-		public void Write(LogLevel level, Type objectType, int objectId, string area, string message, byte[] buffer, int offset, int length) { }
+		// "/.." stays at the root, so the host's /etc/hostname is not reachable; a handler can refuse paths too.
+		server.PathAccessAuthorization += (s, e) => { if (e.Path.Contains("secret")) e.Deny(); };
+		File.WriteAllText(Path.Combine(root, "secret.txt"), "no");
+		string target = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
+		Assert.NotEqual(0, Sftp($"get /../../../../etc/hostname {target}\n").Code);
+		Assert.False(File.Exists(target));
+		Assert.NotEqual(0, Sftp($"get secret.txt {target}\n").Code);
+		Assert.False(File.Exists(target));
+	}
+
+	[Fact]
+	public void ScpUploadAndDownload()
+	{
+		string local = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
+		File.WriteAllText(local, "hello scp");
+		try
+		{
+			var up = Run(Password, "scp", "-O", "-P", port.ToString(), local, User + "@127.0.0.1:up.txt");
+			Assert.True(up.Code == 0, up.Err);
+			Assert.Equal("hello scp", File.ReadAllText(Path.Combine(root, "up.txt")));
+			var down = Run(Password, "scp", "-O", "-P", port.ToString(), User + "@127.0.0.1:up.txt", local + ".back");
+			Assert.True(down.Code == 0, down.Err);
+			Assert.Equal("hello scp", File.ReadAllText(local + ".back"));
+		}
+		finally
+		{
+			File.Delete(local);
+			File.Delete(local + ".back");
+		}
+	}
+
+	[Fact]
+	public void ShellRunsCommandAndReturnsOutput()
+	{
+		server.ShellCommand += (s, e) => { if (e.Command == "greet") e.WriteLine("hello {0}", e.Arguments[0]); };
+		var result = Run(Password, "ssh", "-p", port.ToString(), User + "@127.0.0.1", "greet world; echo done");
+		Assert.True(result.Code == 0, result.Err);
+		Assert.Equal("hello world\ndone\n", result.Out);
+	}
+
+	[Fact]
+	public void LocalPortForwardReachesEchoServer()
+	{
+		var echo = new TcpListener(IPAddress.Loopback, 0);
+		echo.Start();
+		int echoPort = ((IPEndPoint)echo.LocalEndpoint).Port, forwardPort = FreePort();
+		_ = Task.Run(async () =>
+		{
+			using var client = await echo.AcceptTcpClientAsync();
+			var stream = client.GetStream();
+			var buffer = new byte[256];
+			int n;
+			while ((n = await stream.ReadAsync(buffer)) > 0)
+				await stream.WriteAsync(buffer.AsMemory(0, n));
+		});
+		var info = new ProcessStartInfo("sshpass") { RedirectStandardError = true };
+		foreach (var a in new[] { "-p", Password, "ssh" }.Concat(ClientOptions).Concat(new[] { "-N", "-p", port.ToString(), "-L", $"{forwardPort}:127.0.0.1:{echoPort}", User + "@127.0.0.1" }))
+			info.ArgumentList.Add(a);
+		using var ssh = Process.Start(info)!;
+		try
+		{
+			TcpClient tunnel = null;
+			for (int i = 0; i < 100 && tunnel == null; i++)
+			{
+				try { tunnel = new TcpClient("127.0.0.1", forwardPort); }
+				catch (SocketException) { Thread.Sleep(100); }
+			}
+			Assert.NotNull(tunnel);
+			using (tunnel)
+			{
+				var stream = tunnel.GetStream();
+				stream.ReadTimeout = 10000;
+				stream.Write("ping through tunnel"u8);
+				var buffer = new byte[64];
+				int total = 0;
+				while (total < 19)
+					total += stream.Read(buffer, total, buffer.Length - total);
+				Assert.Equal("ping through tunnel", System.Text.Encoding.ASCII.GetString(buffer, 0, total));
+			}
+		}
+		finally
+		{
+			ssh.Kill();
+			echo.Stop();
+		}
+	}
+
+	[Fact]
+	public void WrongPasswordIsRefused()
+	{
+		var result = Sftp("ls\n", "wrong-password");
+		Assert.NotEqual(0, result.Code);
+		Assert.Contains("Permission denied", result.Err);
+		lock (events) Assert.DoesNotContain(events, e => e.StartsWith("path "));
+	}
+
+	[Fact]
+	public void AuthenticationPathAccessAndTransferEventsFire()
+	{
+		File.WriteAllText(Path.Combine(root, "a.txt"), "abc");
+		string local = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
+		try
+		{
+			Assert.Equal(0, Sftp($"get a.txt {local}\nput {local} b.txt\n").Code);
+		}
+		finally
+		{
+			File.Delete(local);
+		}
+		lock (events)
+		{
+			Assert.Contains("auth " + User, events);
+			Assert.Contains("path /a.txt", events);
+			Assert.Contains("down /a.txt", events);
+			Assert.Contains("up /b.txt", events);
+		}
 	}
 }

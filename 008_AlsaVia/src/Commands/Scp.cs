@@ -20,6 +20,7 @@ readonly char[] delimiters_;
 readonly char[] wrongChars_;
 readonly char[] wildcards_;
 string basePath_;
+string targetName_;
 string pattern_;
 readonly byte[] buffer_;
 int stackCounter_;
@@ -152,14 +153,17 @@ protected override void Execute()
 		{
 			FileEntry entry;
 
-			// When the target has no '/', a name that is not an existing directory is taken as a
-			// file name, so its parent is used as the target directory.
+			// When the target has no '/', a name that is not an existing directory is taken as the
+			// name of the first item received, and its parent is used as the target directory.
 			if (filename.IndexOf('/') < 0)
 			{
 				entry = fileSystem.GetItemInfo(basePath_);
 
 				if ((entry == null) || (entry.Kind != ItemKind.Directory))
+				{
+					targetName_ = filename;
 					basePath_ = fileSystem.GetRelativePath(basePath_, "..");
+				}
 			}
 
 			entry = fileSystem.GetItemInfo(basePath_);
@@ -351,7 +355,8 @@ bool ProcessMessage(string response)
 					return true;
 				}
 
-				path = fileSystem.GetRelativePath(basePath_, filename);
+				path = fileSystem.GetRelativePath(basePath_, targetName_ ?? filename);
+				targetName_ = null;
 
 				FileEntry entry = fileSystem.GetItemInfo(path);
 
@@ -381,7 +386,8 @@ bool ProcessMessage(string response)
 					return true;
 				}
 
-				path = fileSystem.GetRelativePath(basePath_, directoryName);
+				path = fileSystem.GetRelativePath(basePath_, targetName_ ?? directoryName);
+				targetName_ = null;
 
 				FileEntry entry = fileSystem.GetItemInfo(path);
 
