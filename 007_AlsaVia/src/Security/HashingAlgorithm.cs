@@ -28,9 +28,9 @@ namespace AlsaVia.Security
 
 	/// <summary>
 	/// Chooses a hash (or HMAC) by id and creates incremental transforms for it. .NET does the work,
-	/// except MD4 (no .NET class), which is Md4Transform.
+	/// except MD4 (no .NET class), which is 014's Md4Transform.
 	/// </summary>
-	internal class HashingAlgorithm
+	internal partial class HashingAlgorithm
 	{
 		private readonly HashingAlgorithmId id;
 		private byte[] key;
@@ -45,21 +45,6 @@ namespace AlsaVia.Security
 		public void SetKey(byte[] key)
 		{
 			this.key = key == null ? null : (byte[])key.Clone();
-		}
-
-		/// <summary>Whether this platform has the hash (all ids are served here).</summary>
-		public static bool IsSupported(HashingAlgorithmId id)
-		{
-			return Enum.IsDefined(typeof(HashingAlgorithmId), id);
-		}
-
-		public byte[] ComputeHash(byte[] data)
-		{
-			using (IHashTransform transform = CreateTransform())
-			{
-				transform.Process(data, 0, data.Length);
-				return transform.GetHash();
-			}
 		}
 
 		internal IHashTransform CreateTransform()

@@ -6,7 +6,7 @@ using AlsaVia.Net.Protocols;
 
 namespace AlsaVia.Commands
 {
-	using FileSystem;
+	using global::FileSystem;
 
 	/// <summary>
 	/// Runs one file command by name against the virtual file system, reporting failure through

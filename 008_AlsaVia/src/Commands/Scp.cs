@@ -1,5 +1,5 @@
 using System;
-using FileSystem;
+using global::FileSystem;
 
 namespace AlsaVia.Commands
 {

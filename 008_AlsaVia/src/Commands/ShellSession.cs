@@ -5,7 +5,7 @@ using System.Text;
 namespace AlsaVia.Commands
 {
 	using AlsaVia.Net.Protocols;
-	using FileSystem;
+	using global::FileSystem;
 
 	/// <summary>
 	/// Interactive or single-command shell that parses command lines and dispatches built-ins, file

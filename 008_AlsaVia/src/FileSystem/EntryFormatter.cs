@@ -12,19 +12,19 @@ namespace AlsaVia
 	/// </summary>
 	internal static class EntryFormatter
 	{
-		public static string Format(FileSystem.FileEntry entry, DateTime now, bool isWinScp, string userName, int format)
+		public static string Format(global::FileSystem.FileEntry entry, DateTime now, bool isWinScp, string userName, int format)
 		{
 			StringBuilder line = new StringBuilder();
 			AppendEntry(line, entry, now, isWinScp, userName, format);
 			return line.ToString();
 		}
 
-		public static void AppendEntry(StringBuilder line, FileSystem.FileEntry entry, DateTime now, bool isWinScp, string userName, int format)
+		public static void AppendEntry(StringBuilder line, global::FileSystem.FileEntry entry, DateTime now, bool isWinScp, string userName, int format)
 		{
 			if (format != 0)
 			{
-				bool directory = entry.Kind == FileSystem.ItemKind.Directory;
-				bool readOnly = (entry.Attributes & FileSystem.ItemAttributes.ReadOnly) != 0;
+				bool directory = entry.Kind == global::FileSystem.ItemKind.Directory;
+				bool readOnly = (entry.Attributes & global::FileSystem.ItemAttributes.ReadOnly) != 0;
 				line.Append(directory ? 'd' : '-');
 				line.Append(directory ? (readOnly ? "r-x" : "rwx") : (readOnly ? "r--" : "rw-"));
 				line.Append(directory ? "r-xr-x" : "r--r--");

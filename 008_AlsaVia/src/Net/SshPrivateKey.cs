@@ -3,7 +3,7 @@ using System.IO;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using AlsaVia.Security;
-using FileSystem;
+using global::FileSystem;
 
 namespace AlsaVia.Net
 {

@@ -2,7 +2,7 @@ using System;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using AlsaVia.Security;
-using FileSystem;
+using global::FileSystem;
 
 namespace AlsaVia.Net
 {

@@ -17,10 +17,11 @@ namespace AlsaVia.Security
 	}
 
 	/// <summary>
-	/// Finite-field Diffie-Hellman over BigInteger (.NET has no class for it): Encrypt gives this
-	/// side's public value, Decrypt turns the peer's public value into the shared secret.
+	/// What 008 asks of AsymmetricKeyAlgorithm (014's holds RSA/DSA signing): finite-field
+	/// Diffie-Hellman over BigInteger (.NET has no class for it). Encrypt gives this side's public
+	/// value, Decrypt turns the peer's public value into the shared secret.
 	/// </summary>
-	internal class AsymmetricKeyAlgorithm : IDisposable
+	public partial class AsymmetricKeyAlgorithm
 	{
 		// The Oakley groups of RFC 2409 (group 2, 1024 bits) and RFC 3526 (groups 14, 15, 16), all
 		// with generator 2; the fixed-group key exchanges name these by size.
@@ -62,7 +63,7 @@ namespace AlsaVia.Security
 		private BigInteger x;
 		private int keySize;
 
-		public int KeySize
+		internal int KeySize
 		{
 			get { return keySize; }
 		}
@@ -82,7 +83,7 @@ namespace AlsaVia.Security
 			return value.ToByteArray(true, true);
 		}
 
-		public void ImportKey(DiffieHellmanParameters parameters)
+		internal void ImportKey(DiffieHellmanParameters parameters)
 		{
 			if (parameters.P == null || parameters.G == null)
 				throw new CryptographicException("Invalid Diffie-Hellman parameters.");
@@ -94,7 +95,7 @@ namespace AlsaVia.Security
 			x = BigInteger.Zero;
 		}
 
-		public void GenerateKey(AsymmetricKeyAlgorithmId algorithm, int keySize)
+		internal void GenerateKey(AsymmetricKeyAlgorithmId algorithm, int keySize)
 		{
 			string prime;
 			switch (keySize)
@@ -124,14 +125,14 @@ namespace AlsaVia.Security
 		}
 
 		/// <summary>Returns this side's public value g^x mod p (the input is not used).</summary>
-		public byte[] Encrypt(byte[] data)
+		internal byte[] Encrypt(byte[] data)
 		{
 			EnsurePrivateKey();
 			return ToBytes(BigInteger.ModPow(g, x, p));
 		}
 
 		/// <summary>Returns the shared secret peer^x mod p; a peer value outside 1 &lt; y &lt; p - 1 is refused.</summary>
-		public byte[] Decrypt(byte[] peerPublicValue)
+		internal byte[] Decrypt(byte[] peerPublicValue)
 		{
 			EnsurePrivateKey();
 			BigInteger y = ToInteger(peerPublicValue);
@@ -141,7 +142,7 @@ namespace AlsaVia.Security
 		}
 
 		/// <summary>Makes a new group with a safe prime p = 2q + 1 of the given size and generator 2.</summary>
-		public static DiffieHellmanParameters GenerateDiffieHellmanParameters(int keySize)
+		internal static DiffieHellmanParameters GenerateDiffieHellmanParameters(int keySize)
 		{
 			if (keySize < 512)
 				throw new CryptographicException("Unsupported Diffie-Hellman key size.");
@@ -192,11 +193,6 @@ namespace AlsaVia.Security
 			}
 			return true;
 		}
-
-		public void Dispose()
-		{
-			x = BigInteger.Zero;
-		}
 	}
 }
 
@@ -245,7 +241,7 @@ namespace AlsaVia.Security.Cryptography
 		}
 
 		/// <summary>Key size in bits.</summary>
-		public int KeySize
+		internal int KeySize
 		{
 			get { return algorithm.KeySize; }
 		}

@@ -5,7 +5,7 @@ using System.Threading;
 using AlsaVia;
 using AlsaVia.Commands;
 using AlsaVia.Net.Servers;
-using FileSystem;
+using global::FileSystem;
 
 namespace AlsaVia.Net.Protocols
 {

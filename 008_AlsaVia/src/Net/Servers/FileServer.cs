@@ -2,7 +2,7 @@ namespace AlsaVia.Net.Servers
 {
     using AlsaVia.Net.Protocols;
     using AlsaVia.Net.Servers.Core;
-    using FileSystem;
+    using global::FileSystem;
     using System;
     using System.Net;
     using System.Text;

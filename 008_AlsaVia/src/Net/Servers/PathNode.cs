@@ -1,4 +1,4 @@
-using FileSystem;
+using global::FileSystem;
 
 namespace AlsaVia.Net.Servers
 {

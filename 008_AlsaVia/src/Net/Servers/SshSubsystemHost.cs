@@ -7,7 +7,7 @@ using AlsaVia.Net.Protocols.Ssh;
 using AlsaVia.Net.Servers.Core;
 using AlsaVia.Security;
 using AlsaVia.Security.Cryptography;
-using FileSystem;
+using global::FileSystem;
 using Streams;
 
 namespace AlsaVia.Net.Servers

@@ -7,7 +7,7 @@ using AlsaVia.Commands;
 using AlsaVia.Net.Protocols;
 using AlsaVia.Net.Protocols.Ssh;
 using AlsaVia.Net.Servers.Core;
-using FileSystem;
+using global::FileSystem;
 
 namespace AlsaVia.Net.Servers
 {

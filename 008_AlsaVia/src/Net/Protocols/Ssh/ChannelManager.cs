@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Threading;
 using AlsaVia.Net.Protocols.Ssh;
 using AlsaVia.Net.Protocols.Ssh.Packets;
-using FileSystem;
+using global::FileSystem;
 
 namespace AlsaVia.Net.Protocols.Ssh
 {

@@ -40,7 +40,7 @@ namespace AlsaVia.Net.Protocols.Ssh
             this.transport.SendPacket(packet);
         }
 
-        public override bool ProcessPacket(MessageType messageType, FileSystem.ByteBuffer buffer)
+        public override bool ProcessPacket(MessageType messageType, global::FileSystem.ByteBuffer buffer)
         {
             UserAuthFailurePacket failure;
             switch (messageType)
@@ -99,7 +99,7 @@ namespace AlsaVia.Net.Protocols.Ssh
                             // service name, "publickey", true, the algorithm and the key blob. The
                             // server rebuilds it in the same order, so both sides must stay
                             // byte-for-byte identical.
-                            FileSystem.ByteBuffer signedData = new FileSystem.ByteBuffer();
+                            global::FileSystem.ByteBuffer signedData = new global::FileSystem.ByteBuffer();
                             signedData.WriteSizedBytes(this.transport.SessionIdentifier);
                             signedData.WriteByte(50);
                             signedData.WriteString(this.userName);

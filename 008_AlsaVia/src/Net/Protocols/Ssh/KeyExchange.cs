@@ -122,7 +122,7 @@ namespace AlsaVia.Net.Protocols.Ssh
             // The serialized KEXINIT payloads are kept because they are passed to the method's
             // Initialize. Reset between writes stops the client payload from also containing the
             // server one.
-            FileSystem.ByteBuffer buffer = new FileSystem.ByteBuffer();
+            global::FileSystem.ByteBuffer buffer = new global::FileSystem.ByteBuffer();
             buffer.WriteTo(serverPacket);
             this.serverKexInit = buffer.ToArray();
             buffer.Reset();
@@ -297,7 +297,7 @@ namespace AlsaVia.Net.Protocols.Ssh
         /// before that. Anything else, including an early NEWKEYS, falls through to the
         /// unexpected-packet error.
         /// </summary>
-        internal void HandlePacket(MessageType messageType, FileSystem.ByteBuffer buffer)
+        internal void HandlePacket(MessageType messageType, global::FileSystem.ByteBuffer buffer)
         {
             try
             {

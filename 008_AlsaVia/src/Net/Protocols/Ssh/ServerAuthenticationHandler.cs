@@ -66,7 +66,7 @@ namespace AlsaVia.Net.Protocols.Ssh
             }
         }
 
-        public override bool ProcessPacket(MessageType messageType, FileSystem.ByteBuffer buffer)
+        public override bool ProcessPacket(MessageType messageType, global::FileSystem.ByteBuffer buffer)
         {
             switch (messageType)
             {
@@ -206,7 +206,7 @@ namespace AlsaVia.Net.Protocols.Ssh
                                 return true;
                             }
                             // This must match the layout the client signs, field for field.
-                            FileSystem.ByteBuffer signedData = new FileSystem.ByteBuffer();
+                            global::FileSystem.ByteBuffer signedData = new global::FileSystem.ByteBuffer();
                             signedData.WriteSizedBytes(this.transport.SessionIdentifier);
                             signedData.WriteByte(50);
                             signedData.WriteString(this.userName);

@@ -20,7 +20,7 @@ namespace AlsaVia.Net.Protocols.Ssh
         /// Returns true while authentication is still going on. Returns false once it has finished,
         /// after which CreateService is called.
         /// </summary>
-        public abstract bool ProcessPacket(MessageType messageType, FileSystem.ByteBuffer buffer);
+        public abstract bool ProcessPacket(MessageType messageType, global::FileSystem.ByteBuffer buffer);
 		
         public abstract SshService CreateService();
     }

@@ -6,7 +6,7 @@ using System;
 using SshPacket = AlsaVia.Net.Protocols.Ssh.Packets.SshPacket;
 using System.Collections.Generic;
 
-using FileSystem;
+using global::FileSystem;
 
 /// <summary>SSH Channel</summary>
 internal partial class SshChannel : ISshStream, IChannel

@@ -18,7 +18,7 @@ partial class SshChannel
 			this.channelId = channelId;
 		}
 
-		protected override void WriteTo(FileSystem.ByteBuffer buffer)
+		protected override void WriteTo(global::FileSystem.ByteBuffer buffer)
 		{
 			buffer.WriteInt32(channelId);
 			if (packet != null)

@@ -2,7 +2,7 @@ namespace AlsaVia.Net.Protocols.Ssh;
 
 using AlsaVia.Net.Protocols.Ssh.Packets;
 
-using FileSystem;
+using global::FileSystem;
 
 #region -- class SshService -------------------------------------------
 

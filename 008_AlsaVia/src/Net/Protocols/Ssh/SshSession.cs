@@ -7,7 +7,7 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 
-using FileSystem;
+using global::FileSystem;
 
 using AlsaVia;
 using AlsaVia.Net.Protocols.Ssh.Packets;

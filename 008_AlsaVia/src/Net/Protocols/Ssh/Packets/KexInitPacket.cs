@@ -69,7 +69,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
 		/// Fields follow a fixed order: 16-byte cookie, ten name lists, the follows flag, then a
 		/// reserved 32-bit value that is read and discarded.
 		/// </summary>
-		public KexInitPacket(FileSystem.ByteBuffer buffer) : base(MessageType.KexInit)
+		public KexInitPacket(global::FileSystem.ByteBuffer buffer) : base(MessageType.KexInit)
 		{
 			try
 			{
@@ -179,7 +179,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
             return FindFirstMatch(other.compressionServerToClient, this.compressionServerToClient);
         }
 
-        protected override void WriteTo(FileSystem.ByteBuffer buffer)
+        protected override void WriteTo(global::FileSystem.ByteBuffer buffer)
         {
             buffer.WriteBytes(this.cookie, 0, this.cookie.Length);
             buffer.WriteNameList(this.kexAlgorithms);

@@ -7,7 +7,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
 		/// <summary>
 		/// The body is empty, so the buffer is not read.
 		/// </summary>
-		public NewKeysPacket(FileSystem.ByteBuffer buffer) : base(MessageType.NewKeys)
+		public NewKeysPacket(global::FileSystem.ByteBuffer buffer) : base(MessageType.NewKeys)
 		{
 		}
 
@@ -15,7 +15,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
 		{
 		}
 
-		protected override void WriteTo(FileSystem.ByteBuffer buffer)
+		protected override void WriteTo(global::FileSystem.ByteBuffer buffer)
 		{
 		}
 	}

@@ -8,7 +8,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
 	{
 		private readonly byte[] data;
 
-		public OptionalDataPacket(FileSystem.ByteBuffer buffer) : base(MessageType.Ignore)
+		public OptionalDataPacket(global::FileSystem.ByteBuffer buffer) : base(MessageType.Ignore)
 		{
 			try
 			{
@@ -33,7 +33,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
 			this.data = System.Text.Encoding.UTF8.GetBytes(text);
 		}
 
-		protected override void WriteTo(FileSystem.ByteBuffer buffer)
+		protected override void WriteTo(global::FileSystem.ByteBuffer buffer)
 		{
 			if (this.data != null)
 			{

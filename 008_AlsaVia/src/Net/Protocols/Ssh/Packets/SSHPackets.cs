@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using FileSystem;
+using global::FileSystem;
 using AlsaVia.Net.Protocols.Ssh;
 using AlsaVia.Net.Protocols.Ssh.Packets;
 

@@ -1,4 +1,4 @@
-using FileSystem;
+using global::FileSystem;
 
 namespace AlsaVia.Net.Protocols.Ssh.Packets {
     abstract class SshMessage : IRequestSink {

@@ -15,7 +15,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
 			}
 		}
 
-		public UnimplementedPacket(FileSystem.ByteBuffer buffer) : base(MessageType.Unimplemented)
+		public UnimplementedPacket(global::FileSystem.ByteBuffer buffer) : base(MessageType.Unimplemented)
 		{
 			try
 			{
@@ -34,7 +34,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
 			this.sequenceNumber = sequenceNumber;
 		}
 
-		protected override void WriteTo(FileSystem.ByteBuffer buffer)
+		protected override void WriteTo(global::FileSystem.ByteBuffer buffer)
 		{
 			buffer.WriteUInt32(this.sequenceNumber);
 		}

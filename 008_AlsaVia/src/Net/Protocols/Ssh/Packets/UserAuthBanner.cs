@@ -7,7 +7,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
     {
         private string serviceName;
 
-        public UserAuthBanner(FileSystem.ByteBuffer buffer)
+        public UserAuthBanner(global::FileSystem.ByteBuffer buffer)
             : base(MessageType.UserAuthInfoRequest)
         {
             try
@@ -29,7 +29,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
             this.serviceName = serviceName;
         }
 
-        protected override void WriteTo(FileSystem.ByteBuffer buffer)
+        protected override void WriteTo(global::FileSystem.ByteBuffer buffer)
         {
             buffer.WriteString(this.serviceName);
             // The second field is always written empty.
