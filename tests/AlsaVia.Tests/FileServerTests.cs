@@ -245,4 +245,33 @@ public class FileServerTests : IDisposable
 			Assert.Contains("up /b.txt", events);
 		}
 	}
+
+	[Fact]
+	public void PreAuthenticationHandlerCanRefuseAllMethods()
+	{
+		server.PreAuthentication += (s, e) => e.Reject();
+		var result = Sftp("ls\n");
+		Assert.NotEqual(0, result.Code);
+		lock (events) Assert.DoesNotContain("auth " + User, events);
+	}
+
+	[Fact]
+	public void KeyFromOpenSshSignsVerifiesAndHasItsFingerprint()
+	{
+		string file = Path.Combine(root, "id_rsa");
+		var keygen = Process.Start("ssh-keygen", new[] { "-q", "-t", "rsa", "-b", "2048", "-m", "PEM", "-N", "", "-f", file })!;
+		keygen.WaitForExit();
+		var info = new ProcessStartInfo("ssh-keygen", new[] { "-l", "-E", "sha256", "-f", file + ".pub" }) { RedirectStandardOutput = true };
+		string listed = Process.Start(info)!.StandardOutput.ReadToEnd();
+
+		var key = new SshPrivateKey(file, null);
+		Assert.Equal(listed.Split(' ')[1], key.GetFingerprint());
+		var publicKey = new SshPublicKey(key.GetPublicKey());
+		Assert.Equal("ssh-rsa", publicKey.KeyAlgorithmId);
+		byte[] data = "signed data"u8.ToArray();
+		byte[] signature = key.CreateSignature(data, AlsaVia.Security.SignatureHashAlgorithm.Sha1);
+		Assert.True(publicKey.VerifySignature(data, signature, AlsaVia.Security.SignatureHashAlgorithm.Sha1));
+		data[0] ^= 1;
+		Assert.False(publicKey.VerifySignature(data, signature, AlsaVia.Security.SignatureHashAlgorithm.Sha1));
+	}
 }
