@@ -244,19 +244,8 @@ namespace AlsaVia.Net.Servers.Core
 				known = userName != null && users.ContainsKey(userName);
 			if (known || Authentication != null)
 				e.Accept(allowed);
-			EventHandler<PreAuthenticationEventArgs> handler = PreAuthentication;
-			if (handler != null)
-			{
-				try
-				{
-					handler(this, e);
-				}
-				catch (Exception x)
-				{
-					method_8(LogLevel.Error, GetType(), session.Port, "Error inside custom event handler: {0}.", x);
-					e.Reject();
-				}
-			}
+			if (!RaiseAuthenticationEvent(PreAuthentication, e, session))
+				e.Reject();
 			return e.AcceptedMethods;
 		}
 
@@ -273,21 +262,27 @@ namespace AlsaVia.Net.Servers.Core
 				users.TryGetValue(userName ?? "", out user);
 			if (user != null && password != null && user.CheckPassword(password))
 				e.Accept(user);
-			EventHandler<AuthenticationEventArgs> handler = Authentication;
-			if (handler != null)
-			{
-				try
-				{
-					handler(this, e);
-				}
-				catch (Exception x)
-				{
-					method_8(LogLevel.Error, GetType(), session.Port, "Error inside custom event handler: {0}.", x);
-					e.Reject();
-				}
-			}
+			if (!RaiseAuthenticationEvent(Authentication, e, session))
+				e.Reject();
 			method_8(LogLevel.Info, GetType(), session.Port, "Authentication of '{0}' {1}.", userName, e.User != null ? "succeeded" : "failed");
 			return e.User;
+		}
+
+		/// <summary>Runs the handlers; false when one throws (the caller then refuses).</summary>
+		private bool RaiseAuthenticationEvent<T>(EventHandler<T> handler, T e, ISshServer session)
+		{
+			if (handler == null)
+				return true;
+			try
+			{
+				handler(this, e);
+				return true;
+			}
+			catch (Exception x)
+			{
+				method_8(LogLevel.Error, GetType(), session.Port, "Error inside custom event handler: {0}.", x);
+				return false;
+			}
 		}
 
 		internal void method_2(ConnectingEventArgs e)
