@@ -274,4 +274,18 @@ public class FileServerTests : IDisposable
 		data[0] ^= 1;
 		Assert.False(publicKey.VerifySignature(data, signature, AlsaVia.Security.SignatureHashAlgorithm.Sha1));
 	}
+
+	[Fact]
+	public void ZlibCompressedDownloadArrivesWhole()
+	{
+		server.Stop();
+		server.Settings.SshParameters.Compression = true;
+		server.Start();
+		File.WriteAllText(Path.Combine(root, "big.txt"), string.Concat(Enumerable.Repeat("compress me please ", 20000)));
+		string local = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
+		var r2 = Run(Password, "scp", "-C", "-v", "-O", "-P", port.ToString(), User + "@127.0.0.1:big.txt", local);
+		Assert.True(r2.Code == 0, r2.Err); Assert.Contains("compression: zlib", r2.Err);
+		Assert.Equal(File.ReadAllText(Path.Combine(root, "big.txt")), File.ReadAllText(local));
+		File.Delete(local);
+	}
 }
