@@ -198,24 +198,41 @@ namespace AlsaVia.Security
 
 namespace AlsaVia.Security.Cryptography
 {
+	using Org.BouncyCastle.Crypto;
+	using Org.BouncyCastle.Crypto.Engines;
+	using Org.BouncyCastle.Crypto.Modes;
+	using Org.BouncyCastle.Crypto.Parameters;
+
 	/// <summary>
-	/// An SSH cipher chosen by its name ("aes128-ctr", "3des-cbc", ...). Key and IV are set after
-	/// the key exchange; CreateTransform gives a transform that keeps its chaining state across
-	/// packets. .NET does AES and 3DES; the names .NET has no cipher for are refused.
+	/// An SSH cipher chosen by its name ("aes128-ctr", "3des-cbc", "blowfish-cbc", "arcfour256",
+	/// ...). Key and IV are set after the key exchange; CreateTransform gives a transform that
+	/// keeps its chaining state across packets. .NET does AES and 3DES; BouncyCastle does Blowfish,
+	/// Twofish and RC4, which .NET lacks.
 	/// </summary>
 	internal class CipherAlgorithm
 	{
-		private readonly string name;
 		private readonly bool encrypt;
 		private readonly bool counterMode;
 		private readonly SymmetricAlgorithm algorithm;
+		private readonly Func<IBlockCipher> engine;
+		private readonly int keySize;
+		private readonly int blockSize;
+		// Bytes of RC4 key stream thrown away first (RFC 4345); -1 for block ciphers.
+		private readonly int discard = -1;
 		private byte[] key;
 		private byte[] iv;
 
 		public CipherAlgorithm(string name, bool encrypt)
 		{
-			this.name = name;
 			this.encrypt = encrypt;
+			blockSize = 128;
+			switch (name)
+			{
+				case "arcfour": keySize = 128; discard = 0; blockSize = 64; return;
+				case "arcfour128": keySize = 128; discard = 1536; blockSize = 64; return;
+				case "arcfour256": keySize = 256; discard = 1536; blockSize = 64; return;
+				case "twofish-cbc": name = "twofish256-cbc"; break;
+			}
 			int dash = name.LastIndexOf('-');
 			string cipher = dash < 0 ? name : name.Substring(0, dash);
 			string mode = dash < 0 ? "" : name.Substring(dash + 1);
@@ -228,22 +245,29 @@ namespace AlsaVia.Security.Cryptography
 				case "aes192": algorithm = Aes.Create(); algorithm.KeySize = 192; break;
 				case "aes256": algorithm = Aes.Create(); algorithm.KeySize = 256; break;
 				case "3des": algorithm = TripleDES.Create(); algorithm.KeySize = 192; break;
+				// blowfish-cbc takes a 128-bit key, blowfish-ctr a 256-bit one (RFC 4253, RFC 4344).
+				case "blowfish": engine = () => new BlowfishEngine(); keySize = counterMode ? 256 : 128; blockSize = 64; return;
+				case "twofish128": engine = () => new TwofishEngine(); keySize = 128; return;
+				case "twofish192": engine = () => new TwofishEngine(); keySize = 192; return;
+				case "twofish256": engine = () => new TwofishEngine(); keySize = 256; return;
 				default: throw new NotSupportedException("Unsupported cipher: " + name);
 			}
 			algorithm.Padding = PaddingMode.None;
 			algorithm.Mode = counterMode ? CipherMode.ECB : CipherMode.CBC;
+			keySize = algorithm.KeySize;
+			blockSize = algorithm.BlockSize;
 		}
 
 		/// <summary>Block size in bits.</summary>
 		public int BlockSize
 		{
-			get { return algorithm.BlockSize; }
+			get { return blockSize; }
 		}
 
 		/// <summary>Key size in bits.</summary>
-		internal int KeySize
+		public int KeySize
 		{
-			get { return algorithm.KeySize; }
+			get { return keySize; }
 		}
 
 		public void SetKey(byte[] key)
@@ -258,13 +282,91 @@ namespace AlsaVia.Security.Cryptography
 
 		public ICryptoTransform CreateTransform()
 		{
-			algorithm.Key = key;
-			if (counterMode)
+			if (discard >= 0)
+				return new StreamCipherTransform(key, discard);
+			if (engine != null)
 			{
 				// CTR encrypts the counter in both directions.
-				return new CounterModeTransform(algorithm.CreateEncryptor(key, null), (byte[])iv.Clone());
+				if (counterMode)
+					return new CounterModeTransform(new BlockCipherTransform(engine(), true, new KeyParameter(key)), (byte[])iv.Clone());
+				return new BlockCipherTransform(new CbcBlockCipher(engine()), encrypt, new ParametersWithIV(new KeyParameter(key), iv));
 			}
+			algorithm.Key = key;
+			if (counterMode)
+				return new CounterModeTransform(algorithm.CreateEncryptor(key, null), (byte[])iv.Clone());
 			return encrypt ? algorithm.CreateEncryptor(key, iv) : algorithm.CreateDecryptor(key, iv);
+		}
+
+		/// <summary>A BouncyCastle block cipher (or mode) as a transform of whole blocks.</summary>
+		private sealed class BlockCipherTransform : ICryptoTransform
+		{
+			private readonly IBlockCipher cipher;
+
+			public BlockCipherTransform(IBlockCipher cipher, bool encrypt, ICipherParameters parameters)
+			{
+				this.cipher = cipher;
+				cipher.Init(encrypt, parameters);
+			}
+
+			public int InputBlockSize { get { return cipher.GetBlockSize(); } }
+			public int OutputBlockSize { get { return cipher.GetBlockSize(); } }
+			public bool CanTransformMultipleBlocks { get { return true; } }
+			public bool CanReuseTransform { get { return false; } }
+
+			public int TransformBlock(byte[] inputBuffer, int inputOffset, int inputCount, byte[] outputBuffer, int outputOffset)
+			{
+				int size = cipher.GetBlockSize();
+				for (int done = 0; done + size <= inputCount; done += size)
+					cipher.ProcessBlock(inputBuffer, inputOffset + done, outputBuffer, outputOffset + done);
+				return inputCount - inputCount % size;
+			}
+
+			public byte[] TransformFinalBlock(byte[] inputBuffer, int inputOffset, int inputCount)
+			{
+				byte[] output = new byte[inputCount];
+				TransformBlock(inputBuffer, inputOffset, inputCount, output, 0);
+				return output;
+			}
+
+			public void Dispose()
+			{
+			}
+		}
+
+		/// <summary>RC4 as a transform; SSH pads its packets to 8 bytes, so 8 is the block size it reports.</summary>
+		private sealed class StreamCipherTransform : ICryptoTransform
+		{
+			private readonly RC4Engine cipher;
+
+			public StreamCipherTransform(byte[] key, int discard)
+			{
+				cipher = new RC4Engine();
+				cipher.Init(true, new KeyParameter(key));
+				byte[] skipped = new byte[discard];
+				cipher.ProcessBytes(skipped, 0, discard, skipped, 0);
+			}
+
+			public int InputBlockSize { get { return 8; } }
+			public int OutputBlockSize { get { return 8; } }
+			public bool CanTransformMultipleBlocks { get { return true; } }
+			public bool CanReuseTransform { get { return false; } }
+
+			public int TransformBlock(byte[] inputBuffer, int inputOffset, int inputCount, byte[] outputBuffer, int outputOffset)
+			{
+				cipher.ProcessBytes(inputBuffer, inputOffset, inputCount, outputBuffer, outputOffset);
+				return inputCount;
+			}
+
+			public byte[] TransformFinalBlock(byte[] inputBuffer, int inputOffset, int inputCount)
+			{
+				byte[] output = new byte[inputCount];
+				TransformBlock(inputBuffer, inputOffset, inputCount, output, 0);
+				return output;
+			}
+
+			public void Dispose()
+			{
+			}
 		}
 	}
 }
