@@ -288,4 +288,18 @@ public class FileServerTests : IDisposable
 		Assert.Equal(File.ReadAllText(Path.Combine(root, "big.txt")), File.ReadAllText(local));
 		File.Delete(local);
 	}
+
+	[Fact]
+	public void OfferedKeyExchangesMacsAndCiphersWorkWithOpenSsh()
+	{
+		// Fixed Diffie-Hellman groups, SHA-1 group exchange, other MACs and CBC ciphers the server
+		// offers; OpenSSH 9 turns some of them off, so each is named on the command line.
+		var failures = new List<string>();
+		foreach (var option in new[] { "KexAlgorithms=diffie-hellman-group14-sha1", "KexAlgorithms=diffie-hellman-group1-sha1", "KexAlgorithms=diffie-hellman-group-exchange-sha1", "MACs=hmac-sha1", "MACs=hmac-md5", "MACs=hmac-sha2-512", "Ciphers=3des-cbc", "Ciphers=aes256-cbc", "Ciphers=aes192-ctr" })
+		{
+			var r = Run(Password, "ssh", "-o", option, "-p", port.ToString(), User + "@127.0.0.1", "echo ok");
+			if (r.Code != 0 || r.Out != "ok\n") failures.Add(option + ": " + r.Code + " " + r.Err);
+		}
+		Assert.True(failures.Count == 0, string.Join("\n", failures));
+	}
 }
