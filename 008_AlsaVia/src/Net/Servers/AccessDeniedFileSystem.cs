@@ -1,6 +1,6 @@
 using System;
 using System.IO;
-using FileSystem;
+using global::FileSystem;
 
 namespace AlsaVia.Net.Servers
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using AlsaVia.Security;
-using FileSystem;
+using global::FileSystem;
 
 namespace AlsaVia.Net.Protocols.Ssh
 {

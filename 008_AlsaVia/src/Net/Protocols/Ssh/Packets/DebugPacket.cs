@@ -11,7 +11,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
 
 		private readonly string language;
 
-		public DebugPacket(FileSystem.ByteBuffer buffer) : base(MessageType.Debug)
+		public DebugPacket(global::FileSystem.ByteBuffer buffer) : base(MessageType.Debug)
 		{
 			try
 			{
@@ -36,7 +36,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
 			this.language = "";
 		}
 
-		protected override void WriteTo(FileSystem.ByteBuffer buffer)
+		protected override void WriteTo(global::FileSystem.ByteBuffer buffer)
 		{
 			buffer.WriteBool(this.alwaysDisplay);
 			buffer.WriteString(this.message);

@@ -15,7 +15,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
 			}
 		}
 
-		public ServiceRequestPacket(FileSystem.ByteBuffer buffer) : base(MessageType.ServiceRequest)
+		public ServiceRequestPacket(global::FileSystem.ByteBuffer buffer) : base(MessageType.ServiceRequest)
 		{
 			try
 			{
@@ -34,7 +34,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
 			this.serviceName = serviceName;
 		}
 
-		protected override void WriteTo(FileSystem.ByteBuffer buffer)
+		protected override void WriteTo(global::FileSystem.ByteBuffer buffer)
 		{
 			buffer.WriteString(this.serviceName);
 		}

@@ -16,7 +16,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
 
         private bool[] echos;
 
-        public UserAuthInfoRequest(FileSystem.ByteBuffer buffer)
+        public UserAuthInfoRequest(global::FileSystem.ByteBuffer buffer)
             : base(MessageType.UserAuthInfoResponse)
         {
             try
@@ -70,7 +70,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
             }
         }
 
-        protected override void WriteBody(FileSystem.ByteBuffer buffer)
+        protected override void WriteTo(global::FileSystem.ByteBuffer buffer)
         {
             buffer.WriteString(this.name);
             buffer.WriteString(this.instruction);

@@ -14,7 +14,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
 			this.bytesToAdd = bytesToAdd;
 		}
 
-		public override void WriteBody(FileSystem.ByteBuffer buffer)
+		public override void WriteBody(global::FileSystem.ByteBuffer buffer)
 		{
 			buffer.WriteUInt32(this.bytesToAdd);
 		}
