@@ -4,6 +4,7 @@ using System.IO;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Threading;
+using AlsaVia.FileSystem;
 
 namespace AlsaVia
 {
@@ -530,25 +531,25 @@ namespace AlsaVia
 				TimeComparisonType cmpGranInf = granularity;
 				switch (cmpGranInf)
 				{
-               case TimeComparisonType.Day:
+               case TimeComparisonType.Date:
                   p1 = p1.Date;
                   p2 = p2.Date;
                   break;
                // Keeps whole seconds and drops only the fractional part of a second.
-               case TimeComparisonType.Minute:
+               case TimeComparisonType.Second:
                   p1 = new DateTime (p1.Year, p1.Month, p1.Day, p1.Hour, p1.Minute, p1.Second);
                   p2 = new DateTime (p2.Year, p2.Month, p2.Day, p2.Hour, p2.Minute, p2.Second);
                   break;
-               case TimeComparisonType.Even:
+               case TimeComparisonType.TwoSeconds:
                   // Clearing bit 0 rounds the second down to an even number, so 37 and 36 compare
                   // equal.
                   p1 = new DateTime (p1.Year, p1.Month, p1.Day, p1.Hour, p1.Minute, p1.Second & ~1);
                   p2 = new DateTime (p2.Year, p2.Month, p2.Day, p2.Hour, p2.Minute, p2.Second & ~1);
                   break;
-               case TimeComparisonType.None:
+               case TimeComparisonType.Exact:
                   break;
                default:
-                  throw ArgumentErrors.smethod_1 ("granularity", granularity, "Invalid enum value.");
+                  throw ArgumentErrors.ArgumentOutOfRange ("granularity", granularity, "Invalid enum value.");
 				}
 				return p1.CompareTo(p2);
 			}

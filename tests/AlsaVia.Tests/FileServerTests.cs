@@ -49,7 +49,7 @@ public class FileServerTests : IDisposable
 
 	// FileServer's constructor sets the licence key first (it refuses here); the test takes an
 	// uninitialized instance and runs what the constructors run after that check.
-	static FileServer CreateBehindLicenceCheck()
+	internal static FileServer CreateBehindLicenceCheck()
 	{
 		var server = (FileServer)RuntimeHelpers.GetUninitializedObject(typeof(FileServer));
 		typeof(Server).GetConstructor(BindingFlags.NonPublic | BindingFlags.Instance, Type.EmptyTypes)!.Invoke(server, null);
@@ -60,7 +60,7 @@ public class FileServerTests : IDisposable
 		return server;
 	}
 
-	static int FreePort()
+	internal static int FreePort()
 	{
 		var listener = new TcpListener(IPAddress.Loopback, 0);
 		listener.Start();

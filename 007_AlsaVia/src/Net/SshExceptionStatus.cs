@@ -13,6 +13,11 @@ namespace AlsaVia.Net
 		Timeout,
 		OperationFailure,
 		PasswordChangeRequired,
-		SocketError
+		SocketError,
+		DestinationHost,
+		Proxy,
+		ProxyNameResolutionFailure,
+		OperationAborted,
+		AsyncError
 	}
 }

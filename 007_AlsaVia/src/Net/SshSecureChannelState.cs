@@ -7,6 +7,12 @@ namespace AlsaVia.Net
 	{
 		None,
 		Connected,
-		Closed
+		Closed,
+		/// <summary>The server sent EOF; what it sent before can still be read.</summary>
+		Eof,
+		/// <summary>This side sent EOF (Shutdown); the server may still send.</summary>
+		ShutdownRequested,
+		Open = Connected,
+		Opened = Connected
 	}
 }

@@ -6,7 +6,6 @@ using System.ComponentModel;
 
 using AlsaVia.Net;
 using AlsaVia.TerminalEmulation;
-using AlsaVia.Util;
 
 namespace AlsaVia.Legacy
 {

@@ -4,8 +4,6 @@ namespace AlsaVia.Net
     using System.Net.Sockets;
     using System.Threading;
 
-    using AlsaVia.SecureCom;
-    using AlsaVia.Util;
 
     /// <summary>
     /// Relays bytes both ways between one local socket and one SSH channel; each direction keeps

@@ -1,8 +1,6 @@
 using System.Windows.Forms;
 using System.Threading;
-using AlsaVia.SecureCom;
 using AlsaVia.TerminalEmulation;
-using AlsaVia.Util;
 
 namespace AlsaVia.Net
 {
@@ -104,7 +102,7 @@ namespace AlsaVia.Net
 			{
 				// A read-ready poll with nothing to read means the remote end closed the channel,
 				// not that data is on its way.
-				if (m_sshChannel.Poll(microSeconds, SocketSelectMode.Read) == false)
+				if (m_sshChannel.Poll(microSeconds, SocketSelectMode.SelectRead) == false)
 				{
 					return PollResult.Timeout;
 				}

@@ -22,6 +22,7 @@ namespace AlsaVia.Net.Protocols.Ssh
         private AsymmetricKeyAlgorithm keyAlg;
         private DiffieHellmanParameters group_params;
         private int group_size;
+        private DhGroupRequest group_request;
 
         private byte[] Q_c;
         private byte[] K;
@@ -135,9 +136,11 @@ namespace AlsaVia.Net.Protocols.Ssh
                 writer.WriteSizedBytes(K_S);
                 if (group)
                 {
-                    // This must equal the size sent in the group request during Initialize,
-                    // otherwise the two sides hash different data.
+                    // These must equal the sizes sent in the group request during Initialize
+                    // (min, n, max), otherwise the two sides hash different data.
+                    writer.WriteInt32(this.group_request.MinimumSize);
                     writer.WriteInt32(this.group_size);
+                    writer.WriteInt32(this.group_request.MaximumSize);
                     writer.WriteMpInt(this.group_params.P);
                     writer.WriteMpInt(this.group_params.G);
                 }
@@ -152,7 +155,7 @@ namespace AlsaVia.Net.Protocols.Ssh
                     throw new SshException(true, SftpPacketType.Open, "Unexpected server key algorithm.");
                 // The signature over H is checked before the transport is asked to accept the host
                 // key.
-                if (!pubKey.VerifySignature(signature, ExchangeHash, SignatureHashAlgorithm.Sha1))
+                if (!pubKey.VerifySignature(ExchangeHash, signature, SignatureHashAlgorithm.Sha1))
                     throw new SshException(true, SftpPacketType.Open, "Server signature is not valid.");
                 
                 this.transport.VerifyServerKey(pubKey);
@@ -204,8 +207,8 @@ namespace AlsaVia.Net.Protocols.Ssh
                 // reply.
                 this.group_size = 1024;
 
-                DhGroupRequest msg = new DhGroupRequest(this.group_size);
-                this.transport.SendPacket(msg);
+                this.group_request = new DhGroupRequest(this.group_size);
+                this.transport.SendPacket(this.group_request);
                 return;
             }
             
