@@ -6,6 +6,7 @@ using System.Globalization;
 using System.Reflection;
 using System.Threading;
 using System.Collections.Generic;
+using AlsaVia.FileSystem;
 
 namespace AlsaVia
 {
@@ -427,24 +428,24 @@ namespace AlsaVia
         switch (timeComparisonGranularity)
         {
           // Here we want to ignore milliseconds a microseconds as properly as possible.
-          case TimeComparisonType.Seconds :
+          case TimeComparisonType.Second :
             aValue = new DateTime(aValue.Year, aValue.Month, aValue.Day, aValue.Hour, aValue.Minute, aValue.Second);
             bValue = new DateTime(bValue.Year, bValue.Month, bValue.Day, bValue.Hour, bValue.Minute, bValue.Second);
             break;
 
-          case TimeComparisonType.EvenSeconds :
+          case TimeComparisonType.TwoSeconds :
             // Clearing bit 0 rounds seconds down to even, e.g. 13 becomes 12, matching a 2-second
             // time resolution.
             aValue = new DateTime(aValue.Year, aValue.Month, aValue.Day, aValue.Hour, aValue.Minute, aValue.Second & (~1));
             bValue = new DateTime(bValue.Year, bValue.Month, bValue.Day, bValue.Hour, bValue.Minute, bValue.Second & (~1));
             break;
 
-          case TimeComparisonType.DateOnly:
+          case TimeComparisonType.Date:
             aValue = aValue.Date;
             bValue = bValue.Date;
             break;
 
-          case TimeComparisonType.Millisecond:
+          case TimeComparisonType.Exact:
             break;
 
           default:

@@ -1,14 +1,9 @@
 using System;
-using CoreGraphics;
 
 namespace AlsaVia.TerminalEmulation
 {
     public struct Color
     {
-        /// <summary>
-        /// Null in default(Color).
-        /// </summary>
-        CGColor cgColor;
         byte alpha, red, green, blue;
 
         public Color(int argb)
@@ -19,8 +14,6 @@ namespace AlsaVia.TerminalEmulation
             red = (byte)((argb >> 16) & 255);
             green = (byte)((argb >> 8) & 255);
             blue = (byte)((argb) & 255);
-
-            cgColor = new CGColor(red / 256f, green / 256f, blue / 256f, alpha / 256f);
         }
 
         public byte A => alpha;
@@ -28,14 +21,14 @@ namespace AlsaVia.TerminalEmulation
         public byte G => green;
         public byte B => blue;
 
-        internal CGColor CGColor => cgColor;
-
         public int ToArgb()
         {
             // Alpha of 128 or more sets the sign bit, so the result is negative; the constructor's
             // masks still recover each channel.
             return ((A << 24) + (R << 16) + (G << 8) + (B)) ;
         }
+
+        public static implicit operator System.Drawing.Color(Color color) => System.Drawing.Color.FromArgb(color.ToArgb());
 
         public static Color FromArgb(int argb)
         {
@@ -61,7 +54,6 @@ namespace AlsaVia.TerminalEmulation
         }
         public static bool operator ==(Color first, Color second)
         {
-            // Only channel bytes count; the cached CGColor is ignored.
             if ((first.alpha == second.alpha) &&
             (first.red == second.red) &&
             (first.green == second.green) &&

@@ -432,7 +432,7 @@ namespace AlsaVia.TerminalEmulation
 					_state = DecoderState.Escape;
 					return ProcessEscape(character);
 				default:
-					throw new TerminalException(TerminalExceptionStatus.UnknownError,
+					throw new TerminalException(TerminalExceptionStatus.UnclassifiableError,
 						string.Format(CultureInfo.InvariantCulture, "Invalid decoder state ({0}).", 500));
 			}
 		}
@@ -590,7 +590,7 @@ namespace AlsaVia.TerminalEmulation
 							return true;
 					}
 				default:
-					throw new TerminalException(TerminalExceptionStatus.UnknownError,
+					throw new TerminalException(TerminalExceptionStatus.UnclassifiableError,
 						string.Format(CultureInfo.InvariantCulture, "Invalid decoder state ({0}).", 501));
 			}
 		}

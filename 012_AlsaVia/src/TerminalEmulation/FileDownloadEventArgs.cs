@@ -45,7 +45,7 @@ namespace AlsaVia.TerminalEmulation
 			// A stream held from earlier is passed to StreamUtility only if this object owns it.
 			if (this.OutputStream != null && this.StreamOwner == true)
 			{
-				StreamUtility.smethod_19(this.OutputStream);
+				this.OutputStream.Dispose();
 			}
 			// The host's target stays host-owned, so a later Accept or Decline never passes it to
 			// StreamUtility.
@@ -59,7 +59,7 @@ namespace AlsaVia.TerminalEmulation
 			// Decline has no state check, unlike Accept, and works in any state.
 			if (this.OutputStream != null && this.StreamOwner == true)
 			{
-				StreamUtility.smethod_19(this.OutputStream);
+				this.OutputStream.Dispose();
 			}
 			this.OutputStream = null;
 			this.Action = DownloadAction.const_0;

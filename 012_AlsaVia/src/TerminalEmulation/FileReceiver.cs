@@ -160,7 +160,7 @@ namespace AlsaVia.TerminalEmulation {
 					e.Accept(this.stream);
 				}
 			}
-			this.fileTransfers.LogTransferMessage(LogLevel.Debug, "OnFileReceiving('{0}', '{1}', {2}B, {3}B)", EnumFormatter.GetTransferStateName(e.State), e.FileName, e.FileBytes, e.Length);
+			this.fileTransfers.LogTransferMessage(LogLevel.Debug, "OnFileReceiving('{0}', '{1}', {2}B, {3}B)", e.State.ToString(), e.FileName, e.FileBytes, e.Length);
 			if (this.fileTransfers.HasProgressSubscribers) { switch (e.State) {
 				case CharsetSlot.G0:
 				case CharsetSlot.G1:
@@ -219,7 +219,7 @@ namespace AlsaVia.TerminalEmulation {
 				this.EnsureNotFinishedAndStateValid();
 
 				// FileMode.Create truncates an existing file at path before any data arrives.
-				using (var stream = FileUtils.OpenFile(path, FileMode.Create, FileAccess.Write, FileShare.Read)) { this.ReceiveStream(stream); }
+				using (var stream = File.Open(path, FileMode.Create, FileAccess.Write, FileShare.Read)) { this.ReceiveStream(stream); }
 			}
 		}
 

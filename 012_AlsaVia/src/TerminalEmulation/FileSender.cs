@@ -38,7 +38,7 @@ namespace AlsaVia.TerminalEmulation {
 			this.sender = new YmodemSenderProtocol(stream, interrupter, this, new Action<LogLevel, String>(WriteLogEntry), fileTransfers.BlockSize == FileTransferBlockSize.OneKilobyte, false);
 			// Cleared again only in ReleaseResources, so the sender must be closed even after a
 			// normal Finish().
-			fileTransfers.SenderStatus.IsInProgress = true;
+			fileTransfers.LocalEcho.IsLocalEchoEnabled = true;
 		}
 
 		public bool IsFinished { get { return this.sender.IsEnabled; } }
@@ -94,7 +94,7 @@ namespace AlsaVia.TerminalEmulation {
 					e.Next(this.stream, this.fileName, this.length, this.lastWriteTime);
 				}
 			}
-			this.fileTransfers.LogTransferMessage(LogLevel.Debug, "OnFileSending('{0}', '{1}', {2}B, {3}B)", EnumFormatter.GetTransferStateName(e.State), e.FileName, e.FileBytes, e.Length);
+			this.fileTransfers.LogTransferMessage(LogLevel.Debug, "OnFileSending('{0}', '{1}', {2}B, {3}B)", e.State.ToString(), e.FileName, e.FileBytes, e.Length);
 			if (this.fileTransfers.HasProgressSubscribers) { switch (e.State) {
 				case CharsetSlot.G0:
 				case CharsetSlot.G1:
@@ -124,7 +124,7 @@ namespace AlsaVia.TerminalEmulation {
 			using (this.EnterSynchronizedState(SenderState.Sending)) {
 				// The name sent to the receiver is the file name only, with no directory part; the
 				// length comes from the opened stream and the time is in UTC.
-				using (var stream = FileUtils.OpenFile(path, FileMode.Open, FileAccess.Read, FileShare.Read)) {
+				using (var stream = File.Open(path, FileMode.Open, FileAccess.Read, FileShare.Read)) {
 					this.SendStream(stream, Path.GetFileName(path), stream.Length, File.GetLastWriteTimeUtc(path));
 				}
 			}
@@ -228,7 +228,7 @@ namespace AlsaVia.TerminalEmulation {
 				try {
 					this.sender.ClearBuffer();
 				} catch (Exception ex) { this.fileTransfers.LogTransferMessage(LogLevel.Error, "Error while closing sender: {0}", ex); }
-				this.fileTransfers.SenderStatus.IsInProgress = false;
+				this.fileTransfers.LocalEcho.IsLocalEchoEnabled = false;
 				this.fileTransfers.LogTransferMessage(LogLevel.Debug, "Sender closed.");
 				disposable.Dispose();
 			}

@@ -174,12 +174,12 @@ namespace AlsaVia.TerminalEmulation
                     }
 
                     // Results from earlier commands are cleared before the transfer starts.
-                    terminal.Scripting.ResetAllLastCommandResults();
+                    terminal.Scripting.ResetReceivedData();
 
                     // The exclusive operation handle passes to the new transfer on success. On any
                     // failure before that, the catch block disposes it, so the scripting lock is
                     // never left held.
-                    IDisposable dispOnCancExec = terminal.Scripting.BeginExclusiveOperation(true);
+                    IDisposable dispOnCancExec = terminal.Scripting.BeginSession(true);
 
                     try
                     {
@@ -190,7 +190,7 @@ namespace AlsaVia.TerminalEmulation
                             throw new TerminalException(TerminalExceptionStatus.OperationFailure, "Cannot start file transfer, make sure you processed all incoming data first.");
                         }
 
-                        LogTransferMessage(LogLevel.Information, "StartReceiver({0}) [StreamMode={1}]", EnumFormatter.GetProtocolName(protocol), EnableStreaming);
+                        LogTransferMessage(LogLevel.Information, "StartReceiver({0}) [StreamMode={1}]", protocol.ToString(), EnableStreaming);
                         currentTransfer = new FileReceiver(this, outgoingStream, incomingChannel, dispOnCancExec);
                         return (FileReceiver)currentTransfer;
                     }
@@ -217,9 +217,9 @@ namespace AlsaVia.TerminalEmulation
                 throw new TerminalException(TerminalExceptionStatus.OperationFailure, "Cannot start file transfer while another file transfer is still in progress.");
             }
 
-            terminal.Scripting.ResetAllLastCommandResults();
+            terminal.Scripting.ResetReceivedData();
 
-            IDisposable dispOnCancExec = terminal.Scripting.BeginExclusiveOperation(true);
+            IDisposable dispOnCancExec = terminal.Scripting.BeginSession(true);
 
             try
             {
@@ -228,7 +228,7 @@ namespace AlsaVia.TerminalEmulation
                     throw new TerminalException(TerminalExceptionStatus.OperationFailure, "Cannot start file transfer, make sure you processed all incoming data first.");
                 }
 
-                LogTransferMessage(LogLevel.Information, "StartSender({0}) [BlockSize={1}]", EnumFormatter.GetProtocolName(protocol), BlockSize);
+                LogTransferMessage(LogLevel.Information, "StartSender({0}) [BlockSize={1}]", protocol.ToString(), BlockSize);
                 currentTransfer = new FileSender(this, outgoingStream, incomingChannel, dispOnCancExec);
                 return (FileSender)currentTransfer;
             }

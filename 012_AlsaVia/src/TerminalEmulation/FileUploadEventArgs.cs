@@ -57,7 +57,7 @@ namespace AlsaVia.TerminalEmulation
 			// replaces it.
 			if (this.InputStream != null && this.StreamOwner == true)
 			{
-				StreamUtility.smethod_19(this.InputStream);
+				this.InputStream.Dispose();
 			}
 			this.InputStream = source;
 			// The source becomes owned here, so a later Next, Finish or Reset passes it to
@@ -77,7 +77,7 @@ namespace AlsaVia.TerminalEmulation
 			}
 			if (this.InputStream != null && this.StreamOwner == true)
 			{
-				StreamUtility.smethod_19(this.InputStream);
+				this.InputStream.Dispose();
 			}
 			// File details are cleared so nothing from an earlier Next survives into the finished
 			// request.
@@ -93,7 +93,7 @@ namespace AlsaVia.TerminalEmulation
 			// FileName, Length and LastWriteTime are left as they were.
 			if (this.InputStream != null && this.StreamOwner == true)
 			{
-				StreamUtility.smethod_19(this.InputStream);
+				this.InputStream.Dispose();
 			}
 			this.InputStream = null;
 			this.Action = UploadAction.const_0;

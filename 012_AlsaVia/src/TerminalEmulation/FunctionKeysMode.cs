@@ -15,6 +15,7 @@ namespace AlsaVia.TerminalEmulation
 		ScoAlternative,
 		Wyse60,
 		HpUx,
-		Pick
+		Pick,
+		Xterm
 	}
 }

@@ -6,15 +6,15 @@ namespace AlsaVia.TerminalEmulation
 	/// </summary>
 	interface IScreenBuffer
 	{
-		EraseMode CurrentEraseMode { get; }
+		EraseMode EraseMode { get; }
 		int ScrollTop { get; set; }
 		int ScrollBottom { get; set; }
 		ConsoleUnderline UnderlineStyle { get; set; }
-		ScrollDirection CurrentScrollDirection { get; set; }
-		CursorStyle CurrentCursorStyle { get; set; }
+		ScrollDirection ScrollDirection { get; set; }
+		CursorStyle CursorStyle { get; set; }
 		bool AutoWrapEnabled { get; set; }
 		bool OriginMode { get; set; }
-		LineStyle CurrentLineStyle { get; set; }
+		LineStyle LineStyle { get; set; }
 		int BottomMargin { get; }
 		int Width { get; }
 		int LeftMargin { get; }

@@ -218,11 +218,11 @@ namespace AlsaVia.TerminalEmulation
         /// Clears the local text, the terminal's capture and LastResult together, so a later match
         /// cannot see data from an earlier call.
         /// </summary>
-        void ResetReceivedData() 
+        internal void ResetReceivedData() 
         {
             receivedDataCached = null;
             receivedData.Length = 0;
-            channelHandler.Terminal.ResetCapture();
+            channelHandler.Terminal.ResetPending();
             LastResult = null;
         }
 
@@ -385,7 +385,7 @@ namespace AlsaVia.TerminalEmulation
 
                 // Before throwing, the session gets a chance to match an explicit Closed or
                 // Timeout event. This lets a script treat either one as a normal result.
-                SequenceKind timeOutReason = closed ? SequenceKind.Closed : SequenceKind.Timeout;
+                SequenceKind timeOutReason = closed ? SequenceKind.Step4 : SequenceKind.Step14;
                 LogVerbose (LogLevel.Debug, "WaitFor: ScriptEvent.{0} successfuly evaluated.", new[] { closed ? "Closed" : "Timeout" });
                 if (session.TryMatchEvent (timeOutReason))
                     return session.Match;

@@ -1,6 +1,7 @@
 using System;
 using System.Threading;
 using System.Diagnostics;
+using BinaryStreams;
 
 namespace AlsaVia.TerminalEmulation
 {

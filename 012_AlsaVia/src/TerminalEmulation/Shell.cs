@@ -369,7 +369,7 @@ namespace AlsaVia.TerminalEmulation
 			try
 			{
 				exitCode = 0;
-				if (shellMode != ShellMode.Protocol)
+				if (shellMode != ShellMode.Prompt)
 				{
 					if (unprocessedLength != 0)
 					{
@@ -819,7 +819,7 @@ namespace AlsaVia.TerminalEmulation
 				stringToMatch = historyBuffer.ToString(Math.Max(historySize - HistorySize, 0), Math.Min(historySize, HistorySize));
 			}
 
-			if ((shellMode == ShellMode.Protocol) && (promptMatch != null))
+			if ((shellMode == ShellMode.Prompt) && (promptMatch != null))
 			{
 				Match match = MatchPrompt(promptMatch, stringToMatch);
 				if (match != null)
@@ -1167,7 +1167,7 @@ namespace AlsaVia.TerminalEmulation
 					if (historyBuffer.Length > 0)
 					{
 						int i;
-						if (shellMode != ShellMode.Protocol)
+						if (shellMode != ShellMode.Prompt)
 						{
 							// If no data has come for more than largeResponseThreshold ms, GetChar
 							// checks whether the buffer starts with the DOS prompt. If it does, it
@@ -1265,7 +1265,7 @@ namespace AlsaVia.TerminalEmulation
 
 		private string ReadResponseBlocking(bool isLine, bool lockOperation, bool filterEscapes, bool echoOnly, params string[] questionPrompt)
 		{
-			if (shellMode == ShellMode.Protocol && prompt == null)
+			if (shellMode == ShellMode.Prompt && prompt == null)
 			{
 				if (questionPrompt == null || questionPrompt.Length == 0)
 				{

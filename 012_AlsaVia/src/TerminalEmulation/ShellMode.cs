@@ -3,6 +3,7 @@ namespace AlsaVia.TerminalEmulation
 	public enum ShellMode
 	{
 		Prompt,
-		WellKnownShell
+		WellKnownShell,
+		RawShell
 	}
 }

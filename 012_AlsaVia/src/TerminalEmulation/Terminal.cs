@@ -4,7 +4,6 @@ using System.Net.Security;
 using System.Security.Authentication;
 using System.Security.Cryptography.X509Certificates;
 using System.Threading;
-using System.Windows.Forms;
 using AlsaVia.Threading;
 using AlsaVia.TerminalEmulation.Interop;
 
@@ -49,6 +48,11 @@ namespace AlsaVia.TerminalEmulation
 		/// VT-52 terminal type.
 		/// </summary>
 		VT52,
+
+		/// <summary>
+		/// xterm terminal type (ANSI with ESC-prefixed Alt keys).
+		/// </summary>
+		Xterm,
 	}
 	/// <summary>
 	/// Defines the available terminal statuses.

@@ -184,7 +184,7 @@ namespace AlsaVia.TerminalEmulation {
         }
 
         public void WritePrompt() {
-            this.Write(string.Format("{0}{1}{2}", VendorSequences.DisableSequence, ((TerminalDisplay)(object)this.sink).String_2, VendorSequences.EnableSequence));
+            this.Write(string.Format("{0}{1}{2}", VendorSequences.DisableSequence, ((TerminalDisplay)(object)this.sink).LastText, VendorSequences.EnableSequence));
         }
 
         /// <summary>
@@ -212,7 +212,7 @@ namespace AlsaVia.TerminalEmulation {
                 if (this.lastTick.HasValue) {
                     int elapsed = tick - this.lastTick.Value;
                     if (elapsed >= 40) {
-                        this.Write(VendorSequences.smethod_0(elapsed));
+                        this.Write(VendorSequences.BuildSequence(elapsed));
                         this.lastTick = tick;
                     }
                 }
@@ -245,7 +245,7 @@ namespace AlsaVia.TerminalEmulation {
             public override void WriteCharacter(char character) {
                 ScriptRunContext runContext = this.owner.context;
                 if (runContext != null)
-                    runContext.Events.method_2(character, this.TopMargin, this.RightMargin);
+                    runContext.Events.ReplaceChar(character, this.TopMargin, this.RightMargin);
 
                 base.WriteCharacter(character);
                 this.owner.outputBuffer.Append(character);
@@ -263,7 +263,7 @@ namespace AlsaVia.TerminalEmulation {
             protected override void OnReset() {
                 this.owner.WritePrompt();
                 if (this.owner.context != null) {
-                    this.owner.context.Events.method_0(new Size(this.BottomMargin, this.Width));
+                    this.owner.context.Events.ResizeRegion(new Size(this.BottomMargin, this.Width));
                 }
             }
         }

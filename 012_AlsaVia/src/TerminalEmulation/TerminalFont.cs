@@ -4,6 +4,7 @@ using System.Drawing.Imaging;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Text;
+using NativeRect = AlsaVia.TerminalEmulation.NativeMethods.NativeRect;
 
 namespace AlsaVia.TerminalEmulation {
 	/// <summary>
@@ -153,7 +154,7 @@ namespace AlsaVia.TerminalEmulation {
 
 			// Characters outside printable ASCII are mapped through code page 437 to a glyph
 			// index.
-			this.encoding = CharMap.GetEncoding("IBM437");
+			this.encoding = Encoding.GetEncoding("IBM437");
 			this.charBuffer = new char[1];
 			this.byteBuffer = new byte[1];
 		}

@@ -65,7 +65,7 @@ namespace AlsaVia.TerminalEmulation
 
 				// A null result means no installed family matched the name, so the current family
 				// is left unchanged and the setter throws.
-				FontFamily fontFamily = TerminalFont.smethod_1(value);
+				FontFamily fontFamily = TerminalFont.SearchFamily(value);
 				if (fontFamily == null) {
 					throw new ArgumentException("Font family not found.", "value");
 				}

@@ -78,7 +78,7 @@ namespace AlsaVia.TerminalEmulation
 		{
 			// Going through the Encoding setter also resets the cached flag and table. Clone
 			// relies on _encoding never being null.
-			this.Encoding = CharMap.GetEncoding("iso-8859-1");
+			this.Encoding = Encoding.GetEncoding("iso-8859-1");
 			this.AutoWrapMode = DefaultAutoWrapMode;
 			this.CursorKeyMode = DefaultCursorKeyMode;
 		}
@@ -320,9 +320,9 @@ namespace AlsaVia.TerminalEmulation
 				if (italic)
 					foreIndex = this._schemeColors[(int)SchemeColorName.Italic];
 				if (underline == ConsoleUnderline.Single)
-					foreIndex = this._schemeColors[(int)SchemeColorName.UnderlineSingle];
+					foreIndex = this._schemeColors[(int)SchemeColorName.SingleUnderline];
 				else if (underline == ConsoleUnderline.Double)
-					foreIndex = this._schemeColors[(int)SchemeColorName.UnderlineDouble];
+					foreIndex = this._schemeColors[(int)SchemeColorName.DoubleUnderline];
 				if (bold)
 					foreIndex = this._schemeColors[(int)SchemeColorName.Bold];
 			}

@@ -1,6 +1,8 @@
 using System;
 using System.Drawing;
+#if NETFRAMEWORK
 using System.Windows.Forms;
+#endif
 namespace AlsaVia.TerminalEmulation
 {
 	/// <summary>
@@ -42,6 +44,7 @@ namespace AlsaVia.TerminalEmulation
 		{
 			return new DummyTerminalRenderer();
 		}
+#if NETFRAMEWORK
 		/// <summary>
 		/// On Windows the accelerated renderer is chosen; anywhere else GraphicsTerminalRenderer
 		/// draws through GDI+.
@@ -85,6 +88,7 @@ namespace AlsaVia.TerminalEmulation
 			}
 			return new GraphicsTerminalRenderer(graphics, ownsGraphics);
 		}
+#endif
 		public void Dispose()
 		{
 			this.ReleaseResources(true);

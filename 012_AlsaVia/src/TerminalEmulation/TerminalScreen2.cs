@@ -270,7 +270,7 @@ namespace AlsaVia.TerminalEmulation
 				this.actionHandler = value;
 			}
 		}
-		EraseMode IScreenBuffer.ActiveBuffer
+		EraseMode IScreenBuffer.EraseMode
 		{
 			get
 			{
@@ -691,7 +691,7 @@ namespace AlsaVia.TerminalEmulation
 			{
 				if (this.cachedColor == null)
 				{
-					if (this.options != null && this.options.ColorScheme != TerminalColorScheme.Ansi)
+					if (this.options != null && this.options.ColorScheme != ColorScheme.Color)
 					{
 						FontStyle style;
 						int fore = this.foreColor;
@@ -720,7 +720,7 @@ namespace AlsaVia.TerminalEmulation
 				this.underlineStyle = value;
 			}
 		}
-		ScrollDirection IScreenBuffer.Intensity
+		ScrollDirection IScreenBuffer.ScrollDirection
 		{
 			get
 			{
@@ -731,7 +731,7 @@ namespace AlsaVia.TerminalEmulation
 				this.intensity = value;
 			}
 		}
-		CursorStyle IScreenBuffer.BlinkStyle
+		CursorStyle IScreenBuffer.CursorStyle
 		{
 			get
 			{
@@ -767,7 +767,7 @@ namespace AlsaVia.TerminalEmulation
 				return this.lineMode;
 			}
 		}
-		LineStyle IScreenBuffer.LineMode
+		LineStyle IScreenBuffer.LineStyle
 		{
 			get
 			{
@@ -962,7 +962,7 @@ namespace AlsaVia.TerminalEmulation
 			if (this.selectionStart.Y < minStart)
 			{
 				this.selectionStart.Y = minStart;
-				if (this.selectionMode == TextSelectionMode.Regular)
+				if (this.selectionMode == TextSelectionMode.Standard)
 				{
 					this.selectionStart.X = 0;
 				}
@@ -970,7 +970,7 @@ namespace AlsaVia.TerminalEmulation
 			if (this.selectionEnd.Y < minEnd)
 			{
 				this.selectionEnd.Y = minEnd;
-				if (this.selectionMode == TextSelectionMode.Regular)
+				if (this.selectionMode == TextSelectionMode.Standard)
 				{
 					this.selectionEnd.X = 0;
 				}
@@ -1291,7 +1291,7 @@ namespace AlsaVia.TerminalEmulation
 					start = this.ExpandPoint(start, alignment, true);
 					end = this.ExpandPoint(end, alignment, false);
 				}
-				else if (mode == TextSelectionMode.Regular && start == end)
+				else if (mode == TextSelectionMode.Standard && start == end)
 				{
 					mode = NoSelection;
 				}
@@ -1316,7 +1316,7 @@ namespace AlsaVia.TerminalEmulation
 							this.AddSelectionRectangles(this.selectionStart, this.selectionEnd, list);
 						}
 					}
-					else if (this.selectionMode == TextSelectionMode.Regular)
+					else if (this.selectionMode == TextSelectionMode.Standard)
 					{
 						// For Regular mode, if the old and new ranges overlap, only the strips
 						// between the moved endpoints are redrawn. Otherwise both whole ranges are
@@ -2302,6 +2302,7 @@ namespace AlsaVia.TerminalEmulation
 		/// The caller owns the returned bitmap. It is drawn with the given font, with no scrollback
 		/// offset.
 		/// </summary>
+#if NETFRAMEWORK
 		[SecuritySafeCritical]
 		public System.Drawing.Bitmap RenderToBitmap(TerminalFont terminalFont)
 		{
@@ -2317,6 +2318,7 @@ namespace AlsaVia.TerminalEmulation
 			}
 			return result;
 		}
+#endif
 		void UpdateScreenArea(int left, int top, int width, int height)
 		{
 			if (this.screen == null)
@@ -2448,7 +2450,7 @@ namespace AlsaVia.TerminalEmulation
 					this.RefreshPalette();
 				}
 				SolidColorBrush defaultBrush = this.brushes[0];
-				if (this.options.ColorScheme != TerminalColorScheme.Ansi)
+				if (this.options.ColorScheme != ColorScheme.Color)
 				{
 					int defaultFore = 0;
 					int defaultBack = 0;
@@ -2469,7 +2471,7 @@ namespace AlsaVia.TerminalEmulation
 				SolidColorBrush foreBrush = this.brushes[0];
 				try
 				{
-					terminalFont.EnsureLoaded();
+					terminalFont.ResetDrawingState();
 					int charWidth = terminalFont.Width;
 					int charHeight = terminalFont.Height;
 					int offset = (row - this.viewportOffset) * this.columns + column;
@@ -2540,7 +2542,7 @@ namespace AlsaVia.TerminalEmulation
 								}
 								int fore = cell.ForeColor;
 								int back = cell.BackColor;
-								if (this.options.ColorScheme == TerminalColorScheme.Ansi)
+								if (this.options.ColorScheme == ColorScheme.Color)
 								{
 									style = this.options.BuildFontStyle(cell.Italic, cell.Underline, cell.Bold, cell.Blink);
 								}
@@ -2987,10 +2989,14 @@ namespace AlsaVia.TerminalEmulation
 		[SecuritySafeCritical]
 		void CaptureImage(Stream output, TerminalFont terminalFont, System.Drawing.Imaging.ImageFormat format)
 		{
+#if NETFRAMEWORK
 			using (System.Drawing.Bitmap bitmap = this.RenderToBitmap(terminalFont))
 			{
 				bitmap.Save(output, format);
 			}
+#else
+			throw new PlatformNotSupportedException("Image capture draws through GDI; it runs in the net48 build only.");
+#endif
 		}
 		/// <summary>
 		/// source selects which grid to save: Inactive means the grid on screen (cells), Active

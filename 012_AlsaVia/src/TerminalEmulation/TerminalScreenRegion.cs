@@ -74,11 +74,11 @@ namespace AlsaVia.TerminalEmulation
 		private void VerifyCoordinates(int column, int row)
 		{
 			if (column < 0 || column >= _width) {
-				throw ArgumentHelper.smethod_1("column", column, "Argument is out of range of valid values.");
+				throw ArgumentHelper.CreateOutOfRangeException("column", column, "Argument is out of range of valid values.");
 			}
 
 			if (row < 0 || row >= _height) {
-				throw ArgumentHelper.smethod_1("row", row, "Argument is out of range of valid values.");
+				throw ArgumentHelper.CreateOutOfRangeException("row", row, "Argument is out of range of valid values.");
 			}
 		}
 	}

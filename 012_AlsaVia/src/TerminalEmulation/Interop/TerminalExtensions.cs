@@ -7,12 +7,14 @@ namespace AlsaVia.TerminalEmulation.Interop
 			// A terminal that is both types receives the screen through both paths; other
 			// ITerminal types are ignored.
 			if (terminal is VirtualTerminal virtualTerminal) {
-				virtualTerminal.method_2(screen);
+				virtualTerminal.SetScreen(screen);
 			}
 
+#if NETFRAMEWORK
 			if (terminal is TerminalControl terminalControl) {
 				terminalControl.SetScreen(screen);
 			}
+#endif
 		}
 	}
 }
