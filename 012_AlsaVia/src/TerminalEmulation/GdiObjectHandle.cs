@@ -18,6 +18,9 @@ namespace AlsaVia.TerminalEmulation {
 	internal class GdiObjectHandle : IDisposable {
 		private IntPtr handle;
 		private Brush brush;
+		// A brush given as a factory is made when first drawn with, so a screen that is never drawn
+		// needs no GDI+ (absent off Windows).
+		private Func<Brush> createBrush;
 
 		/// <summary>
 		/// Access the unmanaged pointer (on win32 only)
@@ -30,7 +33,13 @@ namespace AlsaVia.TerminalEmulation {
 		/// Access the managed pointer (on non-win32 only)
 		/// </summary>
 		public Brush Brush {
-			get { return this.brush; }
+			get {
+				if (this.brush == null && this.createBrush != null) {
+					this.brush = this.createBrush();
+					this.createBrush = null;
+				}
+				return this.brush;
+			}
 		}
 
 		protected void SetHandle(IntPtr newHandle) {
@@ -39,6 +48,10 @@ namespace AlsaVia.TerminalEmulation {
 
 		protected void SetBrush(Brush newBrush) {
 			this.brush = newBrush;
+		}
+
+		protected void SetBrush(Func<Brush> factory) {
+			this.createBrush = factory;
 		}
 
 		~GdiObjectHandle() {

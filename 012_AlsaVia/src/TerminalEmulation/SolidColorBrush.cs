@@ -27,8 +27,7 @@ namespace AlsaVia.TerminalEmulation {
 				brush = NativeMethods.CreateSolidBrush(this.colorRef);
 				this.SetHandle(brush);
 			} else {
-				SolidBrush solidBrush = new SolidBrush(this.color);
-				this.SetBrush(solidBrush);
+				this.SetBrush(() => new SolidBrush(this.color));
 			}
 		}
 
