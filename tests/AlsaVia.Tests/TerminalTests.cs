@@ -16,6 +16,24 @@ namespace AlsaVia.Tests
     {
         static string Row(VirtualTerminal t, int row) => t.Screen.GetRegionText(0, row, t.Screen.Columns, 1)[0].TrimEnd();
 
+        // A pty pair from socat; returns the two device paths (the process is killed on dispose).
+        sealed class PtyPair : IDisposable
+        {
+            readonly Process socat;
+            public readonly string A, B;
+            public PtyPair()
+            {
+                string id = Guid.NewGuid().ToString("N").Substring(0, 8), a = "/tmp/alsavia-" + id + "-a", b = "/tmp/alsavia-" + id + "-b";
+                socat = Process.Start(new ProcessStartInfo("socat", $"pty,raw,echo=0,link={a} pty,raw,echo=0,link={b}") { RedirectStandardError = true });
+                for (int i = 0; i < 100 && !(File.Exists(a) && File.Exists(b)); i++) Thread.Sleep(50);
+                A = new FileInfo(a).LinkTarget; B = new FileInfo(b).LinkTarget;
+            }
+            public void Dispose() { socat.Kill(); socat.WaitForExit(); }
+        }
+
+        static void Run(string command, string dir = "/tmp") =>
+            Process.Start(new ProcessStartInfo("bash", new[] { "-c", command }) { WorkingDirectory = dir }).WaitForExit(30000);
+
         [Fact]
         public void Emulation_CursorColoursEraseScroll()
         {
@@ -45,6 +63,98 @@ namespace AlsaVia.Tests
             t.Screen.Write("\u001b[r\u001b[1;5H\u001b[1J");
             Assert.Equal("", Row(t, 0));
             Assert.Equal("abc", Row(t, 4));
+        }
+        [Fact]
+        public void SerialPort_ScriptingOverPtyPair()
+        {
+            using var pty = new PtyPair();
+            using VirtualTerminal vt = new SerialPortChannel(pty.A).StartVirtualTerminal();
+            vt.Scripting.Timeout = 10000;
+            using var other = new FileStream(pty.B, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite, 1);
+            vt.Scripting.Send("ping\r");
+            var buffer = new byte[5];
+            int n = 0;
+            while (n < 5) n += other.Read(buffer, n, 5 - n);
+            Assert.Equal("ping\r", Encoding.ASCII.GetString(buffer));
+            byte[] reply = Encoding.ASCII.GetBytes("\u001b[2;3Hpong\r\n$ ");
+            other.Write(reply, 0, reply.Length);
+            other.Flush();
+            vt.Scripting.WaitFor(ScriptEvent.FromString("$ "));
+            Assert.Equal("  pong", Row(vt, 1));
+            Assert.Equal("$", Row(vt, 2));
+        }
+
+        static (string name, byte[] data, long? length, bool more) ReceiveOne(VirtualTerminal vt)
+        {
+            using FileReceiver receiver = vt.Transfers.StartReceiver();
+            Assert.True(receiver.ReadNext());
+            var target = new MemoryStream();
+            receiver.Receive(target);
+            return (receiver.FileName, target.ToArray(), receiver.Length, receiver.ReadNext());
+        }
+
+        static byte[] Data(int length)
+        {
+            var data = new byte[length];
+            new Random(length).NextBytes(data);
+            return data;
+        }
+
+        [Fact]
+        public void Ymodem_OwnSenderToOwnReceiver()
+        {
+            using var pty = new PtyPair();
+            using VirtualTerminal a = new SerialPortChannel(pty.A).StartVirtualTerminal();
+            using VirtualTerminal b = new SerialPortChannel(pty.B).StartVirtualTerminal();
+            byte[] data = Data(3000);
+            var received = Task.Run(() => ReceiveOne(b));
+            a.Transfers.BlockSize = FileTransferBlockSize.OneKilobyte;
+            using (FileSender sender = a.Transfers.StartSender())
+            {
+                sender.Send(new MemoryStream(data), "data.bin", data.Length, new DateTime(2020, 1, 2, 3, 4, 5, DateTimeKind.Utc));
+                sender.Finish();
+                Assert.True(sender.IsFinished);
+            }
+            var r = received.Result;
+            Assert.Equal("data.bin", r.name);
+            Assert.Equal(3000, r.length);
+            Assert.Equal(data, r.data);
+            Assert.False(r.more);
+        }
+
+        [Fact]
+        public void Xmodem_ReceiveFromLrzszSx()
+        {
+            using var pty = new PtyPair();
+            using VirtualTerminal vt = new SerialPortChannel(pty.A).StartVirtualTerminal();
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".bin");
+            byte[] data = Data(1000);
+            File.WriteAllBytes(file, data);
+            var sx = Task.Run(() => Run($"sx {file} < {pty.B} > {pty.B}"));
+            var r = ReceiveOne(vt);
+            sx.Wait();
+            Assert.Null(r.name);
+            Assert.Equal(data, r.data);
+            Assert.False(r.more);
+            File.Delete(file);
+        }
+
+        [Fact]
+        public void Ymodem_SendToLrzszRb()
+        {
+            using var pty = new PtyPair();
+            using VirtualTerminal vt = new SerialPortChannel(pty.A).StartVirtualTerminal();
+            string dir = Directory.CreateTempSubdirectory("alsavia-rb").FullName;
+            var rb = Task.Run(() => Run($"rb < {pty.B} > {pty.B}", dir));
+            byte[] data = Data(5000);
+            using (FileSender sender = vt.Transfers.StartSender())
+            {
+                sender.Send(new MemoryStream(data), "sent.bin", data.Length, DateTime.UtcNow);
+                sender.Finish();
+            }
+            rb.Wait();
+            Assert.Equal(data, File.ReadAllBytes(Path.Combine(dir, "sent.bin")));
+            Directory.Delete(dir, true);
         }
     }
 }
