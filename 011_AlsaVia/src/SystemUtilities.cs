@@ -376,24 +376,24 @@ namespace AlsaVia
 			switch(granularity)
 			{
 				default:
-					throw ArgumentExceptionFactory.smethod_1("granularity",granularity,"Invalid enum value.");
+					throw ArgumentHelper.InvalidEnumArgument("granularity",granularity,"Invalid enum value.");
 				
-				case TimeComparisonType.Default:
+				case TimeComparisonType.Exact:
 					break;
 				
-				case TimeComparisonType.const_2:
+				case TimeComparisonType.TwoSeconds:
 					// Clearing the lowest bit rounds seconds down to an even number, giving
 					// two-second granularity. For example, 12:00:07 becomes 12:00:06.
 					value=new DateTime(value.Year,value.Month,value.Day,value.Hour,value.Minute,value.Second&(~1));
 					value2=new DateTime(value2.Year,value2.Month,value2.Day,value2.Hour,value2.Minute,value2.Second&(~1));
 					break;
 				
-				case TimeComparisonType.const_5:
+				case TimeComparisonType.Date:
 					value=value.Date;
 					value2=value2.Date;
 					break;
 				
-				case TimeComparisonType.const_1:
+				case TimeComparisonType.Second:
 					// Rebuilding from the parts drops sub-second ticks and also resets Kind to
 					// Unspecified.
 					value=new DateTime(value.Year,value.Month,value.Day,value.Hour,value.Minute,value.Second);

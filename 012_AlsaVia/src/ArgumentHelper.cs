@@ -17,6 +17,14 @@ namespace AlsaVia
 			return new ArgumentOutOfRangeException(paramName, actualValue, message);
 		}
 
+		/// <summary>
+		/// The message of a failed licence check for the named product.
+		/// </summary>
+		public static string CreateLicenseError(string product)
+		{
+			return string.Format("No valid licence for {0} was found.", product);
+		}
+
 		public static ArgumentOutOfRangeException InvalidEnumArgument(string paramName, object actualValue, string message)
 		{
 			return new ArgumentOutOfRangeException(paramName, actualValue, message);

@@ -14,6 +14,7 @@ namespace AlsaVia
         Error = 3,
         Off = 4,
         Information = Info,
+        Command = Info,
         Warn = Warning
     }
 }

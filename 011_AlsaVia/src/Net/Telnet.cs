@@ -35,7 +35,7 @@ namespace AlsaVia.Net
 
     private TelnetSettings settings;
 
-    private AsyncInvocation pendingOperation;
+    private AsyncOperationResult pendingOperation;
     private AsyncOperationRunner operationRunner;
     private bool asyncInProgress;
     private readonly object syncObj = new object();
@@ -96,7 +96,7 @@ namespace AlsaVia.Net
       // Valid ports run from 1 to IPEndPoint.MaxPort (65535); zero and negative values are
       // rejected.
       if (serverPort < 1 || serverPort > System.Net.IPEndPoint.MaxPort)
-        throw ArgumentExceptionFactory.CreateOutOfRange("serverPort", serverPort, "Port is out of range of valid values.");
+        throw ArgumentHelper.CreateOutOfRangeException("serverPort", serverPort, "Port is out of range of valid values.");
 
       // Only the three known modes pass; a value cast from an integer outside the enum throws here
       // rather than reaching the channel code.
@@ -107,7 +107,7 @@ namespace AlsaVia.Net
         case SslMode.Implicit:
           break;
         default:
-          throw ArgumentExceptionFactory.CreateOutOfRange("security", security, "Invalid enum value.");
+          throw ArgumentHelper.CreateOutOfRangeException("security", security, "Invalid enum value.");
       }
 
       hostName = serverName;
@@ -136,8 +136,8 @@ namespace AlsaVia.Net
       if (telnet != null)
         return telnet.BeginAsyncCall(pollingMode, operation, callback, state, parameters);
 
-      AsyncInvocation ar;
-      ar = new AsyncInvocation(pollingMode, new AsyncInvocation.InvokeCallback(ExecuteAsync), null, operation, null, callback,
+      AsyncOperationResult ar;
+      ar = new AsyncOperationResult(pollingMode, new AsyncOperationResult.OperationCallback(ExecuteAsync), null, operation, null, callback,
         state, parameters);
 
       ar.Start();
@@ -157,7 +157,7 @@ namespace AlsaVia.Net
         if (asyncInProgress || pendingOperation != null)
           throw new TelnetException("Another operation is pending.");
 
-        var ar = new AsyncInvocation(pollingMode, new AsyncInvocation.InvokeCallback(ExecuteAsync), this, operation, null, callback,
+        var ar = new AsyncOperationResult(pollingMode, new AsyncOperationResult.OperationCallback(ExecuteAsync), this, operation, null, callback,
           state, parameters);
 
         asyncInProgress = true;
@@ -189,7 +189,7 @@ namespace AlsaVia.Net
     private static object EndAsyncCall(IAsyncResult ar, Telnet telnet, string methodName, out Exception error,
       params Enum[] validOperations)
     {
-      var asyncResult = AsyncInvocation.FromIAsyncResult(ar, telnet, methodName, validOperations);
+      var asyncResult = AsyncOperationResult.Finish(ar, telnet, methodName, validOperations);
 
       if (telnet != null)
       {
@@ -227,7 +227,7 @@ namespace AlsaVia.Net
         if (telnetEx != null)
           throw new TelnetException(telnetEx.Message, telnetEx, telnetEx.Status);
         else
-          throw new TelnetException("Asynchronous call exception.", ex, NetConnectionExceptionStatus.UnknownError);
+          throw new TelnetException("Asynchronous call exception.", ex, NetConnectionExceptionStatus.UnclassifiableError);
       }
 
       return result;
@@ -401,7 +401,7 @@ namespace AlsaVia.Net
       {
         // Examples: -1 or 0 gives -1 (infinite), 500 gives 1000, 1500 stays 1500, and -2 throws.
         if (value < -1)
-          throw ArgumentExceptionFactory.CreateOutOfRange("value", value, "Timeout is out of range of valid values.");
+          throw ArgumentHelper.CreateOutOfRangeException("value", value, "Timeout is out of range of valid values.");
         else if (value < 1)
           timeout = -1;
         else if (value < 1000)
@@ -556,7 +556,7 @@ namespace AlsaVia.Net
 
       var result = settings.ToTlsParameters();
 
-      SocketErrorMessages.EnsureValid<TelnetException>(result, NetConnectionExceptionStatus.MoreInformation);
+      SocketErrorMessages.EnsureValid<TelnetException>(result, NetConnectionExceptionStatus.UnclassifiableError);
 
       // With no common name set, the certificate name is checked against the host name given to
       // the constructor.

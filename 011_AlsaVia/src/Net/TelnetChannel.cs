@@ -182,7 +182,7 @@ namespace AlsaVia.Net
 			{
 				if (!LicenseKeyProvider.ApplyLicenseKey())
 				{
-					throw new TelnetException(ArgumentExceptionFactory.smethod_0("Terminal Emulation"));
+					throw new TelnetException(ArgumentHelper.CreateLicenseError("Terminal Emulation"));
 				}
 			}
 			catch (LicensingException ex)
@@ -276,7 +276,7 @@ namespace AlsaVia.Net
 							// fails instead.
 							if (this.tlsSocket == null && pollResult != PollResult.Closed)
 							{
-								if (pollResult != PollResult.Success)
+								if (pollResult != PollResult.DataAvailable)
 								{
 									throw new TelnetException("Timeout exceeded while waiting for server response. Make sure your server supports Telnet/SSL in explicit security mode, or try using implicit security mode instead.", NetConnectionExceptionStatus.Timeout);
 								}
@@ -348,11 +348,11 @@ namespace AlsaVia.Net
 					throw new ObjectDisposedException("Telnet channel has been already closed.");
 				}
 				this.Log(LogLevel.Debug, "Upgrading connection to SSL.", new object[0]);
-				// The swap to the TLS socket happens under the lock so Close cannot race with it.
-				// The handshake itself runs outside the lock.
+				// The TLS socket is set under the lock so Close cannot race with it. The handshake
+				// itself runs outside the lock. Data then goes through it; polls and the connection
+				// state still ask the plain socket under it.
 				this.tlsSocket = new TlsSocket(this.socket);
 				this.tlsSocket.Timeout = this.socket.Timeout;
-				this.socket = this.tlsSocket;
 			}
 			this.tlsSocket.LogWriter = DowngradingLogger.CreateLogger(this.telnet.InternalLogger, typeof(Telnet), this.channelId);
 			this.tlsSocket.Parameters = this.tlsParameters;
@@ -367,15 +367,14 @@ namespace AlsaVia.Net
 				case ProxySocketExceptionStatus.Timeout:
 					return new TelnetException(exception.Message, exception, NetConnectionExceptionStatus.Timeout);
 
-				case ProxySocketExceptionStatus.Unsupported:
+				case ProxySocketExceptionStatus.ConnectFailure:
 					return new TelnetException(exception.Message, exception, NetConnectionExceptionStatus.ConnectFailure);
 
-				case ProxySocketExceptionStatus.Unknown:
+				case ProxySocketExceptionStatus.UnclassifiableError:
 					return new TelnetException(exception.Message, exception, NetConnectionExceptionStatus.UnclassifiableError);
 
-				case ProxySocketExceptionStatus.ProxyAuthenticationFailed:
-				case ProxySocketExceptionStatus.ServerAuthenticationFailed:
-					return new TelnetException(exception.Message, exception, NetConnectionExceptionStatus.AuthenticationFailed);
+				case ProxySocketExceptionStatus.ProtocolError:
+					return new TelnetException(exception.Message, exception, NetConnectionExceptionStatus.ProtocolError);
 
 				default:
 					return new TelnetException(exception.Message, exception, NetConnectionExceptionStatus.ConnectionClosed);
@@ -385,7 +384,7 @@ namespace AlsaVia.Net
 		private TelnetException CreateSocketException(System.Net.Sockets.SocketException exception)
 		{
 			this.LogException(exception);
-			return new TelnetException(SocketErrorMessages.smethod_1(exception), exception, NetConnectionExceptionStatus.ConnectionClosed);
+			return new TelnetException(exception.Message, exception, NetConnectionExceptionStatus.ConnectionClosed);
 		}
 
 		private void LogException(Exception exception)
@@ -438,7 +437,7 @@ namespace AlsaVia.Net
 			{
 				// Available only reports 0 or 1, because parsed data is not counted ahead of time.
 				// It may block for up to 100 µs.
-				if (this.Poll(100) != PollResult.Success)
+				if (this.Poll(100) != PollResult.DataAvailable)
 				{
 					return 0;
 				}
@@ -480,11 +479,11 @@ namespace AlsaVia.Net
 		public override ShellChannelState GetConnectionState()
 		{
 			ISocket current = this.socket;
-			if (current != null && current.GetConnectionState() != SocketState.Closed)
+			if (current != null && current.GetConnectionState() != SocketState.NotConnected)
 			{
-				return ShellChannelState.Opened;
+				return ShellChannelState.Connected;
 			}
-			return ShellChannelState.Closed;
+			return ShellChannelState.NotConnected;
 		}
 
 		public override PollResult Poll(int microSeconds)
@@ -535,7 +534,7 @@ namespace AlsaVia.Net
 					this.ScanReceived(this.receiveBuffer, ref this.receiveOffset, this.receiveLength, out hasData);
 					if (hasData)
 					{
-						return PollResult.Success;
+						return PollResult.DataAvailable;
 					}
 				}
 				// TickCount is in milliseconds and the timeout is in microseconds, so elapsed time
@@ -684,7 +683,8 @@ namespace AlsaVia.Net
 				total = 0;
 				while (total < count)
 				{
-					int sent = current.Send(data, offset + total, count - total, flags);
+					TlsSocket secure = this.tlsSocket;
+					int sent = secure != null ? secure.Send(data, offset + total, count - total, flags) : current.Send(data, offset + total, count - total, flags);
 					this.Log(LogLevel.Debug, "Sent {0} byte(s) of data.", new object[]
 					{
 						sent
@@ -746,7 +746,7 @@ namespace AlsaVia.Net
 							// or the socket closes. Poll returning NoData loops again.
 							switch (this.Poll(60000000))
 							{
-								case PollResult.Success:
+								case PollResult.DataAvailable:
 									waiting = false;
 									break;
 								case PollResult.Closed:
@@ -754,7 +754,7 @@ namespace AlsaVia.Net
 							}
 						}
 					}
-					else if (this.Poll(1) != PollResult.Success)
+					else if (this.Poll(1) != PollResult.DataAvailable)
 					{
 						break;
 					}
@@ -815,7 +815,8 @@ namespace AlsaVia.Net
 			int result;
 			try
 			{
-				int received = current.Receive(data, offset, count, System.Net.Sockets.SocketFlags.None);
+				TlsSocket secure = this.tlsSocket;
+				int received = secure != null ? secure.Receive(data, offset, count, System.Net.Sockets.SocketFlags.None) : current.Receive(data, offset, count, System.Net.Sockets.SocketFlags.None);
 				this.Log(LogLevel.Debug, "Received {0} byte(s) of data.", new object[]
 				{
 					received
@@ -862,12 +863,12 @@ namespace AlsaVia.Net
 		public override void SendBreak(int breakLength)
 		{
 			this.Log(LogLevel.Debug, "Send BREAK.", new object[0]);
-			BreakSequence breakSequence = ((this.terminalOptions == null) ? BreakSequence.Telnet : this.terminalOptions.BreakSequence);
-			if (breakSequence != BreakSequence.Telnet)
+			BreakSequence breakSequence = ((this.terminalOptions == null) ? BreakSequence.Default : this.terminalOptions.BreakSequence);
+			if (breakSequence != BreakSequence.Default)
 			{
 				switch (breakSequence)
 				{
-					case BreakSequence.PureBreak:
+					case BreakSequence.TelnetBreakCode:
 						this.SendRaw(TelnetChannel.PureBreakSequence, 0, TelnetChannel.PureBreakSequence.Length, System.Net.Sockets.SocketFlags.None);
 						return;
 
@@ -875,15 +876,15 @@ namespace AlsaVia.Net
 						this.SendRaw(TelnetChannel.TelnetBreakSequence, 0, TelnetChannel.TelnetBreakSequence.Length, System.Net.Sockets.SocketFlags.None);
 						return;
 
-					case BreakSequence.Interrupt:
+					case BreakSequence.ControlC:
 						this.SendRaw(TelnetChannel.InterruptSequence, 0, TelnetChannel.InterruptSequence.Length, System.Net.Sockets.SocketFlags.None);
 						return;
 
-					case BreakSequence.Cancel:
+					case BreakSequence.ControlX:
 						this.SendRaw(TelnetChannel.CancelSequence, 0, TelnetChannel.CancelSequence.Length, System.Net.Sockets.SocketFlags.None);
 						return;
 
-					case BreakSequence.EndOfFile:
+					case BreakSequence.ControlZ:
 						this.SendRaw(TelnetChannel.EndOfFileSequence, 0, TelnetChannel.EndOfFileSequence.Length, System.Net.Sockets.SocketFlags.None);
 						return;
 				}
@@ -907,7 +908,10 @@ namespace AlsaVia.Net
 				{
 					return;
 				}
-				this.socket.Close();
+				if (this.tlsSocket != null)
+					this.tlsSocket.Close();
+				else
+					this.socket.Close();
 				this.socket = null;
 				this.tlsSocket = null;
 			}
@@ -1444,7 +1448,7 @@ namespace AlsaVia.Net
 
 		private string WriteTerminalType(byte[] data, ref int offset, bool escapeSubnegotiationEnd)
 		{
-			byte[] bytes = CharMap.ASCII.GetBytes(this.terminalName);
+			byte[] bytes = Encoding.ASCII.GetBytes(this.terminalName);
 			// The terminal name is cut to 40 ASCII bytes so the subnegotiation fits in the 64-byte
 			// CommandBuffer. Bytes in the name are not escaped.
 			int count = Math.Min(40, bytes.Length);
@@ -1457,7 +1461,7 @@ namespace AlsaVia.Net
 		{
 			// The speed is sent as ASCII text, giving "38400,38400".
 			string @string = string.Format("{0},{1}", 38400, 38400);
-			byte[] bytes = CharMap.ASCII.GetBytes(@string);
+			byte[] bytes = Encoding.ASCII.GetBytes(@string);
 			Array.Copy(bytes, 0, data, offset, bytes.Length);
 			offset += bytes.Length;
 			return @string;

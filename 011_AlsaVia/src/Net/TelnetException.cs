@@ -10,12 +10,12 @@ namespace AlsaVia.Net
 		}
 
 		public TelnetException(string message)
-			: this(message, NetConnectionExceptionStatus.OtherException)
+			: this(message, NetConnectionExceptionStatus.UnclassifiableError)
 		{
 		}
 
 		public TelnetException(string message, Exception inner)
-			: this(message, inner, NetConnectionExceptionStatus.OtherException)
+			: this(message, inner, NetConnectionExceptionStatus.UnclassifiableError)
 		{
 		}
 

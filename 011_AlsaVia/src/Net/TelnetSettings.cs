@@ -23,9 +23,9 @@ namespace AlsaVia.Net
     public TelnetSettings()
     {
       // By default, TLS 1.0 through 1.2 are allowed.
-      SslAllowedVersions = TlsVersion.Tls10 |
-        TlsVersion.Tls11 |
-        TlsVersion.Tls12;
+      SslAllowedVersions = TlsVersion.TLS10 |
+        TlsVersion.TLS11 |
+        TlsVersion.TLS12;
     }
 
     internal TlsParameters ToTlsParameters()
