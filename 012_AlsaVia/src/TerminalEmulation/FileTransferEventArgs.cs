@@ -31,13 +31,11 @@ namespace AlsaVia.TerminalEmulation
 	}
 
 	/// <summary>
-	/// Raised by the sending protocol: G0 asks for the next file (Next) or the end of the batch
-	/// (Finish); G1 a block was sent, G2 a file was sent, G3 the receiver cancelled, G4 the batch
-	/// ended.
+	/// What the XMODEM/YMODEM protocols report to their handler at each step.
 	/// </summary>
-	internal class FileSendingEventArgs : EventArgs
+	internal abstract class FileTransferStepEventArgs : EventArgs
 	{
-		internal FileSendingEventArgs(CharsetSlot state, string fileName, long? length, DateTime? lastWriteTime, long fileBytes)
+		protected FileTransferStepEventArgs(CharsetSlot state, string fileName, long? length, DateTime? lastWriteTime, long fileBytes)
 		{
 			State = state;
 			FileName = fileName;
@@ -47,10 +45,24 @@ namespace AlsaVia.TerminalEmulation
 		}
 
 		public CharsetSlot State { get; private set; }
-		public string FileName { get; private set; }
-		public long? Length { get; private set; }
-		public DateTime? LastWriteTime { get; private set; }
+		public string FileName { get; protected set; }
+		public long? Length { get; protected set; }
+		public DateTime? LastWriteTime { get; protected set; }
 		public long FileBytes { get; private set; }
+	}
+
+	/// <summary>
+	/// Raised by the sending protocol: G0 asks for the next file (Next) or the end of the batch
+	/// (Finish); G1 a block was sent, G2 a file was sent, G3 the receiver cancelled, G4 the batch
+	/// ended.
+	/// </summary>
+	internal class FileSendingEventArgs : FileTransferStepEventArgs
+	{
+		internal FileSendingEventArgs(CharsetSlot state, string fileName, long? length, DateTime? lastWriteTime, long fileBytes)
+			: base(state, fileName, length, lastWriteTime, fileBytes)
+		{
+		}
+
 		internal Stream Source { get; private set; }
 		internal bool Finished { get; private set; }
 
@@ -73,22 +85,13 @@ namespace AlsaVia.TerminalEmulation
 	/// WaitForExecution to hold it); G1 a block was received, G2 a file was received, G3 the
 	/// sender cancelled, G4 the batch ended.
 	/// </summary>
-	internal class FileReceivingEventArgs : EventArgs
+	internal class FileReceivingEventArgs : FileTransferStepEventArgs
 	{
 		internal FileReceivingEventArgs(CharsetSlot state, string fileName, long? length, DateTime? lastWriteTime, long fileBytes)
+			: base(state, fileName, length, lastWriteTime, fileBytes)
 		{
-			State = state;
-			FileName = fileName;
-			Length = length;
-			LastWriteTime = lastWriteTime;
-			FileBytes = fileBytes;
 		}
 
-		public CharsetSlot State { get; private set; }
-		public string FileName { get; private set; }
-		public long? Length { get; private set; }
-		public DateTime? LastWriteTime { get; private set; }
-		public long FileBytes { get; private set; }
 		public bool WaitForExecution { get; set; }
 		internal Stream Target { get; private set; }
 
