@@ -78,5 +78,23 @@ namespace AlsaVia.Tests
             string[] rows = vt.Screen.GetRegionText(0, 0, 80, 25);
             Assert.Contains(rows, r => r.TrimEnd() == "42done");
         }
+
+        // The Timeout and Closed events end a wait as a match; without them the wait throws.
+        [Fact]
+        public void Telnet_TimeoutAndClosedEndTheWait()
+        {
+            using VirtualTerminal vt = Session(out _);
+            Scripting s = vt.Scripting;
+            s.WaitFor(ScriptEvent.FromString("# "));
+            s.Timeout = 300;
+            var e = Assert.Throws<TerminalException>(() => s.WaitFor(ScriptEvent.FromString("never")));
+            Assert.Equal(TerminalExceptionStatus.Timeout, e.Status);
+            Assert.True(s.WaitFor(ScriptEvent.FromString("never"), ScriptEvent.Timeout).IsTimeout);
+            s.Timeout = 10000;
+            s.Send("exit\r");
+            ScriptMatch closed = s.WaitFor(ScriptEvent.FromString("never"), ScriptEvent.Closed);
+            Assert.True(closed.IsClosed);
+            Assert.False(closed.IsTimeout);
+        }
     }
 }

@@ -156,5 +156,38 @@ namespace AlsaVia.Tests
             Assert.Equal(data, File.ReadAllBytes(Path.Combine(dir, "sent.bin")));
             Directory.Delete(dir, true);
         }
+
+        // A block with a bad CRC is refused (NAK) and taken when sent again; the padding past
+        // the header's length is dropped.
+        [Fact]
+        public void Ymodem_ReceiverRefusesBadBlock()
+        {
+            using var pty = new PtyPair();
+            using VirtualTerminal vt = new SerialPortChannel(pty.A).StartVirtualTerminal();
+            var received = Task.Run(() => ReceiveOne(vt));
+            using var remote = new FileStream(pty.B, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite, 1);
+            void Write(byte[] b) { remote.Write(b, 0, b.Length); remote.Flush(); }
+            var packet = new XmodemPacket();
+            Assert.Equal('C', remote.ReadByte());
+            byte[] header = Encoding.ASCII.GetBytes("five.txt\u00005 0 0");
+            Write(packet.Build(0, header, header.Length, 128, true));
+            Assert.Equal(XmodemPacket.ACK, remote.ReadByte());
+            Assert.Equal('C', remote.ReadByte());
+            byte[] block = packet.Build(1, Encoding.ASCII.GetBytes("hello"), 5, 128, true), bad = (byte[])block.Clone();
+            bad[10] ^= 0xFF;
+            Write(bad);
+            Assert.Equal(XmodemPacket.NAK, remote.ReadByte());
+            Write(block);
+            Assert.Equal(XmodemPacket.ACK, remote.ReadByte());
+            Write(new[] { XmodemPacket.EOT });
+            Assert.Equal(XmodemPacket.ACK, remote.ReadByte());
+            Assert.Equal('C', remote.ReadByte());
+            Write(packet.Build(0, new byte[0], 0, 128, true));
+            Assert.Equal(XmodemPacket.ACK, remote.ReadByte());
+            var r = received.Result;
+            Assert.Equal("five.txt", r.name);
+            Assert.Equal("hello", Encoding.ASCII.GetString(r.data));
+            Assert.False(r.more);
+        }
     }
 }

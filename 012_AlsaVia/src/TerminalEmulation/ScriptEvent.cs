@@ -9,16 +9,16 @@ namespace AlsaVia.TerminalEmulation
 	/// An event Scripting waits for: text, a regular expression, the prompt, a line, a character,
 	/// a delay or duration, a closed channel or a timeout, or And/Or/Not of other events.
 	/// The kinds are numbered as ScriptEventMatcher and ScriptRunContext evaluate them: Step1 And,
-	/// Step2 Or, Step3 Not, Step4 Closed, Step5 prompt, Step6 line, Step7 text, Step8 regex,
-	/// Step13 character, Step14 Timeout, Step15 Delay, Step19 Duration.
+	/// Step2 Or, Step3 Not, Step4 Timeout, Step5 prompt, Step6 line, Step7 text, Step8 regex,
+	/// Step13 character, Step14 Closed, Step15 Delay, Step19 Duration.
 	/// </summary>
 	public class ScriptEvent
 	{
 		private static readonly ScriptEvent prompt = new ScriptEvent(SequenceKind.Step5) { First = new ScriptEvent(SequenceKind.Step5) };
 		private static readonly ScriptEvent line = new ScriptEvent(SequenceKind.Step6);
 		private static readonly ScriptEvent character = new ScriptEvent(SequenceKind.Step13);
-		private static readonly ScriptEvent closed = new ScriptEvent(SequenceKind.Step4);
-		private static readonly ScriptEvent timeout = new ScriptEvent(SequenceKind.Step14);
+		private static readonly ScriptEvent closed = new ScriptEvent(SequenceKind.Step14);
+		private static readonly ScriptEvent timeout = new ScriptEvent(SequenceKind.Step4);
 
 		private ScriptEvent(SequenceKind id)
 		{
@@ -122,13 +122,13 @@ namespace AlsaVia.TerminalEmulation
 				case SequenceKind.Step1: return "And(" + First.ToLogString(currentPrompt, currentTimeout) + ", " + Second.ToLogString(currentPrompt, currentTimeout) + ")";
 				case SequenceKind.Step2: return "Or(" + First.ToLogString(currentPrompt, currentTimeout) + ", " + Second.ToLogString(currentPrompt, currentTimeout) + ")";
 				case SequenceKind.Step3: return "Not(" + First.ToLogString(currentPrompt, currentTimeout) + ")";
-				case SequenceKind.Step4: return "Closed";
+				case SequenceKind.Step14: return "Closed";
 				case SequenceKind.Step5: return "Prompt('" + currentPrompt + "')";
 				case SequenceKind.Step6: return "Line";
 				case SequenceKind.Step7: return "FromString('" + Text + "')";
 				case SequenceKind.Step8: return "FromRegex('" + Regex + "')";
 				case SequenceKind.Step13: return "Char";
-				case SequenceKind.Step14: return string.Format(CultureInfo.InvariantCulture, "Timeout({0} ms)", currentTimeout);
+				case SequenceKind.Step4: return string.Format(CultureInfo.InvariantCulture, "Timeout({0} ms)", currentTimeout);
 				case SequenceKind.Step15: return string.Format(CultureInfo.InvariantCulture, "Delay({0} ms)", Miliseconds);
 				case SequenceKind.Step19: return string.Format(CultureInfo.InvariantCulture, "Duration({0} ms)", Miliseconds);
 				default: return Id.ToString();

@@ -385,7 +385,7 @@ namespace AlsaVia.TerminalEmulation
 
                 // Before throwing, the session gets a chance to match an explicit Closed or
                 // Timeout event. This lets a script treat either one as a normal result.
-                SequenceKind timeOutReason = closed ? SequenceKind.Step4 : SequenceKind.Step14;
+                SequenceKind timeOutReason = closed ? SequenceKind.Step14 : SequenceKind.Step4;
                 LogVerbose (LogLevel.Debug, "WaitFor: ScriptEvent.{0} successfuly evaluated.", new[] { closed ? "Closed" : "Timeout" });
                 if (session.TryMatchEvent (timeOutReason))
                     return session.Match;
