@@ -14,8 +14,7 @@ namespace AlsaVia.Net
 		OperationFailure,
 		PasswordChangeRequired,
 		SocketError,
-		DestinationHost,
-		Proxy,
+		NameResolutionFailure,
 		ProxyNameResolutionFailure,
 		OperationAborted,
 		AsyncError

@@ -63,7 +63,7 @@ namespace AlsaVia.Net
 
         private void log(string description, Exception e)
         {
-            this.ssh.log(LogLevel.Error, "SSH", "{0}: {1}", description, e);
+            this.ssh.LogMessage(LogLevel.Error, "SSH", "{0}: {1}", description, e);
         }
 
 
@@ -88,7 +88,7 @@ namespace AlsaVia.Net
                     {
                         if (this.sshChannel.State == SshSecureChannelState.ShutdownRequested)
                         {
-                            this.ssh.connectionClosed(this);
+                            this.ssh.UnregisterForwardedPort(this);
                         }
                         this.receivedEof = true;
                     }
@@ -272,7 +272,7 @@ namespace AlsaVia.Net
         /// </summary>
         private bool socketReceiveSshChannelForwardingClosed()
         {
-            return !this.receivedEof && this.sshChannel.State == SshSecureChannelState.Connected && this.ssh.ClientConnected;
+            return !this.receivedEof && this.sshChannel.State == SshSecureChannelState.Connected && this.ssh.IsReady;
         }
 
 

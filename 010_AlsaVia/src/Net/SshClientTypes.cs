@@ -155,6 +155,14 @@ namespace AlsaVia.Net
 		public string UserName { get; set; }
 		public string Password { get; set; }
 		public string Domain { get; set; }
+
+		/// <summary>The server's name for its service ticket; the host connected to when null.</summary>
+		public string TargetName { get; set; }
+
+		public SshGssApiCredentials Clone()
+		{
+			return (SshGssApiCredentials)MemberwiseClone();
+		}
 	}
 
 	/// <summary>A port the server forwards to this client (StartTcpIpForward).</summary>

@@ -80,6 +80,10 @@ namespace AlsaVia.Net
 		public bool IsAuthenticated { get { return authenticated && state == SshState.Ready; } }
 		public string UserName { get { return userName; } }
 		public EndPoint LocalEndPoint { get { return socket.LocalEndPoint; } }
+
+		/// <summary>The server's address and port, from the socket.</summary>
+		public string ServerName { get { IPEndPoint end = socket.RemoteEndPoint as IPEndPoint; return end == null ? null : end.Address.ToString(); } }
+		public int ServerPort { get { IPEndPoint end = socket.RemoteEndPoint as IPEndPoint; return end == null ? 0 : end.Port; } }
 		public EndPoint RemoteEndPoint { get { return socket.RemoteEndPoint; } }
 
 		/// <summary>The server's software name from its identification line.</summary>

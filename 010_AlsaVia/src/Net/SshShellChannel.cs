@@ -1,4 +1,3 @@
-using System.Windows.Forms;
 using System.Threading;
 using AlsaVia.TerminalEmulation;
 
@@ -91,7 +90,7 @@ namespace AlsaVia.Net
 				}
 				else
 				{
-					return (m_sshChannel.State == SshSecureChannelState.Open && m_closed == false) ? ShellChannelState.Connected : ShellChannelState.Closed;
+					return (m_sshChannel.State == SshSecureChannelState.Open && m_closed == false) ? ShellChannelState.Connected : ShellChannelState.NotConnected;
 				}
 			}
 		}
@@ -104,15 +103,15 @@ namespace AlsaVia.Net
 				// not that data is on its way.
 				if (m_sshChannel.Poll(microSeconds, SocketSelectMode.SelectRead) == false)
 				{
-					return PollResult.Timeout;
+					return PollResult.NoData;
 				}
 				else if (m_sshChannel.Available > 0)
 				{
-					return PollResult.ReadAvailable;
+					return PollResult.DataAvailable;
 				}
 				else
 				{
-					return PollResult.ConnectionClosed;
+					return PollResult.Closed;
 				}
 			}
 		}
@@ -146,7 +145,7 @@ namespace AlsaVia.Net
 		{
 			// Without terminal options the protocol break is used. The length only applies to that
 			// case.
-			BreakSequence breakSequence = BreakSequence.UseBreak;
+			BreakSequence breakSequence = BreakSequence.SshBreakCommand;
 
 			if (m_terminalOptions != null)
 			{
@@ -155,19 +154,19 @@ namespace AlsaVia.Net
 
 			switch (breakSequence)
 			{
-				case BreakSequence.UseCtrlC:
+				case BreakSequence.ControlC:
 					Send(CtrlC, 0, CtrlC.Length);
 					break;
 
-				case BreakSequence.UseCtrlX:
+				case BreakSequence.ControlX:
 					Send(CtrlX, 0, CtrlX.Length);
 					break;
 
-				case BreakSequence.UseCtrlZ:
+				case BreakSequence.ControlZ:
 					Send(CtrlZ, 0, CtrlZ.Length);
 					break;
 
-				case BreakSequence.UseBreak:
+				case BreakSequence.SshBreakCommand:
 				default:
 					m_sshChannel.SendBreak(breakLength);
 					break;

@@ -1,0 +1,206 @@
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Security.Cryptography;
+using System.Text;
+using AlsaVia.Net;
+using AlsaVia.Net.Servers;
+using AlsaVia.TerminalEmulation;
+using Xunit;
+
+namespace AlsaVia.Tests;
+
+// The Ssh client (010) against the project's FileServer (008, started here) and Debian's
+// OpenSSH sshd on 127.0.0.1:10222 (tests/hosts/sshclient.start.sh: user sshuser, key pair in
+// /tmp/sshclient-host).
+public sealed class SshTests : IDisposable
+{
+	const string FsUser = "alice", FsPassword = "Secret1!", SshdUser = "sshuser", SshdPassword = "SshPass1!";
+	const string HostDir = "/tmp/sshclient-host";
+	readonly string root = Directory.CreateTempSubdirectory("sshclient").FullName;
+	readonly FileServer server;
+	readonly FileServerUser fsUser;
+	readonly int fsPort;
+	readonly SshPrivateKey clientKey = new SshPrivateKey(Path.Combine(HostDir, "id_rsa"), null);
+	readonly SshPrivateKey hostKey = SshPrivateKey.Generate(SshHostKeyAlgorithm.RSA, 2048);
+
+	public SshTests()
+	{
+		server = FileServerTests.CreateBehindLicenceCheck();
+		server.Keys.Add(hostKey);
+		fsUser = server.Users.Add(FsUser, FsPassword, root, ShellType.Scp);
+		server.Settings.AllowedAuthenticationMethods = AuthenticationMethods.Password | AuthenticationMethods.PublicKey;
+		// The FileServer user logs in with the same key as sshuser.
+		server.Authentication += (s, e) => { if (e.Key != null && e.Key.GetFingerprint() == clientKey.GetFingerprint()) e.Accept(fsUser); };
+		fsPort = FileServerTests.FreePort();
+		foreach (var protocol in new[] { FileServerProtocol.Shell, FileServerProtocol.Tunneling })
+			server.Bind(new IPEndPoint(IPAddress.Loopback, fsPort), protocol);
+		server.Start();
+	}
+
+	public void Dispose()
+	{
+		server.Stop();
+		Directory.Delete(root, true);
+	}
+
+	public static TheoryData<string> Servers => new() { "FileServer", "sshd" };
+
+	int Port(string host) => host == "sshd" ? 10222 : fsPort;
+	static string User(string host) => host == "sshd" ? SshdUser : FsUser;
+	static string Password(string host) => host == "sshd" ? SshdPassword : FsPassword;
+
+	// Connect runs the licence check (ValidateEnvironment, which refuses here) and then Connect2:
+	// the test calls Connect2.
+	Ssh Connect(string host, Action<SshFingerprintEventArgs> check = null)
+	{
+		var ssh = new Ssh { Timeout = 20000 };
+		if (check != null)
+			ssh.FingerprintCheck += (s, e) => check(e);
+		try
+		{
+			typeof(Ssh).GetMethod("Connect2", BindingFlags.NonPublic | BindingFlags.Instance)!
+				.Invoke(ssh, new object[] { "127.0.0.1", Port(host), null, null });
+		}
+		catch (TargetInvocationException e)
+		{
+			ssh.Dispose();
+			throw e.InnerException!;
+		}
+		return ssh;
+	}
+
+	Ssh Login(string host)
+	{
+		var ssh = Connect(host);
+		ssh.Login(User(host), Password(host));
+		return ssh;
+	}
+
+	// OpenSSH's form of a host key fingerprint, from the key blob.
+	string ExpectedFingerprint(string host)
+	{
+		byte[] blob = host == "sshd"
+			? Convert.FromBase64String(File.ReadAllText(Path.Combine(HostDir, "ssh_host_rsa_key.pub")).Split(' ')[1])
+			: hostKey.GetPublicKey();
+		return "SHA256:" + Convert.ToBase64String(SHA256.HashData(blob)).TrimEnd('=');
+	}
+
+	[Fact]
+	public void ConnectRunsTheLicenceCheck()
+	{
+		using var ssh = new Ssh();
+		Assert.Throws<SshException>(() => ssh.Connect("127.0.0.1", 10222));
+	}
+
+	[Theory, MemberData(nameof(Servers))]
+	public void FingerprintIsCheckedThenPasswordLogsIn(string host)
+	{
+		string seen = null;
+		using var ssh = Connect(host, e => { seen = e.Fingerprint; e.Accept = e.Fingerprint == ExpectedFingerprint(host); });
+		Assert.Equal(ExpectedFingerprint(host), seen);
+		Assert.Equal(seen, ssh.Fingerprint);
+		ssh.Login(User(host), Password(host));
+		Assert.True(ssh.IsAuthenticated);
+	}
+
+	[Theory, MemberData(nameof(Servers))]
+	public void PrivateKeyLogsIn(string host)
+	{
+		using var ssh = Connect(host);
+		ssh.Login(User(host), clientKey);
+		Assert.True(ssh.IsAuthenticated);
+		Assert.StartsWith("hi", ssh.RunCommand("echo hi"));
+	}
+
+	[Theory, MemberData(nameof(Servers))]
+	public void WrongPasswordEndsInSshException(string host)
+	{
+		using var ssh = Connect(host);
+		Assert.Throws<SshException>(() => ssh.Login(User(host), "wrong-password"));
+		Assert.False(ssh.IsAuthenticated);
+	}
+
+	[Theory, MemberData(nameof(Servers))]
+	public void RefusedFingerprintEndsTheConnection(string host)
+	{
+		Assert.Throws<SshException>(() => Connect(host, e => e.Accept = false));
+	}
+
+	[Theory, MemberData(nameof(Servers))]
+	public void CommandOutputAndExitCode(string host)
+	{
+		using var ssh = Login(host);
+		Shell shell = ssh.StartCommand("echo hello; nosuchcommand");
+		Assert.StartsWith("hello", shell.ReadAll());
+		Assert.Equal(127, shell.GetExitCode());
+	}
+
+	[Theory, MemberData(nameof(Servers))]
+	public void ShellThroughScripting(string host)
+	{
+		using var ssh = Login(host);
+		Scripting s = ssh.StartScripting();
+		s.Timeout = 20000;
+		s.WaitFor(ScriptEvent.FromString("$ "));
+		s.Send("echo one two\r");
+		s.WaitFor(ScriptEvent.FromString("one two\r\n"));
+		string line = s.ReadUntil(ScriptEvent.FromString("$ "));
+		Assert.Contains("@", line);
+	}
+
+	// An echo server on a free loopback port; returns its port.
+	static int StartEcho()
+	{
+		var echo = new TcpListener(IPAddress.Loopback, 0);
+		echo.Start();
+		_ = Task.Run(async () =>
+		{
+			using var client = await echo.AcceptTcpClientAsync();
+			var stream = client.GetStream();
+			var buffer = new byte[256];
+			int n;
+			while ((n = await stream.ReadAsync(buffer)) > 0)
+				await stream.WriteAsync(buffer.AsMemory(0, n));
+			echo.Stop();
+		});
+		return ((IPEndPoint)echo.LocalEndpoint).Port;
+	}
+
+	static string ThroughTunnel(int port, string text)
+	{
+		using var client = new TcpClient();
+		for (int i = 0; !client.Connected; i++)
+		{
+			try { client.Connect(IPAddress.Loopback, port); }
+			catch (SocketException) when (i < 50) { Thread.Sleep(100); }
+		}
+		var stream = client.GetStream();
+		stream.ReadTimeout = 10000;
+		stream.Write(Encoding.ASCII.GetBytes(text));
+		var buffer = new byte[64];
+		int total = 0;
+		while (total < text.Length)
+			total += stream.Read(buffer, total, buffer.Length - total);
+		return Encoding.ASCII.GetString(buffer, 0, total);
+	}
+
+	[Theory, MemberData(nameof(Servers))]
+	public void OutgoingTunnelReachesEchoServer(string host)
+	{
+		using var ssh = Login(host);
+		int echoPort = StartEcho(), localPort = FileServerTests.FreePort();
+		ssh.StartOutgoingTunnel(new IPEndPoint(IPAddress.Loopback, localPort), "127.0.0.1", echoPort);
+		Assert.Equal("ping through tunnel", ThroughTunnel(localPort, "ping through tunnel"));
+	}
+
+	// FileServer does not forward ports from its side (no tcpip-forward): sshd only.
+	[Fact]
+	public void IncomingTunnelReachesEchoServer()
+	{
+		using var ssh = Login("sshd");
+		int echoPort = StartEcho(), remotePort = FileServerTests.FreePort();
+		ssh.StartIncomingTunnel("127.0.0.1", remotePort, "127.0.0.1", echoPort);
+		Assert.Equal("pong from the far side", ThroughTunnel(remotePort, "pong from the far side"));
+	}
+}
