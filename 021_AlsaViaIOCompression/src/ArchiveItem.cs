@@ -171,7 +171,7 @@ namespace AlsaVia.IO.Compression
 		{
 			// The legacy traversal mode is converted to SearchMode, and the call is then passed to
 			// the abstract overload.
-			return ExtractToDirectory(targetDirectoryPath, ___ddFXK.___ddZ5C(mode), defaultActionOnExistingFiles);
+			return ExtractToDirectory(targetDirectoryPath, EnumHelper.ToSearchMode(mode), EnumHelper.ToOverwriteMode(defaultActionOnExistingFiles));
 		}
 
 		/// <summary>
@@ -209,7 +209,7 @@ namespace AlsaVia.IO.Compression
 		public virtual ArchiveOperationResult Delete(ArchiveTraversalMode mode)
 		{
 			// Converts the legacy traversal mode and uses ArchiveSaveAction.Auto.
-			return Delete(___ddFXK.___ddZ5C(mode), ArchiveSaveAction.Auto);
+			return Delete(EnumHelper.ToSearchMode(mode), ArchiveSaveAction.Auto);
 		}
 
 		/// <summary>
@@ -234,7 +234,7 @@ namespace AlsaVia.IO.Compression
 		public virtual ArchiveOperationResult Delete(ArchiveTraversalMode mode, ArchiveSaveAction action)
 		{
 			// Converts the legacy traversal mode and keeps the caller's save action.
-			return Delete(___ddFXK.___ddZ5C(mode), action);
+			return Delete(EnumHelper.ToSearchMode(mode), action);
 		}
 
 		/// <summary>

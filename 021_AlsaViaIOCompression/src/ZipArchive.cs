@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.IO;
 
 using AlsaVia.IO.Compression.Streams;
+using AlsaVia.Threading;
 
 namespace AlsaVia.IO.Compression
 {
@@ -46,7 +47,7 @@ namespace AlsaVia.IO.Compression
         private bool _isIdle;
         private bool _isActionCancelable;
         private volatile bool _cancelPending;
-        private Worker _asyncWorker; // worker used while performing an async operation
+        private AsyncOperationRunner _asyncWorker; // worker used while performing an async operation
         private AsyncResult _asyncResult;
         private PortableDataStream _baseStream;
         private ZipDirectory _dir;
@@ -130,12 +131,12 @@ namespace AlsaVia.IO.Compression
         /// </para>
         /// </remarks>
         public ZipArchive(string zipFilePath, ArchiveOpenMode openMode, ArchiveAccessMode accessMode)
-            : this(zipFilePath, openMode, accessMode, ZipArchiveOptions.DefaultTemplate())
+            : this(zipFilePath, openMode, accessMode, ZipArchiveOptions.GetDefaultOptionFlags())
         {
         }
 
         // used internally
-        private ZipArchive(string zipFilePath, ArchiveOpenMode openMode, ArchiveAccessMode accessMode, ZipOptionsTemplate options)
+        private ZipArchive(string zipFilePath, ArchiveOpenMode openMode, ArchiveAccessMode accessMode, ZipArchiveOptionsFlags options)
         {
             Licensing.Verify();
             if (zipFilePath == null)
@@ -144,8 +145,8 @@ namespace AlsaVia.IO.Compression
             if (zipFilePath.Trim().Length == 0)
                 throw new ArgumentException("Path cannot be empty.", "zipFilePath");
 
-            EnumHelper.Validate(openMode, "openMode");
-            EnumHelper.Validate(accessMode, "accessMode");
+            Check.ValidateEnum(openMode, "openMode");
+            Check.ValidateEnum(accessMode, "accessMode");
 
             // Create, CreateNew and Truncate all write a new archive, so they cannot be combined
             // with Read access.
@@ -253,7 +254,7 @@ namespace AlsaVia.IO.Compression
         [Obsolete("The ZipArchive(Stream, bool) constructor is deprecated. Please use ZipArchive(Stream, ArchiveStreamCloseMode) instead.")]
         [EditorBrowsable(EditorBrowsableState.Never)]
         public ZipArchive(Stream zipStream, bool leaveOpen)
-            : this(zipStream, leaveOpen ? ArchiveStreamCloseMode.LeaveOpen : ArchiveStreamCloseMode.Close, ZipArchiveOptions.DefaultTemplate())
+            : this(zipStream, leaveOpen ? ArchiveStreamCloseMode.LeaveOpen : ArchiveStreamCloseMode.Close, ZipArchiveOptions.GetDefaultOptionFlags())
         {
         }
 
@@ -265,12 +266,12 @@ namespace AlsaVia.IO.Compression
         /// <exception cref="ArgumentOutOfRangeException"><paramref name="closeMode"/> is not one of the ArchiveStreamCloseMode values.</exception>
         /// <exception cref="ZipException"><see cref="ZipException"/> class for more information about errors that can occur.</exception>
         public ZipArchive(Stream zipStream, ArchiveStreamCloseMode closeMode)
-            : this(zipStream, closeMode, ZipArchiveOptions.DefaultTemplate())
+            : this(zipStream, closeMode, ZipArchiveOptions.GetDefaultOptionFlags())
         {
         }
 
         // used internally
-        private ZipArchive(Stream zipStream, ArchiveStreamCloseMode closeMode, ZipOptionsTemplate options)
+        private ZipArchive(Stream zipStream, ArchiveStreamCloseMode closeMode, ZipArchiveOptionsFlags options)
         {
             Licensing.Verify();
             if (zipStream == null)
@@ -281,14 +282,14 @@ namespace AlsaVia.IO.Compression
             if (!zipStream.CanRead)
                 throw new ArgumentException("Only readable streams are supported.", "zipStream");
 
-            EnumHelper.Validate(closeMode, "streamCloseMode");
+            Check.ValidateEnum(closeMode, "streamCloseMode");
 
             _filePath = PathHelper.GetStreamPath(zipStream);
             // A zero-length stream is treated as a new, empty archive.
             PrepareNewInstance(zipStream, zipStream.Length == 0, closeMode, options); // may throw
         }
 
-        private void PrepareNewInstance(Stream stream, bool isEmpty, ArchiveStreamCloseMode closeMode, ZipOptionsTemplate options)
+        private void PrepareNewInstance(Stream stream, bool isEmpty, ArchiveStreamCloseMode closeMode, ZipArchiveOptionsFlags options)
         {
             _encryptionAlgorithm = EncryptionAlgorithm.Aes256;
             _compressionLevel = 6;
@@ -299,7 +300,7 @@ namespace AlsaVia.IO.Compression
             // Read-only status follows the stream's own capability, including any read-only
             // fallback from OpenFileStream.
             _isReadOnly = !stream.CanWrite;
-            _options = ZipArchiveOptions.Get(options);
+            _options = ZipArchiveOptions.GetDefaultConstructorOptions(options);
             // If parsing the directory fails, the stream is closed here because no object exists
             // yet to dispose it.
             try
@@ -318,25 +319,25 @@ namespace AlsaVia.IO.Compression
         #region Events
 
         // Methods
-        internal void ReportEvent<T>(ReportHandler<T> handler, T e) where T : EventArgs
+        internal void ReportEvent<T>(AlsaVia.Threading.EventCallback<T> handler, T e) where T : EventArgs
         {
             // Events run synchronously on the calling thread unless an async worker exists and the
             // options allow events to go through the worker.
             if (_asyncWorker == null || _options.RaiseEventsFromCurrentThread)
                 handler(e);
             else
-                _asyncWorker.RaiseEvent(handler, e);
+                _asyncWorker.PostEventAndWait(handler, e);
         }
 
         /// <summary>
         /// The same routing as ReportEvent, but the worker's progress path is used.
         /// </summary>
-        internal void ReportEvent2<T>(ReportHandler<T> handler, T e) where T : EventArgs
+        internal void ReportEvent2<T>(AlsaVia.Threading.EventCallback<T> handler, T e) where T : EventArgs
         {
             if (_asyncWorker == null || _options.RaiseEventsFromCurrentThread)
                 handler(e);
             else
-                _asyncWorker.RaiseProgress(handler, e);
+                _asyncWorker.PostEvent(handler, e);
         }
 
         internal bool HasProblemDetectedHandler { get { return ProblemDetected != null; } }
@@ -528,7 +529,7 @@ namespace AlsaVia.IO.Compression
             {
                 if (_asyncWorker != null)
                     throw new ZipException("Another operation is pending.", ArchiveProblemType.AnotherOperationPending);
-                _asyncWorker = new Worker();
+                _asyncWorker = new AsyncOperationRunner();
             }
 
             _asyncResult = new AsyncResult(hasCompletedEvent, AsyncOperationHelper, this, method, null, userCallback, state, args);
@@ -539,7 +540,7 @@ namespace AlsaVia.IO.Compression
         private static object EndAsyncOperation(IAsyncResult result, ZipArchive obj, string opName, out Exception ex, params Enum[] methods)
         {
             var r = AsyncResult.End(result, obj, opName, methods);
-            ex = r.Exception;
+            ex = r.Error;
 
             var val = r.Result;
             var ze = ex as ZipException;
@@ -550,10 +551,10 @@ namespace AlsaVia.IO.Compression
             //try to fire completed event
             if (obj != null)
             {
-                var method = (AsyncOperationMethod)obj._asyncResult.AsyncMethod;
+                var method = (AsyncOperationMethod)obj._asyncResult.OperationId;
                 bool raiseEvents;
-                Worker worker;
-                // Worker and result are cleared under the lock before completion events are
+                AsyncOperationRunner worker;
+                // AsyncOperationRunner and result are cleared under the lock before completion events are
                 // raised, so a handler may start the next async operation.
                 lock (obj._lockObject)
                 {
@@ -698,7 +699,7 @@ namespace AlsaVia.IO.Compression
             {
                 // A null exception means this is the first request for this item. A non-null
                 // exception means the previous password failed.
-                var ea = new ZipPasswordRequiredEventArgs(ex == null ? ArchivePasswordReason.FirstPasswordRequired : ArchivePasswordReason.IncorrectPasswordSpecified, archivePath, filePath, fromClosingArchive);
+                var ea = new ZipPasswordRequiredEventArgs(ex == null ? ArchivePasswordReason.PasswordRequired : ArchivePasswordReason.IncorrectPasswordOrCorruptedData, archivePath, filePath, fromClosingArchive);
                 ReportEvent(OnPasswordRequired, ea);
 
                 switch (ea.Action)
@@ -739,7 +740,7 @@ namespace AlsaVia.IO.Compression
 
         internal void UpdateProgress(ZipProgressChangedEventArgs e, long fileProcessedBytes)
         {
-            if (e.Update(fileProcessedBytes, HasProgressChangedHandler))
+            if (e.CoalesceCurrentFileBytesProcessed(fileProcessedBytes, HasProgressChangedHandler))
                 ReportEvent2(OnProgressChanged, e.Clone());
         }
 
@@ -751,13 +752,19 @@ namespace AlsaVia.IO.Compression
             if (Options.RestoreFileAttributes)
             {
                 var fi = new FileInfo(filePath);
-                fi.Attributes = item.Record.FileAttributes;
+                fi.Attributes = item.InternalItem.FileAttributes;
             }
         }
 
         private ZipException NewException(string message, Exception innerException)
         {
             return new ZipException(message, innerException);
+        }
+
+        // The cipher streams take the password as bytes (UTF-8, as WinZip AES and Info-ZIP use).
+        private static byte[] PasswordBytes(string password)
+        {
+            return System.Text.Encoding.UTF8.GetBytes(password);
         }
 
         internal static bool IsAesAlgorithm(EncryptionAlgorithm encryptionAlgorithm)
@@ -805,15 +812,15 @@ namespace AlsaVia.IO.Compression
         internal string GetCorrectPath(string path)
         {
             if (string.IsNullOrEmpty(path))
-                return Options.RootDirectoryName;
+                return Options.directoryNameCharAsFirstChar;
 
-            var tmp = ArchivePath.Canonicalize(Options, path, Options.DirectorySeparators[0], true);
+            var tmp = ArchivePath.Canonicalize(Options, path, Options.dirChars[0], true);
             // Canonicalize drops a trailing separator. It is put back so callers can still
             // recognise a directory target.
-            if (tmp.Length > 0 && path.Length > 0 && Array.IndexOf(Options.DirectorySeparators, path[path.Length - 1]) >= 0)
-                tmp += Options.DirectorySeparators[0];
+            if (tmp.Length > 0 && path.Length > 0 && Array.IndexOf(Options.dirChars, path[path.Length - 1]) >= 0)
+                tmp += Options.dirChars[0];
 
-            return Options.DirectorySeparators[0] + tmp; // add root directory, override system dependent chars
+            return Options.dirChars[0] + tmp; // add root directory, override system dependent chars
         }
 
         #region File sets
@@ -898,7 +905,7 @@ namespace AlsaVia.IO.Compression
             }
 
             // The mode is checked even when a null path is allowed.
-            TransferEnumHelper.Validate(mode, "mode");
+            Check.ValidateEnum(mode, "mode");
         }
 
         private static void ValidateZipFilePath(string zipFilePath, string paramName, string path, SearchMode mode, char[] separators)
@@ -914,7 +921,7 @@ namespace AlsaVia.IO.Compression
 
         private void ValidateDelete(string archivePathOrMask, SearchMode mode, ArchiveSaveAction action)
         {
-            ValidateArchivePath("archivePathOrMask", archivePathOrMask, mode, Options.DirectorySeparators);
+            ValidateArchivePath("archivePathOrMask", archivePathOrMask, mode, Options.dirChars);
             ValidateDelete(action);
         }
 
@@ -942,7 +949,7 @@ namespace AlsaVia.IO.Compression
             if (_isDeleted)
                 throw new ObjectDisposedException(ObjectName, "ZipArchive object was disposed.");
 
-            EnumHelper.Validate(action, "action");
+            Check.ValidateEnum(action, "action");
 
             if (_isReadOnly)
                 throw new InvalidOperationException("Cannot delete items because the ZIP archive is not open for writing.");
@@ -981,16 +988,16 @@ namespace AlsaVia.IO.Compression
             if (archiveDirectoryPath != null)
             {
                 if (archiveDirectoryPath.Trim().Length == 0)
-                    throw new ArgumentException(string.Format(InvariantCulture, "Path cannot be empty (use '{0}' for the root directory).", Options.RootDirectoryName), "archiveDirectoryPath");
+                    throw new ArgumentException(string.Format(InvariantCulture, "Path cannot be empty (use '{0}' for the root directory).", Options.directoryNameCharAsFirstChar), "archiveDirectoryPath");
 
-                if (archiveDirectoryPath.IndexOfAny(_options.InvalidPathChars) >= 0)
+                if (archiveDirectoryPath.IndexOfAny(PathHelper.InvalidPathChars) >= 0)
                     throw new ArgumentException("Illegal characters in path.", "archiveDirectoryPath");
             }
 
-            TransferEnumHelper.Validate(transferMethod, "transferMethod");
+            Check.ValidateEnum(transferMethod, "transferMethod");
             // The true flag most likely widens the accepted values. The exact effect is left to
             // TransferEnumHelper.
-            TransferEnumHelper.Validate(defaultActionOnExistingFiles, "defaultActionOnExistingFiles", true);
+            Check.ValidateEnum(defaultActionOnExistingFiles, "defaultActionOnExistingFiles", true);
 
             if (_isReadOnly)
                 throw new InvalidOperationException("Cannot add files because the ZIP archive is not open for writing.");
@@ -998,7 +1005,7 @@ namespace AlsaVia.IO.Compression
 
         private void ValidateExtract(string archivePathOrMask, string targetDirectoryPath, SearchMode mode, FileCopyType transferMethod, OverwriteMode defaultActionOnExistingFiles)
         {
-            ValidateArchivePath("archivePathOrMask", archivePathOrMask, mode, Options.DirectorySeparators);
+            ValidateArchivePath("archivePathOrMask", archivePathOrMask, mode, Options.dirChars);
             ValidateExtract(targetDirectoryPath, transferMethod, defaultActionOnExistingFiles);
         }
 
@@ -1032,13 +1039,13 @@ namespace AlsaVia.IO.Compression
             if (targetDirectoryPath.Trim().Length == 0)
                 throw new ArgumentException("Path cannot be empty.", "targetDirectoryPath");
 
-            TransferEnumHelper.Validate(transferMethod, "transferMethod");
-            TransferEnumHelper.Validate(defaultActionOnExistingFiles, "defaultActionOnExistingFiles", true);
+            Check.ValidateEnum(transferMethod, "transferMethod");
+            Check.ValidateEnum(defaultActionOnExistingFiles, "defaultActionOnExistingFiles", true);
         }
 
         private void ValidateGetItems(string archivePathOrMask, SearchMode mode, ArchiveItemTypes types)
         {
-            ValidateArchivePath("archivePathOrMask", archivePathOrMask, mode, Options.DirectorySeparators, true);
+            ValidateArchivePath("archivePathOrMask", archivePathOrMask, mode, Options.dirChars, true);
             ValidateGetItems(types);
         }
 
@@ -1063,7 +1070,7 @@ namespace AlsaVia.IO.Compression
 
         private void ValidateGetItems(ArchiveItemTypes types)
         {
-            EnumHelper.Validate(types, "types");
+            Check.ValidateEnum(types, "types");
         }
 
         #endregion
@@ -1120,7 +1127,7 @@ namespace AlsaVia.IO.Compression
                 if (_saveMode == value)
                     return;
 
-                EnumHelper.Validate(value, "value");
+                Check.ValidateEnum(value, "value");
                 CheckIsBusy(string.Format(InvariantCulture, "Cannot set the {0} property because another operation is pending.", "SaveMode"));
                 try
                 {
@@ -1148,7 +1155,7 @@ namespace AlsaVia.IO.Compression
             {
                 // Only levels 0 to 9 are accepted. Level 0 later forces stored data.
                 if (value < 0 || value > 9)
-                    throw Errors.ArgumentOutOfRange("value", value, "Invalid compression level. Possible values are 0-9.");
+                    throw Check.Argument.ArgumentOutOfRange("value", value, "Invalid compression level. Possible values are 0-9.");
 
                 _compressionLevel = value;
             }
@@ -1160,7 +1167,7 @@ namespace AlsaVia.IO.Compression
             get { return _compressionMethod; }
             set
             {
-                EnumHelper.Validate(value, "value");
+                Check.ValidateEnum(value, "value");
                 switch (value)
                 {
                     case CompressionMethod.NoCompression:
@@ -1191,7 +1198,7 @@ namespace AlsaVia.IO.Compression
         /// </summary>
         private static void ValidateEncryptionAlgorithm(EncryptionAlgorithm algorithm, string paramName, bool allowNone)
         {
-            EnumHelper.Validate(algorithm, paramName);
+            Check.ValidateEnum(algorithm, paramName);
 
             if (CryptoSettings.FipsMode && algorithm == EncryptionAlgorithm.Zip20)
                 throw new System.Security.Cryptography.CryptographicException("Traditional PKWARE encryption is not available in FIPS mode.");
@@ -1321,7 +1328,7 @@ namespace AlsaVia.IO.Compression
             if (_isDeleted)
                 throw new ObjectDisposedException(ObjectName, "ZipArchive object was disposed.");
 
-            EnumHelper.Validate(action, "action");
+            Check.ValidateEnum(action, "action");
 
             if (_isReadOnly)
                 throw new InvalidOperationException("Cannot save the ZIP archive because it is not open for writing.");
@@ -1424,7 +1431,7 @@ namespace AlsaVia.IO.Compression
             if (archiveDirectoryPath.Trim().Length == 0)
                 throw new ArgumentException("Path cannot be empty.", "archiveDirectoryPath");
 
-            if (archiveDirectoryPath.IndexOfAny(_options.InvalidPathChars) >= 0)
+            if (archiveDirectoryPath.IndexOfAny(PathHelper.InvalidPathChars) >= 0)
                 throw new ArgumentException("Illegal characters in path.", "archiveDirectoryPath");
 
             if (_isReadOnly)
@@ -1645,8 +1652,8 @@ namespace AlsaVia.IO.Compression
                     // separately.
                     _lastSaveMode = ArchiveSaveMode.Delayed;
                     _opResult = new ArchiveOperationResult();
-                    var core = new InternalHelper(this);
-                    core.Delete(item, set);
+                    var core = new ZipTransferEngine(this);
+                    core.DeleteItems(item, set);
                 }
                 catch (ZipException e)
                 {
@@ -1693,7 +1700,7 @@ namespace AlsaVia.IO.Compression
         {
             // Immediate mode commits each deletion at once. Delayed mode keeps it pending until
             // Save.
-            _dir.Delete(item.Record, Unspanned ? CommitMode.Immediate : CommitMode.Normal);
+            _dir.Delete(item.InternalItem, Unspanned ? CommitMode.Immediate : CommitMode.Normal);
             // Only files count toward the result. Deleted directories are not counted, and neither
             // are files when updateResult is false.
             if (item.IsFile && updateResult)
@@ -1804,7 +1811,7 @@ namespace AlsaVia.IO.Compression
             if (toPath.Trim().Length == 0)
                 throw new ArgumentException("Path cannot be empty.", "toPath");
 
-            if (toPath.IndexOfAny(_options.InvalidPathChars) >= 0)
+            if (toPath.IndexOfAny(PathHelper.InvalidPathChars) >= 0)
                 throw new ArgumentException("Illegal characters in path.", "toPath");
 
             if (_isReadOnly)
@@ -1819,7 +1826,7 @@ namespace AlsaVia.IO.Compression
         /// <param name="sourceFilePath">The path to the file to be added.</param>
         public ArchiveOperationResult AddFile(string sourceFilePath)
         {
-            return AddFile(sourceFilePath, Options.RootDirectoryName);
+            return AddFile(sourceFilePath, Options.directoryNameCharAsFirstChar);
         }
 
         /// <summary>Adds a file into the ZIP archive.</summary>
@@ -1841,7 +1848,7 @@ namespace AlsaVia.IO.Compression
                 archivePath = GetCorrectPath(archivePath);
                 // A target path ending in the archive separator is treated as a directory, and the
                 // source file name is appended to it.
-                if (archivePath[archivePath.Length - 1] == Options.DirectorySeparators[0])
+                if (archivePath[archivePath.Length - 1] == Options.dirChars[0])
                     archivePath += Path.GetFileName(sourceFilePath);
 
                 _opResult = new ArchiveOperationResult();
@@ -1891,9 +1898,9 @@ namespace AlsaVia.IO.Compression
             if (archivePath != null)
             {
                 if (archivePath.Trim().Length == 0)
-                    throw new ArgumentException(string.Format(InvariantCulture, "Path cannot be empty (use '{0}' for the root directory).", Options.RootDirectoryName), "archivePath");
+                    throw new ArgumentException(string.Format(InvariantCulture, "Path cannot be empty (use '{0}' for the root directory).", Options.directoryNameCharAsFirstChar), "archivePath");
 
-                if (archivePath.IndexOfAny(_options.InvalidPathChars) >= 0)
+                if (archivePath.IndexOfAny(PathHelper.InvalidPathChars) >= 0)
                     throw new ArgumentException("Illegal characters in path.", "archivePath");
             }
 
@@ -1967,7 +1974,7 @@ namespace AlsaVia.IO.Compression
             if (archiveFilePath.Trim().Length == 0)
                 throw new ArgumentException("Path cannot be empty.", "archiveFilePath");
 
-            if (archiveFilePath.IndexOfAny(_options.InvalidPathChars) >= 0)
+            if (archiveFilePath.IndexOfAny(PathHelper.InvalidPathChars) >= 0)
                 throw new ArgumentException("Illegal characters in path.", "archiveFilePath");
 
             // A trailing separator would name a directory, so it is rejected for a file entry.
@@ -2050,9 +2057,9 @@ namespace AlsaVia.IO.Compression
         [Obsolete("This method overload is obsolete. Please use the Add(AlsaVia.FileSystem.TransferFileList, string, AlsaVia.FileSystem.FileCopyType, AlsaVia.FileSystem.OverwriteMode) instead.")]
         public ArchiveOperationResult Add(Legacy.FileSet pathCollection, string archiveDirectoryPath, ArchiveActionOnExistingFile defaultActionOnExistingFiles)
         {
-            ValidateAdd(pathCollection, archiveDirectoryPath, FileCopyType.Copy, defaultActionOnExistingFiles);
+            ValidateAdd(pathCollection, archiveDirectoryPath, FileCopyType.Copy, EnumHelper.ToOverwriteMode(defaultActionOnExistingFiles));
             var set = CreateFileSetEnumerator(pathCollection, ArchiveOperation.Add);
-            return AddSet(set, archiveDirectoryPath, FileCopyType.Copy, defaultActionOnExistingFiles);
+            return AddSet(set, archiveDirectoryPath, FileCopyType.Copy, EnumHelper.ToOverwriteMode(defaultActionOnExistingFiles));
         }
 
         /// <summary>Adds a file or files into the ZIP archive.</summary>
@@ -2065,7 +2072,7 @@ namespace AlsaVia.IO.Compression
         [Obsolete("This method overload is obsolete. Please use the Add(string, string, AlsaVia.FileSystem.SearchMode, AlsaVia.FileSystem.FileCopyType, AlsaVia.FileSystem.OverwriteMode) instead.")]
         public ArchiveOperationResult Add(string sourcePathOrMask, string archiveDirectoryPath, ArchiveTraversalMode mode, ArchiveActionOnExistingFile defaultActionOnExistingFiles)
         {
-            return Add(sourcePathOrMask, archiveDirectoryPath, EnumHelper.ToSearchMode(mode), FileCopyType.Copy, defaultActionOnExistingFiles, true);
+            return Add(sourcePathOrMask, archiveDirectoryPath, EnumHelper.ToSearchMode(mode), FileCopyType.Copy, EnumHelper.ToOverwriteMode(defaultActionOnExistingFiles), true);
         }
 
         /// <summary>Adds a file or files into the ZIP archive.</summary>
@@ -2111,7 +2118,7 @@ namespace AlsaVia.IO.Compression
                     try
                     {
                         if (archiveDirectoryPath == null)
-                            archiveDirectoryPath = Options.RootDirectoryName;
+                            archiveDirectoryPath = Options.directoryNameCharAsFirstChar;
 
                         // In immediate mode, the archive is shrunk before and after the transfer.
                         // During the transfer _lastSaveMode is Delayed, so individual entries are
@@ -2124,8 +2131,8 @@ namespace AlsaVia.IO.Compression
                         // restores SaveMode.
                         _lastSaveMode = ArchiveSaveMode.Delayed;
                         _opResult = new ArchiveOperationResult();
-                        var core = new InternalHelper(this);
-                        core.Transfer(ArchiveOperation.Add, set, archiveDirectoryPath, transferMethod, defaultActionOnExistingFiles);
+                        var core = new ZipTransferEngine(this);
+                        core.ProcessOperation(ArchiveOperation.Add, set, archiveDirectoryPath, transferMethod, defaultActionOnExistingFiles);
                     }
                     catch (ZipException e)
                     {
@@ -2276,7 +2283,7 @@ namespace AlsaVia.IO.Compression
                         dataStartOffset = _baseStream.Position;
                         // The check value is the DOS last-write time shifted left by 16 bits. The
                         // read side uses the same value when flag bit 0x0008 is set.
-                        destination = new PkzipEncryptStream(_baseStream, OpenMode.Write, password, item.DosLastWriteTime << 16, true);
+                        destination = new ZipCryptoEncryptStream(_baseStream, OpenMode.Write, PasswordBytes(password), item.DosLastWriteTime << 16, true);
                         break;
                     case EncryptionAlgorithm.Aes128:
                     case EncryptionAlgorithm.Aes192:
@@ -2291,7 +2298,7 @@ namespace AlsaVia.IO.Compression
                         item.SetEncryptionInfo(encryptionAlgorithm, isBufferedData ? 1 : 2, compressionMethod, (CompressionMethod)99);
                         item.PrepareDataAccess();
                         dataStartOffset = _baseStream.Position;
-                        destination = new AesEncryptStream(_baseStream, OpenMode.Write, encryptionAlgorithm, password, true);
+                        destination = new AesEncryptStream(_baseStream, OpenMode.Write, encryptionAlgorithm, PasswordBytes(password), true);
                         break;
                     default:
                         throw new ZipException("Cannot perform operation. Unsupported encryption algorithm.", ArchiveProblemType.InternalError);
@@ -2428,7 +2435,7 @@ namespace AlsaVia.IO.Compression
 
             // Flags and the version needed are copied from the source entry when encrypting.
             // Otherwise they are derived from the compression method and level.
-            ZipFlags localMetadataFlags = 0;
+            ZipGeneralPurposeFlags localMetadataFlags = 0;
             ZipVersion versionNeeded;
             FileAttributes fileAttributes;
             if (IsEncrypting)
@@ -2451,7 +2458,7 @@ namespace AlsaVia.IO.Compression
                         break;
                     case CompressionMethod.EnhancedDeflate:
                         localMetadataFlags = GetCompressionMetadataFlags(compressionLevel);
-                        versionNeeded = ZipVersion.Deflate64;
+                        versionNeeded = ZipVersion.EnhancedDeflate;
                         break;
                     default:
                         throw new ZipException("Invalid compression method.", ArchiveProblemType.InternalError);
@@ -2504,17 +2511,17 @@ namespace AlsaVia.IO.Compression
         /// Maps a compression level to the two deflate option bits. For example, 0–1 sets both
         /// bits, 2–3 sets option 2, 4–7 (the default 6) sets none, and 8–9 sets option 1.
         /// </summary>
-        private static ZipFlags GetCompressionMetadataFlags(int level)
+        private static ZipGeneralPurposeFlags GetCompressionMetadataFlags(int level)
         {
-            ZipFlags flags = 0;
+            ZipGeneralPurposeFlags flags = 0;
             if (level <= 1)
-                flags |= ZipFlags.DeflateOption1 | ZipFlags.DeflateOption2;
+                flags |= ZipGeneralPurposeFlags.CompressionOption1 | ZipGeneralPurposeFlags.CompressionOption2;
             else if (level <= 3)
-                flags |= ZipFlags.DeflateOption2;
+                flags |= ZipGeneralPurposeFlags.CompressionOption2;
             else if (level <= 7)
                 flags = 0;
             else
-                flags |= ZipFlags.DeflateOption1;
+                flags |= ZipGeneralPurposeFlags.CompressionOption1;
             return flags;
         }
 
@@ -2551,7 +2558,7 @@ namespace AlsaVia.IO.Compression
 
                 // A target path ending in the separator means a directory, so the entry name is
                 // appended.
-                if (targetPath[targetPath.Length - 1] == Options.DirectorySeparators[0])
+                if (targetPath[targetPath.Length - 1] == Options.dirChars[0])
                     targetPath += item.Name;
 
                 return ExtractInternal(item, targetPath);
@@ -2636,7 +2643,7 @@ namespace AlsaVia.IO.Compression
         /// <param name="targetDirectoryPath">The path of the directory that will contain the extracted items.</param>
         public ArchiveOperationResult ExtractAll(string targetDirectoryPath)
         {
-            return Extract(Options.RootDirectoryName, targetDirectoryPath, SearchMode.Recurse, FileCopyType.Copy, OverwriteMode.ThrowException);
+            return Extract(Options.directoryNameCharAsFirstChar, targetDirectoryPath, SearchMode.Recurse, FileCopyType.Copy, OverwriteMode.ThrowException);
         }
 
         /// <summary>Extracts the entire contents of the ZIP archive to a specified directory.</summary>
@@ -2646,7 +2653,7 @@ namespace AlsaVia.IO.Compression
         [Obsolete("This method overload is obsolete. Please use the ExtractAll(string, AlsaVia.FileSystem.FileCopyType, AlsaVia.FileSystem.OverwriteMode) instead.")]
         public ArchiveOperationResult ExtractAll(string targetDirectoryPath, ArchiveActionOnExistingFile defaultActionOnExistingFiles)
         {
-            return Extract(Options.RootDirectoryName, targetDirectoryPath, SearchMode.Recurse, FileCopyType.Copy, defaultActionOnExistingFiles, true);
+            return Extract(Options.directoryNameCharAsFirstChar, targetDirectoryPath, SearchMode.Recurse, FileCopyType.Copy, EnumHelper.ToOverwriteMode(defaultActionOnExistingFiles), true);
         }
 
         /// <summary>Extracts the entire contents of the ZIP archive to a specified directory.</summary>
@@ -2655,7 +2662,7 @@ namespace AlsaVia.IO.Compression
         /// <param name="defaultActionOnExistingFiles">The action to be performed when a file being extracted already exists within the destination.</param>
         public ArchiveOperationResult ExtractAll(string targetDirectoryPath, FileCopyType transferMethod, OverwriteMode defaultActionOnExistingFiles)
         {
-            return Extract(Options.RootDirectoryName, targetDirectoryPath, SearchMode.Recurse, transferMethod, defaultActionOnExistingFiles);
+            return Extract(Options.directoryNameCharAsFirstChar, targetDirectoryPath, SearchMode.Recurse, transferMethod, defaultActionOnExistingFiles);
         }
 
         /// <summary>Extracts a file or directory item(s) from the ZIP archive.</summary>
@@ -2702,9 +2709,9 @@ namespace AlsaVia.IO.Compression
         [Obsolete("This method overload is obsolete. Please use the Extract(AlsaVia.FileSystem.TransferFileList, string, AlsaVia.FileSystem.FileCopyType, AlsaVia.FileSystem.OverwriteMode) instead.")]
         public ArchiveOperationResult Extract(Legacy.FileSet pathCollection, string targetDirectoryPath, ArchiveActionOnExistingFile defaultActionOnExistingFiles)
         {
-            ValidateExtract(pathCollection, targetDirectoryPath, FileCopyType.Copy, defaultActionOnExistingFiles);
+            ValidateExtract(pathCollection, targetDirectoryPath, FileCopyType.Copy, EnumHelper.ToOverwriteMode(defaultActionOnExistingFiles));
             var set = CreateFileSetEnumerator(pathCollection, ArchiveOperation.Extract);
-            return ExtractSet(set, targetDirectoryPath, FileCopyType.Copy, defaultActionOnExistingFiles);
+            return ExtractSet(set, targetDirectoryPath, FileCopyType.Copy, EnumHelper.ToOverwriteMode(defaultActionOnExistingFiles));
         }
 
         /// <summary>Extracts a file or directory item(s) from the ZIP archive.</summary>
@@ -2717,7 +2724,7 @@ namespace AlsaVia.IO.Compression
         [ApiEntry(Tracked = true)]
         public ArchiveOperationResult Extract(string archivePathOrMask, string targetDirectoryPath, ArchiveTraversalMode mode, ArchiveActionOnExistingFile defaultActionOnExistingFiles)
         {
-            return Extract(archivePathOrMask, targetDirectoryPath, EnumHelper.ToSearchMode(mode), FileCopyType.Copy, defaultActionOnExistingFiles, true);
+            return Extract(archivePathOrMask, targetDirectoryPath, EnumHelper.ToSearchMode(mode), FileCopyType.Copy, EnumHelper.ToOverwriteMode(defaultActionOnExistingFiles), true);
         }
 
         /// <summary>Extracts a file or directory item(s) from the ZIP archive.</summary>
@@ -2759,8 +2766,8 @@ namespace AlsaVia.IO.Compression
             try
             {
                 _opResult = new ArchiveOperationResult();
-                var core = new InternalHelper(this);
-                core.Transfer(ArchiveOperation.Extract, set, targetDirectoryPath, transferMethod, defaultActionOnExistingFiles);
+                var core = new ZipTransferEngine(this);
+                core.ProcessOperation(ArchiveOperation.Extract, set, targetDirectoryPath, transferMethod, defaultActionOnExistingFiles);
                 return _opResult;
             }
             finally
@@ -2891,7 +2898,7 @@ namespace AlsaVia.IO.Compression
         {
             _opResult = new ArchiveOperationResult();
 
-            var core = new InternalHelper(this);
+            var core = new ZipTransferEngine(this);
             core.ExtractItem(zipitem, destinationDirectory, mode, defaultActionOnExistingFiles);
             return _opResult;
         }
@@ -2959,7 +2966,7 @@ namespace AlsaVia.IO.Compression
 
             // Returns null for encrypted links, or when the record cannot be extracted, so no
             // password prompt happens here.
-            if (zipitem.IsEncrypted || !zipitem.Record.CanExtract(true))
+            if (zipitem.IsEncrypted || !zipitem.InternalItem.CanExtract(true))
                 return null;
 
             CheckIsBusy("Cannot retrieve link target because another operation is pending.");
@@ -2976,7 +2983,7 @@ namespace AlsaVia.IO.Compression
                         StreamHelper.CopyAll(src, dest);
                         // GetBuffer can be longer than the written data, so only dest.Length bytes
                         // are decoded.
-                        return zipitem.Record.TextEncoding.GetString(dest.GetBuffer(), 0, (int)dest.Length);
+                        return zipitem.InternalItem.TextEncoding.GetString(dest.GetBuffer(), 0, (int)dest.Length);
                     }
                 }
             }
@@ -2997,7 +3004,7 @@ namespace AlsaVia.IO.Compression
 
         private ZipInStream DoWorkExtractCore(ZipItem zipitem, string localMetadataPath, string password, bool verify, bool saveLinkToDestination, out long baseStreamOffset)
         {
-            if (!zipitem.Record.CanExtract(saveLinkToDestination))
+            if (!zipitem.InternalItem.CanExtract(saveLinkToDestination))
                 throw new ZipException("File cannot be extracted because unsupported feature was used while compressing the file.", ArchiveProblemType.UnsupportedFeature, zipitem.Path, localMetadataPath);
 
             Stream destination;
@@ -3005,7 +3012,7 @@ namespace AlsaVia.IO.Compression
 
             // The record prepares the read position. The offset after it marks where the
             // compressed data starts, and ExtractData checks consumption against it.
-            zipitem.Record.PrepareDataAccess();
+            zipitem.InternalItem.PrepareDataAccess();
             baseStreamOffset = _baseStream.Position;
 
             if (zipitem.IsEncrypted)
@@ -3020,8 +3027,8 @@ namespace AlsaVia.IO.Compression
                                 // time, so the check value comes from the DOS write time shifted
                                 // into the high 16 bits. Otherwise the stored CRC-32 is used. The
                                 // write side always passes the shifted time.
-                                uint fileInfoCrc32 = (((ushort)zipitem.Record.Flags & 0x0008) != 0) ? zipitem.Record.DosLastWriteTime << 16 : zipitem.Record.Crc32;
-                                destination = new PkzipDecryptStream(_baseStream, OpenMode.Read, password, zipitem.CompressedLength, fileInfoCrc32, true);
+                                uint fileInfoCrc32 = (((ushort)zipitem.InternalItem.Flags & 0x0008) != 0) ? zipitem.InternalItem.DosLastWriteTime << 16 : zipitem.InternalItem.Crc32;
+                                destination = new ZipCryptoDecryptStream(_baseStream, OpenMode.Read, PasswordBytes(password), zipitem.CompressedLength, fileInfoCrc32, true);
                                 break;
                             }
 
@@ -3031,8 +3038,8 @@ namespace AlsaVia.IO.Compression
                             // Only vendor version 1 entries may read past the compressed data.
                             // This mirrors the write side, where short AES payloads are stored as
                             // version 2.
-                            allowReadingBeyondCompressedDataStream = zipitem.Record.ExtraFields.Aes.VendorVersion == 1;
-                            destination = new AesDecryptStream(_baseStream, OpenMode.Read, zipitem.EncryptionAlgorithm, password,
+                            allowReadingBeyondCompressedDataStream = zipitem.InternalItem.ExtraFields.Aes.VendorVersion == 1;
+                            destination = new AesDecryptStream(_baseStream, OpenMode.Read, zipitem.EncryptionAlgorithm, PasswordBytes(password),
                                 zipitem.CompressedLength, true);
                             break;
 
@@ -3131,8 +3138,8 @@ namespace AlsaVia.IO.Compression
             }
 
             _opResult.FilesAffected++;
-            _opResult.FilesCompressedLength += zipitem.Record.CompressedLength;
-            _opResult.FilesUncompressedLength += zipitem.Record.Length;
+            _opResult.FilesCompressedLength += zipitem.InternalItem.CompressedLength;
+            _opResult.FilesUncompressedLength += zipitem.InternalItem.Length;
         }
 
         /// <summary>
@@ -3249,7 +3256,7 @@ namespace AlsaVia.IO.Compression
         {
             ValidateGetItems(archivePathOrMask, EnumHelper.ToSearchMode(mode), types);
             if (archivePathOrMask == null)
-                archivePathOrMask = _options.RootDirectoryName;
+                archivePathOrMask = _options.directoryNameCharAsFirstChar;
 
             return GetItemsCore(CreateFileSetEnumerator(archivePathOrMask, EnumHelper.ToSearchMode(mode), ArchiveOperation.GetItems, true), types);
         }
@@ -3327,7 +3334,7 @@ namespace AlsaVia.IO.Compression
         {
             ValidateGetItems(archivePathOrMask, mode, types);
             if (archivePathOrMask == null)
-                archivePathOrMask = _options.RootDirectoryName;
+                archivePathOrMask = _options.directoryNameCharAsFirstChar;
 
             return GetItemsCore(CreateFileSetEnumerator(archivePathOrMask, mode, ArchiveOperation.GetItems, false), types);
         }
@@ -3373,7 +3380,7 @@ namespace AlsaVia.IO.Compression
             CheckIsBusy();
             try
             {
-                var core = new InternalHelper(this);
+                var core = new ZipTransferEngine(this);
                 return core.GetItems(headers, types);
             }
             finally
@@ -3401,7 +3408,7 @@ namespace AlsaVia.IO.Compression
         /// <seealso cref="Dispose(bool)"/>
         public void Close(ArchiveSaveAction action)
         {
-            EnumHelper.Validate(action, "action");
+            Check.ValidateEnum(action, "action");
 
             try
             {
@@ -3627,7 +3634,7 @@ namespace AlsaVia.IO.Compression
             if (archiveDirectoryPath.Trim().Length == 0)
                 throw new ArgumentException("Path cannot be empty.", "archiveDirectoryPath");
 
-            if (archiveDirectoryPath.IndexOfAny(ZipArchiveOptions.Get().InvalidPathChars) >= 0)
+            if (archiveDirectoryPath.IndexOfAny(PathHelper.InvalidPathChars) >= 0)
                 throw new ArgumentException("Illegal characters in path.", "archiveDirectoryPath");
 
             using (var zip = new ZipArchive(zipFilePath, ArchiveOpenMode.Open, ArchiveAccessMode.ReadWrite))
@@ -3956,8 +3963,8 @@ namespace AlsaVia.IO.Compression
         private static ArchiveOperationResult DeleteInternal(string zipFilePath, string archivePathOrMask, SearchMode mode, ArchiveSaveAction action, bool fromOldApi)
         {
             // Validation runs against the default options, because no instance exists yet.
-            ValidateZipFilePath(zipFilePath, "archivePathOrMask", archivePathOrMask, mode, ZipArchiveOptions.Get().DirectorySeparators); // throws
-            EnumHelper.Validate(action, "action");
+            ValidateZipFilePath(zipFilePath, "archivePathOrMask", archivePathOrMask, mode, ZipArchiveOptions.GetDefaultOptions().dirChars); // throws
+            Check.ValidateEnum(action, "action");
 
             using (var zip = new ZipArchive(zipFilePath, ArchiveOpenMode.Open, ArchiveAccessMode.ReadWrite))
             {
@@ -4028,7 +4035,7 @@ namespace AlsaVia.IO.Compression
             if (toPath.Trim().Length == 0)
                 throw new ArgumentException("Path cannot be empty.", "toPath");
 
-            if (toPath.IndexOfAny(ZipArchiveOptions.Get().InvalidPathChars) >= 0)
+            if (toPath.IndexOfAny(PathHelper.InvalidPathChars) >= 0)
                 throw new ArgumentException("Illegal characters in path.", "toPath");
 
             using (var zip = new ZipArchive(zipFilePath, ArchiveOpenMode.Open, ArchiveAccessMode.ReadWrite))
@@ -4171,7 +4178,7 @@ namespace AlsaVia.IO.Compression
         [Obsolete("This method overload is obsolete. Please use the Add(string, string, string, AlsaVia.FileSystem.SearchMode, AlsaVia.FileSystem.FileCopyType, AlsaVia.FileSystem.OverwriteMode) instead.")]
         public static ArchiveOperationResult Add(string zipFilePath, string sourcePathOrMask, string archiveDirectoryPath, ArchiveTraversalMode mode, ArchiveActionOnExistingFile defaultActionOnExistingFiles)
         {
-            return AddToFile(zipFilePath, sourcePathOrMask, archiveDirectoryPath, EnumHelper.ToSearchMode(mode), FileCopyType.Copy, defaultActionOnExistingFiles, true);
+            return AddToFile(zipFilePath, sourcePathOrMask, archiveDirectoryPath, EnumHelper.ToSearchMode(mode), FileCopyType.Copy, EnumHelper.ToOverwriteMode(defaultActionOnExistingFiles), true);
         }
 
         /// <summary>
@@ -4267,10 +4274,10 @@ namespace AlsaVia.IO.Compression
                 if (archiveDirectoryPath.Trim().Length == 0)
                     throw new ArgumentException("Path cannot be empty.", "archiveDirectoryPath");
 
-                if (archiveDirectoryPath.IndexOfAny(ZipArchiveOptions.Get().InvalidPathChars) >= 0)
+                if (archiveDirectoryPath.IndexOfAny(PathHelper.InvalidPathChars) >= 0)
                     throw new ArgumentException("Illegal characters in path.", "archiveDirectoryPath");
             }
-            TransferEnumHelper.Validate(defaultActionOnExistingFiles, "defaultActionOnExistingFiles", true);
+            Check.ValidateEnum(defaultActionOnExistingFiles, "defaultActionOnExistingFiles", true);
 
             // OpenOrCreate lets the static Add create the archive when it is missing.
             using (var zip = new ZipArchive(zipFilePath, ArchiveOpenMode.OpenOrCreate, ArchiveAccessMode.ReadWrite))
@@ -4357,7 +4364,7 @@ namespace AlsaVia.IO.Compression
         [Obsolete("This method overload is obsolete. Please use the Add(string, string, AlsaVia.FileSystem.FileCopyType, AlsaVia.FileSystem.OverwriteMode) instead.")]
         public static ArchiveOperationResult ExtractAll(string zipFilePath, string targetDirectoryPath, ArchiveActionOnExistingFile defaultActionOnExistingFiles)
         {
-            return ExtractFromFile(zipFilePath, ZipArchiveOptions.Get().RootDirectoryName, targetDirectoryPath, SearchMode.Recurse, FileCopyType.Copy, defaultActionOnExistingFiles, true);
+            return ExtractFromFile(zipFilePath, ZipArchiveOptions.GetDefaultOptions().directoryNameCharAsFirstChar, targetDirectoryPath, SearchMode.Recurse, FileCopyType.Copy, EnumHelper.ToOverwriteMode(defaultActionOnExistingFiles), true);
         }
 
         /// <summary>
@@ -4407,7 +4414,7 @@ namespace AlsaVia.IO.Compression
         /// <seealso cref="ArchiveOperationResult"/>
         public static ArchiveOperationResult ExtractAll(string zipFilePath, string targetDirectoryPath, FileCopyType transferMethod, OverwriteMode defaultActionOnExistingFiles)
         {
-            return ExtractFromFile(zipFilePath, ZipArchiveOptions.Get().RootDirectoryName, targetDirectoryPath, SearchMode.Recurse, transferMethod, defaultActionOnExistingFiles, false);
+            return ExtractFromFile(zipFilePath, ZipArchiveOptions.GetDefaultOptions().directoryNameCharAsFirstChar, targetDirectoryPath, SearchMode.Recurse, transferMethod, defaultActionOnExistingFiles, false);
         }
 
         /// <summary>
@@ -4531,7 +4538,7 @@ namespace AlsaVia.IO.Compression
         [Obsolete("This method overload is obsolete. Please use the Extract(string, string, string, AlsaVia.FileSystem.SearchMode, AlsaVia.FileSystem.FileCopyType, AlsaVia.FileSystem.OverwriteMode) instead.")]
         public static ArchiveOperationResult Extract(string zipFilePath, string archivePathOrMask, string targetDirectoryPath, ArchiveTraversalMode mode, ArchiveActionOnExistingFile defaultActionOnExistingFiles)
         {
-            return ExtractFromFile(zipFilePath, archivePathOrMask, targetDirectoryPath, EnumHelper.ToSearchMode(mode), FileCopyType.Copy, defaultActionOnExistingFiles, true);
+            return ExtractFromFile(zipFilePath, archivePathOrMask, targetDirectoryPath, EnumHelper.ToSearchMode(mode), FileCopyType.Copy, EnumHelper.ToOverwriteMode(defaultActionOnExistingFiles), true);
         }
 
         /// <summary>
@@ -4621,13 +4628,13 @@ namespace AlsaVia.IO.Compression
 
         private static ArchiveOperationResult ExtractFromFile(string zipFilePath, string archivePathOrMask, string targetDirectoryPath, SearchMode mode, FileCopyType transferMethod, OverwriteMode defaultActionOnExistingFiles, bool fromOldApi)
         {
-            ValidateZipFilePath(zipFilePath, "archivePathOrMask", archivePathOrMask, mode, ZipArchiveOptions.Get().DirectorySeparators); // throws
+            ValidateZipFilePath(zipFilePath, "archivePathOrMask", archivePathOrMask, mode, ZipArchiveOptions.GetDefaultOptions().dirChars); // throws
             if (targetDirectoryPath == null)
                 throw new ArgumentNullException("targetDirectoryPath", "Path cannot be null.");
 
             if (targetDirectoryPath.Trim().Length == 0)
                 throw new ArgumentException("Path cannot be empty.", "targetDirectoryPath");
-            TransferEnumHelper.Validate(defaultActionOnExistingFiles, "defaultActionOnExistingFiles", true);
+            Check.ValidateEnum(defaultActionOnExistingFiles, "defaultActionOnExistingFiles", true);
 
             // Static extract opens read-only so read-only archive files work.
             using (var zip = new ZipArchive(zipFilePath, ArchiveOpenMode.Open, ArchiveAccessMode.Read))
@@ -4869,7 +4876,7 @@ namespace AlsaVia.IO.Compression
         [Obsolete("This method overload is obsolete. Please use the Add(string, string, AlsaVia.FileSystem.SearchMode, AlsaVia.FileSystem.FileCopyType, AlsaVia.FileSystem.OverwriteMode) instead.")]
         public System.Threading.Tasks.Task<ArchiveOperationResult> AddAsync(string sourcePathOrMask, string archiveDirectoryPath, ArchiveTraversalMode mode, ArchiveActionOnExistingFile defaultActionOnExistingFiles, object state = null)
         {
-            return AddAsyncCore(sourcePathOrMask, archiveDirectoryPath, EnumHelper.ToSearchMode(mode), FileCopyType.Copy, defaultActionOnExistingFiles, true, state);
+            return AddAsyncCore(sourcePathOrMask, archiveDirectoryPath, EnumHelper.ToSearchMode(mode), FileCopyType.Copy, EnumHelper.ToOverwriteMode(defaultActionOnExistingFiles), true, state);
         }
 
         /// <summary>
@@ -4946,7 +4953,7 @@ namespace AlsaVia.IO.Compression
         [Obsolete("This method overload is obsolete. Please use the Extract(string, string, AlsaVia.FileSystem.SearchMode, AlsaVia.FileSystem.FileCopyType, AlsaVia.FileSystem.OverwriteMode) instead.")]
         public System.Threading.Tasks.Task<ArchiveOperationResult> ExtractAsync(string archivePathOrMask, string targetDirectoryPath, ArchiveTraversalMode mode, ArchiveActionOnExistingFile defaultActionOnExistingFiles, object state = null)
         {
-            return ExtractAsyncCore(archivePathOrMask, targetDirectoryPath, EnumHelper.ToSearchMode(mode), FileCopyType.Copy, defaultActionOnExistingFiles, true, state);
+            return ExtractAsyncCore(archivePathOrMask, targetDirectoryPath, EnumHelper.ToSearchMode(mode), FileCopyType.Copy, EnumHelper.ToOverwriteMode(defaultActionOnExistingFiles), true, state);
         }
 
         /// <summary>
@@ -5007,7 +5014,7 @@ namespace AlsaVia.IO.Compression
         {
             ValidateGetItems(archivePathOrMask, EnumHelper.ToSearchMode(mode), types); // throws
             if (archivePathOrMask == null)
-                archivePathOrMask = _options.RootDirectoryName;
+                archivePathOrMask = _options.directoryNameCharAsFirstChar;
             var set = CreateFileSetEnumerator(archivePathOrMask, EnumHelper.ToSearchMode(mode), ArchiveOperation.GetItems, true);
             return AsyncOperationWrapper<ZipItemCollection>(this, AsyncOperationMethod.GetItemsSet, state, set, types);
         }
@@ -5023,7 +5030,7 @@ namespace AlsaVia.IO.Compression
         {
             ValidateGetItems(archivePathOrMask, mode, types); // throws
             if (archivePathOrMask == null)
-                archivePathOrMask = _options.RootDirectoryName;
+                archivePathOrMask = _options.directoryNameCharAsFirstChar;
             var set = CreateFileSetEnumerator(archivePathOrMask, mode, ArchiveOperation.GetItems, false);
             return AsyncOperationWrapper<ZipItemCollection>(this, AsyncOperationMethod.GetItemsSet, state, set, types);
         }

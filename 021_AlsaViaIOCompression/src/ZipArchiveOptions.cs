@@ -15,7 +15,7 @@ namespace AlsaVia.IO.Compression
     {
         private FileModeMode multiFileMoveMode_;
         private LinkFollowMode multiFileLinkMode_;
-        private ItemDateTimes restoreDateTime_;
+        private FileItemDateTimeType restoreDateTime_;
         private ArchiveUnsupportedFeatureExtractMode unsupportedFeatureExtractMode_;
         private Zip64Mode zip64Mode_;
         private bool alternateStreamAllowed_;
@@ -32,12 +32,12 @@ namespace AlsaVia.IO.Compression
         {
             get
             {
-                return this.MultiFileLinkMode;
+                return (ArchiveLinkMode)this.MultiFileLinkMode;
             }
 
             set
             {
-                this.MultiFileLinkMode = value;
+                this.MultiFileLinkMode = (LinkFollowMode)value;
             }
         }
 
@@ -82,16 +82,16 @@ namespace AlsaVia.IO.Compression
         {
             get
             {
-                return this.RestoreDateTime == ItemDateTimes.All;
+                return this.RestoreDateTime == FileItemDateTimeType.All;
             }
 
             set
             {
-                this.RestoreDateTime = value ? ItemDateTimes.All : ItemDateTimes.None;
+                this.RestoreDateTime = value ? FileItemDateTimeType.All : FileItemDateTimeType.None;
             }
         }
 
-        public ItemDateTimes RestoreDateTime
+        public FileItemDateTimeType RestoreDateTime
         {
             get
             {
@@ -273,7 +273,7 @@ namespace AlsaVia.IO.Compression
         }
 
         private ZipArchiveOptions(LinkFollowMode multiFileLinkMode, FileModeMode multiFileMoveMode,
-            ItemDateTimes restoreDateTime, bool restoreFileAttributes, bool changingArchiveComment,
+            FileItemDateTimeType restoreDateTime, bool restoreFileAttributes, bool changingArchiveComment,
             bool deleteUnfinishedFileOnError, ZipArchiveOptionsFlags optionsFlags,
             int maxPasswordRetryCount, ArchiveUnsupportedFeatureExtractMode unsupportedFeatureExtractMode,
             Zip64Mode zip64Mode)
@@ -320,7 +320,7 @@ namespace AlsaVia.IO.Compression
 
         internal static ZipArchiveOptions GetDefaultConstructorOptions(ZipArchiveOptionsFlags optionsFlags)
         {
-            const ItemDateTimes DefaultRestoreDateTime = ItemDateTimes.All;
+            const FileItemDateTimeType DefaultRestoreDateTime = FileItemDateTimeType.All;
 
             // Defaults: links are created as files, moves copy then delete, and all dates are
             // restored. Attributes are not restored and the comment is not changed. Unfinished

@@ -32,7 +32,7 @@ namespace AlsaVia.IO.Compression
             // If the header is not found (for example, with a different message layout), the base
             // text is returned unchanged instead of being inserted in the wrong place.
             if (s.StartsWith(typeName))
-                return s.Insert(typeName.Length, string.Format(ZipArchive._thr, " ({0})", this.ProblemType));
+                return s.Insert(typeName.Length, string.Format(ZipArchive.InvariantCulture, " ({0})", this.ProblemType));
 
             return s;
         }

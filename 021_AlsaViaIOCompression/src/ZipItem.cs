@@ -8,15 +8,15 @@ using AlsaVia.IO.Compression;
 namespace AlsaVia.IO.Compression
 {
 	/// <summary>
-	/// Public wrapper over an InternalZipItem. The wrapper object stays the same while the internal
+	/// Public wrapper over an ZipFileRecord. The wrapper object stays the same while the internal
 	/// item behind it can be swapped, so references held by callers survive when a virtual entry
 	/// becomes a real one.
 	/// </summary>
 	public class ZipItem : ArchiveItem
 	{
-		private InternalZipItem internalItem;
+		private ZipFileRecord internalItem;
 
-		internal InternalZipItem InternalItem
+		internal ZipFileRecord InternalItem
 		{
 			get
 			{
@@ -24,7 +24,7 @@ namespace AlsaVia.IO.Compression
 			}
 		}
 
-		internal ZipItem ( InternalZipItem value )
+		internal ZipItem ( ZipFileRecord value )
 		{
 			internalItem = value;
 		}
@@ -34,52 +34,19 @@ namespace AlsaVia.IO.Compression
 		/// item is virtual, the new one exists, and both share one tree node; otherwise the tree
 		/// and the wrapper would no longer agree.
 		/// </summary>
-		internal void ReplaceInternalItem ( InternalZipItem value )
-		{
-			if ( internalItem.Exists )
-			{
-				throw new ZipException ( "Cannot perform operation. Item already exist.", ArchiveProblemType.InternalError );
-			}
-
-			if ( !value.Exists )
-			{
-				throw new ZipException ( "Cannot perform operation. Item is virtual.", ArchiveProblemType.InternalError );
-			}
-
-			if ( internalItem.TreeNode != value.TreeNode )
-			{
-				throw new ZipException ( "Cannot perform operation. Items are not equivalent.", ArchiveProblemType.InternalError );
-			}
-
-			internalItem = value;
-		}
-
-		/// <summary>
-		/// The first edit to a virtual item turns it into a real entry. Later edits return early
-		/// because the item already exists.
-		/// </summary>
 		private void MarkModified ()
 		{
-			if ( internalItem.Exists ) { return; }
-			internalItem.Materialize ();
-			// In immediate-update mode the directory stream is rebuilt at once, so the new entry
+			// In immediate-update mode the directory stream is rebuilt at once, so the change
 			// appears without an explicit save.
-			if ( internalItem.Context.Archive.IsImmediateUpdate )
-			{
-				internalItem.Context.StreamGenerator.Generate ( InternalZipStreamGenerationType.DirectoryStream ) ;
-			}
+			internalItem.Context.Update ( internalItem, internalItem.Context.Archive.Unspanned ) ;
 		}
 
-		/// <summary>
-		/// Checked in this order: disposed, read-only, deleted, root. The first failure decides
-		/// which exception the caller sees.
-		/// </summary>
 		private void CheckPropertyCanBeSet ( string propertyName )
 		{
 			if ( internalItem.Context.Archive.IsDisposed ) { throw new ObjectDisposedException ( "ZipArchive", "ZipArchive object was disposed." ) ; }
-			if ( internalItem.Context.Archive.IsReadOnly ) { throw new InvalidOperationException ( string.Format ( ZipArchive.Culture , "Cannot set the {0} property because the ZIP archive is not open for writing.", propertyName ) ) ; }
-			if ( internalItem.IsDeleted ) { throw new InvalidOperationException ( string.Format ( ZipArchive.Culture , "Cannot set the {0} property because the item is deleted.", propertyName ) ) ; }
-			if ( internalItem.IsRootDirectory ) { throw new InvalidOperationException ( string.Format ( ZipArchive.Culture , "Cannot set the {0} property of the root directory.", propertyName ) ) ; }
+			if ( internalItem.Context.Archive.IsReadOnly ) { throw new InvalidOperationException ( string.Format ( ZipArchive.InvariantCulture , "Cannot set the {0} property because the ZIP archive is not open for writing.", propertyName ) ) ; }
+			if ( internalItem.IsDeleted ) { throw new InvalidOperationException ( string.Format ( ZipArchive.InvariantCulture , "Cannot set the {0} property because the item is deleted.", propertyName ) ) ; }
+			if ( internalItem.IsRootDirectory ) { throw new InvalidOperationException ( string.Format ( ZipArchive.InvariantCulture , "Cannot set the {0} property of the root directory.", propertyName ) ) ; }
 		}
 
 		#region Base properties
@@ -230,10 +197,8 @@ namespace AlsaVia.IO.Compression
 		{
 			get
 			{
-				// A file node never counts as an empty directory, because the cast gives null for
-				// it.
-				InternalArchiveTree.InternalDirectoryTreeNode node = internalItem.TreeNode as InternalArchiveTree.InternalDirectoryTreeNode ;
-				return ( node != null && node.ChildCount == 0 ) ;
+				// A file never counts as an empty directory.
+				return ( IsDirectory && internalItem.Context.Entries.GetItems ( internalItem.Path ).Count == 0 ) ;
 			}
 		}
 
@@ -259,11 +224,11 @@ namespace AlsaVia.IO.Compression
 			}
 		}
 
-		internal override string KeyPath
+		internal override string InternalPath
 		{
 			get
 			{
-				return internalItem.KeyPath ;
+				return internalItem.InternalPath ;
 			}
 		}
 
@@ -342,7 +307,7 @@ namespace AlsaVia.IO.Compression
 				// BeginOperation runs before validation so that the checks and the write happen
 				// inside one operation. EndOperation in the finally block releases it even when a
 				// check throws.
-				internalItem.Context.Archive.BeginOperation ( string.Format ( ZipArchive.Culture, "Cannot set the {0} property because another operation is pending.", "LastWriteTime" ) );
+				internalItem.Context.Archive.CheckIsBusy ( string.Format ( ZipArchive.InvariantCulture, "Cannot set the {0} property because another operation is pending.", "LastWriteTime" ) );
 				try
 				{
 					CheckPropertyCanBeSet ( "LastWriteTime" ) ;
@@ -353,7 +318,7 @@ namespace AlsaVia.IO.Compression
 				}
 				finally
 				{
-					internalItem.Context.Archive.EndOperation ();
+					internalItem.Context.Archive.SetIdle ();
 				}
 			}
 		}
@@ -372,7 +337,7 @@ namespace AlsaVia.IO.Compression
 			}
 			set
 			{
-				internalItem.Context.Archive.BeginOperation ( string.Format ( ZipArchive.Culture, "Cannot set the {0} property because another operation is pending.", "LastAccessTime" ) );
+				internalItem.Context.Archive.CheckIsBusy ( string.Format ( ZipArchive.InvariantCulture, "Cannot set the {0} property because another operation is pending.", "LastAccessTime" ) );
 				try
 				{
 					CheckPropertyCanBeSet ( "LastAccessTime" ) ;
@@ -382,7 +347,7 @@ namespace AlsaVia.IO.Compression
 				}
 				finally
 				{
-					internalItem.Context.Archive.EndOperation ();
+					internalItem.Context.Archive.SetIdle ();
 				}
 			}
 		}
@@ -401,7 +366,7 @@ namespace AlsaVia.IO.Compression
 			}
 			set
 			{
-				internalItem.Context.Archive.BeginOperation ( string.Format ( ZipArchive.Culture, "Cannot set the {0} property because another operation is pending.", "CreationTime" ) );
+				internalItem.Context.Archive.CheckIsBusy ( string.Format ( ZipArchive.InvariantCulture, "Cannot set the {0} property because another operation is pending.", "CreationTime" ) );
 				try
 				{
 					CheckPropertyCanBeSet ( "CreationTime" ) ;
@@ -410,7 +375,7 @@ namespace AlsaVia.IO.Compression
 				}
 				finally
 				{
-					internalItem.Context.Archive.EndOperation ();
+					internalItem.Context.Archive.SetIdle ();
 				}
 			}
 		}
@@ -426,7 +391,7 @@ namespace AlsaVia.IO.Compression
 			}
 			set
 			{
-				internalItem.Context.Archive.BeginOperation ( string.Format ( ZipArchive.Culture, "Cannot set the {0} property because another operation is pending.", "Comment" ) );
+				internalItem.Context.Archive.CheckIsBusy ( string.Format ( ZipArchive.InvariantCulture, "Cannot set the {0} property because another operation is pending.", "Comment" ) );
 				try
 				{
 					CheckPropertyCanBeSet ( "Comment" );
@@ -435,7 +400,7 @@ namespace AlsaVia.IO.Compression
 				}
 				finally
 				{
-					internalItem.Context.Archive.EndOperation ();
+					internalItem.Context.Archive.SetIdle ();
 				}
 			}
 		}
@@ -455,17 +420,17 @@ namespace AlsaVia.IO.Compression
 			if ( internalItem.Context.Archive.IsDisposed ) { throw new ObjectDisposedException ( "ZipArchive", "ZipArchive object was disposed.") ; }
 			// The directory check comes before the file check so that directories get a message
 			// pointing to ZipArchive.Extract. Links and other types get the general message.
-			if ( IsDirectory ) { throw new InvalidOperationException ( string.Format ( ZipArchive.Culture , "Cannot extract directory to a stream ('{0}'). Use the ZipArchive.Extract method instead.", Path ) ) ; }
-			if ( !IsFile ) { throw new InvalidOperationException ( string.Format ( ZipArchive.Culture , "Cannot extract item other than file to a stream ('{0}').", Path ) ) ; }
+			if ( IsDirectory ) { throw new InvalidOperationException ( string.Format ( ZipArchive.InvariantCulture , "Cannot extract directory to a stream ('{0}'). Use the ZipArchive.Extract method instead.", Path ) ) ; }
+			if ( !IsFile ) { throw new InvalidOperationException ( string.Format ( ZipArchive.InvariantCulture , "Cannot extract item other than file to a stream ('{0}').", Path ) ) ; }
 			if ( internalItem.IsDeleted ) { throw new InvalidOperationException ( "Item is already deleted." ) ; }
-			internalItem.Context.Archive.BeginOperation ();
+			internalItem.Context.Archive.CheckIsBusy ();
 			try
 			{
-				return internalItem.Context.Archive.ExtractItem ( this, outputStream ) ;
+				return internalItem.Context.Archive.ExtractInternal ( this, outputStream ) ;
 			}
 			finally
 			{
-				internalItem.Context.Archive.EndOperation ();
+				internalItem.Context.Archive.SetIdle ();
 			}
 		}
 
@@ -473,8 +438,8 @@ namespace AlsaVia.IO.Compression
 		public override Byte [ ] ExtractToArray()
 		{
 			if ( internalItem.Context.Archive.IsDisposed ) { throw new ObjectDisposedException ( "ZipArchive", "ZipArchive object was disposed.") ; }
-			if ( IsDirectory ) { throw new InvalidOperationException ( string.Format ( ZipArchive.Culture , "Cannot extract directory to a byte array ('{0}'). Use the ZipArchive.Extract method instead.", Path ) ) ; }
-			if ( !IsFile ) { throw new InvalidOperationException ( string.Format ( ZipArchive.Culture , "Cannot extract item other than file to a byte array ('{0}').", Path ) ) ; }
+			if ( IsDirectory ) { throw new InvalidOperationException ( string.Format ( ZipArchive.InvariantCulture , "Cannot extract directory to a byte array ('{0}'). Use the ZipArchive.Extract method instead.", Path ) ) ; }
+			if ( !IsFile ) { throw new InvalidOperationException ( string.Format ( ZipArchive.InvariantCulture , "Cannot extract item other than file to a byte array ('{0}').", Path ) ) ; }
 			if ( internalItem.IsDeleted ) { throw new InvalidOperationException ( "Item is already deleted." ) ; }
 			// Lengths above Int32.MaxValue cannot fit in a single array, so they are rejected
 			// before the int cast below could overflow.
@@ -483,10 +448,10 @@ namespace AlsaVia.IO.Compression
 			// the cast out of the constructor.
 			using ( MemoryStream stream = new MemoryStream ( Math.Max ( 0, ( Int32 ) internalItem.Length ) ) )
 			{
-				internalItem.Context.Archive.BeginOperation ();
+				internalItem.Context.Archive.CheckIsBusy ();
 				try
 				{
-					internalItem.Context.Archive.ExtractItem ( this, stream );
+					internalItem.Context.Archive.ExtractInternal ( this, stream );
 					// When the capacity matched the extracted size exactly, the internal buffer is
 					// returned with no copy. Otherwise ToArray trims it. For example, a 10-byte
 					// item whose buffer grew to 256 bytes returns a 10-byte copy.
@@ -494,7 +459,7 @@ namespace AlsaVia.IO.Compression
 				}
 				finally
 				{
-					internalItem.Context.Archive.EndOperation ();
+					internalItem.Context.Archive.SetIdle ();
 				}
 			}
 		}
@@ -505,20 +470,20 @@ namespace AlsaVia.IO.Compression
 			if ( targetFilePath == null ) { throw new ArgumentNullException ( "targetFilePath", "Path cannot be null." ) ; }
 			if ( targetFilePath.Trim().Length == 0 ) { throw new ArgumentException ( "Path cannot be empty." , "targetFilePath" ) ; }
 			if ( internalItem.Context.Archive.IsDisposed ) { throw new ObjectDisposedException ( "ZipArchive", "ZipArchive object was disposed." ) ; }
-			if ( IsDirectory ) { throw new InvalidOperationException ( string.Format ( ZipArchive.Culture , "Cannot extract directory to a file ('{0}'). Use the ZipArchive.Extract method instead.", Path ) ) ; }
-			if ( !IsFile ) { throw new InvalidOperationException ( string.Format ( ZipArchive.Culture , "Cannot extract item other than file to a file ('{0}').", Path ) ) ; }
+			if ( IsDirectory ) { throw new InvalidOperationException ( string.Format ( ZipArchive.InvariantCulture , "Cannot extract directory to a file ('{0}'). Use the ZipArchive.Extract method instead.", Path ) ) ; }
+			if ( !IsFile ) { throw new InvalidOperationException ( string.Format ( ZipArchive.InvariantCulture , "Cannot extract item other than file to a file ('{0}').", Path ) ) ; }
 			if ( internalItem.IsDeleted ) { throw new InvalidOperationException ( "Item is already deleted." ) ; }
 			// The path is made absolute before the operation starts, so a relative path is
 			// resolved against the current directory at call time.
-			targetFilePath = IOSupport.GetFullPath ( targetFilePath );
-			internalItem.Context.Archive.BeginOperation ();
+			targetFilePath = PathHelper.GetFullPath ( targetFilePath );
+			internalItem.Context.Archive.CheckIsBusy ();
 			try
 			{
-				return internalItem.Context.Archive.ExtractItem ( this, targetFilePath ) ;
+				return internalItem.Context.Archive.ExtractInternal ( this, targetFilePath ) ;
 			}
 			finally
 			{
-				internalItem.Context.Archive.EndOperation ();
+				internalItem.Context.Archive.SetIdle ();
 			}
 		}
 
@@ -534,17 +499,17 @@ namespace AlsaVia.IO.Compression
 			Check.ValidateEnum ( defaultActionOnExistingFiles, "defaultActionOnExistingFiles", true );
 			if ( internalItem.Context.Archive.IsDisposed ) { throw new ObjectDisposedException ( "ZipArchive", "ZipArchive object was disposed." ) ; }
 			if ( internalItem.IsDeleted ) { throw new InvalidOperationException ( "Item is already deleted." ) ; }
-			targetDirectoryPath = IOSupport.GetFullPath ( targetDirectoryPath );
-			internalItem.Context.Archive.BeginOperation ();
+			targetDirectoryPath = PathHelper.GetFullPath ( targetDirectoryPath );
+			internalItem.Context.Archive.CheckIsBusy ();
 			try
 			{
 				// Unlike the single-file methods, this accepts any item type, including
 				// directories, and leaves the type handling to ExtractItems.
-				return internalItem.Context.Archive.ExtractItems ( this, targetDirectoryPath, mode, defaultActionOnExistingFiles ) ;
+				return internalItem.Context.Archive.ExtractItem ( this, targetDirectoryPath, mode, defaultActionOnExistingFiles ) ;
 			}
 			finally
 			{
-				internalItem.Context.Archive.EndOperation ();
+				internalItem.Context.Archive.SetIdle ();
 			}
 		}
 
@@ -556,18 +521,18 @@ namespace AlsaVia.IO.Compression
 		public override ArchiveOperationResult Delete ( SearchMode mode, ArchiveSaveAction action )
 		{
 			Check.ValidateEnum ( mode, "mode" );
-			SaveActionCheck.ValidateEnum ( action, "action" );
+			Check.ValidateEnum ( action, "action" );
 			if ( internalItem.Context.Archive.IsDisposed ) { throw new ObjectDisposedException ( "ZipArchive", "ZipArchive object was disposed." ) ; }
 			if ( internalItem.Context.Archive.IsReadOnly ) { throw new InvalidOperationException ( "Cannot delete items because the ZIP archive is not open for writing." ) ; }
 			if ( internalItem.IsDeleted ) { throw new InvalidOperationException ( "Item is already deleted." ) ; }
-			internalItem.Context.Archive.BeginOperation ();
+			internalItem.Context.Archive.CheckIsBusy ();
 			try
 			{
 				return internalItem.Context.Archive.DeleteItem ( this, mode, action ) ;
 			}
 			finally
 			{
-				internalItem.Context.Archive.EndOperation ();
+				internalItem.Context.Archive.SetIdle ();
 			}
 		}
 
@@ -579,12 +544,12 @@ namespace AlsaVia.IO.Compression
 			if ( newName.Length == 0 ) { throw new ArgumentException( "Name cannot be empty.", "newName" ) ; }
 			// Invalid characters are taken from the archive options, so what counts as invalid
 			// depends on the archive's configuration.
-			if ( newName.IndexOfAny ( internalItem.Context.Archive.Options.InvalidNameCharacters ) >= 0 ) { throw new ArgumentException ( "Name contains invalid character." , "newName" ) ; }
+			if ( newName.IndexOfAny ( internalItem.Context.Archive.Options.invalidNameChars ) >= 0 ) { throw new ArgumentException ( "Name contains invalid character." , "newName" ) ; }
 			if ( internalItem.Context.Archive.IsDisposed ) { throw new ObjectDisposedException ( "ZipArchive", "ZipArchive object was disposed." ) ; }
 			if ( internalItem.Context.Archive.IsReadOnly ) { throw new InvalidOperationException ( "Cannot move or rename items because the ZIP archive is not open for writing." ) ; }
 			if ( internalItem.IsDeleted ) { throw new InvalidOperationException ( "Item is already deleted." ) ; }
 			if ( internalItem.IsRootDirectory ) { throw new InvalidOperationException ( "Cannot rename root directory." ) ; }
-			internalItem.Context.Archive.BeginOperation();
+			internalItem.Context.Archive.CheckIsBusy();
 			try
 			{
 				// Only the final name segment is replaced; the item stays in its parent directory.
@@ -592,7 +557,7 @@ namespace AlsaVia.IO.Compression
 			}
 			finally
 			{
-				internalItem.Context.Archive.EndOperation ();
+				internalItem.Context.Archive.SetIdle ();
 			}
 		}
 
@@ -612,7 +577,7 @@ namespace AlsaVia.IO.Compression
 			// must release it.
 			Boolean calledUnlocked = false;
 			// BeginOperation is called with true here, unlike the other methods in this class.
-			internalItem.Context.Archive.BeginOperation(true);
+			internalItem.Context.Archive.CheckIsBusy(true);
 			try
 			{
 				// A password given explicitly, even an empty one, skips the archive password and
@@ -621,16 +586,16 @@ namespace AlsaVia.IO.Compression
 				{
 					password = internalItem.Context.Archive.Password;
 					// RequestPassword may still give null; that value is passed on as it is.
-					if ( password == null ) { password = internalItem.Context.Archive.RequestPassword ( null, Path , null, true ); }
+					if ( password == null ) { password = internalItem.Context.Archive.OnPasswordRequired ( null, Path , null, true ); }
 				}
 				Int64 length;
-				Stream stream = internalItem.Context.Archive.OpenItemStream ( this, null , password, true, out length );
+				Stream stream = internalItem.Context.Archive.DoWorkExtractCore ( this, null , password, true, out length );
 				calledUnlocked = true;
 				return stream;
 			}
 			finally
 			{
-				if ( !calledUnlocked ) { internalItem.Context.Archive.EndOperation(); }
+				if ( !calledUnlocked ) { internalItem.Context.Archive.SetIdle(); }
 			}
 		}
 

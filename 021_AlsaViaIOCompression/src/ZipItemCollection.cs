@@ -91,7 +91,7 @@ namespace AlsaVia.IO.Compression
 
 		public new IEnumerator<ZipItem> GetEnumerator()
 		{
-			return EnumeratorAdapter.Cast<ZipItem>(Items.GetEnumerator());
+			return AlsaVia.EnumeratorAdapter.AsTypedEnumerator<ZipItem>(Items.GetEnumerator());
 		}
 
 		#region IList<ZipItem> Members

@@ -7,54 +7,36 @@ namespace AlsaVia.IO.Compression
     /// <summary>
     /// Exposes an event handler that provides information when an asynchronous operation has completed.
     /// </summary>
-    [PermissionSet(SecurityAction.InheritanceDemand, Unrestricted = true)]
-    [PermissionSet(SecurityAction.LinkDemand, Unrestricted = true)]
-    [PermissionSet(SecurityAction.Demand, Unrestricted = true)]
     public delegate void ZipAddCompletedEventHandler(object sender, ZipAddCompletedEventArgs e);
 
 
     /// <summary>
     /// Exposes an event handler that provides information when an asynchronous operation has completed.
     /// </summary>
-    [PermissionSet(SecurityAction.InheritanceDemand, Unrestricted = true)]
-    [PermissionSet(SecurityAction.LinkDemand, Unrestricted = true)]
-    [PermissionSet(SecurityAction.Demand, Unrestricted = true)]
     public delegate void ZipExtractCompletedEventHandler(object sender, ZipExtractCompletedEventArgs e);
 
 
     /// <summary>
     /// Exposes an event handler that provides information when an asynchronous operation has completed.
     /// </summary>
-    [PermissionSet(SecurityAction.InheritanceDemand, Unrestricted = true)]
-    [PermissionSet(SecurityAction.LinkDemand, Unrestricted = true)]
-    [PermissionSet(SecurityAction.Demand, Unrestricted = true)]
     public delegate void ZipDeleteCompletedEventHandler(object sender, ZipDeleteCompletedEventArgs e);
 
 
     /// <summary>
     /// Exposes an event handler that provides information when an asynchronous operation has completed.
     /// </summary>
-    [PermissionSet(SecurityAction.InheritanceDemand, Unrestricted = true)]
-    [PermissionSet(SecurityAction.LinkDemand, Unrestricted = true)]
-    [PermissionSet(SecurityAction.Demand, Unrestricted = true)]
     public delegate void ZipSaveCompletedEventHandler(object sender, ZipSaveCompletedEventArgs e);
 
 
     /// <summary>
     /// Exposes an event handler that provides information when an asynchronous operation has completed.
     /// </summary>
-    [PermissionSet(SecurityAction.InheritanceDemand, Unrestricted = true)]
-    [PermissionSet(SecurityAction.LinkDemand, Unrestricted = true)]
-    [PermissionSet(SecurityAction.Demand, Unrestricted = true)]
     public delegate void ZipMoveCompletedEventHandler(object sender, ZipMoveCompletedEventArgs e);
 
 
     /// <summary>
     /// Exposes an event handler that provides information when an asynchronous operation has completed.
     /// </summary>
-    [PermissionSet(SecurityAction.InheritanceDemand, Unrestricted = true)]
-    [PermissionSet(SecurityAction.LinkDemand, Unrestricted = true)]
-    [PermissionSet(SecurityAction.Demand, Unrestricted = true)]
     public delegate void ZipGetItemsCompletedEventHandler(object sender, ZipGetItemsCompletedEventArgs e);
 
 

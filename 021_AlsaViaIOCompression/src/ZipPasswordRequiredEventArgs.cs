@@ -73,10 +73,10 @@ namespace AlsaVia.IO.Compression
             get { return _action; }
             set
             {
-                value.ThrowIfNotDefined("value");
+                Check.ValidateEnum(value, "value");
                 // Combined values pass only if every bit is in the offered set.
                 if (!IsActionPossible(value))
-                    throw new InvalidOperationException(string.Format(ZipArchive._thr, Res.Global_InvalidActionForState, value));
+                    throw new InvalidOperationException(string.Format(ZipArchive.InvariantCulture, Res.Global_InvalidActionForState, value));
 
                 _action = value;
             }

@@ -1,6 +1,7 @@
 namespace AlsaVia.IO.Compression
 {
     using System;
+    using AlsaVia.FileSystem;
     using System.Security.Permissions;
 
     /// <summary>
@@ -140,11 +141,11 @@ namespace AlsaVia.IO.Compression
             {
                 // Undefined enum values are rejected first, so an out-of-range value fails as an
                 // argument error rather than as an action that is not possible.
-                value.ThrowIfNotDefined("value");
+                Check.ValidateEnum(value, "value");
                 // A combined value passes only if every bit in it is possible. For example, if the
                 // possible set is Rename|Skip, then Rename passes and Rename|Cancel throws.
                 if (!IsActionPossible(value))
-                    throw new InvalidOperationException(string.Format(ZipArchive._thr, Res.Global_InvalidActionForState, value));
+                    throw new InvalidOperationException(string.Format(ZipArchive.InvariantCulture, Res.Global_InvalidActionForState, value));
 
                 _action = value;
             }
@@ -170,21 +171,21 @@ namespace AlsaVia.IO.Compression
                 // Only the characters supplied at construction are checked. Length and reserved
                 // names are not checked here.
                 if (value.IndexOfAny(_invalidPathChars) >= 0)
-                    throw new ArgumentException(string.Format(ZipArchive._thr, Res.Global_PathContainsInvalidChar, value), "value");
+                    throw new ArgumentException(string.Format(ZipArchive.InvariantCulture, Res.Global_PathContainsInvalidChar, value), "value");
 
                 _nameSuggestion = value;
             }
         }
 
 
-        internal ZipProblemDetectedEventArgs(ZipException exception, ActionStruct defaultAction, ArchiveOperation operation, long sourceLength, DateTime sourceLastWriteTime, long destinationLength, DateTime destinationLastWriteTime, char[] invalidPathChars)
+        internal ZipProblemDetectedEventArgs(ZipException exception, FileProblemArgs defaultAction, ArchiveOperation operation, long sourceLength, DateTime sourceLastWriteTime, long destinationLength, DateTime destinationLastWriteTime, char[] invalidPathChars)
         {
             _operation      = operation;
             _exception      = exception;
-            _action         = defaultAction.Action;
+            _action         = (ArchiveProblemActions)defaultAction.Reaction;
             // Bit 0x200 is always cleared from the offered set, so no handler can select it
             // through Action even if the default offered it.
-            _possibleActions = (ArchiveProblemActions)((int)defaultAction.PossibleActions & ~0x200);
+            _possibleActions = (ArchiveProblemActions)((int)defaultAction.PossibleReactions & ~0x200);
             // The suggested name is taken as given. The NewName setter checks are not applied to
             // it.
             _nameSuggestion = defaultAction.NewName;

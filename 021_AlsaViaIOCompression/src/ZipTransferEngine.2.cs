@@ -1,6 +1,8 @@
 using AlsaVia.FileSystem;
 using System;
 using System.IO;
+using System.Collections.Generic;
+using AlsaVia.Threading;
 
 // Opt out Visual Studio code analysis (StyleCop) information, warnings, and errors, applicable within this code file only.
 #pragma warning disable 1591
@@ -11,210 +13,75 @@ namespace AlsaVia.IO.Compression
     internal partial class ZipTransferEngine : BaseFileTransferAdapter
     {
         private ZipArchive _archive;
+        private FileTransferType _action;
 
         public ZipTransferEngine(ZipArchive archive)
         {
             _archive = archive;
         }
 
-        /// <summary>
-        /// The engine reports these capabilities to the base class: no move, copy or link,
-        /// extraction is supported, and appending to items is not.
-        /// </summary>
-        protected override Nullable<int> PreferredChecksumIndex { get { return 1; } }
-        protected override bool ___ddNGC { get { return false; } }      // The engine does not support to move, copy, or link items.
-        protected override bool ___ddEHC { get { return true; } }       // The engine support item extraction. (provides item data)
-        protected override bool ___ddHHC { get { return false; } }      // The engine does not support to append data to items.
-        protected override string ___ddMGC { get { return _archive.FilePath; } }
-
-        protected override string ___ddVAC(string path)
+        protected override Exception CreateOperationException(string text)
         {
-            return "Cannot add the file that represents the ZIP archive itself.";
+            return new ZipException(text, ArchiveProblemType.ItemNotFound);
         }
 
-        protected override string NormalizePath(string path)
+        protected override Exception CreateTransferException(string text, Exception sourceExcept, FileTransferIssueType type)
         {
-            // A path that trims down to nothing, such as the archive root, becomes a single
-            // directory separator, so the root still has a non-empty name.
-            string normalizedPath = _archive.___ddFM(path).TrimEnd(___ddYDC);
-            return normalizedPath.Length == 0 ? ForwardSlashChar.ToString() : normalizedPath;
+            return new ZipException(text, sourceExcept, type == FileTransferIssueType.FileExists ? ArchiveProblemType.FileExists : ArchiveProblemType.CannotProcessFile, null, null);
         }
 
-        protected override void BeginOperation()
+        protected override bool ChecksumsMatch(FileItem source, FileItem destination)
         {
-            _archive.___ddH5K();
-        }
-
-        protected override Exception TranslateAbortException(Exception sourceExcept)
-        {
-            if (sourceExcept == null)
-                return null;
-
-            // Only a cancellation wrapped as the inner exception is surfaced, as a new
-            // ZipException. Every other exception returns null.
-            ZipException cancelEx = sourceExcept.InnerException as ZipException;
-            if (cancelEx != null && cancelEx.ProblemType == ArchiveProblemType.OperationCanceled)
-                return new ZipException(cancelEx.Message, cancelEx);
-
-            return null;
-        }
-
-        protected override bool ChecksumsMatch(___ddJAC source, ___ddJAC destination)
-        {
-            LocalItem localItem = source.___ddPB as LocalItem;
+            LocalFileItem localItem = source as LocalFileItem;
+            ZipItem zipItem = destination as ZipItem;
+            if (localItem == null)
+            {
+                // Extracting: the archive item is the source.
+                localItem = destination as LocalFileItem;
+                zipItem = source as ZipItem;
+            }
             if (localItem == null || localItem.IsDirectory)
                 throw new ZipException("Invalid local item to calculate a checksum.", ArchiveProblemType.InternalError);
 
-            ZipItem zipItem = destination.___ddPB as ZipItem;
             if (zipItem == null || zipItem.IsDirectory)
                 throw new ZipException("Invalid zip item to calculate a checksum.", ArchiveProblemType.InternalError);
 
             // The checksum comparison is valid only between a local file and a zip file entry;
             // directories on either side throw an internal error.
-            return zipItem.Crc32 == localItem.ComputeCrc32();
+            Crc32 crc = new Crc32();
+            using (FileStream fs = File.OpenRead(localItem.FullPath))
+                crc.UpdateFromStream(fs);
+            return zipItem.Crc32 == crc.Value;
         }
 
-        protected override ___ddJAC GetItemOrLink(string path, bool sourcePath, ___ddJAC linkItem)
-        {
-            throw new ZipException("ResolveLink method not supported.", ArchiveProblemType.InternalError);
-        }
-
-        protected override ___ddJAC GetItem(string path, ___ddJAC linkItem)
+        protected override FileItem GetItem(string path)
         {
             // Search item by path.
-            ZipItem zipItem = _archive.___ddWAC(path, false);
-
-            if (zipItem == null)
-                return null;
-
-            // With no link context, or when the link item passes the ___ddAEC check, the found
-            // item is returned as is. Otherwise the linked ZipItem is returned only if its
-            // ___ddKXK equals the found item's, and null signals no match.
-            if (linkItem == null || linkItem.___ddAEC)
-                return new ___ddJAC(zipItem, zipItem.Name, path);
-
-            ZipItem zip = linkItem.___ddPB as ZipItem;
-            if (zip == null)
-                throw new ZipException("Invalid item.", ArchiveProblemType.InternalError);
-
-            return zip.___ddKXK == zipItem.___ddKXK ? new ___ddJAC(zip, zip.Name, path) : null;
+            return _archive.GetItemCore(path, false);
         }
 
-        protected override int EnumerateItems(___ddKAC transferTask, bool addItemsToActiveRegion)
+        protected override IEnumerable<FileItem> EnumerateItems(string directoryPath)
         {
-            ZipItemCollection items = _archive.___ddOCM(transferTask.___ddUDC);
-
-            if (addItemsToActiveRegion)
+            ZipItemCollection items = _archive.GetItemsInDirectory(directoryPath);
+            List<FileItem> list = new List<FileItem>();
+            for (int i = 0; i < items.Count; i++)
             {
-                // The active region is saved before the loop and restored in finally, because
-                // ___ddRAC and ___ddVEC.___ddF change it for each unsupported item.
-                ___ddC region = ___ddVEC.___ddHD();
-                try
-                {
-                    for (int i = 0; i < items.Count; i++)
-                    {
-                        // Items that cannot be extracted are reported and skipped, with continue,
-                        // so they are never added to the region. The options decide whether the
-                        // problem handler throws or skips.
-                        if (___ddAE && !items[i].___ddN9K.___ddQ7K(true))
-                        {
-                            // An item that cannot be extracted.
-                            string itemPath = ___ddRAC(transferTask.___ddUDC, items[i].Name, true);
-                            string destinationPath = ___ddRAC(transferTask.___ddXD, items[i].Name, false);
-                            ___ddVEC.___ddF(items[i], itemPath, destinationPath);
-
-                            Exception ex = CreateTransferException(string.Format(BaseFileTransferAdapter.FormatCulture, "Item cannot be extracted ('{0}'). Item type or compression method or encryption method is not supported.", 
-                                itemPath), null, ActionRequiredReason.FileNotSupported);
-
-                            BatchProblemReactions actionOptions;
-                            switch (_archive.Options.UnsupportedFeatureExtractMode)
-                            {
-                                case ArchiveUnsupportedFeatureExtractMode.ThrowException:
-                                    actionOptions = BatchProblemReactions.Fail;
-                                    break;
-
-                                case ArchiveUnsupportedFeatureExtractMode.SkipAll:
-                                    actionOptions = BatchProblemReactions.Skip;
-                                    break;
-
-                                default:
-                                    throw new ZipException("Invalid ArchiveUnsupportedFeatureExtractMode.", ArchiveProblemType.InternalError);
-                            }
-
-                            BatchProblemReactions unused;
-                            ___ddQBC(ex, ActionRequiredReason.ItemNotSupported, transferTask.___ddPB, null,
-                                     actionOptions, BatchProblemReactions.Skip, out unused);
-
-                            continue;
-                        }
-
-                        // Directories and links are always added. Files are added only when their
-                        // path fully matches the task's file set.
-                        if (items[i].IsDirectory || items[i].IsLink ||
-                            transferTask.___ddREC.___ddMAC(items[i].Path, ___ddWEC, FileSetMatchMode.MatchFull))
-                        {
-                            // Adds the item to a region to permit skipping during internal processing.
-                            ___ddWCC(transferTask, CreateLocalItem(items[i]));
-                        }
-                    }
-                }
-                finally
-                {
-                    ___ddVEC = region;
-                }
+                // Items that cannot be extracted are skipped when the options say so; otherwise
+                // extracting them fails.
+                if (_action == FileTransferType.Download && !items[i].InternalItem.CanExtract(true) &&
+                    _archive.Options.UnsupportedFeatureExtractMode == ArchiveUnsupportedFeatureExtractMode.SkipAll)
+                    continue;
+                list.Add(items[i]);
             }
-
-            // The returned count covers every item found, including unsupported items that were
-            // skipped.
-            return items.Count;
-        }
-
-        protected override char ForwardSlashChar { get { return Path.DirectorySeparatorChar; } }
-
-        protected override char BackslashChar { get { return Path.AltDirectorySeparatorChar; } }
-
-        protected override char[] InvalidNameChars { get { return _archive.Options.___ddPE; } }
-
-        protected override bool IsRecheckRequired()
-        {
-            return true;
-        }
-
-        protected override Exception CreateOperationException(string text)
-        {
-            return new ZipException(text);
-        }
-
-        protected override Exception ___ddXAC(string text)
-        {
-            return new ZipException(text, ArchiveProblemType.ItemNotFound);
-        }
-
-        protected override Exception CreateTransferException(string text, Exception sourceExcept, ActionRequiredReason type)
-        {
-            return new ZipException(text, sourceExcept, type, ___ddVEC.___ddBB, ___ddVEC.___ddZA);
+            return list;
         }
 
         protected override void CreateDirectory(string destinationPath)
         {
-            // In file-and-directory mode an empty directory is always created. Otherwise it is
-            // skipped when the active task's item is a file.
-            if (_archive.Options.___ddLDM)
-            {
-                // File and Directory mode, create empty directory.
-                _archive.___ddG6C(destinationPath, ___ddVEC.___ddZA, ___ddU5K.___ddY0B);
-            }
-            else
-            {
-                ___ddKAC activeTask = ___ddQGC();
-
-                // Create the directory unless the processing task implies files.
-                if (activeTask == null || !activeTask.___ddPB.IsFile)
-                    _archive.___ddG6C(destinationPath, ___ddVEC.___ddZA, ___ddU5K.___ddY0B);
-            }
+            _archive.CreateDirectoryCore(destinationPath, null, CommitMode.Deferred);
         }
 
-        protected override long UploadFile(___ddJAC source, ___ddJAC destination, string sourcePath, string destinationPath, bool notify)
+        protected override long UploadFile(FileItem source, FileItem destination, string sourcePath, string destinationPath, bool notify)
         {
             try
             {
@@ -222,17 +89,18 @@ namespace AlsaVia.IO.Compression
                 // before the new data is compressed into it.
                 if (notify)
                 {
-                    ZipItem zip = destination.___ddPB as ZipItem;
+                    ZipItem zip = destination as ZipItem;
                     if (zip == null || zip.IsDirectory)
                         throw new ZipException("Invalid item to compress.", ArchiveProblemType.InternalError);
 
-                    _archive.___ddF6K(zip, false);
+                    _archive.DeleteEntry(zip, false);
                 }
 
-                return _archive.___ddHBM(
-                    sourcePath, destinationPath, new ZipProgressChangedEventArgs(ArchiveOperation.Add,
-                    ArchiveOperationStep.FileDataBlockProcessed, destinationPath, sourcePath, source.Length, source.LastWriteTime,
-                    0, ___ddVEC.___ddQB, ___ddVEC.___ddVB, ___ddVEC.___ddWB, ___ddVEC.___ddRB, ___ddVEC.___ddYD));
+                if (string.Equals(System.IO.Path.GetFullPath(sourcePath), _archive.FilePath, StringComparison.Ordinal))
+                    throw new ZipException("Cannot add the file that represents the ZIP archive itself.", ArchiveProblemType.InvalidPath);
+
+                return _archive.AddFileEntry(
+                    sourcePath, destinationPath, ZipProgressChangedEventArgs.Create(ArchiveOperation.Add, destinationPath, sourcePath, source.Length, source.LastWriteTime));
             }
             catch (UnauthorizedAccessException inner)
             {
@@ -246,25 +114,18 @@ namespace AlsaVia.IO.Compression
             }
         }
 
-        protected override long UploadFile(___ddJAC source, ___ddJAC destination, string sourcePath, string destinationPath, long offset, long size)
-        {
-            throw new ZipException("Appending data to archive items is not supported.", ArchiveProblemType.InternalError);
-        }
-
-        protected override long DownloadFile(___ddJAC source, ___ddJAC destination, string sourcePath, string destinationPath, bool notify)
+        protected override long DownloadFile(FileItem source, FileItem destination, string sourcePath, string destinationPath, bool notify)
         {
             long processedByteCount;
 
             try
             {
-                ZipItem zip = source.___ddPB as ZipItem;
+                ZipItem zip = source as ZipItem;
                 if (zip == null || zip.IsDirectory)
                     throw new ZipException("Invalid item to extract.", ArchiveProblemType.InternalError);
 
-                processedByteCount = _archive.___ddZBM(
-                    zip, destinationPath, new ZipProgressChangedEventArgs(ArchiveOperation.Extract,
-                    ArchiveOperationStep.FileDataBlockProcessed, sourcePath, destinationPath, zip.Length, zip.LastWriteTime ?? DateTime.MinValue,
-                    0, ___ddVEC.___ddQB, ___ddVEC.___ddVB, ___ddVEC.___ddWB, ___ddVEC.___ddRB, ___ddVEC.___ddYD));
+                processedByteCount = _archive.ExtractToFile(
+                    zip, destinationPath, ZipProgressChangedEventArgs.Create(ArchiveOperation.Extract, sourcePath, destinationPath, zip.Length, zip.LastWriteTime));
             }
             catch (UnauthorizedAccessException inner)
             {
@@ -293,27 +154,22 @@ namespace AlsaVia.IO.Compression
             return processedByteCount;
         }
 
-        protected override long DownloadFile(___ddJAC source, ___ddJAC destination, string sourcePath, string destinationPath, long offset, long size)
+        protected override void DeleteItem(FileItem source, string destinationPath)
         {
-            throw new ZipException("Appending data from archive items is not supported.", ArchiveProblemType.InternalError);
-        }
-
-        protected override void DeleteItem(___ddJAC source, string destinationPath)
-        {
-            ZipItem item = source.___ddPB as ZipItem;
+            ZipItem item = source as ZipItem;
             if (item == null)
                 throw new ZipException("Invalid item to extract.", ArchiveProblemType.InternalError);
 
-            // The second argument is true only while the active task is a Delete.
-            _archive.___ddF6K(item, ___ddVEC.___ddWA == FileTransferType.Delete);
+            // The second argument is true only while the operation is a Delete.
+            _archive.DeleteEntry(item, _action == FileTransferType.Delete);
         }
 
-        protected override void OnProblemDetected(FileProblemArgs failureInfo, ___ddJAC source, ___ddJAC destination)
+        protected override void OnProblemDetected(FileProblemArgs failureInfo, FileItem source, FileItem destination)
         {
-            // The problem event is raised only when ___ddTAD is set; otherwise failureInfo keeps
+            // The problem event is raised only when a handler is set; otherwise failureInfo keeps
             // the action it already had. A missing source or destination is reported with size -1
             // and DateTime.MinValue.
-            if (_archive.___ddTAD)
+            if (_archive.HasProblemDetectedHandler)
             {
                 long sourceSize, destinationSize;
 				DateTime sourceTime = DateTime.MinValue, destinationTime = DateTime.MinValue;
@@ -326,7 +182,7 @@ namespace AlsaVia.IO.Compression
                 }
                 else
                 {
-                    sourceSize = source.Length;
+                    sourceSize = source.IsDirectory ? 0 : source.Length;
                     sourceTime = source.LastWriteTime ?? DateTime.MinValue;
                 }
 
@@ -337,16 +193,16 @@ namespace AlsaVia.IO.Compression
                 }
                 else
                 {
-                    destinationSize = destination.Length;
+                    destinationSize = destination.IsDirectory ? 0 : destination.Length;
                     destinationTime = destination.LastWriteTime ?? DateTime.MinValue;
                 }
 
                 ZipProblemDetectedEventArgs e = new ZipProblemDetectedEventArgs(itemEx, failureInfo,
-                    ToArchiveOperation(___ddVEC.___ddWA), sourceSize, sourceTime, destinationSize, destinationTime,
-                    ___ddPFC ? InvalidNameChars : BaseFileTransferAdapter.___ddDJC);
+                    ToArchiveOperation(_action), sourceSize, sourceTime, destinationSize, destinationTime,
+                    failureInfo.InvalidFileNameChars);
 
                 // Invoke the event.
-                _archive.___ddU9B(new ___ddR9B<ZipProblemDetectedEventArgs>(_archive.___ddRAD), e);
+                _archive.ReportEvent(new AlsaVia.Threading.EventCallback<ZipProblemDetectedEventArgs>(_archive.OnProblemDetected), e);
 
                 // The handler's chosen action and new name are written back to failureInfo, so the
                 // framework goes on as the handler decided.
@@ -355,15 +211,15 @@ namespace AlsaVia.IO.Compression
             }
         }
 
-        protected override void ___ddSAC(TransferOperation processState)
+        protected override void OnStep(TransferEntry entry)
         {
-            base.___ddSAC(processState);
+            base.OnStep(entry);
 
-            // State ___ddPC is excluded from progress events. Every other state is cast straight
-            // to ArchiveOperationStep, so the two enums must share values.
-            if (_archive.___ddL9K && processState != TransferOperation.___ddPC)
+            // The states are cast straight to ArchiveOperationStep, so the two enums must share
+            // values.
+            if (_archive.HasProgressChangedHandler && Enum.IsDefined(typeof(ArchiveOperationStep), (int)entry.State))
             {
-                ArchiveOperationStep step = (ArchiveOperationStep) processState;
+                ArchiveOperationStep step = (ArchiveOperationStep) entry.State;
 
                 // Raise event to support progress monitoring.
                 long processedBytes = 0;
@@ -373,15 +229,15 @@ namespace AlsaVia.IO.Compression
                     step == ArchiveOperationStep.FileDeleted ||
                     step == ArchiveOperationStep.FileProcessingFailed)
                 {
-                    processedBytes = _archive.___ddTCM;
+                    processedBytes = _archive.CurrentBytes;
                 }
 
+                bool upload = _action == FileTransferType.Upload;
                 ZipProgressChangedEventArgs e =
-                    new ZipProgressChangedEventArgs(ToArchiveOperation(___ddVEC.___ddWA), step, ___ddVEC.___ddBB,
-                        ___ddVEC.___ddZA, ___ddVEC.___ddPB.Length, ___ddVEC.___ddPB.LastWriteTime ?? DateTime.MinValue,
-                        processedBytes, ___ddVEC.___ddQB, ___ddVEC.___ddVB, ___ddVEC.___ddWB, ___ddVEC.___ddRB,
-                        ___ddVEC.___ddYD);
-                _archive.___ddQ9B(new ___ddR9B<ZipProgressChangedEventArgs>(_archive.___ddV8K), e);
+                    new ZipProgressChangedEventArgs(ToArchiveOperation(_action), step, upload ? entry.DestinationPath : entry.SourcePath,
+                        upload ? entry.SourcePath : entry.DestinationPath, entry.Item.IsDirectory ? 0 : entry.Item.Length, entry.Item.LastWriteTime,
+                        processedBytes, FilesTotal, FilesProcessed, FilesTransferred, BytesTotal, BytesTransferred);
+                _archive.ReportEvent2(new AlsaVia.Threading.EventCallback<ZipProgressChangedEventArgs>(_archive.OnProgressChanged), e);
             }
         }
 

@@ -9,70 +9,61 @@ namespace AlsaVia.IO.Compression
     // Helper tasks
     internal partial class ZipTransferEngine
     {
-        public void ProcessOperation(ArchiveOperation operation, ___ddHAC source, string destinationPath, FileCopyType transferMethod, OverwriteMode actionOnExistingFiles)
+        public void ProcessOperation(ArchiveOperation operation, FileSetEnumerator source, string destinationPath, FileCopyType transferMethod, OverwriteMode actionOnExistingFiles)
         {
-            ___ddRGC(ToTransferAction(operation), source, destinationPath, transferMethod, _archive.Options.MultiFileMoveMode, _archive.Options.MultiFileLinkMode,
-                     actionOnExistingFiles, null);
+            _action = ToTransferAction(operation);
+            foreach (FileSetSource set in source)
+                RunTransfer(_action, set.List, destinationPath, transferMethod, _archive.Options.MultiFileMoveMode, _archive.Options.MultiFileLinkMode,
+                     actionOnExistingFiles);
         }
 
         // Builds zip item collection.
-        public ZipItemCollection GetItems(___ddHAC source, ArchiveItemTypes itemTypes)
+        public ZipItemCollection GetItems(FileSetEnumerator source, ArchiveItemTypes itemTypes)
         {
-            ___ddRGC(
-                FileTransferType.List, source, null, FileCopyType.Copy, 
-                FileModeMode.None, _archive.Options.MultiFileLinkMode, OverwriteMode.Overwrite, null);
-
             ZipItemCollection collection = new ZipItemCollection();
-
-            // The list is walked from the last entry to the first, so items are added to the
-            // collection in reverse order of the transfer list.
-            for (int i = ___ddUEC.Count - 1; i >= 0; i--)
+            _action = FileTransferType.List;
+            foreach (FileSetSource set in source)
             {
-                ___ddJAC item = ___ddUEC[i].___ddPB;
-                // For a link, the target item is taken instead of the link itself. Anything that
-                // is not a ZipItem is an internal error, not a skipped entry.
-                ZipItem zip = (item.IsLink ? item.___ddBEC : item.___ddPB) as ZipItem;
+                RunTransfer(
+                    FileTransferType.List, set.List, null, FileCopyType.Copy,
+                    FileModeMode.None, _archive.Options.MultiFileLinkMode, OverwriteMode.Overwrite);
 
-                if (zip == null)
-                    throw new ZipException("A ZipItem expected.", ArchiveProblemType.InternalError);
+                // The list is walked from the last entry to the first, so items are added to the
+                // collection in reverse order of the transfer list.
+                for (int i = ProcessedItems.Count - 1; i >= 0; i--)
+                {
+                    // Anything that is not a ZipItem is an internal error, not a skipped entry.
+                    ZipItem zip = ProcessedItems[i].Item as ZipItem;
 
-                // Only items whose type is included in the requested item types are kept; an item
-                // type outside the mask is dropped silently.
-                if (___ddFXK.___ddTYK(itemTypes, zip.ItemType))
-                    collection.___ddT0(zip);
+                    if (zip == null)
+                        throw new ZipException("A ZipItem expected.", ArchiveProblemType.InternalError);
+
+                    // Only items whose type is included in the requested item types are kept; an item
+                    // type outside the mask is dropped silently.
+                    if (((int)itemTypes & (int)zip.ItemType) != 0)
+                        collection._Add(zip);
+                }
             }
 
             return collection;
         }
 
-        public void DeleteItems(ZipItem item, ___ddHAC source)
+        public void DeleteItems(ZipItem item, FileSetEnumerator source)
         {
-            // When item is null, the delete runs with no local item and relies on the source set
-            // alone.
-            ___ddRGC(FileTransferType.Delete, source, null, FileCopyType.Copy, 
-                FileModeMode.None, _archive.Options.MultiFileLinkMode, OverwriteMode.Overwrite, 
-                item != null ? CreateLocalItem(item) : null);
+            // The delete relies on the source set; the item (when given) is the one it starts from.
+            _action = FileTransferType.Delete;
+            foreach (FileSetSource set in source)
+                RunTransfer(FileTransferType.Delete, set.List, null, FileCopyType.Copy,
+                    FileModeMode.None, _archive.Options.MultiFileLinkMode, OverwriteMode.Overwrite);
         }
 
         public void ExtractItem(
             ZipItem item, string destinationPath, SearchMode searchMode, OverwriteMode actionOnExistingFiles)
         {
-            // Normalize the path name of a directory by appending '.'.
-            string sourcePath = item.IsDirectory ? Path.Combine(item.Path, ".") : item.Path;
-
-            // Extraction builds its own source set with retry-on-error turned off. The item itself
-            // is also passed as the local item, so the job starts from that entry.
-            ___ddRGC(
-                FileTransferType.Download,
-                new ___ddHAC(new ZipSourceSet(_archive.Options, sourcePath, searchMode, ArchiveOperation.Extract, false)),
-                destinationPath, FileCopyType.Copy,
-                FileModeMode.None, _archive.Options.MultiFileLinkMode, actionOnExistingFiles, CreateLocalItem(item));
-        }
-
-        // Creates a new local item that represents ZipItem.
-        ___ddJAC CreateLocalItem(ZipItem zipItem)
-        {
-            return new ___ddJAC(zipItem, zipItem.Name, zipItem.Path);
+            // Extraction builds its own source set from the item's path.
+            ProcessOperation(ArchiveOperation.Extract,
+                new FileSetEnumerator(new TransferFileSetEnumerator(_archive.Options, item.Path, searchMode, ArchiveOperation.Extract, false)),
+                destinationPath, FileCopyType.Copy, actionOnExistingFiles);
         }
 
         // Converts archive operation to region processing task.
