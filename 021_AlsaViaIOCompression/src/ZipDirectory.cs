@@ -64,8 +64,14 @@ namespace AlsaVia.IO.Compression
 			_comment = value;
 		}
 
-		/// <summary>The offset just past the last item's data, where the central directory goes.</summary>
-		public long ArchiveEnd { get; internal set; }
+		/// <summary>
+		/// The end of the archive as the file stands: past the end record once the directory is
+		/// committed, else past the last item's data (the directory written before is stale).
+		/// </summary>
+		public long ArchiveEnd
+		{
+			get { return _dir.Entries.IsCommitted ? _dir.CommittedEnd : _dir.NextHeaderOffset; }
+		}
 	}
 
 	/// <summary>
@@ -139,7 +145,7 @@ namespace AlsaVia.IO.Compression
 		public void Rollback()
 		{
 			Records.RemoveAll(r => r.State == ZipRecordState.New);
-			_dir.EndRecord.ArchiveEnd = _dir.DataEnd();
+			_dir.NextHeaderOffset = _dir.DataEnd();
 		}
 
 		/// <summary>Writes the central directory again, so the file matches the items kept.</summary>
@@ -167,6 +173,12 @@ namespace AlsaVia.IO.Compression
 		private readonly ZipEntries _entries;
 		private readonly ZipEndRecord _endRecord;
 		private long _dataStart;
+
+		/// <summary>Where the next item's local header (and the central directory) goes.</summary>
+		internal long NextHeaderOffset;
+
+		/// <summary>The end of the end record last written.</summary>
+		internal long CommittedEnd;
 
 		static ZipDirectory()
 		{
@@ -281,13 +293,14 @@ namespace AlsaVia.IO.Compression
 			_dataStart = shift;
 			foreach (ZipFileRecord r in _entries.Records)
 				_dataStart = Math.Min(_dataStart, r.HeaderOffset);
-			_endRecord.ArchiveEnd = cdOffset + shift;
+			NextHeaderOffset = cdOffset + shift;
+			CommittedEnd = s.Length;
 			// Non-zip data before the items or between the data and the directory cannot be kept
 			// when the archive is written.
-			if (shift != 0 || DataEnd() > _endRecord.ArchiveEnd)
-				_archive.CheckStreamState();
 			foreach (ZipFileRecord r in _entries.Records)
 				r.LoadDataEnd();
+			if (shift != 0 || DataEnd() > NextHeaderOffset)
+				_archive.CheckStreamState();
 		}
 
 		internal static void ReadFully(Stream s, byte[] buf, int count)
@@ -310,7 +323,8 @@ namespace AlsaVia.IO.Compression
 		{
 			_entries.IsModified = true;
 			_entries.IsCommitted = false;
-			if (mode == CommitMode.Immediate)
+			// Deferred changes wait for the end of their batch (or Save).
+			if (mode != CommitMode.Deferred)
 				Commit();
 		}
 
@@ -325,7 +339,7 @@ namespace AlsaVia.IO.Compression
 			path = ArchivePath.Normalize(_archive.Options, path, false);
 			CheckNew(path);
 			ZipFileRecord r = ZipFileRecord.CreateNew(this, path, true, attr, CompressionMethod.NoCompression, 0, ZipVersion.Directory, FileAttributes.Directory, Zip64Usage.Never);
-			r.HeaderOffset = _endRecord.ArchiveEnd;
+			r.HeaderOffset = NextHeaderOffset;
 			_entries.Records.Add(r);
 			r.PrepareDataAccess();
 			r.SetCrcAndLengths(Zip64Usage.Never, 0, 0, 0);
@@ -338,7 +352,7 @@ namespace AlsaVia.IO.Compression
 			path = ArchivePath.Normalize(_archive.Options, path, false);
 			CheckNew(path);
 			ZipFileRecord r = ZipFileRecord.CreateNew(this, path, false, attr, method, flags, versionNeeded, attributes, zip64);
-			r.HeaderOffset = _endRecord.ArchiveEnd;
+			r.HeaderOffset = NextHeaderOffset;
 			_entries.Records.Add(r);
 			return r;
 		}
@@ -363,7 +377,7 @@ namespace AlsaVia.IO.Compression
 			}
 			record.DataEnd = end;
 			record.State = ZipRecordState.Committed;
-			_endRecord.ArchiveEnd = end;
+			NextHeaderOffset = end;
 			s.Position = end;
 			Changed(mode);
 		}
@@ -423,14 +437,14 @@ namespace AlsaVia.IO.Compression
 				byte[] header = record.GetLocalHeader();
 				Stream.Write(header, 0, header.Length);
 			}
-			Changed(immediate ? CommitMode.Immediate : CommitMode.Normal);
+			Changed(immediate ? CommitMode.Immediate : CommitMode.Deferred);
 		}
 
 		/// <summary>Writes the central directory and the end records after the item data.</summary>
 		public void Commit()
 		{
 			Stream s = Stream;
-			long cdOffset = _endRecord.ArchiveEnd;
+			long cdOffset = NextHeaderOffset;
 			s.Position = cdOffset;
 			MemoryStream cd = new MemoryStream();
 			foreach (ZipFileRecord r in _entries.Records)
@@ -473,6 +487,7 @@ namespace AlsaVia.IO.Compression
 			w.Flush();
 			cd.Position = 0;
 			cd.CopyTo(s);
+			CommittedEnd = s.Position;
 			s.SetLength(s.Position);
 			s.Flush();
 			s.Position = cdOffset;
@@ -521,7 +536,7 @@ namespace AlsaVia.IO.Compression
 						pos = s.Position;
 						r.DataEnd = pos;
 					}
-					_endRecord.ArchiveEnd = pos;
+					NextHeaderOffset = pos;
 				}
 				Layout = ArchiveLayout.Compact;
 			}

@@ -1,4 +1,7 @@
 using System.Diagnostics;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using AlsaVia.FileSystem;
 using AlsaVia.IO.Compression;
 using AlsaVia.IO.Compression.Streams;
 using Xunit;
@@ -139,6 +142,155 @@ namespace AlsaVia.Tests
             bytes[30] ^= 1;
             Assert.Throws<System.Security.Cryptography.CryptographicException>(() =>
                 ReadAll(new AesDecryptStream(new MemoryStream(bytes), OpenMode.Read, EncryptionAlgorithm.Aes256, pw, bytes.Length, false)));
+        }
+
+        // ZipArchive's constructors begin with Licensing.Verify(), which refuses here: the test takes
+        // an uninitialized instance and runs what the stream constructor runs after the check.
+        private static ZipArchive OpenZip(string path)
+        {
+            var zip = (ZipArchive)RuntimeHelpers.GetUninitializedObject(typeof(ZipArchive));
+            var fs = new FileStream(path, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.Read);
+            const BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Instance;
+            typeof(ZipArchive).GetField("_filePath", flags).SetValue(zip, fs.Name);
+            try
+            {
+                typeof(ZipArchive).GetMethod("PrepareNewInstance", flags).Invoke(zip,
+                    new object[] { fs, fs.Length == 0, ArchiveStreamCloseMode.Close, ZipArchiveOptions.GetDefaultOptionFlags() });
+            }
+            catch (TargetInvocationException e) { throw e.InnerException; }
+            return zip;
+        }
+
+        // src/a.txt, src/b.log, src/sub/c.txt, src/sub/deep/d.txt, src/empty/
+        private string SourceTree()
+        {
+            string src = Path.Combine(_dir, "src");
+            Directory.CreateDirectory(Path.Combine(src, "sub", "deep"));
+            Directory.CreateDirectory(Path.Combine(src, "empty"));
+            File.WriteAllBytes(Path.Combine(src, "a.txt"), Sample(50_000));
+            File.WriteAllBytes(Path.Combine(src, "b.log"), Sample(10));
+            File.WriteAllBytes(Path.Combine(src, "sub", "c.txt"), Sample(3000));
+            File.WriteAllBytes(Path.Combine(src, "sub", "deep", "d.txt"), Sample(0));
+            File.SetLastWriteTime(Path.Combine(src, "a.txt"), new DateTime(2023, 7, 14, 10, 20, 30));
+            return src;
+        }
+
+        private string[] UnzipNames(string zip) => Run("unzip", "-Z1 " + zip).output.Split('\n', StringSplitOptions.RemoveEmptyEntries).Order().ToArray();
+
+        private string Built(string src)
+        {
+            string path = Path.Combine(_dir, "built.zip");
+            using var zip = OpenZip(path);
+            zip.AddFile(Path.Combine(src, "b.log"), "/logs/");
+            zip.Add(Path.Combine(src, "*.txt"), "/texts", SearchMode.RecurseBackward);
+            zip.Add(Path.Combine(src, "sub"), "/", SearchMode.Recurse);
+            zip.CreateDirectory("/made");
+            zip.Save();
+            return path;
+        }
+
+        [Fact]
+        public void CreateAddFilesAndFoldersThenSave()
+        {
+            string path = Built(SourceTree());
+            Assert.Equal(0, Run("unzip", "-tq " + path).code);
+            Assert.Equal(new[] { "logs/b.log", "made/", "sub/", "sub/c.txt", "sub/deep/", "sub/deep/d.txt", "texts/", "texts/a.txt", "texts/sub/", "texts/sub/c.txt", "texts/sub/deep/", "texts/sub/deep/d.txt" }, UnzipNames(path));
+        }
+
+        [Fact]
+        public void ListItemsWithSizesDatesAndFolders()
+        {
+            using var zip = OpenZip(Built(SourceTree()));
+            var items = zip.GetItems("/", SearchMode.Recurse).Cast<ZipItem>().ToDictionary(i => i.Path);
+            Assert.Equal(13, items.Count);
+            var a = items["/texts/a.txt"];
+            Assert.Equal(("a.txt", 50_000L, false), (a.Name, a.Length, a.IsDirectory));
+            Assert.True(a.CompressedLength > 0 && a.CompressedLength < 25_000);
+            Assert.Equal(new DateTime(2023, 7, 14, 10, 20, 30), a.LastWriteTime);
+            Assert.True(items["/sub/deep"].IsDirectory && items["/texts"].IsDirectory);
+            Assert.Equal(CompressionMethod.Deflate, a.CompressionMethod);
+            Assert.Equal(new[] { "/texts/a.txt", "/texts/sub" }, zip.GetItems("/texts/*", SearchMode.Single).Cast<ZipItem>().Select(i => i.Path).Order());
+        }
+
+        [Fact]
+        public void ExtractOneFileAndAllHonouringExistingFiles()
+        {
+            using var zip = OpenZip(Built(SourceTree()));
+            string one = Path.Combine(_dir, "one.txt");
+            zip.ExtractFile("/texts/sub/c.txt", one);
+            Assert.Equal(Sample(3000), File.ReadAllBytes(one));
+
+            string target = Path.Combine(_dir, "out");
+            Directory.CreateDirectory(Path.Combine(target, "texts"));
+            File.WriteAllText(Path.Combine(target, "texts", "a.txt"), "kept");
+            zip.ExtractAll(target, FileCopyType.Copy, OverwriteMode.Skip);
+            Assert.Equal("kept", File.ReadAllText(Path.Combine(target, "texts", "a.txt")));
+            Assert.Equal(Sample(10), File.ReadAllBytes(Path.Combine(target, "logs", "b.log")));
+            Assert.True(Directory.Exists(Path.Combine(target, "made")));
+            Assert.Throws<ZipException>(() => zip.ExtractAll(target, FileCopyType.Copy, OverwriteMode.ThrowException));
+            zip.ExtractAll(target, FileCopyType.Copy, OverwriteMode.Overwrite);
+            Assert.Equal(Sample(50_000), File.ReadAllBytes(Path.Combine(target, "texts", "a.txt")));
+        }
+
+        [Fact]
+        public void DeleteAndMoveItems()
+        {
+            string path = Built(SourceTree());
+            using (var zip = OpenZip(path))
+            {
+                zip.DeleteFile("/logs/b.log");
+                zip.Delete("/texts/sub", SearchMode.Recurse);
+                zip.Move("/texts/a.txt", "/moved/renamed.txt");
+                zip.Move("/sub", "/other/");
+            }
+            Assert.Equal(0, Run("unzip", "-tq " + path).code);
+            Assert.Equal(new[] { "made/", "moved/renamed.txt", "other/sub/", "other/sub/c.txt", "other/sub/deep/", "other/sub/deep/d.txt", "texts/" }, UnzipNames(path));
+            using var again = OpenZip(path);
+            Assert.Equal(Sample(50_000), again["/moved/renamed.txt"].ExtractToArray());
+        }
+
+        [Theory]
+        [InlineData(EncryptionAlgorithm.Zip20)]
+        [InlineData(EncryptionAlgorithm.Aes256)]
+        public void EncryptedItemsNeedTheirPassword(EncryptionAlgorithm algorithm)
+        {
+            string path = Path.Combine(_dir, "secret.zip"), src = SourceTree();
+            using (var zip = OpenZip(path))
+            {
+                zip.EncryptionAlgorithm = algorithm;
+                zip.Password = "pa55word";
+                zip.AddFile(Path.Combine(src, "a.txt"), "/a.txt");
+                zip.AddFile(Path.Combine(src, "b.log"), "/b.log");
+            }
+            if (algorithm == EncryptionAlgorithm.Zip20)
+                Assert.Equal(0, Run("unzip", "-tq -P pa55word " + path).code);
+            using var read = OpenZip(path);
+            Assert.Equal(algorithm, read["/a.txt"].EncryptionAlgorithm);
+            read.Password = "wrong";
+            Assert.Throws<ZipException>(() => read.ExtractFile("/a.txt", Path.Combine(_dir, "x")));
+            Assert.False(File.Exists(Path.Combine(_dir, "x")));
+            read.Password = "pa55word";
+            read.ExtractAll(Path.Combine(_dir, "plain"), FileCopyType.Copy, OverwriteMode.ThrowException);
+            Assert.Equal(Sample(50_000), File.ReadAllBytes(Path.Combine(_dir, "plain", "a.txt")));
+            Assert.Equal(Sample(10), File.ReadAllBytes(Path.Combine(_dir, "plain", "b.log")));
+        }
+
+        [Fact]
+        public void ReadsWhatDebianZipWrites()
+        {
+            string src = SourceTree();
+            Assert.Equal(0, Run("sh", $"-c \"cd {src} && zip -qr ../plain.zip . && zip -q -P pw ../locked.zip a.txt sub/c.txt\"").code);
+            using (var zip = OpenZip(Path.Combine(_dir, "plain.zip")))
+            {
+                zip.ExtractAll(Path.Combine(_dir, "x"), FileCopyType.Copy, OverwriteMode.ThrowException);
+                Assert.Equal(Sample(3000), File.ReadAllBytes(Path.Combine(_dir, "x", "sub", "c.txt")));
+                Assert.True(Directory.Exists(Path.Combine(_dir, "x", "empty")));
+                Assert.Equal(new DateTime(2023, 7, 14, 10, 20, 30), zip["/a.txt"].LastWriteTime);
+            }
+            using var locked = OpenZip(Path.Combine(_dir, "locked.zip"));
+            locked.Password = "pw";
+            Assert.Equal(Sample(50_000), locked["/a.txt"].ExtractToArray());
+            Assert.Equal(EncryptionAlgorithm.Zip20, locked["/sub/c.txt"].EncryptionAlgorithm);
         }
 
         private static byte[] ReadAll(Stream s)

@@ -25,6 +25,7 @@ namespace AlsaVia.IO.Compression.Internal
 		private MemoryStream out_ = new MemoryStream();
 		private int outPos_;
 		private DeflateStream deflate_;
+		private bool fed_;
 		private bool finished_;
 		internal bool headerWritten_;
 
@@ -70,10 +71,15 @@ namespace AlsaVia.IO.Compression.Internal
 			{
 				Update(inBuf, offset, count);
 				deflate_.Write(inBuf, offset, count);
+				fed_ = true;
 			}
 			if (flush == CompressorFlushMode.Finish)
 			{
 				deflate_.Dispose();
+				// DeflateStream writes nothing when it was given nothing: empty data is still one
+				// final (empty) fixed-Huffman block.
+				if (!fed_)
+					out_.Write(new byte[] { 3, 0 }, 0, 2);
 				WriteTrailer(out_);
 				finished_ = true;
 			}
@@ -106,6 +112,7 @@ namespace AlsaVia.IO.Compression.Internal
 			outPos_ = 0;
 			finished_ = false;
 			headerWritten_ = false;
+			fed_ = false;
 			deflate_ = new DeflateStream(out_, Level, true);
 			return 0;
 		}
