@@ -139,6 +139,11 @@ namespace AlsaVia.IO.Compression
 			{
 				throw ZipArchive.CreateReadException("Compressed data is corrupted.", e, _item, _localPath);
 			}
+			catch (InvalidOperationException e)
+			{
+				// The codec's word for data that ends too soon.
+				throw ZipArchive.CreateReadException("Compressed data doesn't end properly or compressed length is invalid.", e, _item, _localPath);
+			}
 			_crc.Update(buffer, offset, n);
 			if (n == 0 && count > 0 && !_checked)
 			{

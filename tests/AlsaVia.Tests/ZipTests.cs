@@ -293,6 +293,31 @@ namespace AlsaVia.Tests
             Assert.Equal(EncryptionAlgorithm.Zip20, locked["/sub/c.txt"].EncryptionAlgorithm);
         }
 
+        [Fact]
+        public void DelayedSavesStreamItemsAndCorruptDataFailsItsCrc()
+        {
+            string path = Path.Combine(_dir, "delayed.zip");
+            using (var zip = OpenZip(path))
+            {
+                zip.SaveMode = ArchiveSaveMode.Delayed;
+                zip.CompressionLevel = 0;
+                // A stream's length is unknown up front: its sizes follow the data in a descriptor.
+                zip.AddFile(new MemoryStream(Sample(4000)), "/stream.bin");
+                zip.AddFile(new MemoryStream(Sample(2000)), "/gone.bin");
+                zip.DeleteFile("/gone.bin");
+                zip.Save(ArchiveSaveAction.Shrink);
+            }
+            Assert.Equal(0, Run("unzip", "-tq " + path).code);
+            Assert.Equal(new[] { "stream.bin" }, UnzipNames(path));
+            byte[] bytes = File.ReadAllBytes(path);
+            bytes[100] ^= 0xFF;
+            File.WriteAllBytes(path, bytes);
+            using var bad = OpenZip(path);
+            Assert.Equal(CompressionMethod.NoCompression, bad["/stream.bin"].CompressionMethod);
+            var e = Assert.Throws<ZipException>(() => bad["/stream.bin"].ExtractToArray());
+            Assert.Equal(ArchiveProblemType.CrcCheckFailed, e.ProblemType);
+        }
+
         private static byte[] ReadAll(Stream s)
         {
             var m = new MemoryStream();
