@@ -240,7 +240,7 @@ namespace AlsaVia
         /// The integer keys must match the CommandCode values read through GetEventValue.
         /// Dictionary.Add throws on a duplicate key, so each key may appear only once per method.
         /// </summary>
-        public static Dictionary<int, object> BuildProblemArgs(BatchProblemEventArgs problemArgs)
+        public static Dictionary<int, object> BuildProblemArgs(FileProblemArgs problemArgs)
         {
             Dictionary<int, object> dictionary = new Dictionary<int, object>();
             dictionary.Add(1, problemArgs.Action);

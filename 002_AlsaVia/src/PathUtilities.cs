@@ -6,6 +6,7 @@ using System.Text.RegularExpressions;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
+using AlsaVia.FileSystem;
 
 namespace AlsaVia
 {

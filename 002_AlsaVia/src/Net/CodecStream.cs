@@ -9,7 +9,7 @@ namespace AlsaVia.Net
 	/// </summary>
 	internal class CodecStream : CleanupStream
 {
-	private readonly Compression.ICodec codec;
+	private readonly Compression2.ICodec codec;
 	
 	private readonly Stream baseStream;
 	
@@ -185,9 +185,9 @@ namespace AlsaVia.Net
         }
     }
     
-    protected override void OnDisposing()
+    protected override void OnDispose()
 	{
-		base.OnDisposing();
+		base.OnDispose();
 		
 		// Ends the compressed data once only, even if disposed twice; output written afterwards
 		// belongs to this stream.

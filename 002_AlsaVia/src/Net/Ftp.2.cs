@@ -180,7 +180,7 @@ namespace AlsaVia.Net
                     // Directories are always given size 0, even if a SIZE reply gave a value.
                     size = 0L;
                 }
-                FtpItem ftpItem2 = new FtpItem(FtpItemType2.const_0, path, path, size, (isFile != ConnectionMode.Idle) ? FtpItemType.File : FtpItemType.Directory, false, modified, null, null, null, null, null);
+                FtpItem ftpItem2 = new FtpItem(FtpItemType2.NameOnly, path, path, size, (isFile != ConnectionMode.Idle) ? FtpItemType.File : FtpItemType.Directory, false, modified, null, null, null, null, null);
                 ftpItem2.SplitPathWithSeparators(path, GetPathSeparators());
                 return ftpItem2;
             }
@@ -345,7 +345,7 @@ namespace AlsaVia.Net
             method_28(LogLevel.const_9, "Info", "Applying AS/400 workaround.", new object[0]);
             // The naming format is recorded before the server is switched, so path handling
             // follows the new format from here on.
-            enum87_0 = FtpNamingFormat.const_18;
+            enum87_0 = FtpNamingFormat.As400;
             method_45("SITE NAMEFMT 1");
             method_51(0);
             method_45("CWD /");
@@ -450,7 +450,7 @@ namespace AlsaVia.Net
         /// MLST is used when it gives a clear answer. Otherwise a successful SIZE is taken as a
         /// file, and it is confirmed with CWD when SIZE also answers for directories.
         /// </summary>
-        private bool FileExistsCore(string path)
+        private bool QueryFileExists(string path)
         {
             bool? nullable = CheckItemTypeByMlst(path, FtpItemType.File);
             if (nullable != null)
@@ -490,7 +490,7 @@ namespace AlsaVia.Net
         /// Falls back from MLST to MDTM plus SIZE, but only when MDTM answers for any item and SIZE
         /// answers for files alone. Otherwise, or when the reply is unclear, a CWD probe decides.
         /// </summary>
-        private bool DirectoryExistsCore(string path)
+        private bool QueryDirectoryExists(string path)
         {
             bool? nullable = CheckItemTypeByMlst(path, FtpItemType.Directory);
             if (nullable != null)
@@ -1293,11 +1293,6 @@ namespace AlsaVia.Net
                     method_20(FileTransferProgressState.RequestFileEnd, completion);
                 }
             }
-        }
-
-        private FtpResponse SendCommand(string command)
-        {
-            return SendCommand(command, false);
         }
 
         /// <summary>

@@ -63,7 +63,7 @@ namespace AlsaVia.Net
                         RaiseDeleteProgress(DeleteProgressState.DirectoryRetrieving, completion);
                 }
 
-                SendCommand(command);
+                SendCommandLine(command);
 
                 // the server can respond with a preliminary response but must give a final response as well
                 FtpResponse response = ReadResponse(2);
@@ -140,7 +140,7 @@ namespace AlsaVia.Net
                 // command.
                 for (int i = 0; i < 2; ++i)
                 {
-                    SendCommand("USER " + userName + accountName);
+                    SendCommandLine("USER " + userName + accountName);
 
                     if (accountName != null && accountName.Length != 0)
                     {
@@ -181,7 +181,7 @@ namespace AlsaVia.Net
                     // Some servers require the HOST command naming the FTP server. Check for this.
                     if ((i == 0) && (Response.Code == 530) && (-1 != Response.Description.IndexOf("hostname is expected", StringComparison.Ordinal)) && ParameterValidator.ParseIPAddress(ServerName, DefaultPort) == null)
                     {
-                        SendCommand("HOST " + ServerName);
+                        SendCommandLine("HOST " + ServerName);
 
                         FtpResponse HostResponse = ReadResponse(0);
 
@@ -212,7 +212,7 @@ namespace AlsaVia.Net
                     // The command is sent unmasked because the response is single-use.
                     password = OtpCalculator.ComputeOtp(alg, c_shuffleCount, password, PassCommand);
                     PassCommand = "PASS " + password + passwordSuffix;
-                    SendCommand(PassCommand);
+                    SendCommandLine(PassCommand);
                 }
                 else
                 {
@@ -256,7 +256,7 @@ namespace AlsaVia.Net
                 if (account == null)
                     account = "unknown";
 
-                SendCommand("ACCT " + account);
+                SendCommandLine("ACCT " + account);
                 Response = ReadResponse(0);
 
                 if (Response.Group != 2)
@@ -327,7 +327,7 @@ namespace AlsaVia.Net
                 if (!activeSettings.ForceActiveCcc)
                     socket.Parameters.Options |= TlsOptions.Suites_PerformExplicitShutdown;
 
-                SendCommand("CCC");
+                SendCommandLine("CCC");
 
                 // Only a 2xx reply to CCC lets the code drop TLS. A failure throws before StopTls,
                 // so the encrypted channel stays in place.
@@ -410,10 +410,10 @@ namespace AlsaVia.Net
 
                 // RNFR must get a 3xx reply before RNTO is sent. A failed RNFR throws, so RNTO is
                 // never sent on its own.
-                SendCommand("RNFR " + fromPath);
+                SendCommandLine("RNFR " + fromPath);
                 ReadResponse(3);
 
-                SendCommand("RNTO " + toPath);
+                SendCommandLine("RNTO " + toPath);
                 ReadResponse(2);
             }
             catch (Exception e)
@@ -743,7 +743,7 @@ namespace AlsaVia.Net
 				"GetItems(string = '{0}', TraversalMode = '{1}').", new Object[]{
 				remotePath, traversalMode});
 
-			return GetItemsCore(new FileOperationArgs(remotePath, traversalMode,
+			return GetItemsCore(new RemotePathFileSet(remotePath, traversalMode,
 				FileTransferType.Listing, false));
 		}
         /// <summary>
@@ -763,14 +763,14 @@ namespace AlsaVia.Net
 			Log(LogLevel.Trace, "Batch", "Calling " +
 				"GetItems(FileSet = '{0}').", new Object[]{set.BasePath});
 
-			return GetItemsCore(new FileOperationArgs(set));
+			return GetItemsCore(new RemotePathFileSet(set));
 		}
         /// <summary>
         ///		Returns information about the specified remote path.
         /// </summary>
         /// <param name="args">The set of files to retrieve information about.</param>
         /// <returns>An <see cref="FtpItemCollection" qualify="true"/> object.</returns>
-        private FtpItemCollection GetItemsCore(FileOperationArgs args)
+        private FtpItemCollection GetItemsCore(RemotePathFileSet args)
 		{
 			LockCommands();
 			try
@@ -1120,7 +1120,7 @@ namespace AlsaVia.Net
 				"ActionOnExistingFiles = '{3}').", new Object[]{set.BasePath,
 				remoteDirectoryPath, transferMethod, existingFileMode});
 
-			UploadSetCore(new FileOperationArgs(set), remoteDirectoryPath, transferMethod,
+			UploadSetCore(new RemotePathFileSet(set), remoteDirectoryPath, transferMethod,
 				Settings.MultiFileMoveMode, Settings.MultiFileLinkMode, existingFileMode);
 		}
         /// <summary>
@@ -1148,7 +1148,7 @@ namespace AlsaVia.Net
 			// sees a valid path and mode.
 			PathValidator.ValidateLocalSource(localPath, traversalMode, "localPath");
 
-			UploadSetCore(new FileOperationArgs(localPath, traversalMode, FileTransferType.Upload,
+			UploadSetCore(new RemotePathFileSet(localPath, traversalMode, FileTransferType.Upload,
 				reportNonExist), remoteDirectoryPath, transferMethod, moveMode,
 				linkProcessingMode, actionOnExistingFiles);
 		}
@@ -1338,7 +1338,7 @@ namespace AlsaVia.Net
 				"ActionOnExistingFiles = '{3}').", new Object[]{set.BasePath,
 				localDirectoryPath, transferMethod, existingFileMode});
 
-			DownloadSetCore(new FileOperationArgs(set), localDirectoryPath, transferMethod,
+			DownloadSetCore(new RemotePathFileSet(set), localDirectoryPath, transferMethod,
 				Settings.MultiFileMoveMode, Settings.MultiFileLinkMode, existingFileMode);
 		}
         /// <summary>
@@ -1366,7 +1366,7 @@ namespace AlsaVia.Net
 			// to be available before any lock is taken.
 			PathValidator.ValidateRemoteSource(remotePath, traversalMode, GetRemotePathStyle(), "remotePath");
 
-			DownloadSetCore(new FileOperationArgs(remotePath, traversalMode, FileTransferType.Download,
+			DownloadSetCore(new RemotePathFileSet(remotePath, traversalMode, FileTransferType.Download,
 				reportNonExist), localDirectoryPath, transferMethod, moveMode, linkProcessingMode,
 				actionOnExistingFiles);
 		}

@@ -901,7 +901,7 @@ namespace AlsaVia.Net
 				remotePath,
 				traversalMode
 			});
-			this.DeleteCore(new FileOperationArgs(remotePath, traversalMode, FileTransferType.Delete, false));
+			this.DeleteCore(new RemotePathFileSet(remotePath, traversalMode, FileTransferType.Delete, false));
 		}
 
 		[MethodStyle]
@@ -915,10 +915,10 @@ namespace AlsaVia.Net
 			{
 				set.BasePath
 			});
-			this.DeleteCore(new FileOperationArgs(set));
+			this.DeleteCore(new RemotePathFileSet(set));
 		}
 
-		private void DeleteCore(FileOperationArgs operationArgs)
+		private void DeleteCore(RemotePathFileSet operationArgs)
 		{
 			this.EnterOperation();
 			try
@@ -989,22 +989,6 @@ namespace AlsaVia.Net
 		public string GetCurrentDirectory()
 		{
 			return this.GetCurrentDirectoryCore();
-		}
-
-		private string GetCurrentDirectoryCore()
-		{
-			FtpResponse ftpResponse = this.RunCommand("PWD");
-			// Some servers answer PWD with 230. That is returned as an empty path.
-			if (ftpResponse.Code == 230)
-			{
-				return "";
-			}
-			string text = FtpResponseParser.ParseQuoted(ftpResponse.Raw);
-			if (text == null)
-			{
-				throw new FtpException(string.Format("Unable to parse server response to {0} command.", "PWD"), FtpExceptionStatus.ServerProtocolViolation);
-			}
-			return text;
 		}
 
 		[MethodStyle]

@@ -340,7 +340,7 @@ namespace AlsaVia.Net
             }
         }
 
-        TransferType IFtpClient.TransferType
+        FileSystem.TransferType IFtpClient.TransferType
         {
             get
             {
@@ -349,21 +349,21 @@ namespace AlsaVia.Net
                 switch (this.TransferType)
                 {
                     case FtpTransferType.Ascii:
-                        return global::AlsaVia.Net.TransferType.Ascii;
+                        return global::AlsaVia.FileSystem.TransferType.Ascii;
                     default:
-                        return global::AlsaVia.Net.TransferType.Binary;
+                        return global::AlsaVia.FileSystem.TransferType.Binary;
                 }
             }
             set
             {
-                if (value == global::AlsaVia.Net.TransferType.Ascii)
+                if (value == global::AlsaVia.FileSystem.TransferType.Ascii)
                 {
                     this.TransferType = FtpTransferType.Ascii;
                     return;
                 }
                 // Only Ascii and Binary are accepted. Any other interface value throws instead of
                 // silently falling back to Binary.
-                if (value != global::AlsaVia.Net.TransferType.Binary)
+                if (value != global::AlsaVia.FileSystem.TransferType.Binary)
                 
                 {
                     throw ArgumentChecks.smethod_1("value", value, "Argument is out of range of valid values.");
@@ -484,7 +484,7 @@ namespace AlsaVia.Net
             }
         }
 
-        SslSettings IFtpSession.SslConfiguration
+        SslSettings IFtpSession.SslSettings
         {
             get
             {
@@ -1031,7 +1031,7 @@ namespace AlsaVia.Net
                 case FtpOperation.GetNameListing:
                     return ftp.GetListCore((string)args[0], (CommandCompletion)args[1]);
                 case FtpOperation.GetObjectInfo:
-                    return ftp.GetItemsCore((FileOperationArgs)args[0]);
+                    return ftp.GetItemsCore((RemotePathFileSet)args[0]);
                 case FtpOperation.AppendStream:
                     return ftp.GetFileToStream((string)args[0], (Stream)args[1], (long)args[2]);
                 case FtpOperation.DownloadFileRange:
@@ -1082,7 +1082,7 @@ namespace AlsaVia.Net
                     ftp.DeleteFileCore((string)args[0], (CommandCompletion)args[1]);
                     return null;
                 case FtpOperation.SetItemPermissions:
-                    ftp.DeleteCore((FileOperationArgs)args[0]);
+                    ftp.DeleteCore((RemotePathFileSet)args[0]);
                     return null;
                 case FtpOperation.SetCompression:
                     ftp.ChangeDirectoryCore((string)args[0], (bool)args[1]);

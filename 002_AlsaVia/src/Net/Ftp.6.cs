@@ -482,7 +482,7 @@ namespace AlsaVia.Net
             // The argument is wrapped in an object array. Because the array is passed as the
             // params array itself, the operation receives exactly one argument, the
             // FileOperationArgs.
-            object[] objArray = new object[1] { new FileOperationArgs(remotePath, traversalMode, FileTransferType.List, false) };
+            object[] objArray = new object[1] { new RemotePathFileSet(remotePath, traversalMode, FileTransferType.List, false) };
             return BeginAsyncOperation(false,
                 this,
                 Ftp.FtpOperation.GetObjectInfo,
@@ -499,7 +499,7 @@ namespace AlsaVia.Net
 
             WriteLog(LogLevel.Batch, "Batch", "Calling GetItems(string = '{0}', TraversalMode = '{1}').", remotePath, traversalMode);
 
-            object[] objArray = new object[1] { new FileOperationArgs(remotePath, traversalMode, FileTransferType.List, false) };
+            object[] objArray = new object[1] { new RemotePathFileSet(remotePath, traversalMode, FileTransferType.List, false) };
             return StartAsyncFunction<FtpItemCollection>(this, Ftp.FtpOperation.GetObjectInfo, state, objArray);
         }
 
@@ -512,7 +512,7 @@ namespace AlsaVia.Net
             // ArgumentNullException and not a NullReferenceException.
             WriteLog(LogLevel.Batch, "Batch", "Calling GetItems(FileSet = '{0}').", set.BasePath);
 
-            object[] objArray = new object[1] { new FileOperationArgs(set) };
+            object[] objArray = new object[1] { new RemotePathFileSet(set) };
             return BeginAsyncOperation(false,
                 this,
                 Ftp.FtpOperation.GetObjectInfo,
@@ -528,7 +528,7 @@ namespace AlsaVia.Net
 
             WriteLog(LogLevel.Batch, "Batch", "Calling GetItems(FileSet = '{0}').", set.BasePath);
 
-            object[] objArray = new object[1] { new FileOperationArgs(set) };
+            object[] objArray = new object[1] { new RemotePathFileSet(set) };
             return StartAsyncFunction<FtpItemCollection>(this, Ftp.FtpOperation.GetObjectInfo, state, objArray);
         }
 
@@ -708,7 +708,7 @@ namespace AlsaVia.Net
                 Ftp.FtpOperation.CopyFileTo,
                 callback,
                 state,
-                new FileOperationArgs(set),
+                new RemotePathFileSet(set),
                 remoteDirectoryPath,
                 transferMethod,
                 Settings.MultiFileMoveMode,
@@ -728,7 +728,7 @@ namespace AlsaVia.Net
             WriteLog(LogLevel.Batch, "Batch", "Calling Upload(FileSet = '{0}', string = '{1}', TransferMethod = '{2}', ActionOnExistingFiles = '{3}').", set.BasePath, remoteDirectoryPath, transferMethod, existingFileMode);
 
             // Same argument order as BeginUpload for a set. Keep the two in step.
-            return StartAsyncFunction<object>(this, Ftp.FtpOperation.CopyFileTo, state, new FileOperationArgs(set), remoteDirectoryPath, transferMethod, Settings.MultiFileMoveMode, Settings.MultiFileLinkMode, existingFileMode);
+            return StartAsyncFunction<object>(this, Ftp.FtpOperation.CopyFileTo, state, new RemotePathFileSet(set), remoteDirectoryPath, transferMethod, Settings.MultiFileMoveMode, Settings.MultiFileLinkMode, existingFileMode);
         }
     }
 }

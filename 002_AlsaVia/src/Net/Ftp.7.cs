@@ -1,6 +1,7 @@
 namespace AlsaVia.Net {
     using System;
     using System.Threading.Tasks;
+    using AlsaVia.FileSystem;
 
     /// <summary>
     /// Provides a TLS-aware implementation of File Transfer Protocol.

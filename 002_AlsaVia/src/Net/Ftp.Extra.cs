@@ -61,7 +61,7 @@ namespace AlsaVia.Net
             this.Log(LogLevel.Info, "Batch", "Calling Delete(string = '{0}', TraversalMode = '{1}').", new object[] { remotePath, traversalMode });
             // The path and mode travel as one FileOperationArgs with the Delete transfer type. The
             // worker expects exactly one argument in this array.
-            return BeginOperation(false, this, FtpOperation.SetItemPermissions, callback, state, new object[] { new FileOperationArgs(remotePath, traversalMode, FileTransferType.Delete, false) });
+            return BeginOperation(false, this, FtpOperation.SetItemPermissions, callback, state, new object[] { new RemotePathFileSet(remotePath, traversalMode, FileTransferType.Delete, false) });
         }
 
         /// <summary>
@@ -74,7 +74,7 @@ namespace AlsaVia.Net
             EnumValidator.ValidateSearchMode(traversalMode, "traversalMode");
             PathValidator.ValidateTraversalPath(remotePath, traversalMode, this.GetFileSystem(), "remotePath");
             this.Log(LogLevel.Info, "Batch", "Calling Delete(string = '{0}', TraversalMode = '{1}').", new object[] { remotePath, traversalMode });
-            return StartAsyncFunction<object>(this, FtpOperation.SetItemPermissions, state, new object[] { new FileOperationArgs(remotePath, traversalMode, FileTransferType.Delete, false) });
+            return StartAsyncFunction<object>(this, FtpOperation.SetItemPermissions, state, new object[] { new RemotePathFileSet(remotePath, traversalMode, FileTransferType.Delete, false) });
         }
 
         /// <summary>
@@ -88,7 +88,7 @@ namespace AlsaVia.Net
                 throw new ArgumentNullException("set", "Set cannot be null.");
             }
             this.Log(LogLevel.Info, "Batch", "Calling Delete(FileSet = '{0}').", new object[] { fileSet.BasePath });
-            return BeginOperation(false, this, FtpOperation.SetItemPermissions, callback, state, new object[] { new FileOperationArgs(fileSet) });
+            return BeginOperation(false, this, FtpOperation.SetItemPermissions, callback, state, new object[] { new RemotePathFileSet(fileSet) });
         }
 
         /// <summary>
@@ -102,7 +102,7 @@ namespace AlsaVia.Net
                 throw new ArgumentNullException("set", "Set cannot be null.");
             }
             this.Log(LogLevel.Info, "Batch", "Calling Delete(FileSet = '{0}').", new object[] { set.BasePath });
-            return StartAsyncFunction<object>(this, FtpOperation.SetItemPermissions, state, new object[] { new FileOperationArgs(set) });
+            return StartAsyncFunction<object>(this, FtpOperation.SetItemPermissions, state, new object[] { new RemotePathFileSet(set) });
         }
 
         /// <summary>

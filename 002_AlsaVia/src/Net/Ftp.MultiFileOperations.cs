@@ -620,7 +620,7 @@ namespace AlsaVia.Net
 		}
 		#endregion
 		#region OnProblemDetected
-		protected override void OnProblemDetected(BatchProblemEventArgs e, TransferItem localData, TransferItem remoteData)
+		protected override void OnProblemDetected(FileProblemArgs e, TransferItem localData, TransferItem remoteData)
 		{
 			// Nothing is raised while the connection is closed, so e keeps its incoming reaction.
 			if(this.ftp.IsOpen)

@@ -8,6 +8,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Security.Cryptography;
 using AlsaVia;
+using AlsaVia.FileSystem;
 
 namespace AlsaVia.Net
 {

@@ -1,4 +1,5 @@
 using System;
+using AlsaVia.FileSystem;
 using System.IO;
 using System.Net.Sockets;
 using System.Security.Cryptography;
@@ -380,7 +381,7 @@ namespace AlsaVia.Net
     public class FtpMultiFileTransferProblemDetectedEventArgs : EventArgs
     {
         #region Constructors
-        internal FtpMultiFileTransferProblemDetectedEventArgs(BatchProblemEventArgs args)
+        internal FtpMultiFileTransferProblemDetectedEventArgs(FileProblemArgs args)
         {
             _args = args;
         }
@@ -593,7 +594,7 @@ namespace AlsaVia.Net
 		#endregion
 
         #region Fields
-		private readonly BatchProblemEventArgs _args;
+		private readonly FileProblemArgs _args;
         #endregion
     }
 

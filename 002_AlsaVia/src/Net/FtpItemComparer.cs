@@ -30,7 +30,7 @@ namespace AlsaVia.Net
 			case FtpItemComparerType.Size:
 				return FileItemComparerType.Size;
 			case FtpItemComparerType.Date:
-				return FileItemComparerType.LastWriteTime;
+				return FileItemComparerType.DateModified;
 			case FtpItemComparerType.FileType:
 				return FileItemComparerType.FileType;
 			default:

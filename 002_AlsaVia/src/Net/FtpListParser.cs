@@ -71,7 +71,7 @@ internal class FtpListParser : FtpListingStream
             {
                 string s = this.pendingLine + line;
                 fi = FtpItem.ParseWithSettings(s, this.ftp?.Settings);
-                if (fi is not null && fi.ItemType is FtpItemType2.const_4)
+                if (fi is not null && fi.ItemType is FtpItemType2.Vms)
                 {
                     this.AddItem(s, fi);
                     this.pendingItem = null;
@@ -91,7 +91,7 @@ internal class FtpListParser : FtpListingStream
             // A List line of type const_0 with a ';' after its first character is held back, since
             // the next line may continue it.
             if (this.listingType is FtpListingType.List
-            && fi.ItemType is FtpItemType2.const_0
+            && fi.ItemType is FtpItemType2.NameOnly
             && line.IndexOf(';') > 0)
             {
                 this.pendingLine = line;

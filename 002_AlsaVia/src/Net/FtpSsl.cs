@@ -129,7 +129,7 @@ namespace AlsaVia.Net {
 		/// None gives no address; FTP-style proxy types fall to the default and use the "ftp"
 		/// scheme.
 		/// </summary>
-		protected override Uri GetProxyAddress() {
+		protected Uri GetProxyAddress() {
 			string proxyScheme;
 			switch (_type) {
 				default:
@@ -150,7 +150,7 @@ namespace AlsaVia.Net {
 					proxyScheme = "http";
 					break;
 			}
-			return GetProxyAddress(Host, Port, proxyScheme);
+			return new UriBuilder(proxyScheme, Host, Port).Uri;
 		}
 
 		/// <summary>
@@ -175,9 +175,8 @@ namespace AlsaVia.Net {
 		/// <summary>
 		/// Determines whether or not proxy settings should be bypassed for the specified host.
 		/// </summary>
-		public override bool IsBypassed(string hostName, int port) {
-			Uri address = GetProxyAddress(hostName, port, "ftp");
-			return base.IsBypassed(address);
+		public bool IsBypassed(string hostName, int port) {
+			return base.IsBypassed(hostName);
 		}
 
 		/// <summary>

@@ -28,7 +28,7 @@ namespace AlsaVia.Net
         private Uri requestUri;
         private int timeout;
         private Ftp ftp;
-        private AsyncOperation2 pendingOperation;
+        private MethodAsyncResult pendingOperation;
 
 		private IWebProxy proxy = new FtpProxy() ;
         private FtpResponseReadEventHandler responseReadHandler;
@@ -727,11 +727,11 @@ namespace AlsaVia.Net
 			}
 			
 			// Runs GetRequestStream asynchronously; End clears pendingOperation and ftp.
-			this.pendingOperation = new AsyncOperation2(this, ReflectedFtpMethods.GetRequestStreamMethod, callback, state, new object[] {
+			this.pendingOperation = new MethodAsyncResult(this, ReflectedFtpMethods.GetRequestStreamMethod, callback, state, new object[] {
 
             });
 			
-			this.pendingOperation.method_0();
+			this.pendingOperation.Start();
 			
 			return this.pendingOperation;
 		}
@@ -740,7 +740,7 @@ namespace AlsaVia.Net
 		{
 			FtpWebRequest lockObject = default(FtpWebRequest);
 			
-			AsyncOperation2 operation = asyncResult as AsyncOperation2;
+			MethodAsyncResult operation = asyncResult as MethodAsyncResult;
 			
 			if (operation != null)
 			{
@@ -748,7 +748,7 @@ namespace AlsaVia.Net
 				// through to the ArgumentException.
 				if (this.pendingOperation == operation)
 				{
-					object result = operation.method_1(this, ReflectedFtpMethods.GetRequestStreamMethod);
+					object result = operation.End(this, ReflectedFtpMethods.GetRequestStreamMethod);
 					
 					bool lockTaken = false;
 					
@@ -887,11 +887,11 @@ namespace AlsaVia.Net
 				}
 			}
 			
-			this.pendingOperation = new AsyncOperation2(this, ReflectedFtpMethods.GetResponseMethod, callback, state, new object[] {
+			this.pendingOperation = new MethodAsyncResult(this, ReflectedFtpMethods.GetResponseMethod, callback, state, new object[] {
 
             });
 			
-			this.pendingOperation.method_0();
+			this.pendingOperation.Start();
 			
 			return this.pendingOperation;
 		}
@@ -899,13 +899,13 @@ namespace AlsaVia.Net
 		public override WebResponse EndGetResponse(IAsyncResult asyncResult)
 		{
 			FtpWebRequest lockObject = default(FtpWebRequest);
-			AsyncOperation2 operation = asyncResult as AsyncOperation2;
+			MethodAsyncResult operation = asyncResult as MethodAsyncResult;
 			
 			if (operation != null)
 			{
 				if (this.pendingOperation == operation)
 				{
-					object result = operation.method_1(this, ReflectedFtpMethods.GetResponseMethod);
+					object result = operation.End(this, ReflectedFtpMethods.GetResponseMethod);
 					
 					bool lockTaken = false;
 

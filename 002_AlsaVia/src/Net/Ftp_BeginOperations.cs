@@ -33,7 +33,7 @@ namespace AlsaVia.Net
             // value when it interprets localPath.
             PathValidator.ConfirmLocalPathForSearchMode(localPath, traversalMode, "localPath");
 
-            var transferInfo = new FileOperationArgs(localPath, traversalMode, FileTransferType.Ascii,
+            var transferInfo = new RemotePathFileSet(localPath, traversalMode, FileTransferType.Ascii,
                 transferDirectory);
 
 
@@ -65,7 +65,7 @@ namespace AlsaVia.Net
 
             PathValidator.ConfirmLocalPathForSearchMode(localPath, traversalMode, "localPath");
 
-            var transferInfo = new FileOperationArgs(localPath, traversalMode, FileTransferType.Ascii,
+            var transferInfo = new RemotePathFileSet(localPath, traversalMode, FileTransferType.Ascii,
                 transferDirectory);
 
 
@@ -212,7 +212,7 @@ namespace AlsaVia.Net
             // A file set has no traversal mode. FileOperationArgs is built from the set alone,
             // while the remaining arguments keep the same positions as in BeginDownloadFilesCore.
             return BeginOperation(false, this, FtpOperation.CopyFileFrom, asyncCallback, state,
-                new object[] { new FileOperationArgs(set),
+                new object[] { new RemotePathFileSet(set),
                 localDirectoryPath, transferMethod,
                 Settings.MultiFileMoveMode,
                 Settings.MultiFileLinkMode,
@@ -245,7 +245,7 @@ namespace AlsaVia.Net
             // The argument positions must match BeginDownloadFileSet, because both feed the same
             // CopyFileFrom operation.
             return StartAsyncFunction<object>(this, FtpOperation.CopyFileFrom, state,
-                               new object[] { new FileOperationArgs(set),
+                               new object[] { new RemotePathFileSet(set),
                                localDirectoryPath, transferMethod,
                                Settings.MultiFileMoveMode,
                                Settings.MultiFileLinkMode,
@@ -282,7 +282,7 @@ namespace AlsaVia.Net
 
             // This runs only after the remote check above has passed. A failed check therefore
             // throws before any background operation is created.
-            var transferInfo = new FileOperationArgs(remotePath, traversalMode, FileTransferType.Binary,
+            var transferInfo = new RemotePathFileSet(remotePath, traversalMode, FileTransferType.Binary,
                 transferDirectory);
 
 
@@ -320,7 +320,7 @@ namespace AlsaVia.Net
 
             // The remote path is confirmed above before this object is built, which keeps a
             // failing remote check from ever starting a task.
-            var transferInfo = new FileOperationArgs(remotePath, traversalMode, FileTransferType.Binary,
+            var transferInfo = new RemotePathFileSet(remotePath, traversalMode, FileTransferType.Binary,
                 transferDirectory);
 
 

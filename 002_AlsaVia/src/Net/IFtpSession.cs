@@ -1,4 +1,3 @@
-using Org.Mentalis.Security.Ssl;
 namespace AlsaVia.Net
 {
     /// <summary>

@@ -346,9 +346,9 @@ namespace AlsaVia.Net
 		/// <summary>
 		/// Disposing this stream also closes the inner stream.
 		/// </summary>
-		protected override void OnDisposing()
+		protected override void OnDispose()
 		{
-			base.OnDisposing();
+			base.OnDispose();
 			this.innerStream.Close();
 		}
 	}

@@ -24,6 +24,12 @@ namespace AlsaVia.FileSystem
 			get { return items.Count; }
 		}
 
+		/// <summary>The object to lock on for a consistent view of the list.</summary>
+		public object SyncRoot
+		{
+			get { return items; }
+		}
+
 		public FileItem this[int index]
 		{
 			get { return items[index]; }

@@ -15,6 +15,9 @@ namespace AlsaVia.FileSystem
 		LinkFound = 2,
 
 		/// <summary>An item is of a kind the operation cannot handle.</summary>
-		ItemNotSupported = 3
+		ItemNotSupported = 3,
+
+		/// <summary>The transfer of an item was aborted.</summary>
+		TransferAborted = 4
 	}
 }

@@ -11,15 +11,15 @@ namespace AlsaVia.Net {
 	/// serialization and reset on each copy.
 	/// </summary>
 	[Serializable]
-	public class FtpSettings: SslSettings, IFileTransferClientSettings, ICloneable {
+	public class FtpSettings: SslSettings, IFtpClientSettings, ICloneable {
 
 		private FtpOptions options;
 		private string as400ListingDateFormat;
 		private FtpSecureUpgradeType sslUpgradeType;
-		private IO.LinkProcessingMode multiFileLinkMode;
-		private IO.MoveMode multiFileMoveMode;
-		private IO.ItemDateTimes restoreDateTime;
-		private TimeComparisonGranularity timeComparisonGranularity;
+		private LinkFollowMode multiFileLinkMode;
+		private FileModeMode multiFileMoveMode;
+		private FileItemDateTimeType restoreDateTime;
+		private TimeComparisonType timeComparisonGranularity;
 		private FtpChecksumType preferredChecksumType;
 		internal Int32 keepAliveTransferIntervalMs;
 		internal Int32 keepAliveIdleIntervalMs;
@@ -28,7 +28,7 @@ namespace AlsaVia.Net {
 
 		public FtpSettings() {
 			sslUpgradeType = FtpSecureUpgradeType.Any;
-			timeComparisonGranularity = TimeComparisonGranularity.Second;
+			timeComparisonGranularity = TimeComparisonType.Second;
 			// Intervals are stored in milliseconds while the public properties expose whole
 			// seconds, so 30000 reads back as 30.
 			keepAliveTransferIntervalMs = 30000;
@@ -161,42 +161,41 @@ namespace AlsaVia.Net {
 			set { SetOption(FtpOptions.ForceListHiddenFiles, value); }
 		}
 
-		public Boolean DisableProgressReport {
-			// The public name differs from the flag it maps to; both refer to the same bit.
+		public Boolean DisableProgressPercentage {
 			get { return GetOption(FtpOptions.DisableProgressPercentage); }
 			set { SetOption(FtpOptions.DisableProgressPercentage, value); }
 		}
 
-		public IO.LinkProcessingMode MultiFileLinkMode {
+		public LinkFollowMode MultiFileLinkMode {
 			get { return multiFileLinkMode; }
 			set {
 				// Enum values are checked before storing, so an invalid value leaves the previous
 				// setting in place.
-				___ddMQC.___ddZ0(value, "value");
+				EnumValidator.ValidateLinkFollowMode(value, "value");
 				multiFileLinkMode = value;
 			}
 		}
 
-		public IO.MoveMode MultiFileMoveMode {
+		public FileModeMode MultiFileMoveMode {
 			get { return multiFileMoveMode; }
 			set {
-				___ddMQC.___ddZ0(value, "value");
+				EnumValidator.ValidateFileModeMode(value, "value");
 				multiFileMoveMode = value;
 			}
 		}
 
-		public IO.ItemDateTimes RestoreDateTime {
+		public FileItemDateTimeType RestoreDateTime {
 			get { return restoreDateTime; }
 			set {
-				___ddMQC.___ddZ0(value, "value");
+				EnumValidator.ValidateDateTimeFlags(value, "value");
 				restoreDateTime = value;
 			}
 		}
 
-		public TimeComparisonGranularity TimeComparisonGranularity {
+		public TimeComparisonType TimeComparisonGranularity {
 			get { return timeComparisonGranularity; }
 			set {
-				___ddMQC.___ddZ0(value, "value");
+				EnumValidator.ValidateTimeComparisonGranularity(value, "value");
 				timeComparisonGranularity = value;
 			}
 		}
@@ -219,7 +218,7 @@ namespace AlsaVia.Net {
 			get { return keepAliveTransferIntervalMs / 1000; }
 			set {
 				if (value < 30) value = 30;
-				if (value > 2147483) throw ___ddU.___ddQG("value", value, "Argument is out of range of valid values.");
+				if (value > 2147483) throw ArgumentChecks.CreateArgumentOutOfRange("value", value, "Argument is out of range of valid values.");
 				keepAliveTransferIntervalMs = value * 1000;
 			}
 		}
@@ -233,7 +232,7 @@ namespace AlsaVia.Net {
 			set {
 				if (value <= 0) value = 0;
 				else if (value < 30) value = 30;
-				else if (value > 2147483) throw ___ddU.___ddQG("value", value, "Argument is out of range of valid values.");
+				else if (value > 2147483) throw ArgumentChecks.CreateArgumentOutOfRange("value", value, "Argument is out of range of valid values.");
 				keepAliveIdleIntervalMs = value * 1000;
 			}
 		}
@@ -255,7 +254,7 @@ namespace AlsaVia.Net {
 				if (value == null)
 					as400ListingDateFormat = null;
 				else {
-					if (value.Length != 3) throw ___ddU.___ddQG("value", value, "Invalid date format provided. Value should be in format 'YMD', 'DMY', 'MDY', etc.");
+					if (value.Length != 3) throw ArgumentChecks.CreateArgumentOutOfRange("value", value, "Invalid date format provided. Value should be in format 'YMD', 'DMY', 'MDY', etc.");
 
 					// Weights m=2, d=1, y=4 make each letter a separate bit, so a total of 7 is
 					// reached only when each of y, m and d appears once: "YMD" gives 4+2+1, while
@@ -273,10 +272,10 @@ namespace AlsaVia.Net {
 								tokens += 4;
 								break;
 							default:
-								throw ___ddU.___ddQG("value", value, "Invalid date format provided. Value should be in format 'YMD', 'DMY', 'MDY', etc.");
+								throw ArgumentChecks.CreateArgumentOutOfRange("value", value, "Invalid date format provided. Value should be in format 'YMD', 'DMY', 'MDY', etc.");
 						}
 
-					if (tokens != 7) throw ___ddU.___ddQG("value", value, "Invalid date format provided. Value should be in format 'YMD', 'DMY', 'MDY', etc.");
+					if (tokens != 7) throw ArgumentChecks.CreateArgumentOutOfRange("value", value, "Invalid date format provided. Value should be in format 'YMD', 'DMY', 'MDY', etc.");
 
 					as400ListingDateFormat = value;
 				}
@@ -299,7 +298,7 @@ namespace AlsaVia.Net {
 						sslUpgradeType = value;
 						break;
 					default:
-						throw ___ddU.___ddQG("value", value, "Unsupported upgrade type.");
+						throw ArgumentChecks.CreateArgumentOutOfRange("value", value, "Unsupported upgrade type.");
 				}
 			}
 		}
@@ -334,7 +333,7 @@ namespace AlsaVia.Net {
 				case FtpChecksumType.SHA1:
 					return;
 				default:
-					throw ___ddU.___ddQG(paramName, value, "Invalid enum value.");
+					throw ArgumentChecks.CreateArgumentOutOfRange(paramName, value, "Invalid enum value.");
 			}
 		}
 
