@@ -14,13 +14,13 @@ namespace AlsaVia
         {
             switch (timeComparisonGranularity)
             {
-                case TimeComparisonType.None:
-                case TimeComparisonType.Minute:
-                case TimeComparisonType.Hour:
-                case TimeComparisonType.Year:
+                case TimeComparisonType.Exact:
+                case TimeComparisonType.Second:
+                case TimeComparisonType.TwoSeconds:
+                case TimeComparisonType.Date:
                     break;
                 default:
-                    throw ArgumentChecks.InvalidEnumValueArgument(argument, timeComparisonGranularity, "Invalid enum value.");
+                    throw ArgumentChecks.CreateArgumentOutOfRange(argument, timeComparisonGranularity, "Invalid enum value.");
             }
         }
 
@@ -28,13 +28,13 @@ namespace AlsaVia
         {
             switch (traversalMode)
             {
-                case SearchMode.Exact:
-                case SearchMode.Prefix:
-                case SearchMode.Postfix:
-                case SearchMode.Contains:
+                case SearchMode.Single:
+                case SearchMode.Recurse:
+                case SearchMode.Backward:
+                case SearchMode.RecurseBackward:
                     break;
                 default:
-                    throw ArgumentChecks.InvalidEnumValueArgument(argument, traversalMode, "Invalid enum value.");
+                    throw ArgumentChecks.CreateArgumentOutOfRange(argument, traversalMode, "Invalid enum value.");
             }
         }
 
@@ -42,39 +42,31 @@ namespace AlsaVia
         {
             switch (transferMethod)
             {
-                case FileCopyType.FileTransfer:
-                case FileCopyType.EmptyStructureTransfer:
+                case FileCopyType.Copy:
+                case FileCopyType.Move:
                     break;
                 default:
-                    throw ArgumentChecks.InvalidEnumValueArgument(argument, transferMethod, "Invalid enum value.");
+                    throw ArgumentChecks.CreateArgumentOutOfRange(argument, transferMethod, "Invalid enum value.");
             }
         }
 
         /// <summary>
-        /// IgnoreSubDirectoryConflicts is valid only when the caller passes ignoresublevel as true;
-        /// otherwise it is rejected with a plain ArgumentException.
+        /// Every OverwriteMode value is valid; ignoresublevel has no value left to allow.
         /// </summary>
         public static void ValidateOverwriteMode (OverwriteMode actionOnExistingFiles, string argument, bool ignoresublevel)
         {
             switch (actionOnExistingFiles)
             {
-                case OverwriteMode.Override:
-                case OverwriteMode.DeleteAndOverride:
-                case OverwriteMode.PreserveExisting:
-                case OverwriteMode.Delete:
-                case OverwriteMode.PreserveExistingAndDelete:
-                case OverwriteMode.Prompt:
-                case OverwriteMode.Throw:
-                    break;
-                case OverwriteMode.IgnoreSubDirectoryConflicts:
-                    if (ignoresublevel == false)
-                        throw new ArgumentException (string.Format (
-                            PathUtilities.InvariantCulture,
-                            "Enum value '{0}' is not supported.",
-                            actionOnExistingFiles), argument);
+                case OverwriteMode.ThrowException:
+                case OverwriteMode.Overwrite:
+                case OverwriteMode.Skip:
+                case OverwriteMode.OverwriteIfOlder:
+                case OverwriteMode.OverwriteIfDifferentSize:
+                case OverwriteMode.Rename:
+                case OverwriteMode.OverwriteIfDifferentChecksum:
                     break;
                 default:
-                    throw ArgumentChecks.InvalidEnumValueArgument(argument, actionOnExistingFiles, "Invalid enum value.");
+                    throw ArgumentChecks.CreateArgumentOutOfRange(argument, actionOnExistingFiles, "Invalid enum value.");
             }
         }
 
@@ -82,12 +74,12 @@ namespace AlsaVia
         {
             switch (linkProcessingMode)
             {
-                case LinkFollowMode.Exception:
-                case LinkFollowMode.Replaced:
-                case LinkFollowMode.Ignore:
+                case LinkFollowMode.FollowLinks:
+                case LinkFollowMode.SkipLinks:
+                case LinkFollowMode.ThrowException:
                     break;
                 default:
-                    throw ArgumentChecks.InvalidEnumValueArgument(argument, linkProcessingMode, "Invalid enum value.");
+                    throw ArgumentChecks.CreateArgumentOutOfRange(argument, linkProcessingMode, "Invalid enum value.");
             }
         }
 
@@ -95,11 +87,11 @@ namespace AlsaVia
         {
             switch (moveMode)
             {
-                case FileModeMode.Copy:
-                case FileModeMode.Move:
+                case FileModeMode.None:
+                case FileModeMode.DeleteDirectories:
                     break;
                 default:
-                    throw ArgumentChecks.InvalidEnumValueArgument(argument, moveMode, "Invalid enum value.");
+                    throw ArgumentChecks.CreateArgumentOutOfRange(argument, moveMode, "Invalid enum value.");
             }
         }
 
@@ -109,9 +101,9 @@ namespace AlsaVia
         /// </summary>
         public static void ValidateDateTimeFlags (FileItemDateTimeType itemDateTimes, string argument)
         {
-            if (((int)itemDateTimes & ~((int)FileItemDateTimeType.AssignAll)) != 0)
+            if (((int)itemDateTimes & ~((int)FileItemDateTimeType.All)) != 0)
             {
-                throw ArgumentChecks.InvalidEnumValueArgument(argument, itemDateTimes, "Invalid enum value.");
+                throw ArgumentChecks.CreateArgumentOutOfRange(argument, itemDateTimes, "Invalid enum value.");
             }
         }
     }

@@ -47,7 +47,7 @@ namespace AlsaVia
         /// </summary>
         public static int GetProgressPercent(FileTransferType transferAction, ReplyCode replyCode, double percent)
         {
-            if (transferAction == FileTransferType.TransferEnd)
+            if (transferAction == FileTransferType.List)
             {
                 switch (replyCode)
                 {
@@ -237,28 +237,28 @@ namespace AlsaVia
         }
 
         /// <summary>
-        /// The integer keys must match the CommandCode values read through GetEventValue.
+        /// The keys are the ProgressKey values the framework event args read.
         /// Dictionary.Add throws on a duplicate key, so each key may appear only once per method.
         /// </summary>
         public static Dictionary<int, object> BuildProblemArgs(FileProblemArgs problemArgs)
         {
             Dictionary<int, object> dictionary = new Dictionary<int, object>();
-            dictionary.Add(1, problemArgs.Action);
-            dictionary.Add(15, problemArgs.Exception);
-            dictionary.Add(16, problemArgs.ProblemType);
-            dictionary.Add(19, problemArgs.LocalPath);
-            dictionary.Add(17, problemArgs.LocalItem);
-            dictionary.Add(20, problemArgs.RemotePath);
-            dictionary.Add(18, problemArgs.RemoteItem);
+            dictionary.Add((int)ProgressKey.Action, problemArgs.Action);
+            dictionary.Add((int)ProgressKey.Exception, problemArgs.Exception);
+            dictionary.Add((int)ProgressKey.ProblemType, problemArgs.ProblemType);
+            dictionary.Add((int)ProgressKey.LocalPath, problemArgs.LocalPath);
+            dictionary.Add((int)ProgressKey.LocalItem, problemArgs.LocalItem);
+            dictionary.Add((int)ProgressKey.RemotePath, problemArgs.RemotePath);
+            dictionary.Add((int)ProgressKey.RemoteItem, problemArgs.RemoteItem);
             // Reaction is converted singly and PossibleReactions as a flag set, so an unmapped
             // value in either throws here.
-            dictionary.Add(21, ToTransferReaction(problemArgs.Reaction));
-            dictionary.Add(22, ToTransferReactions(problemArgs.PossibleReactions));
-            dictionary.Add(26, ToOverwriteCondition(problemArgs.Reaction));
-            dictionary.Add(25, problemArgs.NewName);
-            dictionary.Add(23, problemArgs.InvalidFileNameChars);
-            dictionary.Add(27, problemArgs.RemoteChecksumType);
-            dictionary.Add(14, problemArgs.UserState);
+            dictionary.Add((int)ProgressKey.Reaction, ToTransferReaction(problemArgs.Reaction));
+            dictionary.Add((int)ProgressKey.PossibleReactions, ToTransferReactions(problemArgs.PossibleReactions));
+            dictionary.Add((int)ProgressKey.OverwriteCondition, ToOverwriteCondition(problemArgs.Reaction));
+            dictionary.Add((int)ProgressKey.NewName, problemArgs.NewName);
+            dictionary.Add((int)ProgressKey.InvalidFileNameChars, problemArgs.InvalidFileNameChars);
+            dictionary.Add((int)ProgressKey.RemoteChecksumType, problemArgs.RemoteChecksumType);
+            dictionary.Add((int)ProgressKey.UserState, problemArgs.UserState);
             return dictionary;
         }
 
@@ -268,12 +268,12 @@ namespace AlsaVia
         public static Dictionary<int, object> BuildScanArgs(DirectoryScanningState traversingState, CommandCompletion completion)
         {
             Dictionary<int, object> dictionary = new Dictionary<int, object>();
-            dictionary.Add(2, traversingState);
-            dictionary.Add(1, completion.Action);
-            dictionary.Add(3, completion.Item);
-            dictionary.Add(7, completion.FilesTotal);
-            dictionary.Add(10, completion.BytesTotal);
-            dictionary.Add(14, completion.UserState);
+            dictionary.Add((int)ProgressKey.State, traversingState);
+            dictionary.Add((int)ProgressKey.Action, completion.Action);
+            dictionary.Add((int)ProgressKey.Item, completion.Item);
+            dictionary.Add((int)ProgressKey.FilesTotal, completion.FilesTotal);
+            dictionary.Add((int)ProgressKey.BytesTotal, completion.BytesTotal);
+            dictionary.Add((int)ProgressKey.UserState, completion.UserState);
             return dictionary;
         }
 
@@ -285,21 +285,21 @@ namespace AlsaVia
         public static Dictionary<int, object> BuildProgressArgs(FileTransferProgressState transferProgressState, CommandCompletion completion, long bytesInProgress, int progressPercentage)
         {
             Dictionary<int, object> dictionary = new Dictionary<int, object>();
-            dictionary.Add(2, transferProgressState);
-            dictionary.Add(1, completion.Action);
-            dictionary.Add(3, completion.Item);
-            dictionary.Add(4, completion.TargetPath);
-            dictionary.Add(5, completion.CurrentFileBytesTotal);
-            dictionary.Add(6, completion.CurrentFileBytesTransferred);
-            dictionary.Add(7, completion.FilesTotal);
-            dictionary.Add(8, completion.FilesProcessed);
-            dictionary.Add(9, completion.FilesTransferred);
-            dictionary.Add(10, completion.BytesTotal);
-            dictionary.Add(11, completion.BytesTransferred);
-            dictionary.Add(12, progressPercentage);
-            dictionary.Add(13, completion.BytesPerSecond);
-            dictionary.Add(24, CalculatePercentage(completion.BytesProcessed + bytesInProgress, completion.BytesTotal));
-            dictionary.Add(14, completion.UserState);
+            dictionary.Add((int)ProgressKey.State, transferProgressState);
+            dictionary.Add((int)ProgressKey.Action, completion.Action);
+            dictionary.Add((int)ProgressKey.Item, completion.Item);
+            dictionary.Add((int)ProgressKey.FileName, completion.EffectivePath);
+            dictionary.Add((int)ProgressKey.CurrentFileBytesTotal, completion.CurrentFileBytesTotal);
+            dictionary.Add((int)ProgressKey.CurrentFileBytesTransferred, completion.CurrentFileBytesTransferred);
+            dictionary.Add((int)ProgressKey.FilesTotal, completion.FilesTotal);
+            dictionary.Add((int)ProgressKey.FilesProcessed, completion.FilesProcessed);
+            dictionary.Add((int)ProgressKey.FilesTransferred, completion.FilesTransferred);
+            dictionary.Add((int)ProgressKey.BytesTotal, completion.BytesTotal);
+            dictionary.Add((int)ProgressKey.BytesTransferred, completion.BytesTransferred);
+            dictionary.Add((int)ProgressKey.ItemPercent, progressPercentage);
+            dictionary.Add((int)ProgressKey.BytesPerSecond, completion.BytesPerSecond);
+            dictionary.Add((int)ProgressKey.TotalPercent, CalculatePercentage(completion.BytesProcessed + bytesInProgress, completion.BytesTotal));
+            dictionary.Add((int)ProgressKey.UserState, completion.UserState);
             return dictionary;
         }
 
@@ -309,12 +309,12 @@ namespace AlsaVia
         public static Dictionary<int, object> BuildDeleteArgs(DeleteProgressState deleteProgressState, CommandCompletion completion)
         {
             Dictionary<int, object> dictionary = new Dictionary<int, object>();
-            dictionary.Add(2, deleteProgressState);
-            dictionary.Add(3, completion.Item);
-            dictionary.Add(7, completion.FilesTotal);
-            dictionary.Add(8, completion.FilesProcessed);
-            dictionary.Add(9, completion.FilesTransferred);
-            dictionary.Add(14, completion.UserState);
+            dictionary.Add((int)ProgressKey.State, deleteProgressState);
+            dictionary.Add((int)ProgressKey.Item, completion.Item);
+            dictionary.Add((int)ProgressKey.FilesTotal, completion.FilesTotal);
+            dictionary.Add((int)ProgressKey.FilesProcessed, completion.FilesProcessed);
+            dictionary.Add((int)ProgressKey.FilesTransferred, completion.FilesTransferred);
+            dictionary.Add((int)ProgressKey.UserState, completion.UserState);
             return dictionary;
         }
     }

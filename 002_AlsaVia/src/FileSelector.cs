@@ -74,15 +74,14 @@ namespace AlsaVia
 			{
 				switch (matchMode)
 				{
-					case TransferFileListMatchMode.IncludePartialIncludePartialExclude:
-					case TransferFileListMatchMode.IncludePartialIncludeMatchedExclude:
+					case TransferFileListMatchMode.IgnoreOutOfChain:
 						return true;
 
-					case TransferFileListMatchMode.IncludeMatchedExcludeMatched:
+					case TransferFileListMatchMode.RelativePath:
 						return this.fileSet.IsMatch(".", matchMode);
 
 					default:
-						throw ArgumentChecks.InvalidEnumValue("mode", matchMode, "Invalid enum value.");
+						throw ArgumentChecks.CreateArgumentOutOfRange("mode", matchMode, "Invalid enum value.");
 				}
 			}
 			// Strips the base and leading separators: base "/data" and file "/data/x/y.txt" give
@@ -99,10 +98,10 @@ namespace AlsaVia
 			char[] separators = this.GetSeparatorChars(transferAction);
 			// Only Copy works on local paths, so only Copy uses local separators and expands
 			// drive-relative paths.
-			string basePath = PathUtilities2.NormalizePath(pattern, separators, transferAction == FileTransferType.Copy, out endsWithSeparator, out endsWithDot);
+			string basePath = PathUtilities2.NormalizePath(pattern, separators, transferAction == FileTransferType.Upload, out endsWithSeparator, out endsWithDot);
 			// Recursive modes reject a trailing separator or dot segment as ambiguous; that is the
 			// throw at the end of this method.
-			if ((traversalMode != SearchMode.RecursivelyInDirectories && traversalMode != SearchMode.Recursively) || (!endsWithSeparator && !endsWithDot))
+			if ((traversalMode != SearchMode.RecurseBackward && traversalMode != SearchMode.Recurse) || (!endsWithSeparator && !endsWithDot))
 			{
 				// "**" is collapsed to "*", so recursion comes only from traversalMode.
 				basePath = PathUtilities2.ReplaceAll(basePath, "**", "*");
@@ -136,7 +135,7 @@ namespace AlsaVia
 					this.fileSet.BasePath = basePath;
 					this.fileSet.Include(includePattern, traversalMode);
 					// Old-API copy or mirror of files in directories leaves out empty directories.
-					if (traversalMode == SearchMode.FilesInDirectories && this.FromOldApi && (transferAction == FileTransferType.Copy || transferAction == FileTransferType.Mirror))
+					if (traversalMode == SearchMode.Backward && this.FromOldApi && (transferAction == FileTransferType.Upload || transferAction == FileTransferType.Download))
 					{
 						this.fileSet.EmptyDirectoriesIncluded = false;
 						return;
@@ -146,14 +145,14 @@ namespace AlsaVia
 				{
 					switch (traversalMode)
 					{
-						case SearchMode.None:
+						case SearchMode.Single:
 							// Without a wildcard the path names one item, and everything directly
 							// inside it is included.
-							this.fileSet.Include("*", SearchMode.None);
+							this.fileSet.Include("*", SearchMode.Single);
 							switch (transferAction)
 							{
-								case FileTransferType.Copy:
-								case FileTransferType.Mirror:
+								case FileTransferType.Upload:
+								case FileTransferType.Download:
 									if (!endsWithDot && !endsWithSeparator)
 									{
 										// IncludeChildren is set only when the path names the item
@@ -174,7 +173,7 @@ namespace AlsaVia
 										return;
 									}
 									break;
-								case FileTransferType.Move:
+								case FileTransferType.List:
 									if (!endsWithDot && !endsWithSeparator)
 									{
 										this.IncludeChildren = true;
@@ -182,17 +181,17 @@ namespace AlsaVia
 									}
 									break;
 								default:
-									throw ArgumentChecks.InvalidEnumValue("action", transferAction, "Invalid enum value.");
+									throw ArgumentChecks.CreateArgumentOutOfRange("action", transferAction, "Invalid enum value.");
 							}
 							break;
-						case SearchMode.FilesInDirectories:
+						case SearchMode.Backward:
 							switch (transferAction)
 							{
-								case FileTransferType.Copy:
-								case FileTransferType.Mirror:
+								case FileTransferType.Upload:
+								case FileTransferType.Download:
 									if (this.FromOldApi)
 									{
-										this.fileSet.Include("*", SearchMode.FilesInDirectories);
+										this.fileSet.Include("*", SearchMode.Backward);
 										this.fileSet.EmptyDirectoriesIncluded = false;
 									}
 									if (!endsWithDot && !endsWithSeparator)
@@ -213,10 +212,10 @@ namespace AlsaVia
 										return;
 									}
 									break;
-								case FileTransferType.Move:
+								case FileTransferType.List:
 									if (this.FromOldApi)
 									{
-										this.fileSet.Include("*", SearchMode.FilesInDirectories);
+										this.fileSet.Include("*", SearchMode.Backward);
 									}
 									else
 									{
@@ -231,11 +230,11 @@ namespace AlsaVia
 									}
 									break;
 								default:
-									throw ArgumentChecks.InvalidEnumValue("action", transferAction, "Invalid enum value.");
+									throw ArgumentChecks.CreateArgumentOutOfRange("action", transferAction, "Invalid enum value.");
 							}
 							break;
-						case SearchMode.Recursively:
-						case SearchMode.RecursivelyInDirectories:
+						case SearchMode.Recurse:
+						case SearchMode.RecurseBackward:
 						{
 							// Without a wildcard the last segment becomes the include pattern:
 							// "a/b" gives base "a" and include "b"; "/b" gives base "/".
@@ -257,7 +256,7 @@ namespace AlsaVia
 							break;
 						}
 						default:
-							throw ArgumentChecks.InvalidEnumValue("mode", traversalMode, "Invalid enum value.");
+							throw ArgumentChecks.CreateArgumentOutOfRange("mode", traversalMode, "Invalid enum value.");
 					}
 				}
 				return;
@@ -271,7 +270,7 @@ namespace AlsaVia
 		/// </summary>
 		private bool IsRootPath(string path, FileTransferType transferAction)
 		{
-			if (transferAction == FileTransferType.Copy)
+			if (transferAction == FileTransferType.Upload)
 			{
 				if (path.Length == 1 && path[0] == PathUtilities.DirectorySeparator)
 				{
@@ -288,7 +287,7 @@ namespace AlsaVia
 
 		protected char[] GetSeparatorChars(FileTransferType transferAction)
 		{
-			if (transferAction != FileTransferType.Copy)
+			if (transferAction != FileTransferType.Upload)
 			{
 				return this.SeparatorChars;
 			}

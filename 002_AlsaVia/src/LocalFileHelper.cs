@@ -236,17 +236,17 @@ namespace AlsaVia
             {
                 LocalFileItem localFileInfo = new LocalFileItem(path);
 
-                if ((fileTimeType & FileItemDateTimeType.AssignCreation) != 0)
+                if ((fileTimeType & FileItemDateTimeType.CreationTime) != 0)
                 {
                     if (fileSystemItem.CreationTime != null)
                         localFileInfo.SetCreationTime(fileSystemItem.CreationTime.Value);
                 }
-                if ((fileTimeType & FileItemDateTimeType.AssignLastWrite) != 0)
+                if ((fileTimeType & FileItemDateTimeType.LastWriteTime) != 0)
                 {
                     if (fileSystemItem.LastWriteTime != null)
                         localFileInfo.SetLastWriteTime(fileSystemItem.LastWriteTime.Value);
                 }
-                if ((fileTimeType & FileItemDateTimeType.AssignLastAccess) != 0)
+                if ((fileTimeType & FileItemDateTimeType.LastAccessTime) != 0)
                 {
                     if (fileSystemItem.LastAccessTime != null)
                         localFileInfo.SetLastAccessTime(fileSystemItem.LastAccessTime.Value);

@@ -22,7 +22,7 @@ namespace AlsaVia
       {  get{  IVerboseLogger ilog= this.Logger;
                // With no logger attached the level reads as Undefined, and setting it is ignored.
                if (ilog==null)
-                  return LogLevel.Undefined;
+                  return LogLevel.Off;
                return ilog.Level;
             }
          set{  IVerboseLogger ilog= this.Logger;

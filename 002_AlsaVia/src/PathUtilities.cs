@@ -423,7 +423,7 @@ namespace AlsaVia
                     value2 = new DateTime(value2.Year, value2.Month, value2.Day, value2.Hour, value2.Minute, value2.Second & -2);
                     break;
                 default:
-                    throw ArgumentChecks.ArgumentOutOfRange("granularity", granularity, "Invalid enum value.");
+                    throw ArgumentChecks.CreateArgumentOutOfRange("granularity", granularity, "Invalid enum value.");
             }
             return new int?(value.CompareTo(value2));
         }

@@ -18,19 +18,19 @@ namespace AlsaVia
 			switch (step)
 			{
 				case ReplyCode.Reply16:
-					return DirectoryScanningState.RetrievingLocal;
+					return DirectoryScanningState.StartRecursing;
 
 				case ReplyCode.Reply17:
-					return DirectoryScanningState.RetrievingRemote;
+					return DirectoryScanningState.RecurseBackward;
 
 				case ReplyCode.None:
-					return DirectoryScanningState.None;
+					return DirectoryScanningState.Cancel;
 
 				case ReplyCode.Reply1:
-					return DirectoryScanningState.Local;
+					return DirectoryScanningState.StartRecursing;
 
 				case ReplyCode.Reply2:
-					return DirectoryScanningState.Remote;
+					return DirectoryScanningState.Success;
 			}
 			throw new ArgumentException("Invalid BatchOperationStep to convert.", "step");
 		}
@@ -40,22 +40,22 @@ namespace AlsaVia
 			switch (step)
 			{
 				case ReplyCode.Reply4:
-					return DeleteProgressState.DeletingLocal;
+					return DeleteProgressState.StartFile;
 
 				case ReplyCode.Reply9:
-					return DeleteProgressState.DeletingRemote;
+					return DeleteProgressState.StartDirectoryBackward;
 
 				case ReplyCode.None:
-					return DeleteProgressState.None;
+					return DeleteProgressState.SkipDirectory;
 
 				case ReplyCode.Reply14:
-					return DeleteProgressState.RemovingLocalGeneratedFiles;
+					return DeleteProgressState.Success;
 
 				case ReplyCode.Reply15:
-					return DeleteProgressState.UpdatingLocal;
+					return DeleteProgressState.Success;
 
 				case ReplyCode.Reply20:
-					return DeleteProgressState.UpdatingLocalTimestamp;
+					return DeleteProgressState.Retrying;
 			}
 			throw new ArgumentException("Invalid BatchOperationStep to convert.", "step");
 		}
@@ -65,22 +65,22 @@ namespace AlsaVia
 			switch (step)
 			{
 				case ReplyCode.Reply4:
-					return FileTransferProgressState.Downloading;
+					return FileTransferProgressState.InitializingTransfer;
 
 				case ReplyCode.Reply6:
-					return FileTransferProgressState.Uploading;
+					return FileTransferProgressState.TransferComplete;
 
 				case ReplyCode.Reply20:
-					return FileTransferProgressState.UpdatingLocalTimestamp;
+					return FileTransferProgressState.Retrying;
 
 				case ReplyCode.None:
-					return FileTransferProgressState.None;
+					return FileTransferProgressState.Skipping;
 
 				case ReplyCode.Reply13:
-					return FileTransferProgressState.CreatingLink;
+					return FileTransferProgressState.TransferringData;
 
 				case ReplyCode.Reply9:
-					return FileTransferProgressState.UpdatingRemoteTimestamp;
+					return FileTransferProgressState.Retrying;
 			}
 			throw new ArgumentException("Invalid BatchOperationStep to convert.", "step");
 		}

@@ -38,7 +38,7 @@ namespace AlsaVia
 
             // For file or directory searches, a path ending in a separator, ".", or ".." cannot
             // name a search target, so it is rejected.
-            if (mode == AlsaVia.FileSystem.SearchMode.DirectorySearch || mode == AlsaVia.FileSystem.SearchMode.FileSearch)
+            if (mode == AlsaVia.FileSystem.SearchMode.RecurseBackward || mode == AlsaVia.FileSystem.SearchMode.Backward)
             {
                 bool flag = false;
                 int index = path.Length - 1;

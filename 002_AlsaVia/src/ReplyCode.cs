@@ -5,6 +5,7 @@ namespace AlsaVia
     /// </summary>
     internal enum ReplyCode
     {
+        None = 0,
         Reply1 = 1,
         Reply2 = 2,
         Reply3 = 3,

@@ -23,7 +23,7 @@ namespace AlsaVia
          set { this.ilogWriter.Level= value; }
       }
       void IVerboseLogger.Write(LogLevel level, Type objectType, int objectId, string area, string message, byte[] buffer, int offset, int length)
-      {  if (level==LogLevel.Bugfix && alwaysDebug)
+      {  if (level==LogLevel.Verbose && alwaysDebug)
             level= LogLevel.Debug;
          this.ilogWriter.Write(
             level, 
@@ -36,7 +36,7 @@ namespace AlsaVia
             length); 
       }
       void IVerboseLogger.Write(LogLevel level, Type objectType, int objectId, string area, string message)
-      {  if (level==LogLevel.Bugfix && alwaysDebug)
+      {  if (level==LogLevel.Verbose && alwaysDebug)
             level= LogLevel.Debug;
          this.ilogWriter.Write(
             level, 

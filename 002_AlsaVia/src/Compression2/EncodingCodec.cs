@@ -85,11 +85,11 @@ namespace Compression2
 			}
 			if (offset < 0)
 			{
-				throw ArgumentChecks.smethod_1("offset", offset, "Offset is negative.");
+				throw ArgumentChecks.CreateArgumentOutOfRange("offset", offset, "Offset is negative.");
 			}
 			if (count < 0)
 			{
-				throw ArgumentChecks.smethod_1("count", count, "Count is negative.");
+				throw ArgumentChecks.CreateArgumentOutOfRange("count", count, "Count is negative.");
 			}
 			if (offset + count > input.Length)
 			{
@@ -99,10 +99,10 @@ namespace Compression2
 			// the bytes.
 			if (this.computeChecksum)
 			{
-				this.adler = Adler32Checksum.smethod_0(this.adler, input, offset, count);
+				this.adler = Adler32Checksum.Update(this.adler, input, offset, count);
 			}
-			this.deflater.imethod_0(input, offset, count, mode);
-			this.state = this.deflater.Enum77_0;
+			this.deflater.SetInput(input, offset, count, mode);
+			this.state = this.deflater.State;
 		}
 
 		public int GetOutputSize(byte[] output, int offset, int count)
@@ -117,11 +117,11 @@ namespace Compression2
 			}
 			if (offset < 0)
 			{
-				throw ArgumentChecks.smethod_1("offset", offset, "Offset is negative.");
+				throw ArgumentChecks.CreateArgumentOutOfRange("offset", offset, "Offset is negative.");
 			}
 			if (count < 0)
 			{
-				throw ArgumentChecks.smethod_1("count", count, "Count is negative.");
+				throw ArgumentChecks.CreateArgumentOutOfRange("count", count, "Count is negative.");
 			}
 			if (offset + count > output.Length)
 			{
@@ -179,13 +179,13 @@ namespace Compression2
 				}
 				case EncodingCodec.WriteState.Compressing:
 				{
-					int num7 = this.deflater.imethod_1(output, offset, count);
+					int num7 = this.deflater.Process(output, offset, count);
 					this.outputCount += num7;
 					// Returns the engine's state as is unless it has finished and a checksum is
 					// still owed.
-					if (this.deflater.Enum77_0 != CodecState.End || !this.computeChecksum)
+					if (this.deflater.State != CodecState.End || !this.computeChecksum)
 					{
-						this.state = this.deflater.Enum77_0;
+						this.state = this.deflater.State;
 						return this.outputCount;
 					}
 					offset += num7;
@@ -259,7 +259,7 @@ namespace Compression2
 			this.adler = 1u;
 			this.writeState = (this.writeHeader ? EncodingCodec.WriteState.WriteHeader : EncodingCodec.WriteState.Compressing);
 			this.state = CodecState.Start;
-			return this.deflater.imethod_2();
+			return this.deflater.Finish();
 		}
 	}
 }

@@ -42,29 +42,29 @@ namespace AlsaVia.Net
 			string text = BitConverter.ToString(certificateChain.LeafCertificate.GetRawCertData());
 			if (lastAcceptedCertificate != null && lastAcceptedCertificate == text)
 			{
-				return TlsCertificateAcceptance.UserAccepted;
+				return TlsCertificateAcceptance.Accept;
 			}
 			TlsCertificateAcceptance? nullable = null;
 			// Order of sources: the accept-all setting first, then the session event, which is
 			// raised only on a secure control channel. If neither gives an answer, the custom
 			// verifier or the settings' verifier decides.
-			if (session.SslSettings_0.SslAcceptAllCertificates)
+			if (session.SslSettings.SslAcceptAllCertificates)
 			{
-				nullable = TlsCertificateAcceptance.UserAccepted;
+				nullable = TlsCertificateAcceptance.Accept;
 			}
 			else if (session.IsControlChannelSecure)
 			{
 				CertificateValidationArgs e = new CertificateValidationArgs(socket, commonName, certificateChain);
-				session.imethod_0(e);
+				session.ValidateCertificate(e);
 				nullable = e.AcceptanceResult;
 			}
 			if (!nullable.HasValue)
 			{
-				nullable = ((customVerifier == null) ? new TlsCertificateAcceptance?(session.SslSettings_0.SslServerCertificateVerifier.Verify(socket, commonName, certificateChain)) : new TlsCertificateAcceptance?(customVerifier.Verify(socket, commonName, certificateChain)));
+				nullable = ((customVerifier == null) ? new TlsCertificateAcceptance?(session.SslSettings.SslServerCertificateVerifier.Verify(socket, commonName, certificateChain)) : new TlsCertificateAcceptance?(customVerifier.Verify(socket, commonName, certificateChain)));
 			}
 			// Only UserAccepted is cached, so any other result is checked again on the next
 			// connection.
-			if (nullable.Value == TlsCertificateAcceptance.UserAccepted)
+			if (nullable.Value == TlsCertificateAcceptance.Accept)
 			{
 				lastAcceptedCertificate = text;
 			}

@@ -15,7 +15,7 @@ internal static class ChecksumTypeValidator
       case FtpChecksumType.SHA1:
         break;
       default:
-        throw ArgumentChecks.smethod_1(paramName, (object) checksumType, "Invalid enum value.");
+        throw ArgumentChecks.CreateArgumentOutOfRange(paramName, (object) checksumType, "Invalid enum value.");
     }
   }
 }

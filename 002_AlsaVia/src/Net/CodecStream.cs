@@ -30,11 +30,11 @@ namespace AlsaVia.Net
 		
 		if (this.isEncoding)
 		{
-			this.codec = new Compression.EncodingCodec(level);
+			this.codec = new Compression2.EncodingCodec(level);
 		}
 		else
 		{
-            this.codec = new Compression.DecodingCodec();
+            this.codec = new Compression2.DecodingCodec();
 		}
 	}
 	
@@ -119,25 +119,25 @@ namespace AlsaVia.Net
 		{
 			int read;
 
-            switch (this.codec.Enum77_0)
+            switch (this.codec.State)
             {
-            case Compression.CodecState.const_1:
-			    read = this.codec.imethod_1(buffer, offset, count);
+            case Compression2.CodecState.Middle:
+			    read = this.codec.GetOutputSize(buffer, offset, count);
 			    if (read > 0)
 			    {
 					return read ;
 			    }
                 break;
-            case Compression.CodecState.const_0:
+            case Compression2.CodecState.Start:
 			    read = this.baseStream.Read(this.workBuffer, 0, this.workBuffer.Length);
 			    // End of the base stream ends the decoded output.
 			    if (read == 0)
 			    {
 					return 0 ;
 			    }
-                this.codec.imethod_0(this.workBuffer, 0, read, Compression.CodecMode.flag_0);
+                this.codec.TransformBlock(this.workBuffer, 0, read, Compression2.CodecMode.None);
                 break;
-            case Compression.CodecState.const_2:
+            case Compression2.CodecState.End:
                 read = this.baseStream.Read(this.workBuffer, 0, this.workBuffer.Length);
                 if (read > 0)
                 {
@@ -155,7 +155,7 @@ namespace AlsaVia.Net
 			throw new NotSupportedException() ;
 		}
 
-        this.codec.imethod_0(buffer, offset, count, Compression.CodecMode.flag_0);
+        this.codec.TransformBlock(buffer, offset, count, Compression2.CodecMode.None);
         
         this.WriteCodecOutput();
     }
@@ -165,7 +165,7 @@ namespace AlsaVia.Net
 		if (this.isEncoding)
 		{
             // Makes the codec emit what it holds so far without ending the stream.
-            this.codec.imethod_0(this.workBuffer, 0, 0, Compression.CodecMode.flag_1);
+            this.codec.TransformBlock(this.workBuffer, 0, 0, Compression2.CodecMode.Forward);
             
             this.WriteCodecOutput();
         }
@@ -175,9 +175,9 @@ namespace AlsaVia.Net
 	{
         // Drains all pending codec output to the base stream; stops once the codec leaves the
         // output state.
-        while (this.codec.Enum77_0 == Compression.CodecState.const_1)
+        while (this.codec.State == Compression2.CodecState.Middle)
         {
-            int produced = this.codec.imethod_1(this.workBuffer, 0, this.workBuffer.Length);
+            int produced = this.codec.GetOutputSize(this.workBuffer, 0, this.workBuffer.Length);
             if (produced > 0)
             {
                 this.baseStream.Write(this.workBuffer, 0, produced);
@@ -194,7 +194,7 @@ namespace AlsaVia.Net
 		if (!this.finished && this.isEncoding)
 		{
 			this.finished = true;
-            this.codec.imethod_0(this.workBuffer, 0, 0, Compression.CodecMode.flag_2);
+            this.codec.TransformBlock(this.workBuffer, 0, 0, Compression2.CodecMode.Chained);
             this.WriteCodecOutput();
 		}
 		

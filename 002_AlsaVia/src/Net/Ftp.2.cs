@@ -19,8 +19,8 @@ namespace AlsaVia.Net
             FtpResponse ftpResponse = null;
             if (MlstSupported)
             {
-                method_45("MLST " + QuotePath(path));
-                ftpResponse = method_51(0);
+                WriteCommand("MLST " + QuotePath(path));
+                ftpResponse = ReadResponse(0);
                 // A 500 reply, or a 550 with this exact text, means MLST gave no answer for this
                 // path, so control falls through to the MDTM/SIZE probing below instead of
                 // treating the item as missing.
@@ -57,7 +57,7 @@ namespace AlsaVia.Net
             // count.
             if (currentTransferType != 1)
             {
-                method_52(FtpTransferType.Binary);
+                SetTransferType(FtpTransferType.Binary);
             }
             // Support levels are detected once and then cached. Both must be known before the
             // replies below can be read as file, directory or missing.
@@ -69,50 +69,50 @@ namespace AlsaVia.Net
             ConnectionMode exists = ConnectionMode.Passive;
             long size = 0L;
             DateTime? modified = null;
-            if (enum72_1 != SupportLevel.const_3)
+            if (mdtmSupport != SupportLevel.Critical)
             {
-                method_45("MDTM " + path);
-                ftpResponse = method_51(0);
+                WriteCommand("MDTM " + path);
+                ftpResponse = ReadResponse(0);
                 // Any 2xx reply to MDTM means the path exists. It also proves a file only when
                 // MDTM is at const_0, the level at which it answers for files alone.
                 if (ftpResponse.Group == 2)
                 {
-                    if (enum72_1 == SupportLevel.const_0)
+                    if (mdtmSupport == SupportLevel.Low)
                     {
                         isFile = ConnectionMode.Active;
                     }
                     exists = ConnectionMode.Active;
                     FtpResponseParser.TryParseModifiedTime(ftpResponse.Raw, out modified);
                 }
-                else if (enum72_1 == SupportLevel.const_0)
+                else if (mdtmSupport == SupportLevel.Low)
                 {
                     isFile = ConnectionMode.Idle;
                 }
-                else if (enum72_1 == SupportLevel.const_1)
+                else if (mdtmSupport == SupportLevel.Medium)
                 {
                     exists = ConnectionMode.Idle;
                 }
             }
             // SIZE is skipped once MDTM has already shown that the item is missing.
-            if (exists != ConnectionMode.Idle && enum72_0 != SupportLevel.const_3)
+            if (exists != ConnectionMode.Idle && sizeSupport != SupportLevel.Critical)
             {
-                method_45("SIZE " + path);
-                ftpResponse = method_51(0);
+                WriteCommand("SIZE " + path);
+                ftpResponse = ReadResponse(0);
                 if (ftpResponse.Group == 2)
                 {
-                    if (enum72_0 == SupportLevel.const_0)
+                    if (sizeSupport == SupportLevel.Low)
                     {
                         isFile = ConnectionMode.Active;
                     }
                     exists = ConnectionMode.Active;
                     size = FtpResponseParser.ParseFileSize(ftpResponse.Raw);
                 }
-                else if (enum72_0 == SupportLevel.const_0)
+                else if (sizeSupport == SupportLevel.Low)
                 {
                     // SIZE failed at const_0. If MDTM at const_1 succeeded, or nothing has shown
                     // the item exists, it is not a file. If MDTM at const_0 already said it
                     // exists, the kind is left unknown.
-                    if (enum72_1 == SupportLevel.const_1 || exists != ConnectionMode.Active)
+                    if (mdtmSupport == SupportLevel.Medium || exists != ConnectionMode.Active)
                     {
                         isFile = ConnectionMode.Idle;
                     }
@@ -121,7 +121,7 @@ namespace AlsaVia.Net
                         isFile = ConnectionMode.Passive;
                     }
                 }
-                else if (enum72_0 == SupportLevel.const_1)
+                else if (sizeSupport == SupportLevel.Medium)
                 {
                     exists = ConnectionMode.Idle;
                 }
@@ -193,17 +193,17 @@ namespace AlsaVia.Net
         /// </summary>
         private SupportLevel DetectSupportLevel(string command)
         {
-            method_45(command + " .");
-            FtpResponse ftpResponse = method_51(0);
+            WriteCommand(command + " .");
+            FtpResponse ftpResponse = ReadResponse(0);
             if (ftpResponse.Group == 2)
             {
-                return SupportLevel.const_1;
+                return SupportLevel.Medium;
             }
             // This exact text is taken as success (const_1). It is matched ordinally, so case
             // matters.
             if (ftpResponse.Description.Equals("Mailbox Not Found.", StringComparison.Ordinal))
             {
-                return SupportLevel.const_1;
+                return SupportLevel.Medium;
             }
             if (ftpResponse.Code == 550 || ftpResponse.Code == 451)
             {
@@ -212,39 +212,39 @@ namespace AlsaVia.Net
                 // directories are answered too, and failure means unsupported.
                 if (ftpResponse.Description.IndexOf("no such file or directory", StringComparison.OrdinalIgnoreCase) >= 0)
                 {
-                    method_45("PWD");
-                    ftpResponse = method_51(0);
+                    WriteCommand("PWD");
+                    ftpResponse = ReadResponse(0);
                     // A 230 reply to PWD carries no directory, so it is not parsed.
                     if (ftpResponse.Group == 2 && ftpResponse.Code != 230)
                     {
                         string text = FtpResponseParser.ParseQuoted(ftpResponse.Raw);
                         if (text != null && text.Length > 0 && text[0] == '/')
                         {
-                            method_45(command + " " + text);
-                            ftpResponse = method_51(0);
+                            WriteCommand(command + " " + text);
+                            ftpResponse = ReadResponse(0);
                             if (ftpResponse.Group == 2)
                             {
-                                return SupportLevel.const_1;
+                                return SupportLevel.Medium;
                             }
-                            return SupportLevel.const_3;
+                            return SupportLevel.Critical;
                         }
                     }
                 }
-                return SupportLevel.const_0;
+                return SupportLevel.Low;
             }
             // A 553 "cannot read" is read as the command refusing a directory, which gives
             // files-only support.
             if (ftpResponse.Code == 553 && ftpResponse.Description.IndexOf("cannot read", StringComparison.OrdinalIgnoreCase) >= 0)
             {
-                return SupportLevel.const_0;
+                return SupportLevel.Low;
             }
             if (ftpResponse.Code == 500)
             {
-                return SupportLevel.const_3;
+                return SupportLevel.Critical;
             }
             // Any other reply leaves the level undecided (const_2), so detection runs again on the
             // next call.
-            return SupportLevel.const_2;
+            return SupportLevel.High;
         }
 
         /// <summary>
@@ -253,17 +253,17 @@ namespace AlsaVia.Net
         /// </summary>
         private void EnsureSizeSupportDetected()
         {
-            if (enum72_0 == SupportLevel.const_2)
+            if (sizeSupport == SupportLevel.High)
             {
-                enum72_0 = DetectSupportLevel("SIZE");
+                sizeSupport = DetectSupportLevel("SIZE");
             }
         }
 
         private void EnsureMdtmSupportDetected()
         {
-            if (enum72_1 == SupportLevel.const_2)
+            if (mdtmSupport == SupportLevel.High)
             {
-                enum72_1 = DetectSupportLevel("MDTM");
+                mdtmSupport = DetectSupportLevel("MDTM");
             }
         }
 
@@ -285,8 +285,8 @@ namespace AlsaVia.Net
             {
                 return true;
             }
-            method_45("CWD " + path);
-            FtpResponse ftpResponse = method_51(0);
+            WriteCommand("CWD " + path);
+            FtpResponse ftpResponse = ReadResponse(0);
             if (ftpResponse.Group != 2)
             {
                 return false;
@@ -294,8 +294,8 @@ namespace AlsaVia.Net
             // The session's working directory must be restored, or later relative paths would
             // resolve elsewhere. If restoring fails, an exception is thrown rather than going on
             // in the wrong directory.
-            method_45("CWD " + currentDirectory);
-            ftpResponse = method_51(0);
+            WriteCommand("CWD " + currentDirectory);
+            ftpResponse = ReadResponse(0);
             if (ftpResponse.Group != 2)
             {
                 throw new FtpException("Cannot change working directory back to the original location.", FtpExceptionStatus.OperationFailure, ftpResponse);
@@ -309,8 +309,8 @@ namespace AlsaVia.Net
         /// </summary>
         internal string GetCurrentDirectoryCore()
         {
-            method_45("PWD");
-            FtpResponse ftpResponse = method_51(0);
+            WriteCommand("PWD");
+            FtpResponse ftpResponse = ReadResponse(0);
             if (ftpResponse.Group != 2)
             {
                 throw new FtpException(ftpResponse);
@@ -342,16 +342,16 @@ namespace AlsaVia.Net
         /// </summary>
         private string ApplyAs400Workaround()
         {
-            method_28(LogLevel.const_9, "Info", "Applying AS/400 workaround.", new object[0]);
+            WriteLog(LogLevel.Info, "Info", "Applying AS/400 workaround.", new object[0]);
             // The naming format is recorded before the server is switched, so path handling
             // follows the new format from here on.
-            enum87_0 = FtpNamingFormat.As400;
-            method_45("SITE NAMEFMT 1");
-            method_51(0);
-            method_45("CWD /");
-            method_51(0);
-            method_45("PWD");
-            FtpResponse ftpResponse = method_51(0);
+            namingFormat = FtpNamingFormat.As400;
+            WriteCommand("SITE NAMEFMT 1");
+            ReadResponse(0);
+            WriteCommand("CWD /");
+            ReadResponse(0);
+            WriteCommand("PWD");
+            FtpResponse ftpResponse = ReadResponse(0);
             if (ftpResponse.Group != 2)
             {
                 throw new FtpException(ftpResponse);
@@ -365,17 +365,17 @@ namespace AlsaVia.Net
         }
 
         /// <summary>
-        /// Returns the byte size of a remote file. Binary type is forced first, and method_51(2) is
+        /// Returns the byte size of a remote file. Binary type is forced first, and ReadResponse(2) is
         /// passed the expected reply group for SIZE.
         /// </summary>
         private long GetFileSizeCore(string path)
         {
             if (currentTransferType != 1)
             {
-                method_52(FtpTransferType.Binary);
+                SetTransferType(FtpTransferType.Binary);
             }
-            method_45("SIZE " + path);
-            string raw = method_51(2).Raw;
+            WriteCommand("SIZE " + path);
+            string raw = ReadResponse(2).Raw;
             return FtpResponseParser.ParseFileSize(raw);
         }
 
@@ -389,8 +389,8 @@ namespace AlsaVia.Net
             {
                 return null;
             }
-            method_45("MLST " + QuotePath(path));
-            FtpResponse ftpResponse = method_51(0);
+            WriteCommand("MLST " + QuotePath(path));
+            FtpResponse ftpResponse = ReadResponse(0);
             if (ftpResponse.Code == 250)
             {
                 string facts = FtpResponseParser.ParseMachineListing(ftpResponse.Raw);
@@ -459,20 +459,20 @@ namespace AlsaVia.Net
             }
             if (currentTransferType != 1)
             {
-                method_52(FtpTransferType.Binary);
+                SetTransferType(FtpTransferType.Binary);
             }
             EnsureSizeSupportDetected();
-            method_45("SIZE " + path);
-            FtpResponse ftpResponse = method_51(0);
+            WriteCommand("SIZE " + path);
+            FtpResponse ftpResponse = ReadResponse(0);
             // A 2xx reply while SIZE is still undecided (const_2 or const_3) reaches the checks
             // below and returns false.
             if (ftpResponse.Group == 2)
             {
-                if (enum72_0 == SupportLevel.const_0)
+                if (sizeSupport == SupportLevel.Low)
                 {
                     return true;
                 }
-                if (enum72_0 == SupportLevel.const_1)
+                if (sizeSupport == SupportLevel.Medium)
                 {
                     return !IsDirectoryByCwd(path);
                 }
@@ -499,14 +499,14 @@ namespace AlsaVia.Net
             }
             if (currentTransferType != 1)
             {
-                method_52(FtpTransferType.Binary);
+                SetTransferType(FtpTransferType.Binary);
             }
             EnsureMdtmSupportDetected();
             EnsureSizeSupportDetected();
-            if (enum72_1 == SupportLevel.const_1 && enum72_0 == SupportLevel.const_0)
+            if (mdtmSupport == SupportLevel.Medium && sizeSupport == SupportLevel.Low)
             {
-                method_45("MDTM " + path);
-                FtpResponse ftpResponse = method_51(0);
+                WriteCommand("MDTM " + path);
+                FtpResponse ftpResponse = ReadResponse(0);
                 if (ftpResponse.Code != 500)
                 {
                     // MDTM failing with a non-500 reply means nothing exists at the path.
@@ -514,8 +514,8 @@ namespace AlsaVia.Net
                     {
                         return false;
                     }
-                    method_45("SIZE " + path);
-                    ftpResponse = method_51(0);
+                    WriteCommand("SIZE " + path);
+                    ftpResponse = ReadResponse(0);
                     // SIZE succeeding means the item is a file. A non-500 failure means it exists
                     // but is not a file, so it is a directory.
                     if (ftpResponse.Group == 2)
@@ -539,13 +539,13 @@ namespace AlsaVia.Net
         {
             if ((options & FtpMultiFileTransferOptions.XCopy) == FtpMultiFileTransferOptions.XCopy)
             {
-                return SearchMode.const_3;
+                return SearchMode.RecurseBackward;
             }
             if ((options & FtpMultiFileTransferOptions.Recursive) == FtpMultiFileTransferOptions.Recursive)
             {
-                return SearchMode.const_0;
+                return SearchMode.Recurse;
             }
-            return SearchMode.const_1;
+            return SearchMode.Backward;
         }
 
         /// <summary>
@@ -563,22 +563,22 @@ namespace AlsaVia.Net
 
         private CommandCompletion CreateTransferCompletion(FileTransferType transferAction, string sourcePath, string targetPath)
         {
-            return CommandCompletion.smethod_0(transferAction, sourcePath, targetPath, GetPathSeparators());
+            return CommandCompletion.CreateTransfer(transferAction, sourcePath, targetPath, GetPathSeparators());
         }
 
         private CommandCompletion CreateStreamTransferCompletion(FileTransferType transferAction, string path, Stream stream)
         {
-            return CommandCompletion.smethod_1(transferAction, path, stream, GetPathSeparators());
+            return CommandCompletion.CreateFromStream(transferAction, path, stream, GetPathSeparators());
         }
 
         private CommandCompletion CreatePathCompletion(string path)
         {
-            return CommandCompletion.smethod_2(path, GetPathSeparators());
+            return CommandCompletion.CreateRemoteItem(path, GetPathSeparators());
         }
 
         private CommandCompletion CreateAlternatePathCompletion(string path)
         {
-            return CommandCompletion.smethod_3(path, GetPathSeparators());
+            return CommandCompletion.CreateRemoteItemUncounted(path, GetPathSeparators());
         }
 
         [MethodStyle]
@@ -599,31 +599,31 @@ namespace AlsaVia.Net
         /// </summary>
         private void CopyToAnotherServerCore(Ftp destination, string sourcePath, string destinationPath)
         {
-            method_30();
+            EnterOperation();
             try
             {
-                method_34();
-                destination.method_30();
+                EnsureConnected();
+                destination.EnterOperation();
                 try
                 {
-                    destination.method_34();
+                    destination.EnsureConnected();
                     TransferBetweenServers(sourcePath, destinationPath, this, destination);
                 }
                 finally
                 {
-                    destination.method_31();
+                    destination.LeaveOperation();
                 }
             }
             catch (Exception exception)
             {
                 // Only failures on this session are passed to method_40. The destination's own
                 // handling is not invoked here.
-                method_40(exception);
+                HandleError(exception);
                 throw;
             }
             finally
             {
-                method_31();
+                LeaveOperation();
             }
         }
 
@@ -635,21 +635,21 @@ namespace AlsaVia.Net
         {
             if (enable != secureServerToServer)
             {
-                if ((SupportedExtensions & EnabledExtensions & FtpExtensions.SecureServerToServer) == 0)
+                if ((SupportedExtensions & EnabledExtensions & FtpExtensions.SetSecuredClientNegotiation) == 0)
                 {
                     throw new FtpException("One or both servers do not support secure server-to-server transfers.", FtpExceptionStatus.OperationFailure);
                 }
                 if (enable)
                 {
-                    method_45("SSCN ON");
+                    WriteCommand("SSCN ON");
                 }
                 else
                 {
-                    method_45("SSCN OFF");
+                    WriteCommand("SSCN OFF");
                 }
-                method_51(2);
+                ReadResponse(2);
                 // The cached state is updated only after the server accepts the command, because
-                // method_51(2) does not return for a rejected command.
+                // ReadResponse(2) does not return for a rejected command.
                 secureServerToServer = enable;
             }
         }
@@ -668,20 +668,20 @@ namespace AlsaVia.Net
             FtpTransferType type = source.transferType;
             if (source.currentTransferType != (int)type)
             {
-                source.method_52(type);
+                source.SetTransferType(type);
             }
             if (destination.currentTransferType != (int)type)
             {
-                destination.method_52(type);
+                destination.SetTransferType(type);
             }
             FtpTransferMode mode = source.transferMode;
             if (source.activeTransferMode != mode)
             {
-                source.method_53(mode);
+                source.SetTransferMode(mode);
             }
             if (destination.activeTransferMode != mode)
             {
-                destination.method_53(mode);
+                destination.SetTransferMode(mode);
             }
             if (secure)
             {
@@ -689,8 +689,8 @@ namespace AlsaVia.Net
                 // ON according to source.Passive, and the other side gets the opposite.
                 source.SetSecureServerToServer(passive);
                 destination.SetSecureServerToServer(!passive);
-                source.method_58(secure);
-                destination.method_58(secure);
+                source.SetProtectedTransfer(secure);
+                destination.SetProtectedTransfer(secure);
             }
             else
             {
@@ -698,11 +698,11 @@ namespace AlsaVia.Net
                 destination.SetSecureServerToServer(false);
                 if (source.isSecured)
                 {
-                    source.method_58(false);
+                    source.SetProtectedTransfer(false);
                 }
                 if (destination.isSecured)
                 {
-                    destination.method_58(false);
+                    destination.SetProtectedTransfer(false);
                 }
             }
             FtpResponse destinationResponse;
@@ -712,16 +712,16 @@ namespace AlsaVia.Net
             // command sent.
             if (passive)
             {
-                string command = source.method_56(out IPEndPoint _, out bool extended);
-                source.method_45(command);
-                sourceResponse = source.method_51(2);
+                string command = source.GetPassiveCommand(out IPEndPoint _, out bool extended);
+                source.WriteCommand(command);
+                sourceResponse = source.ReadResponse(2);
                 EndPoint remoteEp = FtpResponseParser.ParsePassiveEndPoint(destination.RemoteEndPoint, command, sourceResponse.Raw);
-                destination.method_45(FtpResponseParser.GetPortCommand(remoteEp, extended));
-                destination.method_51(2);
-                destination.method_45("STOR " + destinationPath);
-                destinationResponse = destination.method_51(1);
-                source.method_45("RETR " + sourcePath);
-                sourceResponse = source.method_51(0);
+                destination.WriteCommand(FtpResponseParser.GetPortCommand(remoteEp, extended));
+                destination.ReadResponse(2);
+                destination.WriteCommand("STOR " + destinationPath);
+                destinationResponse = destination.ReadResponse(1);
+                source.WriteCommand("RETR " + sourcePath);
+                sourceResponse = source.ReadResponse(0);
                 // The second command may finish with a 2xx straight away for small files. Either
                 // 1xx or 2xx is accepted.
                 if (sourceResponse.Group != 1 && sourceResponse.Group != 2)
@@ -731,16 +731,16 @@ namespace AlsaVia.Net
             }
             else
             {
-                string command2 = destination.method_56(out IPEndPoint _, out bool extended2);
-                destination.method_45(command2);
-                destinationResponse = destination.method_51(2);
+                string command2 = destination.GetPassiveCommand(out IPEndPoint _, out bool extended2);
+                destination.WriteCommand(command2);
+                destinationResponse = destination.ReadResponse(2);
                 EndPoint remoteEp2 = FtpResponseParser.ParsePassiveEndPoint(source.RemoteEndPoint, command2, destinationResponse.Raw);
-                source.method_45(FtpResponseParser.GetPortCommand(remoteEp2, extended2));
-                source.method_51(2);
-                source.method_45("RETR " + sourcePath);
-                sourceResponse = source.method_51(1);
-                destination.method_45("STOR " + destinationPath);
-                destinationResponse = destination.method_51(0);
+                source.WriteCommand(FtpResponseParser.GetPortCommand(remoteEp2, extended2));
+                source.ReadResponse(2);
+                source.WriteCommand("RETR " + sourcePath);
+                sourceResponse = source.ReadResponse(1);
+                destination.WriteCommand("STOR " + destinationPath);
+                destinationResponse = destination.ReadResponse(0);
                 if (destinationResponse.Group != 1 && destinationResponse.Group != 2)
                 {
                     throw new FtpException(destinationResponse);
@@ -760,7 +760,7 @@ namespace AlsaVia.Net
                     FtpResponse response = source.controlChannel.ReadResponse();
                     if (response != null)
                     {
-                        source.method_33(FtpState.Ready);
+                        source.SetState(FtpState.Ready);
                         // After ABOR, the first reply read is the aborted transfer's reply and is
                         // skipped. The reply after it becomes the source result.
                         if (abortSent && !abortReplySkipped)
@@ -778,7 +778,7 @@ namespace AlsaVia.Net
                     FtpResponse response2 = destination.controlChannel.ReadResponse();
                     if (response2 != null)
                     {
-                        destination.method_33(FtpState.Ready);
+                        destination.SetState(FtpState.Ready);
                         destinationResponse = response2;
                     }
                 }
@@ -794,7 +794,7 @@ namespace AlsaVia.Net
                         {
                             if (!source.Settings.DoNotSendAbort)
                             {
-                                source.method_60();
+                                source.SendAbort();
                                 abortSent = true;
                             }
                             abortPending = true;
@@ -836,8 +836,8 @@ namespace AlsaVia.Net
             bool locking = completion.IsLocking;
             if (locking)
             {
-                completion.method_2(false);
-                method_30();
+                completion.SetLocking(false);
+                EnterOperation();
             }
             FileStream fileStream = null;
             TransferResult result;
@@ -853,7 +853,7 @@ namespace AlsaVia.Net
                 }
                 catch (Exception exception)
                 {
-                    method_40(exception);
+                    HandleError(exception);
                     throw;
                 }
                 TransferResult uploadResult = UploadStreamCore(command, remotePath, fileStream, restartOffset, length, completion);
@@ -861,7 +861,7 @@ namespace AlsaVia.Net
                 // the finally block from closing it a second time.
                 fileStream.Close();
                 fileStream = null;
-                if ((activeSettings.RestoreDateTime & RestoreTransferredFileDateTime.FromLocalToRemoteFile) != RestoreTransferredFileDateTime.None)
+                if ((activeSettings.RestoreDateTime & FileItemDateTimeType.LastWriteTime) != FileItemDateTimeType.None)
                 {
                     LocalFileItem localFileItem = completion.Item as LocalFileItem;
                     if (localFileItem == null)
@@ -886,8 +886,8 @@ namespace AlsaVia.Net
                 }
                 if (locking)
                 {
-                    completion.method_2(true);
-                    method_31();
+                    completion.SetLocking(true);
+                    LeaveOperation();
                 }
             }
             return result;
@@ -901,12 +901,12 @@ namespace AlsaVia.Net
         {
             if (completion.IsLocking)
             {
-                method_30();
+                EnterOperation();
             }
             long bytesTotal;
             try
             {
-                method_34();
+                EnsureConnected();
                 if (command != "STOU")
                 {
                     command = command + " " + remotePath;
@@ -939,23 +939,23 @@ namespace AlsaVia.Net
                 {
                     completion.BytesTotal = bytesTotal;
                     completion.UserState = ((asyncOperation != null) ? ((IAsyncResult)asyncOperation).AsyncState : null);
-                    method_20(FileTransferProgressState.RequestFileStart, completion);
+                    RaiseTransferProgress(FileTransferProgressState.InitializingTransfer, completion);
                 }
-                // The upload stream wraps the previous stream13_0 so that a Block-mode connection
+                // The upload stream wraps the previous dataConnection so that a Block-mode connection
                 // can be reused. Both speed limits are passed to the buffered wrapper.
-                stream13_0 = new FtpUploadStream(completion.IsLocking, this, stream13_0, command, restartOffset, remotePath);
-                stream12_0 = new FtpBufferedStream(stream13_0);
-                stream12_0.Int32_0 = downloadSpeedLimit;
-                stream12_0.Int32_1 = uploadSpeedLimit;
-                method_62(command, false, stream13_0, completion, restartOffset, FtpTransferState.Uploading);
+                dataConnection = new FtpUploadStream(completion.IsLocking, this, dataConnection, command, restartOffset, remotePath);
+                bufferedStream = new ThrottledStream(dataConnection);
+                bufferedStream.ReadBytesPerSecond = downloadSpeedLimit;
+                bufferedStream.WriteBytesPerSecond = uploadSpeedLimit;
+                OpenDataConnection(command, false, dataConnection, completion, restartOffset, FtpTransferState.Uploading);
             }
             catch (Exception exception)
             {
                 if (completion.IsLocking)
                 {
-                    method_31();
+                    LeaveOperation();
                 }
-                method_40(exception);
+                HandleError(exception);
                 throw;
             }
             long transferred = 0L;
@@ -968,7 +968,7 @@ namespace AlsaVia.Net
                 long lastReported = 0L;
                 if (activeTransferMode == FtpTransferMode.Zlib)
                 {
-                    Compression.EncodingCodec codec = new Compression.EncodingCodec(activeSettings.CompressionLevel);
+                    Compression2.EncodingCodec codec = new Compression2.EncodingCodec(activeSettings.CompressionLevel);
                     // The compressor is driven as a state machine. const_0 wants input: a
                     // zero-length read signals flag_2, which ends the stream. const_1 has output,
                     // which is gathered until the send buffer is full.
@@ -977,12 +977,12 @@ namespace AlsaVia.Net
                     int tickCount = Environment.TickCount;
                     for (;;)
                     {
-                        Compression.CodecState state = codec.Enum77_0;
-                        if (state == Compression.CodecState.const_0)
+                        Compression2.CodecState state = codec.State;
+                        if (state == Compression2.CodecState.Start)
                         {
                             if (transferred != lastReported)
                             {
-                                method_17(false, transferred, completion, ref lastReported, ref lastTime, ref tickCount);
+                                ReportTransferred(false, transferred, completion, ref lastReported, ref lastTime, ref tickCount);
                             }
                             int count = input.Length;
                             // Example: maxLength 100 000 with 90 000 sent caps this read at 10 000
@@ -998,17 +998,17 @@ namespace AlsaVia.Net
                             transferred += (long)count;
                             if (count == 0)
                             {
-                                codec.imethod_0(input, 0, 0, Compression.CodecMode.flag_2);
+                                codec.TransformBlock(input, 0, 0, Compression2.CodecMode.Chained);
                             }
                             else
                             {
-                                codec.imethod_0(input, 0, count, Compression.CodecMode.flag_0);
+                                codec.TransformBlock(input, 0, count, Compression2.CodecMode.None);
                             }
                             continue;
                         }
-                        if (state == Compression.CodecState.const_1)
+                        if (state == Compression2.CodecState.Middle)
                         {
-                            pending += codec.imethod_1(transferBuffer, pending, sendBufferLength - pending);
+                            pending += codec.GetOutputSize(transferBuffer, pending, sendBufferLength - pending);
                             if (pending < sendBufferLength)
                             {
                                 continue;
@@ -1018,12 +1018,12 @@ namespace AlsaVia.Net
                         // is sent, so the final progress is reported and the loop ends.
                         if (pending <= 0)
                         {
-                            method_17(true, transferred, completion, ref lastReported, ref lastTime, ref tickCount);
+                            ReportTransferred(true, transferred, completion, ref lastReported, ref lastTime, ref tickCount);
                             break;
                         }
-                        stream12_0.Write(transferBuffer, 0, pending);
+                        bufferedStream.Write(transferBuffer, 0, pending);
                         pending = 0;
-                        method_38();
+                        KeepAliveDuringTransfer();
                         // The abort flag is checked under syncLock after each write, so an abort
                         // takes effect between buffers and not in the middle of a write.
                         object lockObject = syncLock;
@@ -1065,15 +1065,15 @@ namespace AlsaVia.Net
                         // progress report.
                         if (count2 == 0)
                         {
-                            method_17(true, transferred, completion, ref lastReported, ref lastTime, ref tickCount2);
+                            ReportTransferred(true, transferred, completion, ref lastReported, ref lastTime, ref tickCount2);
                             break;
                         }
-                        stream12_0.Write(transferBuffer, 0, count2);
+                        bufferedStream.Write(transferBuffer, 0, count2);
                         transferred += (long)count2;
-                        method_38();
+                        KeepAliveDuringTransfer();
                         if (count2 > 0)
                         {
-                            method_17(false, transferred, completion, ref lastReported, ref lastTime, ref tickCount2);
+                            ReportTransferred(false, transferred, completion, ref lastReported, ref lastTime, ref tickCount2);
                         }
                         object lockObject2 = syncLock;
                         bool lockTaken2 = false;
@@ -1102,11 +1102,11 @@ namespace AlsaVia.Net
                     throw new FtpException("The operation was aborted.", null, FtpExceptionStatus.OperationAborted, transferred);
                 }
                 succeeded = true;
-                result = new TransferResult(stream13_0.Response, transferred);
+                result = new TransferResult(dataConnection.Response, transferred);
             }
             catch (Exception exception2)
             {
-                method_40(exception2);
+                HandleError(exception2);
                 throw;
             }
             finally
@@ -1116,11 +1116,11 @@ namespace AlsaVia.Net
                 // transfer.
                 if (activeTransferMode != FtpTransferMode.Block)
                 {
-                    stream13_0 = null;
+                    dataConnection = null;
                 }
-                if (stream12_0 != null)
+                if (bufferedStream != null)
                 {
-                    stream12_0.Close();
+                    bufferedStream.Close();
                 }
                 // Counters and the end event are updated only for a successful single-file
                 // operation. Multi-file callers keep their own totals.
@@ -1129,7 +1129,7 @@ namespace AlsaVia.Net
                     completion.FilesProcessed += 1;
                     completion.FilesTransferred += 1;
                     completion.BytesProcessed += transferred;
-                    method_20(FileTransferProgressState.RequestFileEnd, completion);
+                    RaiseTransferProgress(FileTransferProgressState.TransferComplete, completion);
                 }
             }
             return result;
@@ -1153,22 +1153,22 @@ namespace AlsaVia.Net
                     long size = -1L;
                     if (completion.IsForSingleOperation)
                     {
-                        if (completion.Boolean_1 && remotePath != null)
+                        if (completion.IsDownload && remotePath != null)
                         {
                             // SIZE is asked only in binary mode, because ASCII conversion would
                             // make the count differ from the bytes received.
-                            if (transferType == FtpTransferType.Binary && method_0(completion) && !activeSettings.DisableProgressPercentage)
+                            if (transferType == FtpTransferType.Binary && IsSizeUnknown(completion) && !activeSettings.DisableProgressPercentage)
                             {
                                 if (currentTransferType != (int)transferType)
                                 {
-                                    method_52(transferType);
+                                    SetTransferType(transferType);
                                 }
-                                method_45("SIZE " + remotePath);
-                                FtpResponse ftpResponse = method_51(0);
+                                WriteCommand("SIZE " + remotePath);
+                                FtpResponse ftpResponse = ReadResponse(0);
                                 if (ftpResponse.Group == 2)
                                 {
                                     size = FtpResponseParser.ParseFileSize(ftpResponse.Raw);
-                                    ((SizedItem)(object)completion.Item).method_0(size);
+                                    ((SizedItem)(object)completion.Item).SetLength(size);
                                 }
                             }
                         }
@@ -1185,30 +1185,30 @@ namespace AlsaVia.Net
                         size = Math.Max(0L, size);
                     }
                     completion.CurrentFileBytesTotal = size;
-                    if (completion.IsForSingleOperation && completion.Boolean_1)
+                    if (completion.IsForSingleOperation && completion.IsDownload)
                     {
                         completion.BytesTotal = size;
                         completion.UserState = ((asyncOperation != null) ? ((IAsyncResult)asyncOperation).AsyncState : null);
-                        method_20(FileTransferProgressState.RequestFileStart, completion);
+                        RaiseTransferProgress(FileTransferProgressState.InitializingTransfer, completion);
                     }
-                    stream13_0 = new FtpDownloadStream(completion.IsLocking, this, stream13_0, command, restartOffset);
-                    stream12_0 = new FtpBufferedStream(stream13_0);
-                    stream12_0.Int32_0 = downloadSpeedLimit;
-                    stream12_0.Int32_1 = uploadSpeedLimit;
-                    method_62(command, isListing, stream13_0, completion, restartOffset, FtpTransferState.Downloading);
+                    dataConnection = new FtpDownloadStream(completion.IsLocking, this, dataConnection, command, restartOffset);
+                    bufferedStream = new ThrottledStream(dataConnection);
+                    bufferedStream.ReadBytesPerSecond = downloadSpeedLimit;
+                    bufferedStream.WriteBytesPerSecond = uploadSpeedLimit;
+                    OpenDataConnection(command, isListing, dataConnection, completion, restartOffset, FtpTransferState.Downloading);
                 }
                 catch (Exception ex)
                 {
                     if (completion.IsLocking)
                     {
-                        method_31();
+                        LeaveOperation();
                     }
-                    method_40(ex);
+                    HandleError(ex);
                     throw;
                 }
                 try
                 {
-                    Stream stream = stream12_0;
+                    Stream stream = bufferedStream;
                     if (activeTransferMode == FtpTransferMode.Zlib)
                     {
                         // In Zlib mode the received data is decompressed before it is written to
@@ -1224,13 +1224,13 @@ namespace AlsaVia.Net
                         int count = stream.Read(transferBuffer, 0, MaxBufferSize);
                         if (count == 0)
                         {
-                            method_17(true, transferred, completion, ref lastReported, ref lastTime, ref tickCount);
+                            ReportTransferred(true, transferred, completion, ref lastReported, ref lastTime, ref tickCount);
                             break;
                         }
                         target.Write(transferBuffer, 0, count);
                         transferred += (long)count;
-                        method_38();
-                        method_17(false, transferred, completion, ref lastReported, ref lastTime, ref tickCount);
+                        KeepAliveDuringTransfer();
+                        ReportTransferred(false, transferred, completion, ref lastReported, ref lastTime, ref tickCount);
                         // A listing consumer can stop the transfer early without it being treated
                         // as an abort.
                         if (listingStream != null && listingStream.Aborted)
@@ -1270,27 +1270,27 @@ namespace AlsaVia.Net
                     // in every case, which finishes the transfer.
                     if (activeTransferMode != FtpTransferMode.Block)
                     {
-                        stream13_0 = null;
+                        dataConnection = null;
                     }
-                    if (stream12_0 != null)
+                    if (bufferedStream != null)
                     {
-                        stream12_0.Close();
+                        bufferedStream.Close();
                     }
                 }
             }
             catch (Exception ex3)
             {
-                method_40(ex3);
+                HandleError(ex3);
                 throw;
             }
             finally
             {
-                if (succeeded && completion.IsForSingleOperation && completion.Boolean_1)
+                if (succeeded && completion.IsForSingleOperation && completion.IsDownload)
                 {
                     completion.FilesProcessed++;
                     completion.FilesTransferred++;
                     completion.BytesProcessed += transferred;
-                    method_20(FileTransferProgressState.RequestFileEnd, completion);
+                    RaiseTransferProgress(FileTransferProgressState.TransferComplete, completion);
                 }
             }
         }
@@ -1301,7 +1301,7 @@ namespace AlsaVia.Net
         /// </summary>
         private FtpResponse SendCommand(string command, bool flag)
         {
-            return ExecuteCommand(command, CommandCompletion.smethod_4(flag));
+            return ExecuteCommand(command, CommandCompletion.CreateIdle(flag));
         }
     }
 }

@@ -41,7 +41,7 @@ namespace AlsaVia.Net
             // The lock is optional because callers running a larger operation already hold it.
             // Taking it again here would nest the lock.
             if (completion.IsLocking)
-                LockCommands();
+                EnterOperation();
 
             bool completed = false;
 
@@ -51,19 +51,19 @@ namespace AlsaVia.Net
 
                 // Progress events are raised only for a standalone operation that asked for them.
                 // During a batch, the batch itself reports progress.
-                if (completion.IsForSingleOperation && completion.IsProgressReported)
+                if (completion.IsForSingleOperation && completion.IsRemoteDelete)
                 {
                     // The async state is captured before any event is raised, so handlers see the
                     // caller's state object.
                     completion.UserState = asyncOperation == null ? null : ((IAsyncResult)asyncOperation).AsyncState;
                     if (command.StartsWith("DELE", StringComparison.Ordinal))
-                        RaiseDeleteProgress(DeleteProgressState.FileRetrieving, completion);
+                        RaiseDeleteProgress(DeleteProgressState.StartFile, completion);
 
                     if (command.StartsWith("RMD", StringComparison.Ordinal))
-                        RaiseDeleteProgress(DeleteProgressState.DirectoryRetrieving, completion);
+                        RaiseDeleteProgress(DeleteProgressState.StartDirectoryBackward, completion);
                 }
 
-                SendCommandLine(command);
+                WriteCommand(command);
 
                 // the server can respond with a preliminary response but must give a final response as well
                 FtpResponse response = ReadResponse(2);
@@ -75,7 +75,7 @@ namespace AlsaVia.Net
             }
             catch (Exception e)
             {
-                HandleException(e);
+                HandleError(e);
                 throw;
             }
             finally
@@ -83,22 +83,22 @@ namespace AlsaVia.Net
                 // The lock is released before progress events are raised, so handlers may issue
                 // their own commands without deadlocking.
                 if (completion.IsLocking)
-                    UnlockCommands();
+                    LeaveOperation();
 
-                if (completed && completion.IsForSingleOperation && completion.IsProgressReported)
+                if (completed && completion.IsForSingleOperation && completion.IsRemoteDelete)
                 {
                     completion.FilesProcessed += 1;
                     completion.FilesTransferred += 1;
 
                     // Let subscribers know a portion of the transfer has been completed
                     if (command.StartsWith("DELE", StringComparison.Ordinal))
-                        RaiseDeleteProgress(DeleteProgressState.FileRetrieved, completion);
+                        RaiseDeleteProgress(DeleteProgressState.Success, completion);
 
                     if (command.StartsWith("RMD", StringComparison.Ordinal))
-                        RaiseDeleteProgress(DeleteProgressState.DirectoryRetrieved, completion);
+                        RaiseDeleteProgress(DeleteProgressState.Success, completion);
                     // FinishedDeleting is raised after any successful single-operation command,
                     // not only DELE or RMD.
-                    RaiseDeleteProgress(DeleteProgressState.FinishedDeleting, completion);
+                    RaiseDeleteProgress(DeleteProgressState.Success, completion);
                 }
             }
         }
@@ -118,7 +118,7 @@ namespace AlsaVia.Net
         {
             // The whole USER/PASS/ACCT exchange runs under one command lock, so no other command
             // can interleave on the control channel.
-            LockCommands();
+            EnterOperation();
 
             try
             {
@@ -140,7 +140,7 @@ namespace AlsaVia.Net
                 // command.
                 for (int i = 0; i < 2; ++i)
                 {
-                    SendCommandLine("USER " + userName + accountName);
+                    WriteCommand("USER " + userName + accountName);
 
                     if (accountName != null && accountName.Length != 0)
                     {
@@ -181,7 +181,7 @@ namespace AlsaVia.Net
                     // Some servers require the HOST command naming the FTP server. Check for this.
                     if ((i == 0) && (Response.Code == 530) && (-1 != Response.Description.IndexOf("hostname is expected", StringComparison.Ordinal)) && ParameterValidator.ParseIPAddress(ServerName, DefaultPort) == null)
                     {
-                        SendCommandLine("HOST " + ServerName);
+                        WriteCommand("HOST " + ServerName);
 
                         FtpResponse HostResponse = ReadResponse(0);
 
@@ -197,7 +197,7 @@ namespace AlsaVia.Net
                 // The naming format is changed for one server, identified by text in the USER
                 // reply. This must happen before PASS, while Response still holds that reply.
                 if (-1 != Response.Raw.IndexOf("edi.pubnet.org", StringComparison.Ordinal))
-                    enum87_0 = FtpNamingFormat.BrokenPassive;
+                    namingFormat = FtpNamingFormat.BrokenPassive;
 
                 String PassCommand = null;
                 AlsaVia.Security.HashingAlgorithm alg;
@@ -212,7 +212,7 @@ namespace AlsaVia.Net
                     // The command is sent unmasked because the response is single-use.
                     password = OtpCalculator.ComputeOtp(alg, c_shuffleCount, password, PassCommand);
                     PassCommand = "PASS " + password + passwordSuffix;
-                    SendCommandLine(PassCommand);
+                    WriteCommand(PassCommand);
                 }
                 else
                 {
@@ -225,7 +225,7 @@ namespace AlsaVia.Net
 
                     // The real command goes to the server and only the masked copy can appear in
                     // logs.
-                    SendMaskedCommand(s1, s2);
+                    WriteCommand(s1, s2);
                 }
 
                 Response = ReadResponse(0);
@@ -236,9 +236,9 @@ namespace AlsaVia.Net
                     // only at position 0 of the description, and the two spellings are checked
                     // separately because the comparison is ordinal and case-sensitive.
                     if (0 == Response.Description.IndexOf("Connect:Enterprise UNIX", StringComparison.Ordinal))
-                        enum87_0 = FtpNamingFormat.BrokenGetAccount;
+                        namingFormat = FtpNamingFormat.BrokenGetAccount;
                     else if (0 == Response.Description.IndexOf("CONNECT:Enterprise for UNIX", StringComparison.Ordinal))
-                        enum87_0 = FtpNamingFormat.BrokenGetAccount;
+                        namingFormat = FtpNamingFormat.BrokenGetAccount;
 
                     // ResetSession must follow the naming-format change, so the new session starts
                     // with the adjusted format.
@@ -256,7 +256,7 @@ namespace AlsaVia.Net
                 if (account == null)
                     account = "unknown";
 
-                SendCommandLine("ACCT " + account);
+                WriteCommand("ACCT " + account);
                 Response = ReadResponse(0);
 
                 if (Response.Group != 2)
@@ -270,12 +270,12 @@ namespace AlsaVia.Net
                 // HandleException runs before the rethrow, so the connection state is handled
                 // while the command lock is still held. The finally block releases the lock
                 // afterwards.
-                HandleException(e);
+                HandleError(e);
                 throw;
             }
             finally
             {
-                UnlockCommands();
+                LeaveOperation();
             }
         }
 
@@ -298,7 +298,7 @@ namespace AlsaVia.Net
             TlsOptions previousOptions = 0;
 
             // Synchronize with other commands
-            LockCommands();
+            EnterOperation();
 
             try
             {
@@ -320,14 +320,14 @@ namespace AlsaVia.Net
                 SetProtectedTransfer(false);
 
                 UpdateDataChannelSecurity(dataChannelSecured);
-                socket.Parameters.Options |= TlsOptions.IPv6Address;
+                socket.Parameters.Options |= TlsOptions.StayConnected;
 
                 // Unless ForceActiveCcc is set, the TLS layer is told to shut down explicitly when
                 // CCC completes.
                 if (!activeSettings.ForceActiveCcc)
-                    socket.Parameters.Options |= TlsOptions.Suites_PerformExplicitShutdown;
+                    socket.Parameters.Options |= TlsOptions.SilentClose;
 
-                SendCommandLine("CCC");
+                WriteCommand("CCC");
 
                 // Only a 2xx reply to CCC lets the code drop TLS. A failure throws before StopTls,
                 // so the encrypted channel stays in place.
@@ -344,7 +344,7 @@ namespace AlsaVia.Net
             }
             catch (Exception e)
             {
-                HandleException(e);
+                HandleError(e);
                 throw;
             }
             finally
@@ -352,7 +352,7 @@ namespace AlsaVia.Net
                 if (socket != null)
                     socket.Parameters.Options = previousOptions;
 
-                UnlockCommands();
+                LeaveOperation();
             }
         }
         #endregion Misc. tagging methods1
@@ -402,7 +402,7 @@ namespace AlsaVia.Net
         private void RenameCore(String fromPath, String toPath)
         {
             // Synchronize with other commands
-            LockCommands();
+            EnterOperation();
 
             try
             {
@@ -410,20 +410,20 @@ namespace AlsaVia.Net
 
                 // RNFR must get a 3xx reply before RNTO is sent. A failed RNFR throws, so RNTO is
                 // never sent on its own.
-                SendCommandLine("RNFR " + fromPath);
+                WriteCommand("RNFR " + fromPath);
                 ReadResponse(3);
 
-                SendCommandLine("RNTO " + toPath);
+                WriteCommand("RNTO " + toPath);
                 ReadResponse(2);
             }
             catch (Exception e)
             {
-                HandleException(e);
+                HandleError(e);
                 throw;
             }
             finally
             {
-                UnlockCommands();
+                LeaveOperation();
             }
         }
 		#endregion Rename methods
@@ -471,7 +471,7 @@ namespace AlsaVia.Net
         {
             // The lock is taken outside the try block. On a setup failure the catch releases it,
             // and on success TransferData is left to release it.
-            LockCommands();
+            EnterOperation();
 
             String command;
             FtpListingStream sequencer;
@@ -525,16 +525,16 @@ namespace AlsaVia.Net
             }
             catch (Exception e)
             {
-                UnlockCommands();
-                HandleException(e);
+                LeaveOperation();
+                HandleError(e);
                 throw;
             }
 
             // The transfer fills the list through the listing stream, which holds the list. The
             // array is built only after the transfer returns, so a failed transfer throws instead
             // of returning a partial list.
-            TransferData(command, true, sequencer, 0, null,
-                CreateCompletion(null));
+            DownloadStreamCore(command, true, sequencer, 0, null,
+                CreatePathCompletion(null));
 
             return (String[])list.ToArray(typeof(String));
         }
@@ -562,7 +562,7 @@ namespace AlsaVia.Net
         [MethodStyle]
         public FtpItemCollection GetList(String arguments)
         {
-            return GetListCore(arguments, CreateCompletion(null));
+            return GetListCore(arguments, CreatePathCompletion(null));
         }
 
         /// <summary>
@@ -591,7 +591,7 @@ namespace AlsaVia.Net
         internal FtpItemCollection GetListCore(String arguments, CommandCompletion completion)
         {
             if (completion.IsLocking)
-                LockCommands();
+                EnterOperation();
 
             String command;
             FtpListParser sequencer;
@@ -638,9 +638,9 @@ namespace AlsaVia.Net
                 // On setup failure, the lock is released only if this call took it, mirroring the
                 // conditional lock above.
                 if (completion.IsLocking)
-                    UnlockCommands();
+                    LeaveOperation();
 
-                HandleException(e);
+                HandleError(e);
                 throw;
             }
 
@@ -654,20 +654,20 @@ namespace AlsaVia.Net
                 if (completion.IsForSingleOperation)
                 {
                     completion.UserState = asyncOperation == null ? null : ((IAsyncResult)asyncOperation).AsyncState;
-                    RaiseDirectoryScanning(DirectoryScanningState.RetrievingHierarchy, completion);
+                    RaiseDirectoryScanning(DirectoryScanningState.StartRecursing, completion);
                     RaiseMultiFileTransfer(FtpMultiFileTransferOperation.HierarchyRetrievalStarted, completion);
 
-                    RaiseDirectoryScanning(DirectoryScanningState.RetrievingDirectory, completion);
+                    RaiseDirectoryScanning(DirectoryScanningState.StartRecursing, completion);
                     RaiseMultiFileTransfer(FtpMultiFileTransferOperation.DirectoryRetrievalStarted, completion);
                 }
                 else
                     isBatchListing = true;
 
                 // Use a dummy completion object for the listing transfer to avoid interference.
-                CommandCompletion listingCompletion = new CommandCompletion(FileTransferType.Listing, true, completion.IsLocking);
-                listingCompletion.SetItem(SizedItem.Create(null, null, -1), null, null);
+                CommandCompletion listingCompletion = new CommandCompletion(FileTransferType.List, true, completion.IsLocking);
+                listingCompletion.SetPaths(SizedItem.CreateFile(null, null, -1L), null, null);
 
-                TransferData(command, true, sequencer, 0L, null, listingCompletion);
+                DownloadStreamCore(command, true, sequencer, 0L, null, listingCompletion);
                 success = true;
 
                 return items;
@@ -684,10 +684,10 @@ namespace AlsaVia.Net
                     // Failure fires only the failed events, then the exception propagates.
                     if (success)
                     {
-                        RaiseDirectoryScanning(DirectoryScanningState.DirectoryRetrieved, completion);
+                        RaiseDirectoryScanning(DirectoryScanningState.RecurseBackward, completion);
                         RaiseMultiFileTransfer(FtpMultiFileTransferOperation.DirectoryRetrieved, completion);
 
-                        RaiseDirectoryScanning(DirectoryScanningState.HierarchyRetrieved, completion);
+                        RaiseDirectoryScanning(DirectoryScanningState.Success, completion);
                         RaiseMultiFileTransfer(FtpMultiFileTransferOperation.HierarchyRetrieved, completion);
                     }
                     else
@@ -706,7 +706,7 @@ namespace AlsaVia.Net
 		/// <inheritdoc cref="GetItems(String, SearchMode)" />
 		public FtpItemCollection GetItems(String remotePath)
         {	
-			return GetItems(remotePath, SearchMode.Standard);
+			return GetItems(remotePath, SearchMode.Single);
 		}
 
 
@@ -737,14 +737,14 @@ namespace AlsaVia.Net
 			// this path style allows the chosen traversal.
 			ValidateRemotePath(remotePath);
 			EnumValidator.ValidateSearchMode(traversalMode, "traversalMode");
-			PathValidator.ValidateRemoteSource(remotePath, traversalMode, GetRemotePathStyle(), "remotePath");
+			PathValidator.ValidatePathWithSeparators(remotePath, traversalMode, GetPathSeparators(), "remotePath");
 
-			Log(LogLevel.Trace, "Batch", "Calling " +
+			WriteLog(LogLevel.Trace, "Batch", "Calling " +
 				"GetItems(string = '{0}', TraversalMode = '{1}').", new Object[]{
 				remotePath, traversalMode});
 
 			return GetItemsCore(new RemotePathFileSet(remotePath, traversalMode,
-				FileTransferType.Listing, false));
+				FileTransferType.List, false));
 		}
         /// <summary>
         ///		Returns information about the specified remote path.
@@ -760,7 +760,7 @@ namespace AlsaVia.Net
 			if (set == null)
 				throw new ArgumentNullException("set", "Set cannot be null.");
 
-			Log(LogLevel.Trace, "Batch", "Calling " +
+			WriteLog(LogLevel.Trace, "Batch", "Calling " +
 				"GetItems(FileSet = '{0}').", new Object[]{set.BasePath});
 
 			return GetItemsCore(new RemotePathFileSet(set));
@@ -772,7 +772,7 @@ namespace AlsaVia.Net
         /// <returns>An <see cref="FtpItemCollection" qualify="true"/> object.</returns>
         private FtpItemCollection GetItemsCore(RemotePathFileSet args)
 		{
-			LockCommands();
+			EnterOperation();
 			try
 			{
 				EnsureConnected();
@@ -785,12 +785,12 @@ namespace AlsaVia.Net
 			}
 			catch (Exception e)
 			{
-				HandleException(e);
+				HandleError(e);
 				throw;
 			}
 			finally
 			{
-				UnlockCommands();
+				LeaveOperation();
 			}
 		}
 		#endregion File information methods
@@ -835,7 +835,7 @@ namespace AlsaVia.Net
         {
             // TransferData releases this lock. Only the early failure path here must release it
             // itself.
-            LockCommands();
+            EnterOperation();
 
             try
             {
@@ -843,13 +843,13 @@ namespace AlsaVia.Net
             }
             catch (Exception e)
             {
-                UnlockCommands();
-                HandleException(e);
+                LeaveOperation();
+                HandleError(e);
                 throw;
             }
 
-            return TransferData("RETR " + remotePath, false, outputStream, remoteOffset, remotePath,
-                CreateStreamCompletion(FileTransferType.Download, remotePath, outputStream));
+            return DownloadStreamCore("RETR " + remotePath, false, outputStream, remoteOffset, remotePath,
+                CreateStreamTransferCompletion(FileTransferType.Download, remotePath, outputStream));
         }
 
         /// <summary>
@@ -879,7 +879,7 @@ namespace AlsaVia.Net
 			ValidateLocalTransfer(localPath, localOffset, 0L);
 
 			return GetFileToLocal(remotePath, localPath, remoteOffset, localOffset,
-				CreateFileCompletion(FileTransferType.Download, remotePath, localPath));
+				CreateTransferCompletion(FileTransferType.Download, remotePath, localPath));
 		}
         /// <summary>
 		///		Downloads a single file from the remote host and saves it to the local file system.
@@ -901,7 +901,7 @@ namespace AlsaVia.Net
 			if (useNewMode = completion.IsLocking)
 			{
 				completion.SetLocking(false);
-				LockCommands();
+				EnterOperation();
 			}
 			FileStream outputStream = null;
 
@@ -926,11 +926,11 @@ namespace AlsaVia.Net
 				}
 				catch (Exception e)
 				{
-					HandleException(e);
+					HandleError(e);
 					throw;
 				}
 
-				long num = TransferData("RETR " + remotePath, false,
+				long num = DownloadStreamCore("RETR " + remotePath, false,
 					outputStream, remoteOffset, remotePath, completion);
 
 				// The stream is closed before the timestamp is set, because a later write or close
@@ -939,7 +939,7 @@ namespace AlsaVia.Net
 				outputStream.Close();
 				outputStream = null;
 
-				if ((activeSettings.RestoreDateTime & FtpRestoreDateTimeMode.Download) != 0)
+				if ((activeSettings.RestoreDateTime & FileItemDateTimeType.LastWriteTime) != 0)
 				{
 					// Use the last modified time from the file listing to prevent extra calls.
 					System.DateTime lastWriteTime;
@@ -958,7 +958,7 @@ namespace AlsaVia.Net
 					}
 					catch (Exception e)
 					{
-						HandleException(e);
+						HandleError(e);
 						throw;
 					}
 				}
@@ -975,7 +975,7 @@ namespace AlsaVia.Net
 				if (useNewMode)
 				{
 					completion.SetLocking(true);
-					UnlockCommands();
+					LeaveOperation();
 				}
 			}
 		}
@@ -990,7 +990,7 @@ namespace AlsaVia.Net
         [Obsolete("PutFiles method is obsolete. Please use Upload method instead.", false)]
 		public void PutFiles(String localPath, String remoteDirectoryPath, FtpMultiFileTransferOptions transferOptions)
 		{
-			Log(LogLevel.Trace, "Batch", "Calling " +
+			WriteLog(LogLevel.Trace, "Batch", "Calling " +
 				"PutFiles(string = '{0}', string = '{1}', FtpBatchTransferOptions = '{2}').", new Object[]{
 				localPath, remoteDirectoryPath, transferOptions});
 
@@ -1019,7 +1019,7 @@ namespace AlsaVia.Net
         [MethodStyle(OldStyleOnly=true)]
 		public void PutFiles(String localPath, String remoteDirectoryPath, FtpMultiFileTransferOptions transferOptions, FtpActionOnExistingFiles existingFileMode)
 		{
-			Log(LogLevel.Trace, "Batch", "Calling " +
+			WriteLog(LogLevel.Trace, "Batch", "Calling " +
 				"PutFiles(string = '{0}', string = '{1}', FtpBatchTransferOptions = '{2}', " +
 				"FtpActionOnExistingFiles = '{3}').", new Object[]{localPath,
 				remoteDirectoryPath, transferOptions, existingFileMode});
@@ -1046,7 +1046,7 @@ namespace AlsaVia.Net
         /// </remarks>
         public void Upload(String localPath, String remoteDirectoryPath)
 		{
-			Upload(localPath, remoteDirectoryPath, SearchMode.Standard, FileCopyType.Copy, OverwriteMode.Overwrite);
+			Upload(localPath, remoteDirectoryPath, SearchMode.Single, FileCopyType.Copy, OverwriteMode.Overwrite);
 		}
         /// <summary>
         ///		Recursively transfers a single file, or the structure and content of a directory, to a destination directory on an FTP server.
@@ -1072,7 +1072,7 @@ namespace AlsaVia.Net
         public void Upload(String localPath, String remoteDirectoryPath,
 			SearchMode traversalMode, FileCopyType transferMethod, OverwriteMode existingFileMode)
 		{
-			Log(LogLevel.Trace, "Batch", "Calling " +
+			WriteLog(LogLevel.Trace, "Batch", "Calling " +
 				"Upload(string = '{0}', string = '{1}', TraversalMode = '{2}', TransferMethod = '{3}', " +
 				"ActionOnExistingFiles = '{4}').", new Object[] {localPath,
 				remoteDirectoryPath, traversalMode, transferMethod, existingFileMode});
@@ -1115,7 +1115,7 @@ namespace AlsaVia.Net
 			EnumValidator.ValidateFileCopyType(transferMethod, "transferMethod");
 			EnumValidator.ValidateOverwriteMode(existingFileMode, "existingFileMode", true);
 
-			Log(LogLevel.Trace, "Batch", "Calling " +
+			WriteLog(LogLevel.Trace, "Batch", "Calling " +
 				"Upload(FileSet = '{0}', string = '{1}', TransferMethod = '{2}', " +
 				"ActionOnExistingFiles = '{3}').", new Object[]{set.BasePath,
 				remoteDirectoryPath, transferMethod, existingFileMode});
@@ -1146,7 +1146,7 @@ namespace AlsaVia.Net
 			EnumValidator.ValidateOverwriteMode(actionOnExistingFiles, "existingFileMode", true);
 			// The combined source check runs only after each argument passes its own check, so it
 			// sees a valid path and mode.
-			PathValidator.ValidateLocalSource(localPath, traversalMode, "localPath");
+			PathValidator.ValidatePath(localPath, traversalMode, "localPath");
 
 			UploadSetCore(new RemotePathFileSet(localPath, traversalMode, FileTransferType.Upload,
 				reportNonExist), remoteDirectoryPath, transferMethod, moveMode,
@@ -1167,7 +1167,7 @@ namespace AlsaVia.Net
             OverwriteMode actionOnExistingFiles)
 		{
 			// Synchronize with other commands
-			LockCommands();
+			EnterOperation();
 
 			try
 			{
@@ -1182,12 +1182,12 @@ namespace AlsaVia.Net
 			}
 			catch (Exception e)
 			{
-				HandleException(e);
+				HandleError(e);
 				throw;
 			}
 			finally
 			{
-				UnlockCommands();
+				LeaveOperation();
 			}
 		}
 		#endregion Upload files methods
@@ -1201,7 +1201,7 @@ namespace AlsaVia.Net
         [Obsolete("GetFiles method is obsolete. Please use Download method instead.", false)]
 		public void GetFiles(String remotePath, String localDirectoryPath, FtpMultiFileTransferOptions transferOptions)
 		{
-			Log(LogLevel.Trace, "Batch", "Calling " +
+			WriteLog(LogLevel.Trace, "Batch", "Calling " +
 				"GetFiles(string = '{0}', string = '{1}', FtpBatchTransferOptions = '{2}').", new Object[]{
 				remotePath, localDirectoryPath, transferOptions});
 
@@ -1234,7 +1234,7 @@ namespace AlsaVia.Net
         [MethodStyle(OldStyleOnly=true)]
         public void GetFiles(String remotePath, String localDirectoryPath, FtpMultiFileTransferOptions transferOptions, FtpActionOnExistingFiles existingFileMode)
 		{
-			Log(LogLevel.Trace, "Batch", "Calling " +
+			WriteLog(LogLevel.Trace, "Batch", "Calling " +
 				"GetFiles(string = '{0}', string = '{1}', FtpBatchTransferOptions = '{2}', " +
 				"FtpActionOnExistingFiles = '{3}').", new Object[]{remotePath,
 				localDirectoryPath, transferOptions, existingFileMode});
@@ -1261,7 +1261,7 @@ namespace AlsaVia.Net
         /// </remarks>
         public void Download(String remotePath, String localDirectoryPath)
 		{
-			Download(remotePath, localDirectoryPath, SearchMode.Standard, FileCopyType.Copy, OverwriteMode.Overwrite);
+			Download(remotePath, localDirectoryPath, SearchMode.Single, FileCopyType.Copy, OverwriteMode.Overwrite);
 		}
         /// <summary>
         ///		Recursively downloads the structure and content of a directory and its subdirectories from an FTP server to a destination directory in the local file system.
@@ -1290,7 +1290,7 @@ namespace AlsaVia.Net
             SearchMode traversalMode,
             FileCopyType transferMethod, OverwriteMode existingFileMode)
 		{
-			Log(LogLevel.Trace, "Batch", "Calling " +
+			WriteLog(LogLevel.Trace, "Batch", "Calling " +
 				"Download(string = '{0}', string = '{1}', TraversalMode = '{2}', TransferMethod = '{3}', " +
 				"ActionOnExistingFiles = '{4}').", new Object[] {remotePath,
 				localDirectoryPath, traversalMode, transferMethod, existingFileMode});
@@ -1333,7 +1333,7 @@ namespace AlsaVia.Net
 			EnumValidator.ValidateFileCopyType(transferMethod, "transferMethod");
 			EnumValidator.ValidateOverwriteMode(existingFileMode, "existingFileMode", true);
 
-			Log(LogLevel.Trace, "Batch", "Calling " +
+			WriteLog(LogLevel.Trace, "Batch", "Calling " +
 				"Download(FileSet = '{0}', string = '{1}', TransferMethod = '{2}', " +
 				"ActionOnExistingFiles = '{3}').", new Object[]{set.BasePath,
 				localDirectoryPath, transferMethod, existingFileMode});
@@ -1364,7 +1364,7 @@ namespace AlsaVia.Net
 			EnumValidator.ValidateOverwriteMode(actionOnExistingFiles, "existingFileMode", true);
 			// The remote source is checked against the server's path style, which needs that style
 			// to be available before any lock is taken.
-			PathValidator.ValidateRemoteSource(remotePath, traversalMode, GetRemotePathStyle(), "remotePath");
+			PathValidator.ValidatePathWithSeparators(remotePath, traversalMode, GetPathSeparators(), "remotePath");
 
 			DownloadSetCore(new RemotePathFileSet(remotePath, traversalMode, FileTransferType.Download,
 				reportNonExist), localDirectoryPath, transferMethod, moveMode, linkProcessingMode,
@@ -1385,7 +1385,7 @@ namespace AlsaVia.Net
             OverwriteMode actionOnExistingFiles)
 		{
 			// Synchronize with other commands
-			LockCommands();
+			EnterOperation();
 
 			try
 			{
@@ -1402,12 +1402,12 @@ namespace AlsaVia.Net
 			}
 			catch (Exception e)
 			{
-				HandleException(e);
+				HandleError(e);
 				throw;
 			}
 			finally
 			{
-				UnlockCommands();
+				LeaveOperation();
 			}
 		}
 		#endregion Download files methods
@@ -1432,7 +1432,7 @@ namespace AlsaVia.Net
         /// <returns>The new <see cref="IDataSession.CurrentDirectory" qualify="true"/>.</returns>
         private String CreateDirectoryCore(String remotePath)
         {
-            LockCommands();
+            EnterOperation();
             try
             {
                 EnsureConnected();
@@ -1443,12 +1443,12 @@ namespace AlsaVia.Net
             }
             catch (Exception e)
             {
-                HandleException(e);
+                HandleError(e);
                 throw;
             }
             finally
             {
-                UnlockCommands();
+                LeaveOperation();
             }
         }
 		#endregion CreateDirectory methods

@@ -76,21 +76,21 @@ namespace AlsaVia.Net
 						savedOptions = secureSocket.Parameters.Options;
 						// Session reuse, and silent CCC if it is forced, are set before REIN so
 						// the control channel can leave TLS cleanly once the server resets.
-						secureSocket.Parameters.Options |= TlsOptions.ReuseSession;
+						secureSocket.Parameters.Options |= TlsOptions.StayConnected;
 						if (this.activeSettings.ForceSilentCcc)
 						{
-							secureSocket.Parameters.Options |= TlsOptions.SilentCcc;
+							secureSocket.Parameters.Options |= TlsOptions.SilentUnprotect;
 						}
 						break;
 					}
 				}
-				this.SendCommandLine("REIN");
-				FtpResponse response = this.ReadReply(0);
+				this.WriteCommand("REIN");
+				FtpResponse response = this.ReadResponse(0);
 				// A 1xx preliminary reply is followed by the final reply, so one more reply is
 				// read. Any final reply other than 2xx fails.
 				if (response.Group == 1)
 				{
-					response = this.ReadReply(0);
+					response = this.ReadResponse(0);
 				}
 				if (response.Group != 2)
 				{
@@ -144,41 +144,41 @@ namespace AlsaVia.Net
 				string format = "yyyyMMddHHmmss";
 				// MFMT is used only when the extension is both advertised by the server and
 				// enabled locally. Its timestamp is always sent in UTC.
-				if ((FtpExtensions.TimestampModification & this.supportedExtensions & this.enabledExtensions) != 0L)
+				if ((FtpExtensions.ModifyFileModificationTime & this.supportedExtensions & this.enabledExtensions) != 0L)
 				{
-					this.SendCommandLine(string.Concat(new string[]
+					this.WriteCommand(string.Concat(new string[]
 					{
 						"MFMT ",
 						newDateTime.ToUniversalTime().ToString(format),
 						" ",
 						remotePath
 					}));
-					this.ReadReply(2);
+					this.ReadResponse(2);
 				}
 				else
 				{
 					// Without MFMT, the time is set through the MDTM form that takes a time
 					// argument. A plain MDTM is sent first, and its reply must parse as a time. If
 					// it does not, the method fails before any time is changed.
-					this.SendCommandLine("MDTM " + remotePath);
-					FtpResponse response = this.ReadReply(2);
+					this.WriteCommand("MDTM " + remotePath);
+					FtpResponse response = this.ReadResponse(2);
 					FtpResponseParser.ParseModifiedTime(response.Raw);
-					this.SendCommandLine(string.Concat(new string[]
+					this.WriteCommand(string.Concat(new string[]
 					{
 						"MDTM ",
 						newDateTime.ToString(format),
 						" ",
 						remotePath
 					}));
-					response = this.ReadReply(0);
+					response = this.ReadResponse(0);
 					if (response.Group != 2)
 					{
 						throw new FtpException("The requested operation is not supported.", FtpExceptionStatus.OperationFailure, response);
 					}
 					if (this.MlstSupported && !this.activeSettings.ForceMdtmForGetFileDateTime)
 					{
-						this.SendCommandLine("MLST " + this.QuotePath(remotePath));
-						response = this.ReadReply(2);
+						this.WriteCommand("MLST " + this.QuotePath(remotePath));
+						response = this.ReadResponse(2);
 						DateTime serverDateTime = this.ParseModifiedTime(response);
 						// MLST reports the time as the server keeps it. If it differs from the
 						// requested time by more than a minute, the server applied its own zone
@@ -189,8 +189,8 @@ namespace AlsaVia.Net
 						if (Math.Abs(timeSpan.TotalMinutes) > 1.0)
 						{
 							newDateTime += timeSpan;
-							this.SendCommandLine("MDTM " + newDateTime.ToString(format) + " " + remotePath);
-							response = this.ReadReply(0);
+							this.WriteCommand("MDTM " + newDateTime.ToString(format) + " " + remotePath);
+							response = this.ReadResponse(0);
 							if (response.Group != 2)
 							{
 								throw new FtpException("The requested operation is not supported.", FtpExceptionStatus.OperationFailure, response);
@@ -244,7 +244,7 @@ namespace AlsaVia.Net
 			try
 			{
 				this.EnsureConnected();
-				result = this.QueryFileLength(remotePath);
+				result = this.GetFileSizeCore(remotePath);
 			}
 			catch (Exception ex)
 			{
@@ -350,7 +350,7 @@ namespace AlsaVia.Net
 				command = "XSHA1";
 				break;
 			default:
-				throw ArgumentChecks.OutOfRange("type", type, "Argument is out of range of valid values.");
+				throw ArgumentChecks.CreateArgumentOutOfRange("type", type, "Argument is out of range of valid values.");
 			}
 			if (lockSession)
 			{
@@ -378,7 +378,7 @@ namespace AlsaVia.Net
 						{
 							end = count;
 						}
-						this.SendCommandLine(string.Format("{0} {1} {2} {3}", new object[]
+						this.WriteCommand(string.Format("{0} {1} {2} {3}", new object[]
 						{
 							command,
 							remotePath,
@@ -388,14 +388,14 @@ namespace AlsaVia.Net
 					}
 					else
 					{
-						this.SendCommandLine(string.Format("{0} {1}", command, remotePath));
+						this.WriteCommand(string.Format("{0} {1}", command, remotePath));
 					}
 				}
 				else
 				{
 					throw new FtpException("The requested operation is not supported.", FtpExceptionStatus.OperationFailure);
 				}
-				FtpResponse response = this.ReadReply(2);
+				FtpResponse response = this.ReadResponse(2);
 				// The result is lowercased so it compares equally with locally computed hex
 				// digests.
 				result = response.Description.ToLower(CultureInfo.InvariantCulture);
@@ -435,7 +435,7 @@ namespace AlsaVia.Net
 			try
 			{
 				this.EnsureConnected();
-				this.SendCommandLine(command);
+				this.WriteCommand(command);
 			}
 			catch (Exception ex)
 			{
@@ -461,7 +461,7 @@ namespace AlsaVia.Net
 			try
 			{
 				this.EnsureConnected();
-				result = this.ReadReply(0);
+				result = this.ReadResponse(0);
 			}
 			catch (Exception ex)
 			{
@@ -491,7 +491,7 @@ namespace AlsaVia.Net
 				if (!this.controlChannel.PollForData())
 				{
 					this.WriteLog(LogLevel.Info, "Info", "Control connection closed.", new object[0]);
-					this.CloseControlConnection(CloseReason.ConnectionClosed);
+					this.CloseConnection(CloseReason.ConnectionClosed);
 					result = new SocketException(10054);
 				}
 				else
@@ -502,7 +502,7 @@ namespace AlsaVia.Net
 						// marks the tick when a NOOP was sent and a reply is still awaited.
 						if (this.idleSinceTick == null)
 						{
-							int keepAliveInterval = this.activeSettings._keepAliveDuringIdleInterval;
+							int keepAliveInterval = this.activeSettings.keepAliveIdleIntervalMs;
 							// A NOOP is sent only when keep-alive is enabled and no unread reply
 							// data is waiting. Otherwise the NOOP reply could be mixed up with
 							// pending data.
@@ -540,7 +540,7 @@ namespace AlsaVia.Net
 								if (waitTime > this.timeout && this.timeout > 0)
 								{
 									this.WriteLog(LogLevel.Info, "Info", "Server is unresponsive, closing control connection.", new object[0]);
-									this.CloseControlConnection(CloseReason.ConnectionError);
+									this.CloseConnection(CloseReason.ConnectionError);
 									result = new SocketException(10054);
 									return result;
 								}
@@ -572,7 +572,7 @@ namespace AlsaVia.Net
 					{
 						ex
 					});
-					this.CloseControlConnection(CloseReason.ConnectionClosed);
+					this.CloseConnection(CloseReason.ConnectionClosed);
 				}
 				else
 				{
@@ -580,7 +580,7 @@ namespace AlsaVia.Net
 					{
 						ex
 					});
-					this.CloseControlConnection(CloseReason.ConnectionError);
+					this.CloseConnection(CloseReason.ConnectionError);
 				}
 				result = new SocketException(10054);
 			}
@@ -590,7 +590,7 @@ namespace AlsaVia.Net
 				{
 					ex2
 				});
-				this.CloseControlConnection(CloseReason.ConnectionError);
+				this.CloseConnection(CloseReason.ConnectionError);
 				result = ex2;
 			}
 			catch (Exception ex3)
@@ -638,7 +638,7 @@ namespace AlsaVia.Net
 		{
 			if (timeLimit < 0)
 			{
-				throw ArgumentChecks.OutOfRange("timeLimit", timeLimit, "Timeout is out of range of valid values.");
+				throw ArgumentChecks.CreateArgumentOutOfRange("timeLimit", timeLimit, "Timeout is out of range of valid values.");
 			}
 			this.EnterOperation();
 			FtpResponse result;
@@ -678,12 +678,12 @@ namespace AlsaVia.Net
 				}
 				else
 				{
-					FtpResponse ftpResponse = this.ReadReply(0);
+					FtpResponse ftpResponse = this.ReadResponse(0);
 					// A 1xx or 3xx reply is intermediate, so one more reply is read for the final
 					// answer.
 					if (ftpResponse.Group == 1 || ftpResponse.Group == 3)
 					{
-						ftpResponse = this.ReadReply(0);
+						ftpResponse = this.ReadResponse(0);
 					}
 					result = ftpResponse;
 				}
@@ -728,7 +728,7 @@ namespace AlsaVia.Net
 
 		Task<FileItem> IFtpClient.GetInfoAsync(string remotePath, bool failIfNotFound, object state)
 		{
-			return TaskConverter.Convert<FileItem, FtpItem>(this.GetObjectInfoAsync(remotePath, failIfNotFound, state));
+			return TaskConverter.ConvertTask<FileItem, FtpItem>(this.GetObjectInfoAsync(remotePath, failIfNotFound, state));
 		}
 
 		FileItemCollection IFtpClient.GetList()
@@ -738,12 +738,12 @@ namespace AlsaVia.Net
 
 		Task<FileItemCollection> IFtpClient.GetListAsync(string arguments, object state)
 		{
-			return TaskConverter.Convert<FileItemCollection, FtpItemCollection>(this.GetListAsync(arguments, state));
+			return TaskConverter.ConvertTask<FileItemCollection, FtpItemCollection>(this.GetListAsync(arguments, state));
 		}
 
 		Task<FileItemCollection> IFtpClient.GetListAsync(object state)
 		{
-			return TaskConverter.Convert<FileItemCollection, FtpItemCollection>(this.GetListAsync(state));
+			return TaskConverter.ConvertTask<FileItemCollection, FtpItemCollection>(this.GetListAsync(state));
 		}
 
 		FileItemCollection IFtpClient.GetList(string arguments)
@@ -764,7 +764,7 @@ namespace AlsaVia.Net
 		Task<FileItemCollection> IFtpClient.GetItemsAsync(string remotePath, SearchMode traversalMode, object state)
 		{
 			Task<FtpItemCollection> itemsAsync = this.GetItemsAsync(remotePath, traversalMode, state);
-			return TaskConverter.Convert<FileItemCollection, FtpItemCollection>(itemsAsync);
+			return TaskConverter.ConvertTask<FileItemCollection, FtpItemCollection>(itemsAsync);
 		}
 
 		FileItemCollection IFtpClient.GetItems(TransferFileList set)
@@ -775,7 +775,7 @@ namespace AlsaVia.Net
 		Task<FileItemCollection> IFtpClient.GetItemsAsync(TransferFileList set, object state)
 		{
 			Task<FtpItemCollection> itemsAsync = this.GetItemsAsync(set, state);
-			return TaskConverter.Convert<FileItemCollection, FtpItemCollection>(itemsAsync);
+			return TaskConverter.ConvertTask<FileItemCollection, FtpItemCollection>(itemsAsync);
 		}
 
 		void IFtpClient.Disconnect()
@@ -792,14 +792,14 @@ namespace AlsaVia.Net
 		public string PutUniqueFile(Stream sourceStream)
 		{
 			Ftp.ValidateUploadStream(sourceStream, 0L);
-			return this.UploadFromStream("STOU", null, sourceStream, 0L, -1L, this.CreateStreamTransferState(FileTransferType.Random, null, sourceStream)).ResponseDescription;
+			return this.UploadStreamCore("STOU", null, sourceStream, 0L, -1L, this.CreateStreamTransferCompletion(FileTransferType.Upload, null, sourceStream)).ResponseDescription;
 		}
 
 		[MethodStyle]
 		public string PutUniqueFile(string localPath)
 		{
 			Ftp.ValidateLocalTransfer(localPath, 0L, 0L);
-			return this.UploadFromFile("STOU", null, localPath, 0L, 0L, -1L, this.CreateFileTransferState(FileTransferType.Random, null, localPath)).ResponseDescription;
+			return this.UploadFileCore("STOU", null, localPath, 0L, 0L, -1L, this.CreateTransferCompletion(FileTransferType.Upload, null, localPath)).ResponseDescription;
 		}
 
 		public Stream GetDownloadStream(string remotePath)
@@ -820,7 +820,7 @@ namespace AlsaVia.Net
 
 		private void KeepAliveCore()
 		{
-			this.RunCommand("NOOP");
+			this.SendCommand("NOOP", false);
 		}
 
 		[MethodStyle]
@@ -855,7 +855,7 @@ namespace AlsaVia.Net
 
 		private string GetSystemNameCore()
 		{
-			string raw = this.RunCommand("SYST").Raw;
+			string raw = this.SendCommand("SYST", false).Raw;
 			return FtpResponseParser.GetResponseText(raw);
 		}
 
@@ -875,14 +875,14 @@ namespace AlsaVia.Net
 
 		private string SiteCore(string command)
 		{
-			return this.RunCommand("SITE " + command).Raw;
+			return this.SendCommand("SITE " + command, false).Raw;
 		}
 
 		[MethodStyle]
 		public void DeleteFile(string remotePath)
 		{
 			Ftp.ValidateRemotePath(remotePath);
-			this.DeleteFileCore(remotePath, this.CreateCompletion(remotePath));
+			this.DeleteFileCore(remotePath, this.CreatePathCompletion(remotePath));
 		}
 
 		internal void DeleteFileCore(string remotePath, CommandCompletion completion)
@@ -895,7 +895,7 @@ namespace AlsaVia.Net
 		{
 			Ftp.ValidateRemotePath(remotePath);
 			EnumValidator.ValidateSearchMode(traversalMode, "traversalMode");
-			PathValidator.ValidateTraversal(remotePath, traversalMode, this.GetPathRules(), "remotePath");
+			PathValidator.ValidatePathWithSeparators(remotePath, traversalMode, GetPathSeparators(), "remotePath");
 			this.WriteLog(LogLevel.Warning, "Batch", "Calling Delete(string = '{0}', TraversalMode = '{1}').", new object[]
 			{
 				remotePath,
@@ -925,7 +925,7 @@ namespace AlsaVia.Net
 			{
 				this.EnsureConnected();
 				FtpFileTransferAdapter adapter = new FtpFileTransferAdapter(this, (this.asyncOperation == null) ? null : ((IAsyncResult)this.asyncOperation).AsyncState);
-				adapter.TransferItems(FileTransferType.Delete, operationArgs, null, FileCopyType.Standard, FileModeMode.Specify, this.Settings.MultiFileLinkMode, OverwriteMode.Prompt);
+				adapter.TransferItems(FileTransferType.Delete, operationArgs, null, FileCopyType.Copy, FileModeMode.None, this.Settings.MultiFileLinkMode, OverwriteMode.ThrowException);
 			}
 			catch (Exception ex)
 			{
@@ -958,7 +958,7 @@ namespace AlsaVia.Net
 			// folder, and ".." maps to CDUP.
 			if (remotePath.Length == 0)
 			{
-				this.RunCommandCore("CWD", alreadyLocked);
+				this.SendCommand("CWD", alreadyLocked);
 				return;
 			}
 			if (remotePath == ".")
@@ -967,17 +967,17 @@ namespace AlsaVia.Net
 			}
 			if (remotePath == "..")
 			{
-				this.RunCommandCore("CDUP", alreadyLocked);
+				this.SendCommand("CDUP", alreadyLocked);
 				return;
 			}
-			this.RunCommandCore("CWD " + remotePath, alreadyLocked);
+			this.SendCommand("CWD " + remotePath, alreadyLocked);
 		}
 
 		[MethodStyle]
 		public void RemoveDirectory(string remotePath)
 		{
 			Ftp.ValidateRemotePath(remotePath);
-			this.RemoveDirectoryCore(remotePath, this.CreateCompletion(remotePath));
+			this.RemoveDirectoryCore(remotePath, this.CreatePathCompletion(remotePath));
 		}
 
 		internal void RemoveDirectoryCore(string remotePath, CommandCompletion completion)
@@ -1003,7 +1003,7 @@ namespace AlsaVia.Net
 			bool useMlst = this.MlstSupported && !this.activeSettings.ForceMdtmForGetFileDateTime;
 			// MLST is preferred unless MDTM is forced by the settings. The reply is parsed in the
 			// format of the command that was sent.
-			FtpResponse ftpResponse = this.RunCommandCore((useMlst ? "MLST " : "MDTM ") + this.QuotePath(remotePath), alreadyLocked);
+			FtpResponse ftpResponse = this.SendCommand((useMlst ? "MLST " : "MDTM ") + this.QuotePath(remotePath), alreadyLocked);
 			DateTime result;
 			try
 			{
@@ -1039,7 +1039,7 @@ namespace AlsaVia.Net
 		{
 			Ftp.ValidateUploadStream(sourceStream, 0L);
 			Ftp.ValidateRemotePath(remotePath);
-			return this.UploadFromStream(this.GetUploadCommand(), remotePath, sourceStream, 0L, -1L, this.CreateStreamTransferState(FileTransferType.Random, remotePath, sourceStream)).Bytes;
+			return this.UploadStreamCore(this.GetUploadCommand(), remotePath, sourceStream, 0L, -1L, this.CreateStreamTransferCompletion(FileTransferType.Upload, remotePath, sourceStream)).Bytes;
 		}
 
 		[MethodStyle]
@@ -1047,7 +1047,7 @@ namespace AlsaVia.Net
 		{
 			Ftp.ValidateLocalTransfer(localPath, 0L, 0L);
 			Ftp.ValidateRemotePath(remotePath);
-			return this.UploadFromFile(this.GetUploadCommand(), remotePath, localPath, 0L, 0L, -1L, this.CreateFileTransferState(FileTransferType.Random, remotePath, localPath)).Bytes;
+			return this.UploadFileCore(this.GetUploadCommand(), remotePath, localPath, 0L, 0L, -1L, this.CreateTransferCompletion(FileTransferType.Upload, remotePath, localPath)).Bytes;
 		}
 
 		[MethodStyle]
@@ -1055,7 +1055,7 @@ namespace AlsaVia.Net
 		{
 			Ftp.ValidateUploadStream(sourceStream, length);
 			Ftp.ValidateRemoteOffset(remotePath, remoteOffset);
-			return this.UploadFromStream(this.GetUploadCommand(), remotePath, sourceStream, remoteOffset, length, this.CreateStreamTransferState(FileTransferType.Random, remotePath, sourceStream)).Bytes;
+			return this.UploadStreamCore(this.GetUploadCommand(), remotePath, sourceStream, remoteOffset, length, this.CreateStreamTransferCompletion(FileTransferType.Upload, remotePath, sourceStream)).Bytes;
 		}
 
 		[MethodStyle]
@@ -1063,7 +1063,7 @@ namespace AlsaVia.Net
 		{
 			Ftp.ValidateLocalTransfer(localPath, localOffset, length);
 			Ftp.ValidateRemoteOffset(remotePath, remoteOffset);
-			return this.UploadFromFile(this.GetUploadCommand(), remotePath, localPath, remoteOffset, localOffset, length, this.CreateFileTransferState(FileTransferType.Random, remotePath, localPath)).Bytes;
+			return this.UploadFileCore(this.GetUploadCommand(), remotePath, localPath, remoteOffset, localOffset, length, this.CreateTransferCompletion(FileTransferType.Upload, remotePath, localPath)).Bytes;
 		}
 
 		[MethodStyle(OldStyleOnly = true)]
@@ -1071,7 +1071,7 @@ namespace AlsaVia.Net
 		{
 			Ftp.ValidateUploadStream(sourceStream, 0L);
 			Ftp.ValidateRemotePath(remotePath);
-			return this.UploadFromStream("APPE", remotePath, sourceStream, 0L, -1L, this.CreateStreamTransferState(FileTransferType.Random, remotePath, sourceStream)).Bytes;
+			return this.UploadStreamCore("APPE", remotePath, sourceStream, 0L, -1L, this.CreateStreamTransferCompletion(FileTransferType.Upload, remotePath, sourceStream)).Bytes;
 		}
 
 		[MethodStyle(OldStyleOnly = true)]
@@ -1079,7 +1079,7 @@ namespace AlsaVia.Net
 		{
 			Ftp.ValidateLocalPath(localPath);
 			Ftp.ValidateRemotePath(remotePath);
-			return this.UploadFromFile("APPE", remotePath, localPath, 0L, 0L, -1L, this.CreateFileTransferState(FileTransferType.Random, remotePath, localPath)).Bytes;
+			return this.UploadFileCore("APPE", remotePath, localPath, 0L, 0L, -1L, this.CreateTransferCompletion(FileTransferType.Upload, remotePath, localPath)).Bytes;
 		}
 
 		[MethodStyle]
@@ -1087,7 +1087,7 @@ namespace AlsaVia.Net
 		{
 			Ftp.ValidateUploadStream(sourceStream, length);
 			Ftp.ValidateRemotePath(remotePath);
-			return this.UploadFromStream("APPE", remotePath, sourceStream, 0L, length, this.CreateStreamTransferState(FileTransferType.Random, remotePath, sourceStream)).Bytes;
+			return this.UploadStreamCore("APPE", remotePath, sourceStream, 0L, length, this.CreateStreamTransferCompletion(FileTransferType.Upload, remotePath, sourceStream)).Bytes;
 		}
 
 		[MethodStyle]
@@ -1095,7 +1095,7 @@ namespace AlsaVia.Net
 		{
 			Ftp.ValidateLocalTransfer(localPath, localOffset, length);
 			Ftp.ValidateRemotePath(remotePath);
-			return this.UploadFromFile("APPE", remotePath, localPath, 0L, localOffset, length, this.CreateFileTransferState(FileTransferType.Random, remotePath, localPath)).Bytes;
+			return this.UploadFileCore("APPE", remotePath, localPath, 0L, localOffset, length, this.CreateTransferCompletion(FileTransferType.Upload, remotePath, localPath)).Bytes;
 		}
 
 		[MethodStyle]
@@ -1155,17 +1155,17 @@ namespace AlsaVia.Net
 		{
 			if (offset < 0)
 			{
-				throw ArgumentChecks.OutOfRange("offset", offset, "Argument is out of range of valid values.");
+				throw ArgumentChecks.CreateArgumentOutOfRange("offset", offset, "Argument is out of range of valid values.");
 			}
 			if (count < -1L)
 			{
-				throw ArgumentChecks.OutOfRange("count", count, "Argument is out of range of valid values.");
+				throw ArgumentChecks.CreateArgumentOutOfRange("count", count, "Argument is out of range of valid values.");
 			}
 			// A nonzero offset needs an explicit count, because a whole-file request sends no
 			// range.
 			if (offset > 0 && count < 0L)
 			{
-				throw ArgumentChecks.OutOfRange("count", count, "Argument is out of range of valid values.");
+				throw ArgumentChecks.CreateArgumentOutOfRange("count", count, "Argument is out of range of valid values.");
 			}
 			ChecksumTypeValidator.Validate(type, "type");
 			Ftp.ValidateRemotePath(remotePath);

@@ -37,15 +37,15 @@ namespace AlsaVia.Net
                     crc = new Crc32();
                     break;
                 case FtpChecksumType.MD5:
-                    hashTransform = new HashingAlgorithm(HashingAlgorithmId.MD5).CreateTransform();
+                    hashTransform = new HashingAlgorithm(HashingAlgorithmId.Md5).CreateTransform();
                     break;
                 case FtpChecksumType.SHA1:
-                    hashTransform = new HashingAlgorithm(HashingAlgorithmId.SHA1).CreateTransform();
+                    hashTransform = new HashingAlgorithm(HashingAlgorithmId.Sha1).CreateTransform();
                     break;
                 default:
                     // An unknown type throws before any byte is read, so an invalid call leaves
                     // the stream's position unchanged.
-                    throw ArgumentChecks.smethod_1("type", type, "Argument is out of range of valid values.");
+                    throw ArgumentChecks.CreateArgumentOutOfRange("type", type, "Argument is out of range of valid values.");
             }
             // A 4096-byte buffer is reused for every read. Only the first num bytes of each read
             // are fed to the hash, so bytes left over from an earlier, longer read never leak into
@@ -236,12 +236,12 @@ namespace AlsaVia.Net
                 {
                     throw new ArgumentNullException("value", "Cannot set null proxy.");
                 }
-                method_30();
+                EnterOperation();
                 // Assigning a proxy drops any custom socket factory, so the last of the two to be
                 // set is the one in force.
                 configuredProxy = value;
                 this.socketFactory = null;
-                method_31();
+                LeaveOperation();
             }
         }
 
@@ -254,11 +254,11 @@ namespace AlsaVia.Net
         /// <exception cref="ObjectDisposedException">Operation on disposed object.</exception>
         public void SetSocketFactory(ISocketFactory factory)
         {
-            method_30();
+            EnterOperation();
             // A null factory is accepted here, unlike a null proxy. The Proxy getter then reports
             // the configured proxy again.
             this.socketFactory = factory;
-            method_31();
+            LeaveOperation();
         }
 
         internal FtpProxy ActiveProxy
@@ -330,12 +330,12 @@ namespace AlsaVia.Net
                 {
                     case FtpTransferType.Ascii:
                     case FtpTransferType.Binary:
-                        method_30();
+                        EnterOperation();
                         this.transferType = value;
-                        method_31();
+                        LeaveOperation();
                         return;
                     default:
-                        throw ArgumentChecks.smethod_1("value", value, "Argument is out of range of valid values.");
+                        throw ArgumentChecks.CreateArgumentOutOfRange("value", value, "Argument is out of range of valid values.");
                 }
             }
         }
@@ -366,7 +366,7 @@ namespace AlsaVia.Net
                 if (value != global::AlsaVia.FileSystem.TransferType.Binary)
                 
                 {
-                    throw ArgumentChecks.smethod_1("value", value, "Argument is out of range of valid values.");
+                    throw ArgumentChecks.CreateArgumentOutOfRange("value", value, "Argument is out of range of valid values.");
                 }
                 this.TransferType = FtpTransferType.Binary;
             }
@@ -390,12 +390,12 @@ namespace AlsaVia.Net
                     case FtpTransferMode.Stream:
                     case FtpTransferMode.Block:
                     case FtpTransferMode.Zlib:
-                        method_30();
+                        EnterOperation();
                         this.transferMode = value;
-                        method_31();
+                        LeaveOperation();
                         return;
                     default:
-                        throw ArgumentChecks.smethod_1("value", value, "Argument is out of range of valid values.");
+                        throw ArgumentChecks.CreateArgumentOutOfRange("value", value, "Argument is out of range of valid values.");
                 }
             }
         }
@@ -431,14 +431,14 @@ namespace AlsaVia.Net
         {
             get
             {
-                return this.activeSettings.method_1();
+                return this.activeSettings.GetOptions();
             }
             set
             {
                 // Each assignment to Settings raises this counter. Once it is above 1, the old
                 // Options API is refused, so the two APIs cannot both be used to change the same
                 // settings object.
-                if (this.activeSettings.int_0 > 1)
+                if (this.activeSettings.usage > 1)
                 {
                     throw new InvalidOperationException("Invalid call of old API. Use the Settings properties instead.");
                 }
@@ -446,7 +446,7 @@ namespace AlsaVia.Net
                 // interleave with a swap of the settings object.
                 lock (syncLock)
                 {
-                    this.activeSettings.method_2(value);
+                    this.activeSettings.SetOptions(value);
                 }
             }
         }
@@ -479,7 +479,7 @@ namespace AlsaVia.Net
                     // assignment of a fresh settings object may therefore still leave Options
                     // writable, depending on its starting counter.
                     this.activeSettings = value;
-                    this.activeSettings.int_0++;
+                    this.activeSettings.usage++;
                 }
             }
         }
@@ -536,9 +536,9 @@ namespace AlsaVia.Net
             }
             set
             {
-                method_30();
+                EnterOperation();
                 enabledExtensions = value;
-                method_31();
+                LeaveOperation();
             }
         }
 
@@ -557,19 +557,19 @@ namespace AlsaVia.Net
                 // rejected.
                 if (value < 0)
                 {
-                    throw ArgumentChecks.smethod_1("value", value, "Argument is out of range of valid values.");
+                    throw ArgumentChecks.CreateArgumentOutOfRange("value", value, "Argument is out of range of valid values.");
                 }
-                FtpBufferedStream stream = null;
+                ThrottledStream stream = null;
                 lock (syncLock)
                 {
                     downloadSpeedLimit = value;
                     // The new limit is also pushed to the transfer stream that is currently open,
                     // inside the lock, so it takes effect during a running transfer and not only
                     // on the next one.
-                    stream = this.stream12_0;
+                    stream = this.bufferedStream;
                     if (stream != null)
                     {
-                        stream.Int32_0 = downloadSpeedLimit;
+                        stream.ReadBytesPerSecond = downloadSpeedLimit;
                     }
                 }
             }
@@ -588,19 +588,19 @@ namespace AlsaVia.Net
             {
                 if (value < 0)
                 {
-                    throw ArgumentChecks.smethod_1("value", value, "Argument is out of range of valid values.");
+                    throw ArgumentChecks.CreateArgumentOutOfRange("value", value, "Argument is out of range of valid values.");
                 }
-                FtpBufferedStream stream = null;
+                ThrottledStream stream = null;
                 lock (syncLock)
                 {
                     uploadSpeedLimit = value;
                     // The same current stream carries both limits: the upload limit goes to
                     // Int32_1 and the download limit to Int32_0. Swapping them would throttle the
                     // wrong direction.
-                    stream = this.stream12_0;
+                    stream = this.bufferedStream;
                     if (stream != null)
                     {
-                        stream.Int32_1 = uploadSpeedLimit;
+                        stream.WriteBytesPerSecond = uploadSpeedLimit;
                     }
                 }
             }
@@ -625,7 +625,7 @@ namespace AlsaVia.Net
                 // length unchanged.
                 if (value >= 2048 && value <= 0x1000000)
                 {
-                    method_30();
+                    EnterOperation();
                     // The shared buffer only ever grows. Setting a smaller length keeps the larger
                     // array and just records the smaller length, so transferBuffer.Length can be
                     // larger than sendBufferLength.
@@ -636,10 +636,10 @@ namespace AlsaVia.Net
                 }
                 else
                 {
-                    throw ArgumentChecks.smethod_1("value", value, "Argument is out of range of valid values.");
+                    throw ArgumentChecks.CreateArgumentOutOfRange("value", value, "Argument is out of range of valid values.");
                 }
                 sendBufferLength = value;
-                method_31();
+                LeaveOperation();
             }
         }
 
@@ -666,9 +666,9 @@ namespace AlsaVia.Net
                     // Null is stored as NetPortRange.Any, so the getter never returns null.
                     value = NetPortRange.Any;
                 }
-                method_30();
+                EnterOperation();
                 dataPortRange = value;
-                method_31();
+                LeaveOperation();
             }
         }
 
@@ -685,9 +685,9 @@ namespace AlsaVia.Net
             }
             set
             {
-                method_30();
+                EnterOperation();
                 dataAddress = value;
-                method_31();
+                LeaveOperation();
             }
         }
 
@@ -775,7 +775,7 @@ namespace AlsaVia.Net
                 // The range is checked before normalisation, so -1 is the lowest value accepted.
                 if (value < -1)
                 {
-                    throw ArgumentChecks.smethod_1("value", value, "Timeout is out of range of valid values.");
+                    throw ArgumentChecks.CreateArgumentOutOfRange("value", value, "Timeout is out of range of valid values.");
                 }
                 // 0 and -1 are both stored as -1, meaning no timeout, and 1 to 999 are raised to
                 // 1000. For example, assigning 250 stores 1000, and assigning 0 stores -1.
@@ -787,9 +787,9 @@ namespace AlsaVia.Net
                 {
                     value = 1000;
                 }
-                method_30();
+                EnterOperation();
                 timeout = value;
-                method_31();
+                LeaveOperation();
             }
         }
 
@@ -814,9 +814,9 @@ namespace AlsaVia.Net
                 {
                     value = 1000;
                 }
-                method_30();
+                EnterOperation();
                 abortTimeout = value;
-                method_31();
+                LeaveOperation();
             }
         }
 
@@ -972,7 +972,7 @@ namespace AlsaVia.Net
         {
             get
             {
-                return enum87_0;
+                return namingFormat;
             }
         }
 
@@ -993,9 +993,9 @@ namespace AlsaVia.Net
             switch ((FtpOperation)operation)
             {
                 case FtpOperation.GetDownloadStream2:
-                    return ftp.method_65((string)args[0], (SeekOrigin)args[1], (long)args[2]);
+                    return ftp.GetDownloadStreamCore((string)args[0], (SeekOrigin)args[1], (long)args[2]);
                 case FtpOperation.GetUploadStream2:
-                    return ftp.method_66((string)args[0], (SeekOrigin)args[1], (long)args[2]);
+                    return ftp.GetUploadStreamCore((string)args[0], (SeekOrigin)args[1], (long)args[2]);
                 case FtpOperation.Connect:
                     // The connect arguments are serverName, serverPort, tlsParameters, sslMode and
                     // upgradeType, which is the order BeginConnectCore packs them in.
@@ -1006,18 +1006,18 @@ namespace AlsaVia.Net
                     ftp.SecureInternal((TlsParameters)args[0], (FtpSecureUpgradeType)args[1]);
                     return null;
                 case FtpOperation.Login2:
-                    return ftp.method_83((string)args[0], (bool)args[1]);
+                    return ftp.GetItemInfo((string)args[0], (bool)args[1]);
                 case FtpOperation.Rename2:
-                    ftp.method_99((Ftp)args[0], (string)args[1], (string)args[2]);
+                    ftp.CopyToAnotherServerCore((Ftp)args[0], (string)args[1], (string)args[2]);
                     return null;
                 case FtpOperation.AppendFile2:
-                    return ftp.method_101((string)args[0], (string)args[1], (string)args[2], (long)args[3], (long)args[4], (long)args[5], (CommandCompletion)args[6]);
+                    return ftp.UploadFileCore((string)args[0], (string)args[1], (string)args[2], (long)args[3], (long)args[4], (long)args[5], (CommandCompletion)args[6]);
                 case FtpOperation.UploadStream:
-                    return ftp.method_102((string)args[0], (string)args[1], (Stream)args[2], (long)args[3], (long)args[4], (CommandCompletion)args[5]);
+                    return ftp.UploadStreamCore((string)args[0], (string)args[1], (Stream)args[2], (long)args[3], (long)args[4], (CommandCompletion)args[5]);
                 case FtpOperation.DeleteFile2:
-                    return ftp.method_104((string)args[0]);
+                    return ftp.GetFileSizeCore((string)args[0]);
                 case FtpOperation.RemoveDirectory2:
-                    return ftp.method_105((string)args[0], (bool)args[1]);
+                    return ftp.GetFtpItem((string)args[0], (bool)args[1]);
                 case FtpOperation.CreateDirectory2:
                     return ftp.ExecuteCommand((string)args[0], (CommandCompletion)args[1]);
                 case FtpOperation.Disconnect2:
@@ -1108,19 +1108,19 @@ namespace AlsaVia.Net
         private static Task<T> StartAsyncOperation<T, U>(Ftp ftp, FtpOperation operation, AsyncOperationDelegate<T, U> completionDelegate, object state, params object[] args)
         {
             AsyncOperationState<T, U> operationState = new AsyncOperationState<T, U>();
-            operationState.ftp_0 = ftp;
-            operationState.enum84_0 = operation;
-            operationState.delegate13_0 = completionDelegate;
+            operationState.server = ftp;
+            operationState.operation = operation;
+            operationState.converter = completionDelegate;
             // The caller's state object becomes the task's AsyncState.
-            operationState.taskCompletionSource_0 = new TaskCompletionSource<T>(state);
+            operationState.completionSource = new TaskCompletionSource<T>(state);
             // This value is computed before the operation is queued, so it reflects the client's
             // state at the moment of the call.
-            operationState.bool_0 = smethod_3(operationState.ftp_0, operationState.enum84_0);
-            AsyncCallback callback = new AsyncCallback(operationState.method_0);
-            smethod_0(true, operationState.ftp_0, operationState.enum84_0, callback, state, args);
+            operationState.observeException = ObservesFault(operationState.server, operationState.operation);
+            AsyncCallback callback = new AsyncCallback(operationState.OnCompleted);
+            BeginOperation(true, operationState.server, operationState.operation, callback, state, args);
             // The task only completes when the callback runs. Argument errors are thrown by the
             // public callers before this method is reached.
-            return operationState.taskCompletionSource_0.Task;
+            return operationState.completionSource.Task;
         }
 
         private static Task<T> StartAsyncFunction<T>(Ftp ftp, FtpOperation operation, object state, params object[] args)
@@ -1159,7 +1159,7 @@ namespace AlsaVia.Net
             // synchronously to the caller rather than at End time.
             ValidateRemotePath(remotePath);
             ValidateSeekArguments(origin, offset);
-            return smethod_0(false, this, FtpOperation.GetDownloadStream2, asyncCallback, @object, new object[] { remotePath, origin, offset });
+            return BeginOperation(false, this, FtpOperation.GetDownloadStream2, asyncCallback, @object, new object[] { remotePath, origin, offset });
         }
 
         /// <summary>
@@ -1178,7 +1178,7 @@ namespace AlsaVia.Net
         internal Stream EndGetDownloadStream(IAsyncResult asyncResult)
         {
             
-            return (Stream)smethod_2(asyncResult, this, "GetDownloadStream", new Enum[] { FtpOperation.GetDownloadStream2 });
+            return (Stream)EndOperation(asyncResult, this, "GetDownloadStream", new Enum[] { FtpOperation.GetDownloadStream2 });
         }
 
 
@@ -1233,7 +1233,7 @@ namespace AlsaVia.Net
         {
             ValidateRemotePath(remotePath);
             ValidateSeekArguments(origin, offset);
-            return smethod_0(false, this, FtpOperation.GetUploadStream2, asyncCallback, @object, new object[] { remotePath, origin, offset });
+            return BeginOperation(false, this, FtpOperation.GetUploadStream2, asyncCallback, @object, new object[] { remotePath, origin, offset });
         }
 
         /// <summary>
@@ -1251,7 +1251,7 @@ namespace AlsaVia.Net
         /// <seealso cref="BeginGetUploadStream"/>
         internal Stream EndGetUploadStream(IAsyncResult asyncResult)
         {
-            return (Stream)smethod_2(asyncResult, this, "GetUploadStream", new Enum[] { FtpOperation.GetUploadStream2 });
+            return (Stream)EndOperation(asyncResult, this, "GetUploadStream", new Enum[] { FtpOperation.GetUploadStream2 });
         }
 
         /// <summary>
@@ -1464,7 +1464,7 @@ namespace AlsaVia.Net
             {
                 upgradeMode = FtpSecureUpgradeType.Any;
             }
-            return BeginConnectCore(serverName, serverPort, tlsParameters, ftpSecurity, upgradeMode, asyncCallback, @object);
+            return BeginConnectCore(serverName, serverPort, tlsParameters, (SslMode)ftpSecurity, upgradeMode, asyncCallback, @object);
         }
 
         /// <summary>
@@ -1546,7 +1546,7 @@ namespace AlsaVia.Net
             // port taken from the URI.
             if (serverPort < 1 || serverPort > 0xffff)
             {
-                throw ArgumentChecks.smethod_1("serverPort", serverPort, "Port is out of range of valid values.");
+                throw ArgumentChecks.CreateArgumentOutOfRange("serverPort", serverPort, "Port is out of range of valid values.");
             }
             string text;
             try
@@ -1556,19 +1556,19 @@ namespace AlsaVia.Net
                 // throws a LicensingException.
                 if (!LicenseKeyInitializer.TrySetLicenseKey())
                 {
-                    text = ArgumentChecks.smethod_0("FTP/SSL");
-                    method_28(LogLevel.Info, "Info", text, new object[] { });
+                    text = ArgumentChecks.GetNotLicensedMessage("FTP/SSL");
+                    WriteLog(LogLevel.Info, "Info", text, new object[] { });
                     throw new FtpException(text);
                 }
             }
             catch (LicensingException licensingException)
             {
-                method_28(LogLevel.Info, "Info", licensingException.Message, new object[] { });
+                WriteLog(LogLevel.Info, "Info", licensingException.Message, new object[] { });
                 throw new FtpException(licensingException.Message, licensingException);
             }
             // Connect arguments are queued in the order that InvokeAsyncOperation casts them:
             // name, port, TLS parameters, SSL mode, then upgrade type.
-            return smethod_0(false, this, FtpOperation.Connect, asyncCallback, state, new object[] { serverName, serverPort, tlsParameters, sslMode, upgradeType });
+            return BeginOperation(false, this, FtpOperation.Connect, asyncCallback, state, new object[] { serverName, serverPort, tlsParameters, sslMode, upgradeType });
         }
         #endregion
     }

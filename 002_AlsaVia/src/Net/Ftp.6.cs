@@ -112,7 +112,7 @@ namespace AlsaVia.Net
         {
             // Every End method names the operation kinds it accepts. A result from a Begin call
             // that queued a different kind is refused by EndAsyncOperation.
-            return (string)EndAsyncOperation(asyncResult,
+            return (string)EndOperation(asyncResult,
                 this,
                 methodName,
                 new Enum[]
@@ -123,7 +123,7 @@ namespace AlsaVia.Net
 
         internal IAsyncResult BeginDisconnect(AsyncCallback callback, object state)
         {
-            return BeginAsyncOperation(false,
+            return BeginOperation(false,
                 this,
                 Ftp.FtpOperation.Reconnect,
                 callback,
@@ -137,7 +137,7 @@ namespace AlsaVia.Net
 
         internal string EndDisconnect(IAsyncResult asyncResult)
         {
-            return (string)EndAsyncOperation(asyncResult,
+            return (string)EndOperation(asyncResult,
                 this,
                 "Disconnect",
                 new Enum[]
@@ -151,7 +151,7 @@ namespace AlsaVia.Net
         [EditorBrowsable(EditorBrowsableState.Never)]
         internal IAsyncResult BeginSecure(TlsParameters parameters, FtpSecureUpgradeType upgradeType, AsyncCallback callback, object state)
         {
-            return BeginAsyncOperation(false,
+            return BeginOperation(false,
                 this,
                 Ftp.FtpOperation.SecureUpgrade,
                 callback,
@@ -164,7 +164,7 @@ namespace AlsaVia.Net
         {
             // Passes null parameters and reads the upgrade type from activeSettings at call time.
             // A later change to the settings does not affect an operation already started.
-            return BeginAsyncOperation(false,
+            return BeginOperation(false,
                 this,
                 Ftp.FtpOperation.SecureUpgrade,
                 callback,
@@ -185,7 +185,7 @@ namespace AlsaVia.Net
         [EditorBrowsable(EditorBrowsableState.Never)]
         internal void EndSecure(IAsyncResult asyncResult)
         {
-            EndAsyncOperation(asyncResult,
+            EndOperation(asyncResult,
                 this,
                 "Secure",
                 new Enum[]
@@ -200,7 +200,7 @@ namespace AlsaVia.Net
             // together, or the two styles will accept different input.
             Ftp.ValidateRemotePath(remotePath);
 
-            return BeginAsyncOperation(false,
+            return BeginOperation(false,
                 this,
                 Ftp.FtpOperation.Login2,
                 callback,
@@ -220,7 +220,7 @@ namespace AlsaVia.Net
         [EditorBrowsable(EditorBrowsableState.Never)]
         private FtpItem EndGetObjectInfo(IAsyncResult asyncResult, string methodName)
         {
-            return (FtpItem)EndAsyncOperation(asyncResult,
+            return (FtpItem)EndOperation(asyncResult,
                 this,
                 methodName,
                 new Enum[]
@@ -239,7 +239,7 @@ namespace AlsaVia.Net
             ValidatePath(sourcePath, "sourcePath", InvalidPathChars);
             ValidatePath(destinationPath, "destinationPath", InvalidPathChars);
 
-            return BeginAsyncOperation(false,
+            return BeginOperation(false,
                 this,
                 Ftp.FtpOperation.Rename2,
                 callback,
@@ -262,7 +262,7 @@ namespace AlsaVia.Net
 
         internal void EndCopyToAnotherServer(IAsyncResult asyncResult)
         {
-            EndAsyncOperation(asyncResult,
+            EndOperation(asyncResult,
                 this,
                 "CopyToAnotherServer",
                 new Enum[]
@@ -273,7 +273,7 @@ namespace AlsaVia.Net
 
         internal IAsyncResult BeginClearCommandChannel(AsyncCallback callback, object state)
         {
-            return BeginAsyncOperation(false,
+            return BeginOperation(false,
                 this,
                 Ftp.FtpOperation.Disconnect2,
                 callback,
@@ -287,7 +287,7 @@ namespace AlsaVia.Net
 
         internal void EndClearCommandChannel(IAsyncResult asyncResult)
         {
-            EndAsyncOperation(asyncResult,
+            EndOperation(asyncResult,
                 this,
                 "ClearCommandChannel",
                 new Enum[]
@@ -319,7 +319,7 @@ namespace AlsaVia.Net
             if (toPath.Length == 0)
                 throw new ArgumentException("Path cannot be empty.", "toPath");
 
-            return BeginAsyncOperation(false,
+            return BeginOperation(false,
                 this,
                 Ftp.FtpOperation.MoveFile,
                 callback,
@@ -355,7 +355,7 @@ namespace AlsaVia.Net
 
         internal void EndRename(IAsyncResult asyncResult)
         {
-            EndAsyncOperation(asyncResult,
+            EndOperation(asyncResult,
                 this,
                 "Rename",
                 new Enum[]
@@ -367,7 +367,7 @@ namespace AlsaVia.Net
         internal IAsyncResult BeginGetRawList(string arguments, FtpListingType listingType, AsyncCallback callback, object state)
         {
             // Arguments are passed through unchecked and may be null.
-            return BeginAsyncOperation(false,
+            return BeginOperation(false,
                 this,
                 Ftp.FtpOperation.GetListing,
                 callback,
@@ -387,7 +387,7 @@ namespace AlsaVia.Net
         /// </summary>
         internal IAsyncResult BeginGetRawList(AsyncCallback callback, object state)
         {
-            return BeginAsyncOperation(false,
+            return BeginOperation(false,
                 this,
                 Ftp.FtpOperation.GetListing,
                 callback,
@@ -403,7 +403,7 @@ namespace AlsaVia.Net
 
         internal IAsyncResult BeginGetRawList(string arguments, AsyncCallback callback, object state)
         {
-            return BeginAsyncOperation(false,
+            return BeginOperation(false,
                 this,
                 Ftp.FtpOperation.GetListing,
                 callback,
@@ -419,7 +419,7 @@ namespace AlsaVia.Net
 
         internal string[] EndGetRawList(IAsyncResult asyncResult)
         {
-            return (string[])EndAsyncOperation(asyncResult,
+            return (string[])EndOperation(asyncResult,
                 this,
                 "GetRawList",
                 new Enum[]
@@ -432,18 +432,18 @@ namespace AlsaVia.Net
         {
             // The listing options come from GetListingOptions when the call is made, not when the
             // listing runs.
-            return BeginAsyncOperation(false,
+            return BeginOperation(false,
                 this,
                 Ftp.FtpOperation.GetNameListing,
                 callback,
                 state,
                 arguments,
-                GetListingOptions(null));
+                CreatePathCompletion(null));
         }
 
         public Task<FtpItemCollection> GetListAsync(string arguments, object state = null)
         {
-            return StartAsyncFunction<FtpItemCollection>(this, Ftp.FtpOperation.GetNameListing, state, arguments, GetListingOptions(null));
+            return StartAsyncFunction<FtpItemCollection>(this, Ftp.FtpOperation.GetNameListing, state, arguments, CreatePathCompletion(null));
         }
 
         internal IAsyncResult BeginGetList(AsyncCallback callback, object state)
@@ -460,7 +460,7 @@ namespace AlsaVia.Net
 
         internal FtpItemCollection EndGetList(IAsyncResult asyncResult)
         {
-            return (FtpItemCollection)EndAsyncOperation(asyncResult,
+            return (FtpItemCollection)EndOperation(asyncResult,
                 this,
                 "GetList",
                 new Enum[]
@@ -475,15 +475,15 @@ namespace AlsaVia.Net
             // The search mode is validated before the path, because the path check depends on the
             // mode.
             EnumValidator.ValidateSearchMode(traversalMode, "traversalMode");
-            PathValidator.ValidateSearchPath(remotePath, traversalMode, GetPathOptions(), "remotePath");
+            PathValidator.ValidatePathWithSeparators(remotePath, traversalMode, GetPathSeparators(), "remotePath");
             // The log entry is written only after validation passes, so rejected calls leave no
             // Batch entry.
-            WriteLog(LogLevel.Batch, "Batch", "Calling GetItems(string = '{0}', TraversalMode = '{1}').", remotePath, traversalMode);
+            WriteLog(LogLevel.Debug, "Batch", "Calling GetItems(string = '{0}', TraversalMode = '{1}').", remotePath, traversalMode);
             // The argument is wrapped in an object array. Because the array is passed as the
             // params array itself, the operation receives exactly one argument, the
             // FileOperationArgs.
             object[] objArray = new object[1] { new RemotePathFileSet(remotePath, traversalMode, FileTransferType.List, false) };
-            return BeginAsyncOperation(false,
+            return BeginOperation(false,
                 this,
                 Ftp.FtpOperation.GetObjectInfo,
                 callback,
@@ -495,9 +495,9 @@ namespace AlsaVia.Net
         {
             Ftp.ValidateRemotePath(remotePath);
             EnumValidator.ValidateSearchMode(traversalMode, "traversalMode");
-            PathValidator.ValidateSearchPath(remotePath, traversalMode, GetPathOptions(), "remotePath");
+            PathValidator.ValidatePathWithSeparators(remotePath, traversalMode, GetPathSeparators(), "remotePath");
 
-            WriteLog(LogLevel.Batch, "Batch", "Calling GetItems(string = '{0}', TraversalMode = '{1}').", remotePath, traversalMode);
+            WriteLog(LogLevel.Debug, "Batch", "Calling GetItems(string = '{0}', TraversalMode = '{1}').", remotePath, traversalMode);
 
             object[] objArray = new object[1] { new RemotePathFileSet(remotePath, traversalMode, FileTransferType.List, false) };
             return StartAsyncFunction<FtpItemCollection>(this, Ftp.FtpOperation.GetObjectInfo, state, objArray);
@@ -510,10 +510,10 @@ namespace AlsaVia.Net
 
             // set.BasePath is read only after the null check, so a null set throws
             // ArgumentNullException and not a NullReferenceException.
-            WriteLog(LogLevel.Batch, "Batch", "Calling GetItems(FileSet = '{0}').", set.BasePath);
+            WriteLog(LogLevel.Debug, "Batch", "Calling GetItems(FileSet = '{0}').", set.BasePath);
 
             object[] objArray = new object[1] { new RemotePathFileSet(set) };
-            return BeginAsyncOperation(false,
+            return BeginOperation(false,
                 this,
                 Ftp.FtpOperation.GetObjectInfo,
                 callback,
@@ -526,7 +526,7 @@ namespace AlsaVia.Net
             if (set == null)
                 throw new ArgumentNullException("set", "Set cannot be null.");
 
-            WriteLog(LogLevel.Batch, "Batch", "Calling GetItems(FileSet = '{0}').", set.BasePath);
+            WriteLog(LogLevel.Debug, "Batch", "Calling GetItems(FileSet = '{0}').", set.BasePath);
 
             object[] objArray = new object[1] { new RemotePathFileSet(set) };
             return StartAsyncFunction<FtpItemCollection>(this, Ftp.FtpOperation.GetObjectInfo, state, objArray);
@@ -534,7 +534,7 @@ namespace AlsaVia.Net
 
         internal FtpItemCollection EndGetItems(IAsyncResult asyncResult)
         {
-            return (FtpItemCollection)EndAsyncOperation(asyncResult,
+            return (FtpItemCollection)EndOperation(asyncResult,
                 this,
                 "GetItems",
                 new Enum[]
@@ -552,7 +552,7 @@ namespace AlsaVia.Net
             if (outputStream == null)
                 throw new ArgumentNullException("outputStream", "Stream cannot be null.");
 
-            return BeginAsyncOperation(false,
+            return BeginOperation(false,
                 this,
                 Ftp.FtpOperation.AppendStream,
                 callback,
@@ -579,7 +579,7 @@ namespace AlsaVia.Net
 
             // The transfer info is created now, from the paths as given, and travels with the
             // operation.
-            return BeginAsyncOperation(false,
+            return BeginOperation(false,
                 this,
                 Ftp.FtpOperation.DownloadFileRange,
                 callback,
@@ -588,7 +588,7 @@ namespace AlsaVia.Net
                 localPath,
                 remoteOffset,
                 localOffset,
-                CreateTransferInfo(FileTransferType.Get, remotePath, localPath));
+                CreateTransferCompletion(FileTransferType.Download, remotePath, localPath));
         }
 
         public Task<long> GetFileAsync(string remotePath, string localPath, long remoteOffset, long localOffset, object state = null)
@@ -596,7 +596,7 @@ namespace AlsaVia.Net
             Ftp.ValidateRemoteOffset(remotePath, remoteOffset);
             ValidateLocalTransfer(localPath, localOffset, 0L);
 
-            return StartAsyncFunction<long>(this, Ftp.FtpOperation.DownloadFileRange, state, remotePath, localPath, remoteOffset, localOffset, CreateTransferInfo(FileTransferType.Get, remotePath, localPath));
+            return StartAsyncFunction<long>(this, Ftp.FtpOperation.DownloadFileRange, state, remotePath, localPath, remoteOffset, localOffset, CreateTransferCompletion(FileTransferType.Download, remotePath, localPath));
         }
 
         internal IAsyncResult BeginGetFile(string remotePath, Stream outputStream, AsyncCallback callback, object state)
@@ -625,7 +625,7 @@ namespace AlsaVia.Net
         internal long EndGetFile(IAsyncResult asyncResult)
         {
             // Both download overload families end here, so either operation kind is accepted.
-            return (long)EndAsyncOperation(asyncResult,
+            return (long)EndOperation(asyncResult,
                 this,
                 "GetFile",
                 new Enum[]
@@ -641,9 +641,9 @@ namespace AlsaVia.Net
         internal IAsyncResult BeginPutFiles(string localPath, string remotePath, FtpMultiFileTransferOptions batchTransferOptions, FtpActionOnExistingFiles actionOnExistingFiles, AsyncCallback callback, object state)
         {
             // Arguments are logged and passed through here without further checks.
-            WriteLog(LogLevel.Batch, "Batch", "Calling PutFiles(string = '{0}', string = '{1}', FtpBatchTransferOptions = '{2}', FtpActionOnExistingFiles = '{3}').", localPath, remotePath, batchTransferOptions, actionOnExistingFiles);
+            WriteLog(LogLevel.Debug, "Batch", "Calling PutFiles(string = '{0}', string = '{1}', FtpBatchTransferOptions = '{2}', FtpActionOnExistingFiles = '{3}').", localPath, remotePath, batchTransferOptions, actionOnExistingFiles);
 
-            return BeginAsyncOperation(false,
+            return BeginOperation(false,
                 this,
                 Ftp.FtpOperation.DownloadMultipleFiles,
                 callback,
@@ -659,7 +659,7 @@ namespace AlsaVia.Net
         [Obsolete("PutFiles method is obsolete. Please use Upload method instead.", false)]
         internal void EndPutFiles(IAsyncResult asyncResult)
         {
-            EndAsyncOperation(asyncResult,
+            EndOperation(asyncResult,
                 this,
                 "PutFiles",
                 new Enum[]
@@ -672,7 +672,7 @@ namespace AlsaVia.Net
         {
             // The log entry is written before any validation, so calls that later fail are still
             // logged.
-            WriteLog(LogLevel.Batch, "Batch", "Calling Upload(string = '{0}', string = '{1}', TraversalMode = '{2}', TransferMethod = '{3}', ActionOnExistingFiles = '{4}').", localPath, remoteDirectoryPath, traversalMode, transferMethod, existingFileMode);
+            WriteLog(LogLevel.Debug, "Batch", "Calling Upload(string = '{0}', string = '{1}', TraversalMode = '{2}', TransferMethod = '{3}', ActionOnExistingFiles = '{4}').", localPath, remoteDirectoryPath, traversalMode, transferMethod, existingFileMode);
 
             // The move and link modes come from Settings at call time. The trailing false is
             // passed to BeginUploadFiles as given.
@@ -681,7 +681,7 @@ namespace AlsaVia.Net
 
         public Task UploadAsync(string localPath, string remoteDirectoryPath, SearchMode traversalMode, FileCopyType transferMethod, OverwriteMode existingFileMode, object state = null)
         {
-            WriteLog(LogLevel.Batch, "Batch", "Calling Upload(string = '{0}', string = '{1}', TraversalMode = '{2}', TransferMethod = '{3}', ActionOnExistingFiles = '{4}').", localPath, remoteDirectoryPath, traversalMode, transferMethod, existingFileMode);
+            WriteLog(LogLevel.Debug, "Batch", "Calling Upload(string = '{0}', string = '{1}', TraversalMode = '{2}', TransferMethod = '{3}', ActionOnExistingFiles = '{4}').", localPath, remoteDirectoryPath, traversalMode, transferMethod, existingFileMode);
 
             // Must pass the same values as BeginUpload so both styles upload alike.
             return UploadFilesAsyncCore(localPath, remoteDirectoryPath, traversalMode, transferMethod, Settings.MultiFileMoveMode, Settings.MultiFileLinkMode, existingFileMode, false, state);
@@ -698,12 +698,12 @@ namespace AlsaVia.Net
             EnumValidator.ValidateFileCopyType(transferMethod, "transferMethod");
             EnumValidator.ValidateOverwriteMode(existingFileMode, "existingFileMode", true);
 
-            WriteLog(LogLevel.Batch, "Batch", "Calling Upload(FileSet = '{0}', string = '{1}', TransferMethod = '{2}', ActionOnExistingFiles = '{3}').", set.BasePath, remoteDirectoryPath, transferMethod, existingFileMode);
+            WriteLog(LogLevel.Debug, "Batch", "Calling Upload(FileSet = '{0}', string = '{1}', TransferMethod = '{2}', ActionOnExistingFiles = '{3}').", set.BasePath, remoteDirectoryPath, transferMethod, existingFileMode);
 
             // The order after state is the FileOperationArgs, the directory, the copy type, the
             // move and link modes from Settings, and then the overwrite mode. The operation reads
             // them in this order.
-            return BeginAsyncOperation(false,
+            return BeginOperation(false,
                 this,
                 Ftp.FtpOperation.CopyFileTo,
                 callback,
@@ -725,7 +725,7 @@ namespace AlsaVia.Net
             EnumValidator.ValidateFileCopyType(transferMethod, "transferMethod");
             EnumValidator.ValidateOverwriteMode(existingFileMode, "existingFileMode", true);
 
-            WriteLog(LogLevel.Batch, "Batch", "Calling Upload(FileSet = '{0}', string = '{1}', TransferMethod = '{2}', ActionOnExistingFiles = '{3}').", set.BasePath, remoteDirectoryPath, transferMethod, existingFileMode);
+            WriteLog(LogLevel.Debug, "Batch", "Calling Upload(FileSet = '{0}', string = '{1}', TransferMethod = '{2}', ActionOnExistingFiles = '{3}').", set.BasePath, remoteDirectoryPath, transferMethod, existingFileMode);
 
             // Same argument order as BeginUpload for a set. Keep the two in step.
             return StartAsyncFunction<object>(this, Ftp.FtpOperation.CopyFileTo, state, new RemotePathFileSet(set), remoteDirectoryPath, transferMethod, Settings.MultiFileMoveMode, Settings.MultiFileLinkMode, existingFileMode);

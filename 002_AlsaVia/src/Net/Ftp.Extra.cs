@@ -26,7 +26,7 @@ namespace AlsaVia.Net
         internal IAsyncResult BeginSite2(string remotePath, AsyncCallback callback, object state)
         {
             ValidateRemotePath(remotePath);
-            return BeginOperation(false, this, FtpOperation.SetFileAttributes, callback, state, new object[] { remotePath, this.GetPathInfo(remotePath) });
+            return BeginOperation(false, this, FtpOperation.SetFileAttributes, callback, state, new object[] { remotePath, this.CreateAlternatePathCompletion(remotePath) });
         }
 
         /// <summary>
@@ -36,7 +36,7 @@ namespace AlsaVia.Net
         public Task DeleteFileAsync(string remotePath, object state = null)
         {
             ValidateRemotePath(remotePath);
-            return StartAsyncFunction<object>(this, FtpOperation.SetFileAttributes, state, new object[] { remotePath, this.GetPathInfo(remotePath) });
+            return StartAsyncFunction<object>(this, FtpOperation.SetFileAttributes, state, new object[] { remotePath, this.CreateAlternatePathCompletion(remotePath) });
         }
 
         /// <summary>
@@ -57,8 +57,8 @@ namespace AlsaVia.Net
         {
             ValidateRemotePath(remotePath);
             EnumValidator.ValidateSearchMode(traversalMode, "traversalMode");
-            PathValidator.ValidateTraversalPath(remotePath, traversalMode, this.GetFileSystem(), "remotePath");
-            this.Log(LogLevel.Info, "Batch", "Calling Delete(string = '{0}', TraversalMode = '{1}').", new object[] { remotePath, traversalMode });
+            PathValidator.ValidatePathWithSeparators(remotePath, traversalMode, GetPathSeparators(), "remotePath");
+            this.WriteLog(LogLevel.Info, "Batch", "Calling Delete(string = '{0}', TraversalMode = '{1}').", new object[] { remotePath, traversalMode });
             // The path and mode travel as one FileOperationArgs with the Delete transfer type. The
             // worker expects exactly one argument in this array.
             return BeginOperation(false, this, FtpOperation.SetItemPermissions, callback, state, new object[] { new RemotePathFileSet(remotePath, traversalMode, FileTransferType.Delete, false) });
@@ -72,8 +72,8 @@ namespace AlsaVia.Net
         {
             ValidateRemotePath(remotePath);
             EnumValidator.ValidateSearchMode(traversalMode, "traversalMode");
-            PathValidator.ValidateTraversalPath(remotePath, traversalMode, this.GetFileSystem(), "remotePath");
-            this.Log(LogLevel.Info, "Batch", "Calling Delete(string = '{0}', TraversalMode = '{1}').", new object[] { remotePath, traversalMode });
+            PathValidator.ValidatePathWithSeparators(remotePath, traversalMode, GetPathSeparators(), "remotePath");
+            this.WriteLog(LogLevel.Info, "Batch", "Calling Delete(string = '{0}', TraversalMode = '{1}').", new object[] { remotePath, traversalMode });
             return StartAsyncFunction<object>(this, FtpOperation.SetItemPermissions, state, new object[] { new RemotePathFileSet(remotePath, traversalMode, FileTransferType.Delete, false) });
         }
 
@@ -87,7 +87,7 @@ namespace AlsaVia.Net
             {
                 throw new ArgumentNullException("set", "Set cannot be null.");
             }
-            this.Log(LogLevel.Info, "Batch", "Calling Delete(FileSet = '{0}').", new object[] { fileSet.BasePath });
+            this.WriteLog(LogLevel.Info, "Batch", "Calling Delete(FileSet = '{0}').", new object[] { fileSet.BasePath });
             return BeginOperation(false, this, FtpOperation.SetItemPermissions, callback, state, new object[] { new RemotePathFileSet(fileSet) });
         }
 
@@ -101,7 +101,7 @@ namespace AlsaVia.Net
             {
                 throw new ArgumentNullException("set", "Set cannot be null.");
             }
-            this.Log(LogLevel.Info, "Batch", "Calling Delete(FileSet = '{0}').", new object[] { set.BasePath });
+            this.WriteLog(LogLevel.Info, "Batch", "Calling Delete(FileSet = '{0}').", new object[] { set.BasePath });
             return StartAsyncFunction<object>(this, FtpOperation.SetItemPermissions, state, new object[] { new RemotePathFileSet(set) });
         }
 
@@ -157,13 +157,13 @@ namespace AlsaVia.Net
         internal IAsyncResult BeginRemoveDirectory(string remotePath, AsyncCallback callback, object state)
         {
             ValidateRemotePath(remotePath);
-            return BeginOperation(false, this, FtpOperation.SetOwnership, callback, state, new object[] { remotePath, this.GetPathInfo(remotePath) });
+            return BeginOperation(false, this, FtpOperation.SetOwnership, callback, state, new object[] { remotePath, this.CreateAlternatePathCompletion(remotePath) });
         }
 
         public Task RemoveDirectoryAsync(string remotePath, object state = null)
         {
             ValidateRemotePath(remotePath);
-            return StartAsyncFunction<object>(this, FtpOperation.SetOwnership, state, new object[] { remotePath, this.GetPathInfo(remotePath) });
+            return StartAsyncFunction<object>(this, FtpOperation.SetOwnership, state, new object[] { remotePath, this.CreateAlternatePathCompletion(remotePath) });
         }
 
         internal void EndRemoveDirectory(IAsyncResult asyncResult)
@@ -221,7 +221,7 @@ namespace AlsaVia.Net
             ValidateUploadStream(sourceStream, 0L);
             ValidateRemotePath(remotePath);
             // GetUploadCommand chooses the command. Only the append overloads hard-code "APPE".
-            return BeginOperation(false, this, FtpOperation.UploadStream, callback, state, new object[] { this.GetUploadCommand(), remotePath, sourceStream, 0L, -1L, this.CreateStreamProgressState(FileTransferType.Upload, remotePath, sourceStream) });
+            return BeginOperation(false, this, FtpOperation.UploadStream, callback, state, new object[] { this.GetUploadCommand(), remotePath, sourceStream, 0L, -1L, this.CreateStreamTransferCompletion(FileTransferType.Upload, remotePath, sourceStream) });
         }
 
         public Task<long> PutFileAsync(Stream sourceStream, string remotePath, object state = null)
@@ -230,7 +230,7 @@ namespace AlsaVia.Net
             ValidateRemotePath(remotePath);
             // The selector delegate is created on first use and then kept in a field, so later
             // calls reuse it. It takes the byte count out of TransferResult.
-            return StartAsyncOperation<long, TransferResult>(this, FtpOperation.UploadStream, delegate13_2 ?? (delegate13_2 = new AsyncOperationDelegate<long, TransferResult>(SelectPutStreamBytes)), state, new object[] { this.GetUploadCommand(), remotePath, sourceStream, 0L, -1L, this.CreateStreamProgressState(FileTransferType.Upload, remotePath, sourceStream) });
+            return StartAsyncOperation<long, TransferResult>(this, FtpOperation.UploadStream, putStreamSelector ?? (putStreamSelector = new AsyncOperationDelegate<long, TransferResult>(SelectPutStreamBytes)), state, new object[] { this.GetUploadCommand(), remotePath, sourceStream, 0L, -1L, this.CreateStreamTransferCompletion(FileTransferType.Upload, remotePath, sourceStream) });
         }
 
         /// <summary>
@@ -242,14 +242,14 @@ namespace AlsaVia.Net
         {
             ValidateLocalTransfer(localPath, 0L, 0L);
             ValidateRemotePath(remotePath);
-            return BeginOperation(false, this, FtpOperation.AppendFile2, callback, state, new object[] { this.GetUploadCommand(), remotePath, localPath, 0L, 0L, -1L, this.CreateFileProgressState(FileTransferType.Upload, remotePath, localPath) });
+            return BeginOperation(false, this, FtpOperation.AppendFile2, callback, state, new object[] { this.GetUploadCommand(), remotePath, localPath, 0L, 0L, -1L, this.CreateTransferCompletion(FileTransferType.Upload, remotePath, localPath) });
         }
 
         public Task<long> PutFileAsync(string localPath, string remotePath, object state = null)
         {
             ValidateLocalTransfer(localPath, 0L, 0L);
             ValidateRemotePath(remotePath);
-            return StartAsyncOperation<long, TransferResult>(this, FtpOperation.AppendFile2, delegate13_3 ?? (delegate13_3 = new AsyncOperationDelegate<long, TransferResult>(SelectPutLocalBytes)), state, new object[] { this.GetUploadCommand(), remotePath, localPath, 0L, 0L, -1L, this.CreateFileProgressState(FileTransferType.Upload, remotePath, localPath) });
+            return StartAsyncOperation<long, TransferResult>(this, FtpOperation.AppendFile2, putFileSelector ?? (putFileSelector = new AsyncOperationDelegate<long, TransferResult>(SelectPutLocalBytes)), state, new object[] { this.GetUploadCommand(), remotePath, localPath, 0L, 0L, -1L, this.CreateTransferCompletion(FileTransferType.Upload, remotePath, localPath) });
         }
 
         /// <summary>
@@ -260,14 +260,14 @@ namespace AlsaVia.Net
         {
             ValidateUploadStream(sourceStream, length);
             ValidateRemoteOffset(remotePath, remoteOffset);
-            return BeginOperation(false, this, FtpOperation.UploadStream, callback, state, new object[] { this.GetUploadCommand(), remotePath, sourceStream, remoteOffset, length, this.CreateStreamProgressState(FileTransferType.Upload, remotePath, sourceStream) });
+            return BeginOperation(false, this, FtpOperation.UploadStream, callback, state, new object[] { this.GetUploadCommand(), remotePath, sourceStream, remoteOffset, length, this.CreateStreamTransferCompletion(FileTransferType.Upload, remotePath, sourceStream) });
         }
 
         public Task<long> PutFileAsync(Stream sourceStream, string remotePath, long remoteOffset, long length, object state = null)
         {
             ValidateUploadStream(sourceStream, length);
             ValidateRemoteOffset(remotePath, remoteOffset);
-            return StartAsyncOperation<long, TransferResult>(this, FtpOperation.UploadStream, delegate13_4 ?? (delegate13_4 = new AsyncOperationDelegate<long, TransferResult>(SelectPutStreamOffsetBytes)), state, new object[] { this.GetUploadCommand(), remotePath, sourceStream, remoteOffset, length, this.CreateStreamProgressState(FileTransferType.Upload, remotePath, sourceStream) });
+            return StartAsyncOperation<long, TransferResult>(this, FtpOperation.UploadStream, putStreamOffsetSelector ?? (putStreamOffsetSelector = new AsyncOperationDelegate<long, TransferResult>(SelectPutStreamOffsetBytes)), state, new object[] { this.GetUploadCommand(), remotePath, sourceStream, remoteOffset, length, this.CreateStreamTransferCompletion(FileTransferType.Upload, remotePath, sourceStream) });
         }
 
         /// <summary>
@@ -278,14 +278,14 @@ namespace AlsaVia.Net
         {
             ValidateLocalTransfer(localPath, localOffset, length);
             ValidateRemoteOffset(remotePath, remoteOffset);
-            return BeginOperation(false, this, FtpOperation.AppendFile2, callback, state, new object[] { this.GetUploadCommand(), remotePath, localPath, remoteOffset, localOffset, length, this.CreateFileProgressState(FileTransferType.Upload, remotePath, localPath) });
+            return BeginOperation(false, this, FtpOperation.AppendFile2, callback, state, new object[] { this.GetUploadCommand(), remotePath, localPath, remoteOffset, localOffset, length, this.CreateTransferCompletion(FileTransferType.Upload, remotePath, localPath) });
         }
 
         public Task<long> PutFileAsync(string localPath, string remotePath, long localOffset, long remoteOffset, long length, object state = null)
         {
             ValidateLocalTransfer(localPath, localOffset, length);
             ValidateRemoteOffset(remotePath, remoteOffset);
-            return StartAsyncOperation<long, TransferResult>(this, FtpOperation.AppendFile2, delegate13_5 ?? (delegate13_5 = new AsyncOperationDelegate<long, TransferResult>(SelectPutLocalOffsetBytes)), state, new object[] { this.GetUploadCommand(), remotePath, localPath, remoteOffset, localOffset, length, this.CreateFileProgressState(FileTransferType.Upload, remotePath, localPath) });
+            return StartAsyncOperation<long, TransferResult>(this, FtpOperation.AppendFile2, putFileOffsetSelector ?? (putFileOffsetSelector = new AsyncOperationDelegate<long, TransferResult>(SelectPutLocalOffsetBytes)), state, new object[] { this.GetUploadCommand(), remotePath, localPath, remoteOffset, localOffset, length, this.CreateTransferCompletion(FileTransferType.Upload, remotePath, localPath) });
         }
 
         /// <summary>
@@ -305,7 +305,7 @@ namespace AlsaVia.Net
         {
             ValidateUploadStream(sourceStream, 0L);
             ValidateRemotePath(remotePath);
-            return BeginOperation(false, this, FtpOperation.UploadStream, callback, state, new object[] { "APPE", remotePath, sourceStream, 0L, -1L, this.CreateStreamProgressState(FileTransferType.Upload, remotePath, sourceStream) });
+            return BeginOperation(false, this, FtpOperation.UploadStream, callback, state, new object[] { "APPE", remotePath, sourceStream, 0L, -1L, this.CreateStreamTransferCompletion(FileTransferType.Upload, remotePath, sourceStream) });
         }
 
         /// <summary>
@@ -315,35 +315,35 @@ namespace AlsaVia.Net
         {
             ValidateLocalPath(localPath);
             ValidateRemotePath(remotePath);
-            return BeginOperation(false, this, FtpOperation.AppendFile2, callback, state, new object[] { "APPE", remotePath, localPath, 0L, 0L, -1L, this.CreateFileProgressState(FileTransferType.Upload, remotePath, localPath) });
+            return BeginOperation(false, this, FtpOperation.AppendFile2, callback, state, new object[] { "APPE", remotePath, localPath, 0L, 0L, -1L, this.CreateTransferCompletion(FileTransferType.Upload, remotePath, localPath) });
         }
 
         internal IAsyncResult BeginAppendFile(Stream sourceStream, string remotePath, long length, AsyncCallback callback, object state)
         {
             ValidateUploadStream(sourceStream, length);
             ValidateRemotePath(remotePath);
-            return BeginOperation(false, this, FtpOperation.UploadStream, callback, state, new object[] { "APPE", remotePath, sourceStream, 0L, length, this.CreateStreamProgressState(FileTransferType.Upload, remotePath, sourceStream) });
+            return BeginOperation(false, this, FtpOperation.UploadStream, callback, state, new object[] { "APPE", remotePath, sourceStream, 0L, length, this.CreateStreamTransferCompletion(FileTransferType.Upload, remotePath, sourceStream) });
         }
 
         public Task<long> AppendFileAsync(Stream sourceStream, string remotePath, long length, object state = null)
         {
             ValidateUploadStream(sourceStream, length);
             ValidateRemotePath(remotePath);
-            return StartAsyncOperation<long, TransferResult>(this, FtpOperation.UploadStream, delegate13_6 ?? (delegate13_6 = new AsyncOperationDelegate<long, TransferResult>(SelectAppendStreamBytes)), state, new object[] { "APPE", remotePath, sourceStream, 0L, length, this.CreateStreamProgressState(FileTransferType.Upload, remotePath, sourceStream) });
+            return StartAsyncOperation<long, TransferResult>(this, FtpOperation.UploadStream, appendStreamSelector ?? (appendStreamSelector = new AsyncOperationDelegate<long, TransferResult>(SelectAppendStreamBytes)), state, new object[] { "APPE", remotePath, sourceStream, 0L, length, this.CreateStreamTransferCompletion(FileTransferType.Upload, remotePath, sourceStream) });
         }
 
         internal IAsyncResult BeginAppendFile(string localPath, string remotePath, long localOffset, long length, AsyncCallback callback, object state)
         {
             ValidateLocalTransfer(localPath, localOffset, length);
             ValidateRemotePath(remotePath);
-            return BeginOperation(false, this, FtpOperation.AppendFile2, callback, state, new object[] { "APPE", remotePath, localPath, 0L, localOffset, length, this.CreateFileProgressState(FileTransferType.Upload, remotePath, localPath) });
+            return BeginOperation(false, this, FtpOperation.AppendFile2, callback, state, new object[] { "APPE", remotePath, localPath, 0L, localOffset, length, this.CreateTransferCompletion(FileTransferType.Upload, remotePath, localPath) });
         }
 
         public Task<long> AppendFileAsync(string localPath, string remotePath, long localOffset, long length, object state = null)
         {
             ValidateLocalTransfer(localPath, localOffset, length);
             ValidateRemotePath(remotePath);
-            return StartAsyncOperation<long, TransferResult>(this, FtpOperation.AppendFile2, delegate13_7 ?? (delegate13_7 = new AsyncOperationDelegate<long, TransferResult>(SelectAppendLocalBytes)), state, new object[] { "APPE", remotePath, localPath, 0L, localOffset, length, this.CreateFileProgressState(FileTransferType.Upload, remotePath, localPath) });
+            return StartAsyncOperation<long, TransferResult>(this, FtpOperation.AppendFile2, appendFileSelector ?? (appendFileSelector = new AsyncOperationDelegate<long, TransferResult>(SelectAppendLocalBytes)), state, new object[] { "APPE", remotePath, localPath, 0L, localOffset, length, this.CreateTransferCompletion(FileTransferType.Upload, remotePath, localPath) });
         }
 
         /// <summary>
@@ -376,15 +376,15 @@ namespace AlsaVia.Net
         {
             if (offset < 0)
             {
-                throw ArgumentChecks.CreateOutOfRangeException("offset", offset, "Argument is out of range of valid values.");
+                throw ArgumentChecks.CreateArgumentOutOfRange("offset", offset, "Argument is out of range of valid values.");
             }
             if (count < -1L)
             {
-                throw ArgumentChecks.CreateOutOfRangeException("count", count, "Argument is out of range of valid values.");
+                throw ArgumentChecks.CreateArgumentOutOfRange("count", count, "Argument is out of range of valid values.");
             }
             if ((offset > 0) && (count < 0L))
             {
-                throw ArgumentChecks.CreateOutOfRangeException("count", count, "Argument is out of range of valid values.");
+                throw ArgumentChecks.CreateArgumentOutOfRange("count", count, "Argument is out of range of valid values.");
             }
             ChecksumTypeValidator.Validate(type, "type");
             ValidateRemotePath(remotePath);
@@ -399,15 +399,15 @@ namespace AlsaVia.Net
         {
             if (offset < 0)
             {
-                throw ArgumentChecks.CreateOutOfRangeException("offset", offset, "Argument is out of range of valid values.");
+                throw ArgumentChecks.CreateArgumentOutOfRange("offset", offset, "Argument is out of range of valid values.");
             }
             if (count < -1L)
             {
-                throw ArgumentChecks.CreateOutOfRangeException("count", count, "Argument is out of range of valid values.");
+                throw ArgumentChecks.CreateArgumentOutOfRange("count", count, "Argument is out of range of valid values.");
             }
             if ((offset > 0) && (count < 0L))
             {
-                throw ArgumentChecks.CreateOutOfRangeException("count", count, "Argument is out of range of valid values.");
+                throw ArgumentChecks.CreateArgumentOutOfRange("count", count, "Argument is out of range of valid values.");
             }
             ChecksumTypeValidator.Validate(type, "type");
             ValidateRemotePath(remotePath);

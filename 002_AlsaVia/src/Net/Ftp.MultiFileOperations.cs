@@ -22,6 +22,9 @@ namespace AlsaVia.Net
 		private bool allowRelativePathHandling;
 
 		private static char[] _checksum_Local_OnlyFilesPathSeparators;
+		private static readonly char[] separatorChars = new char[] { '/', '\\' };
+		private FileTransferType action;
+		private CommandCompletion operationState;
 		#endregion
 		#region Constructors
 		#region FtpFileTransferAdapter
@@ -32,6 +35,7 @@ namespace AlsaVia.Net
 			// The legacy-path setting is read once here, so changing Settings.UseLegacyPaths later
 			// does not affect this adapter.
 			this.settings_UseLegacyPaths = ftp.Settings.UseLegacyPaths;
+			this.allowRelativePathHandling = true;
 		}
 		#endregion
 		#endregion
@@ -40,14 +44,18 @@ namespace AlsaVia.Net
 		#region TransferItems
 		public void TransferItems(FileTransferType transferAction, FileSelector fileList, string localDirectoryPath, FileCopyType transferMethod, FileModeMode moveMode, LinkFollowMode linkProcessingMode, OverwriteMode actionOnExistingFiles)
 		{
-			this.RunTransfer(transferAction, new FileSelectorWrapper(fileList), localDirectoryPath, transferMethod, moveMode, linkProcessingMode, actionOnExistingFiles, null);
+			this.action = transferAction;
+			this.operationState = new CommandCompletion(transferAction, false, false);
+			this.RunTransfer(transferAction, fileList.FileSet, localDirectoryPath, transferMethod, moveMode, linkProcessingMode, actionOnExistingFiles);
 		}
 		#endregion
 
 		#region CollectItems
 		public FtpItemCollection CollectItems(FileSelector fileList, LinkFollowMode linkProcessingMode)
 		{
-			this.RunTransfer(FileTransferType.Preview, new FileSelectorWrapper(fileList), null, FileCopyType.OverwriteAll, FileModeMode.Disabled, linkProcessingMode, OverwriteMode.Overwrite, null);
+			this.action = FileTransferType.List;
+			this.operationState = new CommandCompletion(FileTransferType.List, false, false);
+			this.RunTransfer(FileTransferType.List, fileList.FileSet, null, FileCopyType.Copy, FileModeMode.None, linkProcessingMode, OverwriteMode.Overwrite);
 
 			FtpItemCollection items = new FtpItemCollection();
 			items.UsePath = true;
@@ -55,10 +63,10 @@ namespace AlsaVia.Net
 			// reverse of the order they were processed.
 			for(int i = this.processedItems.Count - 1; i >= 0; i--)
 			{
-				TransferItem data1 = this.processedItems[i].Data;
+				TransferItem data1 = (TransferItem)this.processedItems[i].Item;
 				// A link is reported as the link itself (OriginalLink), not as the item it points
 				// to.
-				FtpItem item = (data1.IsLink ? data1.OriginalLink : data1.Item) as FtpItem;
+				FtpItem item = (data1.IsLink && data1.OriginalLink != null ? data1.OriginalLink : data1.InnerItem) as FtpItem;
 				items.Add(item);
 			}
 
@@ -66,14 +74,6 @@ namespace AlsaVia.Net
 		}
 		#endregion
 		#endregion
-		protected override void Initialize()
-		{
-			base.Initialize();
-
-			// Runs on every Initialize, so relative path handling is switched back on for each new
-			// operation.
-			this.allowRelativePathHandling = true;
-		}
 		#region Directory and path stuff
 		#region GetCurrentDirectoryPath
 		private string GetCurrentDirectoryPath()
@@ -83,7 +83,7 @@ namespace AlsaVia.Net
 			// cached value.
 			if(this.currentDirectory == null)
 			{
-				this.currentDirectory = this.ftp.GetCurrentDirectoryInternal();
+				this.currentDirectory = this.ftp.GetCurrentDirectoryCore();
 
 				if(string.IsNullOrEmpty(this.currentDirectory))
 					throw new FtpException("Unable to determine current directory.", FtpExceptionStatus.ServerProtocolViolation);
@@ -122,12 +122,12 @@ namespace AlsaVia.Net
 		}
 		#endregion
 		#region NormalizePath
-		protected override string NormalizePath(string path)
+		private string NormalizePath(string path)
 		{
 			// In legacy mode paths are normalized as given and never resolved against the server's
 			// current directory.
 			if(this.UsesLegacyPaths)
-				return PathUtilities.NormalizePath(path, this.PathSeparators, true, true);
+				return PathUtilities.NormalizePath(path, separatorChars, true, true);
 
 			// An empty path stands for the current directory.
 			if(path.Length == 0)
@@ -135,10 +135,10 @@ namespace AlsaVia.Net
 
 			// A leading separator marks an absolute path, which is normalized as is. Anything else
 			// is combined with the cached current directory.
-			if(Array.IndexOf(this.PathSeparators, path[0]) >= 0)
-				return PathUtilities.NormalizePath(path, this.PathSeparators, true, false);
+			if(Array.IndexOf(separatorChars, path[0]) >= 0)
+				return PathUtilities.NormalizePath(path, separatorChars, true, false);
 
-			return PathUtilities.CombinePath(path, this.GetCurrentDirectoryPath(), this.PathSeparators, true, false);
+			return PathUtilities.CombinePath(path, this.GetCurrentDirectoryPath(), separatorChars, true, false);
 		}
 		#endregion
 
@@ -182,7 +182,7 @@ namespace AlsaVia.Net
 		#endregion
 		#region Other methods
 		#region IsRecheckRequired
-		protected override bool IsRecheckRequired()
+		private bool IsRecheckRequired()
 		{
 			return this.ftp.IsReady;
 		}
@@ -190,11 +190,11 @@ namespace AlsaVia.Net
 		#region BeginOperation
 		protected override void BeginOperation()
 		{
-			this.ftp.EnsureReadyForOperation();
+			this.ftp.EnsureConnected();
 		}
 		#endregion
 		#region TranslateAbortException
-		protected override Exception TranslateAbortException(Exception exception)
+		private Exception TranslateAbortException(Exception exception)
 		{
 			// Returns null when nothing should be translated. Only an inner FtpException with
 			// OperationAborted status is rewrapped.
@@ -209,8 +209,10 @@ namespace AlsaVia.Net
 		}
 		#endregion
 		#region ChecksumsMatch
-		protected override bool ChecksumsMatch(TransferItem localData, TransferItem remoteData)
+		protected override bool ChecksumsMatch(FileItem source, FileItem destination)
 		{
+			FileItem localData = this.action == FileTransferType.Upload ? source : destination;
+			FileItem remoteData = this.action == FileTransferType.Upload ? destination : source;
 			// A null index means checksums are unsupported altogether. -1 means the server offers
 			// no usable method.
 			if(this.PreferredChecksumIndex == null)
@@ -266,22 +268,22 @@ namespace AlsaVia.Net
 		}
 		#endregion
 		#region LogBatch
-		protected override void LogBatch(string format, params object[] args)
+		private void LogBatch(string format, params object[] args)
 		{
-			this.ftp.WriteLog(LogLevel.PackageInfo, "Batch", format, args);
+			this.ftp.WriteLog(LogLevel.Debug, "Batch", format, args);
 		}
 		#endregion
 
 		#region GetItemOrLink
-		protected override TransferItem GetItemOrLink(string path, bool followLink, TransferItem dataWithFollowLink)
+		private TransferItem GetItemOrLink(string path, bool followLink, TransferItem dataWithFollowLink)
 		{
 			return this.TryGetLocationItem(path, dataWithFollowLink, followLink);
 		}
 		#endregion
 		#region GetItem
-		protected override TransferItem GetItem(string path, TransferItem link)
+		protected override FileItem GetItem(string path)
 		{
-			return this.TryGetLocationItem(path, link, false);
+			return this.TryGetLocationItem(path, null, false);
 		}
 		#endregion
 		#region TryGetLocationItem
@@ -293,7 +295,7 @@ namespace AlsaVia.Net
 				// While relative handling is off, the current directory itself is returned as a
 				// directory without asking the server.
 				if((!this.allowRelativePathHandling) && (path.Equals(this.GetCurrentDirectoryPath(), StringComparison.Ordinal)))
-					return TransferItem.DirectorySpecific(location);
+					return TransferItem.FromPath(location);
 
 				FtpItem item = this.ftp.GetItemInfo(this.FromAbsolutePath(path), followLink);
 				if(item == null)
@@ -320,8 +322,9 @@ namespace AlsaVia.Net
 		}
 		#endregion
 		#region EnumerateItems
-		protected override int EnumerateItems(ListingRequest queued, bool addContentItems)
+		protected override IEnumerable<FileItem> EnumerateItems(string directoryPath)
 		{
+			List<FileItem> listed = new List<FileItem>();
 			string cd = this.GetCurrentDirectoryPath();
 
 			bool traversalChanged = false;
@@ -330,13 +333,13 @@ namespace AlsaVia.Net
 			try
 			{
 				// "." is listed in place, with no directory change.
-				if(queued.Path == ".")
+				if(directoryPath == ".")
 				{
 					items = this.ftp.GetListCore(null, operationState);
 				}
 				else
 				{
-					string dir = FromAbsolutePath(queued.Path);
+					string dir = FromAbsolutePath(directoryPath);
 
 					bool cdRequested;
 					// The directory is changed only when the target differs from the cached
@@ -371,7 +374,7 @@ namespace AlsaVia.Net
 					(
 						CultureInfo.InvariantCulture,
 						"Error when retrieving items from a remote directory ('{0}'). {1}",
-						queued.Path,
+						directoryPath,
 						ftpEx.Message
 					);
 					throw new TransferException(message, ftpEx);
@@ -380,22 +383,16 @@ namespace AlsaVia.Net
 					throw;
 			}
 
-			if(addContentItems)
 			{
 				for(int i = 0; i < items.Count; i++)
 				{
 					FtpItem item = items[i];
 					string itemPath, itemName;
-					this.CombineItemPath(queued.Path, item.Name, out itemPath, out itemName);
-
-					// The selector filters files only. Directories and links are always queued, so
-					// traversal can reach matching files inside them.
-					if(item.IsFile && (!queued.Selector.IsMatch(itemPath, separatorChars, TransferFileListMatchMode.Included)))
-						continue;
+					this.CombineItemPath(directoryPath, item.Name, out itemPath, out itemName);
 
 					item.SetPathAndName(itemPath, itemName);
 
-					this.AddQueuedItem(queued, new TransferItem(item, itemName, itemPath));
+					listed.Add(new TransferItem(item, itemName, itemPath));
 
 					string itemType = "Item of an unknown type";
 					switch(item.Type)
@@ -415,9 +412,32 @@ namespace AlsaVia.Net
 				}
 			}
 
-			// Counts every listed entry, including files skipped by the selector and entries
-			// returned when addContentItems is false.
-			return items.Count;
+			return listed;
+		}
+		#endregion
+		#region GetItemName
+		/// <summary>The name of a listed item, or that of the link it was reached through.</summary>
+		private string GetItemName(TransferItem link, string name)
+		{
+			return link != null ? link.Name : name;
+		}
+		#endregion
+		#region CombineItemPath
+		private void CombineItemPath(string directory, string name, out string itemPath, out string itemName)
+		{
+			itemName = name;
+			if(directory.Length == 0 || directory == ".")
+				itemPath = name;
+			else if(directory[directory.Length - 1] == this.ForwardSlashChar || directory[directory.Length - 1] == this.BackslashChar)
+				itemPath = directory + name;
+			else
+				itemPath = directory + this.ForwardSlashChar + name;
+		}
+		#endregion
+		#region IsItemError
+		protected override bool IsItemError(Exception exception)
+		{
+			return exception is TransferException || base.IsItemError(exception);
 		}
 		#endregion
 		#region CreateOperationException
@@ -445,11 +465,11 @@ namespace AlsaVia.Net
 				(
 					errorMessage,
 					innerException,
-					transferProblemType == FileTransferIssueType.TransferAborted ? FtpExceptionStatus.OperationAborted : FtpExceptionStatus.Exception
+					transferProblemType == FileTransferIssueType.TransferAborted ? FtpExceptionStatus.OperationAborted : FtpExceptionStatus.UnclassifiableError
 				);
 			// The remote and local paths are taken from the operation state at the moment the
 			// exception is created.
-			ex.SetTransferInfo(transferProblemType, this.operationState.RemotePath, this.operationState.LocalPath);
+			ex.SetFileTransferDetails(transferProblemType, this.operationState.RemotePath, this.operationState.LocalPath);
 
 			return ex;
 		}
@@ -485,14 +505,15 @@ namespace AlsaVia.Net
 		#endregion
 		#region Upload methods
 		#region UploadFile
-		protected override long UploadFile(TransferItem localData, TransferItem remoteData, string localPath, string remotePath, bool canAppend)
+		protected override long UploadFile(FileItem localData, FileItem remoteData, string localPath, string remotePath)
 		{
+			this.operationState.SetPaths(localData, remotePath, localPath);
 			// Starts at offset 0 with no cancel position, so the whole file is sent.
 			return this.UploadFileRange(localData, remoteData, localPath, remotePath, 0, 0);
 		}
 		#endregion
 		#region UploadFileRange
-		protected override long UploadFileRange(TransferItem localData, TransferItem remoteData, string localPath, string remotePath, long canAppendFrom, long positionOnCancel)
+		private long UploadFileRange(FileItem localData, FileItem remoteData, string localPath, string remotePath, long canAppendFrom, long positionOnCancel)
 		{
 			try
 			{
@@ -505,7 +526,7 @@ namespace AlsaVia.Net
 					canAppendFrom,
 					-1L,
 					operationState
-				).TransferredBytes;
+				).Bytes;
 			}
 			catch(IOException ioEx)
 			{
@@ -542,17 +563,18 @@ namespace AlsaVia.Net
 		#endregion
 		#region Download methods
 		#region DownloadFile
-		protected override long DownloadFile(TransferItem localData, TransferItem remoteData, string localPath, string remotePath, bool canAppend)
+		protected override long DownloadFile(FileItem remoteData, FileItem localData, string remotePath, string localPath)
 		{
+			this.operationState.SetPaths(remoteData, remotePath, localPath);
 			return this.DownloadFileRange(localData, remoteData, localPath, remotePath, 0, 0);
 		}
 		#endregion
 		#region DownloadFileRange
-		protected override long DownloadFileRange(TransferItem localData, TransferItem remoteData, string localPath, string remotePath, long canAppendFrom, long positionOnCancel)
+		private long DownloadFileRange(FileItem localData, FileItem remoteData, string localPath, string remotePath, long canAppendFrom, long positionOnCancel)
 		{
 			try
 			{
-				return this.ftp.GetFileToLocal(FromAbsolutePath(localPath), remotePath, canAppendFrom, positionOnCancel, this.operationState);
+				return this.ftp.GetFileToLocal(FromAbsolutePath(remotePath), localPath, canAppendFrom, positionOnCancel, this.operationState);
 			}
 			catch(IOException ioEx)
 			{
@@ -587,7 +609,7 @@ namespace AlsaVia.Net
 		#endregion
 		#endregion
 		#region DeleteItem
-		protected override void DeleteItem(TransferItem remoteData, string remotePath)
+		protected override void DeleteItem(FileItem remoteData, string remotePath)
 		{
 			try
 			{
@@ -620,7 +642,7 @@ namespace AlsaVia.Net
 		}
 		#endregion
 		#region OnProblemDetected
-		protected override void OnProblemDetected(FileProblemArgs e, TransferItem localData, TransferItem remoteData)
+		protected override void OnProblemDetected(FileProblemArgs e, FileItem localData, FileItem remoteData)
 		{
 			// Nothing is raised while the connection is closed, so e keeps its incoming reaction.
 			if(this.ftp.IsOpen)
@@ -642,13 +664,12 @@ namespace AlsaVia.Net
 		#endregion
 
 		#region OnItemProcessed
-		protected override void OnItemProcessed(ReplyCode eventOn)
+		private void OnItemProcessed(ReplyCode eventOn)
 		{
-			base.OnItemProcessed(eventOn);
 			// Forwarded only on a secure data channel and never for Reply20. The code value is
 			// cast directly to FtpMultiFileTransferOperation.
 			if((this.ftp.IsDataChannelSecure) && (eventOn != ReplyCode.Reply20))
-				this.ftp.OnMultiFileOperationChanged((FtpMultiFileTransferOperation)eventOn, this.operationState);
+				this.ftp.RaiseMultiFileTransfer((FtpMultiFileTransferOperation)eventOn, this.operationState);
 		}
 		#endregion
 
@@ -680,21 +701,21 @@ namespace AlsaVia.Net
 				return this.owner;
 			}
 		}
-		protected override bool RecheckItemExistence
+		private bool RecheckItemExistence
 		{
 			get
 			{
 				return this.ftp.Settings.RecheckItemExistence;
 			}
 		}
-		protected override bool UsesLegacyPaths
+		private bool UsesLegacyPaths
 		{
 			get
 			{
 				return this.settings_UseLegacyPaths;
 			}
 		}
-		protected override bool IsRemoteSystem
+		private bool IsRemoteSystem
 		{
 			get
 			{
@@ -722,21 +743,21 @@ namespace AlsaVia.Net
 				return this.ftp.HasDeleteProgressSubscribers;
 			}
 		}
-		protected override char ForwardSlashChar
+		private char ForwardSlashChar
 		{
 			get
 			{
 				return '/';
 			}
 		}
-		protected override char BackslashChar
+		private char BackslashChar
 		{
 			get
 			{
 				return '\\';
 			}
 		}
-		protected override char[] InvalidNameChars
+		private char[] InvalidNameChars
 		{
 			get
 			{
@@ -764,7 +785,7 @@ namespace AlsaVia.Net
 				return this.ftp.Settings.TimeComparisonGranularity;
 			}
 		}
-		protected override int? PreferredChecksumIndex
+		private int? PreferredChecksumIndex
 		{
 			get
 			{

@@ -22,7 +22,7 @@ namespace AlsaVia.Net
 			SslMode sslMode, FtpSecureUpgradeType upgradeType)
 		{
 			// Check for errors
-			CheckEntryState();
+			EnterOperation();
 
 			string raw;
 			FtpResponse response;
@@ -59,16 +59,16 @@ namespace AlsaVia.Net
 					SetState(FtpState.Connecting);
 
 					// Log
-					LogLine(LogLevel.Info, "Info", "Connecting to {0}:{1} using {2} {3} (trial version).",
+					WriteLog(LogLevel.Info, "Info", "Connecting to {0}:{1} using {2} {3} (trial version).",
 						serverHost, serverPort, ProtocolName, PathUtilities.GetTypeVersion(GetType()));
 
 					if(socketFactory != null)
 					{
-						LogLine(LogLevel.Info, "Info", "Using proxy {0}.", socketFactory);
+						WriteLog(LogLevel.Info, "Info", "Using proxy {0}.", socketFactory);
 					}
 					else if(configuredProxy != null)
 					{
-						LogLine(LogLevel.Info, "Info", "Using proxy {0}.", configuredProxy);
+						WriteLog(LogLevel.Info, "Info", "Using proxy {0}.", configuredProxy);
 					}
 
 					// Create the new socket
@@ -177,7 +177,7 @@ namespace AlsaVia.Net
 						{
 							if(raw.IndexOf("Microsoft FTP Service (Version 5.0)", StringComparison.Ordinal) >= 0)
 							{
-								enum87_0 = FtpNamingFormat.MicrosoftIis5;
+								namingFormat = FtpNamingFormat.MicrosoftIis5;
 							}
 						}
 						// Make a copy of the proxy
@@ -266,11 +266,11 @@ namespace AlsaVia.Net
 						// Get version
 						if(raw.IndexOf("Microsoft FTP Service (Version 5.0)", StringComparison.Ordinal) >= 0)
 						{
-							enum87_0 = FtpNamingFormat.MicrosoftIis5;
+							namingFormat = FtpNamingFormat.MicrosoftIis5;
 						}
 						else if(raw.IndexOf("EFT Server", StringComparison.Ordinal) >= 0)
 						{
-							enum87_0 = FtpNamingFormat.EftServer;
+							namingFormat = FtpNamingFormat.EftServer;
 							if(raw.IndexOf(" 7.", StringComparison.Ordinal) > 0)
 							{
 								this.queueLength = 70;
@@ -282,35 +282,35 @@ namespace AlsaVia.Net
 						}
 						else if(raw.IndexOf("GlobalSCAPE", StringComparison.Ordinal) >= 0)
 						{
-							enum87_0 = FtpNamingFormat.EftServer;
+							namingFormat = FtpNamingFormat.EftServer;
 						}
 						else if(raw.IndexOf("WS_FTP", StringComparison.Ordinal) >= 0)
 						{
-							enum87_0 = FtpNamingFormat.WsFtp;
+							namingFormat = FtpNamingFormat.WsFtp;
 						}
 						else if(raw.IndexOf("XFB Gateway", StringComparison.Ordinal) >= 0)
 						{
-							enum87_0 = FtpNamingFormat.XfbGateway;
+							namingFormat = FtpNamingFormat.XfbGateway;
 						}
 						else if(raw.IndexOf("zFTPServer", StringComparison.Ordinal) >= 0)
 						{
-							enum87_0 = FtpNamingFormat.ZFtpServer;
+							namingFormat = FtpNamingFormat.ZFtpServer;
 						}
 						else if(raw.IndexOf("Serv-U", StringComparison.Ordinal) >= 0)
 						{
-							enum87_0 = FtpNamingFormat.ServU;
+							namingFormat = FtpNamingFormat.ServU;
 						}
 						else if(raw.IndexOf("SecureTransport", StringComparison.Ordinal) >= 0)
 						{
-							enum87_0 = FtpNamingFormat.SecureTransport;
+							namingFormat = FtpNamingFormat.SecureTransport;
 						}
 						else if(raw.IndexOf("VShell", StringComparison.Ordinal) >= 0)
 						{
-							enum87_0 = FtpNamingFormat.VShell;
+							namingFormat = FtpNamingFormat.VShell;
 						}
 						else if(raw.IndexOf("ProFTPD", StringComparison.Ordinal) >= 0)
 						{
-							enum87_0 = FtpNamingFormat.ProFtpd;
+							namingFormat = FtpNamingFormat.ProFtpd;
 							this.queueLength = 133;
 							if(raw.IndexOf("ProFTPD 1.3.2", StringComparison.Ordinal) >= 0)
 							{
@@ -320,7 +320,7 @@ namespace AlsaVia.Net
 						}
 						else if(raw.IndexOf("Gene6", StringComparison.Ordinal) >= 0)
 						{
-							enum87_0 = FtpNamingFormat.Gene6;
+							namingFormat = FtpNamingFormat.Gene6;
 							Match match = Regex.Match(raw, @".*v(\d+)\.(\d+)\..*");
 							if(match != null && match.Groups.Count == 3)
 							{
@@ -330,7 +330,7 @@ namespace AlsaVia.Net
 						}
 						else if(raw.IndexOf("vsFTPd", StringComparison.Ordinal) >= 0)
 						{
-							enum87_0 = FtpNamingFormat.VsFtpd;
+							namingFormat = FtpNamingFormat.VsFtpd;
 							if(raw.IndexOf("vsFTPd 1.", StringComparison.Ordinal) >= 0)
 							{
 								this.queueLength = 10;
@@ -362,7 +362,7 @@ namespace AlsaVia.Net
 					AuthenticateSiteClient();
 
 					// Exit gracefully
-					ProcessRestState();
+					LeaveOperation();
 				}
 				catch(System.Net.Sockets.SocketException ex)
 				{
@@ -397,7 +397,7 @@ namespace AlsaVia.Net
 						status = FtpExceptionStatus.NameResolutionFailure;
 						break;
 
-					case ProxySocketExceptionStatus.NameResolutionFailureProxy:
+					case ProxySocketExceptionStatus.ProxyNameResolutionFailure:
 						status = FtpExceptionStatus.ProxyNameResolutionFailure;
 						break;
 
@@ -448,12 +448,12 @@ namespace AlsaVia.Net
 		private string DisconnectCore()
 		{
 			// Run in recursive state if inside a callback
-			CheckEntryState();
+			EnterOperation();
 			try
 			{
 				if(state == 0)
 				{
-					ProcessRestState();
+					LeaveOperation();
 					return "";
 				}
 				try
@@ -509,7 +509,7 @@ namespace AlsaVia.Net
 		{
 			if(activeSettings.DoNotDetectFeatures)
 				return;
-			if(enum87_0 == FtpNamingFormat.MicrosoftIis5)
+			if(namingFormat == FtpNamingFormat.MicrosoftIis5)
 			{
 				// Microsoft server is broken!
 				// To treat it as default, we need to set featureList = ""
@@ -605,7 +605,7 @@ namespace AlsaVia.Net
 					&& response.Raw.IndexOf("Name=wu-ftpd", StringComparison.Ordinal) >= 0
 					&& response.Raw.IndexOf("Version=2.8.0-CC", StringComparison.Ordinal) >= 0)
 				{
-					enum87_0 = FtpNamingFormat.WuFtpd;
+					namingFormat = FtpNamingFormat.WuFtpd;
 
 					supportedExtensions &= ~FtpExtensions.MachineProcessingList;
 					return;
@@ -619,13 +619,13 @@ namespace AlsaVia.Net
 				if(response.Group == 2
 					&& response.Raw.IndexOf("Nofeel FTP", StringComparison.Ordinal) >= 0)
 				{
-					enum87_0 = FtpNamingFormat.Nofeel;
+					namingFormat = FtpNamingFormat.Nofeel;
 					return;
 				}
 			}
 
 			string clnt = this.GetFeatureArgument("CLNT");
-			if(clnt == "" && enum87_0 != FtpNamingFormat.Gene6)
+			if(clnt == "" && namingFormat != FtpNamingFormat.Gene6)
 			{
 				//Gene6 uses "Gene6 FTP Server vX.YY" in SYST response even in XFTP mode (not yet found a definite check)
 				WriteCommand("SYST");
@@ -633,7 +633,7 @@ namespace AlsaVia.Net
 				if(response.Group == 2
 					&& response.Raw.IndexOf("FileZilla", StringComparison.Ordinal) >= 0)
 				{
-					enum87_0 = FtpNamingFormat.FileZilla;
+					namingFormat = FtpNamingFormat.FileZilla;
 					return;
 				}
 			}
@@ -641,7 +641,7 @@ namespace AlsaVia.Net
 			switch(at)
 			{
 			case "TLS;TLS-C;SSL;TLS-P;":
-				enum87_0 = FtpNamingFormat.MultiAuth;
+				namingFormat = FtpNamingFormat.MultiAuth;
 				return;
 			case "":
 				if(siteExtList == ";;" && GetFeatureArgument("SYST") == "" && GetFeatureArgument("QUIT") == "")
@@ -651,25 +651,25 @@ namespace AlsaVia.Net
 					if(response.Group == 2
 						&& response.Raw.IndexOf("FEATURES", StringComparison.Ordinal) >= 0)
 					{
-						enum87_0 = FtpNamingFormat.SecureTransport;
+						namingFormat = FtpNamingFormat.SecureTransport;
 						return;
 					}
 				}
 				break;
 			}
 
-			if(enum87_0 == 0)
+			if(namingFormat == 0)
 			{
 				if(GetFeatureArgument("COMB") == "target;source_list"
 					&& GetFeatureArgument("REST") == "STREAM"
 					&& GetFeatureArgument("XCRC") == "filename;start;end")
 				{
-					enum87_0 = FtpNamingFormat.EftServer;
+					namingFormat = FtpNamingFormat.EftServer;
 					return;
 				}
 				else if(clnt == "client_type")
 				{
-					enum87_0 = FtpNamingFormat.ClientTypeServer;
+					namingFormat = FtpNamingFormat.ClientTypeServer;
 				}
 			}
 		}
@@ -686,7 +686,7 @@ namespace AlsaVia.Net
 
 			FtpResponse response;
 
-			switch(enum87_0)
+			switch(namingFormat)
 			{
 			case FtpNamingFormat.Gene6:
 			case FtpNamingFormat.ClientTypeServer:
@@ -727,7 +727,7 @@ namespace AlsaVia.Net
 				return;
 			}
 
-			if(enum87_0 == FtpNamingFormat.EftServer && queueLength >= 60 && queueLength <= 70)
+			if(namingFormat == FtpNamingFormat.EftServer && queueLength >= 60 && queueLength <= 70)
 			{
 				mlst = mlst.ToLower(CultureInfo.InvariantCulture);
 			}
@@ -829,7 +829,7 @@ namespace AlsaVia.Net
 		private void SecureInternal(TlsParameters parameters, FtpSecureUpgradeType upgradeType)
 		{
 			// Internal checks
-			CheckEntryState();
+			EnterOperation();
 			try
 			{
 
@@ -860,7 +860,7 @@ namespace AlsaVia.Net
 			finally
 			{
 				// Necessary postprocessing
-				ProcessRestState();
+				LeaveOperation();
 			}
 		}
 
@@ -899,7 +899,7 @@ namespace AlsaVia.Net
 			if(parameters == null)
 			{
 				// Create parameters using the Settings object
-				parameters = activeSettings.CopySslParameters();
+				parameters = activeSettings.GetTlsParameters();
 			}
 			else
 			{
@@ -915,7 +915,7 @@ namespace AlsaVia.Net
 				parameters.CommonName = ServerName;
 
 			// Install certificate verify filter
-			parameters.CertificateVerifier = new CertificateVerifierWrapper(this,
+			parameters.CertificateVerifier = new CachingCertificateValidator(this,
 				parameters.CertificateVerifier);
 
 			return parameters;
@@ -996,7 +996,7 @@ namespace AlsaVia.Net
 
 			// Make the data connection controller remember the TLS context
 			this.activeTlsParameters = parameters;
-			this.enum71_0 = ConnectionMode.Passive;
+			this.dataConnectionMode = ConnectionMode.Passive;
 
 			// Remember the fact
 			this.isSecured = true;
@@ -1071,7 +1071,7 @@ namespace AlsaVia.Net
 				response = ReadResponse(2);
 				if(response.Description == "Transfer complet")
 				{
-					LogLine(LogLevel.Error, "Info",
+					WriteLog(LogLevel.Error, "Info",
 						"A bug in Tumbleweed tunnel protocol was detected. " +
 						"Please contact AlsaVia for a solution.");
 					throw new FtpException("Tumbleweed bug detected, cannot continue.",
@@ -1087,12 +1087,12 @@ namespace AlsaVia.Net
 
 			// Make the data connection controller remember the TLS context
 			this.activeTlsParameters = parameters;
-			this.enum71_0 = ConnectionMode.Active;
+			this.dataConnectionMode = ConnectionMode.Active;
 		}
 
 		private void AuthenticateSiteClient()
 		{
-			if(enum87_0 != FtpNamingFormat.SecureTransport)
+			if(namingFormat != FtpNamingFormat.SecureTransport)
 				return;
 			if(!isSecured)
 				return;
@@ -1152,7 +1152,7 @@ namespace AlsaVia.Net
 
 			// remoteOffset
 			if(remoteOffset < 0)
-				throw ArgumentChecks.CreateOutOfRangeException("remoteOffset", remoteOffset, "Argument is out of range of valid values.");
+				throw ArgumentChecks.CreateArgumentOutOfRange("remoteOffset", remoteOffset, "Argument is out of range of valid values.");
 		}
 
 		private static void ValidateUploadStream(Stream sourceStream, long length)
@@ -1165,7 +1165,7 @@ namespace AlsaVia.Net
 
 			// length
 			if(length < -1)
-				throw ArgumentChecks.CreateOutOfRangeException("length", length, "Argument is out of range of valid values.");
+				throw ArgumentChecks.CreateArgumentOutOfRange("length", length, "Argument is out of range of valid values.");
 		}
 
 		private static void ValidateLocalPath(string localPath)
@@ -1179,11 +1179,11 @@ namespace AlsaVia.Net
 
 			// localOffset
 			if(localOffset < 0)
-				throw ArgumentChecks.CreateOutOfRangeException("localOffset", localOffset, "Argument is out of range of valid values.");
+				throw ArgumentChecks.CreateArgumentOutOfRange("localOffset", localOffset, "Argument is out of range of valid values.");
 
 			// length
 			if(length < -1)
-				throw ArgumentChecks.CreateOutOfRangeException("length", length, "Argument is out of range of valid values.");
+				throw ArgumentChecks.CreateArgumentOutOfRange("length", length, "Argument is out of range of valid values.");
 		}
 
 		private static void ValidateSeekArguments(SeekOrigin origin, long offset)
@@ -1196,7 +1196,7 @@ namespace AlsaVia.Net
 			case SeekOrigin.Current:
 				// offset
 				if(offset < 0)
-					throw ArgumentChecks.CreateOutOfRangeException("offset",
+					throw ArgumentChecks.CreateArgumentOutOfRange("offset",
 						offset, "Argument is out of range of valid values.");
 				return;
 			}
@@ -1206,7 +1206,7 @@ namespace AlsaVia.Net
 		{
 			if(path == null)
 				return path;
-			switch(enum87_0)
+			switch(namingFormat)
 			{
 			case FtpNamingFormat.WsFtp:
 				break;
@@ -1243,9 +1243,9 @@ namespace AlsaVia.Net
 		{
 			get
 			{
-				if(enum87_0 == FtpNamingFormat.Gene6)
+				if(namingFormat == FtpNamingFormat.Gene6)
 				{
-					if(enum87_0 != FtpNamingFormat.Gene6
+					if(namingFormat != FtpNamingFormat.Gene6
 						|| queueLength < 302)
 					{
 						return false;
@@ -1273,7 +1273,7 @@ namespace AlsaVia.Net
 		internal FtpItem GetFtpItem(string remotePath, bool idiomatic)
 		{
 			ValidateRemotePath(remotePath);
-			return GetFtpItemCore(remotePath, idiomatic);
+			return GetItemInfo(remotePath, idiomatic);
 		}
 	}
 }

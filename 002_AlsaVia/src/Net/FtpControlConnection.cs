@@ -13,7 +13,7 @@ namespace AlsaVia.Net
 		{
 			if (socketFactory != null)
 				_socket = socketFactory.CreateSocket();
-			else _socket = ftp.ActiveProxy.CreateSocket(null, ftp.LogWriter);
+			else _socket = ftp.ActiveProxy.CreateSocket();
 			_activeSocket = _socket;
 			_ftp = ftp;
 
@@ -96,7 +96,7 @@ namespace AlsaVia.Net
 
         public FtpResponse GetCurrentResponse()
         {
-            return _currentResponse.Clone();
+            return _currentResponse.Copy();
         }
 
         public bool GreetingChecked
@@ -319,7 +319,7 @@ namespace AlsaVia.Net
         public void ResetState()
         {
             _state = 0;
-            _currentResponse.Clear();
+            _currentResponse.Reset();
         }
 
 		/// <summary>
@@ -401,7 +401,7 @@ namespace AlsaVia.Net
 			}
 			catch (TlsException ex)
 			{
-				if (ex.Status == NetConnectionExceptionStatus.ConnectionReset)
+				if (ex.Status == NetConnectionExceptionStatus.ConnectionClosed)
 				{
 					this._ftp.WriteLog(LogLevel.Information, "Info", "Control connection was forcibly closed.");
 					throw new FtpException("The server has closed the connection.", ex, FtpExceptionStatus.ConnectionClosed);
@@ -430,7 +430,7 @@ namespace AlsaVia.Net
 			}
 			catch (TlsException ex)
 			{
-				if (ex.Status == NetConnectionExceptionStatus.ConnectionReset)
+				if (ex.Status == NetConnectionExceptionStatus.ConnectionClosed)
 				{
 					this._ftp.WriteLog(LogLevel.Information, "Info", "Control connection was forcibly closed.");
 					throw new FtpException("The server has closed the connection.", ex, FtpExceptionStatus.ConnectionClosed);
@@ -535,7 +535,7 @@ namespace AlsaVia.Net
                 _response = "";
                 _firstLineEnd = 0;
                 _terminator = null;
-                _currentResponse.Clear();
+                _currentResponse.Reset();
             }
 
             while (ReadLine(ref _response, timeout))
@@ -573,15 +573,15 @@ namespace AlsaVia.Net
                                 _currentResponse.SetRaw(_response, -1);
                                 _currentResponse.SetCode(227);
                                 _state = 0;
-                                return _currentResponse.Clone();
+                                return _currentResponse.Copy();
                             }
                             throw new FtpException(String.Format("Invalid FTP response ({0}).", "A"), FtpExceptionStatus.ServerProtocolViolation);
                         case ' ':
-                            _currentResponse.ParseFirstLine(_response, _firstLineEnd);
+                            _currentResponse.Parse(_response, _firstLineEnd);
                             _state = 0;
-                            return _currentResponse.Clone();
+                            return _currentResponse.Copy();
                         case '-':
-                            _currentResponse.ParseFirstLine(_response, _firstLineEnd);
+                            _currentResponse.Parse(_response, _firstLineEnd);
                             // A multi-line reply ends at a line that starts with the same code
                             // followed by a space, so the terminator includes the preceding CRLF
                             // to match only at the start of a line.
@@ -603,7 +603,7 @@ namespace AlsaVia.Net
                         // The raw text is cut after the terminator's CRLF (match index plus 2), so
                         // the stored reply begins with the final line's code.
                         _currentResponse.SetRaw(_response, num2 + 2);
-                        return _currentResponse.Clone();
+                        return _currentResponse.Copy();
                     }
                 }
             }
@@ -627,7 +627,7 @@ namespace AlsaVia.Net
         private int _state;
         private int _received;
         private int _lastActivity;
-        private TlsDebugLevel _tlsDebugLevel = TlsDebugLevel.Error;
+        private TlsDebugLevel _tlsDebugLevel = TlsDebugLevel.Important;
         private FtpTlsDebugEventHandler _debugHandler;
         private TlsDebugEventHandler _tlsDebugHandler;
     }

@@ -72,7 +72,7 @@ namespace AlsaVia.Net
 		}
 		catch (FtpException ftpException)
 		{
-			throw ftpException.method_3();
+			throw ftpException.ToWebException();
 		}
 	}
 	
@@ -89,7 +89,7 @@ namespace AlsaVia.Net
 		}
 		catch (FtpException ftpException)
 		{
-			throw ftpException.method_3();
+			throw ftpException.ToWebException();
 		}
 	}
 	
@@ -114,7 +114,7 @@ namespace AlsaVia.Net
 		}
 		catch (FtpException ftpException)
 		{
-			throw ftpException.method_3();
+			throw ftpException.ToWebException();
 		}
 		finally
 		{

@@ -135,7 +135,7 @@ namespace AlsaVia.Net
         {
             _state = state;
             _finished = finished;
-            if (state == FtpTransferState.Waiting)
+            if (state == FtpTransferState.None)
             {
                 _bytesTransferred = 0;
                 _bytesSinceLastEvent = 0;
@@ -661,11 +661,11 @@ namespace AlsaVia.Net
             {
                 if (_args.Action == FileSystem.FileTransferType.Upload)
                 {
-                    return _args.TargetPath;
+                    return _args.Get<string>(FileSystem.ProgressKey.FileName);
                 }
                 else
                 {
-                    return _args.SourceItem.Path;
+                    return _args.Item.Path;
                 }
             }
         }
@@ -681,11 +681,11 @@ namespace AlsaVia.Net
             {
                 if (_args.Action == FileSystem.FileTransferType.Upload)
                 {
-                    return _args.SourceItem.Path;
+                    return _args.Item.Path;
                 }
                 else
                 {
-                    return _args.TargetPath;
+                    return _args.Get<string>(FileSystem.ProgressKey.FileName);
                 }
             }
         }
@@ -698,11 +698,11 @@ namespace AlsaVia.Net
             get
             {
                 // Anything that is not a file reports -1 rather than its length.
-                if (!_args.SourceItem.IsFile)
+                if (!_args.Item.IsFile)
                 {
                     return -1;
                 }
-                return _args.SourceItem.Length;
+                return _args.Item.Length;
             }
         }
 
@@ -713,11 +713,11 @@ namespace AlsaVia.Net
         {
             get
             {
-                if (_args.SourceItem.LastWriteTime == null)
+                if (_args.Item.LastWriteTime == null)
                 {
                     return DateTime.MinValue;
                 }
-                return _args.SourceItem.LastWriteTime.Value;
+                return _args.Item.LastWriteTime.Value;
             }
         }
 
@@ -774,7 +774,7 @@ namespace AlsaVia.Net
             {
 				// The current step is cast to ReplyCode so the mapper can scale the raw percentage
 				// to that step.
-				return EventArgsMapper.GetProgressPercent(_args.Action, (ReplyCode) this._step, _args.ProgressPercentage);
+				return EventArgsMapper.GetProgressPercent(_args.Action, (ReplyCode) this._step, _args.Get<int>(FileSystem.ProgressKey.ItemPercent));
             }
         }
         #endregion
@@ -792,7 +792,7 @@ namespace AlsaVia.Net
         /// </summary>
         /// <param name="connection">The type of connection sending the notification.</param>
         /// <param name="debugEvent">The original notification sent by AlsaVia.</param>
-        public FtpTlsDebugEventArgs(FtpConnection connection, TlsDebugEventArgs debugEvent) : base(debugEvent.Type, debugEvent.Source, debugEvent.Level)
+        public FtpTlsDebugEventArgs(FtpConnection connection, TlsDebugEventArgs debugEvent) : base(debugEvent.Group, debugEvent.Source, debugEvent.Message, null)
         {
             _connection = connection;
         }
@@ -801,7 +801,7 @@ namespace AlsaVia.Net
         /// Used when the TLS event carries raw bytes; the whole array is passed on, so rawData must
         /// not be null.
         /// </summary>
-        internal FtpTlsDebugEventArgs(FtpConnection connection, TlsDebugEventArgs debugEvent, byte[] rawData) : base(debugEvent.Type, debugEvent.Source, debugEvent.Level, rawData, 0, rawData.Length)
+        internal FtpTlsDebugEventArgs(FtpConnection connection, TlsDebugEventArgs debugEvent, byte[] rawData) : base(debugEvent.Group, debugEvent.Source, debugEvent.Message, rawData)
         {
             _connection = connection;
         }

@@ -5,6 +5,7 @@ namespace AlsaVia.Net
     [Flags]
     public enum FtpExtensions : long
     {
+        None = 0L,
         MachineProcessingList = 1L,
         ModifyFileModificationTime = 4L,
         PreTransferCommand = 8L,

@@ -288,11 +288,11 @@ namespace AlsaVia.Net
 			}
 			if (size < 0L)
 			{
-				throw ArgumentChecks.GetArgumentOutOfRangeException("size", size, "Argument is out of range of valid values.");
+				throw ArgumentChecks.CreateArgumentOutOfRange("size", size, "Argument is out of range of valid values.");
 			}
 			if (!Enum.IsDefined(typeof(FtpItemType), type))
 			{
-				throw ArgumentChecks.GetArgumentOutOfRangeException("type", type, "Argument is out of range of valid values.");
+				throw ArgumentChecks.CreateArgumentOutOfRange("type", type, "Argument is out of range of valid values.");
 			}
 			this._path = path;
 			this._filename = filename;
@@ -372,7 +372,7 @@ namespace AlsaVia.Net
 			fullPath = fullPath.TrimEnd(dirSeparators);
 			while (fullPath.Length > 1)
 			{
-				int num = PathSplitter.LastIndexOfAny(fullPath, dirSeparators);
+				int num = PathSplitter.LastIndexOfAnyChar(fullPath, dirSeparators);
 				if (num < 0)
 				{
 					this._filename = fullPath;

@@ -64,7 +64,7 @@ namespace AlsaVia.Net
                 if (this.ftp != null && this.ftp.IsControlChannelSecure)
                 {
                     FtpListItemReceivedEventArgs ftpListItemReceivedEventArgs = new FtpListItemReceivedEventArgs(this.listingType, line, item);
-                    this.ftp.method_11(ftpListItemReceivedEventArgs);
+                    this.ftp.OnListItemReceived(ftpListItemReceivedEventArgs);
                     this.aborted = ftpListItemReceivedEventArgs.Aborted;
                     if (ftpListItemReceivedEventArgs.Ignored)
                     {
@@ -109,7 +109,7 @@ namespace AlsaVia.Net
                     count--;
                 }
                 string line = this.encoding.GetString(buffer, offset, count);
-                this.ftp.method_28(LogLevel.Info, "Info", "Item: {0}", new object[]
+                this.ftp.WriteLog(LogLevel.Info, "Info", "Item: {0}", new object[]
                 {
                     line
                 });

@@ -436,11 +436,11 @@ namespace AlsaVia.Net
                 string a = array[0];
                 if (a == "md4")
                 {
-                    algorithm = new HashingAlgorithm(HashingAlgorithmId.MD4);
+                    algorithm = new HashingAlgorithm(HashingAlgorithmId.Md4);
                 }
                 else if (a == "md5")
                 {
-                    algorithm = new HashingAlgorithm(HashingAlgorithmId.MD5);
+                    algorithm = new HashingAlgorithm(HashingAlgorithmId.Md5);
                 }
                 else
                 {

@@ -26,23 +26,23 @@ namespace AlsaVia.Net {
 		}
 
 		public FtpProxy(FtpProxyType proxyType, string host, int port, NetworkCredential credentials)
-			: base(FtpProxyTypeToNetProxyType(proxyType), ProxyAuthenticationType.None, host, port, credentials) {
+			: base(FtpProxyTypeToNetProxyType(proxyType), ProxyAuthenticationType.Basic, host, port, credentials) {
 			ProxyType = proxyType;
 		}
 
 		public FtpProxy(FtpProxyType proxyType, string host, int port, bool bypassOnLocal, NetworkCredential credentials)
-			: base(FtpProxyTypeToNetProxyType(proxyType), ProxyAuthenticationType.None, host, port, bypassOnLocal, credentials) {
+			: base(FtpProxyTypeToNetProxyType(proxyType), ProxyAuthenticationType.Basic, host, port, bypassOnLocal, credentials) {
 			ProxyType = proxyType;
 		}
 
 		public FtpProxy(FtpProxyType proxyType, FtpProxyAuthentication authenticationMethod, string host, int port, bool bypassOnLocal, NetworkCredential credentials)
-			: base(FtpProxyTypeToNetProxyType(proxyType), authenticationMethod, host, port, bypassOnLocal, credentials) {
+			: base(FtpProxyTypeToNetProxyType(proxyType), (ProxyAuthenticationType)authenticationMethod, host, port, bypassOnLocal, credentials) {
 			ProxyType = proxyType;
 			AuthenticationMethod = authenticationMethod;
 		}
 
 		public FtpProxy(FtpProxyType proxyType, string host, int port, bool bypassOnLocal, string[] bypassList, NetworkCredential credentials)
-			: base(FtpProxyTypeToNetProxyType(proxyType), ProxyAuthenticationType.None, host, port, bypassOnLocal, bypassList, credentials) {
+			: base(FtpProxyTypeToNetProxyType(proxyType), ProxyAuthenticationType.Basic, host, port, bypassOnLocal, bypassList, credentials) {
 			ProxyType = proxyType;
 		}
 
@@ -105,7 +105,7 @@ namespace AlsaVia.Net {
 			// assignment.
 			set {
 				if (!Enum.IsDefined(typeof(FtpProxyType), value))
-					throw ArgumentChecks.OutOfRange("value", value, "Argument is out of range of valid values.");
+					throw ArgumentChecks.CreateArgumentOutOfRange("value", value, "Argument is out of range of valid values.");
 
 				_type = value;
 				base.ProxyType = FtpProxyTypeToNetProxyType(_type);
@@ -118,10 +118,10 @@ namespace AlsaVia.Net {
 			}
 			set {
 				if (!Enum.IsDefined(typeof(FtpProxyAuthentication), value))
-					throw ArgumentChecks.OutOfRange("value", value, "Argument is out of range of valid values.");
+					throw ArgumentChecks.CreateArgumentOutOfRange("value", value, "Argument is out of range of valid values.");
 
 				_authentication = value;
-				base.AuthenticationMethod = _authentication;
+				base.AuthenticationMethod = (ProxyAuthenticationType)_authentication;
 			}
 		}
 
@@ -385,7 +385,7 @@ namespace AlsaVia.Net {
 			tlsDebugHandler = null;
 		}
 
-		TlsDebugLevel tlsDebugLevel = TlsDebugLevel.Low;
+		TlsDebugLevel tlsDebugLevel = TlsDebugLevel.Important;
 		FtpTlsDebugEventHandler tlsDebug;
 		TlsDebugEventHandler tlsDebugHandler;
 
@@ -413,7 +413,7 @@ namespace AlsaVia.Net {
 		}
 
 		public virtual void UpgradeToTls(TlsParameters parameters, TlsSession session, FtpTransferState transferState, bool reuseSession) {
-			control.WriteLog(LogLevel.Additional, "Info", "Upgrading data connection to TLS/SSL.");
+			control.WriteLog(LogLevel.Verbose, "Info", "Upgrading data connection to TLS/SSL.");
 
 			secureSocket = new TlsSocket(socket);
 			// The debug handler is attached only once secureSocket exists, so a handler set before
@@ -422,14 +422,14 @@ namespace AlsaVia.Net {
 			secureSocket.Parameters = parameters;
 			// A cached session is offered only when acting as the TLS client and session reuse is
 			// enabled in the settings.
-			if ((parameters.Options & TlsOptions.Server) == 0 && control.Settings.SslReuseSessions) {
+			if ((parameters.Options & TlsOptions.None) == 0 && control.Settings.SslReuseSessions) {
 				secureSocket.Parameters.Session = session;
 			}
 
 			bool keepSession = true;
 			switch (control.SecurityMechanism) {
 				case FtpNamingFormat.GssApi:
-					secureSocket.Parameters.Options |= TlsOptions.SspMaintainSequenceData;
+					secureSocket.Parameters.Options |= TlsOptions.Reserved;
 					break;
 				case FtpNamingFormat.Adat:
 					// Under Adat with 20 or fewer outstanding items, the negotiated session is not
@@ -463,7 +463,7 @@ namespace AlsaVia.Net {
 				secureSocket = null;
 				throw;
 			}
-			control.WriteLog(LogLevel.Additional, "Info", "Data connection upgraded to TLS/SSL.");
+			control.WriteLog(LogLevel.Verbose, "Info", "Data connection upgraded to TLS/SSL.");
 		}
 
 		/// <summary>
@@ -478,7 +478,7 @@ namespace AlsaVia.Net {
 		}
 
 		public void Connect(System.Net.IPEndPoint remoteIP) {
-			control.WriteLog(LogLevel.Additional, "Info", "Establishing data connection to {0}.",
+			control.WriteLog(LogLevel.Verbose, "Info", "Establishing data connection to {0}.",
 				remoteIP.Address != IPAddress.None ? remoteIP.ToString() : "'" + control.ServerName + "'");
 			control.GetLock();
 
@@ -504,12 +504,12 @@ namespace AlsaVia.Net {
 				socket.Close();
 				throw;
 			}
-			control.WriteLog(LogLevel.Additional, "Info", "Established data connection from {0}.", socket.LocalEndPoint);
+			control.WriteLog(LogLevel.Verbose, "Info", "Established data connection from {0}.", socket.LocalEndPoint);
 		}
 
 		public EndPoint Listen(ISocket listenSocket) {
 			control.GetLock();
-			control.WriteLog(LogLevel.Additional, "Info", "Listening for data connection at {0}.", listenSocket.LocalEndPoint);
+			control.WriteLog(LogLevel.Verbose, "Info", "Listening for data connection at {0}.", listenSocket.LocalEndPoint);
 			IAsyncResult iResult = socket.BeginListen(listenSocket, null, null);
 			EndPoint loc;
 			try {
@@ -539,12 +539,12 @@ namespace AlsaVia.Net {
 			try {
 				if (closeOnly) {
 					socket.Close();
-					control.WriteLog(LogLevel.Additional, "Info", "Data connection not accepted.");
+					control.WriteLog(LogLevel.Verbose, "Info", "Data connection not accepted.");
 				}
 				else {
 					ISocket acceptSocket = socket.EndAccept(iResult);
 					socket = acceptSocket;
-					control.WriteLog(LogLevel.Additional, "Info", "Accepted data connection from {0}.", socket.RemoteEndPoint);
+					control.WriteLog(LogLevel.Verbose, "Info", "Accepted data connection from {0}.", socket.RemoteEndPoint);
 				}
 			}
 			catch {
@@ -601,7 +601,7 @@ namespace AlsaVia.Net {
 					logMessage = "Error received from the server while transfering data. Closing data connection.";
 					break;
 			}
-			control.WriteLog(LogLevel.Additional, "Info", logMessage);
+			control.WriteLog(LogLevel.Verbose, "Info", logMessage);
 			try {
 				if (secureSocket != null) {
 					secureSocket.Close();

@@ -30,7 +30,7 @@ namespace AlsaVia.Net
         private Ftp ftp;
         private MethodAsyncResult pendingOperation;
 
-		private IWebProxy proxy = new FtpProxy() ;
+		private IWebProxy proxy;
         private FtpResponseReadEventHandler responseReadHandler;
         private FtpCommandSentEventHandler commandSentHandler;
         private FtpStateChangedEventHandler stateChangedHandler;
@@ -39,7 +39,7 @@ namespace AlsaVia.Net
         /// <summary>
         /// Packet-level TLS debugging by default; copied into each new Ftp session by CreateFtp.
         /// </summary>
-        private TlsDebugLevel tlsDebugLevel =  TlsDebugLevel.ftpTdlPackets ;
+        private TlsDebugLevel tlsDebugLevel =  TlsDebugLevel.Detailed ;
 
         private SslMode sslMode;
         private TlsParameters tlsParameters = new TlsParameters() ;
@@ -273,7 +273,7 @@ namespace AlsaVia.Net
             {
                 // The tunnel value is stored as Tls12 plus a tunnel upgrade type, so it is rebuilt
                 // from both fields here; the other values map one to one onto SslMode.
-                if ((this.sslMode == AlsaVia.SslMode.Tls12) &&
+                if ((this.sslMode == SslMode.Explicit) &&
                     (this.secureUpgradeType == FtpSecureUpgradeType.TumbleweedTunnel))
                 {
                     return FtpSecurity.TumbleweedTunnel;
@@ -286,7 +286,7 @@ namespace AlsaVia.Net
             {
                 if (value == FtpSecurity.TumbleweedTunnel)
                 {
-                    this.sslMode = SslMode.Tls12;
+                    this.sslMode = SslMode.Explicit;
                     this.secureUpgradeType = FtpSecureUpgradeType.TumbleweedTunnel;
                 }
                 else
@@ -593,7 +593,7 @@ namespace AlsaVia.Net
 				// raised to 1000 ms; for example 250 becomes 1000 and 0 becomes -1.
 				if (value < -1)
 				{
-					throw ArgumentChecks.smethod_1("value", value, "Timeout is out of range of valid values.");
+					throw ArgumentChecks.CreateArgumentOutOfRange("value", value, "Timeout is out of range of valid values.");
 				}
 				
 				if (value < 1)
@@ -780,7 +780,7 @@ namespace AlsaVia.Net
 					{
 						// Protocol failures are converted into a web exception; all other failures
 						// are reported as a cancelled request.
-						throw ((FtpException)exception).method_3();
+						throw ((FtpException)exception).ToWebException();
 					}
 					
 					throw new WebException("Asynchronous call exception.", exception, WebExceptionStatus.RequestCanceled, null);
@@ -829,7 +829,7 @@ namespace AlsaVia.Net
 			}
 			catch (FtpException ftpExceptionUpload)
 			{
-				throw ftpExceptionUpload.method_3() ;
+				throw ftpExceptionUpload.ToWebException() ;
 			}
 			catch (Exception exceptionUpload)
 			{
@@ -933,7 +933,7 @@ namespace AlsaVia.Net
 
 					if (exception is FtpException)
 					{
-						throw ((FtpException)exception).method_3();
+						throw ((FtpException)exception).ToWebException();
 					}
 
 					throw new WebException("Asynchronous call exception.", exception, WebExceptionStatus.RequestCanceled, null);
@@ -987,7 +987,7 @@ namespace AlsaVia.Net
 			}
 			catch (FtpException ftpExceptionDownload)
 			{
-				throw ftpExceptionDownload.method_3() ;
+				throw ftpExceptionDownload.ToWebException() ;
 			}
 			catch (Exception exceptionDownload)
 			{
@@ -1038,7 +1038,7 @@ namespace AlsaVia.Net
 				ftp.Proxy = (FtpProxy)proxy;
 			}
 
-			ftp.method_67(	this.requestUri.Host,
+			ftp.Connect(	this.requestUri.Host,
 							this.requestUri.Port,
                             this.tlsParameters,
 							this.sslMode,

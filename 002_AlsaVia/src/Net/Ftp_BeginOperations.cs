@@ -31,9 +31,9 @@ namespace AlsaVia.Net
 
             // This runs after the enum checks because it relies on traversalMode being a defined
             // value when it interprets localPath.
-            PathValidator.ConfirmLocalPathForSearchMode(localPath, traversalMode, "localPath");
+            PathValidator.ValidatePath(localPath, traversalMode, "localPath");
 
-            var transferInfo = new RemotePathFileSet(localPath, traversalMode, FileTransferType.Ascii,
+            var transferInfo = new RemotePathFileSet(localPath, traversalMode, FileTransferType.Upload,
                 transferDirectory);
 
 
@@ -63,9 +63,9 @@ namespace AlsaVia.Net
 
             EnumValidator.ValidateOverwriteMode(actionOnExistingFiles, "existingFileMode", true);
 
-            PathValidator.ConfirmLocalPathForSearchMode(localPath, traversalMode, "localPath");
+            PathValidator.ValidatePath(localPath, traversalMode, "localPath");
 
-            var transferInfo = new RemotePathFileSet(localPath, traversalMode, FileTransferType.Ascii,
+            var transferInfo = new RemotePathFileSet(localPath, traversalMode, FileTransferType.Upload,
                 transferDirectory);
 
 
@@ -104,7 +104,7 @@ namespace AlsaVia.Net
             FtpActionOnExistingFiles ftpActionOnExistingFiles,
             AsyncCallback asyncCallback, object state)
         {
-            LogEntry(LogLevel.Debug, "Batch",
+            WriteLog(LogLevel.Debug, "Batch",
                 "Calling GetFiles(string = '{0}', string = '{1}', FtpBatchTransferOptions = '{2}', FtpActionOnExistingFiles = '{3}').",
                 new object[] { localPath, remotePath, ftpBatchTransferOptions, ftpActionOnExistingFiles });
 
@@ -147,7 +147,7 @@ namespace AlsaVia.Net
             OverwriteMode actionOnExistingFiles,
             AsyncCallback asyncCallback, object state)
         {
-            LogEntry(LogLevel.Debug, "Batch",
+            WriteLog(LogLevel.Debug, "Batch",
                 "Calling Download(string = '{0}', string = '{1}', TraversalMode = '{2}', TransferMethod = '{3}', " +
                 "ActionOnExistingFiles = '{4}').",
                 new object[] { remotePath, localDirectoryPath, traversalMode, transferMethod,
@@ -171,7 +171,7 @@ namespace AlsaVia.Net
             SearchMode traversalMode, FileCopyType transferMethod,
             OverwriteMode existingFileMode, object state = null)
         {
-            LogEntry(LogLevel.Debug, "Batch",
+            WriteLog(LogLevel.Debug, "Batch",
                 "Calling Download(string = '{0}', string = '{1}', TraversalMode = '{2}', TransferMethod = '{3}', " +
                 "ActionOnExistingFiles = '{4}').",
                 new object[] { remotePath, localDirectoryPath, traversalMode, transferMethod,
@@ -205,7 +205,7 @@ namespace AlsaVia.Net
             EnumValidator.ValidateOverwriteMode(actionOnExistingFiles, "existingFileMode", true);
 
 
-            LogEntry(LogLevel.Debug, "Batch",
+            WriteLog(LogLevel.Debug, "Batch",
                 "Calling Download(FileSet = '{0}', string = '{1}', TransferMethod = '{2}', ActionOnExistingFiles = '{3}').",
                 new object[] { set.BasePath, localDirectoryPath, transferMethod, actionOnExistingFiles });
 
@@ -238,7 +238,7 @@ namespace AlsaVia.Net
             EnumValidator.ValidateFileCopyType(transferMethod, "transferMethod");
             EnumValidator.ValidateOverwriteMode(existingFileMode, "existingFileMode", true);
 
-            LogEntry(LogLevel.Debug, "Batch",
+            WriteLog(LogLevel.Debug, "Batch",
                 "Calling Download(FileSet = '{0}', string = '{1}', TransferMethod = '{2}', ActionOnExistingFiles = '{3}').",
                 new object[] { set.BasePath, localDirectoryPath, transferMethod, existingFileMode });
 
@@ -275,14 +275,14 @@ namespace AlsaVia.Net
 
 
             //  Confirm that the remote directory exists.
-            PathValidator.ConfirmRemotePathForSearchMode(remotePath, traversalMode,
-                GetRemoteFileSystem(), "remotePath");
+            PathValidator.ValidatePathWithSeparators(remotePath, traversalMode,
+                GetPathSeparators(), "remotePath");
 
 
 
             // This runs only after the remote check above has passed. A failed check therefore
             // throws before any background operation is created.
-            var transferInfo = new RemotePathFileSet(remotePath, traversalMode, FileTransferType.Binary,
+            var transferInfo = new RemotePathFileSet(remotePath, traversalMode, FileTransferType.Download,
                 transferDirectory);
 
 
@@ -312,15 +312,15 @@ namespace AlsaVia.Net
             EnumValidator.ValidateOverwriteMode(actionOnExistingFiles, "existingFileMode", true);
 
             //  Confirm that the remote directory exists.
-            PathValidator.ConfirmRemotePathForSearchMode(remotePath, traversalMode,
-                GetRemoteFileSystem(), "remotePath");
+            PathValidator.ValidatePathWithSeparators(remotePath, traversalMode,
+                GetPathSeparators(), "remotePath");
 
 
 
 
             // The remote path is confirmed above before this object is built, which keeps a
             // failing remote check from ever starting a task.
-            var transferInfo = new RemotePathFileSet(remotePath, traversalMode, FileTransferType.Binary,
+            var transferInfo = new RemotePathFileSet(remotePath, traversalMode, FileTransferType.Download,
                 transferDirectory);
 
 
@@ -749,7 +749,7 @@ namespace AlsaVia.Net
             // Ascii as the fallback.
             return BeginOperation(false, this, FtpOperation.UploadStream, asyncCallback, state,
                 new object[] { "STOU", null, sourceStream, 0L, -1L,
-                    GetStreamTransferType(FileTransferType.Ascii, null, sourceStream) });
+                    CreateStreamTransferCompletion(FileTransferType.Upload, null, sourceStream) });
         }
 
 
@@ -766,7 +766,7 @@ namespace AlsaVia.Net
             return StartAsyncOperation<string, TransferResult>(this, FtpOperation.UploadStream,
                 new AsyncOperationDelegate<string, TransferResult>(SelectDescription), state,
                 new object[] { "STOU", null, sourceStream, 0L, -1L,
-                    GetStreamTransferType(FileTransferType.Ascii, null, sourceStream) });
+                    CreateStreamTransferCompletion(FileTransferType.Upload, null, sourceStream) });
         }
 
 
@@ -784,7 +784,7 @@ namespace AlsaVia.Net
             // 0, -1, then the type worked out from the file.
             return BeginOperation(false, this, FtpOperation.AppendFile2, asyncCallback, state,
                 new object[] { "STOU", null, localPath, 0L, 0L, -1L,
-                    GetFileTransferType(FileTransferType.Ascii, null, localPath) });
+                    CreateTransferCompletion(FileTransferType.Upload, null, localPath) });
         }
 
 
@@ -806,7 +806,7 @@ namespace AlsaVia.Net
             return StartAsyncOperation<string, TransferResult>(this, FtpOperation.AppendFile2,
                 new AsyncOperationDelegate<string, TransferResult>(SelectResponseText), state,
                 new object[] { "STOU", null, localPath, 0L, 0L, -1L,
-                    GetFileTransferType(FileTransferType.Ascii, null, localPath) });
+                    CreateTransferCompletion(FileTransferType.Upload, null, localPath) });
         }
 
 

@@ -23,5 +23,18 @@ namespace AlsaVia.Net
 		}
 
 		public NetConnectionExceptionStatus Status { get; protected set; }
+
+		/// <summary>The server's reply code and text behind the failure (kept in Data).</summary>
+		public string ProtocolCode
+		{
+			get { return Data["ProtocolCode"] as string; }
+			protected set { Data["ProtocolCode"] = value; }
+		}
+
+		public string ProtocolMessage
+		{
+			get { return Data["ProtocolMessage"] as string; }
+			protected set { Data["ProtocolMessage"] = value; }
+		}
 	}
 }

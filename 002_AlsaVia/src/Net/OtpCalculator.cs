@@ -16,10 +16,10 @@ internal class OtpCalculator
     string password,
     string seed)
   {
-    byte[] bytes1 = CharMap.Default.GetBytes(password);
+    byte[] bytes1 = System.Text.Encoding.Latin1.GetBytes(password);
     // The seed is lowercased with the invariant culture and placed before the password; changing
     // either the case or the order gives a different password.
-    byte[] bytes2 = CharMap.Default.GetBytes(seed.ToLower(CultureInfo.InvariantCulture));
+    byte[] bytes2 = System.Text.Encoding.Latin1.GetBytes(seed.ToLower(CultureInfo.InvariantCulture));
     byte[] numArray1 = new byte[bytes2.Length + bytes1.Length];
     bytes2.CopyTo((Array) numArray1, 0);
     bytes1.CopyTo((Array) numArray1, bytes2.Length);
@@ -28,7 +28,9 @@ internal class OtpCalculator
     // once.
     for (int index1 = 0; index1 <= sequence; ++index1)
     {
-      byte[] numArray3 = algorithm.ComputeHash(numArray2);
+      IHashTransform transform = algorithm.CreateTransform();
+      transform.Process(numArray2, 0, numArray2.Length);
+      byte[] numArray3 = transform.GetHash();
       numArray2 = new byte[8];
       for (int index2 = 0; index2 < 8; ++index2)
         numArray2[index2] = (byte) ((uint) numArray3[index2] ^ (uint) numArray3[index2 + 8]);

@@ -93,7 +93,7 @@ namespace AlsaVia.Net
 		{
 			if (value < 0)
 			{
-				throw ArgumentChecks.smethod_1("value", value, "Argument is out of range of valid values.");
+				throw ArgumentChecks.CreateArgumentOutOfRange("value", value, "Argument is out of range of valid values.");
 			}
 			// Both 0 and int.MaxValue switch the limit off.
 			if (value != 0 && value != 2147483647)

@@ -13,7 +13,7 @@ namespace AlsaVia.Net
 	/// certificate goes to Parameters.CertificateVerifier (the standard validator when null),
 	/// which can refuse it; Negotiate then fails with a TlsException.
 	/// </summary>
-	public class TlsSocket
+	public partial class TlsSocket
 	{
 		private readonly ISocket socket;
 		private TlsParameters parameters = new TlsParameters();

@@ -9,6 +9,11 @@ namespace AlsaVia
 	internal enum BatchProblemReactions
 	{
 		/// <summary>
+		/// No reaction (yet).
+		/// </summary>
+		None = 0,
+
+		/// <summary>
 		/// Do not process the item, go to the next one.
 		/// </summary>
 		Skip = 1,

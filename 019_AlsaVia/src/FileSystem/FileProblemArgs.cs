@@ -20,5 +20,28 @@ namespace AlsaVia.FileSystem
 		public string NewName;
 		public char[] InvalidFileNameChars;
 		public object UserState;
+		public string RemoteChecksumType;
+
+		/// <summary>Whether the reaction is one of the possible ones.</summary>
+		public bool IsReactionPossible(BatchProblemReactions reaction)
+		{
+			return reaction != 0 && (reaction & PossibleReactions) == reaction;
+		}
+
+		/// <summary>Throws when the reaction is not one of the possible ones.</summary>
+		public void TestReactionSupported(BatchProblemReactions reaction, string name)
+		{
+			if (!IsReactionPossible(reaction))
+				throw new InvalidOperationException(string.Format("Reaction '{0}' is not possible for this problem.", name));
+		}
+
+		/// <summary>Throws when the name is empty or holds a character a file name cannot hold.</summary>
+		public void TestNewNameValid(string name)
+		{
+			if (string.IsNullOrEmpty(name))
+				throw new ArgumentException("New name cannot be empty.", "value");
+			if (InvalidFileNameChars != null && name.IndexOfAny(InvalidFileNameChars) >= 0)
+				throw new ArgumentException("New name contains invalid characters.", "value");
+		}
 	}
 }

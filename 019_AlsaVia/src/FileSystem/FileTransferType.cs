@@ -15,6 +15,9 @@ namespace AlsaVia.FileSystem
 		Delete = 2,
 
 		/// <summary>Remote items are only collected.</summary>
-		List = 3
+		List = 3,
+
+		/// <summary>A remote directory is created (a single step, not a multi-file run).</summary>
+		CreateDirectory = 4
 	}
 }

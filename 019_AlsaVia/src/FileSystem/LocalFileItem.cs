@@ -77,5 +77,21 @@ namespace AlsaVia.FileSystem
 		{
 			return info.CreationTime;
 		}
+
+		/// <summary>Sets the times of the file or directory on the disk (restoring a transferred item's times).</summary>
+		public void SetCreationTime(DateTime time)
+		{
+			info.CreationTime = time;
+		}
+
+		public void SetLastWriteTime(DateTime time)
+		{
+			info.LastWriteTime = time;
+		}
+
+		public void SetLastAccessTime(DateTime time)
+		{
+			info.LastAccessTime = time;
+		}
 	}
 }

@@ -51,6 +51,11 @@ namespace AlsaVia.Net {
 			raw = response;
 		}
 
+		/// <summary>Sets the code of a reply whose text lacks it (a passive-mode reply sent without its first digit).</summary>
+		internal void SetCode(Int32 code) {
+			this.code = code;
+		}
+
 		internal FtpResponse Copy() {
 			// The constructor is given 200 so its range check passes; the real code is then
 			// assigned directly, keeping even a code that was never range-checked.
@@ -67,7 +72,7 @@ namespace AlsaVia.Net {
 		}
 
 		public FtpResponse(Int32 code, String description, String raw) {
-			if (code < 100 || code >= 600) throw ___ddU.___ddQG("code", code, "Argument is out of range of valid values.");
+			if (code < 100 || code >= 600) throw ArgumentChecks.CreateArgumentOutOfRange("code", code, "Argument is out of range of valid values.");
 			this.code = code;
 			this.description = description;
 			this.raw = raw;

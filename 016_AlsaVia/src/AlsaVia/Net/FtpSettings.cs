@@ -305,6 +305,15 @@ namespace AlsaVia.Net {
 
 		public Boolean SslReuseSessions { get; set; }
 
+		/// <summary>The deflate level (0-9) of MODE Z uploads.</summary>
+		public Int32 CompressionLevel { get; set; } = 6;
+
+		/// <summary>Whether OPTS MLST chooses the facts of machine listings; null means yes.</summary>
+		public Boolean? EnableFactsNegotiation { get; set; }
+
+		/// <summary>Whether the server's name is looked up before the connection instead of by the proxy.</summary>
+		public Boolean AlwaysResolveServerName { get; set; }
+
 	}
 
 	/// <summary>
