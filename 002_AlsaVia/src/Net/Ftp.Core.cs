@@ -263,6 +263,13 @@ namespace AlsaVia.Net
 				throw new InvalidOperationException("Not connected to the server.");
 		}
 
+		/// <summary>The control connection is open (the session may still be logging in).</summary>
+		private void EnsureChannel()
+		{
+			if (controlChannel == null)
+				throw new InvalidOperationException("Not connected to the server.");
+		}
+
 		internal void ThrowIfAborted()
 		{
 			if (abortRequested)
@@ -393,7 +400,7 @@ namespace AlsaVia.Net
 		/// <summary>Sends one command line; display (when given) is what the log and events show instead (a password masked).</summary>
 		private void WriteCommand(string command, string display)
 		{
-			EnsureConnected();
+			EnsureChannel();
 			SetState(FtpState.Sending);
 			byte[] line = GetEffectiveEncoding().GetBytes(command + "\r\n");
 			WriteLog(LogLevel.Info, "Command", display);
@@ -414,7 +421,7 @@ namespace AlsaVia.Net
 		/// </summary>
 		private FtpResponse ReadResponse(int group)
 		{
-			EnsureConnected();
+			EnsureChannel();
 			SetState(FtpState.Reading);
 			// The control connection gives up after a second without data; the wait goes on until
 			// the session's timeout (-1: none).
