@@ -56,5 +56,161 @@ namespace AlsaVia.Tests
 			Assert.Equal("/", ftp.GetCurrentDirectory());
 			ftp.Disconnect();
 		}
+
+		[Fact]
+		public void WrongPasswordEndsInFtpException()
+		{
+			using var ftp = new Ftp();
+			ConnectBehindLicence(ftp, Port, SslMode.None);
+			var e = Assert.Throws<FtpException>(() => ftp.Login(User, "wrong"));
+			Assert.Equal(FtpExceptionStatus.ProtocolError, e.Status);
+		}
+
+		[Fact]
+		public void ListsFolderParsedIntoItems()
+		{
+			using var ftp = Open();
+			string dir = Folder(ftp, "list");
+			ftp.PutFile(new MemoryStream(new byte[1234]), dir + "/a.bin");
+			ftp.CreateDirectory(dir + "/sub");
+			ftp.ChangeDirectory(dir);
+
+			FtpItemCollection items = ftp.GetList();
+			FtpItem file = items["a.bin"] as FtpItem;
+			Assert.NotNull(file);
+			Assert.True(file.IsFile);
+			Assert.Equal(1234, file.Size);
+			Assert.Equal(DateTime.UtcNow.Year, file.Modified.Year);
+			Assert.True(((FtpItem)items["sub"]).IsDirectory);
+			Assert.Contains(ftp.GetRawList(), line => line.EndsWith(" a.bin"));
+			Assert.Equal(new[] { "a.bin", "sub" }, ftp.GetNameList().OrderBy(n => n));
+		}
+
+		[Fact]
+		public void UploadsDownloadsWithResumeAndAppends()
+		{
+			using var ftp = Open();
+			string dir = Folder(ftp, "transfer");
+			byte[] data = Encoding.ASCII.GetBytes("0123456789abcdefghij");
+			string local = Path.Combine(Path.GetTempPath(), "alsavia-ftp-up.bin");
+			File.WriteAllBytes(local, data);
+
+			Assert.Equal(20, ftp.PutFile(local, dir + "/f.bin"));
+			Assert.Equal(data, File.ReadAllBytes(Home + "/transfer/f.bin"));
+
+			var tail = new MemoryStream();
+			Assert.Equal(8, ftp.GetFile(dir + "/f.bin", tail, 12));
+			Assert.Equal("cdefghij", Encoding.ASCII.GetString(tail.ToArray()));
+
+			string down = Path.Combine(Path.GetTempPath(), "alsavia-ftp-down.bin");
+			File.WriteAllBytes(down, data.Take(5).ToArray());
+			ftp.GetFile(dir + "/f.bin", down, 5, 5);
+			Assert.Equal(data, File.ReadAllBytes(down));
+
+			Assert.Equal(3, ftp.AppendFile(new MemoryStream(Encoding.ASCII.GetBytes("XYZ")), dir + "/f.bin"));
+			Assert.Equal("0123456789abcdefghijXYZ", File.ReadAllText(Home + "/transfer/f.bin"));
+		}
+
+		[Fact]
+		public void ManagesFilesAndFolders()
+		{
+			using var ftp = Open();
+			string dir = Folder(ftp, "manage");
+			ftp.PutFile(new MemoryStream(new byte[77]), dir + "/one.txt");
+			Assert.Equal(77, ftp.GetFileLength(dir + "/one.txt"));
+			DateTime stamp = File.GetLastWriteTimeUtc(Home + "/manage/one.txt");
+			Assert.Equal(stamp, ftp.GetFileDateTime(dir + "/one.txt"), TimeSpan.FromSeconds(1));
+
+			ftp.Rename(dir + "/one.txt", dir + "/two.txt");
+			Assert.True(ftp.FileExists(dir + "/two.txt"));
+			Assert.False(ftp.FileExists(dir + "/one.txt"));
+
+			ftp.CreateDirectory(dir + "/inner");
+			ftp.ChangeDirectory(dir + "/inner");
+			Assert.Equal(dir + "/inner", ftp.GetCurrentDirectory());
+			ftp.ChangeDirectory("..");
+			Assert.True(ftp.DirectoryExists("inner"));
+			ftp.RemoveDirectory("inner");
+			ftp.DeleteFile("two.txt");
+			Assert.Empty(Directory.GetFileSystemEntries(Home + "/manage"));
+		}
+
+		[Fact]
+		public void TransfersTreeWithWildcardsAndExistingFiles()
+		{
+			using var ftp = Open();
+			string dir = Folder(ftp, "tree");
+			string src = Path.Combine(Path.GetTempPath(), "alsavia-ftp-tree");
+			if (Directory.Exists(src))
+				Directory.Delete(src, true);
+			Directory.CreateDirectory(Path.Combine(src, "a", "b"));
+			File.WriteAllText(Path.Combine(src, "top.txt"), "top");
+			File.WriteAllText(Path.Combine(src, "skip.log"), "log");
+			File.WriteAllText(Path.Combine(src, "a", "one.txt"), "one");
+			File.WriteAllText(Path.Combine(src, "a", "b", "two.txt"), "two");
+
+			ftp.Upload(src + "/*.txt", dir, SearchMode.RecurseBackward, FileCopyType.Copy, OverwriteMode.Overwrite);
+			Assert.Equal("two", File.ReadAllText(Home + "/tree/a/b/two.txt"));
+			Assert.False(File.Exists(Home + "/tree/skip.log"));
+
+			File.WriteAllText(Path.Combine(src, "top.txt"), "changed");
+			ftp.Upload(src + "/top.txt", dir, SearchMode.Single, FileCopyType.Copy, OverwriteMode.Skip);
+			Assert.Equal("top", File.ReadAllText(Home + "/tree/top.txt"));
+			Assert.Throws<FtpException>(() => ftp.Upload(src + "/top.txt", dir, SearchMode.Single, FileCopyType.Copy, OverwriteMode.ThrowException));
+
+			string dst = Path.Combine(Path.GetTempPath(), "alsavia-ftp-tree-down");
+			if (Directory.Exists(dst))
+				Directory.Delete(dst, true);
+			Directory.CreateDirectory(dst);
+			ftp.Download(dir + "/*.txt", dst, SearchMode.RecurseBackward, FileCopyType.Copy, OverwriteMode.Overwrite);
+			Assert.Equal("one", File.ReadAllText(Path.Combine(dst, "a", "one.txt")));
+			Assert.Equal("two", File.ReadAllText(Path.Combine(dst, "a", "b", "two.txt")));
+		}
+
+		[Theory]
+		[InlineData(true, FtpTransferType.Binary)]
+		[InlineData(false, FtpTransferType.Binary)]
+		[InlineData(true, FtpTransferType.Ascii)]
+		public void TransfersPassiveActiveAsciiBinary(bool passive, FtpTransferType type)
+		{
+			using var ftp = Open();
+			ftp.Passive = passive;
+			ftp.TransferType = type;
+			string dir = Folder(ftp, "modes" + passive + type);
+			byte[] text = Encoding.ASCII.GetBytes("line1\nline2\n");
+			ftp.PutFile(new MemoryStream(text), dir + "/t.txt");
+			var back = new MemoryStream();
+			ftp.GetFile(dir + "/t.txt", back);
+			// ASCII data goes over the wire as network text, with CRLF line ends.
+			string expected = type == FtpTransferType.Ascii ? "line1\r\nline2\r\n" : "line1\nline2\n";
+			Assert.Equal(expected, Encoding.ASCII.GetString(back.ToArray()));
+			Assert.Single(ftp.GetNameList(dir));
+		}
+
+		[Fact]
+		public void ChecksumsLocalAndRemoteWithoutServerSupport()
+		{
+			string local = Path.Combine(Path.GetTempPath(), "alsavia-ftp-sum.bin");
+			File.WriteAllBytes(local, Encoding.ASCII.GetBytes("abc"));
+			Assert.Equal("a9993e364706816aba3e25717850c26c9cd0d89d", Ftp.CalculateLocalChecksum(FtpChecksumType.SHA1, local));
+			Assert.Equal("900150983cd24fb0d6963f7d28e17f72", Ftp.CalculateLocalChecksum(FtpChecksumType.MD5, new MemoryStream(Encoding.ASCII.GetBytes("abc"))));
+
+			using var ftp = Open();
+			var e = Assert.Throws<FtpException>(() => ftp.GetRemoteChecksum(FtpChecksumType.MD5, "/x"));
+			Assert.Equal(FtpExceptionStatus.OperationFailure, e.Status);
+			Assert.Equal("/", ftp.GetCurrentDirectory());
+		}
+
+		[Fact]
+		public void WorksThroughSocks5Proxy()
+		{
+			using var ftp = new Ftp { Timeout = 20000 };
+			ftp.Proxy = new FtpProxy(FtpProxyType.Socks5, Host, 10080, new System.Net.NetworkCredential("alsaproxy", "ProxyPass1"));
+			ConnectBehindLicence(ftp, Port, SslMode.Explicit);
+			ftp.Login(User, Password);
+			string dir = Folder(ftp, "socks");
+			ftp.PutFile(new MemoryStream(new byte[] { 1, 2, 3 }), dir + "/p.bin");
+			Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(Home + "/socks/p.bin"));
+		}
 	}
 }

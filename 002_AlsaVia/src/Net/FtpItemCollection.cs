@@ -5,7 +5,7 @@ namespace AlsaVia.Net
 	[Serializable]
 	public class FtpItemCollection : FtpList
 	{
-		public FtpItemCollection() : base(null)
+		public FtpItemCollection() : base((object)null)
 		{
 		}
 
