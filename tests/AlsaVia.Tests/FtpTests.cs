@@ -212,5 +212,21 @@ namespace AlsaVia.Tests
 			ftp.PutFile(new MemoryStream(new byte[] { 1, 2, 3 }), dir + "/p.bin");
 			Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(Home + "/socks/p.bin"));
 		}
+
+		[Fact]
+		public void RejectedCommandsFailAndLeaveSessionUsable()
+		{
+			using var ftp = Open();
+			string dir = Folder(ftp, "errors");
+			var e = Assert.Throws<FtpException>(() => ftp.DeleteFile(dir + "/missing.txt"));
+			Assert.Equal(FtpExceptionStatus.ProtocolError, e.Status);
+			Assert.Equal("550", e.ProtocolCode);
+			// A failed transfer (its data connection refused with 550) releases the session.
+			Assert.Throws<FtpException>(() => ftp.GetFile(dir + "/missing.txt", new MemoryStream()));
+			Assert.Throws<FtpException>(() => ftp.PutFile(new MemoryStream(new byte[1]), dir + "/no/such/dir/x"));
+			ftp.PutFile(new MemoryStream(new byte[9]), dir + "/ok.bin");
+			Assert.Equal(9, ftp.GetFileLength(dir + "/ok.bin"));
+			Assert.Throws<ArgumentException>(() => ftp.Upload(Path.GetTempPath() + "/*/x.txt", dir, SearchMode.Single, FileCopyType.Copy, OverwriteMode.Overwrite));
+		}
 	}
 }
