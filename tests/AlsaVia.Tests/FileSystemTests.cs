@@ -31,19 +31,21 @@ namespace AlsaVia.Tests
 		private sealed class FolderAdapter : BaseFileTransferAdapter
 		{
 			public int FailuresLeft;
+			public FileItemDateTimeType Restore;
+			protected override FileItemDateTimeType RestoreDateTime => Restore;
 			public readonly List<FileTransferProgressEventArgs> Progress = new();
 			protected override void RaiseTransferProgress(object args) => Progress.Add(new FileTransferProgressEventArgs(args));
 			protected override FileItem GetItem(string path) => File.Exists(path) || Directory.Exists(path) ? new LocalFileItem(path) : null;
 			protected override IEnumerable<FileItem> EnumerateItems(string path) => new DirectoryInfo(path).GetFileSystemInfos().Select(i => (FileItem)new LocalFileItem(i));
 			protected override void CreateDirectory(string path) => Directory.CreateDirectory(path);
-			protected override long UploadFile(FileItem source, FileItem destination, string sourcePath, string destinationPath)
+			protected override long UploadFile(FileItem source, FileItem destination, string sourcePath, string destinationPath, bool overwrite)
 			{
 				if (FailuresLeft-- > 0)
 					throw new IOException("write failed");
-				File.Copy(sourcePath, destinationPath, true);
+				File.Copy(sourcePath, destinationPath, overwrite);
 				return source.Length;
 			}
-			protected override long DownloadFile(FileItem source, FileItem destination, string sourcePath, string destinationPath) => UploadFile(source, destination, sourcePath, destinationPath);
+			protected override long DownloadFile(FileItem source, FileItem destination, string sourcePath, string destinationPath, bool overwrite) => UploadFile(source, destination, sourcePath, destinationPath, overwrite);
 			protected override void DeleteItem(FileItem item, string path) { if (item.IsDirectory) Directory.Delete(path); else File.Delete(path); }
 		}
 
@@ -75,6 +77,28 @@ namespace AlsaVia.Tests
 
 			engine.RunTransfer(FileTransferType.List, Set(Remote, "*", SearchMode.Single), null, FileCopyType.Copy, FileModeMode.None, LinkFollowMode.FollowLinks, OverwriteMode.ThrowException);
 			Assert.Equal(new[] { "a.txt", "sub" }, engine.ProcessedItems.Select(e => e.RelativePath));
+		}
+
+		[Fact]
+		public void LinksAreFollowedSkippedOrReported()
+		{
+			File.CreateSymbolicLink(Path.Combine(Local, "l.txt"), Path.Combine(Local, "a.txt"));
+			Directory.CreateSymbolicLink(Path.Combine(Local, "sub", "loop"), Local);
+			var set = Set(Local, "*.txt", SearchMode.RecurseBackward);
+			var engine = new FolderAdapter();
+			engine.RunTransfer(FileTransferType.Upload, set, Remote, FileCopyType.Copy, FileModeMode.None, LinkFollowMode.FollowLinks, OverwriteMode.ThrowException);
+			Assert.Equal("a.txt", File.ReadAllText(Path.Combine(Remote, "l.txt")));
+			Assert.False(Directory.Exists(Path.Combine(Remote, "sub", "loop")));
+
+			Directory.Delete(Remote, true);
+			engine.RunTransfer(FileTransferType.Upload, set, Remote, FileCopyType.Copy, FileModeMode.None, LinkFollowMode.SkipLinks, OverwriteMode.ThrowException);
+			Assert.Equal(new[] { "a.txt", "sub", "sub/c.txt", "sub/deep", "sub/deep/d.txt" }, Tree(Remote));
+
+			var asked = new List<string>();
+			engine.ProblemDetected += (s, e) => { asked.Add(e.LocalPath); e.Reaction = BatchProblemReactions.Skip; };
+			engine.RunTransfer(FileTransferType.List, set, null, FileCopyType.Copy, FileModeMode.None, LinkFollowMode.ThrowException, OverwriteMode.ThrowException);
+			Assert.Equal(2, asked.Count);
+			Assert.DoesNotContain(engine.ProcessedItems, e => e.Item.IsLink);
 		}
 
 		[Theory]
@@ -141,12 +165,19 @@ namespace AlsaVia.Tests
 		}
 
 		[Fact]
-		public void MoveDeletesSourcesAndDeleteRemovesChildrenFirst()
+		public void MoveDeleteAndDownloadWithTimes()
 		{
 			var engine = new FolderAdapter();
 			engine.RunTransfer(FileTransferType.Upload, Set(Local, "sub", SearchMode.Recurse), Remote, FileCopyType.Move, FileModeMode.DeleteDirectories, LinkFollowMode.FollowLinks, OverwriteMode.ThrowException);
 			Assert.Equal(new[] { "a.txt", "b.log" }, Tree(Local));
 			Assert.Equal(new[] { "sub", "sub/c.txt", "sub/deep", "sub/deep/d.txt", "sub/deep/e.log" }, Tree(Remote));
+
+			// Download back with the remote write time restored on the local copy.
+			var stamp = new DateTime(2020, 1, 2, 3, 4, 6, DateTimeKind.Utc);
+			File.SetLastWriteTimeUtc(Path.Combine(Remote, "sub/c.txt"), stamp);
+			engine.Restore = FileItemDateTimeType.LastWriteTime;
+			engine.RunTransfer(FileTransferType.Download, Set(Remote, "sub/c.txt", SearchMode.Single), Local, FileCopyType.Copy, FileModeMode.None, LinkFollowMode.FollowLinks, OverwriteMode.ThrowException);
+			Assert.Equal(stamp, File.GetLastWriteTimeUtc(Path.Combine(Local, "sub/c.txt")));
 
 			engine.RunTransfer(FileTransferType.Delete, Set(Remote, "sub", SearchMode.Recurse), null, FileCopyType.Copy, FileModeMode.None, LinkFollowMode.FollowLinks, OverwriteMode.ThrowException);
 			Assert.Empty(Tree(Remote));

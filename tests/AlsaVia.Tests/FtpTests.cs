@@ -194,6 +194,7 @@ namespace AlsaVia.Tests
 			File.WriteAllBytes(local, Encoding.ASCII.GetBytes("abc"));
 			Assert.Equal("a9993e364706816aba3e25717850c26c9cd0d89d", Ftp.CalculateLocalChecksum(FtpChecksumType.SHA1, local));
 			Assert.Equal("900150983cd24fb0d6963f7d28e17f72", Ftp.CalculateLocalChecksum(FtpChecksumType.MD5, new MemoryStream(Encoding.ASCII.GetBytes("abc"))));
+			Assert.Equal("352441c2", Ftp.CalculateLocalChecksum(FtpChecksumType.Crc, local));
 
 			using var ftp = Open();
 			var e = Assert.Throws<FtpException>(() => ftp.GetRemoteChecksum(FtpChecksumType.MD5, "/x"));

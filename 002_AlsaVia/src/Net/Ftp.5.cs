@@ -78,7 +78,7 @@ namespace AlsaVia.Net
                 }
                 if (type == FtpChecksumType.Crc)
                 {
-                    crc.UpdateRange(buffer, 0, num);
+                    crc.Update(buffer, 0, num);
                 }
                 else
                 {

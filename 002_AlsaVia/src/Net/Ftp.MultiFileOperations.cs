@@ -505,7 +505,7 @@ namespace AlsaVia.Net
 		#endregion
 		#region Upload methods
 		#region UploadFile
-		protected override long UploadFile(FileItem localData, FileItem remoteData, string localPath, string remotePath)
+		protected override long UploadFile(FileItem localData, FileItem remoteData, string localPath, string remotePath, bool canAppend)
 		{
 			this.operationState.SetPaths(localData, remotePath, localPath);
 			// Starts at offset 0 with no cancel position, so the whole file is sent.
@@ -563,7 +563,7 @@ namespace AlsaVia.Net
 		#endregion
 		#region Download methods
 		#region DownloadFile
-		protected override long DownloadFile(FileItem remoteData, FileItem localData, string remotePath, string localPath)
+		protected override long DownloadFile(FileItem remoteData, FileItem localData, string remotePath, string localPath, bool canAppend)
 		{
 			this.operationState.SetPaths(remoteData, remotePath, localPath);
 			return this.DownloadFileRange(localData, remoteData, localPath, remotePath, 0, 0);

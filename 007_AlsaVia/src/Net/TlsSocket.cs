@@ -108,11 +108,11 @@ namespace AlsaVia.Net
 			if (chain != null && chain.ChainElements.Count > 0)
 			{
 				foreach (X509ChainElement element in chain.ChainElements)
-					certificateChain.Add(new SysCertificate(element.Certificate));
+					certificateChain.Add(new SysCertificate(element.Certificate.RawData));
 			}
 			else
 			{
-				certificateChain.Add(new SysCertificate(certificate));
+				certificateChain.Add(new SysCertificate(certificate.GetRawCertData()));
 			}
 			IServerCertificateValidator verifier = parameters.CertificateVerifier ?? new StandardCertificateValidator();
 			TlsCertificateAcceptance acceptance = verifier.Verify(this, parameters.CommonName, certificateChain);
@@ -188,6 +188,14 @@ namespace AlsaVia.Net
 			{
 				throw Wrap(e);
 			}
+		}
+
+		/// <summary>
+		/// Whether data waits to be read on the socket underneath.
+		/// </summary>
+		public bool Poll(int microSeconds, SocketSelectMode mode)
+		{
+			return socket.Poll(microSeconds, mode);
 		}
 
 		/// <summary>

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 
 namespace AlsaVia.FileSystem
 {
@@ -14,6 +15,7 @@ namespace AlsaVia.FileSystem
 		public string RelativePath;
 		public string SourcePath;
 		public string DestinationPath;
+		public string RealPath;
 		public TransferOperation State;
 		public long BytesTransferred;
 	}
@@ -51,6 +53,12 @@ namespace AlsaVia.FileSystem
 		protected virtual TimeComparisonType TimeComparisonGranularity
 		{
 			get { return TimeComparisonType.Exact; }
+		}
+
+		/// <summary>Which times of a downloaded file are set from the remote file.</summary>
+		protected virtual FileItemDateTimeType RestoreDateTime
+		{
+			get { return FileItemDateTimeType.None; }
 		}
 
 		/// <summary>Handed to the events as their UserState.</summary>
@@ -107,11 +115,14 @@ namespace AlsaVia.FileSystem
 
 		protected abstract void CreateDirectory(string path);
 
-		/// <summary>Copies the local file to the remote path; returns the bytes written.</summary>
-		protected abstract long UploadFile(FileItem source, FileItem destination, string sourcePath, string destinationPath);
+		/// <summary>
+		/// Copies the local file to the remote path; returns the bytes written. destination is the
+		/// existing remote file (null when there is none), and overwrite says it is being replaced.
+		/// </summary>
+		protected abstract long UploadFile(FileItem source, FileItem destination, string sourcePath, string destinationPath, bool overwrite);
 
-		/// <summary>Copies the remote file to the local path; returns the bytes written.</summary>
-		protected abstract long DownloadFile(FileItem source, FileItem destination, string sourcePath, string destinationPath);
+		/// <summary>Copies the remote file to the local path, as UploadFile does the other way.</summary>
+		protected abstract long DownloadFile(FileItem source, FileItem destination, string sourcePath, string destinationPath, bool overwrite);
 
 		protected abstract void DeleteItem(FileItem item, string path);
 
@@ -249,6 +260,22 @@ namespace AlsaVia.FileSystem
 			return reaction;
 		}
 
+		/// <summary>Asks about a failed item: true to retry it, false to skip it; Cancel and Fail throw.</summary>
+		private bool RetryAfter(Exception ex, TransferEntry entry, FileItem destination, string failMessage)
+		{
+			string unused;
+			BatchProblemReactions reaction = Ask(FileTransferIssueType.FileProcessingProblem, ex, entry, destination, ItemReactions, out unused);
+			if (reaction == BatchProblemReactions.Retry)
+				return true;
+			if (reaction == BatchProblemReactions.Skip)
+				return false;
+			if (reaction == BatchProblemReactions.Cancel)
+				throw Canceled();
+			if (ex is BatchItemException)
+				throw ex;
+			throw CreateTransferException(string.Format(FormatCulture, failMessage, entry.SourcePath, ex.Message), ex, FileTransferIssueType.FileProcessingProblem);
+		}
+
 		private static Exception Canceled()
 		{
 			return new OperationCanceledException("The operation was canceled.");
@@ -330,6 +357,8 @@ namespace AlsaVia.FileSystem
 				throw CreateOperationException(string.Format(FormatCulture, "Path '{0}' not found.", basePath));
 
 			TransferEntry rootEntry = new TransferEntry { Item = root, SourcePath = basePath, RelativePath = "" };
+			if (localSource)
+				rootEntry.RealPath = Path.GetFullPath(basePath);
 			Step(rootEntry, TransferOperation.HierarchyRetrieving);
 			if (root.IsDirectory)
 				CollectDirectory(fileSet, rootEntry, localSource, linkMode);
@@ -355,18 +384,10 @@ namespace AlsaVia.FileSystem
 					if (!IsItemError(ex))
 						throw;
 					Step(directory, TransferOperation.DirectoryRetrievalFailed);
-					string unused;
-					BatchProblemReactions reaction = Ask(FileTransferIssueType.FileProcessingProblem, ex, directory, null, ItemReactions, out unused);
-					if (reaction == BatchProblemReactions.Retry)
+					if (RetryAfter(ex, directory, null, "Cannot list directory ('{0}'). {1}"))
 						continue;
-					if (reaction == BatchProblemReactions.Skip)
-					{
-						Step(directory, TransferOperation.DirectoryRetrievalSkipped);
-						return;
-					}
-					if (reaction == BatchProblemReactions.Cancel)
-						throw Canceled();
-					throw CreateTransferException(string.Format(FormatCulture, "Cannot list directory ('{0}'). {1}", directory.SourcePath, ex.Message), ex, FileTransferIssueType.FileProcessingProblem);
+					Step(directory, TransferOperation.DirectoryRetrievalSkipped);
+					return;
 				}
 			}
 			Step(directory, TransferOperation.DirectoryRetrieved);
@@ -395,6 +416,15 @@ namespace AlsaVia.FileSystem
 						if (reaction == BatchProblemReactions.Fail)
 							throw CreateTransferException(string.Format(FormatCulture, "Symbolic link found ('{0}').", entry.SourcePath), null, FileTransferIssueType.LinkFound);
 					}
+				}
+
+				// A followed link back to a directory being listed would never end.
+				if (localSource)
+				{
+					FileSystemInfo target = child.IsDirectory && child.IsLink ? Directory.ResolveLinkTarget(entry.SourcePath, true) : null;
+					entry.RealPath = target != null ? target.FullName : Combine(directory.RealPath, child.Name, separator);
+					if (target != null && (directory.RealPath + separator).StartsWith(Path.TrimEndingDirectorySeparator(target.FullName) + separator, StringComparison.Ordinal))
+						continue;
 				}
 
 				if (child.IsDirectory)
@@ -452,8 +482,10 @@ namespace AlsaVia.FileSystem
 					EnsureDirectory(null, ParentOf(entry.DestinationPath, !localSource), !localSource);
 					Step(entry, TransferOperation.FileProcessing);
 					entry.BytesTransferred = localSource
-						? UploadFile(entry.Item, existing, entry.SourcePath, entry.DestinationPath)
-						: DownloadFile(entry.Item, existing, entry.SourcePath, entry.DestinationPath);
+						? UploadFile(entry.Item, existing, entry.SourcePath, entry.DestinationPath, existing != null)
+						: DownloadFile(entry.Item, existing, entry.SourcePath, entry.DestinationPath, existing != null);
+					if (!localSource)
+						RestoreTimes(entry.Item, entry.DestinationPath);
 					if (transferMethod == FileCopyType.Move)
 					{
 						if (localSource)
@@ -473,25 +505,28 @@ namespace AlsaVia.FileSystem
 					if (!IsItemError(ex))
 						throw;
 					Step(entry, TransferOperation.FileProcessingFailed);
-					string unused;
-					BatchProblemReactions reaction = Ask(FileTransferIssueType.FileProcessingProblem, ex, entry, existing, ItemReactions, out unused);
-					if (reaction == BatchProblemReactions.Retry)
+					if (RetryAfter(ex, entry, existing, "Cannot transfer file ('{0}'). {1}"))
 					{
 						Progress(entry, FileTransferProgressState.Retrying);
 						continue;
 					}
-					if (reaction == BatchProblemReactions.Skip)
-					{
-						filesProcessed++;
-						bytesProcessed += entry.Item.Length;
-						Step(entry, TransferOperation.FileSkipped);
-						return;
-					}
-					if (reaction == BatchProblemReactions.Cancel)
-						throw Canceled();
-					throw ex is BatchItemException ? ex : CreateTransferException(string.Format(FormatCulture, "Cannot transfer file ('{0}'). {1}", entry.SourcePath, ex.Message), ex, FileTransferIssueType.FileProcessingProblem);
+					filesProcessed++;
+					bytesProcessed += entry.Item.Length;
+					Step(entry, TransferOperation.FileSkipped);
+					return;
 				}
 			}
+		}
+
+		private void RestoreTimes(FileItem source, string localPath)
+		{
+			FileItemDateTimeType times = RestoreDateTime;
+			if ((times & FileItemDateTimeType.CreationTime) != 0 && source.CreationTime != null)
+				File.SetCreationTime(localPath, source.CreationTime.Value);
+			if ((times & FileItemDateTimeType.LastWriteTime) != 0 && source.LastWriteTime != null)
+				File.SetLastWriteTime(localPath, source.LastWriteTime.Value);
+			if ((times & FileItemDateTimeType.LastAccessTime) != 0 && source.LastAccessTime != null)
+				File.SetLastAccessTime(localPath, source.LastAccessTime.Value);
 		}
 
 		private static BatchProblemReactions ToReaction(OverwriteMode mode)
@@ -563,6 +598,12 @@ namespace AlsaVia.FileSystem
 				DeleteProgress(entry, entry.Item.IsDirectory ? DeleteProgressState.StartDirectoryBackward : DeleteProgressState.StartFile);
 				try
 				{
+					// A directory still holding items (one skipped or left out) stays.
+					if (entry.Item.IsDirectory && (local ? Directory.EnumerateFileSystemEntries(entry.SourcePath).Any() : EnumerateItems(entry.SourcePath).Any()))
+					{
+						DeleteProgress(entry, DeleteProgressState.DirectoryNotEmpty);
+						return;
+					}
 					if (local)
 					{
 						if (entry.Item.IsDirectory)
@@ -581,18 +622,12 @@ namespace AlsaVia.FileSystem
 				{
 					if (!IsItemError(ex))
 						throw;
-					string unused;
-					BatchProblemReactions reaction = Ask(FileTransferIssueType.FileProcessingProblem, ex, entry, null, ItemReactions, out unused);
-					if (reaction == BatchProblemReactions.Retry)
+					if (RetryAfter(ex, entry, null, "Cannot delete '{0}'. {1}"))
 					{
 						DeleteProgress(entry, DeleteProgressState.Retrying);
 						continue;
 					}
-					if (reaction == BatchProblemReactions.Skip)
-						return;
-					if (reaction == BatchProblemReactions.Cancel)
-						throw Canceled();
-					throw CreateTransferException(string.Format(FormatCulture, "Cannot delete '{0}'. {1}", entry.SourcePath, ex.Message), ex, FileTransferIssueType.FileProcessingProblem);
+					return;
 				}
 			}
 		}
