@@ -212,6 +212,11 @@ namespace AlsaVia.Tests
 			string dir = Folder(ftp, "socks");
 			ftp.PutFile(new MemoryStream(new byte[] { 1, 2, 3 }), dir + "/p.bin");
 			Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(Home + "/socks/p.bin"));
+
+			// The proxy is really in the way: with a wrong proxy password no session begins.
+			using var refused = new Ftp { Timeout = 20000 };
+			refused.Proxy = new FtpProxy(FtpProxyType.Socks5, Host, 10080, new System.Net.NetworkCredential("alsaproxy", "wrong"));
+			Assert.Throws<FtpException>(() => ConnectBehindLicence(refused, Port, SslMode.None));
 		}
 
 		[Fact]
