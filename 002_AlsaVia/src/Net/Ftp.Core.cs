@@ -152,6 +152,12 @@ namespace AlsaVia.Net
 			return Connect(serverName, DefaultPort, null, SslMode.None);
 		}
 
+		/// <summary>Connects to the default port of the security mode (990 implicit, 21 otherwise).</summary>
+		public string Connect(string serverName, SslMode security)
+		{
+			return Connect(serverName, 0, null, security);
+		}
+
 		public string Connect(string serverName, int serverPort)
 		{
 			return Connect(serverName, serverPort, null, SslMode.None);
@@ -163,8 +169,8 @@ namespace AlsaVia.Net
 		}
 
 		/// <summary>
-		/// Connects by way of the asynchronous connect, whose licence check runs first; -1 as the
-		/// port means the default port of the security mode.
+		/// Connects by way of the asynchronous connect, whose licence check runs first; port 0
+		/// means the default port of the security mode.
 		/// </summary>
 		public string Connect(string serverName, int serverPort, TlsParameters parameters, SslMode security)
 		{
@@ -173,8 +179,6 @@ namespace AlsaVia.Net
 
 		internal string Connect(string serverName, int serverPort, TlsParameters parameters, SslMode security, FtpSecureUpgradeType upgradeType)
 		{
-			if (serverPort == -1)
-				serverPort = security == SslMode.Implicit ? DefaultImplicitSslPort : DefaultPort;
 			IAsyncResult asyncResult = BeginConnectCore(serverName, serverPort, parameters, security, upgradeType, null, null);
 			return EndConnect(asyncResult);
 		}
