@@ -17,9 +17,9 @@ namespace AlsaVia.Tests
 		const int Port = 10021, ImplicitPort = 10990;
 		static readonly string Home = "/tmp/alsavia-ftp/home";
 
-		internal static void ConnectBehindLicence(Ftp ftp, int port, SslMode mode)
+		internal static void ConnectBehindLicence(Ftp ftp, int port, SslMode mode, bool acceptAnyCertificate = true)
 		{
-			ftp.Settings.SslAcceptAllCertificates = true;
+			ftp.Settings.SslAcceptAllCertificates = acceptAnyCertificate;
 			MethodInfo begin = typeof(Ftp).GetMethod("BeginOperation", BindingFlags.NonPublic | BindingFlags.Static);
 			object connect = Enum.Parse(typeof(Ftp).GetNestedType("FtpOperation", BindingFlags.NonPublic), "Connect");
 			var result = (IAsyncResult)begin.Invoke(null, new object[] { false, ftp, connect, null, null,
@@ -55,6 +55,14 @@ namespace AlsaVia.Tests
 			Assert.Equal(mode != SslMode.None, ftp.IsSecured);
 			Assert.Equal("/", ftp.GetCurrentDirectory());
 			ftp.Disconnect();
+		}
+
+		[Fact]
+		public void RefusesUntrustedCertificate()
+		{
+			using var ftp = new Ftp { Timeout = 20000 };
+			Assert.Throws<TlsException>(() => ConnectBehindLicence(ftp, Port, SslMode.Explicit, acceptAnyCertificate: false));
+			Assert.False(ftp.IsConnected);
 		}
 
 		[Fact]
