@@ -21,6 +21,9 @@ namespace AlsaVia.Net
 		private SysCertificateChain serverCertificate;
 		private TlsSession session;
 		private TlsException rejection;
+		private readonly byte[] received = new byte[16384];
+		private int receivedOffset;
+		private int receivedCount;
 
 		public TlsSocket(ISocket socket)
 		{
@@ -182,12 +185,34 @@ namespace AlsaVia.Net
 		{
 			try
 			{
-				return Secured.Read(buffer, offset, count);
+				// A whole record's plain text (16384 bytes at most) is taken out of the SslStream
+				// at once, so nothing waits there unseen by Poll.
+				if (receivedCount == 0)
+				{
+					receivedOffset = 0;
+					receivedCount = Secured.Read(received, 0, received.Length);
+				}
+				int n = Math.Min(count, receivedCount);
+				Array.Copy(received, receivedOffset, buffer, offset, n);
+				receivedOffset += n;
+				receivedCount -= n;
+				return n;
 			}
 			catch (IOException e)
 			{
 				throw Wrap(e);
 			}
+		}
+
+		/// <summary>
+		/// Readable when received plain text is waiting here or the socket has bytes (the
+		/// SslStream is given one record at a time, so it holds none beyond what it returns).
+		/// </summary>
+		public bool Poll(int microSeconds, SocketSelectMode mode)
+		{
+			if (mode == SocketSelectMode.SelectRead && receivedCount > 0)
+				return true;
+			return socket.Poll(microSeconds, mode);
 		}
 
 		/// <summary>
@@ -217,6 +242,9 @@ namespace AlsaVia.Net
 		private sealed class SocketStream : Stream
 		{
 			private readonly ISocket socket;
+			private readonly byte[] header = new byte[5];
+			private int headerCount;
+			private int recordLeft;
 
 			public SocketStream(ISocket socket)
 			{
@@ -233,7 +261,23 @@ namespace AlsaVia.Net
 			{
 				try
 				{
-					return socket.Receive(buffer, offset, count, SocketFlags.None);
+					// Never past the end of the current TLS record: first its 5-byte header, then
+					// the length the header gives.
+					if (recordLeft == 0)
+					{
+						int n = socket.Receive(buffer, offset, Math.Min(count, 5 - headerCount), SocketFlags.None);
+						Array.Copy(buffer, offset, header, headerCount, n);
+						headerCount += n;
+						if (headerCount == 5)
+						{
+							headerCount = 0;
+							recordLeft = (header[3] << 8) | header[4];
+						}
+						return n;
+					}
+					int read = socket.Receive(buffer, offset, Math.Min(count, recordLeft), SocketFlags.None);
+					recordLeft -= read;
+					return read;
 				}
 				catch (SocketException e)
 				{

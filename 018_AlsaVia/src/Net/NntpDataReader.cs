@@ -1,4 +1,5 @@
 using System.IO;
+using AlsaVia.Mime.Util;
 
 
 namespace AlsaVia.Net
@@ -6,7 +7,7 @@ namespace AlsaVia.Net
 	/// <summary>
 	/// Writes received data lines to a stream, removing dot-stuffing and detecting the terminating line.
 	/// </summary>
-	internal class NntpDataReader : DataProcessor
+	internal class NntpDataReader : LineBufferStream
 	{
 		private readonly Stream stream;
 		private long size;
@@ -79,7 +80,7 @@ namespace AlsaVia.Net
 		/// <summary>
 		/// Writes a received line to the underlying stream.
 		/// </summary>
-		protected override void DoData(byte[] buffer, int offset, int count, bool endsWithEol)
+		protected override void OnLineReady(byte[] buffer, int offset, int count, bool endsWithEol)
 		{
 			if (this.stop)
 			{
@@ -95,7 +96,7 @@ namespace AlsaVia.Net
 				{
 					if (buffer[offset + i] == '\r')
 					{
-						DoData(buffer, offset, i, true);
+						OnLineReady(buffer, offset, i, true);
 						i++;
 
 						offset += i;

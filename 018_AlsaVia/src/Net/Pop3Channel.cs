@@ -22,7 +22,7 @@ namespace AlsaVia.Net {
         private TlsSocket _tlsSocket;
         private byte[] _buffer = new byte[BufferSize];
 
-        private TlsDebugLevel _tlsDebugLevel = TlsDebugLevel.Full;
+        private TlsDebugLevel _tlsDebugLevel = TlsDebugLevel.Detailed;
         private TlsDebugEventHandler _tlsDebugHandler;
         private TlsDebugEventHandler _tlsDebugForwarder;
 
@@ -140,9 +140,9 @@ namespace AlsaVia.Net {
             _tlsSocket.Parameters = parameters;
             _tlsSocket.Timeout = _owner.Timeout;
 
-            ILogger logger = _owner.Logger;
+            IVerboseLogger logger = _owner.Logger;
             if (logger != null) {
-                _tlsSocket.Logger = new LoggerProxy(logger, _owner.GetType(), _owner.LogId, null);
+                _tlsSocket.LogWriter = logger;
             }
 
             try {
@@ -169,11 +169,10 @@ namespace AlsaVia.Net {
         }
 
         private bool Poll(int microSeconds) {
-            ISocket socket = _socket;
             if (_tlsSocket != null) {
-                socket = _tlsSocket;
+                return _tlsSocket.Poll(microSeconds, SocketSelectMode.SelectRead);
             }
-            return socket.Poll(microSeconds, SocketSelectMode.SelectRead);
+            return _socket.Poll(microSeconds, SocketSelectMode.SelectRead);
         }
 
         public int ReceiveData(Pop3DataStream output, bool ignoreInvalidEndings) {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.Serialization;
 using System.Globalization;
 
@@ -83,7 +84,7 @@ namespace AlsaVia.Net
 		{
 			// Wraps the untyped ArrayList enumerator with a cast. Changing the collection during
 			// enumeration behaves as it does for ArrayList.
-			return EnumeratorHelper.Cast<Pop3MessageInfo>(((IEnumerable)this).GetEnumerator());
+			return list.Cast<Pop3MessageInfo>().GetEnumerator();
 		}
 		#endregion
 
@@ -294,7 +295,7 @@ namespace AlsaVia.Net
 				// Checked explicitly so the message matches the other bounds errors and no table
 				// is touched on a bad index.
 				if (index < 0 || index >= list.Count)
-					throw ExceptionHelper.ArgumentOutOfRange("index", index, "Index is out of the bounds of an array.");
+					throw ArgumentErrors.ArgumentOutOfRange("index", index, "Index is out of the bounds of an array.");
 				Pop3MessageInfo item = (Pop3MessageInfo)list[index];
 				list.RemoveAt(index);
 				if (item.UniqueId != null)

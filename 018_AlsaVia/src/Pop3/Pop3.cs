@@ -9,9 +9,9 @@ using System.Globalization;
 using System.Security.Cryptography.X509Certificates;
 
 using AlsaVia.Net;
-using AlsaVia.Security.Certificates;
+using AlsaVia.Security;
 
-namespace AlsaVia.Pop3
+namespace AlsaVia.Net.Pop3Internals
 {
     /// <summary>
     /// Runs a method or delegate on a pooled background thread and holds its result or exception
@@ -365,14 +365,14 @@ namespace AlsaVia.Pop3
         
     }
 
-    class TlsCertificateVerifier: ICertificateVerifier 
+    class TlsCertificateVerifier: IServerCertificateValidator 
     {
         readonly Pop3 pop3;
-        readonly ICertificateVerifier user;
+        readonly IServerCertificateValidator user;
         string lastValidPublicKeyInfoString;
         
 
-        public TlsCertificateVerifier(Pop3 pop3, ICertificateVerifier user)
+        public TlsCertificateVerifier(Pop3 pop3, IServerCertificateValidator user)
         {
             this.pop3 = pop3;
             this.user = user;
@@ -382,19 +382,19 @@ namespace AlsaVia.Pop3
         {
             public TlsCertificateAcceptance? Result { get { return base.Result; } }
 
-            public Pop3SslCertificateValidationEventArgs(TlsSocket socket, string commonName, CertificateChain certificateChain)
+            public Pop3SslCertificateValidationEventArgs(TlsSocket socket, string commonName, SysCertificateChain certificateChain)
                 : base(socket, commonName, certificateChain)
             {
             }
         }
 
-        #region ICertificateVerifier Members
+        #region IServerCertificateValidator Members
 
         /// <summary>
         /// The cache key is the hex text of the leaf certificate's raw bytes. For example, bytes
         /// 0x30 0x82 become "30-82".
         /// </summary>
-        public TlsCertificateAcceptance Verify(TlsSocket socket, string commonName, CertificateChain certificateChain)
+        public TlsCertificateAcceptance Verify(TlsSocket socket, string commonName, SysCertificateChain certificateChain)
         {
             String hashString = BitConverter.ToString( certificateChain.LeafCertificate.GetRawCertData() );
 
@@ -402,7 +402,7 @@ namespace AlsaVia.Pop3
             // the event or asking a verifier.
             if (lastValidPublicKeyInfoString != null && lastValidPublicKeyInfoString == hashString) 
             {
-                return TlsCertificateAcceptance.OK;
+                return TlsCertificateAcceptance.Accept;
             }
 
             TlsCertificateAcceptance? result = null;
@@ -411,7 +411,7 @@ namespace AlsaVia.Pop3
             // verifier if given, otherwise the verifier from settings.
             if (pop3.Settings.SslAcceptAllCertificates)
             {
-                result = TlsCertificateAcceptance.OK;
+                result = TlsCertificateAcceptance.Accept;
             }
             else if (pop3.notificationsEnabled)
             {
@@ -436,7 +436,7 @@ namespace AlsaVia.Pop3
 
             // Only an OK result is remembered. Any other result leaves the previously accepted
             // certificate cached.
-            if (result == TlsCertificateAcceptance.OK)
+            if (result == TlsCertificateAcceptance.Accept)
             {
                 lastValidPublicKeyInfoString = hashString;
             }
