@@ -1,3 +1,5 @@
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using AlsaVia.Legacy;
 using AlsaVia.Mail;
@@ -248,5 +250,46 @@ public class Pop3Tests
 		Assert.StartsWith("+OK", lines[0]);
 		Assert.Equal(new[] { "1", "2" }, lines.Skip(1).Select(l => l.Split(' ')[0]));
 		Assert.Throws<InvalidOperationException>(() => pop3.ReadResponse());
+	}
+
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void MissingEndOfDataLine_AcceptedOnlyWhenIgnoringInvalidEndings(bool ignore)
+	{
+		// A scripted server whose RETR answer ends in "." without CRLF (and, after it, nothing).
+		TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+		listener.Start();
+		Task server = Task.Run(() =>
+		{
+			using TcpClient client = listener.AcceptTcpClient();
+			NetworkStream stream = client.GetStream();
+			StreamReader reader = new StreamReader(stream, Encoding.ASCII);
+			foreach (string reply in new[] { "+OK ready\r\n", "+OK\r\n", "+OK\r\n", "+OK\r\nSubject: x\r\n\r\nbody\r\n." })
+			{
+				stream.Write(Encoding.ASCII.GetBytes(reply));
+				reader.ReadLine();
+			}
+			reader.ReadLine();
+		});
+		using (Pop3 pop3 = new Pop3 { Timeout = 1000 })
+		{
+			pop3.Settings.IgnoreInvalidEndings = ignore;
+			pop3.ConnectCore(Host, ((IPEndPoint)listener.LocalEndpoint).Port, null, Pop3Security.Unsecure);
+			pop3.Login("user", "password", Pop3Authentication.ClearText);
+			MemoryStream output = new MemoryStream();
+			if (ignore)
+			{
+				pop3.GetMessage(1, output);
+				Assert.Equal("Subject: x\r\n\r\nbody\r\n", Encoding.ASCII.GetString(output.ToArray()));
+			}
+			else
+			{
+				Assert.Equal(Pop3ExceptionStatus.Timeout, Assert.Throws<Pop3Exception>(() => pop3.GetMessage(1, output)).Status);
+				Assert.False(pop3.IsConnected);
+			}
+		}
+		server.Wait(5000);
+		listener.Stop();
 	}
 }

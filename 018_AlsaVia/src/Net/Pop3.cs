@@ -1067,6 +1067,13 @@ namespace AlsaVia.Net
 						handler(this, new Pop3TransferProgressEventArgs(transferState, transferred, count));
 				}
 			}
+			catch
+			{
+				// Whatever fails mid-data (the output, the server) leaves the rest of it unread:
+				// the session cannot go on.
+				CloseChannel();
+				throw;
+			}
 			finally
 			{
 				transferState = Pop3TransferState.None;

@@ -38,12 +38,22 @@ namespace AlsaVia.Net
 			get { return !IsComplete && ((tail & 0xffffff) == 0x0d0a2e || tail == 0x0d0a2e0d); }
 		}
 
+		/// <summary>
+		/// Fed to the reader line by line, so nothing after the terminating line is taken.
+		/// </summary>
 		public void Write(byte[] buffer, int offset, int count)
 		{
-			reader.Write(buffer, offset, count);
-			for (int i = offset; i < offset + count; i++)
+			int end = offset + count;
+			while (offset < end && !IsComplete)
 			{
-				tail = (tail << 8) | buffer[i];
+				int lineEnd = System.Array.IndexOf(buffer, (byte)'\n', offset, end - offset);
+				int length = (lineEnd < 0 ? end : lineEnd + 1) - offset;
+				reader.Write(buffer, offset, length);
+				for (int i = offset; i < offset + length; i++)
+				{
+					tail = (tail << 8) | buffer[i];
+				}
+				offset += length;
 			}
 		}
 
