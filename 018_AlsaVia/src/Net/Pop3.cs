@@ -217,13 +217,13 @@ namespace AlsaVia.Net
 				throw ArgumentErrors.ArgumentOutOfRange("serverPort", serverPort, "Port is out of range of valid values.");
 			try
 			{
-				if (!LicenseKeyInitializer.TrySetLicenseKey())
+				if (!LicenseKeyProvider.SetLicenseKeyFromLocation())
 				{
 					WriteLog(LogLevel.Info, "Info", "The component is not licensed.");
 					throw new Pop3Exception("The component is not licensed.");
 				}
 			}
-			catch (LicensingException exception)
+			catch (LicenseException exception)
 			{
 				WriteLog(LogLevel.Info, "Info", exception.Message);
 				throw new Pop3Exception(exception.Message, exception);
