@@ -261,6 +261,7 @@ namespace AlsaVia.Net
 				catch (Exception e)
 				{
 					CloseChannel();
+					SetState(Pop3State.Disconnected);
 					throw Translate(e, Pop3ExceptionStatus.ConnectFailure);
 				}
 			}
