@@ -167,10 +167,12 @@ namespace AlsaVia.IO.Compression
 
 		public static void SetFileTimes(string filePath, ZipItem item, FileItemDateTimeType times)
 		{
-			if ((times & FileItemDateTimeType.LastWriteTime) != 0 && item.LastWriteTime != null)
-				File.SetLastWriteTime(filePath, item.LastWriteTime.Value);
+			// The creation time goes first: where a system cannot keep it, setting it moves the
+			// last write time.
 			if ((times & FileItemDateTimeType.CreationTime) != 0 && item.CreationTime != null)
 				File.SetCreationTime(filePath, item.CreationTime.Value);
+			if ((times & FileItemDateTimeType.LastWriteTime) != 0 && item.LastWriteTime != null)
+				File.SetLastWriteTime(filePath, item.LastWriteTime.Value);
 			if ((times & FileItemDateTimeType.LastAccessTime) != 0 && item.LastAccessTime != null)
 				File.SetLastAccessTime(filePath, item.LastAccessTime.Value);
 		}

@@ -219,6 +219,7 @@ namespace AlsaVia.Tests
             string one = Path.Combine(_dir, "one.txt");
             zip.ExtractFile("/texts/sub/c.txt", one);
             Assert.Equal(Sample(3000), File.ReadAllBytes(one));
+            Assert.Equal(zip["/texts/sub/c.txt"].LastWriteTime, File.GetLastWriteTime(one));
 
             string target = Path.Combine(_dir, "out");
             Directory.CreateDirectory(Path.Combine(target, "texts"));
@@ -294,11 +295,12 @@ namespace AlsaVia.Tests
         }
 
         [Fact]
-        public void DelayedSavesStreamItemsAndCorruptDataFailsItsCrc()
+        public void DelayedZip64StreamItemsAndCorruptDataFailsItsCrc()
         {
             string path = Path.Combine(_dir, "delayed.zip");
             using (var zip = OpenZip(path))
             {
+                zip.Options.Zip64Mode = Zip64Mode.Always; // Zip64 extra fields and end records, small data
                 zip.SaveMode = ArchiveSaveMode.Delayed;
                 zip.CompressionLevel = 0;
                 // A stream's length is unknown up front: its sizes follow the data in a descriptor.
