@@ -354,6 +354,9 @@ namespace AlsaVia.IO.Compression
 			ZipFileRecord r = ZipFileRecord.CreateNew(this, path, false, attr, method, flags, versionNeeded, attributes, zip64);
 			r.HeaderOffset = NextHeaderOffset;
 			_entries.Records.Add(r);
+			// The item's data goes where the central directory stood.
+			_entries.IsModified = true;
+			_entries.IsCommitted = false;
 			return r;
 		}
 
@@ -431,13 +434,24 @@ namespace AlsaVia.IO.Compression
 		/// <summary>A record's time or comment changed: its local header is rewritten in place.</summary>
 		internal void Update(ZipFileRecord record, bool immediate)
 		{
-			if (record.State == ZipRecordState.Committed && !record.HasDataDescriptor)
+			if (record.State == ZipRecordState.Committed && !record.IsVirtual)
 			{
-				Stream.Position = record.HeaderOffset;
 				byte[] header = record.GetLocalHeader();
-				Stream.Write(header, 0, header.Length);
+				if (header.Length == record.DataStart - record.HeaderOffset)
+				{
+					Stream.Position = record.HeaderOffset;
+					Stream.Write(header, 0, header.Length);
+				}
+				else
+				{
+					// A header that grew (e.g. a new extra field) no longer fits: the file is rewritten.
+					Layout = ArchiveLayout.NeedsShrink;
+				}
 			}
-			Changed(immediate ? CommitMode.Immediate : CommitMode.Deferred);
+			if (immediate && Layout == ArchiveLayout.NeedsShrink)
+				Shrink(ArchiveOperation.Save, CommitMode.Immediate);
+			else
+				Changed(immediate ? CommitMode.Immediate : CommitMode.Deferred);
 		}
 
 		/// <summary>Writes the central directory and the end records after the item data.</summary>
@@ -527,6 +541,7 @@ namespace AlsaVia.IO.Compression
 						s.Position = pos;
 						byte[] header = r.GetLocalHeader();
 						s.Write(header, 0, header.Length);
+						r.DataStart = s.Position;
 						StreamHelper.Copy(temp, s, r.CompressedLength);
 						if (r.HasDataDescriptor)
 						{

@@ -243,9 +243,10 @@ namespace AlsaVia.Tests
                 zip.Delete("/texts/sub", SearchMode.Recurse);
                 zip.Move("/texts/a.txt", "/moved/renamed.txt");
                 zip.Move("/sub", "/other/");
+                zip["/made"].Rename("built");
             }
             Assert.Equal(0, Run("unzip", "-tq " + path).code);
-            Assert.Equal(new[] { "made/", "moved/renamed.txt", "other/sub/", "other/sub/c.txt", "other/sub/deep/", "other/sub/deep/d.txt", "texts/" }, UnzipNames(path));
+            Assert.Equal(new[] { "built/", "moved/renamed.txt", "other/sub/", "other/sub/c.txt", "other/sub/deep/", "other/sub/deep/d.txt", "texts/" }, UnzipNames(path));
             using var again = OpenZip(path);
             Assert.Equal(Sample(50_000), again["/moved/renamed.txt"].ExtractToArray());
         }
