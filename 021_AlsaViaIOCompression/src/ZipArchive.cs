@@ -554,7 +554,7 @@ namespace AlsaVia.IO.Compression
                 var method = (AsyncOperationMethod)obj._asyncResult.OperationId;
                 bool raiseEvents;
                 AsyncOperationRunner worker;
-                // AsyncOperationRunner and result are cleared under the lock before completion events are
+                // Worker and result are cleared under the lock before completion events are
                 // raised, so a handler may start the next async operation.
                 lock (obj._lockObject)
                 {
