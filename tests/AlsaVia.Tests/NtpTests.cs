@@ -71,8 +71,7 @@ namespace AlsaVia.Tests
 			time.UseTcp = true;
 			Assert.Contains("probably down", Assert.Throws<TimeException>(() => time.GetTime()).Message);
 			Assert.Contains("Socket error", Assert.Throws<TimeException>(() => Client<Time>(37, "no-such-host.invalid").GetTime()).Message);
-			// Ntp's own path does not map connect errors: the socket error itself comes out.
-			Assert.NotEqual(0, Assert.Throws<ErrorCodeException>(() => Client<Ntp>(123, "no-such-host.invalid").GetTime()).ErrorCode);
+			Assert.Contains("Socket error", Assert.Throws<NtpException>(() => Client<Ntp>(123, "no-such-host.invalid").GetTime()).Message);
 		}
 
 		// A one-shot server that answers an NTP request with the given reply.

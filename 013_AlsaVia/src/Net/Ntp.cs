@@ -96,7 +96,15 @@ namespace AlsaVia.Net
 		{
 			using (SocketChannel channel = CreateChannel())
 			{
-				channel.Connect();
+				try
+				{
+					channel.Connect();
+				}
+				catch (ErrorCodeException exception)
+				{
+					ThrowSocketError(exception);
+					throw;
+				}
 				SendRequest(channel);
 				NtpPacket packet = ReceiveResponse(channel);
 				return new NtpResponse(packet);
