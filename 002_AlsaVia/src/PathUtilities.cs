@@ -6,6 +6,7 @@ using System.Text.RegularExpressions;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
+using AlsaVia.FileSystem;
 
 namespace AlsaVia
 {
@@ -422,7 +423,7 @@ namespace AlsaVia
                     value2 = new DateTime(value2.Year, value2.Month, value2.Day, value2.Hour, value2.Minute, value2.Second & -2);
                     break;
                 default:
-                    throw ArgumentChecks.ArgumentOutOfRange("granularity", granularity, "Invalid enum value.");
+                    throw ArgumentChecks.CreateArgumentOutOfRange("granularity", granularity, "Invalid enum value.");
             }
             return new int?(value.CompareTo(value2));
         }
