@@ -11,5 +11,11 @@ namespace AlsaVia
 		{
 			return new ArgumentOutOfRangeException(paramName, actualValue, message);
 		}
+
+		/// <summary>The message of a component whose licence check refused it.</summary>
+		public static string GetNotLicensedMessage(string componentName)
+		{
+			return componentName + " is not licensed.";
+		}
 	}
 }

@@ -242,7 +242,7 @@ namespace AlsaVia.Net
     }
 
     /// <summary>
-    /// While an asynchronous operation owns a runner, handlers run through ReportProgressAndWait,
+    /// While an asynchronous operation owns a runner, handlers run through PostEventAndWait,
     /// which blocks the worker until the handler returns, unless Settings asks for events on the
     /// current thread. Without a runner, handlers run directly.
     /// </summary>
@@ -250,7 +250,7 @@ namespace AlsaVia.Net
       where T : EventArgs
     {
       if (operationRunner != null && !Settings.RaiseEventsFromCurrentThread)
-        operationRunner.ReportProgressAndWait(eventHandler, sender);
+        operationRunner.PostEventAndWait<T>(eventHandler.Invoke, sender);
       else
         eventHandler(sender);
     }
