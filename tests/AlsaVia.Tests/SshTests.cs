@@ -114,6 +114,24 @@ public sealed class SshTests : IDisposable
 	}
 
 	[Theory, MemberData(nameof(Servers))]
+	public void KeyboardInteractiveAnswersThroughAuthenticationRequest(string host)
+	{
+		using var ssh = Connect(host);
+		var prompts = new List<string>();
+		ssh.AuthenticationRequest += (s, e) =>
+		{
+			foreach (var request in e.Requests)
+			{
+				prompts.Add(request.Prompt);
+				request.Response = request.IsSecret ? Password(host) : User(host);
+			}
+		};
+		ssh.Login(User(host));
+		Assert.True(ssh.IsAuthenticated);
+		Assert.Contains(prompts, p => p.Contains("assword"));
+	}
+
+	[Theory, MemberData(nameof(Servers))]
 	public void WrongPasswordEndsInSshException(string host)
 	{
 		using var ssh = Connect(host);

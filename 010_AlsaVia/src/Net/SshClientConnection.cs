@@ -294,8 +294,8 @@ namespace AlsaVia.Net
 			});
 		}
 
-		/// <summary>A connection-protocol message written by a delegate.</summary>
-		private sealed class Message : SshMessage
+		/// <summary>A message written by a delegate.</summary>
+		internal sealed class Message : SshMessage
 		{
 			private readonly Action<ByteBuffer> body;
 

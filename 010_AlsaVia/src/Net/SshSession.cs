@@ -169,14 +169,24 @@ namespace AlsaVia.Net
 			state = SshState.Ready;
 		}
 
+		/// <summary>
+		/// Logs in by keyboard-interactive: the server's prompts are answered through the
+		/// AuthenticationRequest event.
+		/// </summary>
 		public void Authenticate(string userName)
 		{
-			Authenticate(userName, null, null);
+			if (transport == null || !negotiated)
+				throw new InvalidOperationException("Session has not been negotiated.");
+			if (authenticated)
+				throw new InvalidOperationException("Already authenticated.");
+			this.userName = userName;
+			authentication.Begin(new InteractiveAuthentication(this, userName));
+			WaitFor(() => authenticated, "Authentication timed out.");
 		}
 
 		/// <summary>
 		/// Logs in with a private key and/or a password; keyboard-interactive is answered with
-		/// the password when the server asks for it alone.
+		/// the password when the server asks for it alone (008's ClientAuthenticationHandler).
 		/// </summary>
 		public void Authenticate(string userName, string password, SshPrivateKey privateKey)
 		{
@@ -436,6 +446,88 @@ namespace AlsaVia.Net
 			public override SshService CreateService()
 			{
 				return inner.CreateService();
+			}
+		}
+
+		/// <summary>
+		/// Keyboard-interactive login (RFC 4256): each SSH_MSG_USERAUTH_INFO_REQUEST is shown to
+		/// OnAuthenticationRequest and its answers sent back; prompts left unanswered (Ignore)
+		/// end the login.
+		/// </summary>
+		private sealed class InteractiveAuthentication : SshAuthenticationHandler
+		{
+			private const int ServiceAccept = 6, Failure = 51, Success = 52, Banner = 53, InfoRequest = 60;
+			private readonly SshSession owner;
+			private readonly string user;
+
+			public InteractiveAuthentication(SshSession owner, string user)
+			{
+				this.owner = owner;
+				this.user = user;
+			}
+
+			public override string UserName { get { return user; } }
+
+			private void Send(int type, Action<ByteBuffer> body)
+			{
+				owner.transport.SendPacket(new ClientConnection.Message(type, body));
+			}
+
+			public override void Start()
+			{
+				Send(5, b => b.WriteString("ssh-userauth"));
+			}
+
+			public override bool ProcessPacket(MessageType messageType, ByteBuffer buffer)
+			{
+				switch ((int)messageType)
+				{
+					case ServiceAccept:
+						Send(50, b =>
+						{
+							b.WriteString(user ?? "");
+							b.WriteString(owner.connection.ServiceName);
+							b.WriteString("keyboard-interactive");
+							b.WriteString("");
+							b.WriteString("");
+						});
+						return true;
+					case InfoRequest:
+					{
+						string name = buffer.ReadString(), instruction = buffer.ReadString();
+						buffer.ReadString();
+						SshAuthnRequestInfo[] requests = new SshAuthnRequestInfo[buffer.ReadUInt32()];
+						for (int i = 0; i < requests.Length; i++)
+						{
+							string prompt = buffer.ReadString();
+							requests[i] = new SshAuthnRequestInfo(prompt, !buffer.ReadBoolean());
+						}
+						SshAuthnRequestEventArgs e = new SshAuthnRequestEventArgs(name, instruction, requests);
+						owner.OnAuthenticationRequest(e);
+						if (e.Ignored)
+							throw new AlsaVia.Net.Protocols.Ssh.SshException(true, SftpPacketType.Remove, "Authentication failed, the prompts were not answered.");
+						Send(61, b =>
+						{
+							b.WriteUInt32((uint)requests.Length);
+							foreach (SshAuthnRequestInfo request in requests)
+								b.WriteString(request.Response ?? "");
+						});
+						return true;
+					}
+					case Banner:
+						owner.OnBannerReceived(new SshMessageEventArgs(buffer.ReadString()));
+						return true;
+					case Failure:
+						throw new AlsaVia.Net.Protocols.Ssh.SshException(true, SftpPacketType.Remove, "Authentication failed, invalid credentials.");
+					case Success:
+						return false;
+				}
+				throw new AlsaVia.Net.Protocols.Ssh.SshException(true, SftpPacketType.Version, "Unexpected packet received.");
+			}
+
+			public override SshService CreateService()
+			{
+				return owner.transport.AcceptService(owner.connection.ServiceName);
 			}
 		}
 
