@@ -154,6 +154,15 @@ public sealed class SshTests : IDisposable
 		Assert.Equal(127, shell.GetExitCode());
 	}
 
+	// The Legacy Begin/End extensions over Ssh's asynchronous operations.
+	[Fact]
+	public void CommandThroughBeginEnd()
+	{
+		using var ssh = Login("sshd");
+		IAsyncResult result = AlsaVia.Legacy.SshExtensions.BeginRunCommand(ssh, "echo begun", null, null);
+		Assert.Equal("begun\n", AlsaVia.Legacy.SshExtensions.EndRunCommand(ssh, result));
+	}
+
 	[Theory, MemberData(nameof(Servers))]
 	public void ShellThroughScripting(string host)
 	{

@@ -29,7 +29,7 @@ namespace AlsaVia.Legacy
             // Only the server name is passed on, so the port is chosen by the Core method rather
             // than by this wrapper; the overload taking serverPort is the one to use for a
             // non-standard port.
-            return instance.BeginConnectCore(serverName, callback, state);
+            return instance.BeginConnect(serverName, callback, state);
         }
 
         /// <summary>
@@ -45,7 +45,7 @@ namespace AlsaVia.Legacy
         {
             // Forwards the port unchanged, so any range check on serverPort happens in the Core
             // method and not here.
-            return instance.BeginConnectCore(serverName, serverPort, callback, state);
+            return instance.BeginConnectWithPort(serverName, serverPort, callback, state);
         }
 
         /// <summary>
@@ -64,7 +64,7 @@ namespace AlsaVia.Legacy
             // Kept callable for existing callers, but hidden from the editor and marked obsolete;
             // the parameters passed here are handed to the Core method directly, apart from the
             // Settings.SshParameters path that the obsolete message points to.
-            return instance.BeginConnectCore(serverName, serverPort, parameters, callback, state);
+            return instance.BeginConnectWithParameters(serverName, serverPort, parameters, callback, state);
         }
 
         /// <summary>
@@ -77,7 +77,7 @@ namespace AlsaVia.Legacy
             // Every Begin method in this class returns the IAsyncResult from its Core counterpart,
             // so the matching End method must receive that same object; an IAsyncResult from
             // another operation or another instance is passed through here without any check.
-            instance.EndConnectCore(asyncResult);
+            instance.EndConnect(asyncResult);
         }
 
         /// <summary>
@@ -91,7 +91,7 @@ namespace AlsaVia.Legacy
         {
             // Disconnect follows the same pairing rule as connect: the returned result is meant
             // for EndDisconnect on this same instance.
-            return instance.BeginDisconnectCore(callback, state);
+            return instance.BeginDisconnect(callback, state);
         }
 
         /// <summary>
@@ -103,7 +103,7 @@ namespace AlsaVia.Legacy
         {
             // Any failure of the disconnect surfaces from the Core method when this End call is
             // made, not from BeginDisconnect.
-            instance.EndDisconnectCore(asyncResult);
+            instance.EndDisconnect(asyncResult);
         }
 
         #endregion
@@ -123,7 +123,7 @@ namespace AlsaVia.Legacy
             // This overload supplies no credentials, so the remarks require the
             // AuthenticationRequest event to be registered before the call; the matching error
             // text in SshErrorMessages covers the case where it is not.
-            return instance.BeginLoginCore(callback, state);
+            return instance.BeginLogin(callback, state);
         }
 
         /// <summary>
@@ -138,7 +138,7 @@ namespace AlsaVia.Legacy
         {
             // Only a user name is given, so any further credentials are left to the Core method to
             // obtain.
-            return instance.BeginLoginCore(userName, callback, state);
+            return instance.BeginLoginWithUser(userName, callback, state);
         }
 
         /// <summary>
@@ -154,7 +154,7 @@ namespace AlsaVia.Legacy
         {
             // Password login forwards both values untouched; any empty or null handling belongs to
             // the Core method.
-            return instance.BeginLoginCore(userName, password, callback, state);
+            return instance.BeginLoginWithPassword(userName, password, callback, state);
         }
 
         /// <summary>
@@ -170,7 +170,7 @@ namespace AlsaVia.Legacy
         {
             // Key-based login forwards the private key object as given; this wrapper does not
             // inspect or load it.
-            return instance.BeginLoginCore(userName, privateKey, callback, state);
+            return instance.BeginLoginWithKey(userName, privateKey, callback, state);
         }
 
         /// <summary>
@@ -202,7 +202,7 @@ namespace AlsaVia.Legacy
         {
             // GSSAPI login takes no user name here; the SshErrorMessages text notes that a target
             // host name is needed for GSSAPI authentication.
-            return instance.BeginLoginCore(credentials, callback, state);
+            return instance.BeginLoginGssApi(credentials, callback, state);
         }
 
         /// <summary>
@@ -213,7 +213,7 @@ namespace AlsaVia.Legacy
         public static void EndLogin(this Ssh instance, IAsyncResult asyncResult)
         {
             // All BeginLogin overloads end here, whichever credentials they started with.
-            instance.EndLoginCore(asyncResult);
+            instance.EndLogin(asyncResult);
         }
         #endregion
 
@@ -232,7 +232,7 @@ namespace AlsaVia.Legacy
         {
             // Outgoing tunnels listen on the local end-point and have the remote host connect to
             // the target; both end-points are passed as given.
-            return instance.BeginStartOutgoingTunnelCore(localEndPoint, targetEndPoint, callback, state);
+            return instance.BeginStartOutgoingTunnel(localEndPoint, targetEndPoint, callback, state);
         }
 
         /// <summary>
@@ -250,7 +250,7 @@ namespace AlsaVia.Legacy
         {
             // The host-name overload forwards names and ports unchanged, so name resolution and
             // port validation are up to the Core method.
-            return instance.BeginStartOutgoingTunnelCore(localHostName, localPort, targetHostName, targetPort, callback, state);
+            return instance.BeginStartOutgoingTunnelByName(localHostName, localPort, targetHostName, targetPort, callback, state);
         }
 
         /// <summary>
@@ -280,7 +280,7 @@ namespace AlsaVia.Legacy
         {
             // Returns the tunnel created by whichever BeginStartOutgoingTunnel overload produced
             // this asyncResult.
-            return instance.EndStartOutgoingTunnelCore(asyncResult);
+            return instance.EndStartOutgoingTunnel(asyncResult);
         }
 
         #endregion
@@ -300,7 +300,7 @@ namespace AlsaVia.Legacy
         {
             // Incoming tunnels reverse the direction: the server listens on remoteEndPoint and
             // connects back through the tunnel to targetEndPoint on the client side.
-            return instance.BeginStartIncomingTunnelCore(remoteEndPoint, targetEndPoint, callback, state);
+            return instance.BeginStartIncomingTunnel(remoteEndPoint, targetEndPoint, callback, state);
         }
 
         /// <summary>
@@ -317,7 +317,7 @@ namespace AlsaVia.Legacy
         {
             // The remote address is a string here, so the Core method decides how the server
             // should interpret it.
-            return instance.BeginStartIncomingTunnelCore(remoteAddress, remotePort, targetEndPoint, callback, state);
+            return instance.BeginStartIncomingTunnelByAddress(remoteAddress, remotePort, targetEndPoint, callback, state);
         }
 
         /// <summary>
@@ -333,7 +333,7 @@ namespace AlsaVia.Legacy
         public static IAsyncResult BeginStartIncomingTunnel(this Ssh instance, IPEndPoint remoteEndPoint, string targetHostName, int targetPort, AsyncCallback callback, object state)
         {
             // The target is named by host and port, and the remote side by an end-point.
-            return instance.BeginStartIncomingTunnelCore(remoteEndPoint, targetHostName, targetPort, callback, state);
+            return instance.BeginStartIncomingTunnelToHost(remoteEndPoint, targetHostName, targetPort, callback, state);
         }
 
         /// <summary>
@@ -364,7 +364,7 @@ namespace AlsaVia.Legacy
             // An SshErrorMessages text says an incoming tunnel cannot be set up once a custom
             // ForwardingRequest handler is registered; such a failure would surface from this
             // call.
-            return instance.EndStartIncomingTunnelCore(asyncResult);
+            return instance.EndStartIncomingTunnel(asyncResult);
         }
         #endregion
 
@@ -382,7 +382,7 @@ namespace AlsaVia.Legacy
         {
             // StartCommand gives back an interactive Shell for the command, whereas RunCommand
             // only collects its output.
-            return instance.BeginStartCommandCore(command, callback, state);
+            return instance.BeginStartCommand(command, callback, state);
         }
 
         /// <summary>
@@ -395,7 +395,7 @@ namespace AlsaVia.Legacy
         {
             // The returned Shell stays open for interaction, so the caller takes responsibility
             // for it.
-            return instance.EndStartCommandCore(asyncResult);
+            return instance.EndStartCommand(asyncResult);
         }
 
         /// <summary>
@@ -409,7 +409,7 @@ namespace AlsaVia.Legacy
         public static IAsyncResult BeginRunCommand(this Ssh instance, string command, AsyncCallback callback, object state)
         {
             // Use this instead of StartCommand when only the final output text is needed.
-            return instance.BeginRunCommandCore(command, callback, state);
+            return instance.BeginRunCommand(command, callback, state);
         }
 
         /// <summary>
@@ -421,7 +421,7 @@ namespace AlsaVia.Legacy
         public static string EndRunCommand(this Ssh instance, IAsyncResult asyncResult)
         {
             // Returns the command output as one string once the operation ends.
-            return instance.EndRunCommandCore(asyncResult);
+            return instance.EndRunCommand(asyncResult);
         }
         #endregion
 
@@ -439,7 +439,7 @@ namespace AlsaVia.Legacy
         {
             // The mode is forwarded unchanged; the resulting Shell is picked up with
             // EndStartShell.
-            return instance.BeginStartShellCore(mode, callback, state);
+            return instance.BeginStartShell(mode, callback, state);
         }
 
         /// <summary>
@@ -452,7 +452,7 @@ namespace AlsaVia.Legacy
         {
             // Only results from BeginStartShell belong here; scripting and virtual terminal
             // sessions have their own End methods.
-            return instance.EndStartShellCore(asyncResult);
+            return instance.EndStartShell(asyncResult);
         }
 
         /// <summary>
@@ -465,7 +465,7 @@ namespace AlsaVia.Legacy
         public static IAsyncResult BeginStartScripting(this Ssh instance, AsyncCallback callback, object state)
         {
             // With no command or options, every default is left to the Core method.
-            return instance.BeginStartScriptingCore(callback, state);
+            return instance.BeginStartScripting(callback, state);
         }
 
         /// <summary>
@@ -479,7 +479,7 @@ namespace AlsaVia.Legacy
         public static IAsyncResult BeginStartScripting(this Ssh instance, string command, AsyncCallback callback, object state)
         {
             // The command is optional, so a null value is forwarded as it is.
-            return instance.BeginStartScriptingCore(command, callback, state);
+            return instance.BeginStartScriptingWithCommand(command, callback, state);
         }
 
         /// <summary>
@@ -493,7 +493,7 @@ namespace AlsaVia.Legacy
         public static IAsyncResult BeginStartScripting(this Ssh instance, TerminalOptions options, AsyncCallback callback, object state)
         {
             // Terminal options are forwarded without a command line.
-            return instance.BeginStartScriptingCore(options, callback, state);
+            return instance.BeginStartScriptingWithOptions(options, callback, state);
         }
 
         /// <summary>
@@ -509,7 +509,7 @@ namespace AlsaVia.Legacy
         {
             // Command and options are both forwarded; the terminal size is left to the Core
             // default.
-            return instance.BeginStartScriptingCore(command, options, callback, state);
+            return instance.BeginStartScriptingWithCommandAndOptions(command, options, callback, state);
         }
 
         /// <summary>
@@ -539,7 +539,7 @@ namespace AlsaVia.Legacy
         {
             // Returns a Scripting object, not a Shell, so the result must be paired with a
             // BeginStartScripting overload.
-            return instance.EndStartScriptingCore(asyncResult);
+            return instance.EndStartScripting(asyncResult);
         }
         #endregion
 
@@ -555,7 +555,7 @@ namespace AlsaVia.Legacy
         public static IAsyncResult BeginStartVirtualTerminal(this Ssh instance, AsyncCallback callback, object state)
         {
             // Defaults for options and size are chosen by the Core method.
-            return instance.BeginStartVirtualTerminalCore(callback, state);
+            return instance.BeginStartVirtualTerminal(callback, state);
         }
 
         /// <summary>
@@ -569,7 +569,7 @@ namespace AlsaVia.Legacy
         public static IAsyncResult BeginStartVirtualTerminal(this Ssh instance, TerminalOptions options, AsyncCallback callback, object state)
         {
             // Options are forwarded and the terminal size is left at the Core default.
-            return instance.BeginStartVirtualTerminalCore(options, callback, state);
+            return instance.BeginStartVirtualTerminalWithOptions(options, callback, state);
         }
 
         /// <summary>
@@ -599,7 +599,7 @@ namespace AlsaVia.Legacy
         {
             // Returns a VirtualTerminal, and only accepts results from the
             // BeginStartVirtualTerminal overloads.
-            return instance.EndStartVirtualTerminalCore(asyncResult);
+            return instance.EndStartVirtualTerminal(asyncResult);
         }
         #endregion
     }
