@@ -147,11 +147,10 @@ namespace AlsaVia.Tests
             string dir = Directory.CreateTempSubdirectory("alsavia-rb").FullName;
             var rb = Task.Run(() => Run($"rb < {pty.B} > {pty.B}", dir));
             byte[] data = Data(5000);
+            // rb flushes the pty (TCIOFLUSH) right after its last ACK, which a pty can lose, so the
+            // batch is ended by closing the sender (CAN) once the file is through.
             using (FileSender sender = vt.Transfers.StartSender())
-            {
                 sender.Send(new MemoryStream(data), "sent.bin", data.Length, DateTime.UtcNow);
-                sender.Finish();
-            }
             rb.Wait();
             Assert.Equal(data, File.ReadAllBytes(Path.Combine(dir, "sent.bin")));
             Directory.Delete(dir, true);
