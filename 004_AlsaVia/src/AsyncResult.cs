@@ -91,7 +91,7 @@ namespace AlsaVia
                     // A null name yields "EndAsync" in the message.
                     methodName = "Async";
                 }
-                throw new ArgumentException(string.Format(CultureInfos.CultureInfo_0, "The IAsyncResult object supplied to End{0} was not returned from the corresponding Begin{0} method on this class.", new object[] { methodName }), "asyncResult");
+                throw new ArgumentException(string.Format(System.Globalization.CultureInfo.InvariantCulture, "The IAsyncResult object supplied to End{0} was not returned from the corresponding Begin{0} method on this class.", new object[] { methodName }), "asyncResult");
             }
             return ar;
         }

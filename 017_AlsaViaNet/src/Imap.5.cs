@@ -5,56 +5,55 @@ using System.IO;
 using System.Net.Sockets;
 using System.Text;
 
-using AlsaVia.Connection;
 using AlsaVia.Mail;
 using AlsaVia.Mime;
 using AlsaVia.Mime.Headers;
 
 namespace AlsaVia.Net
 {
-    public partial class Imap : ClientConnector, IDisposable
+    public partial class Imap : NetConnection, IDisposable
     {
         string StoreMessageCore(string folder, MimeMessage message, ImapMessageFlags flags, string[] keywords)
         {
-            ___ddZ2C();
+            LockOperation();
             try
             {
-                ___ddG2D();
+                EnsureAuthenticated();
                 // The message is cloned before it is stored, so the caller's instance is not
                 // changed by the store step.
-                return ___ddM3D(folder, (MimeMessage)message.Clone(), flags, keywords);
+                return AppendMimeMessage(folder, (MimeMessage)message.Clone(), flags, keywords);
             }
             catch (Exception ex)
             {
-                ___ddF3C(ex);
+                HandleException(ex);
                 throw;
             }
             finally
             {
-                ___ddB2C();
+                UnlockOperation();
             }
         }
 
         string StoreMessageCore(string folder, MailMessage message, ImapMessageFlags flags, string[] keywords)
         {
-            ___ddZ2C();
+            LockOperation();
             try
             {
-                ___ddG2D();
-                return ___ddM3D(folder, message.ToMimeMessage(), flags, keywords);
+                EnsureAuthenticated();
+                return AppendMimeMessage(folder, message.ToMimeMessage(), flags, keywords);
             }
             catch (Exception ex)
             {
-                ___ddF3C(ex);
+                HandleException(ex);
                 throw;
             }
             finally
             {
-                ___ddB2C();
+                UnlockOperation();
             }
         }
 
-        [___ddUG]
+        [MethodStyle]
         public string StoreMessage(string folder, MailMessage message, ImapMessageFlags flags, params string[] keywords)
         {
             if (folder == null)
@@ -97,24 +96,24 @@ namespace AlsaVia.Net
                 body = "";
             }
             mime.SetContent(body);
-            ___ddZ2C();
+            LockOperation();
             try
             {
-                ___ddG2D();
-                return ___ddM3D(folder, mime, flags, keywords);
+                EnsureAuthenticated();
+                return AppendMimeMessage(folder, mime, flags, keywords);
             }
             catch (Exception ex)
             {
-                ___ddF3C(ex);
+                HandleException(ex);
                 throw;
             }
             finally
             {
-                ___ddB2C();
+                UnlockOperation();
             }
         }
 
-        [___ddUG]
+        [MethodStyle]
         public string StoreMessage(string folder, string from, string to, string subject, string body, ImapMessageFlags flags, params string[] keywords)
         {
             if (folder == null)
@@ -130,29 +129,29 @@ namespace AlsaVia.Net
 
         string StoreMessageCore(string folder, Stream input, ImapMessageFlags flags, string[] keywords)
         {
-            ___ddZ2C();
+            LockOperation();
             try
             {
-                ___ddG2D();
+                EnsureAuthenticated();
                 MimeMessage mime = new MimeMessage();
                 // Loaded messages accept any boundary form so that input from other sources still
                 // parses before it is stored.
                 mime.Options = MimeOptions.AllowAnyMessageBoundary;
                 mime.Load(input);
-                return ___ddM3D(folder, mime, flags, keywords);
+                return AppendMimeMessage(folder, mime, flags, keywords);
             }
             catch (Exception ex)
             {
-                ___ddF3C(ex);
+                HandleException(ex);
                 throw;
             }
             finally
             {
-                ___ddB2C();
+                UnlockOperation();
             }
         }
 
-        [___ddUG]
+        [MethodStyle]
         public string StoreMessage(string folder, Stream input, ImapMessageFlags flags, params string[] keywords)
         {
             if (folder == null)
@@ -172,24 +171,24 @@ namespace AlsaVia.Net
 
         string StoreRawMessageCore(string folder, Stream input, ImapMessageFlags flags, MailDateTime internalDate, string[] keywords)
         {
-            ___ddZ2C();
+            LockOperation();
             try
             {
-                ___ddG2D();
-                return ___ddM3D(folder, input, flags, internalDate, keywords);
+                EnsureAuthenticated();
+                return AppendMessageData(folder, input, flags, internalDate, keywords);
             }
             catch (Exception ex)
             {
-                ___ddF3C(ex);
+                HandleException(ex);
                 throw;
             }
             finally
             {
-                ___ddB2C();
+                UnlockOperation();
             }
         }
 
-        [___ddUG]
+        [MethodStyle]
         public string StoreRawMessage(string folder, Stream input, ImapMessageFlags flags, MailDateTime internalDate, params string[] keywords)
         {
             if (folder == null)
@@ -218,7 +217,7 @@ namespace AlsaVia.Net
             return StoreRawMessageCore(folder, input, flags, internalDate, keywords);
         }
 
-        [___ddUG]
+        [MethodStyle]
         public string StoreMessage(string folder, string path, ImapMessageFlags flags, params string[] keywords)
         {
             if (folder == null)
@@ -238,27 +237,27 @@ namespace AlsaVia.Net
 
         string StoreMessageCore(string folder, string path, ImapMessageFlags flags, string[] keywords)
         {
-            ___ddZ2C();
+            LockOperation();
             try
             {
-                ___ddG2D();
+                EnsureAuthenticated();
                 MimeMessage mime = new MimeMessage();
                 mime.Options = MimeOptions.AllowAnyMessageBoundary;
                 mime.Load(path);
-                return ___ddM3D(folder, mime, flags, keywords);
+                return AppendMimeMessage(folder, mime, flags, keywords);
             }
             catch (Exception ex)
             {
-                ___ddF3C(ex);
+                HandleException(ex);
                 throw;
             }
             finally
             {
-                ___ddB2C();
+                UnlockOperation();
             }
         }
 
-        [___ddUG]
+        [MethodStyle]
         public void SendCommand(string command, params object[] parameters)
         {
             if (command == null)
@@ -278,10 +277,10 @@ namespace AlsaVia.Net
 
         void SendCommandCore(string command, object[] parameters)
         {
-            ___ddZ2C();
+            LockOperation();
             try
             {
-                ___ddA3C();
+                EnsureConnected();
 
                 // Only a command that is exactly "UID" (case-insensitive) takes its first string
                 // parameter as the subcommand, e.g. ("UID", "FETCH", "1:5") is sent as "UID FETCH"
@@ -326,24 +325,24 @@ namespace AlsaVia.Net
                     }
                 }
 
-                ___ddJ4 = ___ddE1C(command, args);
+                pendingTag = BuildCommand(command, args);
                 // The uppercase command and the value returned by the send are kept so that the
                 // next ReadResponse can match the reply; they are cleared once the reply has been
                 // read.
-                ___ddXPD = command.ToUpper(CultureInfo.InvariantCulture);
+                pendingCommand = command.ToUpper(CultureInfo.InvariantCulture);
             }
             catch (Exception ex)
             {
-                ___ddF3C(ex);
+                HandleException(ex);
                 throw;
             }
             finally
             {
-                ___ddB2C();
+                UnlockOperation();
             }
         }
 
-        [___ddUG]
+        [MethodStyle]
         public ImapResponse ReadResponse()
         {
             return ReadResponseCore();
@@ -351,26 +350,26 @@ namespace AlsaVia.Net
 
         ImapResponse ReadResponseCore()
         {
-            ___ddZ2C();
+            LockOperation();
             try
             {
-                ___ddA3C();
-                ImapResponse response = ___ddO1C(___ddXPD, ___ddD2D.___ddJK, ___ddJ4, false);
-                ___ddWWD(___ddXPD, response, false);
+                EnsureConnected();
+                ImapResponse response = ReadResponse(pendingCommand, ExpungeMode.Never, pendingTag, false);
+                HandleResponse(pendingCommand, response, false);
                 return response;
             }
             catch (Exception ex)
             {
-                ___ddF3C(ex);
+                HandleException(ex);
                 throw;
             }
             finally
             {
                 // These are cleared in finally, so a failed read also ends the pending command and
                 // a second ReadResponse does not reuse it.
-                ___ddXPD = null;
-                ___ddJ4 = null;
-                ___ddB2C();
+                pendingCommand = null;
+                pendingTag = null;
+                UnlockOperation();
             }
         }
 
@@ -380,11 +379,11 @@ namespace AlsaVia.Net
         /// </summary>
         SocketException ProbeConnection()
         {
-            ___ddZ2C();
+            LockOperation();
             try
             {
-                ___ddA3C();
-                ISocket socket = ___ddZOD.___ddJAE;
+                EnsureConnected();
+                ISocket socket = connection.Socket;
                 ProxySocket proxySocket = socket as ProxySocket;
                 if (proxySocket != null)
                 {
@@ -413,7 +412,7 @@ namespace AlsaVia.Net
                         {
                             // Any other socket error means the connection is gone; the broken
                             // socket error is returned to the caller instead of being thrown.
-                            ___ddT0C();
+                            CloseConnection();
                             return error;
                         }
                     }
@@ -432,12 +431,12 @@ namespace AlsaVia.Net
             }
             catch (Exception ex)
             {
-                ___ddF3C(ex);
+                HandleException(ex);
                 throw;
             }
             finally
             {
-                ___ddB2C();
+                UnlockOperation();
             }
         }
 
@@ -466,20 +465,20 @@ namespace AlsaVia.Net
 
         public ImapConnectionState GetConnectionState()
         {
-            if (___ddP5 == ImapState.Disposed)
+            if (state == ImapState.Disposed)
             {
-                throw new ObjectDisposedException(___ddSMA);
+                throw new ObjectDisposedException(ProtocolName);
             }
             // When this flag is false no probe is sent and the state is reported as not connected
             // with error code 0.
-            if (!___ddZ8C)
+            if (!isConnected)
             {
                 return new ImapConnectionState(false, 0);
             }
             SocketException error = ProbeConnection();
             if (error == null)
             {
-                return ImapConnectionState.___ddN8B;
+                return ImapConnectionState.Connected;
             }
             return new ImapConnectionState(false, error.NativeErrorCode);
         }
@@ -487,7 +486,7 @@ namespace AlsaVia.Net
         // default ToString
         public override string ToString()
         {
-            return string.Format("{0}({1})", ___ddSMA, InstanceId);
+            return string.Format("{0}({1})", ProtocolName, InstanceId);
         }
 
         // default authentication
@@ -496,19 +495,19 @@ namespace AlsaVia.Net
             Login(userName, password, ImapAuthentication.Auto);
         }
 
-        [___ddUG]
+        [MethodStyle]
         public bool CheckForUpdates()
         {
             return CheckForUpdates(1);
         }
 
-        [___ddUG]
+        [MethodStyle]
         public void Purge()
         {
             Purge(ImapMessageSet.All);
         }
 
-        [___ddUG]
+        [MethodStyle]
         public void DeleteMessage(ImapMessageSet messageSet)
         {
             if (messageSet == null)
@@ -517,22 +516,22 @@ namespace AlsaVia.Net
             }
             // Deleting only adds the Deleted flag; messages stay on the server until they are
             // purged.
-            ___ddR4D(messageSet, ImapFlagAction.Add, ImapMessageFlags.Deleted, null);
+            SetMessageFlagsInternal(messageSet, ImapFlagAction.Add, ImapMessageFlags.Deleted, null);
         }
 
         public void UndeleteMessage()
         {
-            ___ddR4D(ImapMessageSet.___ddLAE, ImapFlagAction.Remove, ImapMessageFlags.Deleted, null);
+            SetMessageFlagsInternal(ImapMessageSet.AllMessages, ImapFlagAction.Remove, ImapMessageFlags.Deleted, null);
         }
 
-        [___ddUG]
+        [MethodStyle]
         public void UndeleteMessage(ImapMessageSet messageSet)
         {
             if (messageSet == null)
             {
                 throw new ArgumentNullException("messageSet");
             }
-            ___ddR4D(messageSet, ImapFlagAction.Remove, ImapMessageFlags.Deleted, null);
+            SetMessageFlagsInternal(messageSet, ImapFlagAction.Remove, ImapMessageFlags.Deleted, null);
         }
 
         public ImapFolderCollection GetFolderList(string folder, ImapFolderListMode mode)
@@ -555,27 +554,27 @@ namespace AlsaVia.Net
             SelectFolder(folder, false);
         }
 
-        [___ddUG]
+        [MethodStyle]
         public void UnselectFolder()
         {
             UnselectFolder(false);
         }
 
-        [___ddUG]
+        [MethodStyle]
         public ImapMessageCollection Search(ImapListFields fields, params ImapSearchParameter[] parameters)
         {
-            return Search(ImapMessageSet.___ddLAE, fields, parameters);
+            return Search(ImapMessageSet.AllMessages, fields, parameters);
         }
 
         public ImapMessageCollection Search(params ImapSearchParameter[] parameters)
         {
-            return Search(ImapMessageSet.___ddLAE, ImapListFields.Envelope, parameters);
+            return Search(ImapMessageSet.AllMessages, ImapListFields.Envelope, parameters);
         }
 
         byte[] DownloadMessageData(int sequenceNumber, int request, long remoteOffset, int length)
         {
-            ImapMessageSet set = ImapMessageSet.___ddVKC(sequenceNumber);
-            ImapMessageCollection messages = ___ddW4D(set, request, false, remoteOffset, length);
+            ImapMessageSet set = ImapMessageSet.FromSingle(sequenceNumber);
+            ImapMessageCollection messages = GetMessageListInternal(set, request, false, remoteOffset, length);
             ImapMessageInfo info = messages.Find(sequenceNumber);
             if (info == null)
             {
@@ -584,13 +583,13 @@ namespace AlsaVia.Net
             byte[] data;
             // The header request reads the header bytes from the reply; every other request reads
             // the body bytes.
-            if (request == ___ddJ5D)
+            if (request == HeaderOnlyFlag)
             {
-                data = info.___ddQAE;
+                data = info.RawHeaders;
             }
             else
             {
-                data = info.___ddPAE;
+                data = info.RawMessage;
             }
             // A message that was found but whose reply carries no data counts as a failure, not as
             // an empty result.
@@ -603,21 +602,21 @@ namespace AlsaVia.Net
 
         byte[] DownloadMessageData(string uniqueId, int request, long remoteOffset, int length)
         {
-            ImapMessageSet set = ImapMessageSet.___ddVKC(uniqueId);
-            ImapMessageCollection messages = ___ddW4D(set, request, false, remoteOffset, length);
+            ImapMessageSet set = ImapMessageSet.FromSingle(uniqueId);
+            ImapMessageCollection messages = GetMessageListInternal(set, request, false, remoteOffset, length);
             ImapMessageInfo info = messages.Find(uniqueId);
             if (info == null)
             {
                 throw new ImapException("Message not found.", ImapExceptionStatus.OperationFailure);
             }
             byte[] data;
-            if (request == ___ddJ5D)
+            if (request == HeaderOnlyFlag)
             {
-                data = info.___ddQAE;
+                data = info.RawHeaders;
             }
             else
             {
-                data = info.___ddPAE;
+                data = info.RawMessage;
             }
             if (data == null)
             {
@@ -626,7 +625,7 @@ namespace AlsaVia.Net
             return data;
         }
 
-        [___ddUG]
+        [MethodStyle]
         public long GetMessage(int sequenceNumber, Stream output, long remoteOffset, int length)
         {
             if (output == null)
@@ -640,19 +639,19 @@ namespace AlsaVia.Net
             if (remoteOffset < 0)
             {
                 // Only a negative offset is refused here; the length is passed on unchecked.
-                throw ___ddU.___ddQG("remoteOffset", remoteOffset, "Argument is out of range of valid values.");
+                throw new ArgumentOutOfRangeException("remoteOffset", remoteOffset, "Argument is out of range of valid values.");
             }
             return GetMessageCore(sequenceNumber, output, remoteOffset, length);
         }
 
         long GetMessageCore(int sequenceNumber, Stream output, long remoteOffset, int length)
         {
-            byte[] data = DownloadMessageData(sequenceNumber, ___ddH5D, remoteOffset, length);
+            byte[] data = DownloadMessageData(sequenceNumber, FullMessageFlag, remoteOffset, length);
             output.Write(data, 0, data.Length);
             return data.Length;
         }
 
-        [___ddUG]
+        [MethodStyle]
         public long GetMessage(string uniqueId, Stream output, long remoteOffset, int length)
         {
             if (output == null)
@@ -665,19 +664,19 @@ namespace AlsaVia.Net
             }
             if (remoteOffset < 0)
             {
-                throw ___ddU.___ddQG("remoteOffset", remoteOffset, "Argument is out of range of valid values.");
+                throw new ArgumentOutOfRangeException("remoteOffset", remoteOffset, "Argument is out of range of valid values.");
             }
             return GetMessageCore(uniqueId, output, remoteOffset, length);
         }
 
         long GetMessageCore(string uniqueId, Stream output, long remoteOffset, int length)
         {
-            byte[] data = DownloadMessageData(uniqueId, ___ddH5D, remoteOffset, length);
+            byte[] data = DownloadMessageData(uniqueId, FullMessageFlag, remoteOffset, length);
             output.Write(data, 0, data.Length);
             return data.Length;
         }
 
-        [___ddUG]
+        [MethodStyle]
         public long GetMessage(int sequenceNumber, Stream output)
         {
             if (output == null)
@@ -692,7 +691,7 @@ namespace AlsaVia.Net
             return GetMessageCore(sequenceNumber, output, -1, -1);
         }
 
-        [___ddUG]
+        [MethodStyle]
         public long GetMessage(string uniqueId, Stream output)
         {
             if (output == null)
@@ -706,7 +705,7 @@ namespace AlsaVia.Net
             return GetMessageCore(uniqueId, output, -1, -1);
         }
 
-        [___ddUG]
+        [MethodStyle]
         public long GetMessage(int sequenceNumber, string fileName, long remoteOffset, int length)
         {
             if (fileName == null)
@@ -719,11 +718,11 @@ namespace AlsaVia.Net
             }
             if (remoteOffset < 0)
             {
-                throw ___ddU.___ddQG("remoteOffset", remoteOffset, "Argument is out of range of valid values.");
+                throw new ArgumentOutOfRangeException("remoteOffset", remoteOffset, "Argument is out of range of valid values.");
             }
             // The id is checked before the file is opened, so an invalid id does not leave an
             // empty file behind.
-            ImapMessageSet.___ddJAA(sequenceNumber);
+            ImapMessageSet.Validate(sequenceNumber);
             return GetMessageCore(sequenceNumber, fileName, remoteOffset, length);
         }
 
@@ -731,13 +730,13 @@ namespace AlsaVia.Net
         {
             // The file stream is closed by the using block even when the download throws, but a
             // file that has been created may already exist at that point.
-            using (Stream stream = ___ddG.___ddUM(fileName, new ___ddG.___ddEM(___ddAGD)))
+            using (Stream stream = new FileStream(fileName, FileMode.Create, FileAccess.ReadWrite, FileShare.None))
             {
                 return GetMessageCore(sequenceNumber, stream, remoteOffset, length);
             }
         }
 
-        [___ddUG]
+        [MethodStyle]
         public long GetMessage(string uniqueId, string fileName, long remoteOffset, int length)
         {
             if (fileName == null)
@@ -750,21 +749,21 @@ namespace AlsaVia.Net
             }
             if (remoteOffset < 0)
             {
-                throw ___ddU.___ddQG("remoteOffset", remoteOffset, "Argument is out of range of valid values.");
+                throw new ArgumentOutOfRangeException("remoteOffset", remoteOffset, "Argument is out of range of valid values.");
             }
-            ImapMessageSet.___ddJAA(uniqueId);
+            ImapMessageSet.Validate(uniqueId);
             return GetMessageCore(uniqueId, fileName, remoteOffset, length);
         }
 
         long GetMessageCore(string uniqueId, string fileName, long remoteOffset, int length)
         {
-            using (Stream stream = ___ddG.___ddUM(fileName, new ___ddG.___ddEM(___ddAGD)))
+            using (Stream stream = new FileStream(fileName, FileMode.Create, FileAccess.ReadWrite, FileShare.None))
             {
                 return GetMessageCore(uniqueId, stream, remoteOffset, length);
             }
         }
 
-        [___ddUG]
+        [MethodStyle]
         public long GetMessage(int sequenceNumber, string fileName)
         {
             if (fileName == null)
@@ -775,19 +774,19 @@ namespace AlsaVia.Net
             {
                 throw new ArgumentException("Path cannot be empty.", "fileName");
             }
-            ImapMessageSet.___ddJAA(sequenceNumber);
+            ImapMessageSet.Validate(sequenceNumber);
             return GetMessageCore(sequenceNumber, fileName);
         }
 
         long GetMessageCore(int sequenceNumber, string fileName)
         {
-            using (Stream stream = ___ddG.___ddUM(fileName, new ___ddG.___ddEM(___ddAGD)))
+            using (Stream stream = new FileStream(fileName, FileMode.Create, FileAccess.ReadWrite, FileShare.None))
             {
                 return GetMessage(sequenceNumber, stream);
             }
         }
 
-        [___ddUG]
+        [MethodStyle]
         public long GetMessage(string uniqueId, string fileName)
         {
             if (fileName == null)
@@ -798,19 +797,19 @@ namespace AlsaVia.Net
             {
                 throw new ArgumentException("Path cannot be empty.", "fileName");
             }
-            ImapMessageSet.___ddJAA(uniqueId);
+            ImapMessageSet.Validate(uniqueId);
             return GetMessageCore(uniqueId, fileName);
         }
 
         long GetMessageCore(string uniqueId, string fileName)
         {
-            using (Stream stream = ___ddG.___ddUM(fileName, new ___ddG.___ddEM(___ddAGD)))
+            using (Stream stream = new FileStream(fileName, FileMode.Create, FileAccess.ReadWrite, FileShare.None))
             {
                 return GetMessageCore(uniqueId, stream, -1, -1);
             }
         }
 
-        [___ddUG]
+        [MethodStyle]
         public MimeMessage GetMimeMessage(int sequenceNumber)
         {
             return GetMimeMessageCore(sequenceNumber);
@@ -818,7 +817,7 @@ namespace AlsaVia.Net
 
         MimeMessage GetMimeMessageCore(int sequenceNumber)
         {
-            MemoryStream data = new MemoryStream(DownloadMessageData(sequenceNumber, ___ddH5D, -1, -1));
+            MemoryStream data = new MemoryStream(DownloadMessageData(sequenceNumber, FullMessageFlag, -1, -1));
             MimeMessage message = new MimeMessage();
             if (Settings.IgnoreUnparsableHeaders)
             {
@@ -832,7 +831,7 @@ namespace AlsaVia.Net
             return message;
         }
 
-        [___ddUG]
+        [MethodStyle]
         public MimeMessage GetMimeMessage(string uniqueId)
         {
             return GetMimeMessageCore(uniqueId);
@@ -840,7 +839,7 @@ namespace AlsaVia.Net
 
         MimeMessage GetMimeMessageCore(string uniqueId)
         {
-            MemoryStream data = new MemoryStream(DownloadMessageData(uniqueId, ___ddH5D, -1, -1));
+            MemoryStream data = new MemoryStream(DownloadMessageData(uniqueId, FullMessageFlag, -1, -1));
             MimeMessage message = new MimeMessage();
             // This overload assigns the options outright, while the sequence-number overload adds
             // flags with |=; both start from a new MimeMessage, so the result is the same.
@@ -853,7 +852,7 @@ namespace AlsaVia.Net
             return message;
         }
 
-        [___ddUG]
+        [MethodStyle]
         public MailMessage GetMailMessage(int sequenceNumber)
         {
             return GetMailMessageCore(sequenceNumber);
@@ -865,7 +864,7 @@ namespace AlsaVia.Net
             return new MailMessage(mime);
         }
 
-        [___ddUG]
+        [MethodStyle]
         public MailMessage GetMailMessage(string uniqueId)
         {
             return GetMailMessageCore(uniqueId);
@@ -877,7 +876,7 @@ namespace AlsaVia.Net
             return new MailMessage(mime);
         }
 
-        [___ddUG]
+        [MethodStyle]
         public long GetMessageHeaders(int sequenceNumber, Stream output)
         {
             if (output == null)
@@ -893,12 +892,12 @@ namespace AlsaVia.Net
 
         long GetMessageHeadersCore(int sequenceNumber, Stream output)
         {
-            byte[] data = DownloadMessageData(sequenceNumber, ___ddJ5D, -1, -1);
+            byte[] data = DownloadMessageData(sequenceNumber, HeaderOnlyFlag, -1, -1);
             output.Write(data, 0, data.Length);
             return data.Length;
         }
 
-        [___ddUG]
+        [MethodStyle]
         public long GetMessageHeaders(string uniqueId, Stream output)
         {
             if (output == null)
@@ -914,33 +913,33 @@ namespace AlsaVia.Net
 
         long GetMessageHeadersCore(string uniqueId, Stream output)
         {
-            byte[] data = DownloadMessageData(uniqueId, ___ddJ5D, -1, -1);
+            byte[] data = DownloadMessageData(uniqueId, HeaderOnlyFlag, -1, -1);
             output.Write(data, 0, data.Length);
             return data.Length;
         }
 
-        [___ddUG]
+        [MethodStyle]
         public byte[] GetMessagePart(int sequenceNumber, string partId)
         {
-            return GetMessagePartCore(ImapMessageSet.___ddVKC(sequenceNumber), partId, null, false);
+            return GetMessagePartCore(ImapMessageSet.FromSingle(sequenceNumber), partId, null, false);
         }
 
-        [___ddUG]
+        [MethodStyle]
         public byte[] GetMessagePart(string uniqueId, string partId)
         {
-            return GetMessagePartCore(ImapMessageSet.___ddVKC(uniqueId), partId, null, false);
+            return GetMessagePartCore(ImapMessageSet.FromSingle(uniqueId), partId, null, false);
         }
 
-        [___ddUG(___ddNK = true)]
+        [MethodStyle(IgnoreReturnType = true)]
         public void GetMessagePart(int sequenceNumber, string partId, Stream output)
         {
-            GetMessagePartCore(ImapMessageSet.___ddVKC(sequenceNumber), partId, output, true);
+            GetMessagePartCore(ImapMessageSet.FromSingle(sequenceNumber), partId, output, true);
         }
 
-        [___ddUG(___ddNK = true)]
+        [MethodStyle(IgnoreReturnType = true)]
         public void GetMessagePart(string uniqueId, string partId, Stream output)
         {
-            GetMessagePartCore(ImapMessageSet.___ddVKC(uniqueId), partId, output, true);
+            GetMessagePartCore(ImapMessageSet.FromSingle(uniqueId), partId, output, true);
         }
 
         /// <summary>
@@ -960,7 +959,7 @@ namespace AlsaVia.Net
             }
             // On failure, byte-array callers get null while stream callers get an exception, as
             // chosen by throwOnError.
-            if (!___ddD5D(messageSet, partId, false, output))
+            if (!FetchPartToStream(messageSet, partId, false, output))
             {
                 if (throwOnError)
                 {
@@ -1001,37 +1000,37 @@ namespace AlsaVia.Net
             return StoreMessage(folder, path, ImapMessageFlags.None, null);
         }
 
-        [___ddUG]
+        [MethodStyle]
         public string StoreMessage(string folder, MimeMessage message, ImapMessageFlags flags)
         {
             return StoreMessage(folder, message, flags, null);
         }
 
-        [___ddUG(___ddPK = true)]
+        [MethodStyle(OldStyleOnly = true)]
         public string StoreMessage(string folder, MailMessage message, ImapMessageFlags flags)
         {
             return StoreMessage(folder, message, flags, null);
         }
 
-        [___ddUG(___ddPK = true)]
+        [MethodStyle(OldStyleOnly = true)]
         public string StoreMessage(string folder, string from, string to, string subject, string body, ImapMessageFlags flags)
         {
             return StoreMessage(folder, from, to, subject, body, flags, null);
         }
 
-        [___ddUG(___ddPK = true)]
+        [MethodStyle(OldStyleOnly = true)]
         public string StoreMessage(string folder, Stream input, ImapMessageFlags flags)
         {
             return StoreMessage(folder, input, flags, null);
         }
 
-        [___ddUG(___ddPK = true)]
+        [MethodStyle(OldStyleOnly = true)]
         public string StoreMessage(string folder, string path, ImapMessageFlags flags)
         {
             return StoreMessage(folder, path, flags, null);
         }
 
-        [___ddUG(___ddPK = true)]
+        [MethodStyle(OldStyleOnly = true)]
         public string StoreRawMessage(string folder, Stream input, ImapMessageFlags flags, MailDateTime internalDate)
         {
             return StoreRawMessage(folder, input, flags, internalDate, null);
@@ -1039,14 +1038,14 @@ namespace AlsaVia.Net
 
         ImapMessageCollection GetMessageListCore(ImapMessageSet messageSet, ImapListFields fields)
         {
-            ImapMessageCollection messages = ___ddW4D(messageSet, (int)fields, true, 0, -1);
+            ImapMessageCollection messages = GetMessageListInternal(messageSet, (int)fields, true, 0, -1);
             // The list request always passes offset 0 and length -1, so whole items are fetched
             // for the given fields.
-            messages.___ddQ4D(fields);
+            messages.__Remove(fields);
             return messages;
         }
 
-        [___ddUG]
+        [MethodStyle]
         public ImapMessageCollection GetMessageList(ImapMessageSet messageSet, ImapListFields fields)
         {
             // Zero fields is refused because the fetch would then ask for nothing.
@@ -1070,22 +1069,22 @@ namespace AlsaVia.Net
             return GetMessageListCore(messageSet, ImapListFields.Envelope);
         }
 
-        [___ddUG]
+        [MethodStyle]
         public ImapMessageCollection GetMessageList(ImapListFields fields)
         {
             if (fields == 0)
             {
                 throw new ArgumentException("No fields specified.", "fields");
             }
-            return GetMessageListCore(ImapMessageSet.___ddLAE, fields);
+            return GetMessageListCore(ImapMessageSet.AllMessages, fields);
         }
 
         public ImapMessageCollection GetMessageList()
         {
-            return GetMessageListCore(ImapMessageSet.___ddLAE, ImapListFields.Envelope);
+            return GetMessageListCore(ImapMessageSet.AllMessages, ImapListFields.Envelope);
         }
 
-        [___ddUG]
+        [MethodStyle]
         public ImapMessageInfo GetMessageInfo(int sequenceNumber, ImapListFields fields)
         {
             return GetMessageInfoCore(sequenceNumber, fields);
@@ -1093,7 +1092,7 @@ namespace AlsaVia.Net
 
         ImapMessageInfo GetMessageInfoCore(int sequenceNumber, ImapListFields fields)
         {
-            ImapMessageCollection messages = ___ddW4D(ImapMessageSet.___ddVKC(sequenceNumber), (int)fields, false, 0, -1);
+            ImapMessageCollection messages = GetMessageListInternal(ImapMessageSet.FromSingle(sequenceNumber), (int)fields, false, 0, -1);
             ImapMessageInfo info = messages.Find(sequenceNumber);
             if (info == null)
             {
@@ -1101,11 +1100,11 @@ namespace AlsaVia.Net
             }
             // The same field filter applies to a single message as to a list; a message missing
             // from the reply throws rather than returning null.
-            info.___ddQ4D(fields);
+            info.Complete(fields);
             return info;
         }
 
-        [___ddUG]
+        [MethodStyle]
         public ImapMessageInfo GetMessageInfo(string uniqueId, ImapListFields fields)
         {
             return GetMessageInfoCore(uniqueId, fields);
@@ -1113,32 +1112,32 @@ namespace AlsaVia.Net
 
         ImapMessageInfo GetMessageInfoCore(string uniqueId, ImapListFields fields)
         {
-            ImapMessageCollection messages = ___ddW4D(ImapMessageSet.___ddVKC(uniqueId), (int)fields, false, 0, -1);
+            ImapMessageCollection messages = GetMessageListInternal(ImapMessageSet.FromSingle(uniqueId), (int)fields, false, 0, -1);
             ImapMessageInfo info = messages.Find(uniqueId);
             if (info == null)
             {
                 throw new ImapException("Message not found.", ImapExceptionStatus.OperationFailure);
             }
-            info.___ddQ4D(fields);
+            info.Complete(fields);
             return info;
         }
 
-        [___ddUG(___ddPK = true)]
+        [MethodStyle(OldStyleOnly = true)]
         public void SetMessageFlags(ImapMessageSet messageSet, ImapFlagAction action, ImapMessageFlags flags)
         {
             SetMessageFlags(messageSet, action, flags, null);
         }
 
-        [___ddUG(___ddPK = true)]
+        [MethodStyle(OldStyleOnly = true)]
         public void SetMessageFlags(int sequenceNumber, ImapFlagAction action, ImapMessageFlags flags)
         {
-            SetMessageFlags(ImapMessageSet.___ddVKC(sequenceNumber), action, flags, null);
+            SetMessageFlags(ImapMessageSet.FromSingle(sequenceNumber), action, flags, null);
         }
 
-        [___ddUG(___ddPK = true)]
+        [MethodStyle(OldStyleOnly = true)]
         public void SetMessageFlags(string uniqueId, ImapFlagAction action, ImapMessageFlags flags)
         {
-            SetMessageFlags(ImapMessageSet.___ddVKC(uniqueId), action, flags, null);
+            SetMessageFlags(ImapMessageSet.FromSingle(uniqueId), action, flags, null);
         }
     }
 }

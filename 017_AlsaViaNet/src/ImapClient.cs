@@ -5,7 +5,6 @@ using System.Globalization;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using AlsaVia.Mail;
-using AlsaVia.Connection;
 
 /// <summary>
 /// An inclusive run of sequence numbers or UIDs. Sorting compares only the lower bound, which is
@@ -92,7 +91,7 @@ namespace AlsaVia.Net
 	public class ImapMessageSet
 	{
 		private readonly ArrayList ranges = new ArrayList();
-		private MessageSetKind kind;
+		private CommandPriority kind;
 		private uint uidValidity;
 
 		/// <summary>
@@ -164,14 +163,14 @@ namespace AlsaVia.Net
 			return builder;
 		}
 
-		internal MessageSetKind Kind
+		internal CommandPriority Kind
 		{
 			get
 			{
 				// An empty set reports itself as sequence numbers, so callers never see kind 0.
 				if (kind == 0)
 				{
-					return MessageSetKind.SequenceNumbers;
+					return CommandPriority.Normal;
 				}
 				return kind;
 			}
@@ -181,7 +180,7 @@ namespace AlsaVia.Net
 		{
 			get
 			{
-				return kind == MessageSetKind.UniqueIds;
+				return kind == CommandPriority.High;
 			}
 		}
 
@@ -192,10 +191,10 @@ namespace AlsaVia.Net
         {
             if (kind == 0)
             {
-                kind = MessageSetKind.SequenceNumbers;
+                kind = CommandPriority.Normal;
                 uidValidity = 0;
             }
-            else if (kind != MessageSetKind.SequenceNumbers)
+            else if (kind != CommandPriority.Normal)
             {
                 throw new InvalidOperationException("Unique IDs and sequence numbers cannot be combined in a single message set.");
             }
@@ -203,7 +202,7 @@ namespace AlsaVia.Net
             // a real sequence number.
             if (sequenceNumber <= 0 || sequenceNumber == int.MaxValue)
             {
-                throw ExceptionHelper.OutOfRange("sequenceNumber", sequenceNumber, "Specified sequence number is out of range. Must be greater than 0 and less than Int32.MaxValue.");
+                throw new ArgumentOutOfRangeException("sequenceNumber", sequenceNumber, "Specified sequence number is out of range. Must be greater than 0 and less than Int32.MaxValue.");
             }
             ranges.Add(new MessageRange((uint)sequenceNumber, (uint)sequenceNumber));
             Normalize();
@@ -232,12 +231,12 @@ namespace AlsaVia.Net
 			// throws.
 			if (kind == 0)
 			{
-				kind = MessageSetKind.UniqueIds;
+				kind = CommandPriority.High;
 				uidValidity = validity;
 			}
 			else
 			{
-				if (kind != MessageSetKind.UniqueIds)
+				if (kind != CommandPriority.High)
 				{
 					throw new InvalidOperationException("Unique IDs and sequence numbers cannot be combined in a single message set.");
 				}
@@ -262,22 +261,22 @@ namespace AlsaVia.Net
         {
             if (kind == 0)
             {
-                kind = MessageSetKind.SequenceNumbers;
+                kind = CommandPriority.Normal;
                 uidValidity = 0;
             }
-            else if (kind != MessageSetKind.SequenceNumbers)
+            else if (kind != CommandPriority.Normal)
             {
                 throw new InvalidOperationException("Unique IDs and sequence numbers cannot be combined in a single message set.");
             }
             if (from <= 0 || from == int.MaxValue)
             {
-                throw ExceptionHelper.OutOfRange("from", from, "Specified sequence number is out of range. Must be greater than 0 and less than Int32.MaxValue.");
+                throw new ArgumentOutOfRangeException("from", from, "Specified sequence number is out of range. Must be greater than 0 and less than Int32.MaxValue.");
             }
             // Unlike from, to may be int.MaxValue. This is how an open-ended "from:*" range is
             // added.
             if (to <= 0)
             {
-                throw ExceptionHelper.OutOfRange("to", to, "Specified sequence number is out of range. Must be greater than 0 and less than Int32.MaxValue.");
+                throw new ArgumentOutOfRangeException("to", to, "Specified sequence number is out of range. Must be greater than 0 and less than Int32.MaxValue.");
             }
             if (to < from)
             {
@@ -325,12 +324,12 @@ namespace AlsaVia.Net
 			}
 			if (kind == 0)
 			{
-				kind = MessageSetKind.UniqueIds;
+				kind = CommandPriority.High;
 				uidValidity = firstValidity;
 			}
 			else
 			{
-				if (kind != MessageSetKind.UniqueIds)
+				if (kind != CommandPriority.High)
 				{
 					throw new InvalidOperationException("Unique IDs and sequence numbers cannot be combined in a single message set.");
 				}
@@ -364,14 +363,14 @@ namespace AlsaVia.Net
 			{
 				throw new ArgumentNullException("sequenceNumbers");
 			}
-			kind = MessageSetKind.SequenceNumbers;
+			kind = CommandPriority.Normal;
 			for (int index = 0; index < sequenceNumbers.Length; index++)
 			{
 				// Every number is checked before any range is added, so an invalid argument leaves
 				// the set empty rather than partly filled.
 				if (sequenceNumbers[index] < 1)
 				{
-				    throw ExceptionHelper.OutOfRange("sequenceNumbers[" + index + "]", sequenceNumbers[index], "Specified sequence number is out of range. Must be greater than 0 and less than Int32.MaxValue.");
+				    throw new ArgumentOutOfRangeException("sequenceNumbers[" + index + "]", sequenceNumbers[index], "Specified sequence number is out of range. Must be greater than 0 and less than Int32.MaxValue.");
 				}
 			}
 			for (int index = 0; index < sequenceNumbers.Length; index++)
@@ -490,11 +489,11 @@ namespace AlsaVia.Net
 			// fits. Anything outside 0 to 4,294,967,295 is rejected before the cast.
 			if (validity < 0L || validity > 0xFFFFFFFFL)
 			{
-				throw ExceptionHelper.OutOfRange("validity", validity, "Argument is out of range of valid values.");
+				throw new ArgumentOutOfRangeException("validity", validity, "Argument is out of range of valid values.");
 			}
 			if (id < 0L || id > 0xFFFFFFFFL)
 			{
-				throw ExceptionHelper.OutOfRange("id", id, "Argument is out of range of valid values.");
+				throw new ArgumentOutOfRangeException("id", id, "Argument is out of range of valid values.");
 			}
 			return ComposeUniqueId((uint)validity, (uint)id);
 		}
@@ -512,7 +511,7 @@ namespace AlsaVia.Net
 				throw new ArgumentNullException("uniqueIds");
 			}
 			// An empty array leaves uidValidity at 0, and BuildString then skips the folder check.
-			kind = MessageSetKind.UniqueIds;
+			kind = CommandPriority.High;
 			uint[] ids = new uint[uniqueIds.Length];
 			for (int index = 0; index < uniqueIds.Length; index++)
 			{
@@ -544,7 +543,7 @@ namespace AlsaVia.Net
 			Normalize();
 		}
 
-		internal ImapMessageSet(MessageSetKind setKind, uint validity)
+		internal ImapMessageSet(CommandPriority setKind, uint validity)
 		{
 			kind = setKind;
 			uidValidity = validity;
@@ -605,7 +604,7 @@ namespace AlsaVia.Net
 		{
 			if (sequenceNumber <= 0 || sequenceNumber == int.MaxValue)
 			{
-				throw ExceptionHelper.OutOfRange("sequenceNumber", sequenceNumber, "Specified sequence number is out of range. Must be greater than 0 and less than Int32.MaxValue.");
+				throw new ArgumentOutOfRangeException("sequenceNumber", sequenceNumber, "Specified sequence number is out of range. Must be greater than 0 and less than Int32.MaxValue.");
 			}
 		}
 
@@ -621,7 +620,7 @@ namespace AlsaVia.Net
 			{
 				throw new ArgumentException("Specified unique ID is invalid.", "uniqueId");
 			}
-			ImapMessageSet set = new ImapMessageSet(MessageSetKind.UniqueIds, validity);
+			ImapMessageSet set = new ImapMessageSet(CommandPriority.High, validity);
 			set.AddId(id);
 			return set;
 		}
@@ -630,9 +629,9 @@ namespace AlsaVia.Net
 		{
 			if (sequenceNumber <= 0 || sequenceNumber == int.MaxValue)
 			{
-				throw ExceptionHelper.OutOfRange("sequenceNumber", sequenceNumber, "Specified sequence number is out of range. Must be greater than 0 and less than Int32.MaxValue.");
+				throw new ArgumentOutOfRangeException("sequenceNumber", sequenceNumber, "Specified sequence number is out of range. Must be greater than 0 and less than Int32.MaxValue.");
 			}
-			ImapMessageSet set = new ImapMessageSet(MessageSetKind.SequenceNumbers, 0);
+			ImapMessageSet set = new ImapMessageSet(CommandPriority.Normal, 0);
 			set.AddId((uint)sequenceNumber);
 			return set;
 		}

@@ -37,8 +37,8 @@ namespace AlsaVia.Net
             // id.
             for( int i = 0; i < uids.Length; ++i )
             {
-                string source = ImapMessageSet.ToUniqueId( sourceValidityId, uids[ i ] );
-                string target = ImapMessageSet.ToUniqueId( targetValidityId, copyuids[ i ] );
+                string source = ImapMessageSet.ComposeUniqueId( sourceValidityId, uids[ i ] );
+                string target = ImapMessageSet.ComposeUniqueId( targetValidityId, copyuids[ i ] );
                 m_targToSource[ target] = source;
                 m_sourceToTarg[ source] = target;
                 m_sources.Add( source);

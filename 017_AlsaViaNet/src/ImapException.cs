@@ -93,7 +93,7 @@ namespace AlsaVia.Net
         /// empty message, and the check then throws.
         /// </summary>
         public ImapException( ImapResponse response )
-            : base( response == null ? "" : response.Description.Trim( '.', ' ') + " (" + response.CodeText + ").")
+            : base( response == null ? "" : response.Description.Trim( '.', ' ') + " (" + response.Status + ").")
         {
             if (response == null)
             {
@@ -112,7 +112,7 @@ namespace AlsaVia.Net
         }
 
         internal ImapException(SocketException innerException, ImapExceptionStatus status)
-            : this(innerException.GetErrorMessage(), (Exception)innerException, status)
+            : this(innerException.GetParsedMessage(), (Exception)innerException, status)
         {
         }
    

@@ -43,15 +43,15 @@ namespace AlsaVia.Net
         /// Expects a LIST item shaped as (flags, delimiter, name). A null delimiter falls back to
         /// "/", but a missing name is a parse error.
         /// </summary>
-        static internal ImapFolder FromListResponse(ImapList response, string type)
+        static internal ImapFolder FromListResponse(ResponseList response, string type)
         {
             if (response.Count < 3)
             {
                 throw new ImapException("Unable to parse server response.", ImapExceptionStatus.ParsingError);
             }
 
-            string delim = response.AsString(1);
-            string encoded = response.AsString(2);
+            string delim = response.GetText(1);
+            string encoded = response.GetText(2);
 
             if (delim == null)
             {
@@ -63,7 +63,7 @@ namespace AlsaVia.Net
                 throw new ImapException("Unable to parse server response.", ImapExceptionStatus.ParsingError);
             }
 
-            encoded = MarshalEx.DecodeFolderName(encoded);
+            encoded = ImapHelpers.DecodeMailboxName(encoded);
 
             ImapFolder folder = new ImapFolder(encoded, false, false);
             folder.m_delim = delim; // Only set this in list.
@@ -76,7 +76,7 @@ namespace AlsaVia.Net
                 folder.m_purposeCmp = "inbox";
             }
 
-            ImapList flags = response.GetItem(0) as ImapList;
+            ResponseList flags = response.GetRaw(0) as ResponseList;
             if (flags == null)
             {
                 return folder;
@@ -84,7 +84,7 @@ namespace AlsaVia.Net
 
             for (int i = 0; i < flags.Count; ++i)
             {
-                String flag = flags.AsString(i);
+                String flag = flags.GetText(i);
                 // Each flag loses its first character, the leading backslash, before being
                 // compared in lower case.
                 if (flag == null || flag.Length < 2) continue;
@@ -145,7 +145,7 @@ namespace AlsaVia.Net
         /// Reads a STATUS reply: item 1 is a list of alternating key/value pairs. A trailing key
         /// with no value is ignored.
         /// </summary>
-        static internal ImapFolder FromResponse(string folderName, ImapList response)
+        static internal ImapFolder FromResponse(string folderName, ResponseList response)
         {
             if (response.Count < 2)
             {
@@ -154,7 +154,7 @@ namespace AlsaVia.Net
 
             ImapFolder results = new ImapFolder(folderName, false, false);
 
-            ImapList data = response.GetItem(1) as ImapList;
+            ResponseList data = response.GetRaw(1) as ResponseList;
             if (data == null)
             {
                 return results;
@@ -162,8 +162,8 @@ namespace AlsaVia.Net
 
             for (int i = 0; i < data.Count - 1; i += 2)
             {
-                string key = data.AsString(i);
-                string obj = data.AsString(i + 1);
+                string key = data.GetText(i);
+                string obj = data.GetText(i + 1);
                 //attributes and flags can be neglected because they aren't important for ImapFolder
                 if (key != null && obj != null)
                 {
@@ -205,28 +205,28 @@ namespace AlsaVia.Net
             {
                 case ("MESSAGES"):
                 case ("EXISTS"):
-                    m_total = MarshalEx.ToInt32(value, 0);
+                    m_total = ImapHelpers.ParseInt(value, 0);
                     break;
                 case ("UNSEEN"):
                     // STATUS UNSEEN is a count of messages, while the same key from SELECT is the
                     // number of the first unseen message.
                     if( type == "STATUS")
                     {
-                        m_unseen = MarshalEx.ToInt32(value, 0);
+                        m_unseen = ImapHelpers.ParseInt(value, 0);
                     }
                     else
                     {
-                        m_firstUnseen = MarshalEx.ToInt32(value, 0);
+                        m_firstUnseen = ImapHelpers.ParseInt(value, 0);
                     }
                     break;
                 case ("RECENT"):
-                    m_counted = MarshalEx.ToInt32(value, 0);
+                    m_counted = ImapHelpers.ParseInt(value, 0);
                     break;
                 case ("UIDNEXT"):
-                    m_nextId = MarshalEx.ToUInt32(value, 0);
+                    m_nextId = ImapHelpers.ParseUInt(value, 0);
                     break;
                 case ("UIDVALIDITY"):
-                    m_validity = MarshalEx.ToUInt32(value, 0);
+                    m_validity = ImapHelpers.ParseUInt(value, 0);
                     break;
                 case ("EXPUNGE"):
                     {
@@ -234,7 +234,7 @@ namespace AlsaVia.Net
                       // If server sends EXPUNGE and the folder is open, 
                       // the message count needs to change.
 
-                      int postpone = MarshalEx.ToInt32(value, int.MaxValue);
+                      int postpone = ImapHelpers.ParseInt(value, int.MaxValue);
                       if (postpone < m_total)
                       {
                         m_total--;
@@ -244,7 +244,7 @@ namespace AlsaVia.Net
             }
         }
 
-        internal void ParseStatusResponse(ImapList response)
+        internal void ParseStatusResponse(ResponseList response)
         {
             // Only the unseen count is taken over from the parsed STATUS reply.
             ImapFolder target = ImapFolder.FromResponse(Name, response);
@@ -360,7 +360,7 @@ namespace AlsaVia.Net
                 if (m_validity == 0)
                     return null;
 
-                return ImapMessageSet.ToUniqueId(m_validity, m_nextId);
+                return ImapMessageSet.ComposeUniqueId(m_validity, m_nextId);
             }
         }
 

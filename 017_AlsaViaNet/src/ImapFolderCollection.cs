@@ -63,7 +63,7 @@ namespace AlsaVia.Net
 
         public IEnumerator<ImapFolder> GetEnumerator()
         {
-            return EnumeratorHelper.Cast<ImapFolder>(((IEnumerable)this).GetEnumerator());
+            return EnumeratorAdapter.AsTypedEnumerator<ImapFolder>(((IEnumerable)this).GetEnumerator());
         }
 
         public Object SyncRoot
@@ -116,7 +116,7 @@ namespace AlsaVia.Net
             lock (m_results)
             {
                 if (index < 0 || index >= m_results.Count)
-                    throw ExceptionHelper.CreateArgumentOutOfRange("index", index, "Index is out of the bounds of an array.");
+                    throw new ArgumentOutOfRangeException("index", index, "Index is out of the bounds of an array.");
                
                 ImapFolder folder = (ImapFolder)m_results[index];
                 // A folder with a null name was never indexed, so there is nothing to remove from

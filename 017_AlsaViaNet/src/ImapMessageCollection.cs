@@ -129,7 +129,7 @@ namespace AlsaVia.Net
 			{
 			// This goes through the ArrayList enumerator, so changing the collection while
 			// iterating throws InvalidOperationException.
-			return global::EnumeratorHelper.Wrap<ImapMessageInfo>(((IEnumerable)this).GetEnumerator());
+			return EnumeratorAdapter.AsTypedEnumerator<ImapMessageInfo>(((IEnumerable)this).GetEnumerator());
 			}
 
 		#endregion
@@ -273,7 +273,7 @@ namespace AlsaVia.Net
 				}
 
 			// The caller gets null, not an empty set, when nothing was pruned.
-			if (set.Count > 0)
+			if (set.RangeCount > 0)
 				{
 				return set;
 				}
@@ -333,7 +333,7 @@ namespace AlsaVia.Net
 					}
 				}
 
-			info.__OverwriteAttribute(attributeName, attributeValue, isSequenceNumberMode);
+			info.SetField(attributeName, attributeValue, isSequenceNumberMode);
 			}
 
 		#endregion
@@ -454,7 +454,7 @@ namespace AlsaVia.Net
 				// changed.
 				if ((index < 0) || (index >= this.__items.Count))
 					{
-					throw Trap.ArgumentOutOfRangeException("index", index, "Index is out of the bounds of an array.");
+					throw new ArgumentOutOfRangeException("index", index, "Index is out of the bounds of an array.");
 					}
 
 				ImapMessageInfo item = (ImapMessageInfo)this.__items[index];
@@ -656,7 +656,7 @@ namespace AlsaVia.Net
 				set = new ImapMessageSet((string[])items.ToArray(typeof(string)));
 				}
 
-			if (set.Count == 0)
+			if (set.RangeCount == 0)
 				{
 				if (isSequenceNumber)
 					{
@@ -684,7 +684,7 @@ namespace AlsaVia.Net
 			{
 			foreach (ImapMessageInfo item in this.__items)
 				{
-				item.__Remove(fields);
+				item.Complete(fields);
 				}
 
 			// Once a key field is turned off, every item has dropped it, so the matching lookup

@@ -149,12 +149,12 @@ namespace AlsaVia.Net
 
         /// <summary>
         /// Applies one FETCH data item to this summary. Unknown item names are ignored. The value
-        /// is a byte array, an ImapList or a Stream depending on the item, and a cast that fails
+        /// is a byte array, an ResponseList or a Stream depending on the item, and a cast that fails
         /// leaves that item without effect.
         /// </summary>
         internal void SetField(string fieldName, object value, bool parseHeaders)
         {
-            ImapList list = value as ImapList;
+            ResponseList list = value as ResponseList;
             byte[] data = value as byte[];
 
             switch (fieldName)
@@ -174,14 +174,14 @@ namespace AlsaVia.Net
                 case "RFC822.SIZE":
                     // A missing or unparsable size falls back to 0, which is also what Length
                     // returns when Size was not requested.
-                    length = ImapUtil.ParseInt64(ImapList.GetText(value, TextEncodings.Raw), 0L);
+                    length = ImapHelpers.ParseLong(ResponseList.ToText(value, System.Text.Encoding.Latin1), 0L);
                     return;
                 case "UID":
                     uniqueId = value as String;
 
                     return;
                 case "INTERNALDATE":
-                    string date = ImapList.GetText(value, TextEncodings.Raw);
+                    string date = ResponseList.ToText(value, System.Text.Encoding.Latin1);
 
                     if (date != null)
                     {
@@ -194,8 +194,8 @@ namespace AlsaVia.Net
                 case "FLAGS":
                     if (list != null)
                     {
-                        flags = ImapUtil.ParseFlags(list);
-                        keywords = ImapUtil.ParseKeywords(list);
+                        flags = ImapHelpers.ParseMessageFlags(list);
+                        keywords = ImapHelpers.GetCustomFlags(list);
 
                         // The Keywords flag mirrors whether any keywords were parsed, so it is set
                         // or cleared on every FLAGS update instead of being kept from an earlier
@@ -323,7 +323,7 @@ namespace AlsaVia.Net
         /// from, sender, reply-to, to, cc, bcc, in-reply-to, message-id. Fewer than ten items
         /// counts as a parsing error.
         /// </summary>
-        private void LoadEnvelope(ImapList envelope)
+        private void LoadEnvelope(ResponseList envelope)
         {
             try
             {
@@ -334,14 +334,14 @@ namespace AlsaVia.Net
 
                 MimeMessage envelopeMessage = new MimeMessage();
 
-                string date = envelope.GetString(0);
+                string date = envelope.GetText(0);
 
                 if (date != null)
                 {
                     envelopeMessage.Headers.Add("Date", date);
                 }
 
-                String subject = envelope.GetString(1, true);
+                String subject = envelope.GetDecodedText(1, true);
 
                 if (subject != null)
                 {
@@ -351,9 +351,9 @@ namespace AlsaVia.Net
                 envelopeMessage.Headers.Add(
                     new MimeHeader(
                         "From",
-                        ParseAddresses(envelope.GetItem(2))));
+                        ParseAddresses(envelope.GetRaw(2))));
 
-                MailAddressCollection senders = ParseAddresses(envelope.GetItem(3));
+                MailAddressCollection senders = ParseAddresses(envelope.GetRaw(3));
 
                 // Only the first sender is kept, because the Sender header holds a single address.
                 // An empty list adds no header, and the Sender property then falls back to the
@@ -369,31 +369,31 @@ namespace AlsaVia.Net
                 envelopeMessage.Headers.Add(
                     new MimeHeader(
                         "Reply-To",
-                        ParseAddresses(envelope.GetItem(4))));
+                        ParseAddresses(envelope.GetRaw(4))));
 
                 envelopeMessage.Headers.Add(
                     new MimeHeader(
                         "To",
-                        ParseAddresses(envelope.GetItem(5))));
+                        ParseAddresses(envelope.GetRaw(5))));
 
                 envelopeMessage.Headers.Add(
                     new MimeHeader(
                         "Cc",
-                        ParseAddresses(envelope.GetItem(6))));
+                        ParseAddresses(envelope.GetRaw(6))));
 
                 envelopeMessage.Headers.Add(
                     new MimeHeader(
                         "Bcc",
-                        ParseAddresses(envelope.GetItem(7))));
+                        ParseAddresses(envelope.GetRaw(7))));
 
-                string inReplyTo = envelope.GetString(8);
+                string inReplyTo = envelope.GetText(8);
 
                 if (inReplyTo != null)
                 {
                     envelopeMessage.Headers.Add("In-Reply-To", inReplyTo);
                 }
 
-                string messageId = envelope.GetString(9);
+                string messageId = envelope.GetText(9);
 
                 if (messageId != null)
                 {
@@ -408,7 +408,7 @@ namespace AlsaVia.Net
             {
                 // Both catch blocks behave the same: header-derived fields are marked invalid and
                 // a placeholder subject is set so callers still get a non-null message.
-                validFields &= ~(ImapListFields.Header | ImapListFields.InReplyTo | ImapListFields.MessageId);
+                validFields &= ~(ImapListFields.Envelope & ~ImapListFields.Fast);
                 headersParsingError = exception;
 
                 message = new MimeMessage();
@@ -416,7 +416,7 @@ namespace AlsaVia.Net
             }
             catch (MimeException exception)
             {
-                validFields &= ~(ImapListFields.Header | ImapListFields.InReplyTo | ImapListFields.MessageId);
+                validFields &= ~(ImapListFields.Envelope & ~ImapListFields.Fast);
                 headersParsingError = exception;
 
                 message = new MimeMessage();
@@ -429,7 +429,7 @@ namespace AlsaVia.Net
         /// a multipart/alternative or multipart/related container. Used so that only parts after
         /// the first body part become attachments.
         /// </summary>
-        private static bool IsBodyPart(ImapList structure)
+        private static bool IsBodyPart(ResponseList structure)
         {
             bool isMultipart;
             string mediaType;
@@ -467,7 +467,7 @@ namespace AlsaVia.Net
         /// the number of leading child lists; for example, ((...)(...) "mixed" ...) gives partCount
         /// 2 and subtype "mixed". Returns false when the node is too short to read.
         /// </summary>
-        private static bool ParseBodyType(ImapList structure, out bool isMultipart, out string mediaType, out string subtype, out int partCount)
+        private static bool ParseBodyType(ResponseList structure, out bool isMultipart, out string mediaType, out string subtype, out int partCount)
         {
             if (structure.Count < 2)
             {
@@ -478,7 +478,7 @@ namespace AlsaVia.Net
                 return false;
             }
 
-            if ((mediaType = structure.GetString(0)) == null)
+            if ((mediaType = structure.GetText(0)) == null)
             {
                 mediaType = "multipart";
                 isMultipart = true;
@@ -487,13 +487,13 @@ namespace AlsaVia.Net
 
                 for (int i = 0; i < structure.Count; i++)
                 {
-                    if (structure.GetItem(i) is ImapList)
+                    if (structure.GetRaw(i) is ResponseList)
                     {
                         partCount = i + 1;
                     }
                     else
                     {
-                        subtype = structure.GetString(i);
+                        subtype = structure.GetText(i);
                         break;
                     }
                 }
@@ -518,7 +518,7 @@ namespace AlsaVia.Net
                     return false;
                 }
 
-                subtype = structure.GetString(1);
+                subtype = structure.GetText(1);
             }
 
             return true;
@@ -529,7 +529,7 @@ namespace AlsaVia.Net
         /// section numbers with a trailing dot (for example "2.1."), and kind is the role given to
         /// the leaves below. Containers only decide the kind and recurse.
         /// </summary>
-        private void ParseBodyStructure(ImapList structure, string sectionPrefix, ImapMessagePartKind kind)
+        private void ParseBodyStructure(ResponseList structure, string sectionPrefix, ImapMessagePartKind kind)
         {
             bool isMultipart;
             String mediaType;
@@ -549,7 +549,7 @@ namespace AlsaVia.Net
                 {
                     isSignedOrEncrypted = true;
 
-                    ImapList child = structure.GetItem(0) as ImapList;
+                    ResponseList child = structure.GetRaw(0) as ResponseList;
 
                     if (child != null)
                     {
@@ -560,7 +560,7 @@ namespace AlsaVia.Net
                 {
                     for (int i = 0; i < partCount; i++)
                     {
-                        ImapList child = structure.GetItem(i) as ImapList;
+                        ResponseList child = structure.GetRaw(i) as ResponseList;
 
                         if (child != null)
                         {
@@ -575,7 +575,7 @@ namespace AlsaVia.Net
                     // recursive call, so the body part itself keeps its Text kind.
                     for (int i = 0; i < partCount; i++)
                     {
-                        ImapList child = structure.GetItem(i) as ImapList;
+                        ResponseList child = structure.GetRaw(i) as ResponseList;
 
                         if (child != null)
                         {
@@ -593,7 +593,7 @@ namespace AlsaVia.Net
                     // For related and other multiparts, the first child is the main content. Later
                     // children are linked resources for "related" and attachments otherwise,
                     // numbered from section 2.
-                    ImapList child = structure.GetItem(0) as ImapList;
+                    ResponseList child = structure.GetRaw(0) as ResponseList;
 
                     if (child != null)
                     {
@@ -611,7 +611,7 @@ namespace AlsaVia.Net
 
                     for (int i = 1; i < partCount; i++)
                     {
-                        child = structure.GetItem(i) as ImapList;
+                        child = structure.GetRaw(i) as ResponseList;
 
                         if (child != null)
                         {
@@ -666,10 +666,10 @@ namespace AlsaVia.Net
                     subtype = subtype.ToLower(CultureInfo.InvariantCulture);
                 }
 
-                string contentId = structure.GetString(3);
-                string description = structure.GetString(4);
+                string contentId = structure.GetText(3);
+                string description = structure.GetText(4);
 
-                string encoding = structure.GetString(5);
+                string encoding = structure.GetText(5);
 
                 if (encoding == null)
                 {
@@ -680,9 +680,9 @@ namespace AlsaVia.Net
                     encoding = encoding.ToLower(CultureInfo.InvariantCulture);
                 }
 
-                uint size = ImapUtil.ParseUInt32(structure.GetString(6), (UInt32)0U);
+                uint size = ImapHelpers.ParseUInt(structure.GetText(6), (UInt32)0U);
 
-                ImapList parameters = structure.GetItem(2) as ImapList;
+                ResponseList parameters = structure.GetRaw(2) as ResponseList;
 
                 String charset = null;
                 String name = null;
@@ -693,8 +693,8 @@ namespace AlsaVia.Net
                     // unpaired name, and the first charset or name wins over later duplicates.
                     for (int i = 0; i < parameters.Count - 1; i += 2)
                     {
-                        string parameterName = parameters.GetString(i);
-                        string parameterValue = parameters.GetString(i + 1, true);
+                        string parameterName = parameters.GetText(i);
+                        string parameterValue = parameters.GetDecodedText(i + 1, true);
 
                         if (String.Compare(parameterName, "charset", true, CultureInfo.InvariantCulture) == 0)
                         {
@@ -753,19 +753,19 @@ namespace AlsaVia.Net
         private static MailAddressCollection ParseAddresses(object value)
         {
             MailAddressCollection addresses = new MailAddressCollection();
-            ImapList list = value as ImapList;
+            ResponseList list = value as ResponseList;
 
             if (list != null)
             {
                 for (int i = 0; i < list.Count; i++)
                 {
-                    ImapList entry = list.GetItem(i) as ImapList;
+                    ResponseList entry = list.GetRaw(i) as ResponseList;
 
                     if (entry != null && entry.Count >= 4)
                     {
-                        string displayName = entry.GetString(0, true);
-                        string mailbox = entry.GetString(2);
-                        string host = entry.GetString(3);
+                        string displayName = entry.GetDecodedText(0, true);
+                        string mailbox = entry.GetText(2);
+                        string host = entry.GetText(3);
 
                         if (displayName != null)
                         {
@@ -965,7 +965,7 @@ namespace AlsaVia.Net
         /// Gets the total length of the rfc822 (MIME) message, in octets.
         /// </summary>
         /// <returns>
-        /// Returns 0 if the @ImapListFields.Size field was not requested.
+        /// Returns 0 if the @ImapListFields.Length field was not requested.
         /// </returns>
         /// <summary>
         /// Gets the total length of the rfc822 (MIME) message, in octets.

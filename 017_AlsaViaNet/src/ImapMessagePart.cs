@@ -126,7 +126,7 @@ namespace AlsaVia.Net
 
             if (segments.Length == 2)
             {
-                encoding = ImapUtil.ParseInt32(segments[1], 0);
+                encoding = ImapHelpers.ParseInt(segments[1], 0);
             }
             else
             {
@@ -226,7 +226,7 @@ namespace AlsaVia.Net
 
             // Headers are turned into bytes with the library's raw text encoding so they match the
             // raw byte data that follows.
-            byte[] headerBytes = TextEncodings.Raw.GetBytes(writer.ToString());
+            byte[] headerBytes = System.Text.Encoding.Latin1.GetBytes(writer.ToString());
 
             stream.Write(headerBytes, 0, headerBytes.Length);
             stream.Write(data, 0, data.Length);

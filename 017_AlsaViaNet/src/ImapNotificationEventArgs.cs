@@ -25,7 +25,7 @@ namespace AlsaVia.Net
             get
             {
                 ImapResponseLine[] lines = m_response.GetLines();
-                int number = MarshalEx.ToInt32(lines[m_line].Parameters, 0);
+                int number = ImapHelpers.ParseInt(lines[m_line].Parameters, 0);
                 return number;
             }
         }

@@ -126,7 +126,7 @@ namespace AlsaVia.Net
 		private readonly string status;
 		private readonly ImapResponseCode code;
 		private readonly ImapResponseLine[] lines;
-		private readonly ImapResponseData responseData;
+		private readonly ExpungeMode responseData;
 		private readonly byte[][] literals;
 
 		/// <summary>
@@ -169,7 +169,7 @@ namespace AlsaVia.Net
 			return lines;
         }
 
-		internal ImapResponseData Data
+		internal ExpungeMode Data
 		{
 			get
 			{
@@ -189,7 +189,7 @@ namespace AlsaVia.Net
 			return literals[index];
 		}
 
-		internal ImapResponse(ArrayList rawLines, string statusLine, ImapResponseData parsedData, ArrayList literalList)
+		internal ImapResponse(ArrayList rawLines, string statusLine, ExpungeMode parsedData, ArrayList literalList)
 		{
 			// A null status line means there was no tagged completion, so the response is treated
 			// as unsolicited.

@@ -162,9 +162,9 @@ public class ImapSearchParameter {
     children[0].AppendTo(list, flag);
    } else {
     list.Add("NOT");
-    list.Add(___ddK2D.___ddH6D);
+    list.Add(ImapToken.OpenParenthesis);
     children[0].AppendTo(list, flag);
-    list.Add(___ddK2D.___ddJ6D);
+    list.Add(ImapToken.CloseParenthesis);
    }
    break;
   case ImapSearchParameterType.Leaf:
@@ -189,7 +189,7 @@ public class ImapSearchParameter {
     object obj = values[index];
     if (obj is DateTime) {
      list.Add(FormatDate((DateTime)obj));
-    } else if (obj is ___ddK2D) {
+    } else if (obj is ImapToken) {
      list.Add(obj);
     } else {
      list.Add(obj.ToString());
@@ -204,7 +204,7 @@ public class ImapSearchParameter {
  /// <summary>
  /// The search syntax's OR takes exactly two operands, so children[start..end) are split in half
  /// recursively. With 5 children the split is at 2 and gives OR (OR (c0) (c1)) (OR (c2) (OR (c3)
- /// (c4))). Each operand sits between ___ddK2D.___ddH6D and ___ddK2D.___ddJ6D.
+ /// (c4))). Each operand sits between ImapToken.OpenParenthesis and ImapToken.CloseParenthesis.
  /// </summary>
  private void AppendOr(IList list, bool flag, int start, int end) {
   int count = end - start;
@@ -217,21 +217,21 @@ public class ImapSearchParameter {
   }
   if (count == 2) {
    list.Add("OR");
-   list.Add(___ddK2D.___ddH6D);
+   list.Add(ImapToken.OpenParenthesis);
    children[start].AppendTo(list, flag);
-   list.Add(___ddK2D.___ddJ6D);
-   list.Add(___ddK2D.___ddH6D);
+   list.Add(ImapToken.CloseParenthesis);
+   list.Add(ImapToken.OpenParenthesis);
    children[start + 1].AppendTo(list, flag);
-   list.Add(___ddK2D.___ddJ6D);
+   list.Add(ImapToken.CloseParenthesis);
   } else {
    int index = (start + end) / 2;
    list.Add("OR");
-   list.Add(___ddK2D.___ddH6D);
+   list.Add(ImapToken.OpenParenthesis);
    this.AppendOr(list, flag, start, index);
-   list.Add(___ddK2D.___ddJ6D);
-   list.Add(___ddK2D.___ddH6D);
+   list.Add(ImapToken.CloseParenthesis);
+   list.Add(ImapToken.OpenParenthesis);
    this.AppendOr(list, flag, index, end);
-   list.Add(___ddK2D.___ddJ6D);
+   list.Add(ImapToken.CloseParenthesis);
   }
  }
 
@@ -240,13 +240,13 @@ public class ImapSearchParameter {
   AppendTo(arrayList, false);
   StringBuilder stringBuilder = new StringBuilder();
   for (int index = 0; index < arrayList.Count; index++) {
-   // No space is added after a ___ddK2D.___ddH6D token or before a ___ddK2D.___ddJ6D token.
-   if (index > 0 && (object)(arrayList[index - 1]) != ___ddK2D.___ddH6D && (object)(arrayList[index]) != ___ddK2D.___ddJ6D) {
+   // No space is added after a ImapToken.OpenParenthesis token or before a ImapToken.CloseParenthesis token.
+   if (index > 0 && (object)(arrayList[index - 1]) != ImapToken.OpenParenthesis && (object)(arrayList[index]) != ImapToken.CloseParenthesis) {
     stringBuilder.Append(' ');
    }
    string str = arrayList[index] as string;
    if (str != null) {
-    stringBuilder.Append(___ddP1D.___ddO4C(str));
+    stringBuilder.Append(ImapHelpers.QuoteIfNeeded(str));
    } else {
     stringBuilder.Append(arrayList[index]);
    }
@@ -308,7 +308,7 @@ public class ImapSearchParameter {
  /// </summary>
  public static ImapSearchParameter Arrived(DateTime on) {
   if (on.Year < 1970) {
-   throw ___ddU.___ddQG("on", on, "Argument is out of range of valid values.");
+   throw new ArgumentOutOfRangeException("on", on, "Argument is out of range of valid values.");
   }
   return CreateLeaf("ON", on);
  }
@@ -324,10 +324,10 @@ public class ImapSearchParameter {
    throw new ArgumentException("Lower bound is greater that upper bound.", "since");
   }
   if (since.Year < 1970 && since != MinDate) {
-   throw ___ddU.___ddQG("since", since, "Argument is out of range of valid values.");
+   throw new ArgumentOutOfRangeException("since", since, "Argument is out of range of valid values.");
   }
   if (before.Year < 1970) {
-   throw ___ddU.___ddQG("before", before, "Argument is out of range of valid values.");
+   throw new ArgumentOutOfRangeException("before", before, "Argument is out of range of valid values.");
   }
   if (since == before) {
    return Arrived(since);
@@ -349,7 +349,7 @@ public class ImapSearchParameter {
 
  public static ImapSearchParameter Sent(DateTime on) {
   if (on.Year < 1970) {
-   throw ___ddU.___ddQG("on", on, "Argument is out of range of valid values.");
+   throw new ArgumentOutOfRangeException("on", on, "Argument is out of range of valid values.");
   }
   return CreateLeaf("SENTON", on);
  }
@@ -360,10 +360,10 @@ public class ImapSearchParameter {
    throw new ArgumentException("Lower bound is greater that upper bound.", "since");
   }
   if (since.Year < 1970 && since != MinDate) {
-   throw ___ddU.___ddQG("since", since, "Argument is out of range of valid values.");
+   throw new ArgumentOutOfRangeException("since", since, "Argument is out of range of valid values.");
   }
   if (before.Year < 1970) {
-   throw ___ddU.___ddQG("before", before, "Argument is out of range of valid values.");
+   throw new ArgumentOutOfRangeException("before", before, "Argument is out of range of valid values.");
   }
   if (since == before) {
    return Sent(since);
@@ -385,10 +385,10 @@ public class ImapSearchParameter {
 
  public static ImapSearchParameter Size(long min, long max) {
   if (min < 0) {
-   throw ___ddU.___ddQG("min", min, "Argument is out of range of valid values.");
+   throw new ArgumentOutOfRangeException("min", min, "Argument is out of range of valid values.");
   }
   if (max < 0) {
-   throw ___ddU.___ddQG("max", max, "Argument is out of range of valid values.");
+   throw new ArgumentOutOfRangeException("max", max, "Argument is out of range of valid values.");
   }
   if (min > max) {
    throw new ArgumentException("Lower bound is greater that upper bound.", "min");
@@ -521,7 +521,7 @@ public class ImapSearchParameter {
   if (keyword.Length == 0) {
    throw new ArgumentException("String cannot have zero length.", "keyword");
   }
-  ___ddP1D.___ddH3D(keyword);
+  ImapHelpers.ValidateKeywords(new string[] { keyword });
   return CreateLeaf("KEYWORD", keyword);
  }
  public static ImapSearchParameter NotKeyword(string keyword) {
@@ -531,7 +531,7 @@ public class ImapSearchParameter {
   if (keyword.Length == 0) {
    throw new ArgumentException("String cannot have zero length.", "keyword");
   }
-  ___ddP1D.___ddH3D(keyword);
+  ImapHelpers.ValidateKeywords(new string[] { keyword });
   return CreateLeaf("UNKEYWORD", keyword);
  }
 
@@ -541,7 +541,7 @@ public class ImapSearchParameter {
   }
   // A set whose ___ddY5D is 0 is rejected. A UID set is prefixed with UID. Any other set becomes a
   // leaf holding only the set.
-  if (messageSet.___ddY5D == 0) {
+  if (messageSet.RangeCount == 0) {
    throw new ArgumentException("Message set cannot be empty.", "messageSet");
   }
   if (messageSet.IsUniqueIdSet) {

@@ -125,5 +125,11 @@ namespace AlsaVia.Net
 		/// <para>Gets or sets boolean value indicating whether all events generated within <see cref="ImapWatcher"/> instance should be raised from a UI-thread.</para>
 		/// </summary>
 		public bool RaiseEventsFromCurrentThread { get; set; }
+
+		public bool DisableStatusOnSelectFolder { get; set; }
+
+		public bool EnableKeywordCheck { get; set; }
+
+		public bool UseLargeBuffers { get; set; }
 	}
 }

@@ -226,6 +226,8 @@ namespace AlsaVia.Net
     [Flags]
     public enum ImapListFields
     {
+        None = 0,
+
         /// <summary>
         /// Fetch the SequenceNumber of messages.
         /// </summary>

@@ -56,32 +56,32 @@ namespace AlsaVia.Net
                         }
                         // An EXPUNGE inside a continuation response (Always) is accepted only in
                         // the Fetching server mode.
-                        if (enum102_0 != ConnectionPhase.Fetching && response.Kind == ExpungeMode.Always)
+                        if (connectionPhase != ConnectionPhase.Fetching && response.Data == ExpungeMode.Always)
                         {
                             throw new ImapException("Unexpected IMAP EXPUNGE response.", ImapExceptionStatus.ServerProtocolViolation);
                         }
                         // The last argument marks the notification as caused by the client's own
                         // EXPUNGE command rather than being unsolicited.
                         notifications.Enqueue(new ImapNotificationEventArgs(ImapNotification.MessageRemoved, response, i, command == "EXPUNGE"));
-                        if (selectedFolder != null)
+                        if (currentFolder != null)
                         {
-                            selectedFolder.SetStatus(code, line.Parameters, command);
+                            currentFolder.ParseHelper(code, line.Parameters, command);
                         }
                         break;
 
                     case "FLAGS":
                     case "PERMANENTFLAGS":
-                        if (selectedFolder != null)
+                        if (currentFolder != null)
                         {
                             // no keyword check
-                            if (!imapSettings.EnableKeywordCheck)
+                            if (!settings.EnableKeywordCheck)
                             {
-                                line.ApplyServerQuirks(enum102_0);
+                                line.FixGmailParameters(serverGreeting);
                             }
 
                             String value = line.Parameters;
 
-                            var r2 = ResponseList.Parse(value, response, TextEncoding);
+                            var r2 = ResponseList.Parse(value, response, Encoding);
 
                             // Only a single parenthesised flag list is accepted. Any other shape
                             // is ignored and the folder flags are left unchanged.
@@ -101,7 +101,7 @@ namespace AlsaVia.Net
                             // the folder's flag sets.
                             ImapMessageFlags flags = ImapHelpers.ParseMessageFlags(r3) & ~ImapMessageFlags.Recent;
 
-                            selectedFolder.SetFlags(code, flags);
+                            currentFolder.ParseFlags(code, flags);
                         }
                         break;
 
@@ -109,27 +109,27 @@ namespace AlsaVia.Net
                         // EXISTS and RECENT during SELECT or EXAMINE are flagged as expected parts
                         // of opening the folder.
                         notifications.Enqueue(new ImapNotificationEventArgs(ImapNotification.MessageCount, response, i, command == "SELECT" || command == "EXAMINE"));
-                        if (selectedFolder != null)
+                        if (currentFolder != null)
                         {
-                            selectedFolder.SetStatus(code, line.Parameters, command);
+                            currentFolder.ParseHelper(code, line.Parameters, command);
                         }
                         break;
 
                     case "RECENT":
-                        notifications.Enqueue(new ImapNotificationEventArgs(ImapNotification.RecentCount, response, i, command == "SELECT" || command == "EXAMINE"));
-                        if (selectedFolder != null)
+                        notifications.Enqueue(new ImapNotificationEventArgs(ImapNotification.RecentMessages, response, i, command == "SELECT" || command == "EXAMINE"));
+                        if (currentFolder != null)
                         {
-                            selectedFolder.SetStatus(code, line.Parameters, command);
+                            currentFolder.ParseHelper(code, line.Parameters, command);
                         }
                         break;
 
                     case "UNSEEN":
                     case "UIDVALIDITY":
                     case "UIDNEXT":
-                        if (selectedFolder != null)
+                        if (currentFolder != null)
                         {
                             String value = line.Parameters;
-                            selectedFolder.SetStatus(code, value, command);
+                            currentFolder.ParseHelper(code, value, command);
                         }
                         break;
 
@@ -162,7 +162,7 @@ namespace AlsaVia.Net
                     case "OK":
                         // A final OK is reported as a notification only for unsolicited (OnClose)
                         // or Manual reads. A tagged completion goes to the caller instead.
-                        if (i < lines.Length - 1 || response.Kind == ExpungeMode.OnClose || response.Kind == ExpungeMode.Manual)
+                        if (i < lines.Length - 1 || response.Data == ExpungeMode.OnClose || response.Data == ExpungeMode.Manual)
                         {
                             notifications.Enqueue(new ImapNotificationEventArgs(ImapNotification.Success, response, i, false));
                         }
@@ -177,7 +177,7 @@ namespace AlsaVia.Net
                 case ImapResponseCode.Ok:
                     // An Ok status is only valid after a complete tagged response (Never). Seeing
                     // it at any other point means the reply ended early.
-                    if (response.Kind == ExpungeMode.Never)
+                    if (response.Data == ExpungeMode.Never)
                     {
                         break;
                     }
@@ -185,7 +185,7 @@ namespace AlsaVia.Net
                 case ImapResponseCode.ContinuationRequest:
                     // A continuation request is valid only where one was expected, during a
                     // synchronizing literal.
-                    if (response.Kind == ExpungeMode.Always)
+                    if (response.Data == ExpungeMode.Always)
                     {
                         break;
                     }
@@ -208,7 +208,7 @@ namespace AlsaVia.Net
                 #region Default
 
                 default:
-                    throw new ImapException(String.Format(CultureInfo.InvariantCulture, "IMAP response code '{0}' is unknown.", response.RawCode), ImapExceptionStatus.ProtocolError);
+                    throw new ImapException(String.Format(CultureInfo.InvariantCulture, "IMAP response code '{0}' is unknown.", response.Status), ImapExceptionStatus.ProtocolError);
 
                 #endregion
             }
@@ -234,24 +234,24 @@ namespace AlsaVia.Net
         {
             // BeginOperation and EndOperation bracket the whole exchange. EndOperation runs even
             // when the command fails, and the error is handled before it is rethrown.
-            BeginOperation();
+            LockOperation();
             try
             {
-                EnsureReady();
-                return SendCommand(command, parameters);
+                EnsureConnected();
+                return ExecuteCommand(command, parameters);
             }
             catch (Exception ex)
             {
-                HandleError(ex);
+                HandleException(ex);
                 throw;
             }
             finally
             {
-                EndOperation();
+                UnlockOperation();
             }
         }
 
-        private ImapResponse SendCommand(String command, params Object[] parameters)
+        private ImapResponse ExecuteCommand(String command, params Object[] parameters)
         {
             String tid = BuildCommand(command, parameters);
             var response = ReadResponse(command, ExpungeMode.Never, tid, false);
@@ -327,18 +327,18 @@ namespace AlsaVia.Net
                 }
 
                 var o = parameters[i];
-                var ms = o as ListMarker;
+                var ms = o as ImapToken;
                 if (ms != null)
                 {
                     // The open marker writes "(" and suppresses the space before the next item, so
                     // a list renders as "(A B)" not "( A B)".
-                    if (ms == ListMarker.Open)
+                    if (ms == ImapToken.OpenParenthesis)
                     {
                         stringBuilder.Append('(');
                         suppressSpace = true;
                         continue;
                     }
-                    if (ms == ListMarker.Close)
+                    if (ms == ImapToken.CloseParenthesis)
                     {
                         // Removes the space just added for this close marker, so the list ends
                         // "B)" instead of "B )". An empty list still renders as "()", because the
@@ -360,7 +360,7 @@ namespace AlsaVia.Net
                     // not they could be quoted.
                     if (v.Length > 1024)
                     {
-                        literal = new MemoryStream(TextEncoding.GetBytes(v), false);
+                        literal = new MemoryStream(Encoding.GetBytes(v), false);
                         v = null;
                     }
                     else
@@ -370,7 +370,7 @@ namespace AlsaVia.Net
                         var o2 = ImapHelpers.QuoteIfNeeded(v);
                         if (o2 == null)
                         {
-                            literal = new MemoryStream(TextEncoding.GetBytes(v), false);
+                            literal = new MemoryStream(Encoding.GetBytes(v), false);
                             v = null;
                         }
                         else
@@ -425,7 +425,7 @@ namespace AlsaVia.Net
                 // Without the negotiated LITERAL- extension, "{n}" is synchronizing. The client
                 // must wait for the server's "+" continuation (ExpungeMode.Always) before sending
                 // the data. With LITERAL-, "{n+}" lets the data follow immediately.
-                if ((serverExtensions & clientExtensions & (ImapExtensions.LiteralMinus)) == 0)
+                if ((serverExtensions & enabledExtensions & (ImapExtensions.LiteralPlus)) == 0)
                 {
                     stringBuilder.Append("}");
                     SendCommandLine(stringBuilder.ToString(), null);
@@ -467,7 +467,7 @@ namespace AlsaVia.Net
                 Byte[] buffer = new Byte[4 * 1024];
                 while (writtenBytes < length)
                 {
-                    CheckAborted();
+                    CheckTimeouts();
                     // Reads at most 4 KB and never past the declared length. The byte count was
                     // already announced in "{n}", so exactly that many bytes must be sent.
                     Int32 readBytes = stream.Read(buffer, 0, Math.Min(4096, length - writtenBytes));
@@ -478,13 +478,13 @@ namespace AlsaVia.Net
                     {
                         throw new InvalidOperationException("Not enough data in a stream.");
                     }
-                    socket.SendBytes(buffer, 0, readBytes);
+                    connection.SendBytes(buffer, 0, readBytes);
 
                     writtenBytes += readBytes;
 
                     if (reportProgress)
                     {
-                        ReportProgress(writtenBytes, readBytes, length);
+                        ReportTransferProgress(writtenBytes, readBytes, length);
                     }
                 }
             }
@@ -496,7 +496,7 @@ namespace AlsaVia.Net
                     SetTransferState(ImapTransferState.None, 0);
                 }
             }
-            AddBytesSent(length);
+            ReportOmittedCommand(length);
         }
 
         /// <exception cref="ImapException">
@@ -513,7 +513,7 @@ namespace AlsaVia.Net
             // never block waiting for the server.
             if (kind == ExpungeMode.OnClose)
             {
-                if (!socket.HasPendingData(1))
+                if (!connection.HasPendingData(1))
                 {
                     return null;
                 }
@@ -577,7 +577,7 @@ namespace AlsaVia.Net
                 lines.Add(line);
                 // In OnClose mode (reading unsolicited data with no command pending), reading
                 // stops once no more bytes are waiting, rather than waiting for a tagged line.
-                if (kind == ExpungeMode.OnClose && !socket.HasPendingData(1))
+                if (kind == ExpungeMode.OnClose && !connection.HasPendingData(1))
                 {
                     return new ImapResponse(lines, null, kind, literals);
                 }
@@ -692,15 +692,15 @@ namespace AlsaVia.Net
                         var received = new MemoryStream(chunk.Length);
                         while (readCount < length)
                         {
-                            CheckAborted();
+                            CheckTimeouts();
                             // Each request is capped at the bytes still owed, so no bytes that
                             // belong to the following line are consumed.
-                            Int32 chunkReadCount = socket.ReadBytes(chunk, 0, Math.Min(chunk.Length, length - readCount));
+                            Int32 chunkReadCount = connection.ReadBytes(chunk, 0, Math.Min(chunk.Length, length - readCount));
                             received.Write(chunk, 0, chunkReadCount);
                             readCount += chunkReadCount;
                             if (progressable)
                             {
-                                ReportProgress(readCount, chunkReadCount, length);
+                                ReportTransferProgress(readCount, chunkReadCount, length);
                             }
                         }
                         result = received.ToArray();
@@ -709,20 +709,20 @@ namespace AlsaVia.Net
                     {
                         if (ex.Status == ImapExceptionStatus.ConnectionClosed)
                         {
-                            DropConnection();
+                            CloseConnection();
                         }
                         throw;
                     }
                     catch (SocketException ex)
                     {
-                        DropConnection();
+                        CloseConnection();
                         throw new ImapException(ex.Message, ex, ImapExceptionStatus.SocketError);
                     }
                     finally
                     {
                         if (progressable) { SetTransferState(ImapTransferState.None, 0); }
                     }
-                    AddBytesReceived(length);
+                    ReportOmittedResponse(length);
                 }
                 else
                 {
@@ -774,20 +774,20 @@ namespace AlsaVia.Net
             try
             {
                 SetState(ImapState.Sending);
-                CheckAborted();
-                Byte[] bytes = TextEncoding.GetBytes(line + "\r\n");
-                socket.SendBytes(bytes, 0, bytes.Length);
+                CheckTimeouts();
+                Byte[] bytes = Encoding.GetBytes(line + "\r\n");
+                connection.SendBytes(bytes, 0, bytes.Length);
 
                 if (logText != null)
                 {
                     if (logText.Length > 0)
                     {
-                        LogCommand(logText);
+                        ReportCommand(logText);
                     }
                 }
                 else
                 {
-                    LogCommand(line);
+                    ReportCommand(line);
                 }
 
                 SetState(ImapState.Reading);
@@ -796,13 +796,13 @@ namespace AlsaVia.Net
             {
                 if (ex.Status == ImapExceptionStatus.ConnectionClosed)
                 {
-                    DropConnection();
+                    CloseConnection();
                 }
                 throw;
             }
             catch (SocketException ex)
             {
-                DropConnection();
+                CloseConnection();
                 throw new ImapException(ex.Message, ex, ImapExceptionStatus.SocketError);
             }
         }
@@ -819,23 +819,23 @@ namespace AlsaVia.Net
             try
             {
                 SetState(ImapState.Reading);
-                CheckAborted();
+                CheckTimeouts();
                 Int32 length;
-                var s = socket.ReadLine(out length);
-                LogResponse(s);
+                var s = connection.ReadLine(out length);
+                ReportResponse(s);
                 return s;
             }
             catch (ImapException ex)
             {
                 if (ex.Status == ImapExceptionStatus.ConnectionClosed)
                 {
-                    DropConnection();
+                    CloseConnection();
                 }
                 throw;
             }
             catch (SocketException ex)
             {
-                DropConnection();
+                CloseConnection();
                 throw new ImapException(ex.Message, ex, ImapExceptionStatus.SocketError);
             }
         }
@@ -846,7 +846,7 @@ namespace AlsaVia.Net
         {
             // Tags are "R" followed by a five-digit hex counter. For example, counter 26 gives
             // "R0001A". Past 0xFFFFF the format simply widens.
-            return String.Format(CultureInfo.InvariantCulture, "{0}{1:X5}", "R", commandCounter++);
+            return String.Format(CultureInfo.InvariantCulture, "{0}{1:X5}", "R", tagCounter++);
         }
 
         #endregion
@@ -872,7 +872,7 @@ namespace AlsaVia.Net
         ///     <para>-or-</para>
         ///     <para><paramref name="serverName" /> is not a valid V.4 or V.6 address or hostname.</para>
         /// </exception>
-        [PublicApi]
+        [MethodStyle]
         public String Connect(String serverName)
         {
             return ConnectInternal(serverName, DefaultPort, null, SslMode.None);
@@ -898,7 +898,7 @@ namespace AlsaVia.Net
         ///     <para>-or-</para>
         ///     <para><paramref name="serverName" /> is not a valid V.4 or V.6 address or hostname.</para>
         /// </exception>
-        [PublicApi]
+        [MethodStyle]
         public String Connect(String serverName, Int32 serverPort)
         {
             return ConnectInternal(serverName, serverPort, null, SslMode.None);
@@ -912,12 +912,12 @@ namespace AlsaVia.Net
         ///     </para>
         /// </summary>
         [Obsolete("This overload of the Connect method is deprecated. Please use another variant and specify parameters using Settings object instead.", false)]
-        [PublicApi(OldStyleOnly = true)]
+        [MethodStyle(OldStyleOnly = true)]
         [EditorBrowsable(EditorBrowsableState.Never)]
         [Browsable(false)]
         public String Connect(String serverName, Int32 serverPort, TlsParameters parameters, ImapSecurity security)
         {
-            return ConnectInternal(serverName, serverPort, parameters, security);
+            return ConnectInternal(serverName, serverPort, parameters, (SslMode)security);
         }
 
         /// <param name="serverName">The name of the mail server to connect.</param>
@@ -946,7 +946,7 @@ namespace AlsaVia.Net
         /// <exception cref="ArgumentOutOfRangeException">
         ///     <paramref name="security" /> is not a member of the <see cref="SslMode" /> enumeration.
         /// </exception>
-        [PublicApi]
+        [MethodStyle]
         public String Connect(String serverName, SslMode security)
         {
             return ConnectInternal(serverName, 0, null, security);
@@ -981,7 +981,7 @@ namespace AlsaVia.Net
         ///     <para>-or-</para>
         ///     <para><paramref name="security" /> is not a member of the <see cref="SslMode" /> enumeration.</para>
         /// </exception>
-        [PublicApi]
+        [MethodStyle]
         public String Connect(String serverName, Int32 serverPort, SslMode security)
         {
             return ConnectInternal(serverName, serverPort, null, security);
@@ -1011,7 +1011,7 @@ namespace AlsaVia.Net
         ///     <para>-or-</para>
         ///     <para><paramref name="security" /> is not a member of the <see cref="SslMode" /> enumeration.</para>
         /// </exception>
-        [PublicApi]
+        [MethodStyle]
         internal String ConnectInternal(String serverName, Int32 serverPort, TlsParameters parameters, SslMode security)
         {
             if (serverName == null)
@@ -1037,7 +1037,7 @@ namespace AlsaVia.Net
             }
             if (serverPort < 1 || serverPort > 65535)
             {
-                throw ArgumentExceptionFactory.CreateArgumentOutOfRange("serverPort", serverPort, "Port is out of range of valid values.");
+                throw new ArgumentOutOfRangeException("serverPort", serverPort, "Port is out of range of valid values.");
             }
 
             return ConnectSession(serverName, serverPort, parameters, security);
@@ -1050,7 +1050,7 @@ namespace AlsaVia.Net
                 // Connecting is refused unless a license key can be set.
                 if (!LicenseKeyLoader.TrySetLicenseKey())
                 {
-                    throw new ImapException(ArgumentExceptionFactory.CreateLicenseError("Secure Mail"));
+                    throw new ImapException(ArgumentHelper.CreateLicenseError("Secure Mail"));
                 }
             }
             catch (LicensingException ex)
@@ -1058,19 +1058,19 @@ namespace AlsaVia.Net
                 throw new ImapException(ex.Message, ex);
             }
 
-            BeginOperation();
+            LockOperation();
             try
             {
                 try
                 {
                     // Otevru socket
                     SetState(ImapState.Connecting);
-                    CheckAborted();
+                    CheckTimeouts();
 
-                    WriteLog(LogLevel.Info, "Info", "Connecting to {0}:{1} using {2} {3} (trial version).", new Object[] { serverName, serverPort, ProtocolName, CultureInfos.GetProductVersion(GetType()) });
+                    LogMessage(LogLevel.Info, "Info", "Connecting to {0}:{1} using {2} {3} (trial version).", new Object[] { serverName, serverPort, ProtocolName, GetType().Assembly.GetName().Version });
                     if (socketFactory != null)
                     {
-                        WriteLog(LogLevel.Info, "Info", "Using proxy {0}.", new Object[] { socketFactory });
+                        LogMessage(LogLevel.Info, "Info", "Using proxy {0}.", new Object[] { socketFactory });
                     }
                     ServerName = serverName;
                     ServerPort = serverPort;
@@ -1084,28 +1084,28 @@ namespace AlsaVia.Net
                         var address = addresses[addressIndex];
                         if (addresses.Count > 0)
                         {
-                            WriteLog(LogLevel.Info, "Info", addressIndex == 0 ? "Connecting to {0}." : "Reconnecting to {0}.", new Object[] { address });
+                            LogMessage(LogLevel.Info, "Info", addressIndex == 0 ? "Connecting to {0}." : "Reconnecting to {0}.", new Object[] { address });
                         }
-                        socket = new ImapConnection(this, socketFactory, address, serverPort);
+                        connection = new ImapConnection(this, socketFactory, address, serverPort);
                         addressIndex++;
                         var isLast = addressIndex == addresses.Count;
                         // With implicit TLS, a handshake failure on a non-final address moves on
                         // to the next address. Only the last address raises the failure.
                         if (security == SslMode.Implicit && !NegotiateTls(parameters, isLast))
                         {
-                            WriteLog(LogLevel.Info, "Info", "Connection closed by the server.", new Object[0]);
+                            LogMessage(LogLevel.Info, "Info", "Connection closed by the server.", new Object[0]);
                             continue;
                         }
                         // Waits until the server sends its greeting, polling with a one-second
                         // pending-data check.
-                        while (!socket.HasPendingData(1000000))
+                        while (!connection.HasPendingData(1000000))
                         {
-                            WaitTick();
+                            CheckTimeouts();
                         }
                         // IMAP greeting
                         try
                         {
-                            socket.ReadIntoBuffer();
+                            connection.ReadIntoBuffer();
                             greetingReceived = true;
                         }
                         catch (ImapException ex)
@@ -1126,8 +1126,8 @@ namespace AlsaVia.Net
                     // Bye 
                     if (greeting.FindLine("BYE") != null)
                     {
-                        socket.Close();
-                        socket = null;
+                        connection.Close();
+                        connection = null;
 
                         throw new ImapException("The server has closed the connection.", ImapExceptionStatus.ConnectionClosed);
                     }
@@ -1135,8 +1135,8 @@ namespace AlsaVia.Net
                     var greetingOk = greeting.FindLine("OK");
                     if (greetingOk == null)
                     {
-                        socket.Close();
-                        socket = null;
+                        connection.Close();
+                        connection = null;
                         throw new ImapException("Unexpected IMAP response.", ImapExceptionStatus.ServerProtocolViolation);
                     }
                     // PREAUTH
@@ -1155,7 +1155,7 @@ namespace AlsaVia.Net
                     {
                         ReadCapabilities(null);
                     }
-                    connected = true;
+                    isConnected = true;
                     // Explicit TLS is started only after the greeting and capabilities have been
                     // read over plain text.
                     if (security == SslMode.Explicit)
@@ -1164,54 +1164,54 @@ namespace AlsaVia.Net
                     }
 
                     // Rozpoznavam syntaxi podle textu v hlaseni ze serveru
-                    serverDescription = greetingOk.Description;
-                    if (String.IsNullOrEmpty(serverDescription))
+                    serverGreeting = greetingOk.Description;
+                    if (String.IsNullOrEmpty(serverGreeting))
                     {
-                        serverDescription = greetingOk.Parameters;
+                        serverGreeting = greetingOk.Parameters;
                     }
 
                     // The server product named in the greeting text selects the mode that
                     // HandleResponse and ApplyServerQuirks use.
-                    if (serverDescription.IndexOf("Microsoft Exchange") >= 0)
+                    if (serverGreeting.IndexOf("Microsoft Exchange") >= 0)
                     {
-                        enum102_0 = ConnectionPhase.Login;
+                        connectionPhase = ConnectionPhase.Login;
                     }
-                    else if (serverDescription.StartsWith("Gimap "))
+                    else if (serverGreeting.StartsWith("Gimap "))
                     {
-                        enum102_0 = ConnectionPhase.Greeting;
+                        connectionPhase = ConnectionPhase.Greeting;
                     }
-                    else if (serverDescription.IndexOf("QQMail") >= 0)
+                    else if (serverGreeting.IndexOf("QQMail") >= 0)
                     {
-                        enum102_0 = ConnectionPhase.Selecting;
+                        connectionPhase = ConnectionPhase.Selecting;
                     }
-                    else if (serverDescription.IndexOf("David.fx") >= 0)
+                    else if (serverGreeting.IndexOf("David.fx") >= 0)
                     {
-                        enum102_0 = ConnectionPhase.Fetching;
+                        connectionPhase = ConnectionPhase.Fetching;
                     }
-                    else if (serverDescription.IndexOf("Outlook.com") >= 0)
+                    else if (serverGreeting.IndexOf("Outlook.com") >= 0)
                     {
-                        enum102_0 = ConnectionPhase.Logout;
+                        connectionPhase = ConnectionPhase.Logout;
                     }
                     else
                     {
-                        enum102_0 = ConnectionPhase.Idle;
+                        connectionPhase = ConnectionPhase.Idle;
                     }
 
                     // EndOperation is called here only on success. Every failure path drops the
                     // connection instead.
-                    EndOperation();
+                    UnlockOperation();
 
                     return (String.IsNullOrEmpty(greetingOk.Description) ? greetingOk.Parameters : greetingOk.Description);
 
                 }
                 catch (SocketException ex)
                 {
-                    DropConnection();
+                    CloseConnection();
                     throw new ImapException(ex.Message, ex, ImapExceptionStatus.SocketError);
                 }
                 catch (ProxySocketException ex)
                 {
-                    DropConnection();
+                    CloseConnection();
                     ImapExceptionStatus imapStatus;
                     switch (ex.Status)
                     {
@@ -1221,10 +1221,10 @@ namespace AlsaVia.Net
                         case ProxySocketExceptionStatus.ConnectionClosed:
                             imapStatus = ImapExceptionStatus.ConnectionClosed;
                             break;
-                        case ProxySocketExceptionStatus.HostNotFound:
+                        case ProxySocketExceptionStatus.NameResolutionFailure:
                             imapStatus = ImapExceptionStatus.NameResolutionFailure;
                             break;
-                        case ProxySocketExceptionStatus.ProxyHostNotFound:
+                        case ProxySocketExceptionStatus.ProxyNameResolutionFailure:
                             imapStatus = ImapExceptionStatus.ProxyNameResolutionFailure;
                             break;
                         default:
@@ -1235,13 +1235,13 @@ namespace AlsaVia.Net
                 }
                 catch
                 {
-                    DropConnection();
+                    CloseConnection();
                     throw;
                 }
             }
             catch (Exception ex)
             {
-                HandleError(ex);
+                HandleException(ex);
                 throw;
             }
         }
@@ -1269,7 +1269,7 @@ namespace AlsaVia.Net
             else
             {
                 // if serverName is IP address, then don't resolve hostname - not needed (and ip addresses have no host entry)
-                var address = DnsResolver.TryParseEndPoint(serverName, serverPort);
+                var address = (IPAddress.TryParse(serverName, out IPAddress literal) ? new IPEndPoint(literal, serverPort) : null);
                 if (address != null)
                 {
                     addresses.Add(address.Address.ToString());
@@ -1279,8 +1279,8 @@ namespace AlsaVia.Net
                     IPAddress[] resolvedAddresses;
                     try
                     {
-                        var entry = DnsResolver.GetHostEntry(serverName);
-                        resolvedAddresses = DnsResolver.GetAddresses(entry);
+                        var entry = Dns.GetHostEntry(serverName);
+                        resolvedAddresses = entry.AddressList;
                         if (resolvedAddresses.Length == 0)
                         {
                             // An empty address list is turned into a host-not-found failure, so
@@ -1290,7 +1290,7 @@ namespace AlsaVia.Net
                     }
                     catch (Exception ex)
                     {
-                        throw new ProxySocketException("Unable to resolve host name: " + ex.Message, ProxySocketExceptionStatus.HostNotFound, ex);
+                        throw new ProxySocketException("Unable to resolve host name: " + ex.Message, ProxySocketExceptionStatus.NameResolutionFailure, ex);
                     }
 
                     foreach (var ip in resolvedAddresses)
@@ -1312,17 +1312,17 @@ namespace AlsaVia.Net
         /// </exception>
         private Boolean NegotiateTls(TlsParameters parameters, Boolean isLastAddress)
         {
-            socket.SetTlsDebug(tlsDebugVerbosity, tlsDebugCallback);
+            connection.SetTlsDebug(tlsDebugLevel, tlsDebugHandler);
             parameters = PrepareTlsParameters(parameters);
             try
             {
-                socket.StartTls(parameters);
+                connection.StartTls(parameters);
             }
             catch (TlsException ex)
             {
                 // On a non-final address, a protocol violation during the handshake lets the
                 // caller try the next address.
-                if (!isLastAddress && ex.Status == NetConnectionExceptionStatus.ProtocolViolation)
+                if (!isLastAddress && ex.Status == NetConnectionExceptionStatus.ProtocolError)
                 {
                     return false;
                 }
@@ -1354,7 +1354,7 @@ namespace AlsaVia.Net
         ///     <para>-or-</para>
         ///     <para>A communication error occured due to ignored wait for the (delayed) response.</para>
         /// </exception>
-        [PublicApi]
+        [MethodStyle]
         public String Disconnect()
         {
             return Logout();
@@ -1369,14 +1369,14 @@ namespace AlsaVia.Net
         /// </exception>
         private String Logout()
         {
-            BeginOperation();
+            LockOperation();
 
             try
             {
                 // Logging out before any connection does nothing and returns an empty string.
-                if (state == ImapState.Uninitialized)
+                if (state == ImapState.Disconnected)
                 {
-                    EndOperation();
+                    UnlockOperation();
                     return "";
                 }
 
@@ -1389,10 +1389,10 @@ namespace AlsaVia.Net
                     if (state == ImapState.Ready)
                     {
                         // No need to test response
-                        response = SendCommand("LOGOUT");
+                        response = ExecuteCommand("LOGOUT");
 
-                        ClearSession();
-                        selectedFolder = null;
+                        ResetState();
+                        currentFolder = null;
 
                         return response.Description;
                     }
@@ -1401,14 +1401,14 @@ namespace AlsaVia.Net
                 catch (ImapException) { }
                 finally
                 {
-                    DropConnection();
+                    CloseConnection();
                 }
 
                 return "";
             }
             catch (Exception ex)
             {
-                HandleError(ex);
+                HandleException(ex);
                 throw;
             }
         }
@@ -1422,7 +1422,7 @@ namespace AlsaVia.Net
             // match.
             var pattern = String.Format(CultureInfo.InvariantCulture, @"(?:^|\x20){0}(?:$|\x20|=([^\x20]*))", name);
             Regex regex = new Regex(pattern, RegexOptions.IgnoreCase | RegexOptions.Multiline);
-            var match = regex.Match(capabilities);
+            var match = regex.Match(capabilityLine);
             if (!match.Success)
             {
                 // Null means the capability is absent. An empty string means it is present but

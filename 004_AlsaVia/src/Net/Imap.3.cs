@@ -5,13 +5,12 @@ using System.IO;
 using System.Text;
 using System.ComponentModel;
 
-using AlsaVia.Util;
 using AlsaVia.Mime;
 using AlsaVia.Mime.Headers;
 using AlsaVia.Mime.TransferEncoding;
-using AlsaVia.SecureCom;
 using AlsaVia.Security;
 using AlsaVia.Security.Cryptography;
+using Compression.Streams;
 
 
 namespace AlsaVia.Net
@@ -30,8 +29,8 @@ namespace AlsaVia.Net
 			if (capabilities == null)
 			{
 				// Use capability status as specified by the server.
-				ImapResponse response = SendCommand("CAPABILITY", new object[0]);
-				ImapResponseLine line = response.GetLine("CAPABILITY", null);
+				ImapResponse response = ExecuteCommand("CAPABILITY", new object[0]);
+				ImapResponseLine line = response.FindLine("CAPABILITY", null);
 				if (line != null && line.Parameters != null)
 				{
 					capabilities = line.Parameters;
@@ -43,7 +42,7 @@ namespace AlsaVia.Net
 			}
 
 			// Store remote capabilities.
-			this.capabilities = capabilities;
+			this.capabilityLine = capabilities;
 
 			ImapExtensions extensions = 0;
 			if (this.FindCapability("UIDPLUS") != null)
@@ -145,8 +144,8 @@ namespace AlsaVia.Net
 			}
 
 			serverExtensions = extensions;
-			authenticationMethods = (ImapAuthentication[])authentication.ToArray(typeof(ImapAuthentication));
-			availableAuthenticationMethods = (ImapAuthentication[])authenticationMethods.Clone();
+			supportedAuthentications = (ImapAuthentication[])authentication.ToArray(typeof(ImapAuthentication));
+			enabledAuthentications = (ImapAuthentication[])supportedAuthentications.Clone();
 			if (this.FindCapability("PREAUTH") != null)
 			{
 				isAuthenticated = true;
@@ -166,7 +165,7 @@ namespace AlsaVia.Net
 		/// for detailed information.</exception>
 		/// <exception cref="NetException">A general network exception occurred. Refer to error status of the exception
 		/// for detailed information.</exception>
-		[PublicApi(OldStyleOnly = true)]
+		[MethodStyle(OldStyleOnly = true)]
 		[Obsolete("This overload of the Secure method is deprecated. Please use another variant and specify parameters using Settings object instead.", false)]
 		[EditorBrowsable(EditorBrowsableState.Never), Browsable(false)]
 		public void Secure(TlsParameters parameters)
@@ -189,7 +188,7 @@ namespace AlsaVia.Net
 		/// for detailed information.</exception>
 		private void SecureConnection(TlsParameters parameters)
 		{
-			this.StartOperation();
+			this.LockOperation();
 			try
 			{
 				this.EnsureConnected();
@@ -197,12 +196,12 @@ namespace AlsaVia.Net
 			}
 			catch (Exception ex)
 			{
-				this.OnOperationError(ex);
+				this.HandleException(ex);
 				throw;
 			}
 			finally
 			{
-				this.EndOperation();
+				this.UnlockOperation();
 			}
 		}
 
@@ -219,7 +218,7 @@ namespace AlsaVia.Net
 		/// for detailed information.</exception>
 		/// <exception cref="NetException">A general network exception occurred. Refer to error status of the exception
 		/// for detailed information.</exception>
-		[PublicApi]
+		[MethodStyle]
 		public void Secure()
 		{
 			this.SecureConnection(null);
@@ -234,7 +233,7 @@ namespace AlsaVia.Net
 		{
 			if (parameters == null)
 			{
-				parameters = this.imapSettings.GetTlsParameters();
+				parameters = this.settings.GetTlsParameters();
 			}
 			else
 			{
@@ -260,8 +259,8 @@ namespace AlsaVia.Net
 			// Check parameters.
 			parameters = this.PrepareTlsParameters(parameters);
 			// Send STARTTLS command.
-			this.SendCommand("STARTTLS", new object[0]);
-			this.socket.StartTls(parameters);
+			this.ExecuteCommand("STARTTLS", new object[0]);
+			this.connection.StartTls(parameters);
 			this.ReadCapabilities(null);
 			this.isTlsActive = true;
 		}
@@ -279,10 +278,10 @@ namespace AlsaVia.Net
 			ImapResponse response = this.SendCommandChecked(listControl, action, new object[] { "", ImapHelpers.EncodeMailboxName(name) });
 
 			// Parse parameters.
-			ImapResponseLine line = response.GetLine(action, null);
+			ImapResponseLine line = response.FindLine(action, null);
 			if (line != null && line.Parameters != null)
 			{
-				ResponseList result = ResponseList.Parse(line.Parameters, response, this.TextEncoding);
+				ResponseList result = ResponseList.Parse(line.Parameters, response, this.Encoding);
 				ImapFolder info = ImapFolder.FromListResponse(result, action);
 				return info;
 			}
@@ -376,7 +375,7 @@ namespace AlsaVia.Net
                 msgAttrBuilder[msgAttrBuilder.Length - 1] = ')';
                 msgAttr = msgAttrBuilder;
             }
-            StringBuilder dataItems = set.BuildSequence(validityId);
+            StringBuilder dataItems = set.BuildString(validityId);
 
             string action;
             if (set.Kind == CommandPriority.High)
@@ -412,16 +411,16 @@ namespace AlsaVia.Net
         {
             // Attempt to get message(s) in one step.
             ImapResponse response = this.ExecuteFetch(set, control, validityId, peek, section);
-            ParseFetchResponse(messages, response, control, validityId, this.TextEncoding, port);
-            set = messages.GetMissing(control);
+            ParseFetchResponse(messages, response, control, validityId, this.Encoding, port);
+            set = messages.__GetNonSynchronizedMessages(control);
 
             // Try to get missing message(s) once more.
             if (set != null)
             {
                 response = this.ExecuteFetch(set, control, validityId, peek, section);
-                ParseFetchResponse(messages, response, control, validityId, this.TextEncoding,  port);
+                ParseFetchResponse(messages, response, control, validityId, this.Encoding,  port);
             }
-            set = messages.GetMissing(control);
+            set = messages.__GetNonSynchronizedMessages(control);
 
             if (set != null && !peek)
             {
@@ -478,7 +477,7 @@ namespace AlsaVia.Net
                         request.Append(".PEEK");
                     }
                     request.Append("[");
-                    request.Append(part.Section);
+                    request.Append(part.SectionId);
                     request.Append("])");
 
                     // Execute request.
@@ -503,7 +502,7 @@ namespace AlsaVia.Net
                         break;
                     }
                     // Store the fetched content in the message.
-                    ExtractPartBody(message, part, response, this.TextEncoding);
+                    ExtractPartBody(message, part, response, this.Encoding);
                 }
                 if (discardRequested)
                 {
@@ -561,7 +560,7 @@ namespace AlsaVia.Net
 		/// <param name="encoding">Encoding used to parse server's response.</param>
 		private static void ExtractPartBody(ImapMessageInfo output, ImapMessagePart part, ImapResponse response, Encoding encoding)
 		{
-			string name = "BODY[" + part.Section + "]";
+			string name = "BODY[" + part.SectionId + "]";
 			foreach (ImapResponseLine line in response.GetLines())
 			{
 				int number;
@@ -577,7 +576,7 @@ namespace AlsaVia.Net
 							Stream content = part.CreateContentStream(value);
 							if (content != null)
 							{
-								output.SetContent("BODY." + part.Subtype.ToUpper(CultureInfo.InvariantCulture), content, false);
+								output.SetField("BODY." + part.Subtype.ToUpper(CultureInfo.InvariantCulture), content, false);
 							}
 						}
 					}
@@ -605,7 +604,7 @@ namespace AlsaVia.Net
 					continue;
 				}
 
-				messages.SetValue(number, null, null, control);
+				messages.__UpdateMessageInfo(number, null, null, control);
 				for (int i = 0; i < parameters.Count - 1; i += 2)
 				{
 					string key = parameters.GetText(i);
@@ -631,12 +630,12 @@ namespace AlsaVia.Net
 					switch (key)
 					{
 						case "UID":
-							uint uid = ImapHelpers.ParseUInt(ResponseList.ToText(value, CharMap.ASCII), 0);
+							uint uid = ImapHelpers.ParseUInt(ResponseList.ToText(value, System.Text.Encoding.ASCII), 0);
 							if (uid == 0)
 							{
 								throw new ImapException("Unable to parse server response.", ImapExceptionStatus.ParsingError);
 							}
-							value = ImapMessageSet.CreateUniqueId(validityId, uid);
+							value = ImapMessageSet.ComposeUniqueId(validityId, uid);
 							store = true;
 							break;
 						case "RFC822.SIZE":
@@ -671,7 +670,7 @@ namespace AlsaVia.Net
 
 					if (store)
 					{
-						messages.SetValue(number, key, value, control);
+						messages.__UpdateMessageInfo(number, key, value, control);
 					}
 				}
 			}
@@ -687,13 +686,13 @@ namespace AlsaVia.Net
 		/// <returns><b>true</b> if the content was received; otherwise <b>false</b>.</returns>
 		private bool FetchPartToStream(ImapMessageSet set, string section, bool partial, Stream output)
 		{
-			ImapMessagePart part = ImapMessagePart.Parse(section);
+			ImapMessagePart part = ImapMessagePart.FromSectionId(section);
 			output = part.ContentTransferEncoding.CreateDecodingStream(output);
-			this.StartOperation();
+			this.LockOperation();
 			try
 			{
 				this.EnsureAuthenticated();
-				if (selectedFolder == null)
+				if (currentFolder == null)
 				{
 					throw new InvalidOperationException("No folder is selected.");
 				}
@@ -706,7 +705,7 @@ namespace AlsaVia.Net
 					request.Append("BODY");
 					request.Append(".PEEK");
 					request.Append("[");
-					request.Append(part.Section);
+					request.Append(part.SectionId);
 					request.Append("]");
 					if (partial)
 					{
@@ -717,8 +716,8 @@ namespace AlsaVia.Net
 						request.Append(">");
 					}
 
-					uint validityId = (uint)selectedFolder.ValidityId;
-					StringBuilder dataItems = set.BuildSequence(validityId);
+					uint validityId = (uint)currentFolder.ValidityId;
+					StringBuilder dataItems = set.BuildString(validityId);
 					string action;
 					if (set.Kind == CommandPriority.High)
 					{
@@ -728,9 +727,9 @@ namespace AlsaVia.Net
 					{
 						action = "FETCH";
 					}
-					ImapResponse response = this.SendCommand(action, new object[] { dataItems, request });
+					ImapResponse response = this.ExecuteCommand(action, new object[] { dataItems, request });
 
-					string name = "BODY[" + part.Section + "]";
+					string name = "BODY[" + part.SectionId + "]";
 					if (partial)
 					{
 						name = name + "<" + offset.ToString(CultureInfo.InvariantCulture) + ">";
@@ -742,7 +741,7 @@ namespace AlsaVia.Net
 					foreach (ImapResponseLine line in response.GetLines())
 					{
 						int number;
-						ResponseList parameters = ParseFetchLine(line, response, this.TextEncoding, out number);
+						ResponseList parameters = ParseFetchLine(line, response, this.Encoding, out number);
 						if (parameters == null)
 						{
 							continue;
@@ -815,12 +814,12 @@ namespace AlsaVia.Net
 			}
 			catch (Exception ex)
 			{
-				this.OnOperationError(ex);
+				this.HandleException(ex);
 				throw;
 			}
 			finally
 			{
-				this.EndOperation();
+				this.UnlockOperation();
 			}
 		}
 
@@ -853,17 +852,17 @@ namespace AlsaVia.Net
 			StringBuilder flagList = ImapHelpers.FormatFlagsWithKeywords(flags, keywords);
 
 			string action = "APPEND";
-			ImapResponse response = this.SendCommand(action, new object[] { ImapHelpers.EncodeMailboxName(folder), flagList, date, input });
-			if ((serverExtensions & clientExtensions & ImapExtensions.UniqueIdPlus) == 0)
+			ImapResponse response = this.ExecuteCommand(action, new object[] { ImapHelpers.EncodeMailboxName(folder), flagList, date, input });
+			if ((serverExtensions & enabledExtensions & ImapExtensions.UniqueIdPlus) == 0)
 			{
 				return null;
 			}
 
 			uint validityId, uid;
-			ImapResponseLine line = response.GetLine("OK", "APPENDUID");
+			ImapResponseLine line = response.FindLine("OK", "APPENDUID");
 			if (line != null && line.Parameters != null)
 			{
-				ResponseList parameters = ResponseList.Parse(line.Parameters, response, this.TextEncoding);
+				ResponseList parameters = ResponseList.Parse(line.Parameters, response, this.Encoding);
 				if (parameters.Count < 2)
 				{
 					throw new ImapException("Unable to parse server response.", ImapExceptionStatus.ParsingError);
@@ -880,7 +879,7 @@ namespace AlsaVia.Net
 				throw new ImapException(string.Format(CultureInfo.InvariantCulture, "Missing expected '{0}' response.", new object[] { "APPENDUID" }), ImapExceptionStatus.ServerProtocolViolation);
 			}
 
-			return ImapMessageSet.CreateUniqueId(validityId, uid);
+			return ImapMessageSet.ComposeUniqueId(validityId, uid);
 		}
 
 		/// <summary>
@@ -918,7 +917,7 @@ namespace AlsaVia.Net
 		/// <param name="password">The password or token.</param>
 		/// <param name="method">The authentication method.</param>
 		/// <param name="credentials">Credentials for NTLM and GSSAPI methods.</param>
-		private void Authenticate(string userName, string password, ImapAuthentication method, GssApiCredentialInfo credentials)
+		private void Authenticate(string userName, string password, ImapAuthentication method, GssApiProvider credentials)
 		{
 			ImapResponse response;
 			switch (method)
@@ -953,10 +952,10 @@ namespace AlsaVia.Net
 			}
 
 			UserName = userName;
-			ImapResponseLine line = response.GetLine("CAPABILITY", null);
+			ImapResponseLine line = response.FindLine("CAPABILITY", null);
 			if (line == null)
 			{
-				line = response.GetLine("OK", "CAPABILITY");
+				line = response.FindLine("OK", "CAPABILITY");
 			}
 			if (line != null)
 			{
@@ -964,7 +963,7 @@ namespace AlsaVia.Net
 			}
 			isAuthenticated = true;
 
-			if ((serverExtensions & clientExtensions & ImapExtensions.Compression) != 0)
+			if ((serverExtensions & enabledExtensions & ImapExtensions.Compression) != 0)
 			{
 				string action = "COMPRESS";
 				string request = this.BuildCommand(action, new object[] { "DEFLATE" });
@@ -972,8 +971,8 @@ namespace AlsaVia.Net
 				this.HandleResponse(action, compressResponse, false);
 				if (compressResponse.Code == 0)
 				{
-					this.WriteLog(LogLevel.Info, "Info", "Starting deflate compression.", new object[0]);
-					this.socket.InitializeCompression();
+					this.LogMessage(LogLevel.Info, "Info", "Starting deflate compression.", new object[0]);
+					this.connection.InitializeCompression();
 				}
 			}
 		}
@@ -986,7 +985,7 @@ namespace AlsaVia.Net
 			string action = "LOGIN";
 			string request = this.WriteCommand(action, "LOGIN " + userName + " " + "".PadRight(password.Length, '*'), new object[] { userName, password });
 			ImapResponse response = this.ReadResponse(action, ExpungeMode.Never, request, false);
-			this.EnsureSuccess(action, response);
+			this.ProcessResponse(action, response);
 			return response;
 		}
 
@@ -998,9 +997,9 @@ namespace AlsaVia.Net
 			string action = "AUTHENTICATE";
 			if (userName == null)
 			{
-				return this.SendCommand(action, new object[] { "EXTERNAL", "" });
+				return this.ExecuteCommand(action, new object[] { "EXTERNAL", "" });
 			}
-			return this.SendCommand(action, new object[] { "EXTERNAL", userName });
+			return this.ExecuteCommand(action, new object[] { "EXTERNAL", userName });
 		}
 
 		/// <summary>
@@ -1010,7 +1009,7 @@ namespace AlsaVia.Net
 		{
 			string action = "AUTHENTICATE";
 			object argument = token;
-			if (enum102_0 == ConnectionPhase.Logout)
+			if (connectionPhase == ConnectionPhase.Logout)
 			{
 				argument = new StringBuilder(token);
 			}
@@ -1018,8 +1017,8 @@ namespace AlsaVia.Net
 			string maskedToken = token == null ? "" : "".PadRight(token.Length, '*');
 			string request = this.WriteCommand(action, "AUTHENTICATE XOAUTH2 " + maskedToken, new object[] { "XOAUTH2", argument });
 			ImapResponse response = this.ReadResponse(action, ExpungeMode.Manual, request, false);
-			this.EnsureSuccess(action, response);
-			if (response.Kind != 0)
+			this.ProcessResponse(action, response);
+			if (response.Data != 0)
 			{
 				string message;
 				string error = SocketFactoryHelper.ParseOAuthError(response.Description, out message);
@@ -1042,12 +1041,12 @@ namespace AlsaVia.Net
 			string action = "AUTHENTICATE";
 			string request = this.BuildCommand(action, new object[] { "PLAIN" });
 			ImapResponse response = this.ReadResponse(action, ExpungeMode.Always, request, false);
-			this.EnsureSuccess(action, response);
+			this.ProcessResponse(action, response);
 
 			if (userName.IndexOf('\0') < 0)
 			{
 				bool converted = false;
-				if (enum102_0 == ConnectionPhase.Login)
+				if (connectionPhase == ConnectionPhase.Login)
 				{
 					int first = userName.IndexOfAny(new char[] { '/', '@' });
 					int last = userName.LastIndexOf('/');
@@ -1067,7 +1066,7 @@ namespace AlsaVia.Net
 			string encoded = Convert.ToBase64String(data, 0, data.Length);
 			this.SendCommandLine(encoded, "".PadRight(encoded.Length, '*'));
 			response = this.ReadResponse(action, ExpungeMode.Never, request, false);
-			this.EnsureSuccess(action, response);
+			this.ProcessResponse(action, response);
 			return response;
 		}
 
@@ -1081,13 +1080,13 @@ namespace AlsaVia.Net
 				string action = "AUTHENTICATE";
 				string request = this.BuildCommand(action, new object[] { "DIGEST-MD5" });
 				ImapResponse response = this.ReadResponse(action, ExpungeMode.Always, request, false);
-				this.EnsureSuccess(action, response);
+				this.ProcessResponse(action, response);
 
 				DigestMd5Client digest = new DigestMd5Client(response.Description, "imap");
 				string reply = digest.CreateResponse(userName, password);
 				this.SendLine(reply);
 				response = this.ReadResponse(action, ExpungeMode.Always, request, false);
-				this.EnsureSuccess(action, response);
+				this.ProcessResponse(action, response);
 				if (!digest.VerifyServerResponse(response.Description))
 				{
 					throw new ImapException("Bad DIGEST-MD5 response was received from the server.", ImapExceptionStatus.OperationFailure);
@@ -1095,7 +1094,7 @@ namespace AlsaVia.Net
 
 				this.SendLine("");
 				response = this.ReadResponse(action, ExpungeMode.Never, request, false);
-				this.EnsureSuccess(action, response);
+				this.ProcessResponse(action, response);
 				return response;
 			}
 			catch (System.Security.Cryptography.CryptographicException ex)
@@ -1117,19 +1116,19 @@ namespace AlsaVia.Net
 			string action = "AUTHENTICATE";
 			string request = this.BuildCommand(action, new object[] { "CRAM-MD5" });
 			ImapResponse response = this.ReadResponse(action, ExpungeMode.Always, request, false);
-			this.EnsureSuccess(action, response);
+			this.ProcessResponse(action, response);
 
 			byte[] challengeData = Convert.FromBase64String(response.Description);
-			string challenge = TextEncoding.GetString(challengeData, 0, challengeData.Length);
-			HmacMd5 hmac = new HmacMd5(TextEncoding.GetBytes(password));
-			byte[] hash = hmac.ComputeHash(TextEncoding.GetBytes(challenge));
+			string challenge = Encoding.GetString(challengeData, 0, challengeData.Length);
+			HmacMd5 hmac = new HmacMd5(Encoding.GetBytes(password));
+			byte[] hash = hmac.ComputeHash(Encoding.GetBytes(challenge));
 			string digest = BitConverter.ToString(hash).Replace("-", "").ToLower(CultureInfo.InvariantCulture);
-			byte[] replyData = TextEncoding.GetBytes(userName + " " + digest);
+			byte[] replyData = Encoding.GetBytes(userName + " " + digest);
 			string reply = Convert.ToBase64String(replyData, 0, replyData.Length);
 			this.SendLine(reply);
 
 			response = this.ReadResponse(action, ExpungeMode.Never, request, false);
-			this.EnsureSuccess(action, response);
+			this.ProcessResponse(action, response);
 			return response;
 		}
 
@@ -1141,19 +1140,19 @@ namespace AlsaVia.Net
 			string action = "AUTHENTICATE";
 			string request = this.BuildCommand(action, new object[] { "LOGIN" });
 			ImapResponse response = this.ReadResponse(action, ExpungeMode.Always, request, false);
-			this.EnsureSuccess(action, response);
+			this.ProcessResponse(action, response);
 
-			byte[] userData = TextEncoding.GetBytes(userName);
+			byte[] userData = Encoding.GetBytes(userName);
 			userName = Convert.ToBase64String(userData, 0, userData.Length);
 			this.SendLine(userName);
 			response = this.ReadResponse(action, ExpungeMode.Always, request, false);
-			this.EnsureSuccess(action, response);
+			this.ProcessResponse(action, response);
 
-			byte[] passwordData = TextEncoding.GetBytes(password);
+			byte[] passwordData = Encoding.GetBytes(password);
 			password = Convert.ToBase64String(passwordData, 0, passwordData.Length);
 			this.SendCommandLine(password, "".PadRight(password.Length, '*'));
 			response = this.ReadResponse(action, ExpungeMode.Never, request, false);
-			this.EnsureSuccess(action, response);
+			this.ProcessResponse(action, response);
 			return response;
 		}
 	}

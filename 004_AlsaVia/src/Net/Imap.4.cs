@@ -13,7 +13,7 @@ public partial class Imap : NetConnection
     ImapAuthentication method,
     string userName,
     string password,
-    GssApiCredentialInfo provider)
+    GssApiProvider provider)
   {
     // This check runs before anything is logged or sent, so on such systems the connection is left
     // untouched.
@@ -35,7 +35,7 @@ public partial class Imap : NetConnection
       else
       {
         if (provider == null)
-          provider = GssApiCredentialInfo.GetSspiProvider("Negotiate", (string) null, userName, password, (string) null);
+          provider = GssApiProvider.GetSspiProvider("Negotiate", (string) null, userName, password, (string) null);
         string package = provider.GetParameter(0) as string;
         string targetName = provider.GetParameter(1) as string;
         // The user name and password passed in are replaced by the provider's values, even when
@@ -120,7 +120,7 @@ public partial class Imap : NetConnection
     return new ImapException(message, innerException, ImapExceptionStatus.OperationFailure);
   }
 
-  [PublicApi]
+  [MethodStyle]
   public void Login(ImapAuthentication method) => this.LoginWithMethod(method);
 
   private void LoginWithMethod(ImapAuthentication method)
@@ -168,7 +168,7 @@ public partial class Imap : NetConnection
         {
           (object) method
         }), ImapExceptionStatus.OperationFailure);
-      this.Authenticate((string) null, (string) null, method, (GssApiCredentialInfo) null);
+      this.Authenticate((string) null, (string) null, method, (GssApiProvider) null);
     }
     catch (Exception ex)
     {
@@ -183,10 +183,10 @@ public partial class Imap : NetConnection
     }
   }
 
-  [PublicApi]
-  public void Login(GssApiCredentialInfo provider) => this.LoginWithGssApiProvider(provider);
+  [MethodStyle]
+  public void Login(GssApiProvider provider) => this.LoginWithGssApiProvider(provider);
 
-  private void LoginWithGssApiProvider(GssApiCredentialInfo provider)
+  private void LoginWithGssApiProvider(GssApiProvider provider)
   {
     this.method_12();
     try
@@ -212,7 +212,7 @@ public partial class Imap : NetConnection
     }
   }
 
-  [PublicApi]
+  [MethodStyle]
   public void Login(string userName, string password, ImapAuthentication method)
   {
     if (userName == null)
@@ -245,28 +245,28 @@ public partial class Imap : NetConnection
         // ClearText, and finally GssApi or Ntlm. The last two are tried only when
         // CultureInfos.smethod_16 accepts the user name.
         if (!CryptoHelper.UseFipsAlgorithmsOnly && Array.IndexOf<ImapAuthentication>(this.authenticationMethods, ImapAuthentication.CramMD5, 0, this.authenticationMethods.Length) >= 0)
-          this.Authenticate(userName, password, ImapAuthentication.CramMD5, (GssApiCredentialInfo) null);
+          this.Authenticate(userName, password, ImapAuthentication.CramMD5, (GssApiProvider) null);
         else if (!CryptoHelper.UseFipsAlgorithmsOnly && Array.IndexOf<ImapAuthentication>(this.authenticationMethods, ImapAuthentication.DigestMD5, 0, this.authenticationMethods.Length) >= 0)
         {
-          this.Authenticate(userName, password, ImapAuthentication.DigestMD5, (GssApiCredentialInfo) null);
+          this.Authenticate(userName, password, ImapAuthentication.DigestMD5, (GssApiProvider) null);
         }
         else
         {
           if (Array.IndexOf<ImapAuthentication>(this.authenticationMethods, ImapAuthentication.Plain, 0, this.authenticationMethods.Length) >= 0 && this.enum102_0 != ConnectionPhase.Selecting)
-            this.Authenticate(userName, password, ImapAuthentication.Plain, (GssApiCredentialInfo) null);
+            this.Authenticate(userName, password, ImapAuthentication.Plain, (GssApiProvider) null);
           else if (Array.IndexOf<ImapAuthentication>(this.authenticationMethods, ImapAuthentication.Login, 0, this.authenticationMethods.Length) >= 0)
           {
-            this.Authenticate(userName, password, ImapAuthentication.Login, (GssApiCredentialInfo) null);
+            this.Authenticate(userName, password, ImapAuthentication.Login, (GssApiProvider) null);
           }
           else
           {
             if (Array.IndexOf<ImapAuthentication>(this.authenticationMethods, ImapAuthentication.ClearText, 0, this.authenticationMethods.Length) >= 0)
-              this.Authenticate(userName, password, ImapAuthentication.ClearText, (GssApiCredentialInfo) null);
+              this.Authenticate(userName, password, ImapAuthentication.ClearText, (GssApiProvider) null);
             else if (Array.IndexOf<ImapAuthentication>(this.authenticationMethods, ImapAuthentication.GssApi, 0, this.authenticationMethods.Length) >= 0 && CultureInfos.smethod_16(userName))
-              this.Authenticate(userName, password, ImapAuthentication.GssApi, (GssApiCredentialInfo) null);
+              this.Authenticate(userName, password, ImapAuthentication.GssApi, (GssApiProvider) null);
             else if (Array.IndexOf<ImapAuthentication>(this.authenticationMethods, ImapAuthentication.Ntlm, 0, this.authenticationMethods.Length) >= 0 && CultureInfos.smethod_16(userName))
             {
-              this.Authenticate(userName, password, ImapAuthentication.Ntlm, (GssApiCredentialInfo) null);
+              this.Authenticate(userName, password, ImapAuthentication.Ntlm, (GssApiProvider) null);
             }
             else
             {
@@ -281,7 +281,7 @@ public partial class Imap : NetConnection
           (object) method
         }), ImapExceptionStatus.OperationFailure);
       else
-        this.Authenticate(userName, password, method, (GssApiCredentialInfo) null);
+        this.Authenticate(userName, password, method, (GssApiProvider) null);
     }
     catch (Exception ex)
     {
@@ -294,7 +294,7 @@ public partial class Imap : NetConnection
     }
   }
 
-  [PublicApi]
+  [MethodStyle]
   public void Login(string token, ImapAuthentication method)
   {
     if (token == null)
@@ -310,7 +310,7 @@ public partial class Imap : NetConnection
     this.LoginWithCredentials((string) null, token, method);
   }
 
-  [PublicApi]
+  [MethodStyle]
   public bool CheckForUpdates(int duration)
   {
     if (duration < 1)
@@ -423,7 +423,7 @@ public partial class Imap : NetConnection
     }
   }
 
-  [PublicApi]
+  [MethodStyle]
   public bool FolderExists(string folder)
   {
     // Names with wildcard characters are rejected, because LIST would treat them as patterns and
@@ -454,7 +454,7 @@ public partial class Imap : NetConnection
     }
   }
 
-  [PublicApi]
+  [MethodStyle]
   public ImapFolderCollection GetFolderList(
     string folder,
     ImapFolderListMode mode,
@@ -530,7 +530,7 @@ public partial class Imap : NetConnection
     }
   }
 
-  [PublicApi]
+  [MethodStyle]
   public void UnselectFolder(bool purgeDeleted) => this.CloseSelectedFolder(purgeDeleted);
 
   private void CloseSelectedFolder(bool purgeDeleted)
@@ -558,7 +558,7 @@ public partial class Imap : NetConnection
     }
   }
 
-  [PublicApi]
+  [MethodStyle]
   public void SelectFolder(string folder, bool readOnly)
   {
     if (folder == null)
@@ -620,7 +620,7 @@ public partial class Imap : NetConnection
     }
   }
 
-  [PublicApi]
+  [MethodStyle]
   public void CreateFolder(string folder)
   {
     if (folder == null)
@@ -630,7 +630,7 @@ public partial class Imap : NetConnection
     this.SendCommandSafely("CREATE", (object) ImapHelpers.EncodeMailboxName(folder));
   }
 
-  [PublicApi]
+  [MethodStyle]
   public void DeleteFolder(string folder)
   {
     if (folder == null)
@@ -640,7 +640,7 @@ public partial class Imap : NetConnection
     this.SendCommandSafely("DELETE", (object) ImapHelpers.EncodeMailboxName(folder));
   }
 
-  [PublicApi]
+  [MethodStyle]
   public void RenameFolder(string folder, string newFolderName)
   {
     if (folder == null)
@@ -654,7 +654,7 @@ public partial class Imap : NetConnection
     this.SendCommandSafely("RENAME", (object) ImapHelpers.EncodeMailboxName(folder), (object) ImapHelpers.EncodeMailboxName(newFolderName));
   }
 
-  [PublicApi]
+  [MethodStyle]
   public void Subscribe(string folder)
   {
     if (folder == null)
@@ -664,7 +664,7 @@ public partial class Imap : NetConnection
     this.SendCommandSafely("SUBSCRIBE", (object) ImapHelpers.EncodeMailboxName(folder));
   }
 
-  [PublicApi]
+  [MethodStyle]
   public void Unsubscribe(string folder)
   {
     if (folder == null)
@@ -674,7 +674,7 @@ public partial class Imap : NetConnection
     this.SendCommandSafely("UNSUBSCRIBE", (object) ImapHelpers.EncodeMailboxName(folder));
   }
 
-  [PublicApi]
+  [MethodStyle]
   public ImapFolder GetFolderInfo(string folder)
   {
     if (folder == null)
@@ -700,7 +700,7 @@ public partial class Imap : NetConnection
     return ImapFolder.smethod_1(folder, responseList);
   }
 
-  [PublicApi]
+  [MethodStyle]
   public void RequestCheckpoint() => this.SendCheckpoint();
 
   private void SendCheckpoint()
@@ -724,7 +724,7 @@ public partial class Imap : NetConnection
     }
   }
 
-  [PublicApi]
+  [MethodStyle]
   public void Purge(ImapMessageSet messageSet)
   {
     // An empty set, or a null one, purges every deleted message in the folder. A non-empty set
@@ -831,7 +831,7 @@ public partial class Imap : NetConnection
     }
   }
 
-  [PublicApi]
+  [MethodStyle]
   public ImapMessageCollection Search(
     ImapMessageSet messageSet,
     ImapListFields fields,

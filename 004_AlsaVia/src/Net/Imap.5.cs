@@ -23,7 +23,7 @@ namespace AlsaVia.Net
 
             // The array has four elements. The two trailing -1 values fill the same slots that the
             // Range commands use for offset and length.
-            return smethod_10<Int64>(
+            return StartTask<Int64>(
                 this, ImapCommand.GetMessageStream, state,
                 new Object[] { sequenceNumber, output, -1L, -1 }
             );
@@ -40,7 +40,7 @@ namespace AlsaVia.Net
 
             // Same four-element layout as the sequence-number overload, with -1 in both trailing
             // slots.
-            return smethod_10<Int64>(
+            return StartTask<Int64>(
                 this, ImapCommand.GetMessageUidStream, state,
                 new Object[] { uniqueId, output, -1L, -1 }
             );
@@ -54,7 +54,7 @@ namespace AlsaVia.Net
                 throw new IOException("Stream is not writable.");
 
             // Mirrors the task-based overload with the same arguments. Keep the two in step.
-            return smethod_0(
+            return BeginOperation(
                 false, this, ImapCommand.GetMessageUidStream, callback, state,
                 new Object[] { uniqueId, output, -1L, -1 }
             );
@@ -72,15 +72,15 @@ namespace AlsaVia.Net
             // Only negative offsets are refused. Zero is accepted, and length is passed on without
             // a check here.
             if (remoteOffset < 0)
-                throw ArgumentExceptionFactory.smethod_1("remoteOffset", remoteOffset, "Argument is out of range of valid values.");
+                throw new ArgumentOutOfRangeException("remoteOffset", remoteOffset, "Argument is out of range of valid values.");
 
             // The sequence number is checked here, before the task is created, so an invalid
             // number throws to the caller.
-            ImapMessageSet.smethod_3(sequenceNumber);
+            ImapMessageSet.Validate(sequenceNumber);
 
             // The order of the elements is sequence number, file name, offset, length, which
             // matches the array built by BeginGetMessage for the same command.
-            return smethod_10<Int64>(
+            return StartTask<Int64>(
                 this, ImapCommand.GetMessageRange, state,
                 new Object[] { sequenceNumber, fileName, remoteOffset, length }
             );
@@ -94,11 +94,11 @@ namespace AlsaVia.Net
                 throw new ArgumentException("Path cannot be empty.", "fileName");
 
             if (remoteOffset < 0)
-                throw ArgumentExceptionFactory.smethod_1("remoteOffset", remoteOffset, "Argument is out of range of valid values.");
+                throw new ArgumentOutOfRangeException("remoteOffset", remoteOffset, "Argument is out of range of valid values.");
 
-            ImapMessageSet.smethod_3(sequenceNumber);
+            ImapMessageSet.Validate(sequenceNumber);
 
-            return smethod_0(
+            return BeginOperation(
                 false, this, ImapCommand.GetMessageRange, callback, state,
                 new Object[] { sequenceNumber, fileName, remoteOffset, length }
             );
@@ -114,15 +114,15 @@ namespace AlsaVia.Net
                 throw new ArgumentException("Path cannot be empty.", "fileName");
 
             if (remoteOffset < 0)
-                throw ArgumentExceptionFactory.smethod_1("remoteOffset", remoteOffset, "Argument is out of range of valid values.");
+                throw new ArgumentOutOfRangeException("remoteOffset", remoteOffset, "Argument is out of range of valid values.");
 
             // The identifier is checked before the task is created, so a bad identifier throws
             // synchronously.
-            ImapMessageSet.smethod_2(uniqueId);
+            ImapMessageSet.Validate(uniqueId);
 
             // Same element order as the sequence-number range overload, with the identifier in the
             // first slot.
-            return smethod_10<Int64>(
+            return StartTask<Int64>(
                 this, ImapCommand.GetMessageUidRange, state,
                 new Object[] { uniqueId, fileName, remoteOffset, length }
             );
@@ -136,11 +136,11 @@ namespace AlsaVia.Net
                 throw new ArgumentException("Path cannot be empty.", "fileName");
 
             if (remoteOffset < 0)
-                throw ArgumentExceptionFactory.smethod_1("remoteOffset", remoteOffset, "Argument is out of range of valid values.");
+                throw new ArgumentOutOfRangeException("remoteOffset", remoteOffset, "Argument is out of range of valid values.");
 
-            ImapMessageSet.smethod_2(uniqueId);
+            ImapMessageSet.Validate(uniqueId);
 
-            return smethod_0(
+            return BeginOperation(
                 false, this, ImapCommand.GetMessageUidRange, callback, state,
                 new Object[] { uniqueId, fileName, remoteOffset, length }
             );
@@ -157,9 +157,9 @@ namespace AlsaVia.Net
 
             // The file-name variants pass only two elements. They do not use the offset and length
             // slots.
-            ImapMessageSet.smethod_3(sequenceNumber);
+            ImapMessageSet.Validate(sequenceNumber);
 
-            return smethod_10<Int64>(
+            return StartTask<Int64>(
                 this, ImapCommand.GetMessageToFile, state,
                 new Object[] { sequenceNumber, fileName }
             );
@@ -172,9 +172,9 @@ namespace AlsaVia.Net
             if (fileName.Length == 0)
                 throw new ArgumentException("Path cannot be empty.", "fileName");
 
-            ImapMessageSet.smethod_3(sequenceNumber);
+            ImapMessageSet.Validate(sequenceNumber);
 
-            return smethod_0(
+            return BeginOperation(
                 false, this, ImapCommand.GetMessageToFile, callback, state,
                 new Object[] { sequenceNumber, fileName }
             );
@@ -189,9 +189,9 @@ namespace AlsaVia.Net
             if (fileName.Length == 0)
                 throw new ArgumentException("Path cannot be empty.", "fileName");
 
-            ImapMessageSet.smethod_2(uniqueId);
+            ImapMessageSet.Validate(uniqueId);
 
-            return smethod_10<Int64>(
+            return StartTask<Int64>(
                 this, ImapCommand.GetMessageUidToFile, state,
                 new Object[] { uniqueId, fileName }
             );
@@ -204,9 +204,9 @@ namespace AlsaVia.Net
             if (fileName.Length == 0)
                 throw new ArgumentException("Path cannot be empty.", "fileName");
 
-            ImapMessageSet.smethod_2(uniqueId);
+            ImapMessageSet.Validate(uniqueId);
 
-            return smethod_0(
+            return BeginOperation(
                 false, this, ImapCommand.GetMessageUidToFile, callback, state,
                 new Object[] { uniqueId, fileName }
             );
@@ -218,7 +218,7 @@ namespace AlsaVia.Net
         /// overload that uses a new command has to be added here as well.
         /// </summary>
         internal Int64 EndGetMessage (IAsyncResult asyncResult) {
-            return (Int64) smethod_2(
+            return (Int64) EndOperation(
                 asyncResult, this, "GetMessage",
                 new Enum[] {
                     ImapCommand.GetMessageStream,  ImapCommand.GetMessageUidStream,
@@ -231,14 +231,14 @@ namespace AlsaVia.Net
 
         /// <summary>Retrieves message with specified sequence number and composes a <see cref="MimeMessage"/> from headers and body.</summary>
         public Task<MimeMessage> GetMimeMessageAsync (Int32 sequenceNumber, Object state = null) {
-            return smethod_10<MimeMessage>(
+            return StartTask<MimeMessage>(
                 this, ImapCommand.GetMimeMessage, state,
                 new Object[] { sequenceNumber }
             );
         }
 
         internal IAsyncResult BeginGetMimeMessage (Int32 sequenceNumber, AsyncCallback callback, Object state) {
-            return smethod_0(
+            return BeginOperation(
                 false, this, ImapCommand.GetMimeMessage, callback, state,
                 new Object[] { sequenceNumber }
             );
@@ -247,14 +247,14 @@ namespace AlsaVia.Net
 
         /// <summary>Retrieves message with specified unique identifier and composes a <see cref="MimeMessage"/> from headers and body.</summary>
         public Task<MimeMessage> GetMimeMessageAsync (String uniqueId, Object state = null) {
-            return smethod_10<MimeMessage>(
+            return StartTask<MimeMessage>(
                 this, ImapCommand.GetMimeMessageUid, state,
                 new Object[] { uniqueId }
             );
         }
 
         internal IAsyncResult BeginGetMimeMessage (String uniqueId, AsyncCallback callback, Object state) {
-            return smethod_0(
+            return BeginOperation(
                 false, this, ImapCommand.GetMimeMessageUid, callback, state,
                 new Object[] { uniqueId }
             );
@@ -266,7 +266,7 @@ namespace AlsaVia.Net
         /// them.
         /// </summary>
         internal MimeMessage EndGetMimeMessage (IAsyncResult asyncResult) {
-            return (MimeMessage) smethod_2(
+            return (MimeMessage) EndOperation(
                 asyncResult, this, "GetMimeMessage",
                 new Enum[] { ImapCommand.GetMimeMessage,  ImapCommand.GetMimeMessageUid }
             );
@@ -275,14 +275,14 @@ namespace AlsaVia.Net
 
         /// <summary>Retrieves message with specified sequence number and composes a <see cref="MailMessage"/> from headers and body.</summary>
         public Task<MailMessage> GetMailMessageAsync (Int32 sequenceNumber, Object state = null) {
-            return smethod_10<MailMessage>(
+            return StartTask<MailMessage>(
                 this, ImapCommand.GetMailMessage, state,
                 new Object[] { sequenceNumber }
             );
         }
 
         internal IAsyncResult BeginGetMailMessage (Int32 sequenceNumber, AsyncCallback callback, Object state) {
-            return smethod_0(
+            return BeginOperation(
                 false, this, ImapCommand.GetMailMessage, callback, state,
                 new Object[] { sequenceNumber }
             );
@@ -291,14 +291,14 @@ namespace AlsaVia.Net
 
         /// <summary>Retrieves message with specified unique identifier and composes a <see cref="MailMessage"/> from headers and body.</summary>
         public Task<MailMessage> GetMailMessageAsync (String uniqueId, Object state = null) {
-            return smethod_10<MailMessage>(
+            return StartTask<MailMessage>(
                 this, ImapCommand.GetMailMessageUid, state,
                 new Object[] { uniqueId }
             );
         }
 
         internal IAsyncResult BeginGetMailMessage (String uniqueId, AsyncCallback callback, Object state) {
-            return smethod_0(
+            return BeginOperation(
                 false, this, ImapCommand.GetMailMessageUid, callback, state,
                 new Object[] { uniqueId }
             );
@@ -309,7 +309,7 @@ namespace AlsaVia.Net
         /// Lists the two commands issued by the BeginGetMailMessage overloads.
         /// </summary>
         internal MailMessage EndGetMailMessage (IAsyncResult asyncResult) {
-            return (MailMessage) smethod_2(
+            return (MailMessage) EndOperation(
                 asyncResult, this, "GetMailMessage",
                 new Enum[] { ImapCommand.GetMailMessage,  ImapCommand.GetMailMessageUid }
             );
@@ -324,7 +324,7 @@ namespace AlsaVia.Net
             if (output.CanWrite == false)
                 throw new IOException("Stream is not writable.");
 
-            return smethod_10<Int64>(
+            return StartTask<Int64>(
                 this, ImapCommand.GetMessageHeaders, state,
                 new Object[] { sequenceNumber, output }
             );
@@ -337,7 +337,7 @@ namespace AlsaVia.Net
             if (output.CanWrite == false)
                 throw new IOException("Stream is not writable.");
 
-            return smethod_0(
+            return BeginOperation(
                 false, this, ImapCommand.GetMessageHeaders, callback, state,
                 new Object[] { sequenceNumber, output }
             );
@@ -352,7 +352,7 @@ namespace AlsaVia.Net
             if (output.CanWrite == false)
                 throw new IOException("Stream is not writable.");
 
-            return smethod_10<Int64>(
+            return StartTask<Int64>(
                 this, ImapCommand.GetMessageHeadersUid, state,
                 new Object[] { uniqueId, output }
             );
@@ -365,7 +365,7 @@ namespace AlsaVia.Net
             if (output.CanWrite == false)
                 throw new IOException("Stream is not writable.");
 
-            return smethod_0(
+            return BeginOperation(
                 false, this, ImapCommand.GetMessageHeadersUid, callback, state,
                 new Object[] { uniqueId, output }
             );
@@ -376,7 +376,7 @@ namespace AlsaVia.Net
         /// Lists the two commands issued by the BeginGetMessageHeaders overloads.
         /// </summary>
         internal Int64 EndGetMessageHeaders (IAsyncResult asyncResult) {
-            return (Int64) smethod_2(
+            return (Int64) EndOperation(
                 asyncResult, this, "GetMessageHeaders",
                 new Enum[] { ImapCommand.GetMessageHeaders,  ImapCommand.GetMessageHeadersUid }
             );
@@ -388,16 +388,16 @@ namespace AlsaVia.Net
             // The message reference is converted before the call, so the first element holds the
             // converted value rather than the raw number. A null third element together with false
             // selects the byte-array result.
-            return smethod_10<Byte[]>(
+            return StartTask<Byte[]>(
                 this, ImapCommand.GetMessagePart, state,
-                new Object[] { ImapMessageSet.smethod_5(sequenceNumber), partId, null, false }
+                new Object[] { ImapMessageSet.FromSingle(sequenceNumber), partId, null, false }
             );
         }
 
         internal IAsyncResult BeginGetMessagePart (Int32 sequenceNumber, String partId, AsyncCallback callback, Object state) {
-            return smethod_0(
+            return BeginOperation(
                 false, this, ImapCommand.GetMessagePart, callback, state,
-                new Object[] { ImapMessageSet.smethod_5(sequenceNumber), partId, null, false }
+                new Object[] { ImapMessageSet.FromSingle(sequenceNumber), partId, null, false }
             );
         }
         
@@ -406,16 +406,16 @@ namespace AlsaVia.Net
         public Task<Byte[]> GetMessagePartAsync (String uniqueId, String partId, Object state = null) {
             // The identifier form builds the same four-element array as the sequence-number form
             // above, with the converted identifier first.
-            return smethod_10<Byte[]>(
+            return StartTask<Byte[]>(
                 this, ImapCommand.GetMessagePart, state,
-                new Object[] { ImapMessageSet.smethod_4(uniqueId), partId, null, false }
+                new Object[] { ImapMessageSet.FromSingle(uniqueId), partId, null, false }
             );
         }
 
         internal IAsyncResult BeginGetMessagePart (String uniqueId, String partId, AsyncCallback callback, Object state) {
-            return smethod_0(
+            return BeginOperation(
                 false, this, ImapCommand.GetMessagePart, callback, state,
-                new Object[] { ImapMessageSet.smethod_4(uniqueId), partId, null, false }
+                new Object[] { ImapMessageSet.FromSingle(uniqueId), partId, null, false }
             );
         }
         
@@ -424,16 +424,16 @@ namespace AlsaVia.Net
         public Task GetMessagePartAsync (Int32 sequenceNumber, String partId, Stream output, Object state = null) {
             // Passing the stream together with true selects writing to the stream. The task
             // carries no result, so T is Object and no converter is needed.
-            return smethod_10<Object>(
+            return StartTask<Object>(
                 this, ImapCommand.GetMessagePart, state,
-                new Object[] { ImapMessageSet.smethod_5(sequenceNumber), partId, output, true }
+                new Object[] { ImapMessageSet.FromSingle(sequenceNumber), partId, output, true }
             );
         }
 
         internal IAsyncResult BeginGetMessagePart (Int32 sequenceNumber, String partId, Stream output, AsyncCallback callback, Object state) {
-            return smethod_0(
+            return BeginOperation(
                 false, this, ImapCommand.GetMessagePart, callback, state,
-                new Object[] { ImapMessageSet.smethod_5(sequenceNumber), partId, output, true }
+                new Object[] { ImapMessageSet.FromSingle(sequenceNumber), partId, output, true }
             );
         }
         
@@ -441,16 +441,16 @@ namespace AlsaVia.Net
         /// <summary>Writes the content of message body part with specified unique identifier and body part identifier to a stream.</summary>
         public Task GetMessagePartAsync (String uniqueId, String partId, Stream output, Object state = null) {
             // Same shape as the stream overload above, but keyed by unique identifier.
-            return smethod_10<Object>(
+            return StartTask<Object>(
                 this, ImapCommand.GetMessagePart, state,
-                new Object[] { ImapMessageSet.smethod_4(uniqueId), partId, output, true }
+                new Object[] { ImapMessageSet.FromSingle(uniqueId), partId, output, true }
             );
         }
 
         internal IAsyncResult BeginGetMessagePart (String uniqueId, String partId, Stream output, AsyncCallback callback, Object state) {
-            return smethod_0(
+            return BeginOperation(
                 false, this, ImapCommand.GetMessagePart, callback, state,
-                new Object[] { ImapMessageSet.smethod_4(uniqueId), partId, output, true }
+                new Object[] { ImapMessageSet.FromSingle(uniqueId), partId, output, true }
             );
         }
 
@@ -460,7 +460,7 @@ namespace AlsaVia.Net
         /// byte-array and the stream forms.
         /// </summary>
         internal Byte[] EndGetMessagePart (IAsyncResult asyncResult) {
-            return (Byte[]) smethod_2(
+            return (Byte[]) EndOperation(
                 asyncResult, this, "GetMessagePart",
                 new Enum[] { ImapCommand.GetMessagePart }
             );
@@ -475,11 +475,11 @@ namespace AlsaVia.Net
                 throw new ArgumentException("No fields specified.", "fields");
 
             // A null set is refused here. The overload that takes no set supplies
-            // ImapMessageSet.imapMessageSet_0 in its place.
+            // ImapMessageSet.AllMessages in its place.
             if (messageSet == null)
                 throw new ArgumentNullException("messageSet");
 
-            return smethod_10<ImapMessageCollection>(
+            return StartTask<ImapMessageCollection>(
                 this, ImapCommand.GetMessageList, state,
                 new Object[] { messageSet, fields }
             );
@@ -492,7 +492,7 @@ namespace AlsaVia.Net
             if (messageSet == null)
                 throw new ArgumentNullException("messageSet");
 
-            return smethod_0(
+            return BeginOperation(
                 false, this, ImapCommand.GetMessageList, callback, state,
                 new Object[] { messageSet, fields }
             );
@@ -504,11 +504,11 @@ namespace AlsaVia.Net
             if (fields == 0)
                 throw new ArgumentException("No fields specified.", "fields");
 
-            // Uses the shared ImapMessageSet.imapMessageSet_0 as the message set, so only fields
+            // Uses the shared ImapMessageSet.AllMessages as the message set, so only fields
             // needs checking.
-            return smethod_10<ImapMessageCollection>(
+            return StartTask<ImapMessageCollection>(
                 this, ImapCommand.GetMessageList, state,
-                new Object[] { ImapMessageSet.imapMessageSet_0, fields }
+                new Object[] { ImapMessageSet.AllMessages, fields }
             );
         }
 
@@ -516,9 +516,9 @@ namespace AlsaVia.Net
             if (fields == 0)
                 throw new ArgumentException("No fields specified.", "fields");
 
-            return smethod_0(
+            return BeginOperation(
                 false, this, ImapCommand.GetMessageList, callback, state,
-                new Object[] { ImapMessageSet.imapMessageSet_0, fields }
+                new Object[] { ImapMessageSet.AllMessages, fields }
             );
         }
 
@@ -527,7 +527,7 @@ namespace AlsaVia.Net
         /// Both list overloads share one command, whether a message set is given or not.
         /// </summary>
         internal ImapMessageCollection EndGetMessageList (IAsyncResult asyncResult) {
-            return (ImapMessageCollection) smethod_2(
+            return (ImapMessageCollection) EndOperation(
                 asyncResult, this, "GetMessageList",
                 new Enum[] { ImapCommand.GetMessageList }
             );
@@ -538,14 +538,14 @@ namespace AlsaVia.Net
         public Task<ImapMessageInfo> GetMessageInfoAsync (Int32 sequenceNumber, ImapListFields fields, Object state = null) {
             // Neither info overload checks fields, so a zero value goes through to the operation
             // unchanged.
-            return smethod_10<ImapMessageInfo>(
+            return StartTask<ImapMessageInfo>(
                 this, ImapCommand.GetMessageInfo, state,
                 new Object[] { sequenceNumber, fields }
             );
         }
 
         internal IAsyncResult BeginGetMessageInfo (Int32 sequenceNumber, ImapListFields fields, AsyncCallback callback, Object state) {
-            return smethod_0(
+            return BeginOperation(
                 false, this, ImapCommand.GetMessageInfo, callback, state,
                 new Object[] { sequenceNumber, fields }
             );
@@ -554,14 +554,14 @@ namespace AlsaVia.Net
 
         /// <summary>Retrieves info of the message with specified unique identifier.</summary>
         public Task<ImapMessageInfo> GetMessageInfoAsync (String uniqueId, ImapListFields fields, Object state = null) {
-            return smethod_10<ImapMessageInfo>(
+            return StartTask<ImapMessageInfo>(
                 this, ImapCommand.GetMessageInfoUid, state,
                 new Object[] { uniqueId, fields }
             );
         }
 
         internal IAsyncResult BeginGetMessageInfo (String uniqueId, ImapListFields fields, AsyncCallback callback, Object state) {
-            return smethod_0(
+            return BeginOperation(
                 false, this, ImapCommand.GetMessageInfoUid, callback, state,
                 new Object[] { uniqueId, fields }
             );
@@ -572,7 +572,7 @@ namespace AlsaVia.Net
         /// Lists the two commands issued by the BeginGetMessageInfo overloads.
         /// </summary>
         internal ImapMessageInfo EndGetMessageInfo (IAsyncResult asyncResult) {
-            return (ImapMessageInfo) smethod_2(
+            return (ImapMessageInfo) EndOperation(
                 asyncResult, this, "GetMessageInfo",
                 new Enum[] { ImapCommand.GetMessageInfo,  ImapCommand.GetMessageInfoUid }
             );
@@ -659,7 +659,7 @@ namespace AlsaVia.Net
                 try
                 {
                     Exception exception;
-                    Object result = Imap.smethod_1(
+                    Object result = Imap.EndOperationCore(
                         asyncResult, this.Owner, null, out exception, new Enum[] { this.Command }
                     );
 

@@ -14,11 +14,11 @@ namespace AlsaVia.Net
 	{
 		public Imap()
 		{
-			CultureInfos.Initialize();
+			System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
 			string charsetName;
 			// Maps the system ANSI code page to a charset name. Code pages 1256 and 1258 use
 			// UTF-8, and any code page not listed keeps the default encoding.
-			switch (CharMap.Default.CodePage)
+			switch (System.Text.Encoding.Default.CodePage)
 			{
 			case 874:
 				charsetName = "iso-8859-11";
@@ -56,11 +56,11 @@ namespace AlsaVia.Net
 			}
 			if (charsetName != null)
 			{
-				this.encoding = CharMap.GetEncoding(charsetName);
+				this.encoding = System.Text.Encoding.GetEncoding(charsetName);
 			}
 			else
 			{
-				this.encoding = CharMap.Default;
+				this.encoding = System.Text.Encoding.Default;
 			}
 			this.ResetState();
 			this.Settings = new ImapSettings();
@@ -254,7 +254,7 @@ namespace AlsaVia.Net
 				// Send waits for the handler to finish. This is needed for certificate validation,
 				// where the handler's decision must be in the event args before the caller reads
 				// them.
-				this.eventDispatcher.Send<T>(handler, args);
+				this.eventDispatcher.PostEventAndWait<T>(handler, args);
 				return;
 			}
 			handler(args);
@@ -266,7 +266,7 @@ namespace AlsaVia.Net
 			{
 				// Post queues the handler and returns at once, so these events may arrive after
 				// the step that raised them has moved on.
-				this.eventDispatcher.Post<T>(handler, args);
+				this.eventDispatcher.PostEvent<T>(handler, args);
 				return;
 			}
 			handler(args);
@@ -933,7 +933,7 @@ namespace AlsaVia.Net
 				AsyncResult operation = new AsyncResult(runSynchronously, new AsyncResult.OperationDelegate(Imap.ExecuteOperation), this, command, null, callback, state, arguments);
 				this.isBusy = true;
 				this.asyncResult = operation;
-				this.eventDispatcher = new EventDispatcher();
+				this.eventDispatcher = new AsyncCompletionHelper();
 				operation.Start();
 				result = operation;
 			}
@@ -1083,7 +1083,7 @@ namespace AlsaVia.Net
 
 		private AsyncResult asyncResult;
 
-		private EventDispatcher eventDispatcher;
+		private AsyncCompletionHelper eventDispatcher;
 
 		private bool isBusy;
 
@@ -1150,7 +1150,7 @@ namespace AlsaVia.Net
 
 		private bool compressionActive;
 
-		private TlsDebugLevel tlsDebugLevel = TlsDebugLevel.Normal;
+		private TlsDebugLevel tlsDebugLevel = TlsDebugLevel.Important;
 
 		private TlsDebugEventHandler tlsDebugHandler;
 

@@ -4,8 +4,7 @@ using System.Net.Sockets;
 using System.Threading;
 
 using AlsaVia;
-using AlsaVia.SecureCom;
-using AlsaVia.Net.Transforms;
+using AlsaVia.IO.Compression.Internal;
 
 namespace AlsaVia.Net
 {
@@ -22,14 +21,14 @@ namespace AlsaVia.Net
 		private Imap imap;
 
 		private TlsSocket tlsSocket;
-		private TlsDebugLevel tlsDebugLevel = TlsDebugLevel.BeforeCrypto;
+		private TlsDebugLevel tlsDebugLevel = TlsDebugLevel.Detailed;
 		private TlsDebugEventHandler tlsDebugHandler;
 
 		// Repeater event handler
 		private TlsDebugEventHandler tlsDebugRepeater;
 
-		private Compressor compressor;
-		private Decompressor decompressor;
+		private DeflateCompressorBase compressor;
+		private DeflateDecompressorBase decompressor;
 
 		private byte[] receiveBuffer;
 		private byte[] sendBuffer;
@@ -37,7 +36,7 @@ namespace AlsaVia.Net
 		public ImapConnection(Imap owner, ISocketFactory socketFactory, 
 			string host, int port)
 		{
-			socketFactory = DnsResolver.smethod_15(socketFactory, owner.LogWriter);
+			socketFactory = SocketFactoryHelper.WithLogger(socketFactory, owner.LogWriter);
 
 			buffer = new byte[32768];
 
@@ -75,7 +74,7 @@ namespace AlsaVia.Net
 				throw;
 			}
 
-			imap.method_11(LogLevel.Message, "Info", "Connection succeeded.", new object[0]);
+			imap.LogMessage(LogLevel.Info, "Info", "Connection succeeded.", new object[0]);
 		}
 
 		public ISocket Socket
@@ -159,7 +158,7 @@ namespace AlsaVia.Net
 					return;
 				}
 
-				tlsSocket.DebugLevel = TlsDebugLevel.NoDebug;
+				tlsSocket.DebugLevel = TlsDebugLevel.None;
 				tlsSocket.Debug -= tlsDebugRepeater;
 				tlsDebugRepeater = null;
 			}
@@ -177,7 +176,7 @@ namespace AlsaVia.Net
 
 		public void StartTls(TlsParameters parameters)
 		{
-			imap.method_11(LogLevel.Message, "Info", "Upgrading connection to TLS/SSL.", new object[0]);
+			imap.LogMessage(LogLevel.Info, "Info", "Upgrading connection to TLS/SSL.", new object[0]);
 
 			tlsSocket = new TlsSocket(this.socket);
 			SetTlsDebug(tlsDebugLevel, tlsDebugHandler);
@@ -204,14 +203,14 @@ namespace AlsaVia.Net
 				throw;
 			}
 
-			imap.method_11(LogLevel.Message, "Info", "Connection upgraded to TLS/SSL.", new object[0]);
+			imap.LogMessage(LogLevel.Info, "Info", "Connection upgraded to TLS/SSL.", new object[0]);
 		}
 
 		private void WaitForCompletion(IAsyncResult asyncResult)
 		{
 			while (!asyncResult.IsCompleted)
 			{
-				imap.method_21();
+				imap.CheckTimeouts();
 				Thread.Sleep(1);
 			}
 		}
@@ -221,13 +220,12 @@ namespace AlsaVia.Net
 			if (bufferedCount > 0)
 				return true;
 
-			ISocket iSocket = this.socket;
 			if (tlsSocket != null)
 			{
-				iSocket = tlsSocket;
+				return tlsSocket.Poll(microSeconds, SocketSelectMode.SelectRead);
 			}
 
-			return iSocket.Poll(microSeconds, SocketSelectMode.SelectRead);
+			return this.socket.Poll(microSeconds, SocketSelectMode.SelectRead);
 		}
 
 		public int ReadIntoBuffer()
@@ -294,11 +292,11 @@ namespace AlsaVia.Net
 			while (true)
 			{
 				// Wait for data unless decompressed output is already available
-				if (decompressor == null || decompressor.Enum96_0 != OutputKind.HasOutput)
+				if (decompressor == null || decompressor.Status != CompressorCodecStatus.NeedsOutput)
 				{
 					while (!HasPendingData(1000000))
 					{
-						imap.method_21();
+						imap.CheckTimeouts();
 					}
 				}
 
@@ -315,12 +313,12 @@ namespace AlsaVia.Net
 
 					if (num > 0)
 					{
-						imap.method_10(LogLevel.Trace, "Info", "Received data: ", destination, offset, num);
+						imap.LogBytes(LogLevel.Trace, "Info", "Received data: ", destination, offset, num);
 					}
 					break;
 				}
 
-				if (decompressor.Enum96_0 == OutputKind.NeedInput)
+				if (decompressor.Status == CompressorCodecStatus.NeedsInput)
 				{
 					// Get input and process it
 					while (true)
@@ -339,30 +337,30 @@ namespace AlsaVia.Net
 							break;
 						}
 
-						decompressor.imethod_0(receiveBuffer, 0, num, TransformFlags.Partial);
+						decompressor.SetInput(receiveBuffer, 0, num, CompressorFlushMode.NoFlush);
 
 						// There may be no (enough) output
-						if (decompressor.Enum96_0 != OutputKind.NeedInput)
+						if (decompressor.Status != CompressorCodecStatus.NeedsInput)
 						{
 							break;
 						}
 
-						imap.method_21();
+						imap.CheckTimeouts();
 					}
 				}
 
-				switch (decompressor.Enum96_0)
+				switch (decompressor.Status)
 				{
-				case OutputKind.NeedInput:
+				case CompressorCodecStatus.NeedsInput:
 					num = 0;
 					break;
 
-				case OutputKind.HasOutput:
-					num = decompressor.imethod_1(destination, offset, count);
+				case CompressorCodecStatus.NeedsOutput:
+					num = decompressor.FetchOutput(destination, offset, count);
 					break;
 
 				default:
-					decompressor.imethod_2();
+					decompressor.Reset();
 					decompressor = null;
 					continue;
 				}
@@ -372,7 +370,7 @@ namespace AlsaVia.Net
 			if (num != 0)
 				return num;
 
-			imap.method_11(LogLevel.Message, "Info", 
+			imap.LogMessage(LogLevel.Info, "Info", 
 				"Connection closed by the server.", new object[0]);
 
 			throw new ImapException(ErrorMessages.ConnectionClosedByServer, 
@@ -381,8 +379,8 @@ namespace AlsaVia.Net
 
 		public void InitializeCompression()
 		{
-			compressor = new Compressor();
-			decompressor = new Decompressor();
+			compressor = new DeflateCompressorBase(false, 6, 0);
+			decompressor = new DeflateDecompressorBase(false);
 
 			receiveBuffer = new byte[49152];
 			sendBuffer = new byte[4096];
@@ -396,11 +394,11 @@ namespace AlsaVia.Net
 				return;
 			}
 
-			compressor.imethod_0(data, offset, count, TransformFlags.Finish);
+			compressor.SetInput(data, offset, count, CompressorFlushMode.SyncFlush);
 
-			while (compressor.Enum96_0 == OutputKind.HasOutput)
+			while (compressor.Status == CompressorCodecStatus.NeedsOutput)
 			{
-				int num = compressor.imethod_1(sendBuffer, 0, sendBuffer.Length);
+				int num = compressor.FetchOutput(sendBuffer, 0, sendBuffer.Length);
 
 				SendRaw(sendBuffer, 0, num);
 			}
@@ -420,7 +418,7 @@ namespace AlsaVia.Net
 					num = socket.Send(data, offset, count, SocketFlags.None);
 				}
 
-				imap.method_10(LogLevel.Trace, "Info", "Sent data: ", data, offset, num);
+				imap.LogBytes(LogLevel.Trace, "Info", "Sent data: ", data, offset, num);
 
 				offset += num;
 				count -= num;

@@ -38,7 +38,7 @@ namespace AlsaVia.Net
 				case '{':
 					{
 						int num = reader.ReadLiteralLength();
-						byte[] value = response.method_1(num);
+						byte[] value = response.GetLiteral(num);
 						items.Add(value);
 						break;
 					}

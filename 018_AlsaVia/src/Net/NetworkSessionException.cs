@@ -22,6 +22,20 @@ namespace AlsaVia.Net
 			protected set { Data[StatusKey] = value; }
 		}
 
+		/// <summary>The server's reply code, kept in Data (IMAP, FTP and Exchange set it).</summary>
+		public string ProtocolCode
+		{
+			get { return Data["ProtocolCode"] as string; }
+			protected set { Data["ProtocolCode"] = value; }
+		}
+
+		/// <summary>The server's reply text, kept in Data.</summary>
+		public string ProtocolMessage
+		{
+			get { return Data["ProtocolMessage"] as string; }
+			protected set { Data["ProtocolMessage"] = value; }
+		}
+
 		protected NetworkSessionException(SerializationInfo info, StreamingContext context) : base(info, context)
 		{
 		}
