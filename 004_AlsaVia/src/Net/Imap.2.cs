@@ -1058,6 +1058,12 @@ namespace AlsaVia.Net
                 throw new ImapException(ex.Message, ex);
             }
 
+            return ConnectCore(serverName, serverPort, parameters, security);
+        }
+
+        // What ConnectSession runs once the licence check has passed.
+        internal String ConnectCore(String serverName, Int32 serverPort, TlsParameters parameters, SslMode security)
+        {
             LockOperation();
             try
             {

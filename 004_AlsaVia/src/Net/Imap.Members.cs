@@ -78,10 +78,11 @@ namespace AlsaVia.Net
 
 		private bool loginDisabled;
 
-		// FETCH controls beside the ImapListFields bits: the header block only, the whole message.
-		private const int HeaderOnlyFlag = 0x10000;
+		// FETCH controls beside the ImapListFields bits: the header block only, the whole message
+		// (at or above 0x10000000, which ImapMessageCollection takes as raw data, not list fields).
+		private const int HeaderOnlyFlag = 0x10000000;
 
-		private const int FullMessageFlag = 0x20000;
+		private const int FullMessageFlag = 0x20000000;
 	
 		// Runs the operation an asynchronous method queued (the ImapCommand values Imap.5 uses) through
 		// the synchronous methods of 017's Imap.5.

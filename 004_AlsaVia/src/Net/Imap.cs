@@ -585,6 +585,8 @@ namespace AlsaVia.Net
 					}
 					this.isBusy = true;
 				}
+				// Each operation's timeout counts from its start.
+				this.StartOperationTimer();
 			}
 			finally
 			{

@@ -36,7 +36,7 @@ namespace AlsaVia.Net
 		public ImapConnection(Imap owner, ISocketFactory socketFactory, 
 			string host, int port)
 		{
-			socketFactory = SocketFactoryHelper.WithLogger(socketFactory, owner.LogWriter);
+			socketFactory = SocketFactoryHelper.WithLogger(socketFactory ?? new NetProxy(), owner.LogWriter);
 
 			buffer = new byte[32768];
 

@@ -24,7 +24,10 @@ namespace AlsaVia.Mime
 
 		public MimeHeader(string name, string raw)
 		{
-			this.header = new MK.Header(name, string.Empty);
+			// Parsed, not made with a value: MimeKit's Header(name, value) parses Content-Type and
+			// throws on the empty placeholder.
+			MK.Header parsed;
+			this.header = MK.Header.TryParse(name + ":\r\n", out parsed) ? parsed : new MK.Header(name, string.Empty);
 			SetRaw(this.header, raw);
 		}
 

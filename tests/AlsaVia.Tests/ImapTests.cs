@@ -1,0 +1,186 @@
+using System.Text;
+using AlsaVia.Mime;
+using AlsaVia.Net;
+using Xunit;
+
+namespace AlsaVia.Tests;
+
+/// <summary>
+/// IMAP (004's core with 017's data classes) against Debian's dovecot-imapd on 127.0.0.1
+/// (tests/hosts/imap.start.sh): 10143 plain with STARTTLS, 10993 implicit TLS, user imapuser.
+/// Connections begin behind the licence check, with ConnectCore (what Connect runs after it).
+/// Each test works in folders of its own.
+/// </summary>
+public class ImapTests
+{
+	private const string Host = "127.0.0.1";
+	private const int PlainPort = 10143;
+	private const int TlsPort = 10993;
+	private const string User = "imapuser";
+	private const string Password = "ImapPass1";
+
+	private static Imap Connect(int port = PlainPort, SslMode security = SslMode.None, bool login = true)
+	{
+		Imap imap = new Imap();
+		imap.Settings.SslAcceptAllCertificates = true;
+		// TLS 1.2: after a TLS 1.3 STARTTLS the server's session tickets make 007's TlsSocket.Poll
+		// report data that holds no text, and the next read waits (see README).
+		imap.Settings.SslAllowedVersions = TlsVersion.TLS12;
+		imap.ConnectCore(Host, port, null, security);
+		if (login)
+			imap.Login(User, Password);
+		return imap;
+	}
+
+	private static string NewFolder(Imap imap)
+	{
+		string name = "t" + Guid.NewGuid().ToString("N").Substring(0, 10);
+		imap.CreateFolder(name);
+		return name;
+	}
+
+	private static MimeMessage Message(string subject, string body = "Hello IMAP.\r\n")
+	{
+		MimeMessage message = new MimeMessage();
+		message.Headers.Add("From", "Sender <sender@example.org>");
+		message.Headers.Add("To", "imapuser@example.org");
+		message.Subject = subject;
+		message.SetContent(body);
+		return message;
+	}
+
+	[Theory]
+	[InlineData(PlainPort, SslMode.None)]
+	[InlineData(PlainPort, SslMode.Explicit)]
+	[InlineData(TlsPort, SslMode.Implicit)]
+	public void ConnectAndLogin(int port, SslMode security)
+	{
+		using Imap imap = Connect(port, security);
+		Assert.True(imap.IsAuthenticated);
+		Assert.Contains(imap.GetFolderList(), f => f.Name.Equals("INBOX", StringComparison.OrdinalIgnoreCase));
+		imap.Disconnect();
+		Assert.False(imap.IsConnected);
+	}
+
+	[Fact]
+	public void WrongPassword_ThrowsImapException()
+	{
+		using Imap imap = Connect(login: false);
+		ImapException e = Assert.Throws<ImapException>(() => imap.Login(User, "wrong"));
+		Assert.Equal(ImapExceptionStatus.ProtocolError, e.Status);
+		Assert.False(imap.IsAuthenticated);
+	}
+
+	[Fact]
+	public void Folders_CreateListRenameSubscribeDeleteSelect()
+	{
+		using Imap imap = Connect();
+		string name = NewFolder(imap);
+		string renamed = name + "r";
+		Assert.True(imap.FolderExists(name));
+		imap.RenameFolder(name, renamed);
+		Assert.DoesNotContain(imap.GetFolderList(), f => f.Name == name);
+		imap.Subscribe(renamed);
+		Assert.Contains(imap.GetFolderList("", ImapFolderListMode.Subscribed), f => f.Name == renamed);
+		imap.SelectFolder(renamed);
+		Assert.Equal(renamed, imap.CurrentFolder.Name);
+		Assert.Equal(0, imap.CurrentFolder.TotalMessageCount);
+		imap.UnselectFolder(true);
+		imap.Unsubscribe(renamed);
+		imap.DeleteFolder(renamed);
+		Assert.False(imap.FolderExists(renamed));
+	}
+
+	[Fact]
+	public void AppendListAndSearch()
+	{
+		using Imap imap = Connect();
+		string folder = NewFolder(imap);
+		imap.StoreMessage(folder, Message("First apple"), ImapMessageFlags.Seen);
+		imap.StoreMessage(folder, Message("Second pear", new string('x', 5000) + "\r\n"), ImapMessageFlags.Flagged);
+		imap.SelectFolder(folder);
+
+		ImapMessageCollection list = imap.GetMessageList(ImapListFields.Envelope);
+		Assert.Equal(new[] { "First apple", "Second pear" }, list.Select(m => m.Subject));
+		Assert.Equal("sender@example.org", list[0].From[0].Address);
+		Assert.True(list[0].IsSeen);
+		Assert.True(list[1].IsFlagged);
+
+		Assert.Equal("Second pear", Assert.Single(imap.Search(ImapSearchParameter.Subject("pear"))).Subject);
+		Assert.Equal("First apple", Assert.Single(imap.Search(ImapSearchParameter.HasFlagsAllOf(ImapMessageFlags.Seen))).Subject);
+		Assert.Equal("Second pear", Assert.Single(imap.Search(ImapSearchParameter.Size(2000, long.MaxValue))).Subject);
+		Assert.Equal(2, imap.Search(ImapSearchParameter.Arrived(DateTime.Today, DateTime.Today.AddDays(2))).Count);
+		Assert.Empty(imap.Search(ImapSearchParameter.Arrived(DateTime.Today.AddDays(-20), DateTime.Today.AddDays(-10))));
+	}
+
+	[Fact]
+	public void DownloadMessageAndPart()
+	{
+		using Imap imap = Connect();
+		string folder = NewFolder(imap);
+		string raw822 = "From: sender@example.org\r\nSubject: With attachment\r\nMIME-Version: 1.0\r\n"
+			+ "Content-Type: multipart/mixed; boundary=\"b1\"\r\n\r\n--b1\r\nContent-Type: text/plain\r\n\r\nbody text\r\n"
+			+ "--b1\r\nContent-Type: text/plain; name=notes.txt\r\nContent-Disposition: attachment\r\n\r\nattached text\r\n--b1--\r\n";
+		imap.StoreMessage(folder, new MemoryStream(Encoding.ASCII.GetBytes(raw822)), ImapMessageFlags.None);
+		imap.SelectFolder(folder);
+
+		ImapMessageInfo info = imap.GetMessageList(ImapListFields.UniqueId | ImapListFields.MessageStructure)[0];
+		MemoryStream raw = new MemoryStream();
+		imap.GetMessage(info.UniqueId, raw);
+		MimeMessage downloaded = new MimeMessage();
+		downloaded.Load(new MemoryStream(raw.ToArray()));
+		Assert.Equal("With attachment", downloaded.Subject);
+
+		ImapMessagePart part = Assert.Single(info.GetParts(), p => p.FileName == "notes.txt");
+		Assert.Equal("attached text", Encoding.ASCII.GetString(imap.GetMessagePart(info.UniqueId, part.Id)));
+	}
+
+	[Fact]
+	public void CopyMoveFlagsDeleteAndPurge()
+	{
+		using Imap imap = Connect();
+		string source = NewFolder(imap), target = NewFolder(imap);
+		imap.StoreMessage(source, Message("one"), ImapMessageFlags.None);
+		imap.StoreMessage(source, Message("two"), ImapMessageFlags.None);
+		imap.SelectFolder(source);
+		ImapMessageCollection list = imap.GetMessageList(ImapListFields.Envelope);
+
+		imap.SetMessageFlags(list[0].UniqueId, ImapFlagAction.Add, ImapMessageFlags.Flagged | ImapMessageFlags.Answered);
+		imap.SetMessageFlags(list[0].UniqueId, ImapFlagAction.Remove, ImapMessageFlags.Answered);
+		Assert.Equal(ImapMessageFlags.Flagged, imap.GetMessageList(ImapListFields.Flags)[0].Flags);
+
+		ImapCopyResult copy = imap.CopyMessage(new ImapMessageSet(list[0].UniqueId), target);
+		Assert.Single(copy.GetTargetUniqueIds());
+		// Move: copy, mark deleted, purge.
+		imap.CopyMessage(new ImapMessageSet(list[1].UniqueId), target);
+		imap.DeleteMessage(new ImapMessageSet(list[1].UniqueId));
+		Assert.True(imap.GetMessageList(ImapListFields.Flags)[1].IsDeleted);
+		imap.Purge();
+		Assert.Equal(new[] { "one" }, imap.GetMessageList(ImapListFields.Envelope).Select(m => m.Subject));
+
+		imap.SelectFolder(target);
+		list = imap.GetMessageList(ImapListFields.Envelope);
+		Assert.Equal(new[] { "one", "two" }, list.Select(m => m.Subject));
+		Assert.True(list[0].IsFlagged);
+	}
+
+	[Fact]
+	public void CheckForUpdates_SeesAMessageAnotherSessionAdds()
+	{
+		using Imap imap = Connect();
+		string folder = NewFolder(imap);
+		imap.SelectFolder(folder);
+		Assert.False(imap.CheckForUpdates(1));
+
+		// The other session adds a message while this one waits (IDLE).
+		Task add = Task.Run(() =>
+		{
+			Thread.Sleep(300);
+			using Imap other = Connect();
+			other.StoreMessage(folder, Message("news"), ImapMessageFlags.None);
+		});
+		Assert.True(imap.CheckForUpdates(3000));
+		add.Wait();
+		Assert.Equal(1, imap.CurrentFolder.TotalMessageCount);
+	}
+}
