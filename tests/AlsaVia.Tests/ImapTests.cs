@@ -147,7 +147,9 @@ public class ImapTests
 
 		imap.SetMessageFlags(list[0].UniqueId, ImapFlagAction.Add, ImapMessageFlags.Flagged | ImapMessageFlags.Answered);
 		imap.SetMessageFlags(list[0].UniqueId, ImapFlagAction.Remove, ImapMessageFlags.Answered);
-		Assert.Equal(ImapMessageFlags.Flagged, imap.GetMessageList(ImapListFields.Flags)[0].Flags);
+		ImapMessageInfo flagged = imap.GetMessageList(ImapListFields.Flags)[0];
+		Assert.True(flagged.IsFlagged);
+		Assert.False(flagged.IsAnswered);
 
 		ImapCopyResult copy = imap.CopyMessage(new ImapMessageSet(list[0].UniqueId), target);
 		Assert.Single(copy.GetTargetUniqueIds());
