@@ -120,7 +120,7 @@ public class ImapTests
 		string folder = NewFolder(imap);
 		string raw822 = "From: sender@example.org\r\nSubject: With attachment\r\nMIME-Version: 1.0\r\n"
 			+ "Content-Type: multipart/mixed; boundary=\"b1\"\r\n\r\n--b1\r\nContent-Type: text/plain\r\n\r\nbody text\r\n"
-			+ "--b1\r\nContent-Type: text/plain; name=notes.txt\r\nContent-Disposition: attachment\r\n\r\nattached text\r\n--b1--\r\n";
+			+ "--b1\r\nContent-Type: text/plain; name=notes.txt\r\nContent-Transfer-Encoding: base64\r\n\r\nYXR0YWNoZWQgdGV4dA==\r\n--b1--\r\n";
 		imap.StoreMessage(folder, new MemoryStream(Encoding.ASCII.GetBytes(raw822)), ImapMessageFlags.None);
 		imap.SelectFolder(folder);
 
@@ -184,5 +184,50 @@ public class ImapTests
 		Assert.True(imap.CheckForUpdates(3000));
 		add.Wait();
 		Assert.Equal(1, imap.CurrentFolder.TotalMessageCount);
+	}
+
+	[Fact]
+	public void SelfSignedCertificate_RefusedUnlessTheHandlerAccepts()
+	{
+		using Imap refused = new Imap();
+		refused.Settings.SslAllowedVersions = TlsVersion.TLS12;
+		Assert.Throws<TlsException>(() => refused.ConnectCore(Host, TlsPort, null, SslMode.Implicit));
+		Assert.False(refused.IsConnected);
+
+		using Imap imap = new Imap();
+		imap.Settings.SslAllowedVersions = TlsVersion.TLS12;
+		string seen = null;
+		imap.ValidatingCertificate += (s, e) => { seen = e.CertificateChain.LeafCertificate.GetRawCertData().Length > 0 ? e.CommonName : null; e.Accept(); };
+		imap.ConnectCore(Host, TlsPort, null, SslMode.Implicit);
+		imap.Login(User, Password);
+		Assert.Equal(Host, seen);
+	}
+
+	[Fact]
+	public void LoginMechanisms_ExplicitLoginWorks_UnofferedOneIsRefused()
+	{
+		using Imap imap = Connect(login: false);
+		Assert.Throws<ImapException>(() => imap.Login(User, Password, ImapAuthentication.CramMD5));
+		Assert.False(imap.IsAuthenticated);
+		imap.Login(User, Password, ImapAuthentication.Login);
+		Assert.True(imap.IsAuthenticated);
+	}
+
+	[Fact]
+	public void NonAsciiSearchAndPartialDownload()
+	{
+		using Imap imap = Connect();
+		string folder = NewFolder(imap);
+		imap.StoreMessage(folder, Message("Grüße aus Köln", "0123456789abcdef\r\n"), ImapMessageFlags.None);
+		imap.StoreMessage(folder, Message("plain"), ImapMessageFlags.None);
+		imap.SelectFolder(folder);
+
+		Assert.Equal("Grüße aus Köln", Assert.Single(imap.Search(ImapSearchParameter.Subject("Grüße"))).Subject);
+
+		ImapMessageInfo info = imap.GetMessageList(ImapListFields.UniqueId)[0];
+		MemoryStream whole = new MemoryStream(), piece = new MemoryStream();
+		imap.GetMessage(info.UniqueId, whole);
+		imap.GetMessage(info.UniqueId, piece, 10, 20);
+		Assert.Equal(whole.ToArray().Skip(10).Take(20), piece.ToArray());
 	}
 }
