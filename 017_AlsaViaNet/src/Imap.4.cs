@@ -7,7 +7,7 @@ using System.Threading;
 using AlsaVia.Mime;
 
 namespace AlsaVia.Net {
-    public partial class Imap : NetConnection, ISslHandler, IDisposable {
+    public partial class Imap : NetConnection, IFtpSession, IDisposable {
         /// <summary>
         /// Only GSSAPI with a caller-supplied provider is allowed here. No user name or password is
         /// sent.

@@ -2,7 +2,7 @@ using System;
 
 namespace AlsaVia.Net
 {
-	internal sealed class ErrorMessages
+	internal sealed partial class ErrorMessages
 	{
 		// Errors
 		public const string ObjectDisposed = "Imap object was disposed.";

@@ -14,7 +14,7 @@ namespace AlsaVia.Net
     /// <summary>
     ///     Represents the IMAP client.
     /// </summary>
-    public partial class Imap : NetConnection, IDisposable, ISslHandler
+    public partial class Imap : NetConnection, IDisposable, IFtpSession
     {
         private void HandleResponse(String command, ImapResponse response, Boolean throwOnError)
         {

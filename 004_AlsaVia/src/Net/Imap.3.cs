@@ -16,7 +16,7 @@ using Compression.Streams;
 namespace AlsaVia.Net
 {
 	#region Class Imap
-	public partial class Imap : NetConnection, IDisposable, ISslHandler
+	public partial class Imap : NetConnection, IDisposable, IFtpSession
     {
 		/// <summary>
 		/// Processes IMAP capability string to determine server functionality and supported authentication

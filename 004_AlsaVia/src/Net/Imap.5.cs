@@ -7,7 +7,7 @@ using AlsaVia.Mime;
 namespace AlsaVia.Net
 {
     /// <summary>Provides methods to retrieve email messages from an IMAP4 server.</summary>
-    public partial class Imap : NetConnection, IDisposable, ISslHandler
+    public partial class Imap : NetConnection, IDisposable, IFtpSession
     {
         /// <summary>Receives the message with the specified sequence number to a stream.</summary>
         public Task<Int64> GetMessageAsync (Int32 sequenceNumber, Stream output, Object state = null) {

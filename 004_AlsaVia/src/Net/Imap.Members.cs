@@ -28,7 +28,7 @@ namespace AlsaVia.Net
 			}
 		}
 
-		SslSettings ISslHandler.Settings2
+		SslSettings IFtpSession.SslSettings
 		{
 			get { return this.settings; }
 		}

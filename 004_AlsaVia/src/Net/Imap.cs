@@ -10,7 +10,7 @@ using AlsaVia.Threading;
 
 namespace AlsaVia.Net
 {
-	public partial class Imap : NetConnection, IDisposable, ISslHandler
+	public partial class Imap : NetConnection, IDisposable, IFtpSession
 	{
 		public Imap()
 		{
@@ -406,7 +406,7 @@ namespace AlsaVia.Net
 			}
 		}
 
-		bool ISslHandler.IsValidated
+		bool IFtpSession.IsControlChannelSecure
 		{
 			get
 			{
@@ -424,9 +424,9 @@ namespace AlsaVia.Net
 			}
 		}
 
-		void ISslHandler.ValidateCertificate(SslCertificateValidationEventArgs e)
+		void IFtpSession.ValidateCertificate(SslCertificateValidationEventArgs e)
 		{
-			if (((ISslHandler)this).IsValidated)
+			if (((IFtpSession)this).IsControlChannelSecure)
 			{
 				// Only called when a handler exists, so without any subscriber the certificate
 				// decision is left to the SSL layer unchanged.

@@ -3,6 +3,7 @@ using AlsaVia.Threading;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using AlsaVia.FileSystem;
 
 namespace AlsaVia.Threading
 {
@@ -172,7 +173,7 @@ namespace AlsaVia.Threading
         {
             if (disposing && this.completionEvent != null)
             {
-                this.completionEvent.DisposeWaitHandle();
+                CommonExtensions.DisposeWaitHandle(this.completionEvent);
             }
             this.completionEvent = null;
         }
@@ -620,25 +621,25 @@ namespace AlsaVia
             {
                 case TimeComparisonType.Exact:
                     break;
-                case TimeComparisonType.Granular:
-                    // Granular drops everything below whole seconds, so 10:00:05.900 equals
+                case TimeComparisonType.Second:
+                    // Second drops everything below whole seconds, so 10:00:05.900 equals
                     // 10:00:05.100.
                     value = new DateTime(value.Year, value.Month, value.Day, value.Hour, value.Minute, value.Second);
                     value2 = new DateTime(value2.Year, value2.Month, value2.Day, value2.Hour, value2.Minute, value2.Second);
                     break;
-                case TimeComparisonType.Faux:
-                    // Faux clears the lowest bit of the seconds, which rounds down to an even
+                case TimeComparisonType.TwoSeconds:
+                    // TwoSeconds clears the lowest bit of the seconds, which rounds down to an even
                     // second. 13 and 12 both become 12, so times within the same two-second step
                     // compare equal.
                     value = new DateTime(value.Year, value.Month, value.Day, value.Hour, value.Minute, value.Second & -2);
                     value2 = new DateTime(value2.Year, value2.Month, value2.Day, value2.Hour, value2.Minute, value2.Second & -2);
                     break;
-                case TimeComparisonType.DateOnly:
+                case TimeComparisonType.Date:
                     value = value.Date;
                     value2 = value2.Date;
                     break;
                 default:
-                    throw ValidationHelper.smethod_1("granularity", granularity, "Invalid enum value.");
+                    throw ValidationHelper.OutOfRange("granularity", granularity, "Invalid enum value.");
             }
             return new int?(value.CompareTo(value2));
         }
@@ -946,7 +947,7 @@ namespace AlsaVia
         /// </summary>
         public void Start()
         {
-            if (!WorkItemQueue.smethod_0(new Action<object>(this.Run)))
+            if (!System.Threading.ThreadPool.QueueUserWorkItem(new System.Threading.WaitCallback(this.Run)))
             {
                 throw new NotSupportedException("Unable to start asynchronous operation.");
             }
@@ -955,7 +956,7 @@ namespace AlsaVia
         private void Run(object state)
         {
             // ThreadId stays 0 until Run starts on the worker.
-            this.threadId = WorkerThreads.Class539_0.ManagedThreadId;
+            this.threadId = System.Threading.Thread.CurrentThread.ManagedThreadId;
             try
             {
                 this.result = this.operation(this.owner, this.operationId, this.arguments);

@@ -7,7 +7,7 @@ namespace AlsaVia.Net
 	/// <summary>
 	/// Writes received data lines to a stream, removing dot-stuffing and detecting the terminating line.
 	/// </summary>
-	internal class NntpDataReader : LineBufferStream
+	internal class NntpDataReader : LineSplittingStream
 	{
 		private readonly Stream stream;
 		private long size;
@@ -80,7 +80,7 @@ namespace AlsaVia.Net
 		/// <summary>
 		/// Writes a received line to the underlying stream.
 		/// </summary>
-		protected override void OnLineReady(byte[] buffer, int offset, int count, bool endsWithEol)
+		protected override void ProcessLine(byte[] buffer, int offset, int count, bool endsWithEol)
 		{
 			if (this.stop)
 			{
@@ -96,7 +96,7 @@ namespace AlsaVia.Net
 				{
 					if (buffer[offset + i] == '\r')
 					{
-						OnLineReady(buffer, offset, i, true);
+						ProcessLine(buffer, offset, i, true);
 						i++;
 
 						offset += i;

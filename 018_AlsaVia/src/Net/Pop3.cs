@@ -217,13 +217,13 @@ namespace AlsaVia.Net
 				throw ArgumentErrors.ArgumentOutOfRange("serverPort", serverPort, "Port is out of range of valid values.");
 			try
 			{
-				if (!LicenseKeyInitializer.TrySetLicenseKey())
+				if (!LicenseKeyProvider.SetLicenseKeyFromLocation())
 				{
 					WriteLog(LogLevel.Info, "Info", "The component is not licensed.");
 					throw new Pop3Exception("The component is not licensed.");
 				}
 			}
-			catch (LicensingException exception)
+			catch (LicenseException exception)
 			{
 				WriteLog(LogLevel.Info, "Info", exception.Message);
 				throw new Pop3Exception(exception.Message, exception);
@@ -261,6 +261,7 @@ namespace AlsaVia.Net
 				catch (Exception e)
 				{
 					CloseChannel();
+					SetState(Pop3State.Disconnected);
 					throw Translate(e, Pop3ExceptionStatus.ConnectFailure);
 				}
 			}
@@ -1066,6 +1067,13 @@ namespace AlsaVia.Net
 					if (handler != null)
 						handler(this, new Pop3TransferProgressEventArgs(transferState, transferred, count));
 				}
+			}
+			catch
+			{
+				// Whatever fails mid-data (the output, the server) leaves the rest of it unread:
+				// the session cannot go on.
+				CloseChannel();
+				throw;
 			}
 			finally
 			{
