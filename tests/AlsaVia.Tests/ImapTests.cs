@@ -203,13 +203,17 @@ public class ImapTests
 		Assert.Equal(Host, seen);
 	}
 
-	[Fact]
-	public void LoginMechanisms_ExplicitLoginWorks_UnofferedOneIsRefused()
+	[Theory]
+	[InlineData(ImapAuthentication.Plain)]
+	[InlineData(ImapAuthentication.Login)]
+	[InlineData(ImapAuthentication.CramMD5)]
+	[InlineData(ImapAuthentication.DigestMD5)]
+	public void LoginMechanisms_OfferedOnesWork_UnofferedOneIsRefused(ImapAuthentication method)
 	{
 		using Imap imap = Connect(login: false);
-		Assert.Throws<ImapException>(() => imap.Login(User, Password, ImapAuthentication.CramMD5));
+		Assert.Throws<ImapException>(() => imap.Login(User, Password, ImapAuthentication.Ntlm));
 		Assert.False(imap.IsAuthenticated);
-		imap.Login(User, Password, ImapAuthentication.Login);
+		imap.Login(User, Password, method);
 		Assert.True(imap.IsAuthenticated);
 	}
 

@@ -7,7 +7,8 @@ namespace AlsaVia.Net
 {
 	/// <summary>
 	/// Client side of SASL DIGEST-MD5 (RFC 2831, qop "auth"), written from Imap's calls: takes the
-	/// server's base64 challenge, answers it in base64 and checks the server's rspauth.
+	/// server's base64 challenge (parsed as Smtp's DIGEST-MD5 does), answers it in base64 and
+	/// checks the server's rspauth.
 	/// </summary>
 	internal class DigestMd5Client
 	{
@@ -18,7 +19,7 @@ namespace AlsaVia.Net
 
 		public DigestMd5Client(string challenge, string service)
 		{
-			this.challenge = Parse(Encoding.UTF8.GetString(Convert.FromBase64String(challenge.Trim())));
+			this.challenge = Smtp.ParseDigestChallenge(Encoding.UTF8.GetString(Convert.FromBase64String(challenge.Trim())));
 			this.service = service;
 			if (!this.challenge.ContainsKey("nonce"))
 				throw new CryptographicException("DIGEST-MD5 challenge has no nonce.");
@@ -45,38 +46,13 @@ namespace AlsaVia.Net
 		public bool VerifyServerResponse(string response)
 		{
 			string rspauth;
-			Parse(Encoding.UTF8.GetString(Convert.FromBase64String(response.Trim()))).TryGetValue("rspauth", out rspauth);
+			Smtp.ParseDigestChallenge(Encoding.UTF8.GetString(Convert.FromBase64String(response.Trim()))).TryGetValue("rspauth", out rspauth);
 			return rspauth == Hex(Encoding.UTF8.GetBytes(prefix + Hex(Encoding.UTF8.GetBytes(":" + digestUri))));
 		}
 
 		private static string Hex(byte[] data)
 		{
 			return Convert.ToHexString(MD5.HashData(data)).ToLowerInvariant();
-		}
-
-		private static Dictionary<string, string> Parse(string text)
-		{
-			Dictionary<string, string> values = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-			int i = 0;
-			while (i < text.Length)
-			{
-				int equals = text.IndexOf('=', i);
-				if (equals < 0)
-					break;
-				string name = text.Substring(i, equals - i).Trim(' ', ',');
-				StringBuilder value = new StringBuilder();
-				i = equals + 1;
-				bool quoted = i < text.Length && text[i] == '"';
-				for (i += quoted ? 1 : 0; i < text.Length && (quoted ? text[i] != '"' : text[i] != ','); i++)
-				{
-					if (quoted && text[i] == '\\' && i + 1 < text.Length)
-						i++;
-					value.Append(text[i]);
-				}
-				i += quoted ? 2 : 1;
-				values[name] = value.ToString();
-			}
-			return values;
 		}
 	}
 }

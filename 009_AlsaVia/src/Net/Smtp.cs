@@ -549,7 +549,7 @@ namespace AlsaVia.Net
 			return this.Command("");
 		}
 
-		private static Dictionary<string, string> ParseDigestChallenge(string text)
+		internal static Dictionary<string, string> ParseDigestChallenge(string text)
 		{
 			Dictionary<string, string> values = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 			int i = 0;
