@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using AlsaVia.Net.Protocols.Ssh;
-using FileSystem;
+using global::FileSystem;
 using AlsaVia.Net.Protocols;
 using AlsaVia;
 

@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using FileSystem;
+using global::FileSystem;
 
 namespace AlsaVia.Net.Protocols
 {

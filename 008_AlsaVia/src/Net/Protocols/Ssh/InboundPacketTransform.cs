@@ -2,7 +2,7 @@ using System;
 using System.Security.Cryptography;
 using AlsaVia.Net.Protocols.Ssh.Packets;
 using AlsaVia.Security;
-using FileSystem;
+using global::FileSystem;
 
 namespace AlsaVia.Net.Protocols.Ssh {
 	/// <summary>

@@ -35,7 +35,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
 			}
 		}
 
-		public DisconnectPacket(FileSystem.ByteBuffer buffer) : base(MessageType.Disconnect)
+		public DisconnectPacket(global::FileSystem.ByteBuffer buffer) : base(MessageType.Disconnect)
 		{
 			try
 			{
@@ -47,7 +47,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
 					this.description = buffer.ReadString();
 					this.language = buffer.ReadString();
 				}
-				catch (FileSystem.EndOfPacketException)
+				catch (global::FileSystem.EndOfPacketException)
 				{
 					this.description = "Disconnecting";
 					this.language = "";
@@ -69,7 +69,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
 			this.language = "";
 		}
 
-		protected override void WriteTo(FileSystem.ByteBuffer buffer)
+		protected override void WriteTo(global::FileSystem.ByteBuffer buffer)
 		{
 			buffer.WriteInt32(this.reasonCode);
 			buffer.WriteString(this.description);

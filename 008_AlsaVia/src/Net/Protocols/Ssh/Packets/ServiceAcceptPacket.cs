@@ -15,7 +15,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
 			}
 		}
 
-		public ServiceAcceptPacket(FileSystem.ByteBuffer buffer) : base(MessageType.ServiceAccept)
+		public ServiceAcceptPacket(global::FileSystem.ByteBuffer buffer) : base(MessageType.ServiceAccept)
 		{
 			try
 			{
@@ -34,7 +34,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
 			this.serviceName = serviceName;
 		}
 
-		protected override void WriteTo(FileSystem.ByteBuffer buffer)
+		protected override void WriteTo(global::FileSystem.ByteBuffer buffer)
 		{
 			buffer.WriteString(this.serviceName);
 		}

@@ -9,7 +9,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
 
         private byte[] publicKeyBlob;
 
-        public UserAuthPublicKeyOk(FileSystem.ByteBuffer buffer)
+        public UserAuthPublicKeyOk(global::FileSystem.ByteBuffer buffer)
             : base(MessageType.UserAuthInfoResponse)
         {
             try
@@ -31,7 +31,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
             this.publicKeyBlob = publicKeyBlob;
         }
 
-        protected override void WriteBody(FileSystem.ByteBuffer buffer)
+        protected override void WriteTo(global::FileSystem.ByteBuffer buffer)
         {
             buffer.WriteString(this.algorithm);
             buffer.WriteSizedBytes(this.publicKeyBlob);
