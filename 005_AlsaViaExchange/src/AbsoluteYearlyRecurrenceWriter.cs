@@ -1,17 +1,16 @@
-using AlsaVia.Util;
 using System.Xml;
 
 namespace AlsaVia.Exchange
 {
 	/// <summary>
-	/// Writes the base pattern fields, DayOfMonth and Month; it uses PatternBaseWriter directly, so
+	/// Writes the base pattern fields, DayOfMonth and Month; it uses NamedXmlElement2 directly, so
 	/// no Interval is written.
 	/// </summary>
 	internal class AbsoluteYearlyRecurrenceWriter : ElementWriter<MonthlyPattern>
 	{
 		public AbsoluteYearlyRecurrenceWriter(string elementName, string xmlNamespace) : base(elementName, xmlNamespace)
 		{
-			recurrenceElementBase = PatternBaseWriter.Create(null, xmlNamespace);
+			recurrenceElementBase = NamedXmlElement2.FindOrCreate(null, xmlNamespace);
 		}
 
 		public static AbsoluteYearlyRecurrenceWriter Create(string elementName, string xmlNamespace)
@@ -32,7 +31,7 @@ namespace AlsaVia.Exchange
 				xmlWriter.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName, XmlNamespace);
 			}
 			// The base fields come first so that DayOfMonth and Month follow them in order.
-			recurrenceElementBase.WritePattern(xmlWriter, pattern);
+			recurrenceElementBase.WriteElement(xmlWriter, pattern);
 			ValueWriter.WriteInt(xmlWriter, pattern.DayOfMonth, "DayOfMonth", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 			// Month is written by its enum member name, in the same way as the other WriteEnum
 			// calls here.
@@ -43,6 +42,6 @@ namespace AlsaVia.Exchange
 			}
 		}
 
-		private PatternBaseWriter recurrenceElementBase;
+		private NamedXmlElement2 recurrenceElementBase;
 	}
 }

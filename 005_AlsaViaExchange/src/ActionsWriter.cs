@@ -1,9 +1,6 @@
 using System;
 using System.Xml;
 using System.Xml.Schema;
-using AlsaVia.Common;
-using AlsaVia.Common.Interfaces;
-using AlsaVia.Exchange.Converters;
 
 namespace AlsaVia.Exchange
 {
@@ -13,11 +10,11 @@ namespace AlsaVia.Exchange
 /// </summary>
 internal class ActionsWriter:ElementWriter<GetSharingFolderRequest>
 {
-	private BaseRequestWriter baseWriter;
+	private ExchangeElement2 baseWriter;
 	private ClientExtensionActionWriter actionWriter;
 	public ActionsWriter(string elementName,string xmlNamespace) : base(elementName,xmlNamespace)
 	{
-		this.baseWriter=BaseRequestWriter.smethod_0(null,xmlNamespace);
+		this.baseWriter=ExchangeElement2.GetOrCreate(null,xmlNamespace);
 	}
 	public static ActionsWriter Create(string elementName,string xmlNamespace)
 	{
@@ -36,7 +33,7 @@ internal class ActionsWriter:ElementWriter<GetSharingFolderRequest>
 		{
 			writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace),this.ElementName,this.XmlNamespace);
 		}
-		this.baseWriter.method_0(writer,value);
+		this.baseWriter.WriteElement(writer,value);
 		// A null list writes nothing, while an empty list writes an empty Actions element.
 		if(value.FolderRequests!=null)
 		{

@@ -44,19 +44,19 @@ namespace AlsaVia.Exchange
 				if (xmlReader.NodeType == XmlNodeType.Element || xmlReader.NodeType == XmlNodeType.Attribute) {
 					switch (xmlReader.LocalName) {
 						case "TasksFolder":
-							this.folderInfoReader = FolderInfoReader.GetInstance ("TasksFolder");
+							this.folderInfoReader = FolderInfoReader.GetOrCreate ("TasksFolder");
 							// The typed reader sees only this element's subtree; the skip then
 							// moves the outer reader past its attributes.
 							target.Value = this.folderInfoReader.CreateAndRead (xmlReader.ReadSubtree ());
 							this.SkipAttributesOfElement (xmlReader, "TasksFolder");
 							break;
 						case "Folder":
-							this.folderPermissionReader = FolderPermissionReader.GetInstance ("Folder");
+							this.folderPermissionReader = FolderPermissionReader.GetOrCreate ("Folder");
 							target.Value = this.folderPermissionReader.CreateAndRead (xmlReader.ReadSubtree ());
 							this.SkipAttributesOfElement (xmlReader, "Folder");
 							break;
 						case "SearchFolder":
-							this.searchFolderReader = SearchFolderReader.GetInstance ("SearchFolder");
+							this.searchFolderReader = SearchFolderReader.GetOrCreate ("SearchFolder");
 							target.Value = this.searchFolderReader.CreateAndRead (xmlReader.ReadSubtree ());
 							this.SkipAttributesOfElement (xmlReader, "SearchFolder");
 							break;

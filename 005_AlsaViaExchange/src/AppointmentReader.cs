@@ -35,7 +35,7 @@ namespace AlsaVia.Exchange
       if (instance == null)
       {
         instance = new AppointmentReader(elementName);
-        ElementObjectRegistry.RegisterElement<AppointmentReader>(instance);
+        ElementObjectRegistry.RegisterElement(instance);
       }
 
       return instance;

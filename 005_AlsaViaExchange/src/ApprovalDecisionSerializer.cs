@@ -31,18 +31,18 @@ namespace AlsaVia.Exchange
 	        // Each flag decides whether the value after it is written, so a false flag omits the
 	        // element rather than writing a default.
 	        if (decision.IsSet) {
-	            ValueWriter.method_4(writer, decision.IsEnabled, "IsUndecidedApprovalRequest", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+	            ValueWriter.WriteBoolean(writer, decision.IsEnabled, "IsUndecidedApprovalRequest", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 	        }
 	        if (decision.IsVisible) {
-	            ValueWriter.method_1(writer, decision.MinutesBefore, "ApprovalDecision", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+	            ValueWriter.WriteInt(writer, decision.MinutesBefore, "ApprovalDecision", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 	        }
 	        // Written without a flag; what happens when Text is null depends on method_6 and
 	        // WriteOptions.Default2.
-	        ValueWriter.method_6(writer, decision.Text, "ApprovalDecisionMaker", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+	        ValueWriter.WriteNullableString(writer, decision.Text, "ApprovalDecisionMaker", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 	        // The time is emitted only when HasTime is set, so an unset time never sends a
 	        // placeholder value.
 	        if (decision.HasTime) {
-	            ValueWriter.method_5(writer, decision.Time, "ApprovalDecisionTime", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+	            ValueWriter.WriteDateTime(writer, decision.Time, "ApprovalDecisionTime", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 	        }
 	        if (ElementName != null) {
 	            writer.WriteEndElement();

@@ -8,7 +8,7 @@ namespace AlsaVia.Exchange {
   /// </summary>
   class ArchiveItemSerializer : ElementWriter<CopyItemsRequest> {
 
-    private BaseRequestWriter baseWriter = null;
+    private ExchangeElement2 baseWriter = null;
     private TargetFolderIdWriter folderIdWriter = null;
     private ItemIdWriter itemIdWriter = null;
     private RecurringMasterItemIdWriter occurrenceItemIdWriter = null;
@@ -17,7 +17,7 @@ namespace AlsaVia.Exchange {
     
     public ArchiveItemSerializer(string elementName, string xmlNamespace)
       : base(elementName, xmlNamespace) {
-      this.baseWriter = BaseRequestWriter.GetOrCreate(null, xmlNamespace);
+      this.baseWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
     }  // Constructor.
     
     /// <summary>
@@ -36,7 +36,7 @@ namespace AlsaVia.Exchange {
       if (this.ElementName != null) {
         writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace), this.ElementName, this.XmlNamespace);
       }
-      this.baseWriter.WriteContent(writer, request);
+      this.baseWriter.WriteElement(writer, request);
       if (request.DestinationFolder != null) {
         this.folderIdWriter = TargetFolderIdWriter.Create("ArchiveSourceFolderId", "http://schemas.microsoft.com/exchange/services/2006/messages");
         this.folderIdWriter.WriteXml(writer, request.DestinationFolder);

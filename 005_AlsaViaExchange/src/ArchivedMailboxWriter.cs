@@ -29,7 +29,7 @@ namespace AlsaVia.Exchange {
             }
             // Base members come before Id and Mailbox, so this call must stay first to keep that
             // element order.
-            this.mailboxBaseWriter.WriteMembers(writer, entry);
+            this.mailboxBaseWriter.WriteXml(writer, entry);
             this.ValueWriter.WriteString(writer, entry.Id, "Id", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
             this.ValueWriter.WriteString(writer, entry.Mailbox, "Mailbox", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
             // IsArchive is written only when IsConverted is set; otherwise the element is left out

@@ -37,20 +37,20 @@ namespace AlsaVia.Exchange
 	        }
 	        // The property-to-element pairs on these four lines are listed exactly as given;
 	        // changing one line shifts which value lands in which element.
-	        ValueWriter.method_6(writer, attachment.AttachmentId, "Name", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-	        ValueWriter.method_6(writer, attachment.Name, "ContentType", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-	        ValueWriter.method_6(writer, attachment.ContentType, "ContentId", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-	        ValueWriter.method_6(writer, attachment.ContentId, "ContentLocation", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+	        ValueWriter.WriteNullableString(writer, attachment.AttachmentId, "Name", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+	        ValueWriter.WriteNullableString(writer, attachment.Name, "ContentType", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+	        ValueWriter.WriteNullableString(writer, attachment.ContentType, "ContentId", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+	        ValueWriter.WriteNullableString(writer, attachment.ContentId, "ContentLocation", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 	        // Size, LastModifiedTime and IsInline are each written only under their own guard
 	        // flag, so an unset flag omits that element.
 	        if (attachment.IsInline) {
-	            ValueWriter.method_1(writer, attachment.Size, "Size", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+	            ValueWriter.WriteInt(writer, attachment.Size, "Size", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 	        }
 	        if (attachment.IsContactPhoto) {
-	            ValueWriter.method_5(writer, attachment.LastModified, "LastModifiedTime", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+	            ValueWriter.WriteDateTime(writer, attachment.LastModified, "LastModifiedTime", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 	        }
 	        if (attachment.IsHidden) {
-	            ValueWriter.method_4(writer, attachment.IsDownloadable, "IsInline", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+	            ValueWriter.WriteBoolean(writer, attachment.IsDownloadable, "IsInline", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 	        }
 	        if (ElementName != null) {
 	            writer.WriteEndElement();

@@ -5,13 +5,13 @@ namespace AlsaVia.Exchange
     /// </summary>
     internal class AttendeeBusyTypeWriter : ElementWriter<BusyEntry>
     {
-        private AttendeeBaseWriter attendeeBaseWriter;
+        private ExchangeElement attendeeBaseWriter;
 
 
         public AttendeeBusyTypeWriter(string elementName, string xmlNamespace) : base(elementName, xmlNamespace)
         {
             // The null name makes the base writer emit only content inside this element.
-            this.attendeeBaseWriter = AttendeeBaseWriter.GetOrCreate(null, xmlNamespace);
+            this.attendeeBaseWriter = ExchangeElement.GetOrCreate(null, xmlNamespace);
         }
 
 
@@ -35,7 +35,7 @@ namespace AlsaVia.Exchange
                 xmlWriter.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace), this.ElementName, this.XmlNamespace);
             }
             // Base attendee fields come first and BusyType last.
-            this.attendeeBaseWriter.WriteBaseContent(xmlWriter, conflictData);
+            this.attendeeBaseWriter.WriteXml(xmlWriter, conflictData);
             ValueWriter.WriteEnum(xmlWriter, conflictData.Status, "BusyType", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             if (base.ElementName != null)
             {

@@ -5,14 +5,14 @@ namespace AlsaVia.Exchange
     /// </summary>
     internal class AttendeeConflictCountsWriter : ElementWriter<TimeSlotRange>
     {
-        private AttendeeBaseWriter attendeeBaseWriter;
+        private ExchangeElement attendeeBaseWriter;
 
 
         public AttendeeConflictCountsWriter(string elementName, string xmlNamespace) : base(elementName, xmlNamespace)
         {
             // The null name makes the base writer add the shared attendee fields inside this
             // element, not in one of its own.
-            this.attendeeBaseWriter = AttendeeBaseWriter.GetOrCreate(null, xmlNamespace);
+            this.attendeeBaseWriter = ExchangeElement.GetOrCreate(null, xmlNamespace);
         }
 
 
@@ -36,7 +36,7 @@ namespace AlsaVia.Exchange
                 xmlWriter.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace), this.ElementName, this.XmlNamespace);
             }
             // The shared attendee fields must precede the counts.
-            this.attendeeBaseWriter.WriteBaseContent(xmlWriter, conflictData);
+            this.attendeeBaseWriter.WriteXml(xmlWriter, conflictData);
             // The four counts are always written, in this fixed order.
             ValueWriter.WriteInt(xmlWriter, conflictData.StartHour, "NumberOfMembers", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             ValueWriter.WriteInt(xmlWriter, conflictData.StartMinute, "NumberOfMembersAvailable", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);

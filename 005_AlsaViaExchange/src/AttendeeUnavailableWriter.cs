@@ -5,13 +5,13 @@ namespace AlsaVia.Exchange
     /// </summary>
     internal class AttendeeUnavailableWriter : ElementWriter<TentativeEntry>
     {
-        private AttendeeBaseWriter attendeeBaseWriter;
+        private ExchangeElement attendeeBaseWriter;
 
 
         public AttendeeUnavailableWriter(string elementName, string xmlNamespace) : base(elementName, xmlNamespace)
         {
             // The null name makes the base writer emit content only, inside this element.
-            this.attendeeBaseWriter = AttendeeBaseWriter.GetOrCreate(null, xmlNamespace);
+            this.attendeeBaseWriter = ExchangeElement.GetOrCreate(null, xmlNamespace);
         }
 
 
@@ -35,7 +35,7 @@ namespace AlsaVia.Exchange
                 xmlWriter.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace), this.ElementName, this.XmlNamespace);
             }
             // No fields beyond the shared base are written for this entry type.
-            this.attendeeBaseWriter.WriteBaseContent(xmlWriter, conflictData);
+            this.attendeeBaseWriter.WriteXml(xmlWriter, conflictData);
             if (base.ElementName != null)
             {
                 xmlWriter.WriteEndElement();

@@ -1,4 +1,3 @@
-using AlsaVia.Exchange.Types;
 using System.Xml;
 namespace AlsaVia.Exchange {
 	/// <summary>

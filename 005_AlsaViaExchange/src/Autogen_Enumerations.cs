@@ -24,7 +24,6 @@ namespace AlsaVia.Exchange
 
 	[GeneratedCode("wsdl", "4.0.30319.33440")]
 	[Serializable()]
-	[DesignerCategory("code")]
 	[XmlType(AnonymousType = true, Namespace = "http://schemas.microsoft.com/exchange/services/2006/messages")]
 	[XmlRoot("UMCDRGroupByType", Namespace = "", IsNullable = false)]
 	internal enum UMCDRGroupByType
@@ -38,7 +37,6 @@ namespace AlsaVia.Exchange
 
 	[GeneratedCode("wsdl", "4.0.30319.33440")]
 	[Serializable()]
-	[DesignerCategory("code")]
 	[XmlType(AnonymousType = true, Namespace = "http://schemas.microsoft.com/exchange/services/2006/messages")]
 	[XmlRoot("UMCDRFilterByType", Namespace = "", IsNullable = false)]
 	internal enum UMCDRFilterByType
@@ -50,7 +48,6 @@ namespace AlsaVia.Exchange
 
 	[GeneratedCode("wsdl", "4.0.30319.33440")]
 	[Serializable()]
-	[DesignerCategory("code")]
 	[XmlType(Namespace = "http://schemas.microsoft.com/exchange/services/2006/messages")]
 	internal enum UserPhotoSizeType
     {
@@ -75,7 +72,6 @@ namespace AlsaVia.Exchange
 
 	[GeneratedCode("wsdl", "4.0.30319.33440")]
 	[Serializable()]
-	[DesignerCategory("code")]
 	[XmlType(Namespace = "http://schemas.microsoft.com/exchange/services/2006/types")]
 	[XmlRoot(Namespace = "http://schemas.microsoft.com/exchange/services/2006/types", IsNullable = false)]
 	internal enum DisableReasonType
@@ -91,7 +87,6 @@ namespace AlsaVia.Exchange
 
 	[GeneratedCode("wsdl", "4.0.30319.33440")]
 	[Serializable()]
-	[DesignerCategory("code")]
 	[XmlType(Namespace = "http://schemas.microsoft.com/exchange/services/2006/types")]
 	[XmlRoot(Namespace = "http://schemas.microsoft.com/exchange/services/2006/types", IsNullable = false)]
 	internal enum ConversationNodeSortOrder
@@ -107,7 +102,6 @@ namespace AlsaVia.Exchange
 
 	[GeneratedCode("wsdl", "4.0.30319.33440")]
 	[Serializable()]
-	[DesignerCategory("code")]
 	[XmlType(Namespace = "http://schemas.microsoft.com/exchange/services/2006/messages")]
 	[XmlRoot(Namespace = "http://schemas.microsoft.com/exchange/services/2006/messages", IsNullable = false)]
 	internal enum SearchPageDirectionType
@@ -119,7 +113,6 @@ namespace AlsaVia.Exchange
 
 	[GeneratedCode("wsdl", "4.0.30319.33440")]
 	[Serializable()]
-	[DesignerCategory("code")]
 	[XmlType(Namespace = "http://schemas.microsoft.com/exchange/services/2006/types")]
 	[XmlRoot(Namespace = "http://schemas.microsoft.com/exchange/services/2006/types", IsNullable = false)]
 	internal enum HoldActionType
@@ -133,7 +126,6 @@ namespace AlsaVia.Exchange
 
 	[GeneratedCode("wsdl", "4.0.30319.33440")]
 	[Serializable()]
-	[DesignerCategory("code")]
 	[XmlType(Namespace = "http://schemas.microsoft.com/exchange/services/2006/messages")]
 	[XmlRoot(Namespace = "http://schemas.microsoft.com/exchange/services/2006/messages", IsNullable = false)]
 	internal enum SearchItemKindType
@@ -165,7 +157,6 @@ namespace AlsaVia.Exchange
 
 	[GeneratedCode("wsdl", "4.0.30319.33440")]
 	[Serializable()]
-	[DesignerCategory("code")]
 	[XmlType(Namespace = "http://schemas.microsoft.com/exchange/services/2006/types")]
 	[XmlRoot(Namespace = "http://schemas.microsoft.com/exchange/services/2006/types", IsNullable = false)]
 	internal enum MessageTrackingReportTemplateType
@@ -177,7 +168,6 @@ namespace AlsaVia.Exchange
 
 	[GeneratedCode("wsdl", "4.0.30319.33440")]
 	[Serializable()]
-	[DesignerCategory("code")]
 	[XmlType(Namespace = "http://schemas.microsoft.com/exchange/services/2006/messages")]
 	[XmlRoot(Namespace = "http://schemas.microsoft.com/exchange/services/2006/messages", IsNullable = false)]
 	internal enum ServiceConfigurationType
@@ -193,7 +183,6 @@ namespace AlsaVia.Exchange
 
 	[GeneratedCode("wsdl", "4.0.30319.33440")]
 	[Serializable()]
-	[DesignerCategory("code")]
 	[XmlType(Namespace = "http://schemas.microsoft.com/exchange/services/2006/types")]
 	[XmlRoot(Namespace = "http://schemas.microsoft.com/exchange/services/2006/types", IsNullable = false)]
 	internal enum GetRemindersTypeReminderType
@@ -207,7 +196,6 @@ namespace AlsaVia.Exchange
 
 	[GeneratedCode("wsdl", "4.0.30319.33440")]
 	[Serializable()]
-	[DesignerCategory("code")]
 	[XmlType(Namespace = "http://schemas.microsoft.com/exchange/services/2006/types")]
 	[XmlRoot(Namespace = "http://schemas.microsoft.com/exchange/services/2006/types", IsNullable = false)]
 	internal enum TeamMailboxLifecycleStateType
@@ -223,7 +211,6 @@ namespace AlsaVia.Exchange
 
 	[GeneratedCode("wsdl", "4.0.30319.33440")]
 	[Serializable()]
-	[DesignerCategory("code")]
 	[XmlType(Namespace = "http://schemas.microsoft.com/exchange/services/2006/types")]
 	internal enum SharingDataType
     {
@@ -234,7 +221,6 @@ namespace AlsaVia.Exchange
 
 	[GeneratedCode("wsdl", "4.0.30319.33440")]
 	[Serializable()]
-	[DesignerCategory("code")]
 	[XmlType(Namespace = "http://schemas.microsoft.com/exchange/services/2006/messages")]
 	[XmlRoot(Namespace = "http://schemas.microsoft.com/exchange/services/2006/messages", IsNullable = false)]
 	internal enum SyncFolderItemsScopeType
@@ -246,7 +232,6 @@ namespace AlsaVia.Exchange
 
 	[GeneratedCode("wsdl", "4.0.30319.33440")]
 	[Serializable()]
-	[DesignerCategory("code")]
 	[XmlType(Namespace = "http://schemas.microsoft.com/exchange/services/2006/messages")]
 	[XmlRoot(Namespace = "http://schemas.microsoft.com/exchange/services/2006/messages", IsNullable = false)]
 	internal enum ResolveNamesSearchScopeType
@@ -262,7 +247,6 @@ namespace AlsaVia.Exchange
 
 	[GeneratedCode("wsdl", "4.0.30319.33440")]
 	[Serializable()]
-	[DesignerCategory("code")]
 	[XmlType(Namespace = "http://schemas.microsoft.com/exchange/services/2006/messages")]
 	[XmlRoot(Namespace = "http://schemas.microsoft.com/exchange/services/2006/messages", IsNullable = false)]
 	internal enum ConversationQueryTraversalType
@@ -274,7 +258,6 @@ namespace AlsaVia.Exchange
 
 	[GeneratedCode("wsdl", "4.0.30319.33440")]
 	[Serializable()]
-	[DesignerCategory("code")]
 	[XmlType(Namespace = "http://schemas.microsoft.com/exchange/services/2006/types")]
 	[XmlRoot(Namespace = "http://schemas.microsoft.com/exchange/services/2006/types", IsNullable = false)]
 	internal enum ViewFilterType
@@ -302,7 +285,6 @@ namespace AlsaVia.Exchange
 
 	[GeneratedCode("wsdl", "4.0.30319.33440")]
 	[Serializable()]
-	[DesignerCategory("code")]
 	[XmlType(Namespace = "http://schemas.microsoft.com/exchange/services/2006/types")]
 	[XmlRoot(Namespace = "http://schemas.microsoft.com/exchange/services/2006/types", IsNullable = false)]
 	internal enum ItemQueryTraversalType
@@ -316,7 +298,6 @@ namespace AlsaVia.Exchange
 
 	[GeneratedCode("wsdl", "4.0.30319.33440")]
 	[Serializable()]
-	[DesignerCategory("code")]
 	[XmlType(Namespace = "http://schemas.microsoft.com/exchange/services/2006/types")]
 	[XmlRoot(Namespace = "http://schemas.microsoft.com/exchange/services/2006/types", IsNullable = false)]
 	internal enum CalendarItemCreateOrDeleteOperationType
@@ -330,7 +311,6 @@ namespace AlsaVia.Exchange
 
 	[GeneratedCode("wsdl", "4.0.30319.33440")]
 	[Serializable()]
-	[DesignerCategory("code")]
 	[XmlType(Namespace = "http://schemas.microsoft.com/exchange/services/2006/types")]
 	[XmlRoot(Namespace = "http://schemas.microsoft.com/exchange/services/2006/types", IsNullable = false)]
 	internal enum AffectedTaskOccurrencesType
@@ -342,7 +322,6 @@ namespace AlsaVia.Exchange
 
 	[GeneratedCode("wsdl", "4.0.30319.33440")]
 	[Serializable()]
-	[DesignerCategory("code")]
 	[XmlType(Namespace = "http://schemas.microsoft.com/exchange/services/2006/types")]
 	[XmlRoot(Namespace = "http://schemas.microsoft.com/exchange/services/2006/types", IsNullable = false)]
 	internal enum ConflictResolutionType
@@ -356,7 +335,6 @@ namespace AlsaVia.Exchange
 
 	[GeneratedCode("wsdl", "4.0.30319.33440")]
 	[Serializable()]
-	[DesignerCategory("code")]
 	[XmlType(Namespace = "http://schemas.microsoft.com/exchange/services/2006/types")]
 	[XmlRoot(Namespace = "http://schemas.microsoft.com/exchange/services/2006/types", IsNullable = false)]
 	internal enum MessageDispositionType
@@ -370,7 +348,6 @@ namespace AlsaVia.Exchange
 
 	[GeneratedCode("wsdl", "4.0.30319.33440")]
 	[Serializable()]
-	[DesignerCategory("code")]
 	[XmlType(Namespace = "http://schemas.microsoft.com/exchange/services/2006/types")]
 	[XmlRoot(Namespace = "http://schemas.microsoft.com/exchange/services/2006/types", IsNullable = false)]
 	internal enum CalendarItemUpdateOperationType
@@ -388,7 +365,6 @@ namespace AlsaVia.Exchange
 
 	[GeneratedCode("wsdl", "4.0.30319.33440")]
 	[Serializable()]
-	[DesignerCategory("code")]
 	[XmlType(Namespace = "http://schemas.microsoft.com/exchange/services/2006/types")]
 	[XmlRoot(Namespace = "http://schemas.microsoft.com/exchange/services/2006/types", IsNullable = false)]
 	internal enum FolderQueryTraversalType
@@ -402,7 +378,6 @@ namespace AlsaVia.Exchange
 
 	[GeneratedCode("wsdl", "4.0.30319.33440")]
 	[Serializable()]
-	[DesignerCategory("code")]
 	[XmlType(Namespace = "http://schemas.microsoft.com/exchange/services/2006/types")]
 	[XmlRoot(Namespace = "http://schemas.microsoft.com/exchange/services/2006/types", IsNullable = false)]
 	internal enum ExchangeVersionType

@@ -27,13 +27,13 @@ namespace AlsaVia.Exchange
 	        if (ElementName != null) {
 	            writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName, XmlNamespace);
 	        }
-	        ValueWriter.method_8(writer, body.BodyType, "BodyType", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
+	        ValueWriter.WriteEnum(writer, body.BodyType, "BodyType", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
 	        // IsTruncated is written only when IsEmpty is set; otherwise the element is left out.
 	        if (body.IsEmpty) {
-	            ValueWriter.method_4(writer, body.IsTruncated, "IsTruncated", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
+	            ValueWriter.WriteBoolean(writer, body.IsTruncated, "IsTruncated", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
 	        }
 	        // Content is written last, through method_0, as the element's own text.
-	        ValueWriter.method_0(writer, body.Content);
+	        ValueWriter.WriteString(writer, body.Content);
 	        if (ElementName != null) {
 	            writer.WriteEndElement();
 	        }

@@ -41,13 +41,13 @@ namespace AlsaVia.Exchange
 			// out and no value is derived from Start.
 			if (item.IsStartSet)
 			{
-				ValueWriter.method_5(writer, item.StartTime, "Start", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+				ValueWriter.WriteDateTime(writer, item.StartTime, "Start", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 			}
 			if (item.IsEndSet)
 			{
-				ValueWriter.method_5(writer, item.EndTime, "End", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+				ValueWriter.WriteDateTime(writer, item.EndTime, "End", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 			}
-			ValueWriter.method_6(writer, item.Subject2, "Location", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+			ValueWriter.WriteNullableString(writer, item.Subject2, "Location", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 			// Recurrence is written only when this property is non-null, and the writer is built
 			// through Create each time.
 			if (item.Recipient != null)
@@ -55,7 +55,7 @@ namespace AlsaVia.Exchange
 				recurrenceWriter = RecurrenceWriter.Create("Recurrence", "http://schemas.microsoft.com/exchange/services/2006/types");
 				recurrenceWriter.WriteXml(writer, item.Recipient);
 			}
-			ValueWriter.method_6(writer, item.Location3, "CalendarItemType", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+			ValueWriter.WriteNullableString(writer, item.Location3, "CalendarItemType", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 			// EnhancedLocation must stay last among the children. Its writer is fetched from the
 			// cache on every call.
 			if (item.Organizer2 != null)

@@ -28,7 +28,7 @@ namespace AlsaVia.Exchange {
             if ((this.ElementName != null)) {
                 writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace), this.ElementName, this.XmlNamespace);
             }
-            this.folderBaseWriter.WriteMembers(writer, folder);
+            this.folderBaseWriter.WriteFolder(writer, folder);
             // SharingEffectiveRights is written only when IsReadAccessSet is true, so an unset
             // value is left out instead of being written as the enum's default.
             if (folder.IsReadAccessSet) {

@@ -49,34 +49,34 @@ namespace AlsaVia.Exchange
 			// the element out rather than writing false.
 			if (item.IsCollapsed)
 			{
-				ValueWriter.method_4(writer, item.IsPublic, "IsDelegated", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+				ValueWriter.WriteBoolean(writer, item.IsPublic, "IsDelegated", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 			}
 			if (item.IsPinned)
 			{
-				ValueWriter.method_4(writer, item.IsExpanded, "IsOutOfDate", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+				ValueWriter.WriteBoolean(writer, item.IsExpanded, "IsOutOfDate", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 			}
 			if (item.IsReadOnly)
 			{
-				ValueWriter.method_4(writer, item.IsShared, "HasBeenProcessed", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+				ValueWriter.WriteBoolean(writer, item.IsShared, "HasBeenProcessed", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 			}
 			// ResponseType and the two dates that follow are written only when their Has flags are
 			// set.
 			if (item.HasResponseType)
 			{
-				ValueWriter.method_8(writer, item.ResponseType, "ResponseType", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+				ValueWriter.WriteEnum(writer, item.ResponseType, "ResponseType", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 			}
-			ValueWriter.method_6(writer, item.GroupName, "UID", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+			ValueWriter.WriteNullableString(writer, item.GroupName, "UID", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 			if (item.HasCreated)
 			{
-				ValueWriter.method_5(writer, item.Created, "RecurrenceId", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+				ValueWriter.WriteDateTime(writer, item.Created, "RecurrenceId", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 			}
 			if (item.HasModified)
 			{
-				ValueWriter.method_5(writer, item.Modified2, "DateTimeStamp", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+				ValueWriter.WriteDateTime(writer, item.Modified2, "DateTimeStamp", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 			}
 			if (item.IsHiddenGroup)
 			{
-				ValueWriter.method_4(writer, item.IsSystem, "IsOrganizer", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+				ValueWriter.WriteBoolean(writer, item.IsSystem, "IsOrganizer", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 			}
 			if (ElementName != null)
 			{

@@ -9,12 +9,12 @@ namespace AlsaVia.Exchange
     /// </summary>
     class CalendarPermissionWriter : ElementWriter<CalendarPermissionEntry>
     {
-        PermissionBaseWriter baseWriter;
+        UserPermissionElement baseWriter;
         public CalendarPermissionWriter(string elementName, string xmlNamespace) : base(elementName, xmlNamespace)
         {
             // The base writer is fetched with a null element name so it writes only its content
             // inside this writer's element, with no wrapper of its own.
-            baseWriter = PermissionBaseWriter.GetOrCreate(null, xmlNamespace);
+            baseWriter = UserPermissionElement.GetOrCreate(null, xmlNamespace);
         }
 
         public static CalendarPermissionWriter GetOrCreate(string elementName, string xmlNamespace)
@@ -38,7 +38,7 @@ namespace AlsaVia.Exchange
             {
                 xmlWriter.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName, XmlNamespace);
             }
-            baseWriter.WriteContent(xmlWriter, entry);
+            baseWriter.WriteUserPermission(xmlWriter, entry);
             // ReadItems is written only when the entry marks it as set, so an unset value leaves
             // the element out instead of writing a default.
             if (entry.IsReadAccessSet)

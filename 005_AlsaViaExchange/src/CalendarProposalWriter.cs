@@ -39,29 +39,29 @@ namespace AlsaVia.Exchange
 			calendarItemWriter.WriteContents(writer, item);
 			if (item.IsStartSet)
 			{
-				ValueWriter.method_5(writer, item.StartTime, "Start", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+				ValueWriter.WriteDateTime(writer, item.StartTime, "Start", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 			}
 			if (item.IsEndSet)
 			{
-				ValueWriter.method_5(writer, item.EndTime, "End", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+				ValueWriter.WriteDateTime(writer, item.EndTime, "End", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 			}
-			ValueWriter.method_6(writer, item.Subject3, "Location", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+			ValueWriter.WriteNullableString(writer, item.Subject3, "Location", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 			// Recurrence is written only when this property is non-null.
 			if (item.Recipient != null)
 			{
 				recurrenceWriter = RecurrenceWriter.Create("Recurrence", "http://schemas.microsoft.com/exchange/services/2006/types");
 				recurrenceWriter.WriteXml(writer, item.Recipient);
 			}
-			ValueWriter.method_6(writer, item.Location4, "CalendarItemType", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+			ValueWriter.WriteNullableString(writer, item.Location4, "CalendarItemType", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 			// ProposedStart and ProposedEnd depend only on their own flags. Either can appear
 			// without the other, and their order is not checked.
 			if (item.IsReceivedSet)
 			{
-				ValueWriter.method_5(writer, item.ReceivedTime, "ProposedStart", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+				ValueWriter.WriteDateTime(writer, item.ReceivedTime, "ProposedStart", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 			}
 			if (item.IsExpirySet)
 			{
-				ValueWriter.method_5(writer, item.ExpiryTime, "ProposedEnd", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+				ValueWriter.WriteDateTime(writer, item.ExpiryTime, "ProposedEnd", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 			}
 			// EnhancedLocation comes after the proposed times. Moving it before them changes the
 			// order of the elements in the output.

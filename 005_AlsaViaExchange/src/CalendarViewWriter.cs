@@ -1,6 +1,4 @@
-using AlsaVia.Util.XML;
 using System.Xml;
-using AlsaVia.Util.Extensions;
 namespace AlsaVia.Exchange
 {
     /// <summary>
@@ -9,14 +7,14 @@ namespace AlsaVia.Exchange
     internal class CalendarViewWriter : ElementWriter<DateRange>
     {
         
-        private CommonObjectWriter commonWriter;
+        private PagedViewElement commonWriter;
 
         public CalendarViewWriter(string elementName, string xmlNamespace)
             :
                 base(elementName, xmlNamespace)
         {
             // A null name makes the common content go straight into this element.
-            commonWriter = CommonObjectWriter.GetOrCreate(null, xmlNamespace);
+            commonWriter = PagedViewElement.GetOrCreate(null, xmlNamespace);
         }
 
         /// <summary>
@@ -40,7 +38,7 @@ namespace AlsaVia.Exchange
             }
             // The common content precedes the dates. Both dates are written every time, with no
             // order check between them.
-            commonWriter.Write(xmlWriter, range);
+            commonWriter.WriteXml(xmlWriter, range);
             ValueWriter.WriteDateTime(xmlWriter, range.Start, "StartDate", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
             ValueWriter.WriteDateTime(xmlWriter, range.End, "EndDate", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
             if (ElementName != null)

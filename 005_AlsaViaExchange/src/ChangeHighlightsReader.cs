@@ -30,7 +30,7 @@ namespace AlsaVia.Exchange
       if (instance == null)
       {
         instance = new ChangeHighlightsReader(elementName);
-        ElementObjectRegistry.RegisterElement<ChangeHighlightsReader>(instance);
+        ElementObjectRegistry.RegisterElement(instance);
       }
 
       return instance;

@@ -1,6 +1,4 @@
 using System.Xml;
-using AlsaVia.Utility;
-using AlsaVia.Utility.Extensions;
 
 namespace AlsaVia.Exchange
 {

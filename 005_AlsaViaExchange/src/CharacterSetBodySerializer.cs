@@ -28,10 +28,10 @@ namespace AlsaVia.Exchange
 	        if (ElementName != null) {
 	            writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName, XmlNamespace);
 	        }
-	        ValueWriter.method_6(writer, body.Id, "CharacterSet", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
+	        ValueWriter.WriteNullableString(writer, body.Id, "CharacterSet", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
 	        // ChangeKey goes out through method_0 with no element name, as direct content of the
 	        // current element.
-	        ValueWriter.method_0(writer, body.ChangeKey);
+	        ValueWriter.WriteString(writer, body.ChangeKey);
 	        if (ElementName != null) {
 	            writer.WriteEndElement();
 	        }

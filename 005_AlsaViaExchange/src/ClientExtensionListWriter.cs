@@ -5,7 +5,6 @@ namespace AlsaVia.Exchange
 {
 	#region Using Directives
 
-	using AlsaVia.Exchange.ValueAdapters;
 
 	#endregion Using Directives
 

@@ -1,5 +1,4 @@
 using System;
-using AlsaVia.Exchange.Types;
 using System.Xml;
 namespace AlsaVia.Exchange {
 	/// <summary>

@@ -36,16 +36,16 @@ namespace AlsaVia.Exchange
 			}
 			// The children are written in this order. Rearranging these calls changes the output
 			// sequence.
-			ValueWriter.method_6(writer, name.Title, "Title", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-			ValueWriter.method_6(writer, name.GivenName, "FirstName", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-			ValueWriter.method_6(writer, name.MiddleName, "MiddleName", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-			ValueWriter.method_6(writer, name.Surname, "LastName", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-			ValueWriter.method_6(writer, name.Suffix, "Suffix", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-			ValueWriter.method_6(writer, name.Nickname, "Initials", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-			ValueWriter.method_6(writer, name.Yomi, "FullName", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-			ValueWriter.method_6(writer, name.YomiGiven, "Nickname", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-			ValueWriter.method_6(writer, name.YomiSurname, "YomiFirstName", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-			ValueWriter.method_6(writer, name.Initials, "YomiLastName", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+			ValueWriter.WriteNullableString(writer, name.Title, "Title", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+			ValueWriter.WriteNullableString(writer, name.GivenName, "FirstName", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+			ValueWriter.WriteNullableString(writer, name.MiddleName, "MiddleName", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+			ValueWriter.WriteNullableString(writer, name.Surname, "LastName", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+			ValueWriter.WriteNullableString(writer, name.Suffix, "Suffix", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+			ValueWriter.WriteNullableString(writer, name.Nickname, "Initials", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+			ValueWriter.WriteNullableString(writer, name.Yomi, "FullName", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+			ValueWriter.WriteNullableString(writer, name.YomiGiven, "Nickname", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+			ValueWriter.WriteNullableString(writer, name.YomiSurname, "YomiFirstName", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+			ValueWriter.WriteNullableString(writer, name.Initials, "YomiLastName", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 			if (ElementName != null)
 			{
 				writer.WriteEndElement();

@@ -1,8 +1,5 @@
 using System.Xml;
 using System.Xml.Schema;
-using AlsaVia.Common;
-using AlsaVia.Common.Interfaces;
-using AlsaVia.Exchange.Converters;
 
 namespace AlsaVia.Exchange
 {
@@ -12,11 +9,11 @@ namespace AlsaVia.Exchange
 /// </summary>
 internal class ContactAndGroupWriter:ElementWriter<MoveItemRequest>
 {
-	private BaseRequestWriter baseWriter;
+	private ExchangeElement2 baseWriter;
 	private ItemIdWriter itemIdWriter;
 	public ContactAndGroupWriter(string elementName,string xmlNamespace) : base(elementName,xmlNamespace)
 	{
-		this.baseWriter=BaseRequestWriter.smethod_0(null,xmlNamespace);
+		this.baseWriter=ExchangeElement2.GetOrCreate(null,xmlNamespace);
 	}
 	public static ContactAndGroupWriter Create(string elementName,string xmlNamespace)
 	{
@@ -36,7 +33,7 @@ internal class ContactAndGroupWriter:ElementWriter<MoveItemRequest>
 		{
 			writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace),this.ElementName,this.XmlNamespace);
 		}
-		this.baseWriter.method_0(writer,value);
+		this.baseWriter.WriteElement(writer,value);
 		// ContactId always comes before GroupId when both are present.
 		if(value.SourceItem!=null)
 		{

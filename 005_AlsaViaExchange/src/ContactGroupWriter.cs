@@ -1,8 +1,5 @@
 using System.Xml;
 using System.Xml.Schema;
-using AlsaVia.Common;
-using AlsaVia.Common.Interfaces;
-using AlsaVia.Exchange.Converters;
 
 namespace AlsaVia.Exchange
 {
@@ -12,7 +9,7 @@ namespace AlsaVia.Exchange
 /// </summary>
 internal class ContactGroupWriter:ElementWriter<MultiListOperation>
 {
-	private BaseRequestWriter baseWriter;
+	private ExchangeElement2 baseWriter;
 	private OccurrenceItemIdWriter occurrenceItemIdWriter;
 	private ItemRangesWriter itemRangesWriter;
 	private ItemIdWriter itemIdWriter;
@@ -20,7 +17,7 @@ internal class ContactGroupWriter:ElementWriter<MultiListOperation>
 	private ExtendedFieldUriSerializer extendedPropertyWriter;
 	public ContactGroupWriter(string elementName,string xmlNamespace) : base(elementName,xmlNamespace)
 	{
-		this.baseWriter=BaseRequestWriter.smethod_0(null,xmlNamespace);
+		this.baseWriter=ExchangeElement2.GetOrCreate(null,xmlNamespace);
 	}
 	public static ContactGroupWriter Create(string elementName,string xmlNamespace)
 	{
@@ -44,7 +41,7 @@ internal class ContactGroupWriter:ElementWriter<MultiListOperation>
 		}
 		// Base request fields go out before any list, so they always come first inside the
 		// element.
-		this.baseWriter.method_0(writer,value);
+		this.baseWriter.WriteElement(writer,value);
 		// A null list writes nothing, while an empty list still writes an empty ContactIds
 		// wrapper.
 		if(value.To!=null)

@@ -1,8 +1,5 @@
 using System.Xml;
 using System.Xml.Schema;
-using AlsaVia.Common;
-using AlsaVia.Common.Interfaces;
-using AlsaVia.Exchange.Converters;
 
 namespace AlsaVia.Exchange
 {
@@ -12,11 +9,11 @@ namespace AlsaVia.Exchange
 /// </summary>
 internal class ContactIdentityWriter:ElementWriter<CopyItemRequest>
 {
-	private BaseRequestWriter baseWriter;
+	private ExchangeElement2 baseWriter;
 	private ItemIdWriter itemIdWriter;
 	public ContactIdentityWriter(string elementName,string xmlNamespace) : base(elementName,xmlNamespace)
 	{
-		this.baseWriter=BaseRequestWriter.smethod_0(null,xmlNamespace);
+		this.baseWriter=ExchangeElement2.GetOrCreate(null,xmlNamespace);
 	}
 	public static ContactIdentityWriter Create(string elementName,string xmlNamespace)
 	{
@@ -35,7 +32,7 @@ internal class ContactIdentityWriter:ElementWriter<CopyItemRequest>
 		{
 			writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace),this.ElementName,this.XmlNamespace);
 		}
-		this.baseWriter.method_0(writer,value);
+		this.baseWriter.WriteElement(writer,value);
 		if(value.SourceItem!=null)
 		{
 			// The same field is reused for both ids, but it is reassigned just before each write,

@@ -1,8 +1,5 @@
 using System.Xml;
 using System.Xml.Schema;
-using AlsaVia.Common;
-using AlsaVia.Common.Interfaces;
-using AlsaVia.Exchange.Converters;
 
 namespace AlsaVia.Exchange
 {
@@ -12,11 +9,11 @@ namespace AlsaVia.Exchange
 /// </summary>
 internal class ContactLinkWriter:ElementWriter<OwnerRefreshOperation>
 {
-	private BaseRequestWriter baseWriter;
+	private ExchangeElement2 baseWriter;
 	private ItemIdWriter itemIdWriter;
 	public ContactLinkWriter(string elementName,string xmlNamespace) : base(elementName,xmlNamespace)
 	{
-		this.baseWriter=BaseRequestWriter.smethod_0(null,xmlNamespace);
+		this.baseWriter=ExchangeElement2.GetOrCreate(null,xmlNamespace);
 	}
 	public static ContactLinkWriter Create(string elementName,string xmlNamespace)
 	{
@@ -37,7 +34,7 @@ internal class ContactLinkWriter:ElementWriter<OwnerRefreshOperation>
 		{
 			writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace),this.ElementName,this.XmlNamespace);
 		}
-		this.baseWriter.method_0(writer,value);
+		this.baseWriter.WriteElement(writer,value);
 		// With no owner, no ContactId element is written at all.
 		if(value.Owner!=null)
 		{

@@ -35,10 +35,10 @@ namespace AlsaVia.Exchange
 	        attachmentSerializer.WriteXml(writer, attachment);
 	        // IsContactPhoto appears only when IsReference is set.
 	        if (attachment.IsReference) {
-	            ValueWriter.method_4(writer, attachment.IsContentIncluded, "IsContactPhoto", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+	            ValueWriter.WriteBoolean(writer, attachment.IsContentIncluded, "IsContactPhoto", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 	        }
 	        // Content is written through method_7, a different value path from the string fields.
-	        ValueWriter.method_7(writer, attachment.Content, "Content", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+	        ValueWriter.WriteBytes(writer, attachment.Content, "Content", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 	        if (ElementName != null) {
 	            writer.WriteEndElement();
 	        }

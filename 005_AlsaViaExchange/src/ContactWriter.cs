@@ -54,18 +54,18 @@ namespace AlsaVia.Exchange
 			// The base item fields must come first, because every contact-specific child is
 			// written after them.
 			itemWriter.WriteXml(writer, contact);
-			ValueWriter.method_6(writer, contact.Surname, "FileAs", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+			ValueWriter.WriteNullableString(writer, contact.Surname, "FileAs", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 			// The Has flag, not the value, decides whether FileAsMapping appears, so an unset
 			// value is left out rather than sent as a default.
 			if (contact.HasFileAs)
 			{
-				ValueWriter.method_8(writer, contact.FileAs, "FileAsMapping", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+				ValueWriter.WriteEnum(writer, contact.FileAs, "FileAsMapping", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 			}
-			ValueWriter.method_6(writer, contact.GivenName, "DisplayName", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-			ValueWriter.method_6(writer, contact.MiddleName, "GivenName", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-			ValueWriter.method_6(writer, contact.Nickname, "Initials", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-			ValueWriter.method_6(writer, contact.CompanyName, "MiddleName", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-			ValueWriter.method_6(writer, contact.JobTitle, "Nickname", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+			ValueWriter.WriteNullableString(writer, contact.GivenName, "DisplayName", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+			ValueWriter.WriteNullableString(writer, contact.MiddleName, "GivenName", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+			ValueWriter.WriteNullableString(writer, contact.Nickname, "Initials", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+			ValueWriter.WriteNullableString(writer, contact.CompanyName, "MiddleName", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+			ValueWriter.WriteNullableString(writer, contact.JobTitle, "Nickname", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 			// CompleteName is written only when a name object exists. The writer is looked up from
 			// the cache each time, so the field holds only the last instance fetched.
 			if (contact.PersonalName != null)
@@ -73,7 +73,7 @@ namespace AlsaVia.Exchange
 				completeNameWriter = CompleteNameWriter.GetOrCreate("CompleteName", "http://schemas.microsoft.com/exchange/services/2006/types");
 				completeNameWriter.WriteContents(writer, contact.PersonalName);
 			}
-			ValueWriter.method_6(writer, contact.Department, "CompanyName", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+			ValueWriter.WriteNullableString(writer, contact.Department, "CompanyName", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 			// A null collection leaves out the wrapper element. An empty, non-null collection
 			// still writes an empty EmailAddresses element.
 			if (contact.EmailAddresses != null)
@@ -112,13 +112,13 @@ namespace AlsaVia.Exchange
 				}
 				writer.WriteEndElement();
 			}
-			ValueWriter.method_6(writer, contact.Office, "AssistantName", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+			ValueWriter.WriteNullableString(writer, contact.Office, "AssistantName", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 			// Dates are gated by their Has flags, so an unset date produces no Birthday element.
 			if (contact.HasBirthday)
 			{
-				ValueWriter.method_5(writer, contact.Birthday, "Birthday", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+				ValueWriter.WriteDateTime(writer, contact.Birthday, "Birthday", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 			}
-			ValueWriter.method_6(writer, contact.Profession, "BusinessHomePage", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+			ValueWriter.WriteNullableString(writer, contact.Profession, "BusinessHomePage", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 			// Each string in the list becomes a "String" child inside the wrapper. Null leaves the
 			// wrapper out, and an empty list writes it with no children.
 			if (contact.Assistants != null)
@@ -126,7 +126,7 @@ namespace AlsaVia.Exchange
 				writer.WriteStartElement("t", "Children", "http://schemas.microsoft.com/exchange/services/2006/types");
 				foreach (string child in contact.Assistants)
 				{
-					ValueWriter.method_6(writer, child, "String", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+					ValueWriter.WriteNullableString(writer, child, "String", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 				}
 				writer.WriteEndElement();
 			}
@@ -135,7 +135,7 @@ namespace AlsaVia.Exchange
 				writer.WriteStartElement("t", "Companies", "http://schemas.microsoft.com/exchange/services/2006/types");
 				foreach (string company in contact.Managers)
 				{
-					ValueWriter.method_6(writer, company, "String", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+					ValueWriter.WriteNullableString(writer, company, "String", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 				}
 				writer.WriteEndElement();
 			}
@@ -143,10 +143,10 @@ namespace AlsaVia.Exchange
 			// unset.
 			if (contact.HasSource)
 			{
-				ValueWriter.method_8(writer, contact.Source2, "ContactSource", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+				ValueWriter.WriteEnum(writer, contact.Source2, "ContactSource", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 			}
-			ValueWriter.method_6(writer, contact.Hobby, "Department", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-			ValueWriter.method_6(writer, contact.Spouse, "Generation", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+			ValueWriter.WriteNullableString(writer, contact.Hobby, "Department", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+			ValueWriter.WriteNullableString(writer, contact.Spouse, "Generation", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 			// Null leaves the ImAddresses wrapper out. An empty list writes it with no entries.
 			if (contact.ImAddresses != null)
 			{
@@ -158,34 +158,34 @@ namespace AlsaVia.Exchange
 				}
 				writer.WriteEndElement();
 			}
-			ValueWriter.method_6(writer, contact.Website, "JobTitle", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-			ValueWriter.method_6(writer, contact.Notes, "Manager", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-			ValueWriter.method_6(writer, contact.Street, "Mileage", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-			ValueWriter.method_6(writer, contact.City, "OfficeLocation", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+			ValueWriter.WriteNullableString(writer, contact.Website, "JobTitle", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+			ValueWriter.WriteNullableString(writer, contact.Notes, "Manager", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+			ValueWriter.WriteNullableString(writer, contact.Street, "Mileage", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+			ValueWriter.WriteNullableString(writer, contact.City, "OfficeLocation", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 			// PostalAddressIndex is written only when HasAddressIndex is set.
 			if (contact.HasAddressIndex)
 			{
-				ValueWriter.method_8(writer, contact.AddressIndex, "PostalAddressIndex", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+				ValueWriter.WriteEnum(writer, contact.AddressIndex, "PostalAddressIndex", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 			}
-			ValueWriter.method_6(writer, contact.State, "Profession", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-			ValueWriter.method_6(writer, contact.Country, "SpouseName", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-			ValueWriter.method_6(writer, contact.PostalCode, "Surname", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+			ValueWriter.WriteNullableString(writer, contact.State, "Profession", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+			ValueWriter.WriteNullableString(writer, contact.Country, "SpouseName", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+			ValueWriter.WriteNullableString(writer, contact.PostalCode, "Surname", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 			if (contact.HasAnniversary)
 			{
-				ValueWriter.method_5(writer, contact.Anniversary, "WeddingAnniversary", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+				ValueWriter.WriteDateTime(writer, contact.Anniversary, "WeddingAnniversary", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 			}
 			// The HasPicture element is written only when this flag is set. The value it carries
 			// comes from a different property.
 			if (contact.IsDistributionList)
 			{
-				ValueWriter.method_4(writer, contact.IsFavorite, "HasPicture", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+				ValueWriter.WriteBoolean(writer, contact.IsFavorite, "HasPicture", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 			}
-			ValueWriter.method_6(writer, contact.Initials, "PhoneticFullName", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-			ValueWriter.method_6(writer, contact.Suffix, "PhoneticFirstName", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-			ValueWriter.method_6(writer, contact.Title, "PhoneticLastName", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-			ValueWriter.method_6(writer, contact.Pager, "Alias", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-			ValueWriter.method_6(writer, contact.Fax, "Notes", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-			ValueWriter.method_7(writer, contact.Photo, "Photo", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+			ValueWriter.WriteNullableString(writer, contact.Initials, "PhoneticFullName", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+			ValueWriter.WriteNullableString(writer, contact.Suffix, "PhoneticFirstName", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+			ValueWriter.WriteNullableString(writer, contact.Title, "PhoneticLastName", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+			ValueWriter.WriteNullableString(writer, contact.Pager, "Alias", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+			ValueWriter.WriteNullableString(writer, contact.Fax, "Notes", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+			ValueWriter.WriteBytes(writer, contact.Photo, "Photo", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 			// Each byte array becomes one Base64Binary child. Null leaves the wrapper out, and an
 			// empty list writes it with no children.
 			if (contact.Thumbnails != null)
@@ -193,7 +193,7 @@ namespace AlsaVia.Exchange
 				writer.WriteStartElement("t", "UserSMIMECertificate", "http://schemas.microsoft.com/exchange/services/2006/types");
 				foreach (byte[] certificate in contact.Thumbnails)
 				{
-					ValueWriter.method_7(writer, certificate, "Base64Binary", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+					ValueWriter.WriteBytes(writer, certificate, "Base64Binary", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 				}
 				writer.WriteEndElement();
 			}
@@ -202,11 +202,11 @@ namespace AlsaVia.Exchange
 				writer.WriteStartElement("t", "MSExchangeCertificate", "http://schemas.microsoft.com/exchange/services/2006/types");
 				foreach (byte[] certificate in contact.Certificates)
 				{
-					ValueWriter.method_7(writer, certificate, "Base64Binary", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+					ValueWriter.WriteBytes(writer, certificate, "Base64Binary", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 				}
 				writer.WriteEndElement();
 			}
-			ValueWriter.method_6(writer, contact.UserSmimeCertificate, "DirectoryId", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+			ValueWriter.WriteNullableString(writer, contact.UserSmimeCertificate, "DirectoryId", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 			// A single mailbox is written through a serializer fetched from the cache under
 			// "ManagerMailbox".
 			if (contact.Start != null)

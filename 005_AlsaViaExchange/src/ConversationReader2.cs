@@ -32,7 +32,7 @@ namespace AlsaVia.Exchange
       if (instance == null)
       {
         instance = new ConversationReader2(elementName);
-        ElementObjectRegistry.RegisterElement<ConversationReader2>(instance);
+        ElementObjectRegistry.RegisterElement(instance);
       }
 
       return instance;

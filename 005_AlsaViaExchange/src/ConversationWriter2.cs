@@ -1,6 +1,5 @@
 using System;
 using System.Xml;
-using AlsaVia.Util;
 
 namespace AlsaVia.Exchange
 {

@@ -9,7 +9,7 @@ namespace AlsaVia.Exchange
 	/// </summary>
 	internal class ConvertIdRequestWriter : ElementWriter<ConvertIdRequest> 
 	{
-		BaseRequestWriter requestWriter;
+		ExchangeElement2 requestWriter;
 		ArchivedMailboxWriter alternateIdWriter;
 		FolderIdSerializer publicFolderIdSerializer;
 		ItemIdWithChangeKeyWriter publicFolderItemIdWriter;
@@ -17,7 +17,7 @@ namespace AlsaVia.Exchange
 		public ConvertIdRequestWriter(string elementName, string xmlNamespace) : base(elementName, xmlNamespace) {
 			// The base request writer gets a null element name, so its fields go straight into
 			// this element.
-			requestWriter = BaseRequestWriter.smethod_0(null, xmlNamespace);
+			requestWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
 		}
 
 public static ConvertIdRequestWriter GetOrCreate(string elementName, string xmlNamespace) {
@@ -34,8 +34,8 @@ public static ConvertIdRequestWriter GetOrCreate(string elementName, string xmlN
                 xmlWriter.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName,
                                             XmlNamespace);
             }
-            requestWriter.method_0(xmlWriter, convertItemIdsTypeObject);
-            AlsaVia.Exchange.ValueWriter.method_8(xmlWriter, convertItemIdsTypeObject.TargetFormat,
+            requestWriter.WriteElement(xmlWriter, convertItemIdsTypeObject);
+            ValueWriter.WriteEnum(xmlWriter, convertItemIdsTypeObject.TargetFormat,
                                                 "DestinationFormat",
                                                 "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.NameOnly);
             if (null != convertItemIdsTypeObject.Ids) {

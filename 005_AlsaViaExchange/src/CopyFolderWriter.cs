@@ -1,9 +1,6 @@
 namespace AlsaVia.Exchange {
     using System.IO;
     using System.Xml;
-    using AlsaVia.Util.Text;
-    using AlsaVia.Util.Text.Xml;
-    using AlsaVia.Util.Collections;
 
     /// <summary>
     /// Copy request writer; all content comes from the shared move/copy body inside this element.

@@ -1,7 +1,6 @@
 namespace AlsaVia.Exchange {
 	using System;
 	using System.Xml;
-	using AlsaVia.Util;
 
 	/// <summary>
 	/// Delegates each element to the shared move/copy reader, exactly as the move reader does.

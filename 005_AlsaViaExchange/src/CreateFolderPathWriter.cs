@@ -1,16 +1,13 @@
 namespace AlsaVia.Exchange {
     using System.IO;
     using System.Xml;
-    using AlsaVia.Util.Text;
-    using AlsaVia.Util.Text.Xml;
-    using AlsaVia.Util.Collections;
 
     /// <summary>
     /// Writes a folder-path creation request: the base request fields, an optional ParentFolderId,
     /// then a RelativeFolderPath holding one typed folder element per entry.
     /// </summary>
     internal class CreateFolderPathWriter : ElementWriter<CreateFolderPathRequest> {
-    private BaseRequestWriter baseWriter;
+    private ExchangeElement2 baseWriter;
     private TargetFolderIdWriter parentFolderIdWriter;
     private CalendarFolderWriter calendarFolderWriter;
     private PermissionedFolderWriter folderWriter;
@@ -21,7 +18,7 @@ namespace AlsaVia.Exchange {
     public CreateFolderPathWriter(string elementName, string xmlNamespace) : base(elementName, xmlNamespace) {
     // The base writer gets a null element name, so it writes its fields straight into this element
     // without a wrapper of its own.
-    baseWriter = BaseRequestWriter.smethod_0(null, xmlNamespace);
+    baseWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
     }
     // Methods.
     public static CreateFolderPathWriter Create(string elementName, string xmlNamespace) {
@@ -40,7 +37,7 @@ namespace AlsaVia.Exchange {
     if (ElementName != null) {
     writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName, XmlNamespace);
     }
-    baseWriter.method_0(writer, request);
+    baseWriter.WriteElement(writer, request);
     if (request.ParentFolder != null) {
     parentFolderIdWriter = TargetFolderIdWriter.Create("ParentFolderId", "http://schemas.microsoft.com/exchange/services/2006/messages");
     parentFolderIdWriter.WriteXml(writer, request.ParentFolder);

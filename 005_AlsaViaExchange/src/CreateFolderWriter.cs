@@ -1,16 +1,13 @@
 namespace AlsaVia.Exchange {
     using System.IO;
     using System.Xml;
-    using AlsaVia.Util.Text;
-    using AlsaVia.Util.Text.Xml;
-    using AlsaVia.Util.Collections;
 
     /// <summary>
     /// Writes a folder creation request: base fields, an optional ParentFolderId, then a Folders
     /// list with one typed element per entry.
     /// </summary>
     internal class CreateFolderWriter : ElementWriter<MarkAsReadRequest> {
-    private BaseRequestWriter baseWriter;
+    private ExchangeElement2 baseWriter;
     private TargetFolderIdWriter parentFolderIdWriter;
     private PermissionedFolderWriter folderWriter;
     private SharingFolderWriter contactsFolderWriter;
@@ -19,7 +16,7 @@ namespace AlsaVia.Exchange {
     private PermissionedFolderWrapperWriter tasksFolderWriter;
     // Constructor.
     public CreateFolderWriter(string elementName, string xmlNamespace) : base(elementName, xmlNamespace) {
-    baseWriter = BaseRequestWriter.smethod_0(null, xmlNamespace);
+    baseWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
     }
     // Methods.
     public static CreateFolderWriter Create(string elementName, string xmlNamespace) {
@@ -34,7 +31,7 @@ namespace AlsaVia.Exchange {
     if (ElementName != null) {
     writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName, XmlNamespace);
     }
-    baseWriter.method_0(writer, request);
+    baseWriter.WriteElement(writer, request);
     // ParentFolderId is written before Folders; this order is the order of the output.
     if (request.FolderId != null) {
     parentFolderIdWriter = TargetFolderIdWriter.Create("ParentFolderId", "http://schemas.microsoft.com/exchange/services/2006/messages");

@@ -1,7 +1,6 @@
 namespace AlsaVia.Exchange {
 	using System;
 	using System.Xml;
-	using AlsaVia.Util;
 	using System.Collections.Generic;
 
 	/// <summary>

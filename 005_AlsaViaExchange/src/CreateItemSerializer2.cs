@@ -7,13 +7,13 @@ namespace AlsaVia.Exchange {
   /// </summary>
   class CreateItemSerializer2 : ElementWriter<CreateItemRequest> {
 
-    private BaseRequestWriter baseWriter = null;
+    private ExchangeElement2 baseWriter = null;
     private TargetFolderIdWriter folderIdWriter = null;
     private ConversationItemsWriter itemsWriter = null;
     
     public CreateItemSerializer2(string elementName, string xmlNamespace)
       : base(elementName, xmlNamespace) {
-      this.baseWriter = BaseRequestWriter.GetOrCreate(null, xmlNamespace);
+      this.baseWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
     }  // Constructor.
     
     public static CreateItemSerializer2 Create(string elementName, string xmlNamespace) {
@@ -29,7 +29,7 @@ namespace AlsaVia.Exchange {
       if (this.ElementName != null) {
         writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace), this.ElementName, this.XmlNamespace);
       }
-      this.baseWriter.WriteContent(writer, request);
+      this.baseWriter.WriteElement(writer, request);
       // Each enum appears only while its flag is true; otherwise it is left out of the XML.
       if (request.SuppressReadReceipts) {
         ValueWriter.WriteEnum(writer, request.MessageDisposition , "MessageDisposition", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.NameOnly);

@@ -1,9 +1,7 @@
 using AlsaVia.Exchange;
 using System;
 using System.Xml;
-using AlsaVia.Common;
 using AlsaVia.Mime;
-using AlsaVia.Util;
 
 namespace AlsaVia.Exchange {
 	/// <summary>
@@ -41,7 +39,7 @@ namespace AlsaVia.Exchange {
 			}
 			// The delivery mode is written only when SaveCopy is set.
 			if (request.SaveCopy) {
-				ValueWriter.method_8(xmlWriter, (Enum) request.DeliveryMode, "DeliverMeetingRequests", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
+				ValueWriter.WriteEnum(xmlWriter, (Enum) request.DeliveryMode, "DeliverMeetingRequests", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
 			}
 			if (ElementName != null) {
 				xmlWriter.WriteEndElement();

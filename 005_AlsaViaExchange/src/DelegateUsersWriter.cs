@@ -1,9 +1,7 @@
 using AlsaVia.Exchange;
 using System;
 using System.Xml;
-using AlsaVia.Common;
 using AlsaVia.Mime;
-using AlsaVia.Util;
 
 namespace AlsaVia.Exchange {
 	/// <summary>
@@ -44,7 +42,7 @@ namespace AlsaVia.Exchange {
 			}
 			// DeliverMeetingRequests is written only when SaveCopy is true.
 			if (request.SaveCopy) {
-				ValueWriter.method_8(xmlWriter, (Enum) request.DeliveryMode, "DeliverMeetingRequests", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
+				ValueWriter.WriteEnum(xmlWriter, (Enum) request.DeliveryMode, "DeliverMeetingRequests", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
 			}
 			if (ElementName != null) {
 				xmlWriter.WriteEndElement();

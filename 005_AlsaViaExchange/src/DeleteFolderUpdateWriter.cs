@@ -1,6 +1,4 @@
-using AlsaVia.Util.XML;
 using System.Xml;
-using AlsaVia.Util.Extensions;
 namespace AlsaVia.Exchange
 {
     /// <summary>

@@ -1,20 +1,17 @@
 namespace AlsaVia.Exchange {
     using System.Xml;
-    using AlsaVia.Util.Text;
-    using AlsaVia.Util.Text.Xml;
-    using AlsaVia.Util.Collections;
 
     /// <summary>
     /// Writes a folder deletion: base fields, DeleteType, DeleteSubFolders, then the FolderIds
     /// list.
     /// </summary>
     internal class DeleteFolderWriter : ElementWriter<DeleteFolderRequest> {
-    private BaseRequestWriter baseWriter;
+    private ExchangeElement2 baseWriter;
     private ItemIdentitySerializer folderIdWriter;
     private DistinguishedFolderIdSerializer distinguishedFolderIdWriter;
     // Constructor.
     public DeleteFolderWriter(string elementName, string xmlNamespace) : base(elementName, xmlNamespace) {
-    baseWriter = BaseRequestWriter.smethod_0(null, xmlNamespace);
+    baseWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
     }
     // Methods.
     public static DeleteFolderWriter Create(string elementName, string xmlNamespace) {
@@ -29,11 +26,11 @@ namespace AlsaVia.Exchange {
     if (ElementName != null) {
     writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName, XmlNamespace);
     }
-    baseWriter.method_0(writer, request);
+    baseWriter.WriteElement(writer, request);
     // DeleteType is written ahead of DeleteSubFolders and FolderIds; this order is the order of
     // the output.
-    ValueWriter.method_8(writer, request.DisposalType, "DeleteType", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.NameOnly);
-    ValueWriter.method_4(writer, request.RecursiveDelete, "DeleteSubFolders", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.NameOnly);
+    ValueWriter.WriteEnum(writer, request.DisposalType, "DeleteType", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.NameOnly);
+    ValueWriter.WriteBoolean(writer, request.RecursiveDelete, "DeleteSubFolders", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.NameOnly);
     if (request.Folders != null) {
     writer.WriteStartElement("m", "FolderIds", "http://schemas.microsoft.com/exchange/services/2006/messages");
     // Each id goes to FolderId or DistinguishedFolderId by exact type; any other type adds

@@ -8,7 +8,7 @@ namespace AlsaVia.Exchange {
   /// </summary>
   class DeleteItemSerializer : ElementWriter<DeleteCalendarItemsRequest> {
 
-    private BaseRequestWriter baseWriter = null;
+    private ExchangeElement2 baseWriter = null;
     private RecurringMasterItemIdWriter occurrenceItemIdWriter = null;
     private ItemIdWriter itemIdWriter = null;
     private OccurrenceItemIdWriter recurringMasterItemIdWriter = null;
@@ -16,7 +16,7 @@ namespace AlsaVia.Exchange {
     
     public DeleteItemSerializer(string elementName, string xmlNamespace)
       : base(elementName, xmlNamespace) {
-      this.baseWriter = BaseRequestWriter.GetOrCreate(null, xmlNamespace);
+      this.baseWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
     }  // Constructor.
     
     public static DeleteItemSerializer Create(string elementName, string xmlNamespace) {
@@ -32,7 +32,7 @@ namespace AlsaVia.Exchange {
       if (this.ElementName != null) {
         writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace), this.ElementName, this.XmlNamespace);
       }
-      this.baseWriter.WriteContent(writer, request);
+      this.baseWriter.WriteElement(writer, request);
       // DeleteType is always written; the elements that follow appear only when their flag is
       // true.
       ValueWriter.WriteEnum(writer, request.DisposalType , "DeleteType", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.NameOnly);

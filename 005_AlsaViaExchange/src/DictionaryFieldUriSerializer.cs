@@ -1,7 +1,6 @@
 namespace AlsaVia.Exchange
 {
 	using System.Xml;
-	using AlsaVia.Util;
 
 	/// <summary>
 	/// Writes a dictionary property path as one element with FieldURI and FieldIndex after the
@@ -15,7 +14,7 @@ namespace AlsaVia.Exchange
 		{
 			// A null element name makes the path writer add attributes to this element instead of
 			// opening its own.
-			this.pathWriter = PathWriter.GetCached(null, xmlNamespace);
+			this.pathWriter = PathWriter.GetOrCreate(null, xmlNamespace);
 		}
 
 		public static DictionaryFieldUriSerializer GetCached(string elementName, string xmlNamespace)
@@ -35,7 +34,7 @@ namespace AlsaVia.Exchange
 			{
 				writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace), base.ElementName, this.XmlNamespace);
 			}
-			this.pathWriter.Write(writer, path);
+			this.pathWriter.WriteElement(writer, path);
 			// FieldURI names the dictionary and FieldIndex picks the entry, so both are needed to
 			// address one value.
 			ValueWriter.WriteEnum(writer, path.DictionaryUri, "FieldURI", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);

@@ -1,8 +1,5 @@
 using System.Xml;
 using System.Xml.Schema;
-using AlsaVia.Common;
-using AlsaVia.Common.Interfaces;
-using AlsaVia.Exchange.Converters;
 
 namespace AlsaVia.Exchange
 {
@@ -11,10 +8,10 @@ namespace AlsaVia.Exchange
 /// </summary>
 internal class DisableReasonWriter:ElementWriter<DisableAppRequest>
 {
-	private BaseRequestWriter baseWriter;
+	private ExchangeElement2 baseWriter;
 	public DisableReasonWriter(string elementName,string xmlNamespace) : base(elementName,xmlNamespace)
 	{
-		this.baseWriter=BaseRequestWriter.smethod_0(null,xmlNamespace);
+		this.baseWriter=ExchangeElement2.GetOrCreate(null,xmlNamespace);
 	}
 	public static DisableReasonWriter Create(string elementName,string xmlNamespace)
 	{
@@ -33,12 +30,12 @@ internal class DisableReasonWriter:ElementWriter<DisableAppRequest>
 		{
 			writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace),this.ElementName,this.XmlNamespace);
 		}
-		this.baseWriter.method_0(writer,value);
+		this.baseWriter.WriteElement(writer,value);
 		// ID comes before DisableReason, so this order is fixed in the output.
-		ValueWriter.method_6(writer,value.AppId,"ID","http://schemas.microsoft.com/exchange/services/2006/messages",WriteOptions.Default2);
+		ValueWriter.WriteNullableString(writer,value.AppId,"ID","http://schemas.microsoft.com/exchange/services/2006/messages",WriteOptions.Default2);
 		// DisableReason goes through method_8 while ID uses method_6, so the two values are
 		// written by different value writers.
-		ValueWriter.method_8(writer,value.DisableReason,"DisableReason","http://schemas.microsoft.com/exchange/services/2006/messages",WriteOptions.Default2);
+		ValueWriter.WriteEnum(writer,value.DisableReason,"DisableReason","http://schemas.microsoft.com/exchange/services/2006/messages",WriteOptions.Default2);
 		if(this.ElementName!=null)
 		{
 			writer.WriteEndElement();

@@ -1,9 +1,6 @@
 using System.Xml;
 using System.Xml.Schema;
 using System.ComponentModel;
-using AlsaVia.Common;
-using AlsaVia.Common.Interfaces;
-using AlsaVia.Exchange.Converters;
 
 namespace AlsaVia.Exchange
 {
@@ -12,10 +9,10 @@ namespace AlsaVia.Exchange
 /// </summary>
 internal class DisplayNameWriter:ElementWriter<KeyOperation>
 {
-	private BaseRequestWriter baseWriter;
+	private ExchangeElement2 baseWriter;
 	public DisplayNameWriter(string elementName,string xmlNamespace) : base(elementName,xmlNamespace)
 	{
-		this.baseWriter=BaseRequestWriter.smethod_0(null,xmlNamespace);
+		this.baseWriter=ExchangeElement2.GetOrCreate(null,xmlNamespace);
 	}
 	public static DisplayNameWriter Create(string elementName,string xmlNamespace)
 	{
@@ -37,8 +34,8 @@ internal class DisplayNameWriter:ElementWriter<KeyOperation>
 		{
 			writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace),this.ElementName,this.XmlNamespace);
 		}
-		this.baseWriter.method_0(writer,value);
-		ValueWriter.method_6(writer,value.Key,"DisplayName","http://schemas.microsoft.com/exchange/services/2006/messages",WriteOptions.Default2);
+		this.baseWriter.WriteElement(writer,value);
+		ValueWriter.WriteNullableString(writer,value.Key,"DisplayName","http://schemas.microsoft.com/exchange/services/2006/messages",WriteOptions.Default2);
 		if(this.ElementName!=null)
 		{
 			writer.WriteEndElement();

@@ -1,5 +1,4 @@
 using System.Xml;
-using AlsaVia.Util;
 
 namespace AlsaVia.Exchange
 {
@@ -9,12 +8,12 @@ namespace AlsaVia.Exchange
 	/// </summary>
 	internal class DistinguishedFolderIdSerializer: ElementWriter<DistinguishedFolderIdentity>
 	{
-		private IdentityBaseSerializer baseSerializer;
+		private CachedXmlElement baseSerializer;
 		private MailboxSerializer mailboxSerializer;
 	
 		public DistinguishedFolderIdSerializer(string elementName, string xmlNamespace): base(elementName, xmlNamespace)
 		{
-			baseSerializer = IdentityBaseSerializer.GetOrCreate(null, xmlNamespace);
+			baseSerializer = CachedXmlElement.GetOrCreate(null, xmlNamespace);
 		}
 	
 		public static DistinguishedFolderIdSerializer GetOrCreate(string elementName, string xmlNamespace)
@@ -34,7 +33,7 @@ namespace AlsaVia.Exchange
 				writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName, XmlNamespace);
 	
 			// Base attributes come first because XmlWriter rejects attributes after child content.
-			baseSerializer.WriteAttributes(writer, folderId);
+			baseSerializer.WriteElement(writer, folderId);
 			ValueWriter.WriteEnum(writer, folderId.FolderName, "Id", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
 			ValueWriter.WriteString(writer, folderId.ChangeKey, "ChangeKey", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
 			// Mailbox is written as a full child element only when present. The serializer is

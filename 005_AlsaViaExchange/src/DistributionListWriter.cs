@@ -41,12 +41,12 @@ namespace AlsaVia.Exchange
             // The common item fields must come before DisplayName so the output keeps this element
             // order.
             this.itemWriter.WriteXml(writer, contact);
-            ValueWriter.method_6(writer, contact.DisplayName, "DisplayName", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            ValueWriter.method_6(writer, contact.FileAs, "FileAs", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, contact.DisplayName, "DisplayName", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, contact.FileAs, "FileAs", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             // ContactSource is written only when IsSourceSet is true.
             if (contact.IsSourceSet)
             {
-                ValueWriter.method_8(writer, contact.Source3, "ContactSource", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                ValueWriter.WriteEnum(writer, contact.Source3, "ContactSource", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             }
             // A null Members collection omits the Members element. An empty one writes an empty
             // Members element.

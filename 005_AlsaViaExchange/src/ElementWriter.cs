@@ -14,6 +14,11 @@ namespace AlsaVia.Exchange {
             }
             this.WriteValue(writer, (T)instance);
         }
-        public abstract void WriteValue(XmlWriter writer, T value);
+        // The generated subclasses override one of these four names and callers call any of them:
+        // each passes on to the next, round to the one the subclass overrides.
+        public virtual void WriteValue(XmlWriter writer, T value) { this.WriteXml(writer, value); }
+        public virtual void WriteXml(XmlWriter writer, T value) { this.WriteContent(writer, value); }
+        public virtual void WriteContent(XmlWriter writer, T value) { this.WriteContents(writer, value); }
+        public virtual void WriteContents(XmlWriter writer, T value) { this.WriteValue(writer, value); }
     }
 }

@@ -33,18 +33,18 @@ namespace AlsaVia.Exchange
 				writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName, XmlNamespace);
 			}
 			// Key is written before the child elements, and every call here passes NameOnly.
-			ValueWriter.method_8(writer, entry.Key, "Key", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
-			ValueWriter.method_6(writer, entry.Name, "Name", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
-			ValueWriter.method_6(writer, entry.Address, "RoutingType", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
+			ValueWriter.WriteEnum(writer, entry.Key, "Key", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
+			ValueWriter.WriteNullableString(writer, entry.Name, "Name", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
+			ValueWriter.WriteNullableString(writer, entry.Address, "RoutingType", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
 			// MailboxType is written only when IsRouting is set, so entries without that flag
 			// carry no MailboxType element.
 			if (entry.IsRouting)
 			{
-				ValueWriter.method_8(writer, entry.MailboxType, "MailboxType", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
+				ValueWriter.WriteEnum(writer, entry.MailboxType, "MailboxType", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
 			}
 			// RoutingType goes through method_0, a different call from the named child elements
 			// above. It is written last, after the optional MailboxType.
-			ValueWriter.method_0(writer, entry.RoutingType);
+			ValueWriter.WriteString(writer, entry.RoutingType);
 			if (ElementName != null)
 			{
 				writer.WriteEndElement();

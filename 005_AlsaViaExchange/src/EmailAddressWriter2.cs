@@ -42,7 +42,7 @@ namespace AlsaVia.Exchange
                 writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(base.XmlNamespace), base.ElementName, base.XmlNamespace);
             }
             this.emailPositionWriter.WriteXml(writer, entry);
-            ValueWriter.method_6(writer, entry.Handle, "EmailAddress", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, entry.Handle, "EmailAddress", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             if (base.ElementName != null)
             {
                 writer.WriteEndElement();

@@ -1,9 +1,6 @@
 using System.Xml;
 using System.Xml.Schema;
 using System.ComponentModel;
-using AlsaVia.Common;
-using AlsaVia.Common.Interfaces;
-using AlsaVia.Exchange.Converters;
 
 namespace AlsaVia.Exchange
 {
@@ -12,10 +9,10 @@ namespace AlsaVia.Exchange
 /// </summary>
 internal class EmailAddressWriter3:ElementWriter<PairOperation>
 {
-	private BaseRequestWriter baseWriter;
+	private ExchangeElement2 baseWriter;
 	public EmailAddressWriter3(string elementName,string xmlNamespace) : base(elementName,xmlNamespace)
 	{
-		this.baseWriter=BaseRequestWriter.smethod_0(null,xmlNamespace);
+		this.baseWriter=ExchangeElement2.GetOrCreate(null,xmlNamespace);
 	}
 	public static EmailAddressWriter3 Create(string elementName,string xmlNamespace)
 	{
@@ -36,11 +33,11 @@ internal class EmailAddressWriter3:ElementWriter<PairOperation>
 		{
 			writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace),this.ElementName,this.XmlNamespace);
 		}
-		this.baseWriter.method_0(writer,value);
+		this.baseWriter.WriteElement(writer,value);
 		// SmtpAddress is always written before DisplayName, so the child order in the output does
 		// not depend on which values are set.
-		ValueWriter.method_6(writer,value.Key,"SmtpAddress","http://schemas.microsoft.com/exchange/services/2006/messages",WriteOptions.Default2);
-		ValueWriter.method_6(writer,value.Value,"DisplayName","http://schemas.microsoft.com/exchange/services/2006/messages",WriteOptions.Default2);
+		ValueWriter.WriteNullableString(writer,value.Key,"SmtpAddress","http://schemas.microsoft.com/exchange/services/2006/messages",WriteOptions.Default2);
+		ValueWriter.WriteNullableString(writer,value.Value,"DisplayName","http://schemas.microsoft.com/exchange/services/2006/messages",WriteOptions.Default2);
 		if(this.ElementName!=null)
 		{
 			writer.WriteEndElement();

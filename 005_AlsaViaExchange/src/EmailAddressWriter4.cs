@@ -1,18 +1,16 @@
 using AlsaVia.Exchange;
 using System.Xml;
-using AlsaVia.Common;
 using AlsaVia.Mime;
-using AlsaVia.Util;
 
 namespace AlsaVia.Exchange {
 	/// <summary>
 	/// Writes a request that identifies one team mailbox by its address.
 	/// </summary>
 	internal class EmailAddressWriter4 : ElementWriter<GetTeamMailboxRequest> {
-		private BaseRequestWriter baseWriter;
+		private ExchangeElement2 baseWriter;
 		private MailboxSerializer mailboxSerializer;
 		public EmailAddressWriter4(string elementName, string xmlNamespace) : base(elementName, xmlNamespace) {
-			baseWriter = BaseRequestWriter.smethod_0(null, xmlNamespace);
+			baseWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
 		}
 
 		public static EmailAddressWriter4 Create(string elementName, string xmlNamespace) {
@@ -28,7 +26,7 @@ namespace AlsaVia.Exchange {
 			if (ElementName != null) {
 				xmlWriter.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName, XmlNamespace);
 			}
-			baseWriter.method_0(xmlWriter, request);
+			baseWriter.WriteElement(xmlWriter, request);
 			// The mailbox goes out as EmailAddress; when it is null the element is left out, not
 			// written empty.
 			if (request.Mailbox != null) {

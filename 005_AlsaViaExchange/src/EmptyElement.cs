@@ -1,4 +1,3 @@
-using AlsaVia.Util;
 
 namespace AlsaVia.Exchange
 {

@@ -1,19 +1,16 @@
 namespace AlsaVia.Exchange {
     using System.Xml;
-    using AlsaVia.Util.Text;
-    using AlsaVia.Util.Text.Xml;
-    using AlsaVia.Util.Collections;
 
     /// <summary>
     /// Writes an empty-folder request: base fields, DeleteType, then FolderIds.
     /// </summary>
     internal class EmptyFolderWriter : ElementWriter<DeleteFolderPathRequest> {
-    private BaseRequestWriter baseWriter;
+    private ExchangeElement2 baseWriter;
     private DistinguishedFolderIdSerializer distinguishedFolderIdWriter;
     private ItemIdentitySerializer folderIdWriter;
     // Constructor.
     public EmptyFolderWriter(string elementName, string xmlNamespace) : base(elementName, xmlNamespace) {
-    baseWriter = BaseRequestWriter.smethod_0(null, xmlNamespace);
+    baseWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
     }
     // Methods.
     public static EmptyFolderWriter Create(string elementName, string xmlNamespace) {
@@ -28,9 +25,9 @@ namespace AlsaVia.Exchange {
     if (ElementName != null) {
     writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName, XmlNamespace);
     }
-    baseWriter.method_0(writer, request);
+    baseWriter.WriteElement(writer, request);
     // DeleteType comes before FolderIds; this order is the order of the output.
-    ValueWriter.method_8(writer, request.DisposalType, "DeleteType", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.NameOnly);
+    ValueWriter.WriteEnum(writer, request.DisposalType, "DeleteType", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.NameOnly);
     if (request.Folders != null) {
     writer.WriteStartElement("m", "FolderIds", "http://schemas.microsoft.com/exchange/services/2006/messages");
     // The distinguished check runs first here, but since types are matched exactly the order of

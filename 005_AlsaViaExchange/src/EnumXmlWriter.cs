@@ -21,7 +21,7 @@ internal class EnumXmlWriter
     // top match sooner.
     if (value.GetType() == typeof (ResponseCodeType))
     {
-      ResponseCodeWriter.WriteEnumValue(writer, (ResponseCodeType) value);
+      ResponseCodeWriter.WriteResponseCode(writer, (ResponseCodeType) value);
     }
     else
     {

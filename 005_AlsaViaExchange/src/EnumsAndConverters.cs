@@ -617,6 +617,11 @@ internal class ElementSerializerBase {
 	/// prop ValueWriter
 	/// </summary>
 	protected XmlValueWriter ValueWriter { get; private set; }
+	/// <summary>
+	/// Writes the instance as this serializer's element (the envelope's table calls it by type).
+	/// </summary>
+	public virtual void WriteContent(System.Xml.XmlWriter writer, object instance) {
+	}
 }
 #endregion
 
@@ -773,6 +778,30 @@ internal class XmlValueWriter {
 	/// <param name="name"></param>
 	/// <param name="xmlNamespace"></param>
 	/// <param name="options"></param>
+	// The generated writers call the methods above under these other names too.
+	public void WriteString(System.Xml.XmlWriter writer, string value, string name, string xmlNamespace, WriteOptions options) { WriteNullableString(writer, value, name, xmlNamespace, options); }
+	public void WriteStringXml(System.Xml.XmlWriter writer, string value, string name, string xmlNamespace, WriteOptions options) { WriteNullableString(writer, value, name, xmlNamespace, options); }
+	public void WriteStringElement(System.Xml.XmlWriter writer, string value, string name, string xmlNamespace, WriteOptions options) { WriteNullableString(writer, value, name, xmlNamespace, options); }
+	public void PutString(System.Xml.XmlWriter writer, string value, string name, string xmlNamespace, WriteOptions options) { WriteNullableString(writer, value, name, xmlNamespace, options); }
+	public void PutText(System.Xml.XmlWriter writer, string value) { WriteString(writer, value); }
+	public void WriteText(System.Xml.XmlWriter writer, string value) { WriteString(writer, value); }
+	public void WriteValue(System.Xml.XmlWriter writer, string value) { WriteString(writer, value); }
+	public void WriteInt32(System.Xml.XmlWriter writer, int value, string name, string xmlNamespace, WriteOptions options) { WriteInt(writer, value, name, xmlNamespace, options); }
+	public void WriteIntXml(System.Xml.XmlWriter writer, int value, string name, string xmlNamespace, WriteOptions options) { WriteInt(writer, value, name, xmlNamespace, options); }
+	public void WriteDoubleXml(System.Xml.XmlWriter writer, double value, string name, string xmlNamespace, WriteOptions options) { WriteDouble(writer, value, name, xmlNamespace, options); }
+	public void WriteBool(System.Xml.XmlWriter writer, bool value, string name, string xmlNamespace, WriteOptions options) { WriteBoolean(writer, value, name, xmlNamespace, options); }
+	public void WriteBooleanXml(System.Xml.XmlWriter writer, bool value, string name, string xmlNamespace, WriteOptions options) { WriteBoolean(writer, value, name, xmlNamespace, options); }
+	public void WriteBooleanElement(System.Xml.XmlWriter writer, bool value, string name, string xmlNamespace, WriteOptions options) { WriteBoolean(writer, value, name, xmlNamespace, options); }
+	public void PutBoolean(System.Xml.XmlWriter writer, bool value, string name, string xmlNamespace, WriteOptions options) { WriteBoolean(writer, value, name, xmlNamespace, options); }
+	public void WriteDateTimeXml(System.Xml.XmlWriter writer, System.DateTime value, string name, string xmlNamespace, WriteOptions options) { WriteDateTime(writer, value, name, xmlNamespace, options); }
+	public void PutDateTime(System.Xml.XmlWriter writer, System.DateTime value, string name, string xmlNamespace, WriteOptions options) { WriteDateTime(writer, value, name, xmlNamespace, options); }
+	public void WriteBase64(System.Xml.XmlWriter writer, byte[] value, string name, string xmlNamespace, WriteOptions options) { WriteBytes(writer, value, name, xmlNamespace, options); }
+	public void WriteBase64Binary(System.Xml.XmlWriter writer, byte[] value, string name, string xmlNamespace, WriteOptions options) { WriteBytes(writer, value, name, xmlNamespace, options); }
+	public void WriteBase64BinaryXml(System.Xml.XmlWriter writer, byte[] value, string name, string xmlNamespace, WriteOptions options) { WriteBytes(writer, value, name, xmlNamespace, options); }
+	public void WriteBinary(System.Xml.XmlWriter writer, byte[] value, string name, string xmlNamespace, WriteOptions options) { WriteBytes(writer, value, name, xmlNamespace, options); }
+	public void WriteEnumXml(System.Xml.XmlWriter writer, SysEnum value, string name, string xmlNamespace, WriteOptions options) { WriteEnum(writer, value, name, xmlNamespace, options); }
+	public void PutEnumValue(System.Xml.XmlWriter writer, SysEnum value, string name, string xmlNamespace, WriteOptions options) { WriteEnum(writer, value, name, xmlNamespace, options); }
+
 	public void WriteNil(System.Xml.XmlWriter writer, string name, string xmlNamespace, WriteOptions options) {
 		// The nil marker is written as an attribute inside the element just started. Its namespace
 		// argument is used only for the prefix lookup, which succeeds because the xsi namespace is

@@ -4,7 +4,6 @@ using System.IO;
 using System.Xml;
 using System.Xml.Serialization;
 using AlsaVia.Exchange;
-using AlsaVia.Util;
 
 namespace AlsaVia.Exchange{
     internal class EnvelopeReader : XmlElementObject {
@@ -160,11 +159,9 @@ namespace AlsaVia.Exchange{
             // responses. ReadFromXmlReader depends on the SerializedOptions entry.
             readers.Add(typeof(ExtensibleElement), MailboxCultureReader.GetInstance("MailboxCultureType"));
             readers.Add(typeof(SerializedOptions), ServerVersionInfoReader.GetInstance("ServerVersionInfo"));
-            readers.Add(typeof(SerializedElementWithAttributes), TimeZoneDefinitionContainerReader.GetInstance("TimeZoneContextType"));
-            readers.Add(typeof(SerializedWrapperWithAttributes), ConnectingSidReader.GetInstance("ExchangeImpersonationType"));
             readers.Add(typeof(SerializedVersionedElement), ExchangeVersionReader.GetInstance("RequestServerVersion"));
-            readers.Add(typeof(SerializedStringPair), RolesReader.GetInstance("ManagementRoleType"));
-            readers.Add(typeof(SerializedStringList), SingleValueArrayReader.GetInstance("DateTimePrecisionType"));
+            // The time zone context, impersonation, management role and date-time precision
+            // headers go only from client to server; no reader for them exists.
         }
 
         /// <summary>

@@ -1,7 +1,6 @@
 namespace AlsaVia.Exchange
 {
 	using System.Xml;
-	using AlsaVia.Util;
 
 	/// <summary>
 	/// Writes an exception property path as one element with the shared path attributes plus
@@ -15,7 +14,7 @@ namespace AlsaVia.Exchange
 		{
 			// A null element name makes the shared path writer add attributes to this element
 			// instead of opening its own.
-			this.pathWriter = PathWriter.GetCached(null, xmlNamespace);
+			this.pathWriter = PathWriter.GetOrCreate(null, xmlNamespace);
 		}
 
 		public static ExceptionFieldUriSerializer GetCached(string elementName, string xmlNamespace)
@@ -36,7 +35,7 @@ namespace AlsaVia.Exchange
 				writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace), base.ElementName, this.XmlNamespace);
 			}
 			// Path attributes come before FieldURI, and both must precede any child content.
-			this.pathWriter.Write(writer, path);
+			this.pathWriter.WriteElement(writer, path);
 			ValueWriter.WriteEnum(writer, path.PropertyUri, "FieldURI", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
 			if (base.ElementName != null)
 			{

@@ -15,44 +15,6 @@ namespace AlsaVia.Exchange
     }
 
     /// <summary>
-    /// Represents the type of the CalendarItemCreateOrDeleteOperation element.
-    /// </summary>
-    internal enum CalendarItemCreateOrDeleteOperationType
-    {
-        SendToNone,
-
-        SendOnlyToAll,
-
-        SendToAllAndSaveCopy,
-    }
-
-    /// <summary>
-    /// Represents the type of the CalendarItemUpdateOperation element.
-    /// </summary>
-    internal enum CalendarItemUpdateOperationType
-    {
-        SendToNone,
-
-        SendOnlyToAll,
-
-        SendOnlyToChanged,
-
-        SendToAllAndSaveCopy,
-
-        SendToChangedAndSaveCopy,
-    }
-
-    /// <summary>
-    /// Represents the type of the AffectedTaskOccurrences element.
-    /// </summary>
-    internal enum AffectedTaskOccurrencesType
-    {
-        AllOccurrences,
-
-        SpecifiedOccurrenceOnly,
-    }
-
-    /// <summary>
     /// Values are explicit, so Best (0) is what an unset field holds. HTML is 1 here but 0 in
     /// BodyTypeType, so a value must never be cast from one of these enums to the other.
     /// </summary>

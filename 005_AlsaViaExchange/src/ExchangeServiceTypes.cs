@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
-using AlsaVia.Util;
-using AlsaVia.Util.Extensions;
 
 namespace AlsaVia.Exchange
 {

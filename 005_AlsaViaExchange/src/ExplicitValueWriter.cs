@@ -34,9 +34,9 @@ namespace AlsaVia.Exchange
             }
             // IsExplicit is written with WriteOptions.NameOnly, unlike the Default2 used for
             // ordinary child elements.
-            ValueWriter.method_4(writer, record.IsChanged, "IsExplicit", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
+            ValueWriter.WriteBoolean(writer, record.IsChanged, "IsExplicit", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
             // The value is written after IsExplicit and without an element name of its own.
-            ValueWriter.method_0(writer, record.Value);
+            ValueWriter.WriteString(writer, record.Value);
             if (base.ElementName != null)
             {
                 writer.WriteEndElement();

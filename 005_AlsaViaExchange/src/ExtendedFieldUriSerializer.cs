@@ -1,7 +1,6 @@
 namespace AlsaVia.Exchange
 {
 	using System.Xml;
-	using AlsaVia.Util;
 
 	/// <summary>
 	/// Writes an extended property path as one element whose attributes describe the property.
@@ -14,7 +13,7 @@ namespace AlsaVia.Exchange
 		{
 			// The path writer is fetched with a null element name, so it writes into this element
 			// rather than adding its own.
-			this.pathWriter = PathWriter.GetCached(null, xmlNamespace);
+			this.pathWriter = PathWriter.GetOrCreate(null, xmlNamespace);
 		}
 
 		public static ExtendedFieldUriSerializer GetCached(string elementName, string xmlNamespace)
@@ -36,7 +35,7 @@ namespace AlsaVia.Exchange
 			}
 			// Path attributes are written before the element-specific ones, and all must follow
 			// WriteStartElement before any child content.
-			this.pathWriter.Write(writer, path);
+			this.pathWriter.WriteElement(writer, path);
 			// DistinguishedPropertySetId is written only for named paths.
 			if (path.IsNamed)
 			{

@@ -1,7 +1,6 @@
 namespace AlsaVia.Exchange
 {
 	using System.Xml;
-	using AlsaVia.Util;
 
 	/// <summary>
 	/// Writes a list of rule conditions as one wrapper element holding an ExtendedProperty child

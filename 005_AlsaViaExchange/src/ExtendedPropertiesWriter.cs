@@ -1,8 +1,5 @@
 using System.Xml;
 using System.Xml.Schema;
-using AlsaVia.Common;
-using AlsaVia.Common.Interfaces;
-using AlsaVia.Exchange.Converters;
 
 namespace AlsaVia.Exchange
 {
@@ -11,11 +8,11 @@ namespace AlsaVia.Exchange
 /// </summary>
 internal class ExtendedPropertiesWriter:ElementWriter<ListOperation>
 {
-	private BaseRequestWriter baseWriter;
+	private ExchangeElement2 baseWriter;
 	private ExtendedFieldUriSerializer extendedPropertyWriter;
 	public ExtendedPropertiesWriter(string elementName,string xmlNamespace) : base(elementName,xmlNamespace)
 	{
-		this.baseWriter=BaseRequestWriter.smethod_0(null,xmlNamespace);
+		this.baseWriter=ExchangeElement2.GetOrCreate(null,xmlNamespace);
 	}
 	public static ExtendedPropertiesWriter Create(string elementName,string xmlNamespace)
 	{
@@ -35,7 +32,7 @@ internal class ExtendedPropertiesWriter:ElementWriter<ListOperation>
 		{
 			writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace),this.ElementName,this.XmlNamespace);
 		}
-		this.baseWriter.method_0(writer,value);
+		this.baseWriter.WriteElement(writer,value);
 		// A null Items list writes no wrapper; an empty list writes an empty ExtendedProperties
 		// element.
 		if(value.Items!=null)

@@ -1,9 +1,6 @@
 using System;
 using System.Xml;
 using System.Xml.Schema;
-using AlsaVia.Common;
-using AlsaVia.Common.Interfaces;
-using AlsaVia.Exchange.Converters;
 
 namespace AlsaVia.Exchange
 {
@@ -13,11 +10,11 @@ namespace AlsaVia.Exchange
 /// </summary>
 internal class ExtensionRequestWriter:ElementWriter<FindConversationRequest>
 {
-	private BaseRequestWriter baseWriter;
+	private ExchangeElement2 baseWriter;
 	private ExtensionUserWriter userWriter;
 	public ExtensionRequestWriter(string elementName,string xmlNamespace) : base(elementName,xmlNamespace)
 	{
-		this.baseWriter=BaseRequestWriter.smethod_0(null,xmlNamespace);
+		this.baseWriter=ExchangeElement2.GetOrCreate(null,xmlNamespace);
 	}
 	public static ExtensionRequestWriter Create(string elementName,string xmlNamespace)
 	{
@@ -36,7 +33,7 @@ internal class ExtensionRequestWriter:ElementWriter<FindConversationRequest>
 		{
 			writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace),this.ElementName,this.XmlNamespace);
 		}
-		this.baseWriter.method_0(writer,value);
+		this.baseWriter.WriteElement(writer,value);
 		// A null list writes no wrapper; an empty list writes an empty RequestedExtensionIds
 		// element.
 		if(value.ConversationIds!=null)
@@ -45,7 +42,7 @@ internal class ExtensionRequestWriter:ElementWriter<FindConversationRequest>
 			// Each id becomes a String element in the types namespace, in list order.
 			foreach(string id in value.ConversationIds)
 			{
-				ValueWriter.method_6(writer,id,"String","http://schemas.microsoft.com/exchange/services/2006/types",WriteOptions.Default2);
+				ValueWriter.WriteNullableString(writer,id,"String","http://schemas.microsoft.com/exchange/services/2006/types",WriteOptions.Default2);
 			}
 			writer.WriteEndElement();
 		}
@@ -61,7 +58,7 @@ internal class ExtensionRequestWriter:ElementWriter<FindConversationRequest>
 		// IncludeHiddenItems holds.
 		if(value.SortByLastDelivery)
 		{
-			ValueWriter.method_4(writer,value.IncludeHiddenItems,"IsDebug","http://schemas.microsoft.com/exchange/services/2006/messages",WriteOptions.Default2);
+			ValueWriter.WriteBoolean(writer,value.IncludeHiddenItems,"IsDebug","http://schemas.microsoft.com/exchange/services/2006/messages",WriteOptions.Default2);
 		}
 		if(this.ElementName!=null)
 		{

@@ -772,8 +772,8 @@ namespace AlsaVia.Exchange
             // The base writer was created with a null element name, so this call adds nothing to
             // the output.
             this.baseStateWriter.WriteXml(xmlWriter, action);
-            ValueWriter.method_6(xmlWriter, action.Name, "OrganizerLocation", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            ValueWriter.method_6(xmlWriter, action.Value, "AttendeeLocation", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(xmlWriter, action.Name, "OrganizerLocation", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(xmlWriter, action.Value, "AttendeeLocation", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             if (this.ElementName != null)
             {
                 xmlWriter.WriteEndElement();
@@ -850,12 +850,12 @@ namespace AlsaVia.Exchange
                 xmlWriter.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace), this.ElementName, this.XmlNamespace);
             }
             this.baseStateWriter.WriteXml(xmlWriter, action);
-            ValueWriter.method_5(xmlWriter, action.Timestamp, "OccurrenceDate", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteDateTime(xmlWriter, action.Timestamp, "OccurrenceDate", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             // IsOccurrencePresent is emitted only when IsRecurring is true, and its value comes
             // from IsScheduled.
             if (action.IsRecurring)
             {
-                ValueWriter.method_4(xmlWriter, action.IsScheduled, "IsOccurrencePresent", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                ValueWriter.WriteBoolean(xmlWriter, action.IsScheduled, "IsOccurrencePresent", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             }
             if (this.ElementName != null)
             {
@@ -960,8 +960,8 @@ namespace AlsaVia.Exchange
             }
             // ActionId and ExtensionId are written with WriteOptions.NameOnly, while most other
             // values in this file use Default2.
-            ValueWriter.method_8(xmlWriter, action.ActionId, "ActionId", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
-            ValueWriter.method_6(xmlWriter, action.Payload, "ExtensionId", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
+            ValueWriter.WriteEnum(xmlWriter, action.ActionId, "ActionId", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
+            ValueWriter.WriteNullableString(xmlWriter, action.Payload, "ExtensionId", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
             if (action.Extension != null)
             {
                 // Here the writer is fetched through ClientExtensionWriter.GetCached rather than a
@@ -1003,12 +1003,12 @@ namespace AlsaVia.Exchange
             {
                 xmlWriter.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace), this.ElementName, this.XmlNamespace);
             }
-            ValueWriter.method_6(xmlWriter, permissions.Scope, "UserId", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
+            ValueWriter.WriteNullableString(xmlWriter, permissions.Scope, "UserId", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
             // EnabledOnly appears only when IsDefault is true, and its value comes from
             // IsInherited.
             if (permissions.IsDefault)
             {
-                ValueWriter.method_4(xmlWriter, permissions.IsInherited, "EnabledOnly", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
+                ValueWriter.WriteBoolean(xmlWriter, permissions.IsInherited, "EnabledOnly", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
             }
             // A null Allowed or Denied list omits its container element. An empty list writes an
             // empty container.
@@ -1019,7 +1019,7 @@ namespace AlsaVia.Exchange
                 {
                     // Each extension string is written as its own String child element, in list
                     // order.
-                    ValueWriter.method_6(xmlWriter, text, "String", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                    ValueWriter.WriteNullableString(xmlWriter, text, "String", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
                 }
                 xmlWriter.WriteEndElement();
             }
@@ -1028,7 +1028,7 @@ namespace AlsaVia.Exchange
                 xmlWriter.WriteStartElement("t", "UserDisabledExtensions", "http://schemas.microsoft.com/exchange/services/2006/types");
                 foreach (string text2 in permissions.Denied)
                 {
-                    ValueWriter.method_6(xmlWriter, text2, "String", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                    ValueWriter.WriteNullableString(xmlWriter, text2, "String", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
                 }
                 xmlWriter.WriteEndElement();
             }
@@ -1074,7 +1074,7 @@ namespace AlsaVia.Exchange
                 this.itemIdWriter = ItemIdWriter.GetOrCreate("ConversationId", "http://schemas.microsoft.com/exchange/services/2006/types");
                 this.itemIdWriter.WriteXml(xmlWriter, content.Owner);
             }
-            ValueWriter.method_7(xmlWriter, content.Content, "SyncState", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteBytes(xmlWriter, content.Content, "SyncState", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             if (this.ElementName != null)
             {
                 xmlWriter.WriteEndElement();
@@ -1111,7 +1111,7 @@ namespace AlsaVia.Exchange
             {
                 xmlWriter.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace), this.ElementName, this.XmlNamespace);
             }
-            ValueWriter.method_8(xmlWriter, shape.BaseShape, "BaseShape", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteEnum(xmlWriter, shape.BaseShape, "BaseShape", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             // A null Fields list omits AdditionalProperties. An empty list writes an empty
             // AdditionalProperties element.
             if (shape.Fields != null)

@@ -35,11 +35,11 @@ namespace AlsaVia.Exchange
             }
             // Code is written as Mailbox and Count as ErrorCode, so the property names do not
             // match the elements.
-            ValueWriter.method_6(writer, error.Code, "Mailbox", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            ValueWriter.method_1(writer, error.Count, "ErrorCode", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            ValueWriter.method_6(writer, error.Description, "ErrorMessage", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, error.Code, "Mailbox", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteInt(writer, error.Count, "ErrorCode", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, error.Description, "ErrorMessage", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             // IsFatal is written as IsArchive.
-            ValueWriter.method_4(writer, error.IsFatal, "IsArchive", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteBoolean(writer, error.IsFatal, "IsArchive", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             if (base.ElementName != null)
             {
                 writer.WriteEndElement();

@@ -11,7 +11,7 @@ namespace AlsaVia.Exchange
     internal class FindConversationWriter : ElementWriter<FindItemRequest>
     {
         
-        private BaseRequestWriter baseWriter;
+        private ExchangeElement2 baseWriter;
         
         private ItemResponseShapeWriter itemShapeWriter;
         
@@ -26,7 +26,7 @@ namespace AlsaVia.Exchange
         {
             // The base part is written with a null element name, so its content goes straight into
             // this element with no wrapper of its own.
-            this.baseWriter = BaseRequestWriter.GetOrCreate(null, xmlNamespace);
+            this.baseWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
         }
         
         public static FindConversationWriter GetOrCreateFindConversation(string elementName, string xmlNamespace)
@@ -51,7 +51,7 @@ namespace AlsaVia.Exchange
             {
                 writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace), this.ElementName, this.XmlNamespace);
             }
-            this.baseWriter.WriteBaseContent(writer, request);
+            this.baseWriter.WriteElement(writer, request);
             if ((request.ItemParentFolder != null))
             {
                 this.itemShapeWriter = ItemResponseShapeWriter.GetOrCreate("ItemShape", "http://schemas.microsoft.com/exchange/services/2006/messages");

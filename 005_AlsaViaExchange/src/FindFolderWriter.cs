@@ -1,16 +1,13 @@
 namespace AlsaVia.Exchange {
     using System.IO;
     using System.Xml;
-    using AlsaVia.Util.Text;
-    using AlsaVia.Util.Text.Xml;
-    using AlsaVia.Util.Collections;
 
     /// <summary>
     /// Writes a folder search: base fields, Traversal, an optional FolderShape, a paging view, a
     /// Restriction, then ParentFolderIds.
     /// </summary>
     internal class FindFolderWriter : ElementWriter<FindFolderRequest> {
-    private BaseRequestWriter baseWriter;
+    private ExchangeElement2 baseWriter;
     private ItemShapeSerializer folderShapeWriter;
     private FractionSerializer fractionalPageWriter;
     private OffsetBasePointSerializer indexedPageWriter;
@@ -19,7 +16,7 @@ namespace AlsaVia.Exchange {
     private DistinguishedFolderIdSerializer distinguishedFolderIdWriter;
     // Constructor.
     public FindFolderWriter(string elementName, string xmlNamespace) : base(elementName, xmlNamespace) {
-    baseWriter = BaseRequestWriter.smethod_0(null, xmlNamespace);
+    baseWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
     }
     // Methods.
     public static FindFolderWriter Create(string elementName, string xmlNamespace) {
@@ -34,10 +31,10 @@ namespace AlsaVia.Exchange {
     if (ElementName != null) {
     writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName, XmlNamespace);
     }
-    baseWriter.method_0(writer, request);
+    baseWriter.WriteElement(writer, request);
     // Traversal is written before the optional parts, so it always comes right after the base
     // fields.
-    ValueWriter.method_8(writer, request.Traversal, "Traversal", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.NameOnly);
+    ValueWriter.WriteEnum(writer, request.Traversal, "Traversal", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.NameOnly);
     // Despite the property name, Paging carries the shape and is written as FolderShape.
     if (request.Paging != null) {
     folderShapeWriter = ItemShapeSerializer.Create("FolderShape", "http://schemas.microsoft.com/exchange/services/2006/messages");

@@ -9,7 +9,7 @@ namespace AlsaVia.Exchange {
   /// </summary>
   class FindItemSerializer : ElementWriter<FindItemsInFolderRequest> {
 
-    private BaseRequestWriter baseWriter = null;
+    private ExchangeElement2 baseWriter = null;
     private ItemResponseShapeWriter itemShapeWriter = null;
     private FractionSerializer fractionalViewWriter = null;
     private OffsetBasePointSerializer indexedViewWriter = null;
@@ -30,7 +30,7 @@ namespace AlsaVia.Exchange {
     /// </summary>
     public FindItemSerializer(string elementName, string xmlNamespace)
       : base(elementName, xmlNamespace) {
-      this.baseWriter = BaseRequestWriter.GetOrCreate(null, xmlNamespace);
+      this.baseWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
     }  // Constructor.
     
     /// <summary>
@@ -56,7 +56,7 @@ namespace AlsaVia.Exchange {
       if (this.ElementName != null) {
         writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace), this.ElementName, this.XmlNamespace);
       }
-      this.baseWriter.WriteContent(writer, request);
+      this.baseWriter.WriteElement(writer, request);
       // Traversal is always written, even when no other field is set.
       ValueWriter.WriteEnum(writer, request.Traversal , "Traversal", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.NameOnly);
       if (request.ParentFolder != null) {

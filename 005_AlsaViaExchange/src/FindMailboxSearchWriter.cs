@@ -11,7 +11,7 @@ namespace AlsaVia.Exchange
     internal class FindMailboxSearchWriter : ElementWriter<SearchMailboxesRequest>
     {
         
-        private BaseRequestWriter baseWriter;
+        private ExchangeElement2 baseWriter;
         
         private MailboxQuery mailboxQueryWriter;
         
@@ -22,7 +22,7 @@ namespace AlsaVia.Exchange
         public FindMailboxSearchWriter(string elementName, string xmlNamespace) : 
                 base(elementName, xmlNamespace)
         {
-            this.baseWriter = BaseRequestWriter.GetOrCreate(null, xmlNamespace);
+            this.baseWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
         }
         
         public static FindMailboxSearchWriter GetOrCreateFindMailboxSearch(string elementName, string xmlNamespace)
@@ -42,7 +42,7 @@ namespace AlsaVia.Exchange
             {
                 writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace), this.ElementName, this.XmlNamespace);
             }
-            this.baseWriter.WriteBaseContent(writer, request);
+            this.baseWriter.WriteElement(writer, request);
             if ((request.Mailboxes != null))
             {
                 writer.WriteStartElement("m", "SearchQueries", "http://schemas.microsoft.com/exchange/services/2006/messages");

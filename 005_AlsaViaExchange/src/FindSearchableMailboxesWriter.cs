@@ -10,12 +10,12 @@ namespace AlsaVia.Exchange
     internal class FindSearchableMailboxesWriter : ElementWriter<FindPagedItemRequest>
     {
         
-        private BaseRequestWriter baseWriter;
+        private ExchangeElement2 baseWriter;
         
         public FindSearchableMailboxesWriter(string elementName, string xmlNamespace) : 
                 base(elementName, xmlNamespace)
         {
-            this.baseWriter = BaseRequestWriter.GetOrCreate(null, xmlNamespace);
+            this.baseWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
         }
         
         public static FindSearchableMailboxesWriter GetOrCreateFindSearchableMailboxes(string elementName, string xmlNamespace)
@@ -35,7 +35,7 @@ namespace AlsaVia.Exchange
             {
                 writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace), this.ElementName, this.XmlNamespace);
             }
-            this.baseWriter.WriteBaseContent(writer, request);
+            this.baseWriter.WriteElement(writer, request);
             // Each string is written as a LegacyDN element in the types namespace, even though the
             // wrapper sits in the messages namespace.
             if ((request.FolderIds != null))

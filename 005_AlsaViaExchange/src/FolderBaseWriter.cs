@@ -1,6 +1,5 @@
 namespace AlsaVia.Exchange
 {
-    using AlsaVia.Util;
     using System;
     using System.Xml;
 
@@ -54,17 +53,17 @@ namespace AlsaVia.Exchange
                 this.itemIdentitySerializer = ItemIdentitySerializer.GetOrCreate("ParentFolderId", "http://schemas.microsoft.com/exchange/services/2006/types");
                 this.itemIdentitySerializer.WriteXml(writer, folder.Delegate);
             }
-            ValueWriter.method_6(writer, folder.Name, "FolderClass", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            ValueWriter.method_6(writer, folder.Id, "DisplayName", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, folder.Name, "FolderClass", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, folder.Id, "DisplayName", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             // The counts are written only when their set flags are true, so an unset count is left
             // out instead of being sent as its default value.
             if (folder.IsMinimumSet)
             {
-                ValueWriter.method_1(writer, folder.Minimum, "TotalCount", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                ValueWriter.WriteInt(writer, folder.Minimum, "TotalCount", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             }
             if (folder.IsMaximumSet)
             {
-                ValueWriter.method_1(writer, folder.Maximum, "ChildFolderCount", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                ValueWriter.WriteInt(writer, folder.Maximum, "ChildFolderCount", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             }
             // A null Flags list writes nothing. A null entry inside it throws on GetType.
             if (folder.Flags != null)
@@ -92,7 +91,7 @@ namespace AlsaVia.Exchange
             }
             if (folder.IsDistinguishedSet)
             {
-                ValueWriter.method_8(writer, folder.DistinguishedFolder, "DistinguishedFolderId", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                ValueWriter.WriteEnum(writer, folder.DistinguishedFolder, "DistinguishedFolderId", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             }
             if (folder.StartChange != null)
             {

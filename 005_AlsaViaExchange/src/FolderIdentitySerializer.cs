@@ -1,5 +1,4 @@
 using System.Xml;
-using AlsaVia.Util;
 
 namespace AlsaVia.Exchange
 {
@@ -9,11 +8,11 @@ namespace AlsaVia.Exchange
 	/// </summary>
 	internal class FolderIdentitySerializer: ElementWriter<FolderNameIdentity>
 	{
-		private IdentityBaseSerializer baseSerializer;
+		private CachedXmlElement baseSerializer;
 	
 		public FolderIdentitySerializer(string elementName, string xmlNamespace): base(elementName, xmlNamespace)
 		{
-			baseSerializer = IdentityBaseSerializer.GetOrCreate(null, xmlNamespace);
+			baseSerializer = CachedXmlElement.GetOrCreate(null, xmlNamespace);
 		}
 	
 		public static FolderIdentitySerializer GetOrCreate(string elementName, string xmlNamespace)
@@ -34,7 +33,7 @@ namespace AlsaVia.Exchange
 	
 			// Must come before line 290's write. Attributes are only accepted while the start
 			// element is still open.
-			baseSerializer.WriteAttributes(writer, identity);
+			baseSerializer.WriteElement(writer, identity);
 			ValueWriter.WriteString(writer, identity.FolderName, "Id", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
 	
 			if(ElementName != null)

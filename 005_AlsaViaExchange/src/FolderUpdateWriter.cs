@@ -1,6 +1,4 @@
-using AlsaVia.Util.XML;
 using System.Xml;
-using AlsaVia.Util.Extensions;
 namespace AlsaVia.Exchange
 {
     /// <summary>
@@ -10,13 +8,13 @@ namespace AlsaVia.Exchange
     internal class FolderUpdateWriter : ElementWriter<FilterBase2>
     {
         
-        private FolderBaseWriter2 baseWriter;
+        private FieldOrderElement baseWriter;
 
         public FolderUpdateWriter(string elementName, string xmlNamespace)
             :
                 base(elementName, xmlNamespace)
         {
-            baseWriter = FolderBaseWriter2.GetOrCreate(null, xmlNamespace);
+            baseWriter = FieldOrderElement.GetOrCreate(null, xmlNamespace);
         }
 
         /// <summary>
@@ -39,7 +37,7 @@ namespace AlsaVia.Exchange
                 xmlWriter.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName, XmlNamespace);
             }
             // The base writer writes all content. This class adds only the optional wrapper.
-            baseWriter.Write(xmlWriter, update);
+            baseWriter.WriteFieldOrder(xmlWriter, update);
             if (ElementName != null)
             {
                 xmlWriter.WriteEndElement();

@@ -1,6 +1,5 @@
 using System.Xml;
 using System.Xml.Serialization;
-using AlsaVia.Util.Extension;
 namespace AlsaVia.Exchange
 {
     internal class FolderWithNameWriter : ElementWriter<NamedAddressList>
@@ -37,7 +36,7 @@ namespace AlsaVia.Exchange
                 writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace), this.ElementName, this.XmlNamespace);
             }
             this.targetFolderWriter.WriteXml(writer, folder);
-            ValueWriter.method_6(writer, folder.Name, "Name", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
+            ValueWriter.WriteNullableString(writer, folder.Name, "Name", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
             if (this.ElementName != null)
             {
                 writer.WriteEndElement();

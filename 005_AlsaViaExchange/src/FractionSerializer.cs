@@ -1,12 +1,6 @@
 using System;
 using System.IO;
 using System.Xml;
-using AlsaVia.Util;
-using AlsaVia.Util.Check;
-using AlsaVia.Util.DataTableUtils;
-using AlsaVia.Util.Types;
-using AlsaVia.Util.Types.Tuples;
-using AlsaVia.Util.Types.Wrappers;
 
 namespace AlsaVia.Exchange
 {
@@ -17,11 +11,11 @@ namespace AlsaVia.Exchange
     /// <summary>Serializer of class OffsetRange.</summary>
     internal class FractionSerializer : ElementWriter<OffsetRange>
     {
-        private CommonObjectWriter commonWriter;
+        private PagedViewElement commonWriter;
 
         public FractionSerializer(string elementName, string xmlNamespace) : base(elementName, xmlNamespace)
         {
-            this.commonWriter = CommonObjectWriter.Create(null, xmlNamespace);
+            this.commonWriter = PagedViewElement.GetOrCreate(null, xmlNamespace);
         }
 
         public static FractionSerializer Create(string elementName, string xmlNamespace)
@@ -48,7 +42,7 @@ namespace AlsaVia.Exchange
             // The common writer was created with a null element name, so it adds its content into
             // this element. It runs before Numerator and Denominator, and moving it would change
             // the child order.
-            this.commonWriter.WriteContent(xmlWriter, objectToBeWritten);
+            this.commonWriter.WriteXml(xmlWriter, objectToBeWritten);
 
             // Start is written as Numerator and Count as Denominator. Both are always written,
             // including when they are zero.
@@ -70,11 +64,11 @@ namespace AlsaVia.Exchange
     /// <summary>Serializer of class IndexRange.</summary>
     internal class OffsetBasePointSerializer : ElementWriter<IndexRange>
     {
-        private CommonObjectWriter commonWriter;
+        private PagedViewElement commonWriter;
 
         public OffsetBasePointSerializer(string elementName, string xmlNamespace) : base(elementName, xmlNamespace)
         {
-            this.commonWriter = CommonObjectWriter.Create(null, xmlNamespace);
+            this.commonWriter = PagedViewElement.GetOrCreate(null, xmlNamespace);
         }
 
         public static OffsetBasePointSerializer Create(string elementName, string xmlNamespace)
@@ -94,7 +88,7 @@ namespace AlsaVia.Exchange
 
             // The shared common content comes first, followed by Offset and BasePoint in that
             // order.
-            this.commonWriter.WriteContent(xmlWriter, objectToBeWritten);
+            this.commonWriter.WriteXml(xmlWriter, objectToBeWritten);
 
             ValueWriter.WriteInt32(xmlWriter, objectToBeWritten.Index, "Offset", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
             ValueWriter.WriteEnum(xmlWriter, objectToBeWritten.BasePoint, "BasePoint", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
@@ -213,7 +207,7 @@ namespace AlsaVia.Exchange
                         this.indexedFieldUriWriter.WriteXml(xmlWriter, (DictionaryPropertyPath) child);
                     }
                     if (child.GetType() == typeof(PropertyPath)) {
-                        this.pathWriter = PathWriter.Create("Path", "http://schemas.microsoft.com/exchange/services/2006/types");
+                        this.pathWriter = PathWriter.GetOrCreate("Path", "http://schemas.microsoft.com/exchange/services/2006/types");
                         // WriteContent is used here, so no wrapping element is written by this
                         // call.
                         this.pathWriter.WriteContent(xmlWriter, child);
@@ -250,11 +244,11 @@ namespace AlsaVia.Exchange
         /// name. It writes the shared request fields into the current element before the request's
         /// own fields.
         /// </summary>
-        private BaseRequestWriter baseRequestWriter;
+        private ExchangeElement2 baseRequestWriter;
 
         public TimeoutRequestSerializer(string elementName, string xmlNamespace) : base(elementName, xmlNamespace)
         {
-            this.baseRequestWriter = BaseRequestWriter.Create(null, xmlNamespace);
+            this.baseRequestWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
         }
 
         public static TimeoutRequestSerializer Create(string elementName, string xmlNamespace)
@@ -273,7 +267,7 @@ namespace AlsaVia.Exchange
                 xmlWriter.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace), this.ElementName, this.XmlNamespace);
 
             // The shared request fields must come before Timeout so they precede it in the output.
-            this.baseRequestWriter.WriteContent(xmlWriter, objectToBeWritten);
+            this.baseRequestWriter.WriteElement(xmlWriter, objectToBeWritten);
 
             ValueWriter.WriteString(xmlWriter, objectToBeWritten.Value, "Timeout", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
 
@@ -290,12 +284,12 @@ namespace AlsaVia.Exchange
     /// <summary>Serializer of class ContainerOperation.</summary>
     internal class GlobalObjectIdSerializer : ElementWriter<ContainerOperation>
     {
-        private BaseRequestWriter baseRequestWriter;
+        private ExchangeElement2 baseRequestWriter;
         private StateDefinitionWriter stateDefinitionWriter = null;
 
         public GlobalObjectIdSerializer(string elementName, string xmlNamespace) : base(elementName, xmlNamespace)
         {
-            this.baseRequestWriter = BaseRequestWriter.Create(null, xmlNamespace);
+            this.baseRequestWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
         }
 
         public static GlobalObjectIdSerializer Create(string elementName, string xmlNamespace)
@@ -313,7 +307,7 @@ namespace AlsaVia.Exchange
             if (this.ElementName != null)
                 xmlWriter.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace), this.ElementName, this.XmlNamespace);
 
-            this.baseRequestWriter.WriteContent(xmlWriter, objectToBeWritten);
+            this.baseRequestWriter.WriteElement(xmlWriter, objectToBeWritten);
 
             ValueWriter.WriteString(xmlWriter, objectToBeWritten.Name, "GlobalObjectId", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
 
@@ -340,11 +334,11 @@ namespace AlsaVia.Exchange
         /// <summary>
         /// Only the shared request fields are written, so the element carries nothing of its own.
         /// </summary>
-        private BaseRequestWriter baseRequestWriter;
+        private ExchangeElement2 baseRequestWriter;
 
         public EmptyItemSerializer(string elementName, string xmlNamespace) : base(elementName, xmlNamespace)
         {
-            this.baseRequestWriter = BaseRequestWriter.Create(null, xmlNamespace);
+            this.baseRequestWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
         }
 
         public static EmptyItemSerializer Create(string elementName, string xmlNamespace)
@@ -362,7 +356,7 @@ namespace AlsaVia.Exchange
             if (this.ElementName != null)
                 xmlWriter.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace), this.ElementName, this.XmlNamespace);
 
-            this.baseRequestWriter.WriteContent(xmlWriter, objectToBeWritten);
+            this.baseRequestWriter.WriteElement(xmlWriter, objectToBeWritten);
 
             if (this.ElementName != null)
                 xmlWriter.WriteEndElement();
@@ -377,12 +371,12 @@ namespace AlsaVia.Exchange
     /// <summary>Serializer of class ReferenceOperation.</summary>
     internal class UmMailboxPinSerializer : ElementWriter<ReferenceOperation>
     {
-        private BaseRequestWriter baseRequestWriter;
+        private ExchangeElement2 baseRequestWriter;
         private PinInfoWriter pinInfoWriter = null;
 
         public UmMailboxPinSerializer(string elementName, string xmlNamespace) : base(elementName, xmlNamespace)
         {
-            this.baseRequestWriter = BaseRequestWriter.Create(null, xmlNamespace);
+            this.baseRequestWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
         }
 
         public static UmMailboxPinSerializer Create(string elementName, string xmlNamespace)
@@ -400,7 +394,7 @@ namespace AlsaVia.Exchange
             if (this.ElementName != null)
                 xmlWriter.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace), this.ElementName, this.XmlNamespace);
 
-            this.baseRequestWriter.WriteContent(xmlWriter, objectToBeWritten);
+            this.baseRequestWriter.WriteElement(xmlWriter, objectToBeWritten);
 
             // A null Reference omits PinInfo. UserUMMailboxPolicyGuid is still written after it.
             if (objectToBeWritten.Reference != null) {
@@ -423,12 +417,12 @@ namespace AlsaVia.Exchange
     /// <summary>Serializer of class ReferenceLookup.</summary>
     internal class UmMailboxPolicySerializer : ElementWriter<ReferenceLookup>
     {
-        private BaseRequestWriter baseRequestWriter;
+        private ExchangeElement2 baseRequestWriter;
         private PinInfoWriter pinInfoWriter = null;
 
         public UmMailboxPolicySerializer(string elementName, string xmlNamespace) : base(elementName, xmlNamespace)
         {
-            this.baseRequestWriter = BaseRequestWriter.Create(null, xmlNamespace);
+            this.baseRequestWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
         }
 
         public static UmMailboxPolicySerializer Create(string elementName, string xmlNamespace)
@@ -446,7 +440,7 @@ namespace AlsaVia.Exchange
             if (this.ElementName != null)
                 xmlWriter.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace), this.ElementName, this.XmlNamespace);
 
-            this.baseRequestWriter.WriteContent(xmlWriter, objectToBeWritten);
+            this.baseRequestWriter.WriteElement(xmlWriter, objectToBeWritten);
 
             // This has the same layout as the PIN request serializer: an optional PinInfo, then
             // the policy GUID string.
@@ -470,11 +464,11 @@ namespace AlsaVia.Exchange
     /// <summary>Serializer of class FlagOperation.</summary>
     internal class KeepPropertiesSerializer : ElementWriter<FlagOperation>
     {
-        private BaseRequestWriter baseRequestWriter;
+        private ExchangeElement2 baseRequestWriter;
 
         public KeepPropertiesSerializer(string elementName, string xmlNamespace) : base(elementName, xmlNamespace)
         {
-            this.baseRequestWriter = BaseRequestWriter.Create(null, xmlNamespace);
+            this.baseRequestWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
         }
 
         public static KeepPropertiesSerializer Create(string elementName, string xmlNamespace)
@@ -492,7 +486,7 @@ namespace AlsaVia.Exchange
             if (this.ElementName != null)
                 xmlWriter.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace), this.ElementName, this.XmlNamespace);
 
-            this.baseRequestWriter.WriteContent(xmlWriter, objectToBeWritten);
+            this.baseRequestWriter.WriteElement(xmlWriter, objectToBeWritten);
 
             // KeepProperties is always written, including when it is false.
             ValueWriter.WriteBoolean(xmlWriter, objectToBeWritten.Enabled, "KeepProperties", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
@@ -513,11 +507,11 @@ namespace AlsaVia.Exchange
         /// <summary>
         /// Only the shared request fields are written.
         /// </summary>
-        private BaseRequestWriter baseRequestWriter;
+        private ExchangeElement2 baseRequestWriter;
 
         public EmptyRequestSerializer(string elementName, string xmlNamespace) : base(elementName, xmlNamespace)
         {
-            this.baseRequestWriter = BaseRequestWriter.Create(null, xmlNamespace);
+            this.baseRequestWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
         }
 
         public static EmptyRequestSerializer Create(string elementName, string xmlNamespace)
@@ -535,7 +529,7 @@ namespace AlsaVia.Exchange
             if (this.ElementName != null)
                 xmlWriter.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace), this.ElementName, this.XmlNamespace);
 
-            this.baseRequestWriter.WriteContent(xmlWriter, objectToBeWritten);
+            this.baseRequestWriter.WriteElement(xmlWriter, objectToBeWritten);
 
             if (this.ElementName != null)
                 xmlWriter.WriteEndElement();
@@ -550,11 +544,11 @@ namespace AlsaVia.Exchange
     /// <summary>Serializer of class GroupedOperation.</summary>
     internal class DialPlanGatewaySerializer : ElementWriter<GroupedOperation>
     {
-        private BaseRequestWriter baseRequestWriter;
+        private ExchangeElement2 baseRequestWriter;
 
         public DialPlanGatewaySerializer(string elementName, string xmlNamespace) : base(elementName, xmlNamespace)
         {
-            this.baseRequestWriter = BaseRequestWriter.Create(null, xmlNamespace);
+            this.baseRequestWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
         }
 
         public static DialPlanGatewaySerializer Create(string elementName, string xmlNamespace)
@@ -572,7 +566,7 @@ namespace AlsaVia.Exchange
             if (this.ElementName != null)
                 xmlWriter.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace), this.ElementName, this.XmlNamespace);
 
-            this.baseRequestWriter.WriteContent(xmlWriter, objectToBeWritten);
+            this.baseRequestWriter.WriteElement(xmlWriter, objectToBeWritten);
 
             // The three fields follow the shared request content in this fixed order.
             ValueWriter.WriteString(xmlWriter, objectToBeWritten.Name, "DailPlanGuid", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
@@ -592,11 +586,11 @@ namespace AlsaVia.Exchange
     /// <summary>Serializer of class FilteredOperation.</summary>
     internal class CallDetailFilterSerializer : ElementWriter<FilteredOperation>
     {
-        private BaseRequestWriter baseRequestWriter;
+        private ExchangeElement2 baseRequestWriter;
 
         public CallDetailFilterSerializer(string elementName, string xmlNamespace) : base(elementName, xmlNamespace)
         {
-            this.baseRequestWriter = BaseRequestWriter.Create(null, xmlNamespace);
+            this.baseRequestWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
         }
 
         public static CallDetailFilterSerializer Create(string elementName, string xmlNamespace)
@@ -614,7 +608,7 @@ namespace AlsaVia.Exchange
             if (this.ElementName != null)
                 xmlWriter.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace), this.ElementName, this.XmlNamespace);
 
-            this.baseRequestWriter.WriteContent(xmlWriter, objectToBeWritten);
+            this.baseRequestWriter.WriteElement(xmlWriter, objectToBeWritten);
 
             // Each optional value is written only when its Has flag is set. The flag, not the
             // value, decides whether the element is present, so a zero or default value is still
@@ -649,12 +643,12 @@ namespace AlsaVia.Exchange
     /// <summary>Serializer of class ItemOperation2.</summary>
     internal class CdrDataSerializer : ElementWriter<ItemOperation2>
     {
-        private BaseRequestWriter baseRequestWriter;
+        private ExchangeElement2 baseRequestWriter;
         private CallDataWriter callDataWriter = null;
 
         public CdrDataSerializer(string elementName, string xmlNamespace) : base(elementName, xmlNamespace)
         {
-            this.baseRequestWriter = BaseRequestWriter.Create(null, xmlNamespace);
+            this.baseRequestWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
         }
 
         public static CdrDataSerializer Create(string elementName, string xmlNamespace)
@@ -672,7 +666,7 @@ namespace AlsaVia.Exchange
             if (this.ElementName != null)
                 xmlWriter.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace), this.ElementName, this.XmlNamespace);
 
-            this.baseRequestWriter.WriteContent(xmlWriter, objectToBeWritten);
+            this.baseRequestWriter.WriteElement(xmlWriter, objectToBeWritten);
 
             // A null Target omits CDRData, which leaves only the shared request fields.
             if (objectToBeWritten.Target != null) {
@@ -693,12 +687,12 @@ namespace AlsaVia.Exchange
     /// <summary>Serializer of class BinaryOperation.</summary>
     internal class RecognitionSerializer : ElementWriter<BinaryOperation>
     {
-        private BaseRequestWriter baseRequestWriter;
+        private ExchangeElement2 baseRequestWriter;
         private RecognitionIdWriter recognitionIdWriter = null;
 
         public RecognitionSerializer(string elementName, string xmlNamespace) : base(elementName, xmlNamespace)
         {
-            this.baseRequestWriter = BaseRequestWriter.Create(null, xmlNamespace);
+            this.baseRequestWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
         }
 
         public static RecognitionSerializer Create(string elementName, string xmlNamespace)
@@ -716,7 +710,7 @@ namespace AlsaVia.Exchange
             if (this.ElementName != null)
                 xmlWriter.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace), this.ElementName, this.XmlNamespace);
 
-            this.baseRequestWriter.WriteContent(xmlWriter, objectToBeWritten);
+            this.baseRequestWriter.WriteElement(xmlWriter, objectToBeWritten);
 
             // A null Source omits RecognitionId. AudioData is still written after it.
             if (objectToBeWritten.Source != null) {
@@ -740,11 +734,11 @@ namespace AlsaVia.Exchange
     /// <summary>Serializer of class TextOperation.</summary>
     internal class UserContextSerializer : ElementWriter<TextOperation>
     {
-        private BaseRequestWriter baseRequestWriter;
+        private ExchangeElement2 baseRequestWriter;
 
         public UserContextSerializer(string elementName, string xmlNamespace) : base(elementName, xmlNamespace)
         {
-            this.baseRequestWriter = BaseRequestWriter.Create(null, xmlNamespace);
+            this.baseRequestWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
         }
 
         public static UserContextSerializer Create(string elementName, string xmlNamespace)
@@ -762,7 +756,7 @@ namespace AlsaVia.Exchange
             if (this.ElementName != null)
                 xmlWriter.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace), this.ElementName, this.XmlNamespace);
 
-            this.baseRequestWriter.WriteContent(xmlWriter, objectToBeWritten);
+            this.baseRequestWriter.WriteElement(xmlWriter, objectToBeWritten);
 
             // The four strings are written in this order after the shared request fields.
             ValueWriter.WriteString(xmlWriter, objectToBeWritten.Name, "Culture", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
@@ -783,11 +777,11 @@ namespace AlsaVia.Exchange
     /// <summary>Serializer of class PhotoOperation.</summary>
     internal class EmailSizeSerializer : ElementWriter<PhotoOperation>
     {
-        private BaseRequestWriter baseRequestWriter;
+        private ExchangeElement2 baseRequestWriter;
 
         public EmailSizeSerializer(string elementName, string xmlNamespace) : base(elementName, xmlNamespace)
         {
-            this.baseRequestWriter = BaseRequestWriter.Create(null, xmlNamespace);
+            this.baseRequestWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
         }
 
         public static EmailSizeSerializer Create(string elementName, string xmlNamespace)
@@ -805,7 +799,7 @@ namespace AlsaVia.Exchange
             if (this.ElementName != null)
                 xmlWriter.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace), this.ElementName, this.XmlNamespace);
 
-            this.baseRequestWriter.WriteContent(xmlWriter, objectToBeWritten);
+            this.baseRequestWriter.WriteElement(xmlWriter, objectToBeWritten);
 
             // Email comes before SizeRequested, and both are always written.
             ValueWriter.WriteString(xmlWriter, objectToBeWritten.Email, "Email", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
@@ -827,11 +821,11 @@ namespace AlsaVia.Exchange
         /// <summary>
         /// Only the shared request fields are written.
         /// </summary>
-        private BaseRequestWriter baseRequestWriter;
+        private ExchangeElement2 baseRequestWriter;
 
         public EmptyBaseSerializer(string elementName, string xmlNamespace) : base(elementName, xmlNamespace)
         {
-            this.baseRequestWriter = BaseRequestWriter.Create(null, xmlNamespace);
+            this.baseRequestWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
         }
 
         public static EmptyBaseSerializer Create(string elementName, string xmlNamespace)
@@ -849,7 +843,7 @@ namespace AlsaVia.Exchange
             if (this.ElementName != null)
                 xmlWriter.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace), this.ElementName, this.XmlNamespace);
 
-            this.baseRequestWriter.WriteContent(xmlWriter, objectToBeWritten);
+            this.baseRequestWriter.WriteElement(xmlWriter, objectToBeWritten);
 
             if (this.ElementName != null)
                 xmlWriter.WriteEndElement();
@@ -864,11 +858,11 @@ namespace AlsaVia.Exchange
     /// <summary>Serializer of class ToggleOperation.</summary>
     internal class ImListMigrationSerializer : ElementWriter<ToggleOperation>
     {
-        private BaseRequestWriter baseRequestWriter;
+        private ExchangeElement2 baseRequestWriter;
 
         public ImListMigrationSerializer(string elementName, string xmlNamespace) : base(elementName, xmlNamespace)
         {
-            this.baseRequestWriter = BaseRequestWriter.Create(null, xmlNamespace);
+            this.baseRequestWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
         }
 
         public static ImListMigrationSerializer Create(string elementName, string xmlNamespace)
@@ -886,7 +880,7 @@ namespace AlsaVia.Exchange
             if (this.ElementName != null)
                 xmlWriter.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace), this.ElementName, this.XmlNamespace);
 
-            this.baseRequestWriter.WriteContent(xmlWriter, objectToBeWritten);
+            this.baseRequestWriter.WriteElement(xmlWriter, objectToBeWritten);
 
             // The flag is always written, including when it is false.
             ValueWriter.WriteBoolean(xmlWriter, objectToBeWritten.Enabled, "ImListMigrationCompleted", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
@@ -904,12 +898,12 @@ namespace AlsaVia.Exchange
     /// <summary>Serializer of class OwnedOperation.</summary>
     internal class GroupRenameSerializer : ElementWriter<OwnedOperation>
     {
-        private BaseRequestWriter baseRequestWriter;
+        private ExchangeElement2 baseRequestWriter;
         private ItemIdWriter groupIdWriter = null;
 
         public GroupRenameSerializer(string elementName, string xmlNamespace) : base(elementName, xmlNamespace)
         {
-            this.baseRequestWriter = BaseRequestWriter.Create(null, xmlNamespace);
+            this.baseRequestWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
         }
 
         public static GroupRenameSerializer Create(string elementName, string xmlNamespace)
@@ -927,7 +921,7 @@ namespace AlsaVia.Exchange
             if (this.ElementName != null)
                 xmlWriter.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace), this.ElementName, this.XmlNamespace);
 
-            this.baseRequestWriter.WriteContent(xmlWriter, objectToBeWritten);
+            this.baseRequestWriter.WriteElement(xmlWriter, objectToBeWritten);
 
             // A null Owner omits GroupId. NewDisplayName is still written.
             if (objectToBeWritten.Owner != null) {
@@ -950,12 +944,12 @@ namespace AlsaVia.Exchange
     /// <summary>Serializer of class OwnerCheckOperation.</summary>
     internal class GroupIdSerializer : ElementWriter<OwnerCheckOperation>
     {
-        private BaseRequestWriter baseRequestWriter;
+        private ExchangeElement2 baseRequestWriter;
         private ItemIdWriter groupIdWriter = null;
 
         public GroupIdSerializer(string elementName, string xmlNamespace) : base(elementName, xmlNamespace)
         {
-            this.baseRequestWriter = BaseRequestWriter.Create(null, xmlNamespace);
+            this.baseRequestWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
         }
 
         public static GroupIdSerializer Create(string elementName, string xmlNamespace)
@@ -973,7 +967,7 @@ namespace AlsaVia.Exchange
             if (this.ElementName != null)
                 xmlWriter.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace), this.ElementName, this.XmlNamespace);
 
-            this.baseRequestWriter.WriteContent(xmlWriter, objectToBeWritten);
+            this.baseRequestWriter.WriteElement(xmlWriter, objectToBeWritten);
 
             // A null Owner leaves only the shared request fields.
             if (objectToBeWritten.Owner != null) {
@@ -994,12 +988,12 @@ namespace AlsaVia.Exchange
     /// <summary>Serializer of class OwnerLookupOperation.</summary>
     internal class GroupIdReferenceSerializer : ElementWriter<OwnerLookupOperation>
     {
-        private BaseRequestWriter baseRequestWriter;
+        private ExchangeElement2 baseRequestWriter;
         private ItemIdWriter groupIdWriter = null;
 
         public GroupIdReferenceSerializer(string elementName, string xmlNamespace) : base(elementName, xmlNamespace)
         {
-            this.baseRequestWriter = BaseRequestWriter.Create(null, xmlNamespace);
+            this.baseRequestWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
         }
 
         public static GroupIdReferenceSerializer Create(string elementName, string xmlNamespace)
@@ -1017,7 +1011,7 @@ namespace AlsaVia.Exchange
             if (this.ElementName != null)
                 xmlWriter.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace), this.ElementName, this.XmlNamespace);
 
-            this.baseRequestWriter.WriteContent(xmlWriter, objectToBeWritten);
+            this.baseRequestWriter.WriteElement(xmlWriter, objectToBeWritten);
 
             // A null Owner leaves only the shared request fields.
             if (objectToBeWritten.Owner != null) {

@@ -72,7 +72,7 @@ namespace AlsaVia.Exchange {
 
             // Base filter content is written before the child filter, because the schema order
             // puts it first.
-            this.valueWriter_0.WriteExpression(xmlWriter_0, value);
+            this.valueWriter_0.WriteElement(xmlWriter_0, value);
             // A null Filter writes an empty element. Any type not listed below is skipped without
             // an error.
             if ((value.Filter != null)) {
@@ -93,7 +93,7 @@ namespace AlsaVia.Exchange {
                 // their own branches.
                 if ((value.Filter.GetType() == typeof(FilterBase))) {
                     this.searchExpressionWriter_0 = ExpressionWriter.GetOrCreate("SearchExpression", "http://schemas.microsoft.com/exchange/services/2006/types");
-                    this.searchExpressionWriter_0.WriteExpression(xmlWriter_0, value.Filter);
+                    this.searchExpressionWriter_0.WriteElement(xmlWriter_0, value.Filter);
                 }
                 
                 if ((value.Filter.GetType() == typeof(ContainsFilter))) {
@@ -193,7 +193,7 @@ namespace AlsaVia.Exchange {
                 xmlWriter_0.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace), this.ElementName, this.XmlNamespace);
             }
 
-            this.valueWriter_0.WriteExpression(xmlWriter_0, value);
+            this.valueWriter_0.WriteElement(xmlWriter_0, value);
             // At most one path child is written, chosen by its exact type. An unknown path type
             // writes nothing.
             if ((value.Property != null)) {
@@ -294,7 +294,7 @@ namespace AlsaVia.Exchange {
                 xmlWriter_0.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace), this.ElementName, this.XmlNamespace);
             }
 
-            this.valueWriter_0.WriteExpression(xmlWriter_0, value);
+            this.valueWriter_0.WriteElement(xmlWriter_0, value);
             if ((value.Item != null)) {
                 if ((value.Item.GetType() == typeof(ExtendedPropertyPath))) {
                     this.extendedFieldURIWriter_0 = ExtendedFieldUriSerializer.GetCached("ExtendedFieldURI", "http://schemas.microsoft.com/exchange/services/2006/types");
@@ -360,7 +360,7 @@ namespace AlsaVia.Exchange {
                 xmlWriter_0.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace), this.ElementName, this.XmlNamespace);
             }
 
-            this.valueWriter_0.WriteExpression(xmlWriter_0, value);
+            this.valueWriter_0.WriteElement(xmlWriter_0, value);
             if ((value.Target != null)) {
                 if ((value.Target.GetType() == typeof(UnindexedFieldPropertyPath))) {
                     this.fieldURIWriter_0 = UnindexedFieldUriSerializer.GetCached("FieldURI", "http://schemas.microsoft.com/exchange/services/2006/types");
@@ -467,7 +467,7 @@ namespace AlsaVia.Exchange {
                 // below.
                 if ((value.Content.GetType() == typeof(PropertyPath))) {
                     this.pathWriter_0 = PathWriter.GetOrCreate("Path", "http://schemas.microsoft.com/exchange/services/2006/types");
-                    this.pathWriter_0.WritePath(xmlWriter_0, ((PropertyPath)(value.Content)));
+                    this.pathWriter_0.WriteElement(xmlWriter_0, ((PropertyPath)(value.Content)));
                 }
                 
                 if ((value.Content.GetType() == typeof(ExtendedPropertyPath))) {

@@ -40,7 +40,7 @@ public static GetDelegateRequestWriter GetOrCreate(string elementName, string xm
             }
             mailboxWriter.WriteMailbox(xmlWriter, exportItemsTypeObject);
             // SaveCopy is written as the IncludePermissions element.
-            AlsaVia.Exchange.ValueWriter.method_4(xmlWriter, exportItemsTypeObject.SaveCopy,
+            ValueWriter.WriteBoolean(xmlWriter, exportItemsTypeObject.SaveCopy,
                                                 "IncludePermissions",
                                                 "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.NameOnly);
             // A null Occurrences omits UserIds entirely, while an empty list still writes an empty

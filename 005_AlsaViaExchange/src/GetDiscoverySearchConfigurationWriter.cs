@@ -10,12 +10,12 @@ namespace AlsaVia.Exchange
     internal class GetDiscoverySearchConfigurationWriter : ElementWriter<GetDiscoverySearchRequest>
     {
         
-        private BaseRequestWriter baseWriter;
+        private ExchangeElement2 baseWriter;
         
         public GetDiscoverySearchConfigurationWriter(string elementName, string xmlNamespace) : 
                 base(elementName, xmlNamespace)
         {
-            this.baseWriter = BaseRequestWriter.GetOrCreate(null, xmlNamespace);
+            this.baseWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
         }
         
         public static GetDiscoverySearchConfigurationWriter GetOrCreateGetDiscoverySearchConfiguration(string elementName, string xmlNamespace)
@@ -35,7 +35,7 @@ namespace AlsaVia.Exchange
             {
                 writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace), this.ElementName, this.XmlNamespace);
             }
-            this.baseWriter.WriteBaseContent(writer, request);
+            this.baseWriter.WriteElement(writer, request);
             ValueWriter.WriteString(writer, request.SearchId, "SearchId", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
             // Each boolean has its own presence flag. IncludeQuery gates ExpandGroupMembership,
             // whose value comes from IncludeStatistics.

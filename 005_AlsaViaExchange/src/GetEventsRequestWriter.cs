@@ -12,11 +12,11 @@ namespace AlsaVia.Exchange
 		/// <summary>
 		/// Writes a get-events request from a GetDelegateRequest.
 		/// </summary>
-		BaseRequestWriter requestWriter;
+		ExchangeElement2 requestWriter;
 
 		public GetEventsRequestWriter(string elementName, string xmlNamespace) : base(elementName, xmlNamespace) {
 			// The base request fields are written inline because the element name is null.
-			requestWriter = BaseRequestWriter.smethod_0(null, xmlNamespace);
+			requestWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
 		}
 
 public static GetEventsRequestWriter GetOrCreate(string elementName, string xmlNamespace) {
@@ -33,13 +33,13 @@ public static GetEventsRequestWriter GetOrCreate(string elementName, string xmlN
                 xmlWriter.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName,
                                             XmlNamespace);
             }
-            requestWriter.method_0(xmlWriter, getEventsRequestTypeObject);
+            requestWriter.WriteElement(xmlWriter, getEventsRequestTypeObject);
             // Mailbox supplies SubscriptionId and Delegate supplies Watermark, in that order, and
             // both always go through the value writer.
-            AlsaVia.Exchange.ValueWriter.method_6(xmlWriter, getEventsRequestTypeObject.Mailbox,
+            ValueWriter.WriteNullableString(xmlWriter, getEventsRequestTypeObject.Mailbox,
                                                 "SubscriptionId",
                                                 "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
-            AlsaVia.Exchange.ValueWriter.method_6(xmlWriter, getEventsRequestTypeObject.Delegate,
+            ValueWriter.WriteNullableString(xmlWriter, getEventsRequestTypeObject.Delegate,
                                                 "Watermark",
                                                 "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
 

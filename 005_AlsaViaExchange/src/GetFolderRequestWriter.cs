@@ -8,12 +8,12 @@ namespace AlsaVia.Exchange
 	/// </summary>
 	internal class GetFolderRequestWriter : ElementWriter<ResolveRecipientsRequest> 
 	{
-		BaseRequestWriter requestWriter;
+		ExchangeElement2 requestWriter;
 		MailboxSerializer mailboxSerializer;
 
 		public GetFolderRequestWriter(string elementName, string xmlNamespace) : base(elementName, xmlNamespace) {
 			// The base request fields are written inline because the element name is null.
-			requestWriter = BaseRequestWriter.smethod_0(null, xmlNamespace);
+			requestWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
 		}
 
 public static GetFolderRequestWriter GetOrCreate(string elementName, string xmlNamespace) {
@@ -30,14 +30,14 @@ public static GetFolderRequestWriter GetOrCreate(string elementName, string xmlN
                 xmlWriter.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName,
                                             XmlNamespace);
             }
-            requestWriter.method_0(xmlWriter, getFolderTypeObject);
+            requestWriter.WriteElement(xmlWriter, getFolderTypeObject);
             // Each Names string becomes a FolderName in the types namespace, and a null list
             // leaves out FolderNames.
             if (null != getFolderTypeObject.Names) {
                 xmlWriter.WriteStartElement("m", "FolderNames",
                                             "http://schemas.microsoft.com/exchange/services/2006/messages");
                 foreach (string array in getFolderTypeObject.Names) {
-                    AlsaVia.Exchange.ValueWriter.method_6(xmlWriter, array,
+                    ValueWriter.WriteNullableString(xmlWriter, array,
                                                         "FolderName",
                                                         "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
                 }

@@ -1,21 +1,18 @@
 namespace AlsaVia.Exchange {
     using System.IO;
     using System.Xml;
-    using AlsaVia.Util.Text;
-    using AlsaVia.Util.Text.Xml;
-    using AlsaVia.Util.Collections;
 
     /// <summary>
     /// Writes a folder fetch: base fields, an optional FolderShape, then FolderIds.
     /// </summary>
     internal class GetFolderWriter : ElementWriter<FindFolderPathRequest> {
-    private BaseRequestWriter baseWriter;
+    private ExchangeElement2 baseWriter;
     private ItemShapeSerializer folderShapeWriter;
     private DistinguishedFolderIdSerializer distinguishedFolderIdWriter;
     private ItemIdentitySerializer folderIdWriter;
     // Constructor.
     public GetFolderWriter(string elementName, string xmlNamespace) : base(elementName, xmlNamespace) {
-    baseWriter = BaseRequestWriter.smethod_0(null, xmlNamespace);
+    baseWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
     }
     // Methods.
     public static GetFolderWriter Create(string elementName, string xmlNamespace) {
@@ -30,7 +27,7 @@ namespace AlsaVia.Exchange {
     if (ElementName != null) {
     writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName, XmlNamespace);
     }
-    baseWriter.method_0(writer, request);
+    baseWriter.WriteElement(writer, request);
     // Paging carries the shape and is written as FolderShape, ahead of the ids.
     if (request.Paging != null) {
     folderShapeWriter = ItemShapeSerializer.Create("FolderShape", "http://schemas.microsoft.com/exchange/services/2006/messages");

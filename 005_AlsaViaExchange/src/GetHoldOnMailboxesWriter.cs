@@ -10,12 +10,12 @@ namespace AlsaVia.Exchange
     internal class GetHoldOnMailboxesWriter : ElementWriter<GetHoldStatusRequest>
     {
         
-        private BaseRequestWriter baseWriter;
+        private ExchangeElement2 baseWriter;
         
         public GetHoldOnMailboxesWriter(string elementName, string xmlNamespace) : 
                 base(elementName, xmlNamespace)
         {
-            this.baseWriter = BaseRequestWriter.GetOrCreate(null, xmlNamespace);
+            this.baseWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
         }
         
         public static GetHoldOnMailboxesWriter GetOrCreateGetHoldOnMailboxes(string elementName, string xmlNamespace)
@@ -35,7 +35,7 @@ namespace AlsaVia.Exchange
             {
                 writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace), this.ElementName, this.XmlNamespace);
             }
-            this.baseWriter.WriteBaseContent(writer, request);
+            this.baseWriter.WriteElement(writer, request);
             // HoldId is the only field sent, so the request carries nothing else beyond the base
             // content.
             ValueWriter.WriteString(writer, request.HoldId, "HoldId", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);

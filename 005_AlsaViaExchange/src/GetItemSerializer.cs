@@ -7,7 +7,7 @@ namespace AlsaVia.Exchange {
   /// </summary>
   class GetItemSerializer : ElementWriter<GetEffectiveRightsRequest> {
 
-    private BaseRequestWriter baseWriter = null;
+    private ExchangeElement2 baseWriter = null;
     private ItemResponseShapeWriter itemShapeWriter = null;
     private RecurringMasterItemIdWriter occurrenceItemIdWriter = null;
     private OccurrenceItemIdWriter recurringMasterItemIdWriter = null;
@@ -16,7 +16,7 @@ namespace AlsaVia.Exchange {
     
     public GetItemSerializer(string elementName, string xmlNamespace)
       : base(elementName, xmlNamespace) {
-      this.baseWriter = BaseRequestWriter.GetOrCreate(null, xmlNamespace);
+      this.baseWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
     }  // Constructor.
     
     /// <summary>
@@ -35,7 +35,7 @@ namespace AlsaVia.Exchange {
       if (this.ElementName != null) {
         writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace), this.ElementName, this.XmlNamespace);
       }
-      this.baseWriter.WriteContent(writer, request);
+      this.baseWriter.WriteElement(writer, request);
       // ItemShape is left out when ParentFolder is null, and ItemIds is still written.
       if (request.ParentFolder != null) {
         this.itemShapeWriter = ItemResponseShapeWriter.GetOrCreate("ItemShape", "http://schemas.microsoft.com/exchange/services/2006/messages");

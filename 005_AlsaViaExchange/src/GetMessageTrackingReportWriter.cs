@@ -11,7 +11,7 @@ namespace AlsaVia.Exchange
     internal class GetMessageTrackingReportWriter : ElementWriter<GetMessageTrackingReportRequest>
     {
         
-        private BaseRequestWriter baseWriter;
+        private ExchangeElement2 baseWriter;
         
         private MailboxSerializer recipientFilterWriter;
         
@@ -20,7 +20,7 @@ namespace AlsaVia.Exchange
         public GetMessageTrackingReportWriter(string elementName, string xmlNamespace) : 
                 base(elementName, xmlNamespace)
         {
-            this.baseWriter = BaseRequestWriter.GetOrCreate(null, xmlNamespace);
+            this.baseWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
         }
         
         public static GetMessageTrackingReportWriter GetOrCreateGetMessageTrackingReport(string elementName, string xmlNamespace)
@@ -40,7 +40,7 @@ namespace AlsaVia.Exchange
             {
                 writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace), this.ElementName, this.XmlNamespace);
             }
-            this.baseWriter.WriteBaseContent(writer, request);
+            this.baseWriter.WriteElement(writer, request);
             // MessageId goes out as Scope, Domain as MessageTrackingReportId and Subject as
             // DiagnosticsLevel.
             ValueWriter.WriteString(writer, request.MessageId, "Scope", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);

@@ -1,9 +1,7 @@
 using AlsaVia.Exchange;
 using System;
 using System.Xml;
-using AlsaVia.Common;
 using AlsaVia.Mime;
-using AlsaVia.Util;
 
 namespace AlsaVia.Exchange {
 	/// <summary>
@@ -11,9 +9,9 @@ namespace AlsaVia.Exchange {
 	/// by a null check.
 	/// </summary>
 	internal class GetRemindersWriter : ElementWriter<GetRemindersRequest> {
-		private BaseRequestWriter baseWriter;
+		private ExchangeElement2 baseWriter;
 		public GetRemindersWriter(string elementName, string xmlNamespace) : base(elementName, xmlNamespace) {
-			baseWriter = BaseRequestWriter.smethod_0(null, xmlNamespace);
+			baseWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
 		}
 
 		public static GetRemindersWriter Create(string elementName, string xmlNamespace) {
@@ -29,21 +27,21 @@ namespace AlsaVia.Exchange {
 			if (ElementName != null) {
 				xmlWriter.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName, XmlNamespace);
 			}
-			baseWriter.method_0(xmlWriter, request);
+			baseWriter.WriteElement(xmlWriter, request);
 			if (request.IncludeStart) {
-				ValueWriter.method_5(xmlWriter, request.StartDate, "BeginTime", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
+				ValueWriter.WriteDateTime(xmlWriter, request.StartDate, "BeginTime", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
 			}
 			if (request.IncludeEnd) {
-				ValueWriter.method_5(xmlWriter, request.EndDate, "EndTime", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
+				ValueWriter.WriteDateTime(xmlWriter, request.EndDate, "EndTime", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
 			}
 			// MaxItems is written only when IncludeCompleted is set, so both have to be set
 			// together.
 			if (request.IncludeCompleted) {
-				ValueWriter.method_1(xmlWriter, request.MaxItems, "MaxItems", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
+				ValueWriter.WriteInt(xmlWriter, request.MaxItems, "MaxItems", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
 			}
 			// ReminderType is written only when IncludeRecurring is true.
 			if (request.IncludeRecurring) {
-				ValueWriter.method_8(xmlWriter, (Enum) request.ReminderType, "ReminderType", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
+				ValueWriter.WriteEnum(xmlWriter, (Enum) request.ReminderType, "ReminderType", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
 			}
 			if (ElementName != null) {
 				xmlWriter.WriteEndElement();

@@ -10,12 +10,12 @@ namespace AlsaVia.Exchange
     internal class GetSearchableMailboxesQueryWriter : ElementWriter<GetSearchKeyRequest>
     {
         
-        private BaseRequestWriter baseWriter;
+        private ExchangeElement2 baseWriter;
         
         public GetSearchableMailboxesQueryWriter(string elementName, string xmlNamespace) : 
                 base(elementName, xmlNamespace)
         {
-            this.baseWriter = BaseRequestWriter.GetOrCreate(null, xmlNamespace);
+            this.baseWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
         }
         
         public static GetSearchableMailboxesQueryWriter GetOrCreateGetSearchableMailboxesQuery(string elementName, string xmlNamespace)
@@ -35,7 +35,7 @@ namespace AlsaVia.Exchange
             {
                 writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace), this.ElementName, this.XmlNamespace);
             }
-            this.baseWriter.WriteBaseContent(writer, request);
+            this.baseWriter.WriteElement(writer, request);
             // SearchKey is passed as the value of SearchFilter.
             ValueWriter.WriteString(writer, request.SearchKey, "SearchFilter", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
             // ExpandGroupMembership is sent only when IncludeArchive is true, carrying the value

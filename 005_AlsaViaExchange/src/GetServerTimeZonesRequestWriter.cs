@@ -8,11 +8,11 @@ namespace AlsaVia.Exchange
 	/// </summary>
 	internal class GetServerTimeZonesRequestWriter : ElementWriter<GetFreeBusyRequest> 
 	{
-		BaseRequestWriter requestWriter;
+		ExchangeElement2 requestWriter;
 
 		public GetServerTimeZonesRequestWriter(string elementName, string xmlNamespace) : base(elementName, xmlNamespace) {
 			// The base request fields are written inline because the element name is null.
-			requestWriter = BaseRequestWriter.smethod_0(null, xmlNamespace);
+			requestWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
 		}
 
 public static GetServerTimeZonesRequestWriter GetOrCreate(string elementName, string xmlNamespace) {
@@ -29,11 +29,11 @@ public static GetServerTimeZonesRequestWriter GetOrCreate(string elementName, st
                 xmlWriter.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName,
                                             XmlNamespace);
             }
-            requestWriter.method_0(xmlWriter, getServerTimeZonesTypeObject);
+            requestWriter.WriteElement(xmlWriter, getServerTimeZonesTypeObject);
             // ReturnFullTimeZoneData comes from IncludeDetails but is written only when
             // MergeOverlapping is true.
             if (getServerTimeZonesTypeObject.MergeOverlapping) {
-                AlsaVia.Exchange.ValueWriter.method_4(xmlWriter, getServerTimeZonesTypeObject.IncludeDetails,
+                ValueWriter.WriteBoolean(xmlWriter, getServerTimeZonesTypeObject.IncludeDetails,
                                                     "ReturnFullTimeZoneData",
                                                     "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.NameOnly);
             }
@@ -42,7 +42,7 @@ public static GetServerTimeZonesRequestWriter GetOrCreate(string elementName, st
                 xmlWriter.WriteStartElement("m", "Ids",
                                             "http://schemas.microsoft.com/exchange/services/2006/messages");
                 foreach (string array in getServerTimeZonesTypeObject.MailboxAddresses) {
-                    AlsaVia.Exchange.ValueWriter.method_6(xmlWriter, array,
+                    ValueWriter.WriteNullableString(xmlWriter, array,
                                                         "Id",
                                                         "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
                 }

@@ -33,7 +33,7 @@ namespace AlsaVia.Exchange
 		/// Called with the outer reader already on a child element. It fills only the fields it
 		/// recognises and leaves the rest of parsedObject as it was.
 		/// </summary>
-		public void ReadEntry( XmlReader reader, global::PermissionEntry parsedObject )
+		public void ReadEntry( XmlReader reader, PermissionEntry parsedObject )
 		{
 			if ( ReadUntilElement( reader ) == true )
 			{

@@ -12,7 +12,7 @@ namespace AlsaVia.Exchange
 		/// <summary>
 		/// The shared sub-writers are fetched again on every WriteXml call before they are used.
 		/// </summary>
-		BaseRequestWriter requestWriter;
+		ExchangeElement2 requestWriter;
 		TimeZoneSerializer timeZoneSerializer;
 		MeetingAttendeeSerializer mailboxDataSerializer;
 		FreeBusySettingsSerializer freeBusySerializer;
@@ -20,7 +20,7 @@ namespace AlsaVia.Exchange
 
 		public GetUserAvailabilityRequestWriter(string elementName, string xmlNamespace) : base(elementName, xmlNamespace) {
 			// The base request fields are written inline because the element name is null.
-			requestWriter = BaseRequestWriter.smethod_0(null, xmlNamespace);
+			requestWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
 		}
 
 public static GetUserAvailabilityRequestWriter GetOrCreate(string elementName, string xmlNamespace) {
@@ -39,7 +39,7 @@ public static GetUserAvailabilityRequestWriter GetOrCreate(string elementName, s
             }
             // Child order is fixed: TimeZone, MailboxDataArray, FreeBusyViewOptions, then
             // SuggestionsViewOptions.
-            requestWriter.method_0(xmlWriter, getUserAvailabilityRequestTypeObject);
+            requestWriter.WriteElement(xmlWriter, getUserAvailabilityRequestTypeObject);
             // SyncState is written as TimeZone only when its runtime type is exactly
             // TimeZoneRules.
             if ((null != getUserAvailabilityRequestTypeObject.SyncState) && (getUserAvailabilityRequestTypeObject.SyncState.GetType() == typeof(TimeZoneRules))) {

@@ -9,12 +9,12 @@ namespace AlsaVia.Exchange
 	/// </summary>
 	internal class GetUserOofSettingsRequestWriter : ElementWriter<SubscribeRequest> 
 	{
-		BaseRequestWriter requestWriter;
+		ExchangeElement2 requestWriter;
 		RoutingAddressSerializer mailboxSerializer;
 
 		public GetUserOofSettingsRequestWriter(string elementName, string xmlNamespace) : base(elementName, xmlNamespace) {
 			// The base request fields go inline because the element name is null.
-			requestWriter = BaseRequestWriter.smethod_0(null, xmlNamespace);
+			requestWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
 		}
 
 public static GetUserOofSettingsRequestWriter GetOrCreate(string elementName, string xmlNamespace) {
@@ -31,7 +31,7 @@ public static GetUserOofSettingsRequestWriter GetOrCreate(string elementName, st
                 xmlWriter.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName,
                                             XmlNamespace);
             }
-            requestWriter.method_0(xmlWriter, setHoldOnMailboxesTypeObject);
+            requestWriter.WriteElement(xmlWriter, setHoldOnMailboxesTypeObject);
             // Mailbox is written only when SubscriptionRequest is non-null and of exactly type
             // AttendeeName, so a subclass produces no Mailbox element.
             if ((null != setHoldOnMailboxesTypeObject.SubscriptionRequest) && (setHoldOnMailboxesTypeObject.SubscriptionRequest.GetType() == typeof(AttendeeName))) {

@@ -6,7 +6,7 @@ namespace AlsaVia.Exchange
     /// </summary>
     internal class GroupByAggregateWriter : ElementWriter<AggregateGroupBy>
     {
-        private GroupByDefinitionWriter groupByDefinitionWriter;
+        private SortOrderElement groupByDefinitionWriter;
         private UnindexedFieldUriSerializer unindexedFieldUriSerializer;
         private ExtendedFieldUriSerializer extendedFieldUriSerializer;
         private DictionaryFieldUriSerializer dictionaryFieldUriSerializer;
@@ -16,7 +16,7 @@ namespace AlsaVia.Exchange
         {
             // A null element name makes the definition content inline, with no wrapper element of
             // its own.
-            this.groupByDefinitionWriter = GroupByDefinitionWriter.GetOrCreate(null, xmlNamespace);
+            this.groupByDefinitionWriter = SortOrderElement.GetOrCreate(null, xmlNamespace);
         }
 
         public static GroupByAggregateWriter GetOrCreate(string elementName, string xmlNamespace)
@@ -36,7 +36,7 @@ namespace AlsaVia.Exchange
             {
                 xmlWriter.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace), this.ElementName, this.XmlNamespace);
             }
-            this.groupByDefinitionWriter.Write(xmlWriter, groupByPropertyXmlRequest);
+            this.groupByDefinitionWriter.WriteSortOrder(xmlWriter, groupByPropertyXmlRequest);
             // Exact type matching means a base PropertyPath or a subclass writes no field element.
             if (groupByPropertyXmlRequest.Field != null)
             {

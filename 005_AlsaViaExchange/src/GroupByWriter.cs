@@ -7,13 +7,13 @@ namespace AlsaVia.Exchange
     /// </summary>
     internal class GroupByWriter : ElementWriter<StandardGroupBy>
     {
-        private GroupByDefinitionWriter groupByDefinitionWriter;
+        private SortOrderElement groupByDefinitionWriter;
         public GroupByWriter(string elementName, string xmlNamespace)
             : base(elementName, xmlNamespace)
         {
             // The definition writer is fetched with a null element name, so it writes its content
             // directly into this element with no wrapper. It is resolved once per cached instance.
-            this.groupByDefinitionWriter = GroupByDefinitionWriter.GetOrCreate(null, xmlNamespace);
+            this.groupByDefinitionWriter = SortOrderElement.GetOrCreate(null, xmlNamespace);
         }
 
         public static GroupByWriter GetOrCreate(string elementName, string xmlNamespace)
@@ -35,7 +35,7 @@ namespace AlsaVia.Exchange
             }
             // This must run before StandardGroupBy so the definition's elements come first in
             // sequence.
-            this.groupByDefinitionWriter.Write(xmlWriter, groupByXmlRequest);
+            this.groupByDefinitionWriter.WriteSortOrder(xmlWriter, groupByXmlRequest);
             ValueWriter.PutEnumValue(xmlWriter, groupByXmlRequest.Kind, "StandardGroupBy", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             if (this.ElementName != null)
             {

@@ -9,11 +9,11 @@ namespace AlsaVia.Exchange
 	/// </summary>
 	internal class HoursElapsedRequestWriter : ElementWriter<GetPhoneCallInfoRequest> 
 	{
-		BaseRequestWriter requestWriter;
+		ExchangeElement2 requestWriter;
 
 		public HoursElapsedRequestWriter(string elementName, string xmlNamespace) : base(elementName, xmlNamespace) {
 			// The base request fields are written inline because the element name is null.
-			requestWriter = BaseRequestWriter.smethod_0(null, xmlNamespace);
+			requestWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
 		}
 
 public static HoursElapsedRequestWriter GetOrCreate(string elementName, string xmlNamespace) {
@@ -30,14 +30,14 @@ public static HoursElapsedRequestWriter GetOrCreate(string elementName, string x
                 xmlWriter.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName,
                                             XmlNamespace);
             }
-            requestWriter.method_0(xmlWriter, getAttachmentTypeObject);
+            requestWriter.WriteElement(xmlWriter, getAttachmentTypeObject);
             // CallId is written as ConfigurationObject.
-            AlsaVia.Exchange.ValueWriter.method_6(xmlWriter, getAttachmentTypeObject.CallId,
+            ValueWriter.WriteNullableString(xmlWriter, getAttachmentTypeObject.CallId,
                                                 "ConfigurationObject",
                                                 "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
             // Timeout is written as HoursElapsedSinceLastModified through the same value writer
             // used for MaxChangesReturned.
-            AlsaVia.Exchange.ValueWriter.method_1(xmlWriter, getAttachmentTypeObject.Timeout,
+            ValueWriter.WriteInt(xmlWriter, getAttachmentTypeObject.Timeout,
                                                 "HoursElapsedSinceLastModified",
                                                 "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
 

@@ -1,8 +1,5 @@
 using System.Xml;
 using System.Xml.Schema;
-using AlsaVia.Common;
-using AlsaVia.Common.Interfaces;
-using AlsaVia.Exchange.Converters;
 
 namespace AlsaVia.Exchange
 {
@@ -11,10 +8,10 @@ namespace AlsaVia.Exchange
 /// </summary>
 internal class IdWriter:ElementWriter<GetAppManifestRequest>
 {
-	private BaseRequestWriter baseWriter;
+	private ExchangeElement2 baseWriter;
 	public IdWriter(string elementName,string xmlNamespace) : base(elementName,xmlNamespace)
 	{
-		this.baseWriter=BaseRequestWriter.smethod_0(null,xmlNamespace);
+		this.baseWriter=ExchangeElement2.GetOrCreate(null,xmlNamespace);
 	}
 	public static IdWriter Create(string elementName,string xmlNamespace)
 	{
@@ -35,8 +32,8 @@ internal class IdWriter:ElementWriter<GetAppManifestRequest>
 		{
 			writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace),this.ElementName,this.XmlNamespace);
 		}
-		this.baseWriter.method_0(writer,value);
-		ValueWriter.method_6(writer,value.AppId,"ID","http://schemas.microsoft.com/exchange/services/2006/messages",WriteOptions.Default2);
+		this.baseWriter.WriteElement(writer,value);
+		ValueWriter.WriteNullableString(writer,value.AppId,"ID","http://schemas.microsoft.com/exchange/services/2006/messages",WriteOptions.Default2);
 		if(this.ElementName!=null)
 		{
 			writer.WriteEndElement();

@@ -31,10 +31,10 @@ namespace AlsaVia.Exchange
 			{
 				writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName, XmlNamespace);
 			}
-			ValueWriter.method_8(writer, entry.Key, "Key", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
+			ValueWriter.WriteEnum(writer, entry.Key, "Key", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
 			// The address goes through method_0, the same call the phone writer uses for its
 			// number.
-			ValueWriter.method_0(writer, entry.Address);
+			ValueWriter.WriteString(writer, entry.Address);
 			if (ElementName != null)
 			{
 				writer.WriteEndElement();

@@ -1,9 +1,6 @@
 using System.Xml;
 using System.Xml.Schema;
 using System.ComponentModel;
-using AlsaVia.Common;
-using AlsaVia.Common.Interfaces;
-using AlsaVia.Exchange.Converters;
 
 namespace AlsaVia.Exchange
 {
@@ -13,11 +10,11 @@ namespace AlsaVia.Exchange
 /// </summary>
 internal class ImAddressWriter2:ElementWriter<UpdateFolderRequest>
 {
-	private BaseRequestWriter baseWriter;
+	private ExchangeElement2 baseWriter;
 	private ItemIdWriter itemIdWriter;
 	public ImAddressWriter2(string elementName,string xmlNamespace) : base(elementName,xmlNamespace)
 	{
-		this.baseWriter=BaseRequestWriter.smethod_0(null,xmlNamespace);
+		this.baseWriter=ExchangeElement2.GetOrCreate(null,xmlNamespace);
 	}
 	public static ImAddressWriter2 Create(string elementName,string xmlNamespace)
 	{
@@ -37,11 +34,11 @@ internal class ImAddressWriter2:ElementWriter<UpdateFolderRequest>
 		{
 			writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace),this.ElementName,this.XmlNamespace);
 		}
-		this.baseWriter.method_0(writer,value);
+		this.baseWriter.WriteElement(writer,value);
 		// ImAddress is written before DisplayName; the output order follows these calls, not the
 		// field order of the request.
-		ValueWriter.method_6(writer,value.FolderId,"ImAddress","http://schemas.microsoft.com/exchange/services/2006/messages",WriteOptions.Default2);
-		ValueWriter.method_6(writer,value.DisplayName,"DisplayName","http://schemas.microsoft.com/exchange/services/2006/messages",WriteOptions.Default2);
+		ValueWriter.WriteNullableString(writer,value.FolderId,"ImAddress","http://schemas.microsoft.com/exchange/services/2006/messages",WriteOptions.Default2);
+		ValueWriter.WriteNullableString(writer,value.DisplayName,"DisplayName","http://schemas.microsoft.com/exchange/services/2006/messages",WriteOptions.Default2);
 		// A null Folder leaves out GroupId but keeps both text children.
 		if(value.Folder!=null)
 		{

@@ -1,8 +1,5 @@
 using System.Xml;
 using System.Xml.Schema;
-using AlsaVia.Common;
-using AlsaVia.Common.Interfaces;
-using AlsaVia.Exchange.Converters;
 
 namespace AlsaVia.Exchange
 {
@@ -11,10 +8,10 @@ namespace AlsaVia.Exchange
 /// </summary>
 internal class ImageTextWriter:ElementWriter<FindPeopleRequest>
 {
-	private BaseRequestWriter baseWriter;
+	private ExchangeElement2 baseWriter;
 	public ImageTextWriter(string elementName,string xmlNamespace) : base(elementName,xmlNamespace)
 	{
-		this.baseWriter=BaseRequestWriter.smethod_0(null,xmlNamespace);
+		this.baseWriter=ExchangeElement2.GetOrCreate(null,xmlNamespace);
 	}
 	public static ImageTextWriter Create(string elementName,string xmlNamespace)
 	{
@@ -33,14 +30,14 @@ internal class ImageTextWriter:ElementWriter<FindPeopleRequest>
 		{
 			writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace),this.ElementName,this.XmlNamespace);
 		}
-		this.baseWriter.method_0(writer,value);
+		this.baseWriter.WriteElement(writer,value);
 		// Query goes out as ImageBase64, MailboxAddress as EmailText, ContactFolderId as
 		// PortalText and PagingCursor as DisclaimerText. The output order follows these four
 		// calls.
-		ValueWriter.method_6(writer,value.Query,"ImageBase64","http://schemas.microsoft.com/exchange/services/2006/messages",WriteOptions.Default2);
-		ValueWriter.method_6(writer,value.MailboxAddress,"EmailText","http://schemas.microsoft.com/exchange/services/2006/messages",WriteOptions.Default2);
-		ValueWriter.method_6(writer,value.ContactFolderId,"PortalText","http://schemas.microsoft.com/exchange/services/2006/messages",WriteOptions.Default2);
-		ValueWriter.method_6(writer,value.PagingCursor,"DisclaimerText","http://schemas.microsoft.com/exchange/services/2006/messages",WriteOptions.Default2);
+		ValueWriter.WriteNullableString(writer,value.Query,"ImageBase64","http://schemas.microsoft.com/exchange/services/2006/messages",WriteOptions.Default2);
+		ValueWriter.WriteNullableString(writer,value.MailboxAddress,"EmailText","http://schemas.microsoft.com/exchange/services/2006/messages",WriteOptions.Default2);
+		ValueWriter.WriteNullableString(writer,value.ContactFolderId,"PortalText","http://schemas.microsoft.com/exchange/services/2006/messages",WriteOptions.Default2);
+		ValueWriter.WriteNullableString(writer,value.PagingCursor,"DisclaimerText","http://schemas.microsoft.com/exchange/services/2006/messages",WriteOptions.Default2);
 		if(this.ElementName!=null)
 		{
 			writer.WriteEndElement();

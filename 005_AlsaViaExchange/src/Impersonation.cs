@@ -1,7 +1,6 @@
 using System;
 using System.Xml;
 
-using AlsaVia.WebServices;
 
 namespace AlsaVia.Exchange
 {
@@ -43,22 +42,22 @@ namespace AlsaVia.Exchange
 			// must come after them.
 			if (value.IsWidthSet)
 			{
-				ValueWriter.method_1(writer, value.Width, "MajorVersion", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
+				ValueWriter.WriteInt(writer, value.Width, "MajorVersion", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
 			}
 			if (value.IsHeightSet)
 			{
-				ValueWriter.method_1(writer, value.Height, "MinorVersion", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
+				ValueWriter.WriteInt(writer, value.Height, "MinorVersion", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
 			}
 			if (value.IsDepthSet)
 			{
-				ValueWriter.method_1(writer, value.Depth, "MajorBuildNumber", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
+				ValueWriter.WriteInt(writer, value.Depth, "MajorBuildNumber", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
 			}
 			if (value.IsCountSet)
 			{
-				ValueWriter.method_1(writer, value.Count, "MinorBuildNumber", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
+				ValueWriter.WriteInt(writer, value.Count, "MinorBuildNumber", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
 			}
 			// Version is written unconditionally, whatever the four flags say.
-			ValueWriter.method_6(writer, value.Label, "Version", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
+			ValueWriter.WriteNullableString(writer, value.Label, "Version", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
 			if (ElementName != null)
 			{
 				writer.WriteEndElement();
@@ -161,7 +160,7 @@ namespace AlsaVia.Exchange
 				writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName, XmlNamespace);
 			}
 			// Version is always written, with no set flag guarding it.
-			ValueWriter.method_8(writer, value.Version, "Version", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
+			ValueWriter.WriteEnum(writer, value.Version, "Version", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
 			if (ElementName != null)
 			{
 				writer.WriteEndElement();
@@ -199,7 +198,7 @@ namespace AlsaVia.Exchange
 				writer.WriteStartElement("t", "UserRoles", "http://schemas.microsoft.com/exchange/services/2006/types");
 				foreach (string role in value.Names)
 				{
-					ValueWriter.method_6(writer, role, "Role", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+					ValueWriter.WriteNullableString(writer, role, "Role", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 				}
 				writer.WriteEndElement();
 			}
@@ -210,7 +209,7 @@ namespace AlsaVia.Exchange
 				writer.WriteStartElement("t", "ApplicationRoles", "http://schemas.microsoft.com/exchange/services/2006/types");
 				foreach (string role in value.Values)
 				{
-					ValueWriter.method_6(writer, role, "Role", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+					ValueWriter.WriteNullableString(writer, role, "Role", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 				}
 				writer.WriteEndElement();
 			}
@@ -247,7 +246,7 @@ namespace AlsaVia.Exchange
 			{
 				foreach (string item in value.Items)
 				{
-					ValueWriter.method_6(writer, item, "String", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+					ValueWriter.WriteNullableString(writer, item, "String", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 				}
 			}
 			if (ElementName != null)

@@ -1,6 +1,4 @@
-using AlsaVia.Util.XML;
 using System.Xml;
-using AlsaVia.Util.Extensions;
 namespace AlsaVia.Exchange
 {
     /// <summary>
@@ -9,7 +7,7 @@ namespace AlsaVia.Exchange
     internal class IndexedPagingWriter : ElementWriter<IndexedRange>
     {
         
-        private CommonObjectWriter commonWriter;
+        private PagedViewElement commonWriter;
         
         private RestrictionWriter restrictionWriter;
 
@@ -18,7 +16,7 @@ namespace AlsaVia.Exchange
                 base(elementName, xmlNamespace)
         {
             // A null name makes the common content go straight into this element.
-            commonWriter = CommonObjectWriter.GetOrCreate(null, xmlNamespace);
+            commonWriter = PagedViewElement.GetOrCreate(null, xmlNamespace);
         }
 
         /// <summary>
@@ -40,7 +38,7 @@ namespace AlsaVia.Exchange
             {
                 xmlWriter.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName, XmlNamespace);
             }
-            commonWriter.Write(xmlWriter, range);
+            commonWriter.WriteXml(xmlWriter, range);
             // The base point is always written. The condition that follows is written only when
             // Paging is set.
             ValueWriter.WriteEnum(xmlWriter, range.BasePoint, "BasePoint", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);

@@ -1,4 +1,3 @@
-using AlsaVia.Util;
 using System.Xml;
 
 namespace AlsaVia.Exchange

@@ -1,4 +1,3 @@
-using AlsaVia.Util;
 using System.Xml;
 
 namespace AlsaVia.Exchange
@@ -15,7 +14,7 @@ namespace AlsaVia.Exchange
 		/// </summary>
 		public IntervalPatternWriter(string elementName, string xmlNamespace) : base(elementName, xmlNamespace)
 		{
-			recurrenceElementBase = PatternBaseWriter.Create(null, xmlNamespace);
+			recurrenceElementBase = NamedXmlElement2.FindOrCreate(null, xmlNamespace);
 		}
 
 		public static IntervalPatternWriter Create(string elementName, string xmlNamespace)
@@ -39,7 +38,7 @@ namespace AlsaVia.Exchange
 			{
 				xmlWriter.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName, XmlNamespace);
 			}
-			recurrenceElementBase.WritePattern(xmlWriter, pattern);
+			recurrenceElementBase.WriteElement(xmlWriter, pattern);
 			// Interval is always written, because an int has no unset state here.
 			ValueWriter.WriteInt(xmlWriter, pattern.Interval, "Interval", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 			if (ElementName != null)
@@ -48,6 +47,6 @@ namespace AlsaVia.Exchange
 			}
 		}
 
-		private PatternBaseWriter recurrenceElementBase;
+		private NamedXmlElement2 recurrenceElementBase;
 	}
 }

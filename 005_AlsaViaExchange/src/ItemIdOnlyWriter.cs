@@ -1,15 +1,14 @@
-using AlsaVia.Exchange.Types;
 using System.Xml;
 namespace AlsaVia.Exchange {
 	/// <summary>
 	/// Writes an occurrence reference as identity content plus a single Id child.
 	/// </summary>
 	class ItemIdOnlyWriter : ElementWriter<OccurrenceReference> {
-        ItemIdentityWriter identityWriter;
+        NamedXmlElement identityWriter;
 		public ItemIdOnlyWriter(string elementName, string xmlNamespace) : base(elementName, xmlNamespace) {
             // Resolved once in the constructor, because the element name and namespace never
             // change for this instance.
-            identityWriter = ItemIdentityWriter.GetOrCreate(null, xmlNamespace);
+            identityWriter = NamedXmlElement.GetOrCreate(null, xmlNamespace);
 		}
 		public static ItemIdOnlyWriter GetOrCreate(string elementName, string xmlNamespace) {
 			ItemIdOnlyWriter instance = NamespacedObjectRegistry.FindObject<ItemIdOnlyWriter>(xmlNamespace + '/' + elementName);
@@ -24,7 +23,7 @@ namespace AlsaVia.Exchange {
                 writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName, XmlNamespace);
             }
             // Identity content is written first, and Id after it.
-            identityWriter.WriteIdentity(writer, reference);
+            identityWriter.WriteElement(writer, reference);
             ValueWriter.WriteString(writer, reference.Id, "Id", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
             if (ElementName != null) {
                 writer.WriteEndElement();

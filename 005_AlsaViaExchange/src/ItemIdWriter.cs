@@ -1,4 +1,3 @@
-using AlsaVia.Exchange.Types;
 using System.Xml;
 namespace AlsaVia.Exchange {
 	/// <summary>
@@ -6,11 +5,11 @@ namespace AlsaVia.Exchange {
 	/// as ChangeKey.
 	/// </summary>
 	class ItemIdWriter : ElementWriter<EmailAddress> {
-        ItemIdentityWriter identityWriter;
+        NamedXmlElement identityWriter;
 		public ItemIdWriter(string elementName, string xmlNamespace) : base(elementName, xmlNamespace) {
             // The identity writer is fetched with a null element name, so its output goes inside
             // this element with no wrapper.
-            identityWriter = ItemIdentityWriter.GetOrCreate(null, xmlNamespace);
+            identityWriter = NamedXmlElement.GetOrCreate(null, xmlNamespace);
 		}
 		public static ItemIdWriter GetOrCreate(string elementName, string xmlNamespace) {
 			ItemIdWriter instance = NamespacedObjectRegistry.FindObject<ItemIdWriter>(xmlNamespace + '/' + elementName);
@@ -24,7 +23,7 @@ namespace AlsaVia.Exchange {
             if (ElementName != null) {
                 writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName, XmlNamespace);
             }
-            identityWriter.WriteIdentity(writer, address);
+            identityWriter.WriteElement(writer, address);
             // NameOnly is used for both values here, unlike the Default2 option used by the
             // response-level writers.
             ValueWriter.WriteString(writer, address.Name, "Id", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);

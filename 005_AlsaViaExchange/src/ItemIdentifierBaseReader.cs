@@ -1,6 +1,4 @@
-using AlsaVia.Util;
 using System.Xml;
-using AlsaVia.Util.Extensions;
 
 namespace AlsaVia.Exchange
 {

@@ -1,5 +1,4 @@
 using System.Xml;
-using AlsaVia.Util;
 
 namespace AlsaVia.Exchange
 {
@@ -9,13 +8,13 @@ namespace AlsaVia.Exchange
 	/// </summary>
 	internal class ItemIdentitySerializer: ElementWriter<AliasEntry>
 	{
-		private IdentityBaseSerializer baseSerializer;
+		private CachedXmlElement baseSerializer;
 	
 		public ItemIdentitySerializer(string elementName, string xmlNamespace): base(elementName, xmlNamespace)
 		{
 			// The base writer has a null element name and is used only to add attributes to the
 			// element this class opens.
-			baseSerializer = IdentityBaseSerializer.GetOrCreate(null, xmlNamespace);
+			baseSerializer = CachedXmlElement.GetOrCreate(null, xmlNamespace);
 		}
 	
 		public static ItemIdentitySerializer GetOrCreate(string elementName, string xmlNamespace)
@@ -36,7 +35,7 @@ namespace AlsaVia.Exchange
 	
 			// Attributes must be written before any Id or ChangeKey output. Once child content
 			// starts, XmlWriter can no longer add attributes to the open element.
-			baseSerializer.WriteAttributes(writer, entry);
+			baseSerializer.WriteElement(writer, entry);
 			ValueWriter.WriteString(writer, entry.Alias, "Id", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
 			ValueWriter.WriteString(writer, entry.Domain, "ChangeKey", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
 	

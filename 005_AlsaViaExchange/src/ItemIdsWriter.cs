@@ -1,18 +1,15 @@
 namespace AlsaVia.Exchange {
     using System.Xml;
-    using AlsaVia.Util.Text;
-    using AlsaVia.Util.Text.Xml;
-    using AlsaVia.Util.Collections;
 
     /// <summary>
     /// Writes an ItemIds list from the request's Folders entries, one ItemId element per entry.
     /// </summary>
     internal class ItemIdsWriter : ElementWriter<GetUnreadCountRequest> {
-    private BaseRequestWriter baseWriter;
+    private ExchangeElement2 baseWriter;
     private ItemIdWriter itemIdWriter;
     // Constructor.
     public ItemIdsWriter(string elementName, string xmlNamespace) : base(elementName, xmlNamespace) {
-    baseWriter = BaseRequestWriter.smethod_0(null, xmlNamespace);
+    baseWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
     }
     // Methods.
     public static ItemIdsWriter Create(string elementName, string xmlNamespace) {
@@ -27,7 +24,7 @@ namespace AlsaVia.Exchange {
     if (ElementName != null) {
     writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName, XmlNamespace);
     }
-    baseWriter.method_0(writer, request);
+    baseWriter.WriteElement(writer, request);
     // A null list omits ItemIds entirely, while an empty list writes it empty.
     if (request.Folders != null) {
     writer.WriteStartElement("m", "ItemIds", "http://schemas.microsoft.com/exchange/services/2006/messages");

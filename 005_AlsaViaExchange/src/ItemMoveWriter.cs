@@ -1,8 +1,5 @@
 using System.Xml;
 using System.Xml.Schema;
-using AlsaVia.Common;
-using AlsaVia.Common.Interfaces;
-using AlsaVia.Exchange.Converters;
 
 namespace AlsaVia.Exchange
 {
@@ -11,14 +8,14 @@ namespace AlsaVia.Exchange
 /// </summary>
 internal class ItemMoveWriter:ElementWriter<GetItemRequest>
 {
-	private BaseRequestWriter baseWriter;
+	private ExchangeElement2 baseWriter;
 	private ItemRangesWriter itemRangesWriter;
 	private OccurrenceItemIdWriter occurrenceItemIdWriter;
 	private ItemIdWriter itemIdWriter;
 	private RecurringMasterItemIdWriter recurringMasterItemIdWriter;
 	public ItemMoveWriter(string elementName,string xmlNamespace) : base(elementName,xmlNamespace)
 	{
-		this.baseWriter=BaseRequestWriter.smethod_0(null,xmlNamespace);
+		this.baseWriter=ExchangeElement2.GetOrCreate(null,xmlNamespace);
 	}
 	public static ItemMoveWriter Create(string elementName,string xmlNamespace)
 	{
@@ -37,11 +34,11 @@ internal class ItemMoveWriter:ElementWriter<GetItemRequest>
 		{
 			writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace),this.ElementName,this.XmlNamespace);
 		}
-		this.baseWriter.method_0(writer,value);
+		this.baseWriter.WriteElement(writer,value);
 		// IncludeMimeContent goes out as IsJunk and IncludeBody as MoveItem, both with
 		// WriteOptions.NameOnly, in that order, before the list.
-		ValueWriter.method_4(writer,value.IncludeMimeContent,"IsJunk","http://schemas.microsoft.com/exchange/services/2006/messages",WriteOptions.NameOnly);
-		ValueWriter.method_4(writer,value.IncludeBody,"MoveItem","http://schemas.microsoft.com/exchange/services/2006/messages",WriteOptions.NameOnly);
+		ValueWriter.WriteBoolean(writer,value.IncludeMimeContent,"IsJunk","http://schemas.microsoft.com/exchange/services/2006/messages",WriteOptions.NameOnly);
+		ValueWriter.WriteBoolean(writer,value.IncludeBody,"MoveItem","http://schemas.microsoft.com/exchange/services/2006/messages",WriteOptions.NameOnly);
 		// A null ItemIds writes no wrapper; an empty list writes an empty ItemIds element.
 		if(value.ItemIds!=null)
 		{

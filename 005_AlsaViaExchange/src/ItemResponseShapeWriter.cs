@@ -1,6 +1,4 @@
-using AlsaVia.Util.XML;
 using System.Xml;
-using AlsaVia.Util.Extensions;
 namespace AlsaVia.Exchange
 {
     /// <summary>
@@ -100,7 +98,7 @@ namespace AlsaVia.Exchange
                     if (path.GetType() == typeof(PropertyPath))
                     {
                         pathWriter = PathWriter.GetOrCreate("Path", "http://schemas.microsoft.com/exchange/services/2006/types");
-                        pathWriter.Write(xmlWriter, path);
+                        pathWriter.WriteElement(xmlWriter, path);
                     }
                     if (path.GetType() == typeof(ExtendedPropertyPath))
                     {

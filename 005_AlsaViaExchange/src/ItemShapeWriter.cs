@@ -58,7 +58,7 @@ namespace AlsaVia.Exchange
                     if (propertyPath.GetType() == typeof(PropertyPath))
                     {
                         this.pathWriter = PathWriter.GetOrCreate("Path", "http://schemas.microsoft.com/exchange/services/2006/types");
-                        this.pathWriter.Write(xmlWriter, propertyPath);
+                        this.pathWriter.WriteElement(xmlWriter, propertyPath);
                     }
                     if (propertyPath.GetType() == typeof(DictionaryPropertyPath))
                     {

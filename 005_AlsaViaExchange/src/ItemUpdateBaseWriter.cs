@@ -6,13 +6,13 @@ namespace AlsaVia.Exchange
     /// </summary>
     internal class ItemUpdateBaseWriter : ElementWriter<GroupingBase>
     {
-        private FolderBaseWriter2 folderBaseWriter2;
+        private FieldOrderElement folderBaseWriter2;
         public ItemUpdateBaseWriter(string elementName, string xmlNamespace)
             : base(elementName, xmlNamespace)
         {
             // The base writer is created with a null name, so it writes its content inline inside
             // this element, and it is resolved once per cached instance.
-            this.folderBaseWriter2 = FolderBaseWriter2.GetOrCreate(null, xmlNamespace);
+            this.folderBaseWriter2 = FieldOrderElement.GetOrCreate(null, xmlNamespace);
         }
 
         public static ItemUpdateBaseWriter GetOrCreate(string elementName, string xmlNamespace)
@@ -32,7 +32,7 @@ namespace AlsaVia.Exchange
             {
                 xmlWriter.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace), this.ElementName, this.XmlNamespace);
             }
-            this.folderBaseWriter2.Write(xmlWriter, itemChangeDescriptionXmlRequest);
+            this.folderBaseWriter2.WriteFieldOrder(xmlWriter, itemChangeDescriptionXmlRequest);
             if (this.ElementName != null)
             {
                 xmlWriter.WriteEndElement();

@@ -7,7 +7,7 @@ namespace AlsaVia.Exchange {
   /// </summary>
   class ItemUpdateSerializer : ElementWriter<UpdateItemsRequest> {
 
-    private BaseRequestWriter baseWriter = null;
+    private ExchangeElement2 baseWriter = null;
     private ItemIdWriter itemIdWriter = null;
     private ItemWrapperWriter appendFieldWriter = null;
     private ItemUpdateWriter deleteFieldWriter = null;
@@ -17,7 +17,7 @@ namespace AlsaVia.Exchange {
     
     public ItemUpdateSerializer(string elementName, string xmlNamespace)
       : base(elementName, xmlNamespace) {
-      this.baseWriter = BaseRequestWriter.GetOrCreate(null, xmlNamespace);
+      this.baseWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
     }  // Constructor.
     
     public static ItemUpdateSerializer Create(string elementName, string xmlNamespace) {
@@ -33,7 +33,7 @@ namespace AlsaVia.Exchange {
       if (this.ElementName != null) {
         writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace), this.ElementName, this.XmlNamespace);
       }
-      this.baseWriter.WriteContent(writer, request);
+      this.baseWriter.WriteElement(writer, request);
       // ItemId is written in the messages namespace here, while the ids inside item lists use the
       // types namespace.
       if (request.ItemChanges != null) {

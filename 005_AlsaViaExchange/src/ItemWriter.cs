@@ -96,13 +96,13 @@ namespace AlsaVia.Exchange
                 itemIdentitySerializer = ItemIdentitySerializer.GetOrCreate("ParentFolderId", "http://schemas.microsoft.com/exchange/services/2006/types");
                 itemIdentitySerializer.WriteXml(writer, item.Alias);
             }
-            ValueWriter.method_6(writer, item.Subject, "ItemClass", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            ValueWriter.method_6(writer, item.Body, "Subject", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, item.Subject, "ItemClass", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, item.Body, "Subject", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             // The value is written only when this switch is true. When the switch is false,
             // Sensitivity is left out even if it holds a non-default value.
             if (item.IsRead)
             {
-                ValueWriter.method_8(writer, item.Sensitivity, "Sensitivity", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                ValueWriter.WriteEnum(writer, item.Sensitivity, "Sensitivity", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             }
             if (item.BodyPreview != null)
             {
@@ -137,11 +137,11 @@ namespace AlsaVia.Exchange
             }
             if (item.HasDateSent)
             {
-                ValueWriter.method_5(writer, item.DateSent, "DateTimeReceived", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                ValueWriter.WriteDateTime(writer, item.DateSent, "DateTimeReceived", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             }
             if (item.HasSize)
             {
-                ValueWriter.method_1(writer, item.Size, "Size", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                ValueWriter.WriteInt(writer, item.Size, "Size", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             }
             // A null Categories array omits the element. An empty array writes an empty Categories
             // wrapper. Each entry becomes a String child in array order, with duplicates kept.
@@ -152,36 +152,36 @@ namespace AlsaVia.Exchange
                 for (int i = 0; i < array.Length; i++)
                 {
                     string value = array[i];
-                    ValueWriter.method_6(writer, value, "String", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                    ValueWriter.WriteNullableString(writer, value, "String", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
                 }
                 writer.WriteEndElement();
             }
             if (item.HasImportance)
             {
-                ValueWriter.method_8(writer, item.Importance, "Importance", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                ValueWriter.WriteEnum(writer, item.Importance, "Importance", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             }
-            ValueWriter.method_6(writer, item.InReplyTo, "InReplyTo", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, item.InReplyTo, "InReplyTo", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             // Each bool below is written only when its own switch is true. The switch and the
             // written value are different members, so both must be set for the element to appear.
             if (item.IsFlagged)
             {
-                ValueWriter.method_4(writer, item.IsDraft, "IsSubmitted", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                ValueWriter.WriteBoolean(writer, item.IsDraft, "IsSubmitted", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             }
             if (item.IsReplyRequested)
             {
-                ValueWriter.method_4(writer, item.IsResponseRequested, "IsDraft", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                ValueWriter.WriteBoolean(writer, item.IsResponseRequested, "IsDraft", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             }
             if (item.IsReadReceiptRequested)
             {
-                ValueWriter.method_4(writer, item.IsDeliveryReceiptRequested, "IsFromMe", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                ValueWriter.WriteBoolean(writer, item.IsDeliveryReceiptRequested, "IsFromMe", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             }
             if (item.IsAssociated)
             {
-                ValueWriter.method_4(writer, item.IsSubmitted, "IsResend", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                ValueWriter.WriteBoolean(writer, item.IsSubmitted, "IsResend", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             }
             if (item.IsHidden)
             {
-                ValueWriter.method_4(writer, item.IsSearchFolder, "IsUnmodified", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                ValueWriter.WriteBoolean(writer, item.IsSearchFolder, "IsUnmodified", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             }
             // Each header entry goes through WriteContent rather than WriteXml, and the
             // InternetMessageHeader writer is fetched again on every pass. The fetch is cheap
@@ -198,11 +198,11 @@ namespace AlsaVia.Exchange
             }
             if (item.HasDateCreated)
             {
-                ValueWriter.method_5(writer, item.DateCreated, "DateTimeSent", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                ValueWriter.WriteDateTime(writer, item.DateCreated, "DateTimeSent", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             }
             if (item.HasDateModified)
             {
-                ValueWriter.method_5(writer, item.DateModified, "DateTimeCreated", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                ValueWriter.WriteDateTime(writer, item.DateModified, "DateTimeCreated", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             }
             // A null Occurrences collection omits ResponseObjects. An empty one writes an empty
             // wrapper.
@@ -288,24 +288,24 @@ namespace AlsaVia.Exchange
             }
             if (item.HasDateReceived)
             {
-                ValueWriter.method_5(writer, item.DateReceived, "ReminderDueBy", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                ValueWriter.WriteDateTime(writer, item.DateReceived, "ReminderDueBy", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             }
             if (item.IsSigned)
             {
-                ValueWriter.method_4(writer, item.IsEncrypted, "ReminderIsSet", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                ValueWriter.WriteBoolean(writer, item.IsEncrypted, "ReminderIsSet", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             }
             if (item.HasDateExpires)
             {
-                ValueWriter.method_5(writer, item.DateExpires, "ReminderNextTime", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                ValueWriter.WriteDateTime(writer, item.DateExpires, "ReminderNextTime", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             }
             // These values are passed on unconditionally. Whether a null value emits anything is
             // left to ValueWriter.
-            ValueWriter.method_6(writer, item.ConversationId, "ReminderMinutesBeforeStart", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            ValueWriter.method_6(writer, item.ConversationTopic, "DisplayCc", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            ValueWriter.method_6(writer, item.ItemClass, "DisplayTo", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, item.ConversationId, "ReminderMinutesBeforeStart", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, item.ConversationTopic, "DisplayCc", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, item.ItemClass, "DisplayTo", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             if (item.IsFromMe)
             {
-                ValueWriter.method_4(writer, item.HasAttachments, "HasAttachments", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                ValueWriter.WriteBoolean(writer, item.HasAttachments, "HasAttachments", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             }
             // Only entries whose exact type is RuleCondition are written, with no wrapper element
             // around them. A null array writes nothing, and a subclass entry is skipped.
@@ -324,23 +324,23 @@ namespace AlsaVia.Exchange
                     }
                 }
             }
-            ValueWriter.method_6(writer, item.Culture, "Culture", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, item.Culture, "Culture", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             if (item.Location != null)
             {
                 folderPermissionWriter = FolderPermissionWriter.GetOrCreate("EffectiveRights", "http://schemas.microsoft.com/exchange/services/2006/types");
                 folderPermissionWriter.WriteXml(writer, item.Location);
             }
-            ValueWriter.method_6(writer, item.Preview, "LastModifiedName", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, item.Preview, "LastModifiedName", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             if (item.IsTrusted)
             {
-                ValueWriter.method_5(writer, item.Modified, "LastModifiedTime", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                ValueWriter.WriteDateTime(writer, item.Modified, "LastModifiedTime", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             }
             if (item.IsReplied)
             {
-                ValueWriter.method_4(writer, item.IsForwarded, "IsAssociated", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                ValueWriter.WriteBoolean(writer, item.IsForwarded, "IsAssociated", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             }
-            ValueWriter.method_6(writer, item.Flag, "WebClientReadFormQueryString", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            ValueWriter.method_6(writer, item.EffectiveRights, "WebClientEditFormQueryString", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, item.Flag, "WebClientReadFormQueryString", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, item.EffectiveRights, "WebClientEditFormQueryString", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             // The same ItemIdWriter field is reused for both ItemId and ConversationId. The name
             // passed to GetOrCreate decides which element comes out.
             if (item.From != null)
@@ -360,8 +360,8 @@ namespace AlsaVia.Exchange
             }
             // method_7 is used for these two members instead of method_6, so their values go
             // through a different ValueWriter path.
-            ValueWriter.method_7(writer, item.Thumbnail, "StoreEntryId", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            ValueWriter.method_7(writer, item.Preview2, "InstanceKey", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteBytes(writer, item.Thumbnail, "StoreEntryId", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteBytes(writer, item.Preview2, "InstanceKey", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             if (item.HtmlBody != null)
             {
                 bodySerializer = BodySerializer.GetCached("NormalizedBody", "http://schemas.microsoft.com/exchange/services/2006/types");
@@ -388,9 +388,9 @@ namespace AlsaVia.Exchange
             // counts as false and RetentionDate is left out.
             if (item.HasReceived == true)
             {
-                ValueWriter.method_5(writer, item.Received, "RetentionDate", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                ValueWriter.WriteDateTime(writer, item.Received, "RetentionDate", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             }
-            ValueWriter.method_6(writer, item.Source, "Preview", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, item.Source, "Preview", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             if (item.PredictedAction != null)
             {
                 rightsManagementWriter = RightsManagementWriter.GetOrCreate("RightsManagementLicenseData", "http://schemas.microsoft.com/exchange/services/2006/types");
@@ -398,11 +398,11 @@ namespace AlsaVia.Exchange
             }
             if (item.HasPredictedAction)
             {
-                ValueWriter.method_8(writer, item.PredictedActionType, "NextPredictedAction", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                ValueWriter.WriteEnum(writer, item.PredictedActionType, "NextPredictedAction", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             }
             if (item.HasSuggestedAction)
             {
-                ValueWriter.method_8(writer, item.SuggestedAction, "GroupingAction", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                ValueWriter.WriteEnum(writer, item.SuggestedAction, "GroupingAction", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             }
             // A null array omits PredictedActionReasons. Otherwise every enum value is written in
             // order as a PredictedActionReason child, with duplicates kept.
@@ -413,21 +413,21 @@ namespace AlsaVia.Exchange
                 for (int i = 0; i < reasons.Length; i++)
                 {
                     PredictedActionReasonType value2 = reasons[i];
-                    ValueWriter.method_8(writer, value2, "PredictedActionReason", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                    ValueWriter.WriteEnum(writer, value2, "PredictedActionReason", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
                 }
                 writer.WriteEndElement();
             }
             if (item.IsPhishing)
             {
-                ValueWriter.method_4(writer, item.IsJunk, "IsClutter", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                ValueWriter.WriteBoolean(writer, item.IsJunk, "IsClutter", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             }
             if (item.IsBlocked)
             {
-                ValueWriter.method_4(writer, item.IsSpam, "BlockStatus", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                ValueWriter.WriteBoolean(writer, item.IsSpam, "BlockStatus", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             }
             if (item.IsArchived)
             {
-                ValueWriter.method_4(writer, item.IsQuarantined, "HasBlockedImages", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                ValueWriter.WriteBoolean(writer, item.IsQuarantined, "HasBlockedImages", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             }
             if (item.Summary != null)
             {
@@ -436,7 +436,7 @@ namespace AlsaVia.Exchange
             }
             if (item.HasIconIndex)
             {
-                ValueWriter.method_8(writer, item.IconIndex, "IconIndex", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                ValueWriter.WriteEnum(writer, item.IconIndex, "IconIndex", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             }
             // Closes the wrapper opened at the start of the method. It runs only under the same
             // condition as the opening call.

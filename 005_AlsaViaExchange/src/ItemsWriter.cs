@@ -1,19 +1,16 @@
 namespace AlsaVia.Exchange {
     using System.IO;
     using System.Xml;
-    using AlsaVia.Util.Text;
-    using AlsaVia.Util.Text.Xml;
-    using AlsaVia.Util.Collections;
 
     /// <summary>
     /// Writes an Items list from the request's Permissions entries, one Item element per entry.
     /// </summary>
     internal class ItemsWriter : ElementWriter<GetFolderPermissionsRequest> {
-    private BaseRequestWriter baseWriter;
+    private ExchangeElement2 baseWriter;
     private CreateItemSerializer itemWriter;
     // Constructor.
     public ItemsWriter(string elementName, string xmlNamespace) : base(elementName, xmlNamespace) {
-    baseWriter = BaseRequestWriter.smethod_0(null, xmlNamespace);
+    baseWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
     }
     // Methods.
     public static ItemsWriter Create(string elementName, string xmlNamespace) {
@@ -28,7 +25,7 @@ namespace AlsaVia.Exchange {
     if (ElementName != null) {
     writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName, XmlNamespace);
     }
-    baseWriter.method_0(writer, request);
+    baseWriter.WriteElement(writer, request);
     // Null Permissions omits Items; an empty collection writes an empty Items element.
     if (request.Permissions != null) {
     writer.WriteStartElement("m", "Items", "http://schemas.microsoft.com/exchange/services/2006/messages");

@@ -20,10 +20,8 @@ namespace AlsaVia.Exchange
                     return LegacyFreeBusyType.Tentative;
                 case "Busy":
                     return LegacyFreeBusyType.Busy;
-                // The text "OOF" maps to const_3, whose name differs from the text. Renaming
-                // either side needs this case kept in step.
                 case "OOF":
-                    return LegacyFreeBusyType.const_3;
+                    return LegacyFreeBusyType.OOF;
                 case "WorkingElsewhere":
                     return LegacyFreeBusyType.WorkingElsewhere;
                 case "NoData":

@@ -30,7 +30,7 @@ namespace AlsaVia.Exchange
             {
                 xmlWriter.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName, XmlNamespace);
             }
-            ValueWriter.method_8(xmlWriter, (Enum) idFormat.Format, "Format", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
+            ValueWriter.WriteEnum(xmlWriter, (Enum) idFormat.Format, "Format", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
             // Closes only the element opened above, keeping start and end tags paired.
             if (ElementName != null)
             {

@@ -33,9 +33,9 @@ namespace AlsaVia.Exchange
             {
                 writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(base.XmlNamespace), base.ElementName, base.XmlNamespace);
             }
-            ValueWriter.method_6(writer, holdInfo.Id, "HoldId", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, holdInfo.Id, "HoldId", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             // Name is written as Query.
-            ValueWriter.method_6(writer, holdInfo.Name, "Query", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, holdInfo.Name, "Query", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             // A null Mailboxes collection omits MailboxHoldStatuses. An empty one writes an empty
             // wrapper.
             if (holdInfo.Mailboxes != null)

@@ -4,8 +4,6 @@ namespace AlsaVia.Exchange
     using System.Xml;
 
     using AlsaVia.Exchange;
-    using AlsaVia.Util;
-    using AlsaVia.Util.Generic;
 
     /// <summary>
     /// Converts XML nodes to class objects. Backing code for web services.

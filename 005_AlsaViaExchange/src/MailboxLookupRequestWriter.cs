@@ -9,12 +9,12 @@ namespace AlsaVia.Exchange
 	/// </summary>
 	internal class MailboxLookupRequestWriter : ElementWriter<GetOofSettingsRequest> 
 	{
-		BaseRequestWriter requestWriter;
+		ExchangeElement2 requestWriter;
 		MailboxSerializer mailboxSerializer;
 
 		public MailboxLookupRequestWriter(string elementName, string xmlNamespace) : base(elementName, xmlNamespace) {
 			// The base request fields are written inline because the element name is null.
-			requestWriter = BaseRequestWriter.smethod_0(null, xmlNamespace);
+			requestWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
 		}
 
 public static MailboxLookupRequestWriter GetOrCreate(string elementName, string xmlNamespace) {
@@ -31,7 +31,7 @@ public static MailboxLookupRequestWriter GetOrCreate(string elementName, string 
                 xmlWriter.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName,
                                             XmlNamespace);
             }
-            requestWriter.method_0(xmlWriter, getImItemListTypeObject);
+            requestWriter.WriteElement(xmlWriter, getImItemListTypeObject);
             // A null Mailbox writes no Mailbox element.
             if (null != getImItemListTypeObject.Mailbox) {
                 mailboxSerializer = MailboxSerializer.GetOrCreate("Mailbox", "http://schemas.microsoft.com/exchange/services/2006/messages");

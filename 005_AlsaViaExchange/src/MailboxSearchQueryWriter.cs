@@ -12,14 +12,14 @@ namespace AlsaVia.Exchange
     internal class MailboxSearchQueryWriter : ElementWriter<ExportItemsRequest>
     {
         
-        private BaseRequestWriter baseWriter;
+        private ExchangeElement2 baseWriter;
         
         private UserMailboxWriter userMailboxWriter;
         
         public MailboxSearchQueryWriter(string elementName, string xmlNamespace) : 
                 base(elementName, xmlNamespace)
         {
-            this.baseWriter = BaseRequestWriter.GetOrCreate(null, xmlNamespace);
+            this.baseWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
         }
         
         public static MailboxSearchQueryWriter GetOrCreateMailboxSearchQuery(string elementName, string xmlNamespace)
@@ -39,7 +39,7 @@ namespace AlsaVia.Exchange
             {
                 writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace), this.ElementName, this.XmlNamespace);
             }
-            this.baseWriter.WriteBaseContent(writer, request);
+            this.baseWriter.WriteElement(writer, request);
             // ItemIds fill Mailboxes, MailboxIds fill Keywords, FolderIds fill Senders and
             // SenderAddresses fill Recipients. Swapping any of these sends the data under the
             // wrong element.

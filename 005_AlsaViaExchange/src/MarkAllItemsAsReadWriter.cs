@@ -11,7 +11,7 @@ namespace AlsaVia.Exchange
     internal class MarkAllItemsAsReadWriter : ElementWriter<FindMailboxItemsRequest>
     {
         
-        private BaseRequestWriter baseWriter;
+        private ExchangeElement2 baseWriter;
         
         private DistinguishedFolderIdSerializer distinguishedFolderIdWriter;
         
@@ -20,7 +20,7 @@ namespace AlsaVia.Exchange
         public MarkAllItemsAsReadWriter(string elementName, string xmlNamespace) : 
                 base(elementName, xmlNamespace)
         {
-            this.baseWriter = BaseRequestWriter.GetOrCreate(null, xmlNamespace);
+            this.baseWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
         }
         
         public static MarkAllItemsAsReadWriter GetOrCreateMarkAllItemsAsRead(string elementName, string xmlNamespace)
@@ -40,7 +40,7 @@ namespace AlsaVia.Exchange
             {
                 writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace), this.ElementName, this.XmlNamespace);
             }
-            this.baseWriter.WriteBaseContent(writer, request);
+            this.baseWriter.WriteElement(writer, request);
             // ReadFlag comes from IncludeSubfolders and SuppressReadReceipts from IncludeDeleted.
             // This is the mapping the server receives, whatever the property names suggest.
             ValueWriter.WriteBoolean(writer, request.IncludeSubfolders, "ReadFlag", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);

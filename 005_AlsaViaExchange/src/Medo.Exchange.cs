@@ -121,7 +121,7 @@ namespace AlsaVia.Exchange {
                 // with the wrong element name, so it fails before anything inside the loop is
                 // written. Note that the outer start element may already have been written when
                 // this throws.
-                if (choices.Responses.Length != choices.ItemsElementName.Length) {
+                if (choices.Responses.Length != choices.ResponseKinds.Length) {
                     throw new System.InvalidOperationException("Element and its metadata element have different lengths.");
                 }
                 for (int i = 0; i < choices.Responses.Length; i++) {
@@ -130,7 +130,7 @@ namespace AlsaVia.Exchange {
                     // and moves on without an error. A new ItemsChoiceType4 member therefore needs
                     // its own case here, or its responses disappear from the output without any
                     // sign.
-                    switch (choices.ItemsElementName[i]) {
+                    switch (choices.ResponseKinds[i]) {
                     case ItemsChoiceType4.ApplyConversationActionResponseMessage:
                         WritePlain(writer, "ApplyConversationActionResponseMessage", response);
                         break;

@@ -34,7 +34,7 @@ namespace AlsaVia.Exchange
       if (instance == null)
       {
         instance = new MeetingProposalReader(elementName);
-        ElementObjectRegistry.RegisterElement<MeetingProposalReader>(instance);
+        ElementObjectRegistry.RegisterElement(instance);
       }
 
       return instance;

@@ -45,12 +45,12 @@ namespace AlsaVia.Exchange
             if (occurrence.HasOriginalStart == true)
             {
                 // OriginalStart2 is written under the ProposedStart element name.
-                ValueWriter.method_5(writer, occurrence.OriginalStart2, "ProposedStart", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                ValueWriter.WriteDateTime(writer, occurrence.OriginalStart2, "ProposedStart", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             }
             // Each time is gated by its own switch, so either one can appear without the other.
             if (occurrence.HasNewStart == true)
             {
-                ValueWriter.method_5(writer, occurrence.NewStart, "ProposedEnd", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                ValueWriter.WriteDateTime(writer, occurrence.NewStart, "ProposedEnd", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             }
             if (ElementName != null)
             {

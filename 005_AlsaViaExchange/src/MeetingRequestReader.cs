@@ -46,7 +46,7 @@ namespace AlsaVia.Exchange
       if (instance == null)
       {
         instance = new MeetingRequestReader(elementName);
-        ElementObjectRegistry.RegisterElement<MeetingRequestReader>(instance);
+        ElementObjectRegistry.RegisterElement(instance);
       }
 
       return instance;

@@ -52,18 +52,18 @@ namespace AlsaVia.Exchange
                 writer.WriteEndElement();
             }
             // Street, City and PostalCode go to Location, Subject and MeetingString respectively.
-            ValueWriter.method_6(writer, entry.Street, "Location", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            ValueWriter.method_6(writer, entry.City, "Subject", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            ValueWriter.method_6(writer, entry.PostalCode, "MeetingString", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, entry.Street, "Location", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, entry.City, "Subject", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, entry.PostalCode, "MeetingString", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             // StartTime and EndTime are written only when their Is…Set flag is true, so a default
             // time value is never emitted on its own.
             if (entry.IsStartSet)
             {
-                ValueWriter.method_5(writer, entry.StartTime, "StartTime", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                ValueWriter.WriteDateTime(writer, entry.StartTime, "StartTime", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             }
             if (entry.IsEndSet)
             {
-                ValueWriter.method_5(writer, entry.EndTime, "EndTime", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                ValueWriter.WriteDateTime(writer, entry.EndTime, "EndTime", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             }
             if (base.ElementName != null)
             {

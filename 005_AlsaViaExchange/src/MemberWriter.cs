@@ -35,7 +35,7 @@ namespace AlsaVia.Exchange
             }
             // Role is written as Key using WriteOptions.NameOnly, unlike the Default2 used for the
             // other children.
-            ValueWriter.method_6(writer, member.Role, "Key", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
+            ValueWriter.WriteNullableString(writer, member.Role, "Key", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
             // A null Mailbox skips the nested element entirely.
             if (member.Mailbox != null)
             {
@@ -45,7 +45,7 @@ namespace AlsaVia.Exchange
             // Status is written only when IsStatusSet is true.
             if (member.IsStatusSet)
             {
-                ValueWriter.method_8(writer, member.Status, "Status", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                ValueWriter.WriteEnum(writer, member.Status, "Status", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             }
             if (base.ElementName != null)
             {

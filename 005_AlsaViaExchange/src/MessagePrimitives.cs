@@ -12,7 +12,7 @@ namespace AlsaVia.Exchange {
 	/// </summary>
 	internal class PhoneCallSerializer : ElementWriter<SetClientExtensionRequest>
 	{
-		BaseRequestWriter baseWriter = null;
+		ExchangeElement2 baseWriter = null;
 		PhoneCallIdSerializer phoneCallIdWriter = null;
 
 		public PhoneCallSerializer( string elementName, string xmlNamespace )
@@ -20,7 +20,7 @@ namespace AlsaVia.Exchange {
 		{
 			// The base writer is created with a null element name, so it emits its content inside
 			// this element instead of adding a wrapper of its own.
-			baseWriter = BaseRequestWriter.GetOrCreate( null, xmlNamespace );
+			baseWriter = ExchangeElement2.GetOrCreate( null, xmlNamespace );
 		}
 
 		public static PhoneCallSerializer GetOrCreate( string elementName, string xmlNamespace )
@@ -49,7 +49,7 @@ namespace AlsaVia.Exchange {
 
 			// Base content is written first. Every child written afterwards follows it in document
 			// order, and the schema sequence depends on that order.
-			baseWriter.WriteBaseContent( writer, valueList );
+			baseWriter.WriteElement( writer, valueList );
 
 			if( valueList.Extension != null )
 			{
@@ -72,13 +72,13 @@ namespace AlsaVia.Exchange {
 	/// </summary>
 	internal class PlayOnPhoneSerializer : ElementWriter<GetAttachmentContentRequest>
 	{
-		BaseRequestWriter baseWriter = null;
+		ExchangeElement2 baseWriter = null;
 		ItemIdWriter itemIdWriter = null;
 
 		public PlayOnPhoneSerializer( string elementName, string xmlNamespace )
 			: base( elementName, xmlNamespace )
 		{
-			baseWriter = BaseRequestWriter.GetOrCreate( null, xmlNamespace );
+			baseWriter = ExchangeElement2.GetOrCreate( null, xmlNamespace );
 		}
 
 		public static PlayOnPhoneSerializer GetOrCreate( string elementName, string xmlNamespace )
@@ -100,7 +100,7 @@ namespace AlsaVia.Exchange {
 				writer.WriteStartElement( XmlNamespaceRegistry.GetPrefixForNamespace( this.XmlNamespace ), this.ElementName, this.XmlNamespace );
 			}
 
-			baseWriter.WriteBaseContent( writer, valueList );
+			baseWriter.WriteElement( writer, valueList );
 
 			if( valueList.Attachment != null )
 			{
@@ -122,13 +122,13 @@ namespace AlsaVia.Exchange {
 	/// </summary>
 	internal class MailTipsSerializer2 : ElementWriter<GetMailTipsRequest>
 	{
-		BaseRequestWriter baseWriter = null;
+		ExchangeElement2 baseWriter = null;
 		MailboxSerializer mailboxWriter = null;
 
 		public MailTipsSerializer2( string elementName, string xmlNamespace )
 			: base( elementName, xmlNamespace )
 		{
-			baseWriter = BaseRequestWriter.GetOrCreate( null, xmlNamespace );
+			baseWriter = ExchangeElement2.GetOrCreate( null, xmlNamespace );
 		}
 
 		public static MailTipsSerializer2 GetOrCreate( string elementName, string xmlNamespace )
@@ -150,7 +150,7 @@ namespace AlsaVia.Exchange {
 				writer.WriteStartElement( XmlNamespaceRegistry.GetPrefixForNamespace( this.XmlNamespace ), this.ElementName, this.XmlNamespace );
 			}
 
-			baseWriter.WriteBaseContent( writer, valueList );
+			baseWriter.WriteElement( writer, valueList );
 
 			if( valueList.Sender != null )
 			{
@@ -191,14 +191,14 @@ namespace AlsaVia.Exchange {
 	/// </summary>
 	internal class ResolveNamesSerializer : ElementWriter<ResolveNamesRequest>
 	{
-		BaseRequestWriter baseWriter = null;
+		ExchangeElement2 baseWriter = null;
 		DistinguishedFolderIdSerializer distinguishedFolderIdWriter = null;
 		ItemIdentitySerializer folderIdWriter = null;
 
 		public ResolveNamesSerializer( string elementName, string xmlNamespace )
 			: base( elementName, xmlNamespace )
 		{
-			baseWriter = BaseRequestWriter.GetOrCreate( null, xmlNamespace );
+			baseWriter = ExchangeElement2.GetOrCreate( null, xmlNamespace );
 		}
 
 		public static ResolveNamesSerializer GetOrCreate( string elementName, string xmlNamespace )
@@ -220,7 +220,7 @@ namespace AlsaVia.Exchange {
 				writer.WriteStartElement( XmlNamespaceRegistry.GetPrefixForNamespace( this.XmlNamespace ), this.ElementName, this.XmlNamespace );
 			}
 
-			baseWriter.WriteBaseContent( writer, valueList );
+			baseWriter.WriteElement( writer, valueList );
 
 			ValueWriter.WriteBoolean( writer, valueList.ReturnFullContactData, "ReturnFullContactData", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.NameOnly );
 
@@ -270,12 +270,12 @@ namespace AlsaVia.Exchange {
 	/// </summary>
 	internal class MailboxSmtpAddressSerializer : ElementWriter<GetPersonaRequest>
 	{
-		BaseRequestWriter baseWriter = null;
+		ExchangeElement2 baseWriter = null;
 
 		public MailboxSmtpAddressSerializer( string elementName, string xmlNamespace )
 			: base( elementName, xmlNamespace )
 		{
-			baseWriter = BaseRequestWriter.GetOrCreate( null, xmlNamespace );
+			baseWriter = ExchangeElement2.GetOrCreate( null, xmlNamespace );
 		}
 
 		public static MailboxSmtpAddressSerializer GetOrCreate( string elementName, string xmlNamespace )
@@ -297,7 +297,7 @@ namespace AlsaVia.Exchange {
 				writer.WriteStartElement( XmlNamespaceRegistry.GetPrefixForNamespace( this.XmlNamespace ), this.ElementName, this.XmlNamespace );
 			}
 
-			baseWriter.WriteBaseContent( writer, valueList );
+			baseWriter.WriteElement( writer, valueList );
 
 			ValueWriter.WriteString( writer, valueList.PersonaId, "MailboxSmtpAddress", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2 );
 
@@ -314,13 +314,13 @@ namespace AlsaVia.Exchange {
 	/// </summary>
 	internal class TokenRequestsSerializer : ElementWriter<GetServiceOwnerRequest>
 	{
-		BaseRequestWriter baseWriter = null;
+		ExchangeElement2 baseWriter = null;
 		ClientAccessTokenSerializer2 tokenWriter = null;
 
 		public TokenRequestsSerializer( string elementName, string xmlNamespace )
 			: base( elementName, xmlNamespace )
 		{
-			baseWriter = BaseRequestWriter.GetOrCreate( null, xmlNamespace );
+			baseWriter = ExchangeElement2.GetOrCreate( null, xmlNamespace );
 		}
 
 		public static TokenRequestsSerializer GetOrCreate( string elementName, string xmlNamespace )
@@ -342,7 +342,7 @@ namespace AlsaVia.Exchange {
 				writer.WriteStartElement( XmlNamespaceRegistry.GetPrefixForNamespace( this.XmlNamespace ), this.ElementName, this.XmlNamespace );
 			}
 
-			baseWriter.WriteBaseContent( writer, valueList );
+			baseWriter.WriteElement( writer, valueList );
 
 			if( valueList.Owners != null )
 			{
@@ -368,14 +368,14 @@ namespace AlsaVia.Exchange {
 	/// </summary>
 	internal class AttachmentsShapeSerializer : ElementWriter<FindCategoryRequest>
 	{
-		BaseRequestWriter baseWriter = null;
+		ExchangeElement2 baseWriter = null;
 		ItemResponseShapeSerializer shapeWriter = null;
 		ItemIdOnlyWriter attachmentWriter = null;
 
 		public AttachmentsShapeSerializer( string elementName, string xmlNamespace )
 			: base( elementName, xmlNamespace )
 		{
-			baseWriter = BaseRequestWriter.GetOrCreate( null, xmlNamespace );
+			baseWriter = ExchangeElement2.GetOrCreate( null, xmlNamespace );
 		}
 
 		public static AttachmentsShapeSerializer GetOrCreate( string elementName, string xmlNamespace )
@@ -397,7 +397,7 @@ namespace AlsaVia.Exchange {
 				writer.WriteStartElement( XmlNamespaceRegistry.GetPrefixForNamespace( this.XmlNamespace ), this.ElementName, this.XmlNamespace );
 			}
 
-			baseWriter.WriteBaseContent( writer, valueList );
+			baseWriter.WriteElement( writer, valueList );
 
 			if( valueList.Paging != null )
 			{
@@ -432,12 +432,12 @@ namespace AlsaVia.Exchange {
 	/// </summary>
 	internal class PropertiesSerializer : ElementWriter<GetRoleRequest>
 	{
-		BaseRequestWriter baseWriter = null;
+		ExchangeElement2 baseWriter = null;
 
 		public PropertiesSerializer( string elementName, string xmlNamespace )
 			: base( elementName, xmlNamespace )
 		{
-			baseWriter = BaseRequestWriter.GetOrCreate( null, xmlNamespace );
+			baseWriter = ExchangeElement2.GetOrCreate( null, xmlNamespace );
 		}
 
 		public static PropertiesSerializer GetOrCreate( string elementName, string xmlNamespace )
@@ -459,7 +459,7 @@ namespace AlsaVia.Exchange {
 				writer.WriteStartElement( XmlNamespaceRegistry.GetPrefixForNamespace( this.XmlNamespace ), this.ElementName, this.XmlNamespace );
 			}
 
-			baseWriter.WriteBaseContent( writer, valueList );
+			baseWriter.WriteElement( writer, valueList );
 
 			if( valueList.RoleNames != null )
 			{
@@ -487,12 +487,12 @@ namespace AlsaVia.Exchange {
 	/// </summary>
 	internal class ExternalDirectoryObjectIdSerializer : ElementWriter<GetAvailabilityRequest>
 	{
-		BaseRequestWriter baseWriter = null;
+		ExchangeElement2 baseWriter = null;
 
 		public ExternalDirectoryObjectIdSerializer( string elementName, string xmlNamespace )
 			: base( elementName, xmlNamespace )
 		{
-			baseWriter = BaseRequestWriter.GetOrCreate( null, xmlNamespace );
+			baseWriter = ExchangeElement2.GetOrCreate( null, xmlNamespace );
 		}
 
 		public static ExternalDirectoryObjectIdSerializer GetOrCreate( string elementName, string xmlNamespace )
@@ -514,7 +514,7 @@ namespace AlsaVia.Exchange {
 				writer.WriteStartElement( XmlNamespaceRegistry.GetPrefixForNamespace( this.XmlNamespace ), this.ElementName, this.XmlNamespace );
 			}
 
-			baseWriter.WriteBaseContent( writer, valueList );
+			baseWriter.WriteElement( writer, valueList );
 
 			ValueWriter.WriteString( writer, valueList.Mailbox, "ExternalDirectoryObjectId", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2 );
 
@@ -530,14 +530,14 @@ namespace AlsaVia.Exchange {
 	/// </summary>
 	internal class ConversationAssociationSerializer : ElementWriter<GetAppSubscriptionRequest>
 	{
-		BaseRequestWriter baseWriter = null;
+		ExchangeElement2 baseWriter = null;
 		GroupMembershipWriter associationWriter = null;
 		MailboxInfoSerializer masterWriter = null;
 
 		public ConversationAssociationSerializer( string elementName, string xmlNamespace )
 			: base( elementName, xmlNamespace )
 		{
-			baseWriter = BaseRequestWriter.GetOrCreate( null, xmlNamespace );
+			baseWriter = ExchangeElement2.GetOrCreate( null, xmlNamespace );
 		}
 
 		public static ConversationAssociationSerializer GetOrCreate( string elementName, string xmlNamespace )
@@ -559,7 +559,7 @@ namespace AlsaVia.Exchange {
 				writer.WriteStartElement( XmlNamespaceRegistry.GetPrefixForNamespace( this.XmlNamespace ), this.ElementName, this.XmlNamespace );
 			}
 
-			baseWriter.WriteBaseContent( writer, valueList );
+			baseWriter.WriteElement( writer, valueList );
 
 			if( valueList.Subscription != null )
 			{
@@ -587,14 +587,14 @@ namespace AlsaVia.Exchange {
 	/// </summary>
 	internal class PersonaSerializer : ElementWriter<GetMailboxPolicyRequest>
 	{
-		BaseRequestWriter baseWriter = null;
+		ExchangeElement2 baseWriter = null;
 		ItemIdWriter personaIdWriter = null;
 		MailboxSerializer mailboxWriter = null;
 
 		public PersonaSerializer( string elementName, string xmlNamespace )
 			: base( elementName, xmlNamespace )
 		{
-			baseWriter = BaseRequestWriter.GetOrCreate( null, xmlNamespace );
+			baseWriter = ExchangeElement2.GetOrCreate( null, xmlNamespace );
 		}
 
 		public static PersonaSerializer GetOrCreate( string elementName, string xmlNamespace )
@@ -616,7 +616,7 @@ namespace AlsaVia.Exchange {
 				writer.WriteStartElement( XmlNamespaceRegistry.GetPrefixForNamespace( this.XmlNamespace ), this.ElementName, this.XmlNamespace );
 			}
 
-			baseWriter.WriteBaseContent( writer, valueList );
+			baseWriter.WriteElement( writer, valueList );
 
 			if( valueList.PolicyShape != null )
 			{
@@ -643,7 +643,7 @@ namespace AlsaVia.Exchange {
 	/// </summary>
 	internal class CreateAttachmentSerializer : ElementWriter<GetItemInfoRequest>
 	{
-		BaseRequestWriter baseWriter = null;
+		ExchangeElement2 baseWriter = null;
 		ItemIdWriter parentItemIdWriter = null;
 		ContactPhotoAttachmentSerializer fileAttachmentWriter = null;
 		ItemAttachmentSerializer itemAttachmentWriter = null;
@@ -651,7 +651,7 @@ namespace AlsaVia.Exchange {
 		public CreateAttachmentSerializer( string elementName, string xmlNamespace )
 			: base( elementName, xmlNamespace )
 		{
-			baseWriter = BaseRequestWriter.GetOrCreate( null, xmlNamespace );
+			baseWriter = ExchangeElement2.GetOrCreate( null, xmlNamespace );
 		}
 
 		public static CreateAttachmentSerializer GetOrCreate( string elementName, string xmlNamespace )
@@ -673,7 +673,7 @@ namespace AlsaVia.Exchange {
 				writer.WriteStartElement( XmlNamespaceRegistry.GetPrefixForNamespace( this.XmlNamespace ), this.ElementName, this.XmlNamespace );
 			}
 
-			baseWriter.WriteBaseContent( writer, valueList );
+			baseWriter.WriteElement( writer, valueList );
 
 			if( valueList.ItemShape != null )
 			{
@@ -716,13 +716,13 @@ namespace AlsaVia.Exchange {
 	/// </summary>
 	internal class AttachmentIdsSerializer : ElementWriter<GetCategoryRequest>
 	{
-		BaseRequestWriter baseWriter = null;
+		ExchangeElement2 baseWriter = null;
 		ItemIdOnlyWriter attachmentWriter = null;
 
 		public AttachmentIdsSerializer( string elementName, string xmlNamespace )
 			: base( elementName, xmlNamespace )
 		{
-			baseWriter = BaseRequestWriter.GetOrCreate( null, xmlNamespace );
+			baseWriter = ExchangeElement2.GetOrCreate( null, xmlNamespace );
 		}
 
 		public static AttachmentIdsSerializer GetOrCreate( string elementName, string xmlNamespace )
@@ -744,7 +744,7 @@ namespace AlsaVia.Exchange {
 				writer.WriteStartElement( XmlNamespaceRegistry.GetPrefixForNamespace( this.XmlNamespace ), this.ElementName, this.XmlNamespace );
 			}
 
-			baseWriter.WriteBaseContent( writer, valueList );
+			baseWriter.WriteElement( writer, valueList );
 
 			if( valueList.Categories != null )
 			{
@@ -773,7 +773,7 @@ namespace AlsaVia.Exchange {
 	/// </summary>
 	internal class FindPeopleSerializer : ElementWriter<FindInsightsRequest>
 	{
-		BaseRequestWriter baseWriter = null;
+		ExchangeElement2 baseWriter = null;
 		ItemShapeWriter personaShapeWriter = null;
 		OffsetBasePointSerializer pageViewWriter = null;
 		RestrictionWriter restrictionWriter = null;
@@ -783,7 +783,7 @@ namespace AlsaVia.Exchange {
 		public FindPeopleSerializer( string elementName, string xmlNamespace )
 			: base( elementName, xmlNamespace )
 		{
-			baseWriter = BaseRequestWriter.GetOrCreate( null, xmlNamespace );
+			baseWriter = ExchangeElement2.GetOrCreate( null, xmlNamespace );
 		}
 
 		public static FindPeopleSerializer GetOrCreate( string elementName, string xmlNamespace )
@@ -805,7 +805,7 @@ namespace AlsaVia.Exchange {
 				writer.WriteStartElement( XmlNamespaceRegistry.GetPrefixForNamespace( this.XmlNamespace ), this.ElementName, this.XmlNamespace );
 			}
 
-			baseWriter.WriteBaseContent( writer, valueList );
+			baseWriter.WriteElement( writer, valueList );
 
 			if( valueList.Paging != null )
 			{
@@ -869,13 +869,13 @@ namespace AlsaVia.Exchange {
 	/// </summary>
 	internal class ConversationActionsSerializer : ElementWriter<GetStatisticsRequest>
 	{
-		BaseRequestWriter baseWriter = null;
+		ExchangeElement2 baseWriter = null;
 		ConversationActionWriter actionWriter = null;
 
 		public ConversationActionsSerializer( string elementName, string xmlNamespace )
 			: base( elementName, xmlNamespace )
 		{
-			baseWriter = BaseRequestWriter.GetOrCreate( null, xmlNamespace );
+			baseWriter = ExchangeElement2.GetOrCreate( null, xmlNamespace );
 		}
 
 		public static ConversationActionsSerializer GetOrCreate( string elementName, string xmlNamespace )
@@ -897,7 +897,7 @@ namespace AlsaVia.Exchange {
 				writer.WriteStartElement( XmlNamespaceRegistry.GetPrefixForNamespace( this.XmlNamespace ), this.ElementName, this.XmlNamespace );
 			}
 
-			baseWriter.WriteBaseContent( writer, valueList );
+			baseWriter.WriteElement( writer, valueList );
 
 			if( valueList.Statistics != null )
 			{
@@ -926,7 +926,7 @@ namespace AlsaVia.Exchange {
 	/// </summary>
 	internal class FindConversationSerializer : ElementWriter<FindConversationsRequest>
 	{
-		BaseRequestWriter baseWriter = null;
+		ExchangeElement2 baseWriter = null;
 		OffsetBasePointSerializer indexedViewWriter = null;
 		IndexedPagingWriter seekViewWriter = null;
 		SortOrderWriter sortWriter = null;
@@ -937,7 +937,7 @@ namespace AlsaVia.Exchange {
 		public FindConversationSerializer( string elementName, string xmlNamespace )
 			: base( elementName, xmlNamespace )
 		{
-			baseWriter = BaseRequestWriter.GetOrCreate( null, xmlNamespace );
+			baseWriter = ExchangeElement2.GetOrCreate( null, xmlNamespace );
 		}
 
 		public static FindConversationSerializer GetOrCreate( string elementName, string xmlNamespace )
@@ -959,7 +959,7 @@ namespace AlsaVia.Exchange {
 				writer.WriteStartElement( XmlNamespaceRegistry.GetPrefixForNamespace( this.XmlNamespace ), this.ElementName, this.XmlNamespace );
 			}
 
-			baseWriter.WriteBaseContent( writer, valueList );
+			baseWriter.WriteElement( writer, valueList );
 
 			// Traversal is emitted only when IncludeArchive is true, and ViewFilter only when
 			// IncludeDuplicates is true. Clearing those flags drops the elements even if the enum

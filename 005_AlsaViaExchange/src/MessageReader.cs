@@ -2,7 +2,6 @@ using System;
 using System.Xml;
 using System.Runtime.CompilerServices;
 using System.Collections.Generic;
-using AlsaVia.Util;
 
 namespace AlsaVia.Exchange
 {

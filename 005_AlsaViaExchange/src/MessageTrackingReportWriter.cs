@@ -1,6 +1,5 @@
 using System.Xml;
 using System.Xml.Serialization;
-using AlsaVia.Util.Extension;
 namespace AlsaVia.Exchange
 {
     internal class MessageTrackingReportWriter : ElementWriter<RecipientGroup>
@@ -47,10 +46,10 @@ namespace AlsaVia.Exchange
                 this.mailboxSerializer.WriteXml(writer, report.Manager);
             }
             // Passing a null DisplayName is left to ValueWriter to handle.
-            ValueWriter.method_6(writer, report.DisplayName, "Subject", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, report.DisplayName, "Subject", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             if (report.IsCreatedSet)
             {
-                ValueWriter.method_5(writer, report.CreatedTime, "SubmitTime", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                ValueWriter.WriteDateTime(writer, report.CreatedTime, "SubmitTime", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             }
             if (report.Members != null)
             {

@@ -1,7 +1,6 @@
 using System;
 using System.Xml;
 using System.Xml.Serialization;
-using AlsaVia.Util.Extension;
 namespace AlsaVia.Exchange
 {
     internal class MessageTrackingSearchResponseWriter : ElementWriter<RecipientAliasResponse>
@@ -42,7 +41,7 @@ namespace AlsaVia.Exchange
                 writer.WriteStartElement("m", "Diagnostics", "http://schemas.microsoft.com/exchange/services/2006/messages");
                 foreach (string value in response.Errors)
                 {
-                    ValueWriter.method_6(writer, value, "String", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                    ValueWriter.WriteNullableString(writer, value, "String", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
                 }
                 writer.WriteEndElement();
             }
@@ -60,7 +59,7 @@ namespace AlsaVia.Exchange
             }
             // ExecutedSearchScope is written between the result list and Errors, and Cursor is
             // passed on even when it is null.
-            ValueWriter.method_6(writer, response.Cursor, "ExecutedSearchScope", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, response.Cursor, "ExecutedSearchScope", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
             if (response.Lists != null)
             {
                 writer.WriteStartElement("m", "Errors", "http://schemas.microsoft.com/exchange/services/2006/messages");

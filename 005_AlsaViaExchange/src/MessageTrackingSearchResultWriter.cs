@@ -1,6 +1,5 @@
 using System.Xml;
 using System.Xml.Serialization;
-using AlsaVia.Util.Extension;
 namespace AlsaVia.Exchange
 {
     internal class MessageTrackingSearchResultWriter : ElementWriter<RecipientAliasEntry>
@@ -35,7 +34,7 @@ namespace AlsaVia.Exchange
             {
                 writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace), this.ElementName, this.XmlNamespace);
             }
-            ValueWriter.method_6(writer, result.Name, "Subject", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, result.Name, "Subject", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             if (result.Mailbox != null)
             {
                 this.mailboxSerializer = MailboxSerializer.GetOrCreate("Sender", "http://schemas.microsoft.com/exchange/services/2006/types");
@@ -58,10 +57,10 @@ namespace AlsaVia.Exchange
                 }
                 writer.WriteEndElement();
             }
-            ValueWriter.method_5(writer, result.CreatedTime, "SubmittedTime", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            ValueWriter.method_6(writer, result.Alias, "MessageTrackingReportId", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            ValueWriter.method_6(writer, result.Address, "PreviousHopServer", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            ValueWriter.method_6(writer, result.Description, "FirstHopServer", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteDateTime(writer, result.CreatedTime, "SubmittedTime", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, result.Alias, "MessageTrackingReportId", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, result.Address, "PreviousHopServer", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, result.Description, "FirstHopServer", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             if (result.Aliases != null)
             {
                 writer.WriteStartElement("t", "Properties", "http://schemas.microsoft.com/exchange/services/2006/types");

@@ -1,8 +1,6 @@
 using AlsaVia.Exchange;
 using System.Xml;
-using AlsaVia.Common;
 using AlsaVia.Mime;
-using AlsaVia.Util;
 
 namespace AlsaVia.Exchange {
 	/// <summary>
@@ -10,13 +8,13 @@ namespace AlsaVia.Exchange {
 	/// reordering the calls changes the element order in the output.
 	/// </summary>
 	internal class MessageTrackingWriter : ElementWriter<FindMessageTrackingRequest> {
-		private BaseRequestWriter baseWriter;
+		private ExchangeElement2 baseWriter;
 		private MailboxSerializer mailboxSerializer;
 		private TrackingPropertyWriter propertyWriter;
 		public MessageTrackingWriter(string elementName, string xmlNamespace) : base(elementName, xmlNamespace) {
 			// The base writer gets a null element name, so it adds its content directly inside
 			// this element rather than wrapping it.
-			baseWriter = BaseRequestWriter.smethod_0(null, xmlNamespace);
+			baseWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
 		}
 
 		public static MessageTrackingWriter Create(string elementName, string xmlNamespace) {
@@ -36,11 +34,11 @@ namespace AlsaVia.Exchange {
 			if (ElementName != null) {
 				xmlWriter.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName, XmlNamespace);
 			}
-			baseWriter.method_0(xmlWriter, request);
+			baseWriter.WriteElement(xmlWriter, request);
 			// The property names and element names differ here (Sender goes to Scope, MessageId to
 			// Domain); keep this mapping as it stands.
-			ValueWriter.method_6(xmlWriter, request.Sender, "Scope", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
-			ValueWriter.method_6(xmlWriter, request.MessageId, "Domain", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
+			ValueWriter.WriteNullableString(xmlWriter, request.Sender, "Scope", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
+			ValueWriter.WriteNullableString(xmlWriter, request.MessageId, "Domain", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
 			if (request.FromRecipient != null) {
 				mailboxSerializer = MailboxSerializer.GetOrCreate("Sender", "http://schemas.microsoft.com/exchange/services/2006/messages");
 				mailboxSerializer.WriteXml(xmlWriter, request.FromRecipient);
@@ -53,22 +51,22 @@ namespace AlsaVia.Exchange {
 				mailboxSerializer = MailboxSerializer.GetOrCreate("Recipient", "http://schemas.microsoft.com/exchange/services/2006/messages");
 				mailboxSerializer.WriteXml(xmlWriter, request.OriginalRecipient);
 			}
-			ValueWriter.method_6(xmlWriter, request.Subject, "Subject", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
+			ValueWriter.WriteNullableString(xmlWriter, request.Subject, "Subject", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
 			// Dates are written only when their include flag is set, so an unset date never goes
 			// out as a default value.
 			if (request.IncludeStart) {
-				ValueWriter.method_5(xmlWriter, request.StartDate, "StartDateTime", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
+				ValueWriter.WriteDateTime(xmlWriter, request.StartDate, "StartDateTime", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
 			}
 			if (request.IncludeEnd) {
-				ValueWriter.method_5(xmlWriter, request.EndDate, "EndDateTime", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
+				ValueWriter.WriteDateTime(xmlWriter, request.EndDate, "EndDateTime", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
 			}
-			ValueWriter.method_6(xmlWriter, request.Status, "MessageId", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
+			ValueWriter.WriteNullableString(xmlWriter, request.Status, "MessageId", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
 			if (request.Server != null) {
 				mailboxSerializer = MailboxSerializer.GetOrCreate("FederatedDeliveryMailbox", "http://schemas.microsoft.com/exchange/services/2006/messages");
 				mailboxSerializer.WriteXml(xmlWriter, request.Server);
 			}
-			ValueWriter.method_6(xmlWriter, request.EventType, "DiagnosticsLevel", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
-			ValueWriter.method_6(xmlWriter, request.Direction, "ServerHint", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
+			ValueWriter.WriteNullableString(xmlWriter, request.EventType, "DiagnosticsLevel", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
+			ValueWriter.WriteNullableString(xmlWriter, request.Direction, "ServerHint", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
 			// A null list writes no Properties element, while an empty list writes an empty one.
 			if (request.Attachments != null) {
 				xmlWriter.WriteStartElement("m", "Properties", "http://schemas.microsoft.com/exchange/services/2006/messages");

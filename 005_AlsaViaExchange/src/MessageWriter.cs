@@ -102,14 +102,14 @@ namespace AlsaVia.Exchange
             // The bool is written only when the separate switch is true.
             if (message.IsMeeting)
             {
-                ValueWriter.method_4(writer, message.IsAllDayEvent, "IsReadReceiptRequested", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                ValueWriter.WriteBoolean(writer, message.IsAllDayEvent, "IsReadReceiptRequested", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             }
             if (message.IsRecurring)
             {
-                ValueWriter.method_4(writer, message.IsCancelled, "IsDeliveryReceiptRequested", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                ValueWriter.WriteBoolean(writer, message.IsCancelled, "IsDeliveryReceiptRequested", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             }
-            ValueWriter.method_7(writer, message.MeetingTimeZone, "ConversationIndex", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            ValueWriter.method_6(writer, message.Location2, "ConversationTopic", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteBytes(writer, message.MeetingTimeZone, "ConversationIndex", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, message.Location2, "ConversationTopic", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             // SenderSerializer is reused for Sender, From, ReceivedBy and ReceivedRepresenting.
             // Only the name passed to GetCached tells them apart.
             if (message.End != null)
@@ -117,16 +117,16 @@ namespace AlsaVia.Exchange
                 senderSerializer = SenderSerializer.GetCached("From", "http://schemas.microsoft.com/exchange/services/2006/types");
                 senderSerializer.WriteXml(writer, message.End);
             }
-            ValueWriter.method_6(writer, message.AppointmentState, "InternetMessageId", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, message.AppointmentState, "InternetMessageId", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             if (message.IsOrganizerFlag)
             {
-                ValueWriter.method_4(writer, message.IsResponseRequestedFlag, "IsRead", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                ValueWriter.WriteBoolean(writer, message.IsResponseRequestedFlag, "IsRead", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             }
             if (message.IsFreeBusyVisible)
             {
-                ValueWriter.method_4(writer, message.IsDelegated, "IsResponseRequested", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                ValueWriter.WriteBoolean(writer, message.IsDelegated, "IsResponseRequested", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             }
-            ValueWriter.method_6(writer, message.UID, "References", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, message.UID, "References", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             // A null Delegates array omits ReplyTo. An empty array writes an empty ReplyTo.
             if (message.Delegates != null)
             {

@@ -34,17 +34,17 @@ namespace AlsaVia.Exchange {
 		}
 
 		/// <summary>
-		/// Works on the node xmlReader is on at entry and keeps going until method_4 returns false.
+		/// Works on the node xmlReader is on at entry and keeps going until CanReadElement returns false.
 		/// The reader is left wherever that last call puts it.
 		/// </summary>
 		public override void ReadContent(XmlReader xmlReader, ResponseKindI response) {
-			// When method_0 reports true, method_1 is applied once before any node is forwarded.
-			// This runs apart from the per-node Boolean_0 check inside the loop.
-			if (method_0(xmlReader)) {
-				method_1(xmlReader);
+			// When ReadUntilElement reports true, AdvanceReader is applied once before any node is forwarded.
+			// This runs apart from the per-node HasElementName check inside the loop.
+			if (ReadUntilElement(xmlReader)) {
+				AdvanceReader(xmlReader);
 			}
-			// A do-while makes the node current at entry get examined before method_4 is first
-			// called. An element or attribute there is forwarded even if method_4 would return
+			// A do-while makes the node current at entry get examined before CanReadElement is first
+			// called. An element or attribute there is forwarded even if CanReadElement would return
 			// false at once.
 			do {
 				// Only element and attribute nodes go to the body reader. Text, whitespace,
@@ -55,12 +55,12 @@ namespace AlsaVia.Exchange {
 					// class sets nothing on it itself.
 					bodyReader.ReadContent(xmlReader, response);
 				}
-				// Boolean_0 is tested after every node, forwarded or not. So method_1 can run once
+				// HasElementName is tested after every node, forwarded or not. So AdvanceReader can run once
 				// per pass of the loop, not only in the check before the loop.
-				if (Boolean_0) {
-					method_1(xmlReader);
+				if (HasElementName) {
+					AdvanceReader(xmlReader);
 				}
-			} while (method_4(xmlReader));
+			} while (CanReadElement(xmlReader));
 		}
 	}
 
@@ -85,17 +85,17 @@ namespace AlsaVia.Exchange {
 		}
 
 		public override void ReadContent(XmlReader xmlReader, ResponseKindII response) {
-			if (method_0(xmlReader)) {
-				method_1(xmlReader);
+			if (ReadUntilElement(xmlReader)) {
+				AdvanceReader(xmlReader);
 			}
 			do {
 				if (xmlReader.NodeType == XmlNodeType.Element || xmlReader.NodeType == XmlNodeType.Attribute) {
 					bodyReader.ReadContent(xmlReader, response);
 				}
-				if (Boolean_0) {
-					method_1(xmlReader);
+				if (HasElementName) {
+					AdvanceReader(xmlReader);
 				}
-			} while (method_4(xmlReader));
+			} while (CanReadElement(xmlReader));
 		}
 	}
 
@@ -119,17 +119,17 @@ namespace AlsaVia.Exchange {
 		}
 
 		public override void ReadContent(XmlReader xmlReader, ResponseKindIII response) {
-			if (method_0(xmlReader)) {
-				method_1(xmlReader);
+			if (ReadUntilElement(xmlReader)) {
+				AdvanceReader(xmlReader);
 			}
 			do {
 				if (xmlReader.NodeType == XmlNodeType.Element || xmlReader.NodeType == XmlNodeType.Attribute) {
 					bodyReader.ReadContent(xmlReader, response);
 				}
-				if (Boolean_0) {
-					method_1(xmlReader);
+				if (HasElementName) {
+					AdvanceReader(xmlReader);
 				}
-			} while (method_4(xmlReader));
+			} while (CanReadElement(xmlReader));
 		}
 	}
 
@@ -153,17 +153,17 @@ namespace AlsaVia.Exchange {
 		}
 
 		public override void ReadContent(XmlReader xmlReader, ResponseKindIV response) {
-			if (method_0(xmlReader)) {
-				method_1(xmlReader);
+			if (ReadUntilElement(xmlReader)) {
+				AdvanceReader(xmlReader);
 			}
 			do {
 				if (xmlReader.NodeType == XmlNodeType.Element || xmlReader.NodeType == XmlNodeType.Attribute) {
 					bodyReader.ReadContent(xmlReader, response);
 				}
-				if (Boolean_0) {
-					method_1(xmlReader);
+				if (HasElementName) {
+					AdvanceReader(xmlReader);
 				}
-			} while (method_4(xmlReader));
+			} while (CanReadElement(xmlReader));
 		}
 	}
 
@@ -187,17 +187,17 @@ namespace AlsaVia.Exchange {
 		}
 
 		public override void ReadContent(XmlReader xmlReader, ResponseKindV response) {
-			if (method_0(xmlReader)) {
-				method_1(xmlReader);
+			if (ReadUntilElement(xmlReader)) {
+				AdvanceReader(xmlReader);
 			}
 			do {
 				if (xmlReader.NodeType == XmlNodeType.Element || xmlReader.NodeType == XmlNodeType.Attribute) {
 					bodyReader.ReadContent(xmlReader, response);
 				}
-				if (Boolean_0) {
-					method_1(xmlReader);
+				if (HasElementName) {
+					AdvanceReader(xmlReader);
 				}
-			} while (method_4(xmlReader));
+			} while (CanReadElement(xmlReader));
 		}
 	}
 
@@ -221,17 +221,17 @@ namespace AlsaVia.Exchange {
 		}
 
 		public override void ReadContent(XmlReader xmlReader, ResponseKindVI response) {
-			if (method_0(xmlReader)) {
-				method_1(xmlReader);
+			if (ReadUntilElement(xmlReader)) {
+				AdvanceReader(xmlReader);
 			}
 			do {
 				if (xmlReader.NodeType == XmlNodeType.Element || xmlReader.NodeType == XmlNodeType.Attribute) {
 					bodyReader.ReadContent(xmlReader, response);
 				}
-				if (Boolean_0) {
-					method_1(xmlReader);
+				if (HasElementName) {
+					AdvanceReader(xmlReader);
 				}
-			} while (method_4(xmlReader));
+			} while (CanReadElement(xmlReader));
 		}
 	}
 
@@ -255,17 +255,17 @@ namespace AlsaVia.Exchange {
 		}
 
 		public override void ReadContent(XmlReader xmlReader, ResponseKindVII response) {
-			if (method_0(xmlReader)) {
-				method_1(xmlReader);
+			if (ReadUntilElement(xmlReader)) {
+				AdvanceReader(xmlReader);
 			}
 			do {
 				if (xmlReader.NodeType == XmlNodeType.Element || xmlReader.NodeType == XmlNodeType.Attribute) {
 					bodyReader.ReadContent(xmlReader, response);
 				}
-				if (Boolean_0) {
-					method_1(xmlReader);
+				if (HasElementName) {
+					AdvanceReader(xmlReader);
 				}
-			} while (method_4(xmlReader));
+			} while (CanReadElement(xmlReader));
 		}
 	}
 
@@ -289,17 +289,17 @@ namespace AlsaVia.Exchange {
 		}
 
 		public override void ReadContent(XmlReader xmlReader, ResponseKindVIII response) {
-			if (method_0(xmlReader)) {
-				method_1(xmlReader);
+			if (ReadUntilElement(xmlReader)) {
+				AdvanceReader(xmlReader);
 			}
 			do {
 				if (xmlReader.NodeType == XmlNodeType.Element || xmlReader.NodeType == XmlNodeType.Attribute) {
 					bodyReader.ReadContent(xmlReader, response);
 				}
-				if (Boolean_0) {
-					method_1(xmlReader);
+				if (HasElementName) {
+					AdvanceReader(xmlReader);
 				}
-			} while (method_4(xmlReader));
+			} while (CanReadElement(xmlReader));
 		}
 	}
 
@@ -323,17 +323,17 @@ namespace AlsaVia.Exchange {
 		}
 
 		public override void ReadContent(XmlReader xmlReader, ResponseKindIX response) {
-			if (method_0(xmlReader)) {
-				method_1(xmlReader);
+			if (ReadUntilElement(xmlReader)) {
+				AdvanceReader(xmlReader);
 			}
 			do {
 				if (xmlReader.NodeType == XmlNodeType.Element || xmlReader.NodeType == XmlNodeType.Attribute) {
 					bodyReader.ReadContent(xmlReader, response);
 				}
-				if (Boolean_0) {
-					method_1(xmlReader);
+				if (HasElementName) {
+					AdvanceReader(xmlReader);
 				}
-			} while (method_4(xmlReader));
+			} while (CanReadElement(xmlReader));
 		}
 	}
 
@@ -357,17 +357,17 @@ namespace AlsaVia.Exchange {
 		}
 
 		public override void ReadContent(XmlReader xmlReader, ResponseKindX response) {
-			if (method_0(xmlReader)) {
-				method_1(xmlReader);
+			if (ReadUntilElement(xmlReader)) {
+				AdvanceReader(xmlReader);
 			}
 			do {
 				if (xmlReader.NodeType == XmlNodeType.Element || xmlReader.NodeType == XmlNodeType.Attribute) {
 					bodyReader.ReadContent(xmlReader, response);
 				}
-				if (Boolean_0) {
-					method_1(xmlReader);
+				if (HasElementName) {
+					AdvanceReader(xmlReader);
 				}
-			} while (method_4(xmlReader));
+			} while (CanReadElement(xmlReader));
 		}
 	}
 
@@ -391,17 +391,17 @@ namespace AlsaVia.Exchange {
 		}
 
 		public override void ReadContent(XmlReader xmlReader, ResponseKindXI response) {
-			if (method_0(xmlReader)) {
-				method_1(xmlReader);
+			if (ReadUntilElement(xmlReader)) {
+				AdvanceReader(xmlReader);
 			}
 			do {
 				if (xmlReader.NodeType == XmlNodeType.Element || xmlReader.NodeType == XmlNodeType.Attribute) {
 					bodyReader.ReadContent(xmlReader, response);
 				}
-				if (Boolean_0) {
-					method_1(xmlReader);
+				if (HasElementName) {
+					AdvanceReader(xmlReader);
 				}
-			} while (method_4(xmlReader));
+			} while (CanReadElement(xmlReader));
 		}
 	}
 
@@ -425,17 +425,17 @@ namespace AlsaVia.Exchange {
 		}
 
 		public override void ReadContent(XmlReader xmlReader, ResponseKindXII response) {
-			if (method_0(xmlReader)) {
-				method_1(xmlReader);
+			if (ReadUntilElement(xmlReader)) {
+				AdvanceReader(xmlReader);
 			}
 			do {
 				if (xmlReader.NodeType == XmlNodeType.Element || xmlReader.NodeType == XmlNodeType.Attribute) {
 					bodyReader.ReadContent(xmlReader, response);
 				}
-				if (Boolean_0) {
-					method_1(xmlReader);
+				if (HasElementName) {
+					AdvanceReader(xmlReader);
 				}
-			} while (method_4(xmlReader));
+			} while (CanReadElement(xmlReader));
 		}
 	}
 
@@ -459,17 +459,17 @@ namespace AlsaVia.Exchange {
 		}
 
 		public override void ReadContent(XmlReader xmlReader, ResponseKindXIII response) {
-			if (method_0(xmlReader)) {
-				method_1(xmlReader);
+			if (ReadUntilElement(xmlReader)) {
+				AdvanceReader(xmlReader);
 			}
 			do {
 				if (xmlReader.NodeType == XmlNodeType.Element || xmlReader.NodeType == XmlNodeType.Attribute) {
 					bodyReader.ReadContent(xmlReader, response);
 				}
-				if (Boolean_0) {
-					method_1(xmlReader);
+				if (HasElementName) {
+					AdvanceReader(xmlReader);
 				}
-			} while (method_4(xmlReader));
+			} while (CanReadElement(xmlReader));
 		}
 	}
 
@@ -493,17 +493,17 @@ namespace AlsaVia.Exchange {
 		}
 
 		public override void ReadContent(XmlReader xmlReader, ResponseKindXIV response) {
-			if (method_0(xmlReader)) {
-				method_1(xmlReader);
+			if (ReadUntilElement(xmlReader)) {
+				AdvanceReader(xmlReader);
 			}
 			do {
 				if (xmlReader.NodeType == XmlNodeType.Element || xmlReader.NodeType == XmlNodeType.Attribute) {
 					bodyReader.ReadContent(xmlReader, response);
 				}
-				if (Boolean_0) {
-					method_1(xmlReader);
+				if (HasElementName) {
+					AdvanceReader(xmlReader);
 				}
-			} while (method_4(xmlReader));
+			} while (CanReadElement(xmlReader));
 		}
 	}
 
@@ -527,17 +527,17 @@ namespace AlsaVia.Exchange {
 		}
 
 		public override void ReadContent(XmlReader xmlReader, ResponseKindXV response) {
-			if (method_0(xmlReader)) {
-				method_1(xmlReader);
+			if (ReadUntilElement(xmlReader)) {
+				AdvanceReader(xmlReader);
 			}
 			do {
 				if (xmlReader.NodeType == XmlNodeType.Element || xmlReader.NodeType == XmlNodeType.Attribute) {
 					bodyReader.ReadContent(xmlReader, response);
 				}
-				if (Boolean_0) {
-					method_1(xmlReader);
+				if (HasElementName) {
+					AdvanceReader(xmlReader);
 				}
-			} while (method_4(xmlReader));
+			} while (CanReadElement(xmlReader));
 		}
 	}
 
@@ -561,17 +561,17 @@ namespace AlsaVia.Exchange {
 		}
 
 		public override void ReadContent(XmlReader xmlReader, ResponseKindXVI response) {
-			if (method_0(xmlReader)) {
-				method_1(xmlReader);
+			if (ReadUntilElement(xmlReader)) {
+				AdvanceReader(xmlReader);
 			}
 			do {
 				if (xmlReader.NodeType == XmlNodeType.Element || xmlReader.NodeType == XmlNodeType.Attribute) {
 					bodyReader.ReadContent(xmlReader, response);
 				}
-				if (Boolean_0) {
-					method_1(xmlReader);
+				if (HasElementName) {
+					AdvanceReader(xmlReader);
 				}
-			} while (method_4(xmlReader));
+			} while (CanReadElement(xmlReader));
 		}
 	}
 
@@ -595,17 +595,17 @@ namespace AlsaVia.Exchange {
 		}
 
 		public override void ReadContent(XmlReader xmlReader, ResponseKindXVII response) {
-			if (method_0(xmlReader)) {
-				method_1(xmlReader);
+			if (ReadUntilElement(xmlReader)) {
+				AdvanceReader(xmlReader);
 			}
 			do {
 				if (xmlReader.NodeType == XmlNodeType.Element || xmlReader.NodeType == XmlNodeType.Attribute) {
 					bodyReader.ReadContent(xmlReader, response);
 				}
-				if (Boolean_0) {
-					method_1(xmlReader);
+				if (HasElementName) {
+					AdvanceReader(xmlReader);
 				}
-			} while (method_4(xmlReader));
+			} while (CanReadElement(xmlReader));
 		}
 	}
 
@@ -629,17 +629,17 @@ namespace AlsaVia.Exchange {
 		}
 
 		public override void ReadContent(XmlReader xmlReader, ResponseKindXVIII response) {
-			if (method_0(xmlReader)) {
-				method_1(xmlReader);
+			if (ReadUntilElement(xmlReader)) {
+				AdvanceReader(xmlReader);
 			}
 			do {
 				if (xmlReader.NodeType == XmlNodeType.Element || xmlReader.NodeType == XmlNodeType.Attribute) {
 					bodyReader.ReadContent(xmlReader, response);
 				}
-				if (Boolean_0) {
-					method_1(xmlReader);
+				if (HasElementName) {
+					AdvanceReader(xmlReader);
 				}
-			} while (method_4(xmlReader));
+			} while (CanReadElement(xmlReader));
 		}
 	}
 
@@ -663,17 +663,17 @@ namespace AlsaVia.Exchange {
 		}
 
 		public override void ReadContent(XmlReader xmlReader, ResponseKindXIX response) {
-			if (method_0(xmlReader)) {
-				method_1(xmlReader);
+			if (ReadUntilElement(xmlReader)) {
+				AdvanceReader(xmlReader);
 			}
 			do {
 				if (xmlReader.NodeType == XmlNodeType.Element || xmlReader.NodeType == XmlNodeType.Attribute) {
 					bodyReader.ReadContent(xmlReader, response);
 				}
-				if (Boolean_0) {
-					method_1(xmlReader);
+				if (HasElementName) {
+					AdvanceReader(xmlReader);
 				}
-			} while (method_4(xmlReader));
+			} while (CanReadElement(xmlReader));
 		}
 	}
 
@@ -697,17 +697,17 @@ namespace AlsaVia.Exchange {
 		}
 
 		public override void ReadContent(XmlReader xmlReader, ResponseKindXX response) {
-			if (method_0(xmlReader)) {
-				method_1(xmlReader);
+			if (ReadUntilElement(xmlReader)) {
+				AdvanceReader(xmlReader);
 			}
 			do {
 				if (xmlReader.NodeType == XmlNodeType.Element || xmlReader.NodeType == XmlNodeType.Attribute) {
 					bodyReader.ReadContent(xmlReader, response);
 				}
-				if (Boolean_0) {
-					method_1(xmlReader);
+				if (HasElementName) {
+					AdvanceReader(xmlReader);
 				}
-			} while (method_4(xmlReader));
+			} while (CanReadElement(xmlReader));
 		}
 	}
 
@@ -731,17 +731,17 @@ namespace AlsaVia.Exchange {
 		}
 
 		public override void ReadContent(XmlReader xmlReader, ResponseKindXXI response) {
-			if (method_0(xmlReader)) {
-				method_1(xmlReader);
+			if (ReadUntilElement(xmlReader)) {
+				AdvanceReader(xmlReader);
 			}
 			do {
 				if (xmlReader.NodeType == XmlNodeType.Element || xmlReader.NodeType == XmlNodeType.Attribute) {
 					bodyReader.ReadContent(xmlReader, response);
 				}
-				if (Boolean_0) {
-					method_1(xmlReader);
+				if (HasElementName) {
+					AdvanceReader(xmlReader);
 				}
-			} while (method_4(xmlReader));
+			} while (CanReadElement(xmlReader));
 		}
 	}
 
@@ -765,17 +765,17 @@ namespace AlsaVia.Exchange {
 		}
 
 		public override void ReadContent(XmlReader xmlReader, ResponseKindXXII response) {
-			if (method_0(xmlReader)) {
-				method_1(xmlReader);
+			if (ReadUntilElement(xmlReader)) {
+				AdvanceReader(xmlReader);
 			}
 			do {
 				if (xmlReader.NodeType == XmlNodeType.Element || xmlReader.NodeType == XmlNodeType.Attribute) {
 					bodyReader.ReadContent(xmlReader, response);
 				}
-				if (Boolean_0) {
-					method_1(xmlReader);
+				if (HasElementName) {
+					AdvanceReader(xmlReader);
 				}
-			} while (method_4(xmlReader));
+			} while (CanReadElement(xmlReader));
 		}
 	}
 
@@ -799,17 +799,17 @@ namespace AlsaVia.Exchange {
 		}
 
 		public override void ReadContent(XmlReader xmlReader, ResponseKindXXIII response) {
-			if (method_0(xmlReader)) {
-				method_1(xmlReader);
+			if (ReadUntilElement(xmlReader)) {
+				AdvanceReader(xmlReader);
 			}
 			do {
 				if (xmlReader.NodeType == XmlNodeType.Element || xmlReader.NodeType == XmlNodeType.Attribute) {
 					bodyReader.ReadContent(xmlReader, response);
 				}
-				if (Boolean_0) {
-					method_1(xmlReader);
+				if (HasElementName) {
+					AdvanceReader(xmlReader);
 				}
-			} while (method_4(xmlReader));
+			} while (CanReadElement(xmlReader));
 		}
 	}
 
@@ -833,17 +833,17 @@ namespace AlsaVia.Exchange {
 		}
 
 		public override void ReadContent(XmlReader xmlReader, ResponseKindXXIV response) {
-			if (method_0(xmlReader)) {
-				method_1(xmlReader);
+			if (ReadUntilElement(xmlReader)) {
+				AdvanceReader(xmlReader);
 			}
 			do {
 				if (xmlReader.NodeType == XmlNodeType.Element || xmlReader.NodeType == XmlNodeType.Attribute) {
 					bodyReader.ReadContent(xmlReader, response);
 				}
-				if (Boolean_0) {
-					method_1(xmlReader);
+				if (HasElementName) {
+					AdvanceReader(xmlReader);
 				}
-			} while (method_4(xmlReader));
+			} while (CanReadElement(xmlReader));
 		}
 	}
 
@@ -867,17 +867,17 @@ namespace AlsaVia.Exchange {
 		}
 
 		public override void ReadContent(XmlReader xmlReader, ResponseKindXXV response) {
-			if (method_0(xmlReader)) {
-				method_1(xmlReader);
+			if (ReadUntilElement(xmlReader)) {
+				AdvanceReader(xmlReader);
 			}
 			do {
 				if (xmlReader.NodeType == XmlNodeType.Element || xmlReader.NodeType == XmlNodeType.Attribute) {
 					bodyReader.ReadContent(xmlReader, response);
 				}
-				if (Boolean_0) {
-					method_1(xmlReader);
+				if (HasElementName) {
+					AdvanceReader(xmlReader);
 				}
-			} while (method_4(xmlReader));
+			} while (CanReadElement(xmlReader));
 		}
 	}
 }

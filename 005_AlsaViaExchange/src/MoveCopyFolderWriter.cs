@@ -1,22 +1,19 @@
 namespace AlsaVia.Exchange {
     using System.IO;
     using System.Xml;
-    using AlsaVia.Util.Text;
-    using AlsaVia.Util.Text.Xml;
-    using AlsaVia.Util.Collections;
 
     /// <summary>
     /// Shared body for move and copy requests: base fields, an optional ToFolderId, then FolderIds.
     /// </summary>
     internal class MoveCopyFolderWriter : ElementWriter<EmptyFolderRequestBase> {
-    private BaseRequestWriter baseWriter;
+    private ExchangeElement2 baseWriter;
     private TargetFolderIdWriter toFolderIdWriter;
     private ItemIdentitySerializer folderIdWriter;
     private DistinguishedFolderIdSerializer distinguishedFolderIdWriter;
     // Constructor.
     public MoveCopyFolderWriter(string elementName, string xmlNamespace) : base(elementName, xmlNamespace) {
     // The base writer is unnamed, so its fields go inline into the enclosing element.
-    baseWriter = BaseRequestWriter.smethod_0(null, xmlNamespace);
+    baseWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
     }
     // Methods.
     public static MoveCopyFolderWriter Create(string elementName, string xmlNamespace) {
@@ -31,7 +28,7 @@ namespace AlsaVia.Exchange {
     if (ElementName != null) {
     writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName, XmlNamespace);
     }
-    baseWriter.method_0(writer, request);
+    baseWriter.WriteElement(writer, request);
     // ToFolderId is written before FolderIds; this order is the order of the output.
     if (request.FolderId != null) {
     toFolderIdWriter = TargetFolderIdWriter.Create("ToFolderId", "http://schemas.microsoft.com/exchange/services/2006/messages");

@@ -1,9 +1,6 @@
 namespace AlsaVia.Exchange {
     using System.IO;
     using System.Xml;
-    using AlsaVia.Util.Text;
-    using AlsaVia.Util.Text.Xml;
-    using AlsaVia.Util.Collections;
 
     /// <summary>
     /// Move request writer; it shares the move/copy body with the copy writer and differs only in

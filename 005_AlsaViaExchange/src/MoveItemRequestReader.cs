@@ -1,7 +1,6 @@
 namespace AlsaVia.Exchange {
 	using System;
 	using System.Xml;
-	using AlsaVia.Util;
 
 	/// <summary>
 	/// Every element of this request is handed to the shared move/copy reader, which fills in the

@@ -4,7 +4,6 @@ namespace AlsaVia.Exchange
 {
 	#region Using Directives
 
-	using AlsaVia.Exchange.ValueAdapters;
 
 	#endregion Using Directives
 

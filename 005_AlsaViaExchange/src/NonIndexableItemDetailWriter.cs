@@ -39,21 +39,21 @@ namespace AlsaVia.Exchange
                 this.itemIdWriter = ItemIdWriter.GetOrCreate("ItemId", "http://schemas.microsoft.com/exchange/services/2006/types");
                 this.itemIdWriter.WriteXml(writer, detail.ItemId);
             }
-            ValueWriter.method_8(writer, detail.ErrorType, "ErrorCode", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            ValueWriter.method_6(writer, detail.Name, "ErrorDescription", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteEnum(writer, detail.ErrorType, "ErrorCode", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, detail.Name, "ErrorDescription", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             // The property names differ from the element names: IsIndexed goes to
             // IsPartiallyIndexed and IsSearchable to IsPermanentFailure. Both are always written.
-            ValueWriter.method_4(writer, detail.IsIndexed, "IsPartiallyIndexed", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            ValueWriter.method_4(writer, detail.IsSearchable, "IsPermanentFailure", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteBoolean(writer, detail.IsIndexed, "IsPartiallyIndexed", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteBoolean(writer, detail.IsSearchable, "IsPermanentFailure", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             // Path goes to SortValue and Size goes to AttemptCount.
-            ValueWriter.method_6(writer, detail.Path, "SortValue", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            ValueWriter.method_1(writer, detail.Size, "AttemptCount", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, detail.Path, "SortValue", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteInt(writer, detail.Size, "AttemptCount", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             // LastAttemptTime is written only when IsIndexedTimeSet is true.
             if (detail.IsIndexedTimeSet)
             {
-                ValueWriter.method_5(writer, detail.IndexedTime, "LastAttemptTime", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                ValueWriter.WriteDateTime(writer, detail.IndexedTime, "LastAttemptTime", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             }
-            ValueWriter.method_6(writer, detail.Message, "AdditionalInfo", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, detail.Message, "AdditionalInfo", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             if (base.ElementName != null)
             {
                 writer.WriteEndElement();

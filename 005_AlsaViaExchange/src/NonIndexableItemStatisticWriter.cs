@@ -32,12 +32,12 @@ namespace AlsaVia.Exchange
             {
                 writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(base.XmlNamespace), base.ElementName, base.XmlNamespace);
             }
-            ValueWriter.method_6(writer, statistic.Name, "Mailbox", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, statistic.Name, "Mailbox", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             // Size is written as ItemCount through method_2, a different value writer from the
             // method_1 used for counts elsewhere.
-            ValueWriter.method_2(writer, statistic.Size, "ItemCount", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteLong(writer, statistic.Size, "ItemCount", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             // Path is written as ErrorMessage.
-            ValueWriter.method_6(writer, statistic.Path, "ErrorMessage", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, statistic.Path, "ErrorMessage", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             if (base.ElementName != null)
             {
                 writer.WriteEndElement();

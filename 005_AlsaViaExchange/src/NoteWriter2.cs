@@ -1,8 +1,5 @@
 using System.Xml;
 using System.Xml.Schema;
-using AlsaVia.Common;
-using AlsaVia.Common.Interfaces;
-using AlsaVia.Exchange.Converters;
 
 namespace AlsaVia.Exchange
 {
@@ -11,10 +8,10 @@ namespace AlsaVia.Exchange
 /// </summary>
 internal class NoteWriter2:ElementWriter<GetSearchableMailboxesRequest>
 {
-	private BaseRequestWriter baseWriter;
+	private ExchangeElement2 baseWriter;
 	public NoteWriter2(string elementName,string xmlNamespace) : base(elementName,xmlNamespace)
 	{
-		this.baseWriter=BaseRequestWriter.smethod_0(null,xmlNamespace);
+		this.baseWriter=ExchangeElement2.GetOrCreate(null,xmlNamespace);
 	}
 	public static NoteWriter2 Create(string elementName,string xmlNamespace)
 	{
@@ -35,7 +32,7 @@ internal class NoteWriter2:ElementWriter<GetSearchableMailboxesRequest>
 		{
 			writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace),this.ElementName,this.XmlNamespace);
 		}
-		this.baseWriter.method_0(writer,value);
+		this.baseWriter.WriteElement(writer,value);
 		if(this.ElementName!=null)
 		{
 			writer.WriteEndElement();

@@ -43,7 +43,7 @@ namespace AlsaVia.Exchange
             referenceItemWriter.WriteReferenceItem(writer, occurrence);
             // This call uses WriteOptions.NameOnly, while every other value write in this group
             // uses Default2.
-            ValueWriter.method_6(writer, occurrence.OccurrenceId, "ObjectName", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
+            ValueWriter.WriteNullableString(writer, occurrence.OccurrenceId, "ObjectName", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
             if (ElementName != null)
             {
                 writer.WriteEndElement();

@@ -1,4 +1,3 @@
-using AlsaVia.Exchange.Types;
 using System.Xml;
 namespace AlsaVia.Exchange {
 	/// <summary>
@@ -6,9 +5,9 @@ namespace AlsaVia.Exchange {
 	/// OccurrenceId and ChangeKey.
 	/// </summary>
 	class OccurrenceItemIdWriter : ElementWriter<ItemReference> {
-        ItemIdentityWriter identityWriter;
+        NamedXmlElement identityWriter;
 		public OccurrenceItemIdWriter(string elementName, string xmlNamespace) : base(elementName, xmlNamespace) {
-            identityWriter = ItemIdentityWriter.GetOrCreate(null, xmlNamespace);
+            identityWriter = NamedXmlElement.GetOrCreate(null, xmlNamespace);
 		}
 		public static OccurrenceItemIdWriter GetOrCreate(string elementName, string xmlNamespace) {
 			OccurrenceItemIdWriter instance = NamespacedObjectRegistry.FindObject<OccurrenceItemIdWriter>(xmlNamespace + '/' + elementName);
@@ -24,7 +23,7 @@ namespace AlsaVia.Exchange {
             }
             // Identity content comes first; moving it after the two strings changes the order of
             // the child elements.
-            identityWriter.WriteIdentity(writer, reference);
+            identityWriter.WriteElement(writer, reference);
             // Both strings use NameOnly; the handling of a null value is left to ValueWriter.
             ValueWriter.WriteString(writer, reference.Id, "OccurrenceId", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
             ValueWriter.WriteString(writer, reference.ChangeKey, "ChangeKey", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);

@@ -1,7 +1,5 @@
 using System;
-using AlsaVia.Util.Extensions;
 using System.Xml;
-using AlsaVia.Util;
 
 namespace AlsaVia.Exchange
 {

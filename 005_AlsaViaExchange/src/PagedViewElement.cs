@@ -27,7 +27,7 @@ namespace AlsaVia.Exchange
 			// otherwise nothing goes inside.
 			if (range.IsInclusive)
 			{
-				this.ValueWriter.method_1(writer, range.Offset, "MaxEntriesReturned", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
+				this.ValueWriter.WriteInt(writer, range.Offset, "MaxEntriesReturned", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
 			}
 			if (this.ElementName != null)
 			{

@@ -9,12 +9,12 @@ namespace AlsaVia.Exchange
     /// </summary>
     class PermissionWriter : ElementWriter<PermissionEntry>
     {
-        PermissionBaseWriter baseWriter;
+        UserPermissionElement baseWriter;
         public PermissionWriter(string elementName, string xmlNamespace) : base(elementName, xmlNamespace)
         {
             // With a null name the shared permission content lands inside this element and not in
             // a wrapper of its own.
-            baseWriter = PermissionBaseWriter.GetOrCreate(null, xmlNamespace);
+            baseWriter = UserPermissionElement.GetOrCreate(null, xmlNamespace);
         }
 
         public static PermissionWriter GetOrCreate(string elementName, string xmlNamespace)
@@ -34,7 +34,7 @@ namespace AlsaVia.Exchange
             {
                 xmlWriter.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName, XmlNamespace);
             }
-            baseWriter.WriteContent(xmlWriter, entry);
+            baseWriter.WriteUserPermission(xmlWriter, entry);
             // Only an explicitly set read access is written, so an unset value never becomes a
             // default element.
             if (entry.IsReadAccessSet)

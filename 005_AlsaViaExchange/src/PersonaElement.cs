@@ -1,6 +1,5 @@
 namespace AlsaVia.Exchange
 {
-    using AlsaVia.Util;
     using System;
     using System.Xml;
 
@@ -81,13 +80,13 @@ namespace AlsaVia.Exchange
             // Each method_6 call writes one named child for a single value, passing
             // WriteOptions.Default2. The outline says only present values are written, so a
             // missing value leaves out its element and does not write an empty one.
-            ValueWriter.method_6(writer, value.FolderId, "PersonaType", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            ValueWriter.method_6(writer, value.ParentId, "PersonaObjectStatus", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, value.FolderId, "PersonaType", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, value.ParentId, "PersonaObjectStatus", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             // CreationTime is written only when IsHidden is true. Modified is never null-checked
             // here, so it is the flag alone that decides whether the element appears.
             if (value.IsHidden)
             {
-                ValueWriter.method_5(writer, value.Modified, "CreationTime", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                ValueWriter.WriteDateTime(writer, value.Modified, "CreationTime", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             }
             if (value.Permissions != null)
             {
@@ -108,31 +107,31 @@ namespace AlsaVia.Exchange
             // The run of calls from here to Location writes the sort keys, headers, display names
             // and company values in the order the types schema lists them. Reordering these calls
             // reorders the XML.
-            ValueWriter.method_6(writer, value.FolderClass, "DisplayNameFirstLastSortKey", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            ValueWriter.method_6(writer, value.Title, "DisplayNameLastFirstSortKey", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            ValueWriter.method_6(writer, value.Subtitle, "CompanyNameSortKey", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            ValueWriter.method_6(writer, value.Description, "HomeCitySortKey", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            ValueWriter.method_6(writer, value.Comments2, "WorkCitySortKey", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            ValueWriter.method_6(writer, value.Notes2, "DisplayNameFirstLastHeader", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            ValueWriter.method_6(writer, value.Keywords, "DisplayNameLastFirstHeader", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            ValueWriter.method_6(writer, value.Language, "DisplayName", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            ValueWriter.method_6(writer, value.Country, "DisplayNameFirstLast", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            ValueWriter.method_6(writer, value.TimeZone, "DisplayNameLastFirst", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            ValueWriter.method_6(writer, value.Region, "FileAs", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            ValueWriter.method_6(writer, value.Category, "FileAsId", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            ValueWriter.method_6(writer, value.Label, "DisplayNamePrefix", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            ValueWriter.method_6(writer, value.Color, "GivenName", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            ValueWriter.method_6(writer, value.Icon, "MiddleName", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            ValueWriter.method_6(writer, value.Image, "Surname", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            ValueWriter.method_6(writer, value.Link, "Generation", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            ValueWriter.method_6(writer, value.Reference, "Nickname", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            ValueWriter.method_6(writer, value.Source, "YomiCompanyName", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            ValueWriter.method_6(writer, value.Origin, "YomiFirstName", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            ValueWriter.method_6(writer, value.Version, "YomiLastName", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            ValueWriter.method_6(writer, value.Revision, "Title", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            ValueWriter.method_6(writer, value.Signature, "Department", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            ValueWriter.method_6(writer, value.Hash, "CompanyName", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            ValueWriter.method_6(writer, value.Token, "Location", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, value.FolderClass, "DisplayNameFirstLastSortKey", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, value.Title, "DisplayNameLastFirstSortKey", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, value.Subtitle, "CompanyNameSortKey", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, value.Description, "HomeCitySortKey", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, value.Comments2, "WorkCitySortKey", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, value.Notes2, "DisplayNameFirstLastHeader", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, value.Keywords, "DisplayNameLastFirstHeader", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, value.Language, "DisplayName", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, value.Country, "DisplayNameFirstLast", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, value.TimeZone, "DisplayNameLastFirst", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, value.Region, "FileAs", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, value.Category, "FileAsId", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, value.Label, "DisplayNamePrefix", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, value.Color, "GivenName", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, value.Icon, "MiddleName", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, value.Image, "Surname", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, value.Link, "Generation", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, value.Reference, "Nickname", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, value.Source, "YomiCompanyName", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, value.Origin, "YomiFirstName", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, value.Version, "YomiLastName", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, value.Revision, "Title", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, value.Signature, "Department", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, value.Hash, "CompanyName", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, value.Token, "Location", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             // The single primary address goes in a bare EmailAddress element, while the list after
             // it is wrapped in EmailAddresses with one Address child per item. The same
             // MailboxSerializer type serves both, under different element names.
@@ -161,15 +160,15 @@ namespace AlsaVia.Exchange
                 this.phoneNumberSerializer = PhoneNumberSerializer.GetOrCreate("PhoneNumber", "http://schemas.microsoft.com/exchange/services/2006/types");
                 this.phoneNumberSerializer.WriteXml(writer, value.Location);
             }
-            ValueWriter.method_6(writer, value.Street, "ImAddress", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            ValueWriter.method_6(writer, value.City, "HomeCity", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            ValueWriter.method_6(writer, value.PostalCode, "WorkCity", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, value.Street, "ImAddress", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, value.City, "HomeCity", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, value.PostalCode, "WorkCity", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             // RelevanceScore is written only when IsEnabled is true, so a score of zero is still
             // written whenever the flag is set, and any Priority is left out while the flag is
             // false.
             if (value.IsEnabled)
             {
-                ValueWriter.method_1(writer, value.Priority, "RelevanceScore", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                ValueWriter.WriteInt(writer, value.Priority, "RelevanceScore", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             }
             // Each alias becomes one FolderId inside a single FolderIds wrapper.
             if (value.Aliases != null)

@@ -45,8 +45,8 @@ namespace AlsaVia.Exchange
                 writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(base.XmlNamespace), base.ElementName, base.XmlNamespace);
             }
             this.emailPositionWriter.WriteXml(writer, entry);
-            ValueWriter.method_6(writer, entry.CompanyName, "PersonName", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            ValueWriter.method_6(writer, entry.JobTitle, "BusinessName", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, entry.CompanyName, "PersonName", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, entry.JobTitle, "BusinessName", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             // A null collection omits the wrapper element completely. An empty collection still
             // writes an empty wrapper element.
             if (entry.Departments != null)
@@ -68,7 +68,7 @@ namespace AlsaVia.Exchange
                 writer.WriteStartElement("t", "Urls", "http://schemas.microsoft.com/exchange/services/2006/types");
                 foreach (string text in entry.Phones)
                 {
-                    ValueWriter.method_6(writer, text, "Url", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                    ValueWriter.WriteNullableString(writer, text, "Url", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
                 }
                 writer.WriteEndElement();
             }
@@ -77,7 +77,7 @@ namespace AlsaVia.Exchange
                 writer.WriteStartElement("t", "EmailAddresses", "http://schemas.microsoft.com/exchange/services/2006/types");
                 foreach (string text2 in entry.Faxes)
                 {
-                    ValueWriter.method_6(writer, text2, "EmailAddress", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                    ValueWriter.WriteNullableString(writer, text2, "EmailAddress", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
                 }
                 writer.WriteEndElement();
             }
@@ -86,11 +86,11 @@ namespace AlsaVia.Exchange
                 writer.WriteStartElement("t", "Addresses", "http://schemas.microsoft.com/exchange/services/2006/types");
                 foreach (string text3 in entry.Pagers)
                 {
-                    ValueWriter.method_6(writer, text3, "Address", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                    ValueWriter.WriteNullableString(writer, text3, "Address", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
                 }
                 writer.WriteEndElement();
             }
-            ValueWriter.method_6(writer, entry.Office, "ContactString", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, entry.Office, "ContactString", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             // This must stay paired with the start-element condition above, or the document ends
             // up with unbalanced elements.
             if (base.ElementName != null)

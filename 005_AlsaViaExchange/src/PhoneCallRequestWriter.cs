@@ -8,12 +8,12 @@ namespace AlsaVia.Exchange
 	/// </summary>
 	internal class PhoneCallRequestWriter : ElementWriter<GetClientExtensionRequest> 
 	{
-		BaseRequestWriter requestWriter;
+		ExchangeElement2 requestWriter;
 		PhoneCallIdSerializer phoneCallIdSerializer;
 
 		public PhoneCallRequestWriter(string elementName, string xmlNamespace) : base(elementName, xmlNamespace) {
 			// The base request fields are written inline because the element name is null.
-			requestWriter = BaseRequestWriter.smethod_0(null, xmlNamespace);
+			requestWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
 		}
 
 public static PhoneCallRequestWriter GetOrCreate(string elementName, string xmlNamespace) {
@@ -30,7 +30,7 @@ public static PhoneCallRequestWriter GetOrCreate(string elementName, string xmlN
                 xmlWriter.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName,
                                             XmlNamespace);
             }
-            requestWriter.method_0(xmlWriter, endUserMailboxMoveTypeObject);
+            requestWriter.WriteElement(xmlWriter, endUserMailboxMoveTypeObject);
             // Extension is written as PhoneCallId in the messages namespace, and a null value
             // leaves it out.
             if (null != endUserMailboxMoveTypeObject.Extension) {

@@ -40,9 +40,9 @@ namespace AlsaVia.Exchange
             {
                 writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(base.XmlNamespace), base.ElementName, base.XmlNamespace);
             }
-            ValueWriter.method_6(writer, entry.Name, "OriginalPhoneString", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            ValueWriter.method_6(writer, entry.Code, "PhoneString", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            ValueWriter.method_6(writer, entry.Manager, "Type", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, entry.Name, "OriginalPhoneString", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, entry.Code, "PhoneString", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, entry.Manager, "Type", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             if (base.ElementName != null)
             {
                 writer.WriteEndElement();

@@ -1,5 +1,4 @@
 using System.Xml;
-using AlsaVia.Util;
 
 namespace AlsaVia.Exchange
 {

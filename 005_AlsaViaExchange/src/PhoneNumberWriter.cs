@@ -31,9 +31,9 @@ namespace AlsaVia.Exchange
 			{
 				writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName, XmlNamespace);
 			}
-			ValueWriter.method_8(writer, entry.Key, "Key", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
+			ValueWriter.WriteEnum(writer, entry.Key, "Key", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
 			// The number goes through method_0, a different call from the named Key element above.
-			ValueWriter.method_0(writer, entry.Number);
+			ValueWriter.WriteString(writer, entry.Number);
 			if (ElementName != null)
 			{
 				writer.WriteEndElement();

@@ -1,9 +1,6 @@
 using System.Xml;
 using System.Xml.Schema;
 using System.ComponentModel;
-using AlsaVia.Common;
-using AlsaVia.Common.Interfaces;
-using AlsaVia.Exchange.Converters;
 
 namespace AlsaVia.Exchange
 {
@@ -13,11 +10,11 @@ namespace AlsaVia.Exchange
 /// </summary>
 internal class PhoneNumbersWriter:ElementWriter<CreateFolderRequest>
 {
-	private BaseRequestWriter baseWriter;
+	private ExchangeElement2 baseWriter;
 	private ItemIdWriter itemIdWriter;
 	public PhoneNumbersWriter(string elementName,string xmlNamespace) : base(elementName,xmlNamespace)
 	{
-		this.baseWriter=BaseRequestWriter.smethod_0(null,xmlNamespace);
+		this.baseWriter=ExchangeElement2.GetOrCreate(null,xmlNamespace);
 	}
 	public static PhoneNumbersWriter Create(string elementName,string xmlNamespace)
 	{
@@ -36,12 +33,12 @@ internal class PhoneNumbersWriter:ElementWriter<CreateFolderRequest>
 		{
 			writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace),this.ElementName,this.XmlNamespace);
 		}
-		this.baseWriter.method_0(writer,value);
+		this.baseWriter.WriteElement(writer,value);
 		// DisplayName goes out as TelUriAddress, FolderClass as ImContactSipUriAddress and
 		// ParentFolderId as ImTelephoneNumber, in that order.
-		ValueWriter.method_6(writer,value.DisplayName,"TelUriAddress","http://schemas.microsoft.com/exchange/services/2006/messages",WriteOptions.Default2);
-		ValueWriter.method_6(writer,value.FolderClass,"ImContactSipUriAddress","http://schemas.microsoft.com/exchange/services/2006/messages",WriteOptions.Default2);
-		ValueWriter.method_6(writer,value.ParentFolderId,"ImTelephoneNumber","http://schemas.microsoft.com/exchange/services/2006/messages",WriteOptions.Default2);
+		ValueWriter.WriteNullableString(writer,value.DisplayName,"TelUriAddress","http://schemas.microsoft.com/exchange/services/2006/messages",WriteOptions.Default2);
+		ValueWriter.WriteNullableString(writer,value.FolderClass,"ImContactSipUriAddress","http://schemas.microsoft.com/exchange/services/2006/messages",WriteOptions.Default2);
+		ValueWriter.WriteNullableString(writer,value.ParentFolderId,"ImTelephoneNumber","http://schemas.microsoft.com/exchange/services/2006/messages",WriteOptions.Default2);
 		// GroupId is written last and only when ParentFolder is set; with no parent the element
 		// has just the three text children.
 		if(value.ParentFolder!=null)

@@ -33,12 +33,12 @@ namespace AlsaVia.Exchange
 			}
 			// Key is written first with NameOnly. Each address part after it is its own child
 			// element, in the fixed order below.
-			ValueWriter.method_8(writer, entry.Key, "Key", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
-			ValueWriter.method_6(writer, entry.Street, "Street", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-			ValueWriter.method_6(writer, entry.City, "City", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-			ValueWriter.method_6(writer, entry.State, "State", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-			ValueWriter.method_6(writer, entry.PostalCode, "CountryOrRegion", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-			ValueWriter.method_6(writer, entry.Country, "PostalCode", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+			ValueWriter.WriteEnum(writer, entry.Key, "Key", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
+			ValueWriter.WriteNullableString(writer, entry.Street, "Street", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+			ValueWriter.WriteNullableString(writer, entry.City, "City", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+			ValueWriter.WriteNullableString(writer, entry.State, "State", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+			ValueWriter.WriteNullableString(writer, entry.PostalCode, "CountryOrRegion", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+			ValueWriter.WriteNullableString(writer, entry.Country, "PostalCode", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 			if (ElementName != null)
 			{
 				writer.WriteEndElement();

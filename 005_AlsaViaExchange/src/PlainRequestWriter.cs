@@ -1,8 +1,6 @@
 using AlsaVia.Exchange;
 using System.Xml;
-using AlsaVia.Common;
 using AlsaVia.Mime;
-using AlsaVia.Util;
 
 namespace AlsaVia.Exchange {
 	/// <summary>
@@ -10,9 +8,9 @@ namespace AlsaVia.Exchange {
 	/// content.
 	/// </summary>
 	internal class PlainRequestWriter : ElementWriter<GetTeamMailboxesRequest> {
-		private BaseRequestWriter baseWriter;
+		private ExchangeElement2 baseWriter;
 		public PlainRequestWriter(string elementName, string xmlNamespace) : base(elementName, xmlNamespace) {
-			baseWriter = BaseRequestWriter.smethod_0(null, xmlNamespace);
+			baseWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
 		}
 
 		public static PlainRequestWriter Create(string elementName, string xmlNamespace) {
@@ -29,7 +27,7 @@ namespace AlsaVia.Exchange {
 				xmlWriter.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName, XmlNamespace);
 			}
 			// With a null element name this call writes only the base content and adds no wrapper.
-			baseWriter.method_0(xmlWriter, request);
+			baseWriter.WriteElement(xmlWriter, request);
 			if (ElementName != null) {
 				xmlWriter.WriteEndElement();
 			}

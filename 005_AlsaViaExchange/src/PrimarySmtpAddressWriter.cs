@@ -1,8 +1,5 @@
 namespace AlsaVia.Exchange {
     using System.Xml;
-    using AlsaVia.Util.Text;
-    using AlsaVia.Util.Text.Xml;
-    using AlsaVia.Util.Collections;
 
     /// <summary>
     /// Writes Code as the text of the element, under PrimarySmtpAddress when the user id writer
@@ -26,7 +23,7 @@ namespace AlsaVia.Exchange {
     writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName, XmlNamespace);
     }
     // The element holds only this text and no attributes or children.
-    ValueWriter.method_0(writer, value.Code);
+    ValueWriter.WriteString(writer, value.Code);
     if (ElementName != null) {
     writer.WriteEndElement();
     }

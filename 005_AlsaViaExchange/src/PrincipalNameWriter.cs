@@ -1,8 +1,5 @@
 namespace AlsaVia.Exchange {
     using System.Xml;
-    using AlsaVia.Util.Text;
-    using AlsaVia.Util.Text.Xml;
-    using AlsaVia.Util.Collections;
 
     /// <summary>
     /// Writes Context as the text of the element, under PrincipalName when the user id writer uses
@@ -26,7 +23,7 @@ namespace AlsaVia.Exchange {
     writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName, XmlNamespace);
     }
     // Text only, so the element holds just Context.
-    ValueWriter.method_0(writer, value.Context);
+    ValueWriter.WriteString(writer, value.Context);
     if (ElementName != null) {
     writer.WriteEndElement();
     }

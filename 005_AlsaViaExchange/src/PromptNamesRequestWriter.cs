@@ -12,11 +12,11 @@ namespace AlsaVia.Exchange
 		/// <summary>
 		/// Writes a delete-prompt request from a GetGroupMembersRequest.
 		/// </summary>
-		BaseRequestWriter requestWriter;
+		ExchangeElement2 requestWriter;
 
 		public PromptNamesRequestWriter(string elementName, string xmlNamespace) : base(elementName, xmlNamespace) {
 			// The base request fields are written inline because the element name is null.
-			requestWriter = BaseRequestWriter.smethod_0(null, xmlNamespace);
+			requestWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
 		}
 
 public static PromptNamesRequestWriter GetOrCreate(string elementName, string xmlNamespace) {
@@ -33,9 +33,9 @@ public static PromptNamesRequestWriter GetOrCreate(string elementName, string xm
                 xmlWriter.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName,
                                             XmlNamespace);
             }
-            requestWriter.method_0(xmlWriter, deleteUmPromptTypeObject);
+            requestWriter.WriteElement(xmlWriter, deleteUmPromptTypeObject);
             // GroupAddress is written as ConfigurationObject.
-            AlsaVia.Exchange.ValueWriter.method_6(xmlWriter, deleteUmPromptTypeObject.GroupAddress,
+            ValueWriter.WriteNullableString(xmlWriter, deleteUmPromptTypeObject.GroupAddress,
                                                 "ConfigurationObject",
                                                 "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
             // Each Members string becomes a String element inside PromptNames, and a null list
@@ -44,7 +44,7 @@ public static PromptNamesRequestWriter GetOrCreate(string elementName, string xm
                 xmlWriter.WriteStartElement("m", "PromptNames",
                                             "http://schemas.microsoft.com/exchange/services/2006/messages");
                 foreach (string array in deleteUmPromptTypeObject.Members) {
-                    AlsaVia.Exchange.ValueWriter.method_6(xmlWriter, array,
+                    ValueWriter.WriteNullableString(xmlWriter, array,
                                                         "String",
                                                         "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
                 }

@@ -11,11 +11,11 @@ namespace AlsaVia.Exchange
 		/// <summary>
 		/// Writes a get-prompt request from a GetInboxRulesRequest.
 		/// </summary>
-		BaseRequestWriter requestWriter;
+		ExchangeElement2 requestWriter;
 
 		public PromptRequestWriter(string elementName, string xmlNamespace) : base(elementName, xmlNamespace) {
 			// The base request fields are written inline because the element name is null.
-			requestWriter = BaseRequestWriter.smethod_0(null, xmlNamespace);
+			requestWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
 		}
 
 public static PromptRequestWriter GetOrCreate(string elementName, string xmlNamespace) {
@@ -32,12 +32,12 @@ public static PromptRequestWriter GetOrCreate(string elementName, string xmlName
                 xmlWriter.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName,
                                             XmlNamespace);
             }
-            requestWriter.method_0(xmlWriter, getUmPromptTypeObject);
+            requestWriter.WriteElement(xmlWriter, getUmPromptTypeObject);
             // Mailbox is written as ConfigurationObject and RuleId as PromptName, in that order.
-            AlsaVia.Exchange.ValueWriter.method_6(xmlWriter, getUmPromptTypeObject.Mailbox,
+            ValueWriter.WriteNullableString(xmlWriter, getUmPromptTypeObject.Mailbox,
                                                 "ConfigurationObject",
                                                 "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
-            AlsaVia.Exchange.ValueWriter.method_6(xmlWriter, getUmPromptTypeObject.RuleId,
+            ValueWriter.WriteNullableString(xmlWriter, getUmPromptTypeObject.RuleId,
                                                 "PromptName",
                                                 "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
 

@@ -1,7 +1,6 @@
 using System;
 using System.Xml;
 using System.Xml.Serialization;
-using AlsaVia.Util.Extension;
 namespace AlsaVia.Exchange
 {
     internal class RecipientTrackingEventWriter : ElementWriter<RecipientEntry>
@@ -35,39 +34,39 @@ namespace AlsaVia.Exchange
             {
                 writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace), this.ElementName, this.XmlNamespace);
             }
-            ValueWriter.method_5(writer, trackingEvent.CreatedTime, "Date", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteDateTime(writer, trackingEvent.CreatedTime, "Date", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             if (trackingEvent.Mailbox != null)
             {
                 this.mailboxSerializer = MailboxSerializer.GetOrCreate("Recipient", "http://schemas.microsoft.com/exchange/services/2006/types");
                 this.mailboxSerializer.WriteXml(writer, trackingEvent.Mailbox);
             }
-            ValueWriter.method_6(writer, trackingEvent.DisplayName, "DeliveryStatus", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            ValueWriter.method_6(writer, trackingEvent.Alias, "EventDescription", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, trackingEvent.DisplayName, "DeliveryStatus", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, trackingEvent.Alias, "EventDescription", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             if (trackingEvent.Emails != null)
             {
                 writer.WriteStartElement("t", "EventData", "http://schemas.microsoft.com/exchange/services/2006/types");
                 foreach (string value in trackingEvent.Emails)
                 {
-                    ValueWriter.method_6(writer, value, "String", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                    ValueWriter.WriteNullableString(writer, value, "String", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
                 }
                 writer.WriteEndElement();
             }
-            ValueWriter.method_6(writer, trackingEvent.Title, "Server", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            ValueWriter.method_6(writer, trackingEvent.Department, "InternalId", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, trackingEvent.Title, "Server", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, trackingEvent.Department, "InternalId", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             // BccRecipient is written only when IsModerated is set, and its value comes from
             // IsHidden.
             if (trackingEvent.IsModerated)
             {
-                ValueWriter.method_4(writer, trackingEvent.IsHidden, "BccRecipient", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                ValueWriter.WriteBoolean(writer, trackingEvent.IsHidden, "BccRecipient", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             }
             // HiddenRecipient is written only when IsOwnersSet is set, and its value comes from
             // IsMembersSet.
             if (trackingEvent.IsOwnersSet)
             {
-                ValueWriter.method_4(writer, trackingEvent.IsMembersSet, "HiddenRecipient", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                ValueWriter.WriteBoolean(writer, trackingEvent.IsMembersSet, "HiddenRecipient", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             }
-            ValueWriter.method_6(writer, trackingEvent.Notes, "UniquePathId", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            ValueWriter.method_6(writer, trackingEvent.Language, "RootAddress", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, trackingEvent.Notes, "UniquePathId", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, trackingEvent.Language, "RootAddress", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             if (trackingEvent.Aliases != null)
             {
                 writer.WriteStartElement("t", "Properties", "http://schemas.microsoft.com/exchange/services/2006/types");

@@ -27,7 +27,7 @@ namespace AlsaVia.Exchange
 			{
 				xmlWriter.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace), this.ElementName, this.XmlNamespace);
 			}
-			this.ValueWriter.method_5(xmlWriter, range.StartDate, "StartDate", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+			this.ValueWriter.WriteDateTime(xmlWriter, range.StartDate, "StartDate", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 			if (this.ElementName != null)
 			{
 				xmlWriter.WriteEndElement();

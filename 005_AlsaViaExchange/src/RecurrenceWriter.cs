@@ -1,4 +1,3 @@
-using AlsaVia.Util;
 using System;
 using System.Xml;
 

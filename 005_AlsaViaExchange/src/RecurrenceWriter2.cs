@@ -1,7 +1,5 @@
 using System;
 using System.Xml;
-using AlsaVia.Utility;
-using AlsaVia.Utility.Extensions;
 
 namespace AlsaVia.Exchange
 {

@@ -1,4 +1,3 @@
-using AlsaVia.Exchange.Types;
 using System.Xml;
 namespace AlsaVia.Exchange {
 	/// <summary>
@@ -6,9 +5,9 @@ namespace AlsaVia.Exchange {
 	/// the shared identity content.
 	/// </summary>
 	class RecurringMasterItemIdWriter : ElementWriter<AttachmentReference> {
-        ItemIdentityWriter identityWriter;
+        NamedXmlElement identityWriter;
 		public RecurringMasterItemIdWriter(string elementName, string xmlNamespace) : base(elementName, xmlNamespace) {
-            identityWriter = ItemIdentityWriter.GetOrCreate(null, xmlNamespace);
+            identityWriter = NamedXmlElement.GetOrCreate(null, xmlNamespace);
 		}
 		public static RecurringMasterItemIdWriter GetOrCreate(string elementName, string xmlNamespace) {
 			RecurringMasterItemIdWriter instance = NamespacedObjectRegistry.FindObject<RecurringMasterItemIdWriter>(xmlNamespace + '/' + elementName);
@@ -22,7 +21,7 @@ namespace AlsaVia.Exchange {
             if (ElementName != null) {
                 writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName, XmlNamespace);
             }
-            identityWriter.WriteIdentity(writer, reference);
+            identityWriter.WriteElement(writer, reference);
             ValueWriter.WriteString(writer, reference.Id, "RecurringMasterId", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
             // ContentType is written under the ChangeKey name, not under a name of its own.
             ValueWriter.WriteString(writer, reference.ContentType, "ChangeKey", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);

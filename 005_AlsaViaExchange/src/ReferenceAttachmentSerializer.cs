@@ -29,7 +29,7 @@ namespace AlsaVia.Exchange
 	        }
 	        // Base children must precede AttachLongPathName, so this call has to stay first.
 	        attachmentSerializer.WriteXml(writer, attachment);
-	        ValueWriter.method_6(writer, attachment.SourceUrl, "AttachLongPathName", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+	        ValueWriter.WriteNullableString(writer, attachment.SourceUrl, "AttachLongPathName", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 	        if (ElementName != null) {
 	            writer.WriteEndElement();
 	        }

@@ -1,7 +1,6 @@
 using System;
 using System.Xml;
 using System.Runtime.CompilerServices;
-using AlsaVia.Util;
 
 namespace AlsaVia.Exchange
 {

@@ -1,17 +1,16 @@
-using AlsaVia.Util;
 using System.Xml;
 
 namespace AlsaVia.Exchange
 {
 	/// <summary>
 	/// Writes the base pattern fields followed by DaysOfWeek, DayOfWeekIndex and Month; it uses
-	/// PatternBaseWriter, so no Interval is written.
+	/// NamedXmlElement2, so no Interval is written.
 	/// </summary>
 	internal class RelativeYearlyRecurrenceWriter : ElementWriter<YearlyRelativePattern>
 	{
 		public RelativeYearlyRecurrenceWriter(string elementName, string xmlNamespace) : base(elementName, xmlNamespace)
 		{
-			recurrenceElementBase = PatternBaseWriter.Create(null, xmlNamespace);
+			recurrenceElementBase = NamedXmlElement2.FindOrCreate(null, xmlNamespace);
 		}
 
 		public static RelativeYearlyRecurrenceWriter Create(string elementName, string xmlNamespace)
@@ -32,7 +31,7 @@ namespace AlsaVia.Exchange
 				xmlWriter.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName, XmlNamespace);
 			}
 			// The order of the children is base fields, DaysOfWeek, DayOfWeekIndex, then Month.
-			recurrenceElementBase.WritePattern(xmlWriter, pattern);
+			recurrenceElementBase.WriteElement(xmlWriter, pattern);
 			// DaysOfWeek is written from a string here, whereas the relative monthly writer writes
 			// it from an enum.
 			ValueWriter.WriteString(xmlWriter, pattern.DayName, "DaysOfWeek", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
@@ -44,6 +43,6 @@ namespace AlsaVia.Exchange
 			}
 		}
 
-		private PatternBaseWriter recurrenceElementBase;
+		private NamedXmlElement2 recurrenceElementBase;
 	}
 }

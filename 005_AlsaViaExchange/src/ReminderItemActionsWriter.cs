@@ -1,8 +1,6 @@
 using AlsaVia.Exchange;
 using System.Xml;
-using AlsaVia.Common;
 using AlsaVia.Mime;
-using AlsaVia.Util;
 
 namespace AlsaVia.Exchange {
 	/// <summary>
@@ -10,10 +8,10 @@ namespace AlsaVia.Exchange {
 	/// policy.
 	/// </summary>
 	internal class ReminderItemActionsWriter : ElementWriter<GetPasswordPolicyRequest> {
-		private BaseRequestWriter baseWriter;
+		private ExchangeElement2 baseWriter;
 		private ReminderUpdateSerializer actionSerializer;
 		public ReminderItemActionsWriter(string elementName, string xmlNamespace) : base(elementName, xmlNamespace) {
-			baseWriter = BaseRequestWriter.smethod_0(null, xmlNamespace);
+			baseWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
 		}
 
 		public static ReminderItemActionsWriter Create(string elementName, string xmlNamespace) {
@@ -29,7 +27,7 @@ namespace AlsaVia.Exchange {
 			if (ElementName != null) {
 				xmlWriter.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName, XmlNamespace);
 			}
-			baseWriter.method_0(xmlWriter, request);
+			baseWriter.WriteElement(xmlWriter, request);
 			// When PolicyScopes is null the wrapper is left out; an empty list writes an empty
 			// wrapper.
 			if (request.PolicyScopes != null) {

@@ -28,15 +28,15 @@ namespace AlsaVia.Exchange
 	        if (ElementName != null) {
 	            writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName, XmlNamespace);
 	        }
-	        ValueWriter.method_6(writer, reminder.Id, "ReminderText", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-	        ValueWriter.method_6(writer, reminder.Name, "Location", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+	        ValueWriter.WriteNullableString(writer, reminder.Id, "ReminderText", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+	        ValueWriter.WriteNullableString(writer, reminder.Name, "Location", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 	        // Each time is guarded separately, so a reminder may carry a start without an end or
 	        // the reverse.
 	        if (reminder.HasStart) {
-	            ValueWriter.method_5(writer, reminder.Start, "StartTime", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+	            ValueWriter.WriteDateTime(writer, reminder.Start, "StartTime", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 	        }
 	        if (reminder.HasEnd) {
-	            ValueWriter.method_5(writer, reminder.End, "EndTime", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+	            ValueWriter.WriteDateTime(writer, reminder.End, "EndTime", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 	        }
 	        // The end element closes only what the matching start opened, keeping nesting balanced
 	        // when ElementName is null.

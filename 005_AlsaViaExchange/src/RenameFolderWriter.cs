@@ -1,6 +1,4 @@
-using AlsaVia.Util.XML;
 using System.Xml;
-using AlsaVia.Util.Extensions;
 namespace AlsaVia.Exchange
 {
     /// <summary>
@@ -9,14 +7,14 @@ namespace AlsaVia.Exchange
     internal class RenameFolderWriter : ElementWriter<TextRange>
     {
         
-        private CommonObjectWriter commonWriter;
+        private PagedViewElement commonWriter;
 
         public RenameFolderWriter(string elementName, string xmlNamespace)
             :
                 base(elementName, xmlNamespace)
         {
             // A null name makes the common content go straight into this element.
-            commonWriter = CommonObjectWriter.GetOrCreate(null, xmlNamespace);
+            commonWriter = PagedViewElement.GetOrCreate(null, xmlNamespace);
         }
 
         /// <summary>
@@ -39,7 +37,7 @@ namespace AlsaVia.Exchange
                 xmlWriter.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName, XmlNamespace);
             }
             // The common content is written before the two names.
-            commonWriter.Write(xmlWriter, range);
+            commonWriter.WriteXml(xmlWriter, range);
             ValueWriter.WriteString(xmlWriter, range.From, "InitialName", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
             ValueWriter.WriteString(xmlWriter, range.To, "FinalName", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
             if (ElementName != null)

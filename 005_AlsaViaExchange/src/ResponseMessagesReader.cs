@@ -1,4 +1,3 @@
-using AlsaVia.Exchange.Enums;
 using System;
 using System.Xml;
 
@@ -155,7 +154,7 @@ namespace AlsaVia.Exchange
             var list = choices.Responses == null ? new System.Collections.Generic.List<ResponseBase>() : new System.Collections.Generic.List<ResponseBase>(choices.Responses);
             // Built from the ChoiceTypes array independently of Responses; if the two arrays came
             // in with different lengths, that mismatch is carried over unchanged.
-            var list2 = choices.ChoiceTypes == null ? new System.Collections.Generic.List<ItemsChoiceType4>() : new System.Collections.Generic.List<ItemsChoiceType4>(choices.ChoiceTypes);
+            var list2 = choices.ResponseKinds == null ? new System.Collections.Generic.List<ItemsChoiceType4>() : new System.Collections.Generic.List<ItemsChoiceType4>(choices.ResponseKinds);
 
             // Each pass handles the current node, then advances; the loop ends only when
             // CanReadElement reports no more content, so the advance below must always happen or
@@ -1060,7 +1059,7 @@ namespace AlsaVia.Exchange
             // The arrays are written back only after the loop finishes, so choices keeps its
             // earlier arrays if reading throws partway through.
             choices.Responses = list.ToArray();
-            choices.ChoiceTypes = list2.ToArray();
+            choices.ResponseKinds = list2.ToArray();
         }
     }
 }

@@ -1,18 +1,16 @@
 using AlsaVia.Exchange;
 using System.Xml;
-using AlsaVia.Common;
 using AlsaVia.Mime;
-using AlsaVia.Util;
 
 namespace AlsaVia.Exchange {
 	/// <summary>
 	/// Writes a room list request, even though the request type is named for a user photo.
 	/// </summary>
 	internal class RoomListWriter : ElementWriter<GetUserPhotoRequest> {
-		private BaseRequestWriter baseWriter;
+		private ExchangeElement2 baseWriter;
 		private MailboxSerializer mailboxSerializer;
 		public RoomListWriter(string elementName, string xmlNamespace) : base(elementName, xmlNamespace) {
-			baseWriter = BaseRequestWriter.smethod_0(null, xmlNamespace);
+			baseWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
 		}
 
 		public static RoomListWriter Create(string elementName, string xmlNamespace) {
@@ -28,7 +26,7 @@ namespace AlsaVia.Exchange {
 			if (ElementName != null) {
 				xmlWriter.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName, XmlNamespace);
 			}
-			baseWriter.method_0(xmlWriter, request);
+			baseWriter.WriteElement(xmlWriter, request);
 			// The User mailbox is written as the RoomList element; when it is null the body holds
 			// only the base request content.
 			if (request.User != null) {

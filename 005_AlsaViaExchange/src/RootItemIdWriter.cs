@@ -1,4 +1,3 @@
-using AlsaVia.Exchange.Types;
 using System.Xml;
 namespace AlsaVia.Exchange {
 	/// <summary>
@@ -6,11 +5,11 @@ namespace AlsaVia.Exchange {
 	/// RootItemChangeKey.
 	/// </summary>
 	class RootItemIdWriter : ElementWriter<FolderReference> {
-        ItemIdentityWriter identityWriter;
+        NamedXmlElement identityWriter;
 		public RootItemIdWriter(string elementName, string xmlNamespace) : base(elementName, xmlNamespace) {
             // Created once per registry key; the identity writer is shared by every instance in
             // the same namespace.
-            identityWriter = ItemIdentityWriter.GetOrCreate(null, xmlNamespace);
+            identityWriter = NamedXmlElement.GetOrCreate(null, xmlNamespace);
 		}
 		public static RootItemIdWriter GetOrCreate(string elementName, string xmlNamespace) {
 			RootItemIdWriter instance = NamespacedObjectRegistry.FindObject<RootItemIdWriter>(xmlNamespace + '/' + elementName);
@@ -26,7 +25,7 @@ namespace AlsaVia.Exchange {
             }
             // Identity content must come before the two root fields so that they keep their
             // position in the element.
-            identityWriter.WriteIdentity(writer, reference);
+            identityWriter.WriteElement(writer, reference);
             ValueWriter.WriteString(writer, reference.Id, "RootItemId", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
             ValueWriter.WriteString(writer, reference.ChangeKey, "RootItemChangeKey", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
             if (ElementName != null) {

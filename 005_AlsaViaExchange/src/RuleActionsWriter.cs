@@ -1,7 +1,6 @@
 using System;
 using System.Xml;
 using System.Xml.Serialization;
-using AlsaVia.Util.Extension;
 namespace AlsaVia.Exchange
 {
     internal class RuleActionsWriter : ElementWriter<RuleExceptions>
@@ -45,7 +44,7 @@ namespace AlsaVia.Exchange
                 writer.WriteStartElement("t", "AssignCategories", "http://schemas.microsoft.com/exchange/services/2006/types");
                 foreach (string value in actions.Words)
                 {
-                    ValueWriter.method_6(writer, value, "String", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                    ValueWriter.WriteNullableString(writer, value, "String", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
                 }
                 writer.WriteEndElement();
             }
@@ -58,7 +57,7 @@ namespace AlsaVia.Exchange
             // its value, so false is written when the flag is set and that property is false.
             if (actions.IsSubjectSet)
             {
-                ValueWriter.method_4(writer, actions.IsFromSet, "Delete", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                ValueWriter.WriteBoolean(writer, actions.IsFromSet, "Delete", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             }
             if (actions.Recipients != null)
             {
@@ -85,13 +84,13 @@ namespace AlsaVia.Exchange
             if (actions.IsImportanceSet)
             {
                 // The cast lets the enum be written through the general Enum overload.
-                ValueWriter.method_8(writer, (Enum)actions.Importance, "MarkImportance", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                ValueWriter.WriteEnum(writer, (Enum)actions.Importance, "MarkImportance", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             }
             if (actions.IsHasAttachmentsSet)
             {
                 // MarkAsRead takes its presence from one flag and its value from a different
                 // property, as Delete does.
-                ValueWriter.method_4(writer, actions.IsSensitivitySet, "MarkAsRead", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                ValueWriter.WriteBoolean(writer, actions.IsSensitivitySet, "MarkAsRead", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             }
             if (actions.SentTo != null)
             {
@@ -102,7 +101,7 @@ namespace AlsaVia.Exchange
             // flag plus a separate value property.
             if (actions.IsMeSet)
             {
-                ValueWriter.method_4(writer, actions.IsSentToSet, "PermanentDelete", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                ValueWriter.WriteBoolean(writer, actions.IsSentToSet, "PermanentDelete", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             }
             if (actions.Cc != null)
             {
@@ -131,7 +130,7 @@ namespace AlsaVia.Exchange
             }
             if (actions.IsIncludeSet)
             {
-                ValueWriter.method_4(writer, actions.IsExcludeSet, "StopProcessingRules", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                ValueWriter.WriteBoolean(writer, actions.IsExcludeSet, "StopProcessingRules", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             }
             // This closes only the element opened at the start, so the writer stays balanced when
             // no name is given.

@@ -554,14 +554,14 @@ namespace AlsaVia.Exchange
     /// </summary>
     internal class TimeoutSettingsSerializer : ElementWriter<PollSubscription>
     {
-        private TimedElementWriter timedWriter;
+        private StreamingSubscriptionRequest timedWriter;
 
         public TimeoutSettingsSerializer(string elementName, string xmlNamespace)
         : base(elementName, xmlNamespace)
         {
             // The null element name makes the timed writer emit only its child elements, inside
             // this writer's wrapper.
-            this.timedWriter = TimedElementWriter.GetOrCreate(null, xmlNamespace);
+            this.timedWriter = StreamingSubscriptionRequest.GetOrCreate(null, xmlNamespace);
         }
 
         public static TimeoutSettingsSerializer GetOrCreate(string elementName, string xmlNamespace)
@@ -583,7 +583,7 @@ namespace AlsaVia.Exchange
             }
             // Shared timed content comes before Timeout. The order of the two calls sets the
             // element order.
-            this.timedWriter.WriteContent(writer, pollSubscription);
+            this.timedWriter.WriteSubscription(writer, pollSubscription);
             ValueWriter.WriteInt(writer, pollSubscription.Frequency, "Timeout", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             if (this.ElementName != null)
             {
@@ -600,12 +600,12 @@ namespace AlsaVia.Exchange
     /// </summary>
     internal class StatusSubscriptionSerializer : ElementWriter<PushSubscription>
     {
-        private TimedElementWriter timedWriter;
+        private StreamingSubscriptionRequest timedWriter;
 
         public StatusSubscriptionSerializer(string elementName, string xmlNamespace)
         : base(elementName, xmlNamespace)
         {
-            this.timedWriter = TimedElementWriter.GetOrCreate(null, xmlNamespace);
+            this.timedWriter = StreamingSubscriptionRequest.GetOrCreate(null, xmlNamespace);
         }
 
         public static StatusSubscriptionSerializer GetOrCreate(string elementName, string xmlNamespace)
@@ -627,7 +627,7 @@ namespace AlsaVia.Exchange
             }
             // Shared timed content goes first, followed by the three push-specific elements in a
             // fixed order.
-            this.timedWriter.WriteContent(writer, pushSubscription);
+            this.timedWriter.WriteSubscription(writer, pushSubscription);
             ValueWriter.WriteInt(writer, pushSubscription.RetryCount, "StatusFrequency", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             ValueWriter.WriteString(writer, pushSubscription.CallbackToken, "URL", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             ValueWriter.WriteString(writer, pushSubscription.CallbackUrl, "CallerData", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);

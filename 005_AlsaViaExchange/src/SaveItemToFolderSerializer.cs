@@ -8,7 +8,7 @@ namespace AlsaVia.Exchange {
   /// </summary>
   class SaveItemToFolderSerializer : ElementWriter<MoveItemsRequest> {
 
-    private BaseRequestWriter baseWriter = null;
+    private ExchangeElement2 baseWriter = null;
     private OccurrenceItemIdWriter recurringMasterItemIdWriter = null;
     private ItemRangesWriter itemIdRangesWriter = null;
     private ItemIdWriter itemIdWriter = null;
@@ -17,7 +17,7 @@ namespace AlsaVia.Exchange {
     
     public SaveItemToFolderSerializer(string elementName, string xmlNamespace)
       : base(elementName, xmlNamespace) {
-      this.baseWriter = BaseRequestWriter.GetOrCreate(null, xmlNamespace);
+      this.baseWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
     }  // Constructor.
     
     /// <summary>
@@ -37,7 +37,7 @@ namespace AlsaVia.Exchange {
       if (this.ElementName != null) {
         writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace), this.ElementName, this.XmlNamespace);
       }
-      this.baseWriter.WriteContent(writer, request);
+      this.baseWriter.WriteElement(writer, request);
       // This boolean is always written, whatever else is set, and always goes before ItemIds.
       ValueWriter.WriteBoolean(writer, request.ReturnNewIds , "SaveItemToFolder", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.NameOnly);
       if (request.ItemIds != null) {

@@ -1,7 +1,5 @@
 using System;
 using System.Xml;
-using AlsaVia.Util;
-using AlsaVia.Util.Xml;
 
 namespace AlsaVia.Exchange
 {

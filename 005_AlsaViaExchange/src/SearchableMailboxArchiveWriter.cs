@@ -10,12 +10,12 @@ namespace AlsaVia.Exchange
     internal class SearchableMailboxArchiveWriter : ElementWriter<GetMailboxItemsRequest>
     {
         
-        private BaseRequestWriter baseWriter;
+        private ExchangeElement2 baseWriter;
         
         public SearchableMailboxArchiveWriter(string elementName, string xmlNamespace) : 
                 base(elementName, xmlNamespace)
         {
-            this.baseWriter = BaseRequestWriter.GetOrCreate(null, xmlNamespace);
+            this.baseWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
         }
         
         public static SearchableMailboxArchiveWriter GetOrCreateSearchableMailboxArchive(string elementName, string xmlNamespace)
@@ -35,7 +35,7 @@ namespace AlsaVia.Exchange
             {
                 writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace), this.ElementName, this.XmlNamespace);
             }
-            this.baseWriter.WriteBaseContent(writer, request);
+            this.baseWriter.WriteElement(writer, request);
             // A null MailboxIds omits Mailboxes entirely; an empty list writes an empty wrapper.
             if ((request.MailboxIds != null))
             {

@@ -1,9 +1,7 @@
 using AlsaVia.Exchange;
 using System;
 using System.Xml;
-using AlsaVia.Common;
 using AlsaVia.Mime;
-using AlsaVia.Util;
 
 namespace AlsaVia.Exchange {
 	/// <summary>
@@ -11,11 +9,11 @@ namespace AlsaVia.Exchange {
 	/// configuration names and an optional details element.
 	/// </summary>
 	internal class ServiceConfigurationWriter : ElementWriter<GetServiceConfigurationRequest> {
-		private BaseRequestWriter baseWriter;
+		private ExchangeElement2 baseWriter;
 		private MailboxSerializer mailboxSerializer;
 		private EmptyPayloadSerializer2 detailsSerializer;
 		public ServiceConfigurationWriter(string elementName, string xmlNamespace) : base(elementName, xmlNamespace) {
-			baseWriter = BaseRequestWriter.smethod_0(null, xmlNamespace);
+			baseWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
 		}
 
 		public static ServiceConfigurationWriter Create(string elementName, string xmlNamespace) {
@@ -31,7 +29,7 @@ namespace AlsaVia.Exchange {
 			if (ElementName != null) {
 				xmlWriter.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName, XmlNamespace);
 			}
-			baseWriter.method_0(xmlWriter, request);
+			baseWriter.WriteElement(xmlWriter, request);
 			if (request.Mailbox != null) {
 				mailboxSerializer = MailboxSerializer.GetOrCreate("ActingAs", "http://schemas.microsoft.com/exchange/services/2006/messages");
 				mailboxSerializer.WriteXml(xmlWriter, request.Mailbox);
@@ -43,7 +41,7 @@ namespace AlsaVia.Exchange {
 				foreach (ServiceConfigurationType configurationType in request.ConfigurationTypes) {
 					// Each enum value is written as its own ConfigurationName element in the order
 					// of the list.
-					ValueWriter.method_8(xmlWriter, (Enum) configurationType, "ConfigurationName", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
+					ValueWriter.WriteEnum(xmlWriter, (Enum) configurationType, "ConfigurationName", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
 				}
 				xmlWriter.WriteEndElement();
 			}

@@ -44,14 +44,14 @@ namespace AlsaVia.Exchange
 				if (xmlReader.NodeType == XmlNodeType.Element || xmlReader.NodeType == XmlNodeType.Attribute) {
 					switch (xmlReader.LocalName) {
 						case "Folder":
-							this.folderPermissionReader = FolderPermissionReader.GetInstance ("Folder");
+							this.folderPermissionReader = FolderPermissionReader.GetOrCreate ("Folder");
 							// Subtree reading keeps the typed reader inside this element; the skip
 							// realigns the outer reader afterwards.
 							target.Value = this.folderPermissionReader.CreateAndRead (xmlReader.ReadSubtree ());
 							this.SkipAttributesOfElement (xmlReader, "Folder");
 							break;
 						case "TasksFolder":
-							this.folderInfoReader = FolderInfoReader.GetInstance ("TasksFolder");
+							this.folderInfoReader = FolderInfoReader.GetOrCreate ("TasksFolder");
 							target.Value = this.folderInfoReader.CreateAndRead (xmlReader.ReadSubtree ());
 							this.SkipAttributesOfElement (xmlReader, "TasksFolder");
 							break;
@@ -66,7 +66,7 @@ namespace AlsaVia.Exchange
 							this.SkipAttributesOfElement (xmlReader, "ContactsFolder");
 							break;
 						case "SearchFolder":
-							this.searchFolderReader = SearchFolderReader.GetInstance ("SearchFolder");
+							this.searchFolderReader = SearchFolderReader.GetOrCreate ("SearchFolder");
 							target.Value = this.searchFolderReader.CreateAndRead (xmlReader.ReadSubtree ());
 							this.SkipAttributesOfElement (xmlReader, "SearchFolder");
 							break;

@@ -12,12 +12,12 @@ namespace AlsaVia.Exchange
     internal class SetHoldOnMailboxesWriter : ElementWriter<SetHoldRequest>
     {
         
-        private BaseRequestWriter baseWriter;
+        private ExchangeElement2 baseWriter;
         
         public SetHoldOnMailboxesWriter(string elementName, string xmlNamespace) : 
                 base(elementName, xmlNamespace)
         {
-            this.baseWriter = BaseRequestWriter.GetOrCreate(null, xmlNamespace);
+            this.baseWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
         }
         
         public static SetHoldOnMailboxesWriter GetOrCreateSetHoldOnMailboxes(string elementName, string xmlNamespace)
@@ -37,7 +37,7 @@ namespace AlsaVia.Exchange
             {
                 writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace), this.ElementName, this.XmlNamespace);
             }
-            this.baseWriter.WriteBaseContent(writer, request);
+            this.baseWriter.WriteElement(writer, request);
             // The action enum is always passed to the value writer; only the booleans further down
             // have separate presence flags.
             ValueWriter.WriteEnum(writer, request.Action, "ActionType", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);

@@ -9,13 +9,13 @@ namespace AlsaVia.Exchange
 	/// </summary>
 	internal class SetUserOofSettingsRequestWriter : ElementWriter<GetEventsRequest> 
 	{
-		BaseRequestWriter requestWriter;
+		ExchangeElement2 requestWriter;
 		RoutingAddressSerializer mailboxSerializer;
 		OofSettingsWriter oofSettingsWriter;
 
 		public SetUserOofSettingsRequestWriter(string elementName, string xmlNamespace) : base(elementName, xmlNamespace) {
 			// With a null element name, the base request fields are written inline.
-			requestWriter = BaseRequestWriter.smethod_0(null, xmlNamespace);
+			requestWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
 		}
 
 public static SetUserOofSettingsRequestWriter GetOrCreate(string elementName, string xmlNamespace) {
@@ -32,7 +32,7 @@ public static SetUserOofSettingsRequestWriter GetOrCreate(string elementName, st
                 xmlWriter.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName,
                                             XmlNamespace);
             }
-            requestWriter.method_0(xmlWriter, exchangeImpersonationObject);
+            requestWriter.WriteElement(xmlWriter, exchangeImpersonationObject);
             // SubscriptionRequest is written as Mailbox only when its runtime type is exactly
             // AttendeeName; otherwise Mailbox is left out.
             if ((null != exchangeImpersonationObject.SubscriptionRequest) && (exchangeImpersonationObject.SubscriptionRequest.GetType() == typeof(AttendeeName))) {

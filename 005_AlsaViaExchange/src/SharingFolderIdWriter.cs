@@ -1,18 +1,16 @@
 using AlsaVia.Exchange;
 using System.Xml;
-using AlsaVia.Common;
 using AlsaVia.Mime;
-using AlsaVia.Util;
 
 namespace AlsaVia.Exchange {
 	/// <summary>
 	/// Writes a sharing metadata request that holds a single folder id.
 	/// </summary>
 	internal class SharingFolderIdWriter : ElementWriter<GetSharingMetadataRequest> {
-		private BaseRequestWriter baseWriter;
+		private ExchangeElement2 baseWriter;
 		private ItemIdentitySerializer folderIdSerializer;
 		public SharingFolderIdWriter(string elementName, string xmlNamespace) : base(elementName, xmlNamespace) {
-			baseWriter = BaseRequestWriter.smethod_0(null, xmlNamespace);
+			baseWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
 		}
 
 		public static SharingFolderIdWriter Create(string elementName, string xmlNamespace) {
@@ -28,7 +26,7 @@ namespace AlsaVia.Exchange {
 			if (ElementName != null) {
 				xmlWriter.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName, XmlNamespace);
 			}
-			baseWriter.method_0(xmlWriter, request);
+			baseWriter.WriteElement(xmlWriter, request);
 			// The folder is written as SharingFolderId, and only when it is not null.
 			if (request.Folder != null) {
 				folderIdSerializer = ItemIdentitySerializer.GetOrCreate("SharingFolderId", "http://schemas.microsoft.com/exchange/services/2006/messages");

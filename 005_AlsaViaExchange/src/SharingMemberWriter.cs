@@ -1,18 +1,16 @@
 using AlsaVia.Exchange;
 using System;
 using System.Xml;
-using AlsaVia.Common;
 using AlsaVia.Mime;
-using AlsaVia.Util;
 
 namespace AlsaVia.Exchange {
 	/// <summary>
 	/// Writes a sharing member entry; note which property goes to which element.
 	/// </summary>
 	internal class SharingMemberWriter : ElementWriter<ShareFolderRequest> {
-		private BaseRequestWriter baseWriter;
+		private ExchangeElement2 baseWriter;
 		public SharingMemberWriter(string elementName, string xmlNamespace) : base(elementName, xmlNamespace) {
-			baseWriter = BaseRequestWriter.smethod_0(null, xmlNamespace);
+			baseWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
 		}
 
 		public static SharingMemberWriter Create(string elementName, string xmlNamespace) {
@@ -28,15 +26,15 @@ namespace AlsaVia.Exchange {
 			if (ElementName != null) {
 				xmlWriter.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName, XmlNamespace);
 			}
-			baseWriter.method_0(xmlWriter, request);
+			baseWriter.WriteElement(xmlWriter, request);
 			// FolderId goes out as SmtpAddress, and RecipientAddress goes out as SharedFolderId
 			// further down.
-			ValueWriter.method_6(xmlWriter, request.FolderId, "SmtpAddress", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
+			ValueWriter.WriteNullableString(xmlWriter, request.FolderId, "SmtpAddress", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
 			// DataType is written only when IncludeSubfolders is set.
 			if (request.IncludeSubfolders) {
-				ValueWriter.method_8(xmlWriter, (Enum) request.SharingData, "DataType", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
+				ValueWriter.WriteEnum(xmlWriter, (Enum) request.SharingData, "DataType", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
 			}
-			ValueWriter.method_6(xmlWriter, request.RecipientAddress, "SharedFolderId", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
+			ValueWriter.WriteNullableString(xmlWriter, request.RecipientAddress, "SharedFolderId", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
 			if (ElementName != null) {
 				xmlWriter.WriteEndElement();
 			}

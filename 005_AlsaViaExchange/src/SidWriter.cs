@@ -1,8 +1,5 @@
 namespace AlsaVia.Exchange {
     using System.Xml;
-    using AlsaVia.Util.Text;
-    using AlsaVia.Util.Text.Xml;
-    using AlsaVia.Util.Collections;
 
     /// <summary>
     /// Writes Source as the text of the element, under SID when the user id writer uses it.
@@ -25,7 +22,7 @@ namespace AlsaVia.Exchange {
     writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName, XmlNamespace);
     }
     // The element content is exactly Source, written as text.
-    ValueWriter.method_0(writer, value.Source);
+    ValueWriter.WriteString(writer, value.Source);
     if (ElementName != null) {
     writer.WriteEndElement();
     }

@@ -1,8 +1,5 @@
 namespace AlsaVia.Exchange {
     using System.Xml;
-    using AlsaVia.Util.Text;
-    using AlsaVia.Util.Text.Xml;
-    using AlsaVia.Util.Collections;
 
     /// <summary>
     /// Writes Message as the text of the element, under SmtpAddress when the user id writer uses
@@ -26,7 +23,7 @@ namespace AlsaVia.Exchange {
     writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName, XmlNamespace);
     }
     // Text only and no child elements, so the element's content is exactly Message.
-    ValueWriter.method_0(writer, value.Message);
+    ValueWriter.WriteString(writer, value.Message);
     if (ElementName != null) {
     writer.WriteEndElement();
     }

@@ -25,7 +25,7 @@ internal class SortOrderElement : ElementSerializerBase
 		// writer is currently in.
 		if (this.ElementName != null)
 			writer.WriteStartElement(AlsaVia.Exchange.XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace), this.ElementName, this.XmlNamespace);
-		AlsaVia.Exchange.ValueWriter.method_8(writer, groupBy.Direction, "Order", "http://schemas.microsoft.com/exchange/services/2006/types", AlsaVia.Exchange.WriteOptions.NameOnly);
+		ValueWriter.WriteEnum(writer, groupBy.Direction, "Order", "http://schemas.microsoft.com/exchange/services/2006/types", AlsaVia.Exchange.WriteOptions.NameOnly);
 		if (this.ElementName != null)
 			writer.WriteEndElement();
 	}

@@ -1,4 +1,3 @@
-using AlsaVia.Util;
 
 namespace AlsaVia.Exchange
 {
@@ -36,7 +35,7 @@ namespace AlsaVia.Exchange
             // IsActive.
             if (subscription.IsSecure)
             {
-                ValueWriter.method_4(writer, subscription.IsActive, "SubscribeToAllFolders", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
+                ValueWriter.WriteBoolean(writer, subscription.IsActive, "SubscribeToAllFolders", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
             }
             // A null Folders list omits FolderIds entirely; an empty list still writes an empty
             // FolderIds element.
@@ -66,12 +65,12 @@ namespace AlsaVia.Exchange
                 writer.WriteStartElement("t", "EventTypes", "http://schemas.microsoft.com/exchange/services/2006/types");
                 foreach (NotificationEventTypeType notificationEventTypeType in subscription.EventTypes)
                 {
-                    ValueWriter.method_8(writer, notificationEventTypeType, "EventType", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                    ValueWriter.WriteEnum(writer, notificationEventTypeType, "EventType", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
                 }
                 writer.WriteEndElement();
             }
             // Watermark is written on every call, taking its value from Url.
-            ValueWriter.method_6(writer, subscription.Url, "Watermark", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, subscription.Url, "Watermark", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             if (base.ElementName != null)
             {
                 writer.WriteEndElement();

@@ -1,4 +1,3 @@
-using AlsaVia.Exchange.Services.Interfaces;
 using System.Collections.Generic;
 using System.Xml;
 

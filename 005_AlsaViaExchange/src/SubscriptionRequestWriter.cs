@@ -12,14 +12,14 @@ namespace AlsaVia.Exchange
 		/// Writes a subscribe request, choosing push, pull or streaming by the exact runtime type
 		/// of Payload.
 		/// </summary>
-		BaseRequestWriter requestWriter;
+		ExchangeElement2 requestWriter;
 		StatusSubscriptionSerializer pushSerializer;
 		TimeoutSettingsSerializer pullSerializer;
 		NotificationSubscriptionSerializer streamingSerializer;
 
 		public SubscriptionRequestWriter(string elementName, string xmlNamespace) : base(elementName, xmlNamespace) {
 			// The base request fields are written inline because the element name is null.
-			requestWriter = BaseRequestWriter.smethod_0(null, xmlNamespace);
+			requestWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
 		}
 
 public static SubscriptionRequestWriter GetOrCreate(string elementName, string xmlNamespace) {
@@ -36,7 +36,7 @@ public static SubscriptionRequestWriter GetOrCreate(string elementName, string x
                 xmlWriter.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName,
                                             XmlNamespace);
             }
-            requestWriter.method_0(xmlWriter, subscribeRequestTypeObject);
+            requestWriter.WriteElement(xmlWriter, subscribeRequestTypeObject);
             // A null Payload writes no subscription element, and a Payload of any other type,
             // subclasses included, also writes nothing.
             if (null != subscribeRequestTypeObject.Payload) {

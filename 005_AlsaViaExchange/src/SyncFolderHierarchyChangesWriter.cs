@@ -1,18 +1,15 @@
 namespace AlsaVia.Exchange {
     using System.Xml;
-    using AlsaVia.Util.Text;
-    using AlsaVia.Util.Text.Xml;
-    using AlsaVia.Util.Collections;
 
     /// <summary>
     /// Writes a FolderChanges list, one FolderChange element per entry in the request's FolderIds.
     /// </summary>
     internal class SyncFolderHierarchyChangesWriter : ElementWriter<GetFolderRequest> {
-    private BaseRequestWriter baseWriter;
+    private ExchangeElement2 baseWriter;
     private FolderChangeWriter2 folderChangeWriter;
     // Constructor.
     public SyncFolderHierarchyChangesWriter(string elementName, string xmlNamespace) : base(elementName, xmlNamespace) {
-    baseWriter = BaseRequestWriter.smethod_0(null, xmlNamespace);
+    baseWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
     }
     // Methods.
     public static SyncFolderHierarchyChangesWriter Create(string elementName, string xmlNamespace) {
@@ -27,7 +24,7 @@ namespace AlsaVia.Exchange {
     if (ElementName != null) {
     writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName, XmlNamespace);
     }
-    baseWriter.method_0(writer, request);
+    baseWriter.WriteElement(writer, request);
     // A null list omits FolderChanges entirely, while an empty list writes it with no children.
     if (request.FolderIds != null) {
     writer.WriteStartElement("m", "FolderChanges", "http://schemas.microsoft.com/exchange/services/2006/messages");

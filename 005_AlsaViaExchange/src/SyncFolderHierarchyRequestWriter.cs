@@ -11,13 +11,13 @@ namespace AlsaVia.Exchange
 		/// <summary>
 		/// Writes a folder-hierarchy sync request from a GetRoutingInfoRequest.
 		/// </summary>
-		BaseRequestWriter requestWriter;
+		ExchangeElement2 requestWriter;
 		ItemShapeSerializer folderShapeSerializer;
 		TargetFolderIdWriter syncFolderIdWriter;
 
 		public SyncFolderHierarchyRequestWriter(string elementName, string xmlNamespace) : base(elementName, xmlNamespace) {
 			// The base request fields are written inline because the element name is null.
-			requestWriter = BaseRequestWriter.smethod_0(null, xmlNamespace);
+			requestWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
 		}
 
 public static SyncFolderHierarchyRequestWriter GetOrCreate(string elementName, string xmlNamespace) {
@@ -34,7 +34,7 @@ public static SyncFolderHierarchyRequestWriter GetOrCreate(string elementName, s
                 xmlWriter.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName,
                                             XmlNamespace);
             }
-            requestWriter.method_0(xmlWriter, syncFolderHierarchyRequestTypeObject);
+            requestWriter.WriteElement(xmlWriter, syncFolderHierarchyRequestTypeObject);
             // Recipient becomes FolderShape and FolderId becomes SyncFolderId, and each is left
             // out when it is null.
             if (null != syncFolderHierarchyRequestTypeObject.Recipient) {
@@ -47,7 +47,7 @@ public static SyncFolderHierarchyRequestWriter GetOrCreate(string elementName, s
             }
             // Scope is written as SyncState and always goes through the value writer, after the
             // folder elements.
-            AlsaVia.Exchange.ValueWriter.method_6(xmlWriter, syncFolderHierarchyRequestTypeObject.Scope,
+            ValueWriter.WriteNullableString(xmlWriter, syncFolderHierarchyRequestTypeObject.Scope,
                                                 "SyncState",
                                                 "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
 

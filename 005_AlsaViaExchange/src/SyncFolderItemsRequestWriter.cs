@@ -11,14 +11,14 @@ namespace AlsaVia.Exchange
 		/// <summary>
 		/// The sub-writers are looked up on each call and kept in these fields.
 		/// </summary>
-		BaseRequestWriter requestWriter;
+		ExchangeElement2 requestWriter;
 		ItemResponseShapeWriter itemShapeWriter;
 		TargetFolderIdWriter syncFolderIdWriter;
 		ItemIdWriter itemIdWriter;
 
 		public SyncFolderItemsRequestWriter(string elementName, string xmlNamespace) : base(elementName, xmlNamespace) {
 			// The base request fields are written inline because the element name is null.
-			requestWriter = BaseRequestWriter.smethod_0(null, xmlNamespace);
+			requestWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
 		}
 
 public static SyncFolderItemsRequestWriter GetOrCreate(string elementName, string xmlNamespace) {
@@ -35,7 +35,7 @@ public static SyncFolderItemsRequestWriter GetOrCreate(string elementName, strin
                 xmlWriter.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName,
                                             XmlNamespace);
             }
-            requestWriter.method_0(xmlWriter, syncFolderItemsRequestTypeObject);
+            requestWriter.WriteElement(xmlWriter, syncFolderItemsRequestTypeObject);
             // ItemParentFolder is written as ItemShape, and SyncFolderId is created through Create
             // rather than GetOrCreate.
             if (null != syncFolderItemsRequestTypeObject.ItemParentFolder) {
@@ -48,7 +48,7 @@ public static SyncFolderItemsRequestWriter GetOrCreate(string elementName, strin
             }
             // SyncState always passes through the value writer; whether a null value produces an
             // element depends on WriteOptions.Default2.
-            AlsaVia.Exchange.ValueWriter.method_6(xmlWriter, syncFolderItemsRequestTypeObject.SyncState,
+            ValueWriter.WriteNullableString(xmlWriter, syncFolderItemsRequestTypeObject.SyncState,
                                                 "SyncState",
                                                 "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
             // ItemShape entries are written as ItemId elements inside Ignore, and a null list
@@ -63,13 +63,13 @@ public static SyncFolderItemsRequestWriter GetOrCreate(string elementName, strin
                 xmlWriter.WriteEndElement();
             }
             // MaxChanges is always written as MaxChangesReturned.
-            AlsaVia.Exchange.ValueWriter.method_1(xmlWriter, syncFolderItemsRequestTypeObject.MaxChanges,
+            ValueWriter.WriteInt(xmlWriter, syncFolderItemsRequestTypeObject.MaxChanges,
                                                 "MaxChangesReturned",
                                                 "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
             // SyncScope is written only when the IgnoreExtendedProperties flag is true, so false
             // leaves it out.
             if (syncFolderItemsRequestTypeObject.IgnoreExtendedProperties) {
-                AlsaVia.Exchange.ValueWriter.method_8(xmlWriter, syncFolderItemsRequestTypeObject.SyncScope,
+                ValueWriter.WriteEnum(xmlWriter, syncFolderItemsRequestTypeObject.SyncScope,
                                                     "SyncScope",
                                                     "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
             }

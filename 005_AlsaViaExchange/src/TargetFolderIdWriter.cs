@@ -1,6 +1,5 @@
 using System.Xml;
 using System.Xml.Serialization;
-using AlsaVia.Util.Extension;
 namespace AlsaVia.Exchange
 {
     internal class TargetFolderIdWriter : ElementWriter<AddressList2>

@@ -1,19 +1,17 @@
 using AlsaVia.Exchange;
 using System;
 using System.Xml;
-using AlsaVia.Common;
 using AlsaVia.Mime;
-using AlsaVia.Util;
 
 namespace AlsaVia.Exchange {
 	/// <summary>
 	/// Writes a team mailbox lifecycle change made of an address, a site URL and a state.
 	/// </summary>
 	internal class TeamMailboxWriter : ElementWriter<SetTeamMailboxLifecycleRequest> {
-		private BaseRequestWriter baseWriter;
+		private ExchangeElement2 baseWriter;
 		private MailboxSerializer mailboxSerializer;
 		public TeamMailboxWriter(string elementName, string xmlNamespace) : base(elementName, xmlNamespace) {
-			baseWriter = BaseRequestWriter.smethod_0(null, xmlNamespace);
+			baseWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
 		}
 
 		public static TeamMailboxWriter Create(string elementName, string xmlNamespace) {
@@ -29,15 +27,15 @@ namespace AlsaVia.Exchange {
 			if (ElementName != null) {
 				xmlWriter.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName, XmlNamespace);
 			}
-			baseWriter.method_0(xmlWriter, request);
+			baseWriter.WriteElement(xmlWriter, request);
 			if (request.Mailbox != null) {
 				mailboxSerializer = MailboxSerializer.GetOrCreate("EmailAddress", "http://schemas.microsoft.com/exchange/services/2006/messages");
 				mailboxSerializer.WriteXml(xmlWriter, request.Mailbox);
 			}
 			// Comment is written into the SharePointSiteUrl element.
-			ValueWriter.method_6(xmlWriter, request.Comment, "SharePointSiteUrl", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
+			ValueWriter.WriteNullableString(xmlWriter, request.Comment, "SharePointSiteUrl", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
 			// State is written every time, with no flag, because an enum value cannot be null.
-			ValueWriter.method_8(xmlWriter, (Enum) request.LifecycleState, "State", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
+			ValueWriter.WriteEnum(xmlWriter, (Enum) request.LifecycleState, "State", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
 			if (ElementName != null) {
 				xmlWriter.WriteEndElement();
 			}

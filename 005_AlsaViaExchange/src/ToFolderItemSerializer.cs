@@ -8,7 +8,7 @@ namespace AlsaVia.Exchange {
   /// </summary>
   class ToFolderItemSerializer : ElementWriter<DeleteItemsRequest> {
 
-    private BaseRequestWriter baseWriter = null;
+    private ExchangeElement2 baseWriter = null;
     private TargetFolderIdWriter folderIdWriter = null;
     private RecurringMasterItemIdWriter occurrenceItemIdWriter = null;
     private OccurrenceItemIdWriter recurringMasterItemIdWriter = null;
@@ -17,7 +17,7 @@ namespace AlsaVia.Exchange {
     
     public ToFolderItemSerializer(string elementName, string xmlNamespace)
       : base(elementName, xmlNamespace) {
-      this.baseWriter = BaseRequestWriter.GetOrCreate(null, xmlNamespace);
+      this.baseWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
     }  // Constructor.
     
     /// <summary>
@@ -37,7 +37,7 @@ namespace AlsaVia.Exchange {
       if (this.ElementName != null) {
         writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace), this.ElementName, this.XmlNamespace);
       }
-      this.baseWriter.WriteContent(writer, request);
+      this.baseWriter.WriteElement(writer, request);
       // ToFolderId is written before ItemIds.
       if (request.ParentFolder != null) {
         this.folderIdWriter = TargetFolderIdWriter.Create("ToFolderId", "http://schemas.microsoft.com/exchange/services/2006/messages");

@@ -1,6 +1,5 @@
 using System.Xml;
 using System.Xml.Serialization;
-using AlsaVia.Util.Extension;
 namespace AlsaVia.Exchange
 {
     internal class TrackingPropertyWriter : ElementWriter<AliasEntry2>
@@ -30,8 +29,8 @@ namespace AlsaVia.Exchange
             {
                 writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace), this.ElementName, this.XmlNamespace);
             }
-            ValueWriter.method_6(writer, property.Alias, "Name", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            ValueWriter.method_6(writer, property.Address, "Value", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, property.Alias, "Name", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, property.Address, "Value", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             if (this.ElementName != null)
             {
                 writer.WriteEndElement();

@@ -1,7 +1,6 @@
 namespace AlsaVia.Exchange
 {
 	using System.Xml;
-	using AlsaVia.Util;
 
 	/// <summary>
 	/// Writes an unindexed field path as one element with the shared path attributes and a
@@ -15,7 +14,7 @@ namespace AlsaVia.Exchange
 		{
 			// A null element name makes the path writer add attributes to this element instead of
 			// opening its own.
-			this.pathWriter = PathWriter.GetCached(null, xmlNamespace);
+			this.pathWriter = PathWriter.GetOrCreate(null, xmlNamespace);
 		}
 
 		public static UnindexedFieldUriSerializer GetCached(string elementName, string xmlNamespace)
@@ -37,7 +36,7 @@ namespace AlsaVia.Exchange
 			}
 			// Path attributes come first, then FieldURI, while the element is still open for
 			// attributes.
-			this.pathWriter.Write(writer, path);
+			this.pathWriter.WriteElement(writer, path);
 			ValueWriter.WriteEnum(writer, path.FieldUri, "FieldURI", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
 			if (base.ElementName != null)
 			{

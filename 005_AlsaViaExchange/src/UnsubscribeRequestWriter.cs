@@ -8,11 +8,11 @@ namespace AlsaVia.Exchange
 	/// </summary>
 	internal class UnsubscribeRequestWriter : ElementWriter<GetMailboxSettingsRequest> 
 	{
-		BaseRequestWriter requestWriter;
+		ExchangeElement2 requestWriter;
 
 		public UnsubscribeRequestWriter(string elementName, string xmlNamespace) : base(elementName, xmlNamespace) {
 			// The base request fields are written inline because the element name is null.
-			requestWriter = BaseRequestWriter.smethod_0(null, xmlNamespace);
+			requestWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
 		}
 
 public static UnsubscribeRequestWriter GetOrCreate(string elementName, string xmlNamespace) {
@@ -29,9 +29,9 @@ public static UnsubscribeRequestWriter GetOrCreate(string elementName, string xm
                 xmlWriter.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName,
                                             XmlNamespace);
             }
-            requestWriter.method_0(xmlWriter, disconnectRequestTypeObject);
+            requestWriter.WriteElement(xmlWriter, disconnectRequestTypeObject);
             // Mailbox is written as SubscriptionId.
-            AlsaVia.Exchange.ValueWriter.method_6(xmlWriter, disconnectRequestTypeObject.Mailbox,
+            ValueWriter.WriteNullableString(xmlWriter, disconnectRequestTypeObject.Mailbox,
                                                 "SubscriptionId",
                                                 "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
 

@@ -11,7 +11,7 @@ namespace AlsaVia.Exchange
     internal class UpdateInboxRulesWriter : ElementWriter<GetExportStatusRequest>
     {
         
-        private BaseRequestWriter baseWriter;
+        private ExchangeElement2 baseWriter;
         
         private RuleIdentitySerializer deleteRuleWriter;
         
@@ -22,7 +22,7 @@ namespace AlsaVia.Exchange
         public UpdateInboxRulesWriter(string elementName, string xmlNamespace) : 
                 base(elementName, xmlNamespace)
         {
-            this.baseWriter = BaseRequestWriter.GetOrCreate(null, xmlNamespace);
+            this.baseWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
         }
         
         public static UpdateInboxRulesWriter GetOrCreateUpdateInboxRules(string elementName, string xmlNamespace)
@@ -42,7 +42,7 @@ namespace AlsaVia.Exchange
             {
                 writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace), this.ElementName, this.XmlNamespace);
             }
-            this.baseWriter.WriteBaseContent(writer, request);
+            this.baseWriter.WriteElement(writer, request);
             // ExportId is written as MailboxSmtpAddress.
             ValueWriter.WriteString(writer, request.ExportId, "MailboxSmtpAddress", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
             // RemoveOutlookRuleBlob is sent only when IncludeErrors is true, with IncludeItemCount

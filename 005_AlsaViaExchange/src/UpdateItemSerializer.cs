@@ -7,13 +7,13 @@ namespace AlsaVia.Exchange {
   /// </summary>
   class UpdateItemSerializer : ElementWriter<UpdateItemRequest> {
 
-    private BaseRequestWriter baseWriter = null;
+    private ExchangeElement2 baseWriter = null;
     private TargetFolderIdWriter folderIdWriter = null;
     private ItemChangeWriter2 itemChangeWriter = null;
     
     public UpdateItemSerializer(string elementName, string xmlNamespace)
       : base(elementName, xmlNamespace) {
-      this.baseWriter = BaseRequestWriter.GetOrCreate(null, xmlNamespace);
+      this.baseWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
     }  // Constructor.
     
     public static UpdateItemSerializer Create(string elementName, string xmlNamespace) {
@@ -29,7 +29,7 @@ namespace AlsaVia.Exchange {
       if (this.ElementName != null) {
         writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace), this.ElementName, this.XmlNamespace);
       }
-      this.baseWriter.WriteContent(writer, request);
+      this.baseWriter.WriteElement(writer, request);
       // ConflictResolution is always written; the gated elements after it follow in a fixed order.
       ValueWriter.WriteEnum(writer, request.ConflictResolution , "ConflictResolution", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.NameOnly);
       if (request.SuppressReadReceipts) {

@@ -11,11 +11,11 @@ namespace AlsaVia.Exchange
 		/// <summary>
 		/// Writes a set-prompt request from an UploadItemRequest.
 		/// </summary>
-		BaseRequestWriter requestWriter;
+		ExchangeElement2 requestWriter;
 
 		public UploadPromptRequestWriter(string elementName, string xmlNamespace) : base(elementName, xmlNamespace) {
 			// The base request fields are written inline because the element name is null.
-			requestWriter = BaseRequestWriter.smethod_0(null, xmlNamespace);
+			requestWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
 		}
 
 public static UploadPromptRequestWriter GetOrCreate(string elementName, string xmlNamespace) {
@@ -32,16 +32,16 @@ public static UploadPromptRequestWriter GetOrCreate(string elementName, string x
                 xmlWriter.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName,
                                             XmlNamespace);
             }
-            requestWriter.method_0(xmlWriter, setUmPromptTypeObject);
+            requestWriter.WriteElement(xmlWriter, setUmPromptTypeObject);
             // FolderId becomes ConfigurationObject and ItemData becomes PromptName.
-            AlsaVia.Exchange.ValueWriter.method_6(xmlWriter, setUmPromptTypeObject.FolderId,
+            ValueWriter.WriteNullableString(xmlWriter, setUmPromptTypeObject.FolderId,
                                                 "ConfigurationObject",
                                                 "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
-            AlsaVia.Exchange.ValueWriter.method_6(xmlWriter, setUmPromptTypeObject.ItemData,
+            ValueWriter.WriteNullableString(xmlWriter, setUmPromptTypeObject.ItemData,
                                                 "PromptName",
                                                 "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
             // Content is written as AudioData through method_7, unlike the string fields above.
-            AlsaVia.Exchange.ValueWriter.method_7(xmlWriter, setUmPromptTypeObject.Content,
+            ValueWriter.WriteBytes(xmlWriter, setUmPromptTypeObject.Content,
                                                 "AudioData",
                                                 "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
 

@@ -1,18 +1,16 @@
 using AlsaVia.Exchange;
 using System.Xml;
-using AlsaVia.Common;
 using AlsaVia.Mime;
-using AlsaVia.Util;
 
 namespace AlsaVia.Exchange {
 	/// <summary>
 	/// Writes a create request that carries the full user configuration.
 	/// </summary>
 	internal class UserConfigurationDetailWriter : ElementWriter<CreateUserConfigurationRequest> {
-		private BaseRequestWriter baseWriter;
+		private ExchangeElement2 baseWriter;
 		private UserConfigurationSerializer configurationSerializer;
 		public UserConfigurationDetailWriter(string elementName, string xmlNamespace) : base(elementName, xmlNamespace) {
-			baseWriter = BaseRequestWriter.smethod_0(null, xmlNamespace);
+			baseWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
 		}
 
 		public static UserConfigurationDetailWriter Create(string elementName, string xmlNamespace) {
@@ -28,7 +26,7 @@ namespace AlsaVia.Exchange {
 			if (ElementName != null) {
 				xmlWriter.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName, XmlNamespace);
 			}
-			baseWriter.method_0(xmlWriter, request);
+			baseWriter.WriteElement(xmlWriter, request);
 			// The same element name and serializer are used here as in the user configuration
 			// names writer.
 			if (request.ConfigurationFolder != null) {

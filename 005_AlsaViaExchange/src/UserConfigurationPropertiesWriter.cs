@@ -1,19 +1,17 @@
 using AlsaVia.Exchange;
 using System;
 using System.Xml;
-using AlsaVia.Common;
 using AlsaVia.Mime;
-using AlsaVia.Util;
 
 namespace AlsaVia.Exchange {
 	/// <summary>
 	/// Writes a user configuration fetch made of a name plus the properties to return.
 	/// </summary>
 	internal class UserConfigurationPropertiesWriter : ElementWriter<GetUserConfigurationRequest> {
-		private BaseRequestWriter baseWriter;
+		private ExchangeElement2 baseWriter;
 		private FolderWithNameWriter nameWriter;
 		public UserConfigurationPropertiesWriter(string elementName, string xmlNamespace) : base(elementName, xmlNamespace) {
-			baseWriter = BaseRequestWriter.smethod_0(null, xmlNamespace);
+			baseWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
 		}
 
 		public static UserConfigurationPropertiesWriter Create(string elementName, string xmlNamespace) {
@@ -29,13 +27,13 @@ namespace AlsaVia.Exchange {
 			if (ElementName != null) {
 				xmlWriter.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName, XmlNamespace);
 			}
-			baseWriter.method_0(xmlWriter, request);
+			baseWriter.WriteElement(xmlWriter, request);
 			if (request.ConfigurationName != null) {
 				nameWriter = FolderWithNameWriter.Create("UserConfigurationName", "http://schemas.microsoft.com/exchange/services/2006/messages");
 				nameWriter.WriteXml(xmlWriter, request.ConfigurationName);
 			}
 			// The properties enum is always written, even when no name was given.
-			ValueWriter.method_8(xmlWriter, (Enum) request.Properties, "UserConfigurationProperties", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
+			ValueWriter.WriteEnum(xmlWriter, (Enum) request.Properties, "UserConfigurationProperties", "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
 			if (ElementName != null) {
 				xmlWriter.WriteEndElement();
 			}

@@ -1,18 +1,16 @@
 using AlsaVia.Exchange;
 using System.Xml;
-using AlsaVia.Common;
 using AlsaVia.Mime;
-using AlsaVia.Util;
 
 namespace AlsaVia.Exchange {
 	/// <summary>
 	/// Writes a user configuration request that holds a single configuration element.
 	/// </summary>
 	internal class UserConfigurationWriter : ElementWriter<GetUserConfigurationNamesRequest> {
-		private BaseRequestWriter baseWriter;
+		private ExchangeElement2 baseWriter;
 		private UserConfigurationSerializer configurationSerializer;
 		public UserConfigurationWriter(string elementName, string xmlNamespace) : base(elementName, xmlNamespace) {
-			baseWriter = BaseRequestWriter.smethod_0(null, xmlNamespace);
+			baseWriter = ExchangeElement2.GetOrCreate(null, xmlNamespace);
 		}
 
 		public static UserConfigurationWriter Create(string elementName, string xmlNamespace) {
@@ -28,7 +26,7 @@ namespace AlsaVia.Exchange {
 			if (ElementName != null) {
 				xmlWriter.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName, XmlNamespace);
 			}
-			baseWriter.method_0(xmlWriter, request);
+			baseWriter.WriteElement(xmlWriter, request);
 			// ConfigurationFolder is written as the UserConfiguration element, and only when it is
 			// not null.
 			if (request.ConfigurationFolder != null) {

@@ -1,9 +1,6 @@
 namespace AlsaVia.Exchange {
     using System.IO;
     using System.Xml;
-    using AlsaVia.Util.Text;
-    using AlsaVia.Util.Text.Xml;
-    using AlsaVia.Util.Collections;
 
     /// <summary>
     /// Writes a user identity as one child element chosen by the exact runtime type of Data.

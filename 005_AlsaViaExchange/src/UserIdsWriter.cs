@@ -1,8 +1,6 @@
 using AlsaVia.Exchange;
 using System.Xml;
-using AlsaVia.Common;
 using AlsaVia.Mime;
-using AlsaVia.Util;
 
 namespace AlsaVia.Exchange {
 	/// <summary>

@@ -1,6 +1,5 @@
 namespace AlsaVia.Exchange
 {
-    using AlsaVia.Util;
     using System.Xml;
 
     /// <summary>
@@ -47,31 +46,31 @@ namespace AlsaVia.Exchange
             // when it was set explicitly.
             if (permission.CanCreateItemsSpecified)
             {
-                ValueWriter.method_4(writer, permission.CanCreateItems, "CanCreateItems", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                ValueWriter.WriteBoolean(writer, permission.CanCreateItems, "CanCreateItems", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             }
             if (permission.CanCreateSubFoldersSpecified)
             {
-                ValueWriter.method_4(writer, permission.CanCreateSubFolders, "CanCreateSubFolders", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                ValueWriter.WriteBoolean(writer, permission.CanCreateSubFolders, "CanCreateSubFolders", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             }
             if (permission.IsFolderOwnerSpecified)
             {
-                ValueWriter.method_4(writer, permission.IsFolderOwner, "IsFolderOwner", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                ValueWriter.WriteBoolean(writer, permission.IsFolderOwner, "IsFolderOwner", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             }
             if (permission.IsFolderVisibleSpecified)
             {
-                ValueWriter.method_4(writer, permission.IsFolderVisible, "IsFolderVisible", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                ValueWriter.WriteBoolean(writer, permission.IsFolderVisible, "IsFolderVisible", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             }
             if (permission.IsFolderContactSpecified)
             {
-                ValueWriter.method_4(writer, permission.IsFolderContact, "IsFolderContact", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                ValueWriter.WriteBoolean(writer, permission.IsFolderContact, "IsFolderContact", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             }
             if (permission.EditItemsSpecified)
             {
-                ValueWriter.method_8(writer, permission.EditItems, "EditItems", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                ValueWriter.WriteEnum(writer, permission.EditItems, "EditItems", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             }
             if (permission.DeleteItemsSpecified)
             {
-                ValueWriter.method_8(writer, permission.DeleteItems, "DeleteItems", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                ValueWriter.WriteEnum(writer, permission.DeleteItems, "DeleteItems", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             }
             if (this.ElementName != null)
             {

@@ -41,7 +41,7 @@ namespace AlsaVia.Exchange
 	            writer.WriteEndElement();
 	        }
 	        // VotingResponse is written whether or not any options were given.
-	        ValueWriter.method_6(writer, votingInformation.Default, "VotingResponse", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+	        ValueWriter.WriteNullableString(writer, votingInformation.Default, "VotingResponse", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 	        if (ElementName != null) {
 	            writer.WriteEndElement();
 	        }

@@ -28,11 +28,11 @@ namespace AlsaVia.Exchange
 	        if (ElementName != null) {
 	            writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName, XmlNamespace);
 	        }
-	        ValueWriter.method_6(writer, option.Label, "DisplayName", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+	        ValueWriter.WriteNullableString(writer, option.Label, "DisplayName", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 	        if (option.IsEnabled) {
 	            // method_8 differs from the string writer used for DisplayName, so Prompt is
 	            // written by a different value path.
-	            ValueWriter.method_8(writer, option.Prompt, "SendPrompt", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+	            ValueWriter.WriteEnum(writer, option.Prompt, "SendPrompt", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 	        }
 	        if (ElementName != null) {
 	            writer.WriteEndElement();

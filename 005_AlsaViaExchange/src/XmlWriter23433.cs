@@ -1,5 +1,4 @@
 using AlsaVia.Exchange;
-using AlsaVia.Util;
 using System.Xml;
 using System.Xml.Serialization;
 

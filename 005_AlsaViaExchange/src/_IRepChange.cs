@@ -41,7 +41,7 @@ namespace AlsaVia.Exchange
             {
                 writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace), this.ElementName, this.XmlNamespace);
             }
-            this.ValueWriter.method_1(writer, timeZone.Version, "Bias", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            this.ValueWriter.WriteInt(writer, timeZone.Version, "Bias", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             // StandardTime is written before DaylightTime. Readers of a schema sequence expect
             // this order, so swapping these blocks changes the output. A null rule leaves its
             // element out entirely rather than writing an empty one.
@@ -91,12 +91,12 @@ namespace AlsaVia.Exchange
             {
                 writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace), this.ElementName, this.XmlNamespace);
             }
-            this.ValueWriter.method_1(writer, rule.Year, "Bias", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            this.ValueWriter.method_6(writer, rule.Name, "Time", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            this.ValueWriter.method_1(writer, rule.Month, "DayOrder", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            this.ValueWriter.method_1(writer, rule.Day, "Month", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            this.ValueWriter.method_6(writer, rule.Start, "DayOfWeek", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            this.ValueWriter.method_6(writer, rule.End, "Year", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            this.ValueWriter.WriteInt(writer, rule.Year, "Bias", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            this.ValueWriter.WriteNullableString(writer, rule.Name, "Time", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            this.ValueWriter.WriteInt(writer, rule.Month, "DayOrder", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            this.ValueWriter.WriteInt(writer, rule.Day, "Month", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            this.ValueWriter.WriteNullableString(writer, rule.Start, "DayOfWeek", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            this.ValueWriter.WriteNullableString(writer, rule.End, "Year", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             if (this.ElementName != null)
             {
                 writer.WriteEndElement();
@@ -130,14 +130,14 @@ namespace AlsaVia.Exchange
             {
                 writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace), this.ElementName, this.XmlNamespace);
             }
-            this.ValueWriter.method_6(writer, detail.Subject, "ID", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            this.ValueWriter.method_6(writer, detail.Location, "Subject", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            this.ValueWriter.method_6(writer, detail.Organizer, "Location", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            this.ValueWriter.method_4(writer, detail.IsAllDay, "IsMeeting", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            this.ValueWriter.method_4(writer, detail.IsPrivate, "IsRecurring", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            this.ValueWriter.method_4(writer, detail.IsMeeting, "IsException", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            this.ValueWriter.method_4(writer, detail.IsRecurring, "IsReminderSet", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            this.ValueWriter.method_4(writer, detail.IsCancelled, "IsPrivate", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            this.ValueWriter.WriteNullableString(writer, detail.Subject, "ID", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            this.ValueWriter.WriteNullableString(writer, detail.Location, "Subject", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            this.ValueWriter.WriteNullableString(writer, detail.Organizer, "Location", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            this.ValueWriter.WriteBoolean(writer, detail.IsAllDay, "IsMeeting", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            this.ValueWriter.WriteBoolean(writer, detail.IsPrivate, "IsRecurring", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            this.ValueWriter.WriteBoolean(writer, detail.IsMeeting, "IsException", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            this.ValueWriter.WriteBoolean(writer, detail.IsRecurring, "IsReminderSet", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            this.ValueWriter.WriteBoolean(writer, detail.IsCancelled, "IsPrivate", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             if (this.ElementName != null)
             {
                 writer.WriteEndElement();
@@ -172,9 +172,9 @@ namespace AlsaVia.Exchange
             {
                 writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace), this.ElementName, this.XmlNamespace);
             }
-            this.ValueWriter.method_5(writer, interval.Start, "StartTime", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            this.ValueWriter.method_5(writer, interval.End, "EndTime", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            this.ValueWriter.method_8(writer, interval.Status, "BusyType", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            this.ValueWriter.WriteDateTime(writer, interval.Start, "StartTime", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            this.ValueWriter.WriteDateTime(writer, interval.End, "EndTime", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            this.ValueWriter.WriteEnum(writer, interval.Status, "BusyType", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             // When Detail is null, no CalendarEventDetails element is written, so the interval
             // carries only its times and status.
             if (interval.Detail != null)
@@ -217,8 +217,8 @@ namespace AlsaVia.Exchange
             {
                 writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace), this.ElementName, this.XmlNamespace);
             }
-            this.ValueWriter.method_8(writer, view.ViewType, "FreeBusyViewType", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            this.ValueWriter.method_6(writer, view.MergedFreeBusy, "MergedFreeBusy", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            this.ValueWriter.WriteEnum(writer, view.ViewType, "FreeBusyViewType", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            this.ValueWriter.WriteNullableString(writer, view.MergedFreeBusy, "MergedFreeBusy", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             // A null Intervals leaves out CalendarEventArray altogether. An empty collection still
             // writes an empty CalendarEventArray element, so readers see two different shapes for
             // "no events".
@@ -385,7 +385,7 @@ namespace AlsaVia.Exchange
             {
                 writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace), this.ElementName, this.XmlNamespace);
             }
-            this.ValueWriter.method_6(writer, fieldName.Name, "ExternalDirectoryObjectId", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            this.ValueWriter.WriteNullableString(writer, fieldName.Name, "ExternalDirectoryObjectId", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             if (this.ElementName != null)
             {
                 writer.WriteEndElement();

@@ -167,7 +167,7 @@ namespace AlsaVia.Exchange
 		{
 			// This uses the cached base writer under a null name, so the base fields are written
 			// flat inside this element.
-			rangeWriter = RecurrenceRangeBaseWriter.GetCached(null, xmlNamespace);
+			rangeWriter = RecurrenceRangeBaseWriter.FindOrCreate(null, xmlNamespace);
 		}
 
 		public static EndDateRecurrenceRangeWriter GetCached(string elementName, string xmlNamespace)
@@ -189,7 +189,7 @@ namespace AlsaVia.Exchange
             }
             // The base fields must be written before EndDate. Moving this call changes the element
             // order in the output.
-            rangeWriter.WriteBaseXml(writer, range);
+            rangeWriter.WriteStartDate(writer, range);
             ValueWriter.WriteDateTime(writer, range.EndDate, "EndDate", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             if (ElementName != null)
             {
@@ -206,7 +206,7 @@ namespace AlsaVia.Exchange
 
 		public NumberedRecurrenceRangeWriter(string elementName, string xmlNamespace) : base(elementName, xmlNamespace)
 		{
-			rangeWriter = RecurrenceRangeBaseWriter.GetCached(null, xmlNamespace);
+			rangeWriter = RecurrenceRangeBaseWriter.FindOrCreate(null, xmlNamespace);
 		}
 
 		public static NumberedRecurrenceRangeWriter GetCached(string elementName, string xmlNamespace)
@@ -226,7 +226,7 @@ namespace AlsaVia.Exchange
             {
                 writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName, XmlNamespace);
             }
-            rangeWriter.WriteBaseXml(writer, range);
+            rangeWriter.WriteStartDate(writer, range);
             // NumberOfOccurrences is written as it stands, and no range check is done here, so
             // zero or a negative count passes through unchanged.
             ValueWriter.WriteInt(writer, range.NumberOfOccurrences, "NumberOfOccurrences", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
@@ -245,7 +245,7 @@ namespace AlsaVia.Exchange
 
 		public NoEndRecurrenceRangeWriter(string elementName, string xmlNamespace) : base(elementName, xmlNamespace)
 		{
-			rangeWriter = RecurrenceRangeBaseWriter.GetCached(null, xmlNamespace);
+			rangeWriter = RecurrenceRangeBaseWriter.FindOrCreate(null, xmlNamespace);
 		}
 
 		public static NoEndRecurrenceRangeWriter GetCached(string elementName, string xmlNamespace)
@@ -265,7 +265,7 @@ namespace AlsaVia.Exchange
             {
                 writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName, XmlNamespace);
             }
-            rangeWriter.WriteBaseXml(writer, range);
+            rangeWriter.WriteStartDate(writer, range);
             if (ElementName != null)
             {
                 writer.WriteEndElement();

@@ -5,7 +5,6 @@ using System.IO;
 using AlsaVia.Mail;
 using AlsaVia.Mime;
 using AlsaVia.Net;
-using AlsaVia.Util;
 
 namespace AlsaVia.Legacy
 {

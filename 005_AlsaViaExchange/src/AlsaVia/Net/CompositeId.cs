@@ -63,18 +63,18 @@ namespace AlsaVia.Net {
                     DecodedChangeKey = Convert.FromBase64String(changeKey);
                 }
 
-                dashedId = string.Format("{0}-", ExchangeIdCodec.smethod_16(DecodedRemoteId, ExchangeIdCodec.IdEncodingMode.flag_0));
-                dashedChangeKey = string.Format("{0}-", ExchangeIdCodec.smethod_16(DecodedChangeKey, ExchangeIdCodec.IdEncodingMode.flag_1));
+                dashedId = string.Format("{0}-", Base32Codec.EncodeBase32(DecodedRemoteId, Base32Codec.Base32Options.None));
+                dashedChangeKey = string.Format("{0}-", Base32Codec.EncodeBase32(DecodedChangeKey, Base32Codec.Base32Options.AllowNull));
             } else {
                 dashedId = id;
                 dashedChangeKey = changeKey;
 
                 // TrimEnd removes every trailing '-', so "abc--" is decoded as "abc".
-                DecodedRemoteId = ExchangeIdCodec.smethod_20(id.TrimEnd(new char[] { '-' }), ExchangeIdCodec.IdEncodingMode.flag_1);
+                DecodedRemoteId = Base32Codec.DecodeBase32(id.TrimEnd(new char[] { '-' }), Base32Codec.Base32Options.AllowNull);
                 encodedId = Convert.ToBase64String(DecodedRemoteId);
 
                 if (changeKey != null) {
-                    DecodedChangeKey = ExchangeIdCodec.smethod_20(changeKey.TrimEnd(new char[] { '-' }), ExchangeIdCodec.IdEncodingMode.flag_1);
+                    DecodedChangeKey = Base32Codec.DecodeBase32(changeKey.TrimEnd(new char[] { '-' }), Base32Codec.Base32Options.AllowNull);
 
                     // The encoded change key stays null when decoding yields nothing.
                     if (DecodedChangeKey != null) {

@@ -20,7 +20,7 @@ namespace AlsaVia.Net
                 default:
                     // The reported parameter name is "mode" although the argument is named
                     // ewsTraversalScope; callers catching the exception see "mode".
-                    throw ArgumentErrors.CreateOutOfRangeException("mode", ewsTraversalScope, "Argument is out of range of valid values.");
+                    throw ArgumentErrors.ArgumentOutOfRange("mode", ewsTraversalScope, "Argument is out of range of valid values.");
             }
         }
 
@@ -35,7 +35,7 @@ namespace AlsaVia.Net
                 case MailPriority.High:
                     return ImportanceChoicesType.High;
                 default:
-                    throw ArgumentErrors.CreateOutOfRangeException("importance", mailPriority, "Argument is out of range of valid values.");
+                    throw ArgumentErrors.ArgumentOutOfRange("importance", mailPriority, "Argument is out of range of valid values.");
             }
         }
 
@@ -91,7 +91,7 @@ namespace AlsaVia.Net
                 case MsExchangeSpecialFolder.PublicFolders:
                     return DistinguishedFolderIdNameType.publicfoldersroot;
                 default:
-                    throw ArgumentErrors.CreateOutOfRangeException("specialFolder", ewsSpecialFolder, "Argument is out of range of valid values.");
+                    throw ArgumentErrors.ArgumentOutOfRange("specialFolder", ewsSpecialFolder, "Argument is out of range of valid values.");
             }
         }
 
@@ -104,7 +104,7 @@ namespace AlsaVia.Net
                 case MsExchangeIndexOrigin.End:
                     return IndexBasePointType.End;
                 default:
-                    throw ArgumentErrors.CreateOutOfRangeException(
+                    throw ArgumentErrors.ArgumentOutOfRange(
                         "indexOrigin",
                         ewsIndexOrigin,
                         "Argument is out of range of valid values.");
@@ -120,7 +120,7 @@ namespace AlsaVia.Net
                 case MsExchangeBodyFormat.Html:
                     return BodyTypeType.HTML;
                 default:
-                    throw ArgumentErrors.CreateOutOfRangeException("format", ewsBodyFormat, "Argument is out of range of valid values.");
+                    throw ArgumentErrors.ArgumentOutOfRange("format", ewsBodyFormat, "Argument is out of range of valid values.");
             }
         }
 
@@ -156,7 +156,7 @@ namespace AlsaVia.Net
                 case MsExchangeDeleteMode.Permanent:
                     return DisposalType.HardDelete;
                 default:
-                    throw ArgumentErrors.CreateOutOfRangeException("deleteMode", ewsDeleteMode, "Argument is out of range of valid values.");
+                    throw ArgumentErrors.ArgumentOutOfRange("deleteMode", ewsDeleteMode, "Argument is out of range of valid values.");
             }
         }
 
@@ -174,7 +174,7 @@ namespace AlsaVia.Net
                 case MsExchangeFlagStatus.Flagged:
                     return ((int)ewsFlagStatus).ToString();
                 default:
-                    throw ArgumentErrors.CreateOutOfRangeException("flagStatus", ewsFlagStatus, "Argument is out of range of valid values.");
+                    throw ArgumentErrors.ArgumentOutOfRange("flagStatus", ewsFlagStatus, "Argument is out of range of valid values.");
             }
         }
     }

@@ -15,7 +15,7 @@ namespace AlsaVia.Net {
         private DateTime? _lastModifiedTime;
 
         internal MsExchangeAttachmentInfo(AttachmentBase attachment) {
-            Id = new MsExchangeAttachmentId(attachment.Occurrence.string_0);
+            Id = new MsExchangeAttachmentId(attachment.Occurrence.Id);
             Name = attachment.AttachmentId;
             ContentType = attachment.Name;
             Size = (attachment.IsInline)? attachment.Size : -1;

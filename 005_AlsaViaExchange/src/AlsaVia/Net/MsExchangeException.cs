@@ -67,6 +67,14 @@ namespace AlsaVia.Net {
             }
         }
 
+        /// <summary>
+        /// The server's response code (such as ErrorItemNotFound); null when none was given.
+        /// </summary>
+        public string ProtocolCode {
+            get { return Data[ResponseDataKey] as string; }
+            private set { Data[ResponseDataKey] = value; }
+        }
+
         internal bool LogException {
             get { return _logException; }
             set { _logException = value; }

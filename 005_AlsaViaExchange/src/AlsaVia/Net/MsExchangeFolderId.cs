@@ -64,7 +64,7 @@ namespace AlsaVia.Net
             // Takes the text between '[' and the first ']', so "[Inbox]/user" yields "Inbox". For
             // "[]" an empty name is passed to TryParse.
             string targetValue = id.Substring(1, index - 1);
-            if (!ExchangeIdCodec.TryParse<MsExchangeSpecialFolder>(targetValue, true, out this.specialFolder))
+            if (!Base32Codec.TryParseEnum<MsExchangeSpecialFolder>(targetValue, true, out this.specialFolder))
             {
                 throw new ArgumentException("Invalid distinguished folder name.", "id");
             }

@@ -19,11 +19,11 @@ namespace AlsaVia.Net {
             // Id and ParentId stay null when the source lacks them, so callers must check before
             // use.
             if (folder.Owner != null) {
-                _id = new MsExchangeFolderId(folder.Owner.string_0, folder.Owner.string_1);
+                _id = new MsExchangeFolderId(folder.Owner.Alias, folder.Owner.Domain);
             }
 
             if (folder.Delegate != null) {
-                _parentId = new MsExchangeFolderId(folder.Delegate.string_0, folder.Delegate.string_1);
+                _parentId = new MsExchangeFolderId(folder.Delegate.Alias, folder.Delegate.Domain);
             }
 
             ExchangeClass = folder.Name;

@@ -94,7 +94,7 @@ namespace AlsaVia.Net
 			// identifier.
 			if (item.Sender != null)
 			{
-				this.Id = new MsExchangeItemId(item.Sender.Id, item.Sender.ChangeKey);
+				this.Id = new MsExchangeItemId(item.Sender.Name, item.Sender.Address);
 			}
 			this.ExchangeClass = item.Subject;
 			// Each Has flag guards its value; a missing size becomes 0 and a missing date becomes
@@ -138,7 +138,7 @@ namespace AlsaVia.Net
 			{
 				// Only the first property whose tag matches the flag property is used; the loop
 				// stops there, and any later matches are ignored.
-				ExtendedPropertyPath flagProperty = MsExchangeFlag.GetFlagProperty();
+				ExtendedPropertyPath flagProperty = MsExchangeFlag.BuildFlagDefinition();
 				RuleCondition[] properties = item.Properties;
 				int index = 0;
 				while (index < properties.Length)

@@ -203,7 +203,7 @@ namespace AlsaVia.Net
 		{
 			if (this.HasFlagChange)
 			{
-				ExtendedPropertyPath extendedPropertyPath = MsExchangeFlag.GetFlagProperty();
+				ExtendedPropertyPath extendedPropertyPath = MsExchangeFlag.BuildFlagDefinition();
 				CalendarItemBase calendarItemBase = new CalendarItemBase();
 				calendarItemBase.Properties = new RuleCondition[1];
 				calendarItemBase.Properties[0] = new RuleCondition();

@@ -21,7 +21,7 @@ namespace AlsaVia.Net
         internal MsExchangeResolvedName(CalendarSlot resolution)
         {
             Name = resolution.Attendee.Name;
-            EmailAddress = resolution.Attendee.EmailAddress;
+            EmailAddress = resolution.Attendee.Email;
         }
 
         /// <summary>

@@ -112,7 +112,7 @@ namespace AlsaVia.Net
             // left to CreateDateRangeFilter.
             if (on.Year < 1970)
             {
-                throw ArgumentErrors.smethod_1("on", on, "Argument is out of range of valid values.");
+                throw ArgumentErrors.ArgumentOutOfRange("on", on, "Argument is out of range of valid values.");
             }
             FilterBase message = FilterBuilder.CreateDateRangeFilter(on, UnindexedFieldURIType.itemDateTimeReceived);
             return Create(message);
@@ -185,7 +185,7 @@ namespace AlsaVia.Net
             // Same 1970 lower limit as Arrived(DateTime), but on the sent time field.
             if (on.Year < 1970)
             {
-                throw ArgumentErrors.smethod_1("on", on, "Argument is out of range of valid values.");
+                throw ArgumentErrors.ArgumentOutOfRange("on", on, "Argument is out of range of valid values.");
             }
             FilterBase message = FilterBuilder.CreateDateRangeFilter(on, UnindexedFieldURIType.itemDateTimeSent);
             return Create(message);
@@ -259,11 +259,11 @@ namespace AlsaVia.Net
             }
             if (min.HasValue && min.GetValueOrDefault() < 0L)
             {
-                throw ArgumentErrors.smethod_1("min", min, "Argument is out of range of valid values.");
+                throw ArgumentErrors.ArgumentOutOfRange("min", min, "Argument is out of range of valid values.");
             }
             if (max.HasValue && max.GetValueOrDefault() < 0L)
             {
-                throw ArgumentErrors.smethod_1("max", max, "Argument is out of range of valid values.");
+                throw ArgumentErrors.ArgumentOutOfRange("max", max, "Argument is out of range of valid values.");
             }
             // min equal to max is allowed and matches a single size; only min greater than max
             // throws.
@@ -507,19 +507,19 @@ namespace AlsaVia.Net
         }
 
         /// <summary>
-        /// Any status other than NotFlagged becomes an equality test on the flag property with the
+        /// Any status other than None becomes an equality test on the flag property with the
         /// mapped status text.
         /// </summary>
         public static MsExchangeSearchParameter HasFlag(MsExchangeFlagStatus flagStatus)
         {
-            ExtendedPropertyPath flagProperty = MsExchangeFlag.smethod_0();
+            ExtendedPropertyPath flagProperty = MsExchangeFlag.BuildFlagDefinition();
             ContainsValue flagValue = new ContainsValue();
-            if (flagStatus != MsExchangeFlagStatus.NotFlagged)
+            if (flagStatus != MsExchangeFlagStatus.None)
             {
                 flagValue.Value = ExchangeEnumMapper.ToFlagStatusString(flagStatus);
                 return Create(FilterBuilder.CreateIsEqualTo(flagProperty, flagValue));
             }
-            // NotFlagged is built as NOT (property exists), so items whose flag property was never
+            // None is built as NOT (property exists), so items whose flag property was never
             // set also match.
             SingleItemRequest flagExists = new SingleItemRequest();
             flagExists.Item = flagProperty;

@@ -1,5 +1,4 @@
 using System.Globalization;
-using AlsaVia.SecureCom;
 
 namespace AlsaVia.Net
 {
