@@ -39,7 +39,7 @@ namespace AlsaVia.Exchange
             }
             // The base content is written first, before any child element, so any attributes it
             // writes are still allowed.
-            baseWriter.WriteContent(xmlWriter, filter);
+            baseWriter.WriteElement(xmlWriter, filter);
             if (filter.IsModeSet)
             {
                 // The mode and comparison are written with NameOnly options and only when flagged

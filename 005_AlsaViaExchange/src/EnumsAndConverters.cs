@@ -618,9 +618,11 @@ internal class ElementSerializerBase {
 	/// </summary>
 	protected XmlValueWriter ValueWriter { get; private set; }
 	/// <summary>
-	/// Writes the instance as this serializer's element (the envelope's table calls it by type).
+	/// Writes the instance as this serializer's element (the envelope's table calls it by type);
+	/// ElementWriter&lt;T&gt; writes it, a serializer with only a typed method of its own does not.
 	/// </summary>
 	public virtual void WriteContent(System.Xml.XmlWriter writer, object instance) {
+		throw new System.NotSupportedException(GetType().Name + " writes through its typed method.");
 	}
 }
 #endregion

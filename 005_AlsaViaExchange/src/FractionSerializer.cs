@@ -210,7 +210,7 @@ namespace AlsaVia.Exchange
                         this.pathWriter = PathWriter.GetOrCreate("Path", "http://schemas.microsoft.com/exchange/services/2006/types");
                         // WriteContent is used here, so no wrapping element is written by this
                         // call.
-                        this.pathWriter.WriteContent(xmlWriter, child);
+                        this.pathWriter.WriteElement(xmlWriter, child);
                     }
                     if (child.GetType() == typeof(ExtendedPropertyPath)) {
                         this.extendedFieldUriWriter = ExtendedFieldUriSerializer.GetCached("ExtendedFieldURI", "http://schemas.microsoft.com/exchange/services/2006/types");

@@ -33,7 +33,7 @@ namespace AlsaVia.Exchange
             {
                 xmlWriter.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName, XmlNamespace);
             }
-            baseWriter.WriteContent(xmlWriter, folder);
+            baseWriter.WriteFolder(xmlWriter, folder);
             // PermissionSet is written before the depth value, keeping the order of the elements
             // in the output.
             if (folder.Permissions != null)

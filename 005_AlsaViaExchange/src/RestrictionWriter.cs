@@ -72,7 +72,7 @@ namespace AlsaVia.Exchange
                 if (restriction.Filter.GetType() == typeof(FilterBase))
                 {
                     expressionWriter = ExpressionWriter.GetOrCreate("SearchExpression", "http://schemas.microsoft.com/exchange/services/2006/types");
-                    expressionWriter.WriteContent(xmlWriter, restriction.Filter);
+                    expressionWriter.WriteElement(xmlWriter, restriction.Filter);
                 }
                 if (restriction.Filter.GetType() == typeof(MoveItemOperation))
                 {

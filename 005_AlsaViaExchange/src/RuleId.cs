@@ -747,7 +747,7 @@ namespace AlsaVia.Exchange
                         this.pathWriter = PathWriter.GetOrCreate("Path", "http://schemas.microsoft.com/exchange/services/2006/types");
                         // A plain path is written with WriteContent, unlike the other path kinds,
                         // which use WriteXml.
-                        this.pathWriter.WriteContent(writer, path);
+                        this.pathWriter.WriteElement(writer, path);
                     }
                     if (path.GetType() == typeof(ExtendedPropertyPath))
                     {

@@ -53,7 +53,7 @@ namespace AlsaVia.Exchange
             }
             // The base content comes before the children, so any attributes it writes are still
             // allowed on the open element.
-            baseWriter.WriteContent(xmlWriter, compositeFilter);
+            baseWriter.WriteElement(xmlWriter, compositeFilter);
             // A null Filters list writes only the base content; an empty one writes the same
             // thing.
             if (compositeFilter.Filters != null)
@@ -105,7 +105,7 @@ namespace AlsaVia.Exchange
                     if (item.GetType() == typeof(FilterBase))
                     {
                         expressionWriter = ExpressionWriter.GetOrCreate("SearchExpression", "http://schemas.microsoft.com/exchange/services/2006/types");
-                        expressionWriter.WriteContent(xmlWriter, item);
+                        expressionWriter.WriteElement(xmlWriter, item);
                     }
                     if (item.GetType() == typeof(MoveItemOperation))
                     {

@@ -35,7 +35,7 @@ namespace AlsaVia.Exchange
             {
                 xmlWriter.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName, XmlNamespace);
             }
-            baseWriter.WriteContent(xmlWriter, folder);
+            baseWriter.WriteFolder(xmlWriter, folder);
             // The rights element goes out only when flagged as set.
             if (folder.IsReadAccessSet)
             {

@@ -40,6 +40,7 @@ namespace AlsaVia.Stubs
 
 		public int Port { get; }
 		public List<string> Operations { get; } = new List<string>();
+		public List<XElement> Requests { get; } = new List<XElement>();
 		/// <summary>Messages sent with SendItem/CreateItem SendAndSaveCopy, as MIME.</summary>
 		public List<byte[]> Outbox { get; } = new List<byte[]>();
 
@@ -123,6 +124,7 @@ namespace AlsaVia.Stubs
 				lock (sync)
 				{
 					Operations.Add(body.Name.LocalName);
+					Requests.Add(body);
 					answer = Operate(body);
 				}
 				XDocument doc = new XDocument(new XElement(S + "Envelope",

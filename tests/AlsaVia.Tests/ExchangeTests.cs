@@ -42,4 +42,41 @@ public class ExchangeTests : IDisposable
 	{
 		Assert.Throws<LicensingException>(() => new MsExchange().Connect("127.0.0.1", server.Port, SslMode.None));
 	}
+
+	[Fact]
+	public void ListFoldersAndFolderInfo()
+	{
+		using MsExchange client = Open();
+		IList<MsExchangeFolderInfo> folders = client.GetFolderList();
+		Assert.Contains(folders, f => f.Name == "Inbox");
+		Assert.Equal(9, folders.Count);
+		MsExchangeFolderInfo inbox = client.GetFolderInfo(MsExchangeFolderId.Inbox);
+		Assert.Equal("Inbox", inbox.Name);
+		Assert.Equal("IPF.Note", inbox.ExchangeClass);
+		Assert.Equal(client.GetFolderId(MsExchangeSpecialFolder.Root).Value, inbox.ParentId.Value);
+	}
+
+	[Fact]
+	public void CreateRenameMoveDeleteFolder()
+	{
+		using MsExchange client = Open();
+		MsExchangeFolderId id = client.CreateFolder(MsExchangeFolderId.Inbox, "Projects");
+		Assert.True(client.FolderExists(MsExchangeFolderId.Inbox, "Projects"));
+		id = client.RenameFolder(id, "Archive 2026");
+		Assert.Equal("Archive 2026", client.GetFolderInfo(id).Name);
+		id = client.MoveFolder(id, MsExchangeFolderId.Root);
+		Assert.Equal(client.GetFolderId(MsExchangeSpecialFolder.Root).Value, client.GetFolderInfo(id).ParentId.Value);
+		Assert.Null(client.FindFolder(MsExchangeFolderId.Inbox, "Archive 2026"));
+		client.DeleteFolder(id);
+		Assert.False(client.FolderExists(id));
+		MsExchangeException e = Assert.Throws<MsExchangeException>(() => client.DeleteFolder(MsExchangeFolderId.Inbox));
+		Assert.Equal("ErrorDeleteDistinguishedFolder", e.ProtocolCode);
+	}
+	[Fact]
+	public void Debug_Dump()
+	{
+		using MsExchange client = Open();
+		try { client.CreateFolder(MsExchangeFolderId.Inbox, "Projects"); } catch (Exception e) { Console.WriteLine(e); }
+		foreach (var r in server.Requests) Console.WriteLine(r);
+	}
 }

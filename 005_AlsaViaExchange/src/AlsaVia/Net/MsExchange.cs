@@ -366,6 +366,88 @@ namespace AlsaVia.Net
 			}
 		}
 
+		static MsExchangeFolderId FirstFolder(ResponseBase[] responses)
+		{
+			TargetListRequest answer = (TargetListRequest)responses[0];
+			return ToFolderId(answer.Targets[0].Owner);
+		}
+
+		/// <summary>
+		/// Creates a mail folder named folderName under parentId and returns its id.
+		/// </summary>
+		public MsExchangeFolderId CreateFolder(MsExchangeFolderId parentId, string folderName)
+		{
+			if (folderName == null)
+				throw new ArgumentNullException("folderName");
+			SearchFolderBase folder = new SearchFolderBase();
+			folder.Id = folderName;
+			MarkAsReadRequest request = new MarkAsReadRequest();
+			request.FolderId = ToTarget(parentId);
+			request.ItemIds = new FolderPermissionBase[] { folder };
+			return FirstFolder(Check(Execute<ResponseKindXLV>(request)));
+		}
+
+		/// <summary>
+		/// Sets the folder's display name; returns the folder's id with its new change key.
+		/// </summary>
+		public MsExchangeFolderId RenameFolder(MsExchangeFolderId folderId, string newName)
+		{
+			if (newName == null)
+				throw new ArgumentNullException("newName");
+			UnindexedFieldPropertyPath path = new UnindexedFieldPropertyPath();
+			path.FieldUri = UnindexedFieldURIType.folderDisplayName;
+			SearchFolderBase folder = new SearchFolderBase();
+			folder.Id = newName;
+			CompareFilter set = new CompareFilter();
+			set.Item = path;
+			set.Value = folder;
+			FilterSpec change = new FilterSpec();
+			change.Folder = ToIdentity(folderId);
+			change.Filters = new FilterBase2[] { set };
+			GetFolderRequest request = new GetFolderRequest();
+			request.FolderIds = new[] { change };
+			return FirstFolder(Check(Execute<ResponseKindXLIII>(request)));
+		}
+
+		public MsExchangeFolderId MoveFolder(MsExchangeFolderId folderId, MsExchangeFolderId targetFolderId)
+		{
+			EmptyFolderAsyncRequest request = new EmptyFolderAsyncRequest();
+			request.FolderId = ToTarget(targetFolderId);
+			request.Items = new[] { ToIdentity(folderId) };
+			return FirstFolder(Check(Execute<ResponseKindXLII>(request)));
+		}
+
+		public MsExchangeFolderId CopyFolder(MsExchangeFolderId folderId, MsExchangeFolderId targetFolderId)
+		{
+			EmptyFolderRequest request = new EmptyFolderRequest();
+			request.FolderId = ToTarget(targetFolderId);
+			request.Items = new[] { ToIdentity(folderId) };
+			return FirstFolder(Check(Execute<ResponseKindXLI>(request)));
+		}
+
+		/// <summary>
+		/// Deletes the folder with its items and subfolders.
+		/// </summary>
+		public void DeleteFolder(MsExchangeFolderId folderId)
+		{
+			DeleteFolderPathRequest request = new DeleteFolderPathRequest();
+			request.Folders = new[] { ToIdentity(folderId) };
+			request.DisposalType = DisposalType.HardDelete;
+			Check(Execute<ResponseKindXLVII>(request));
+		}
+
+		/// <summary>
+		/// Deletes the folder's items, and with ItemsAndSubfolders its subfolders too.
+		/// </summary>
+		public void DeleteFolderContent(MsExchangeFolderId folderId, MsExchangeDeleteScope deleteSubfolders)
+		{
+			DeleteFolderRequest request = new DeleteFolderRequest();
+			request.Folders = new[] { ToIdentity(folderId) };
+			request.DisposalType = DisposalType.HardDelete;
+			request.RecursiveDelete = deleteSubfolders == MsExchangeDeleteScope.ItemsAndSubfolders;
+			Check(Execute<ResponseKindXLVI>(request));
+		}
+
 		#endregion
 	}
 }
