@@ -1,3 +1,7 @@
+using System.Text;
+using AlsaVia.Mail;
+using AlsaVia.Mime;
+using AlsaVia.Mime.Headers;
 using AlsaVia.Net;
 using AlsaVia.Stubs;
 using Xunit;
@@ -72,6 +76,50 @@ public class ExchangeTests : IDisposable
 		MsExchangeException e = Assert.Throws<MsExchangeException>(() => client.DeleteFolder(MsExchangeFolderId.Inbox));
 		Assert.Equal("ErrorDeleteDistinguishedFolder", e.ProtocolCode);
 	}
+	static MailMessage Mail(string subject, string body)
+	{
+		MailMessage mail = new MailMessage { Subject = subject, BodyText = body };
+		mail.From.Add(new MailAddress("bob@example.test", "Bob Jones"));
+		mail.To.Add(new MailAddress("alice@example.test", "Alice Smith"));
+		return mail;
+	}
+
+	[Fact]
+	public void StoreListPagedAndSearch()
+	{
+		using MsExchange client = Open();
+		for (int i = 1; i <= 5; i++)
+			client.StoreMessage(MsExchangeFolderId.Inbox, Mail("Report " + i, "Week " + i));
+		client.StoreMessage(MsExchangeFolderId.Inbox, Mail("Lunch", "Noon"));
+		MsExchangeMessageCollection page = client.GetMessageList(MsExchangeFolderId.Inbox, MsExchangePageView.CreateIndexed(0, 4));
+		Assert.Equal(4, page.Count);
+		Assert.Equal(6, page.PageResult.ItemsTotal);
+		Assert.False(page.PageResult.IsLastPage);
+		MsExchangeMessageCollection rest = client.GetMessageList(MsExchangeFolderId.Inbox, MsExchangePageView.CreateIndexed(page.PageResult.NextOffset.Value, 4));
+		Assert.Equal(2, rest.Count);
+		Assert.True(rest.PageResult.IsLastPage);
+		Assert.Equal("Lunch", page[0].Subject);
+		MsExchangeMessageCollection found = client.Search(MsExchangeFolderId.Inbox, MsExchangeSearchParameter.Subject("report"));
+		Assert.Equal(5, found.Count);
+		Assert.All(found, m => Assert.StartsWith("Report", m.Subject));
+	}
+
+	[Fact]
+	public void GetMessageAsMailAndMimeAndDownload()
+	{
+		using MsExchange client = Open();
+		MsExchangeItemId id = client.StoreMessage(MsExchangeFolderId.Drafts, Mail("Plans", "Meet at nine."));
+		MailMessage mail = client.GetMailMessage(id);
+		Assert.Equal("Plans", mail.Subject);
+		Assert.Equal("bob@example.test", mail.From[0].Address);
+		Assert.Contains("Meet at nine.", mail.BodyText);
+		MimeMessage mime = client.GetMimeMessage(id);
+		Assert.Equal("alice@example.test", mime.To[0].Address);
+		MemoryStream output = new MemoryStream();
+		client.GetMessage(id, output);
+		Assert.Contains("Subject: Plans", Encoding.ASCII.GetString(output.ToArray()));
+	}
+
 	[Fact]
 	public void Debug_Dump()
 	{

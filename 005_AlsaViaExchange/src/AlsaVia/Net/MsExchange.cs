@@ -9,6 +9,7 @@ using System.Threading.Tasks;
 using AlsaVia.Exchange;
 using AlsaVia.Mail;
 using AlsaVia.Mime;
+using AlsaVia.Mime.Headers;
 
 namespace AlsaVia.Net
 {
@@ -446,6 +447,374 @@ namespace AlsaVia.Net
 			request.DisposalType = DisposalType.HardDelete;
 			request.RecursiveDelete = deleteSubfolders == MsExchangeDeleteScope.ItemsAndSubfolders;
 			Check(Execute<ResponseKindXLVI>(request));
+		}
+
+		#endregion
+
+		#region Items
+
+		static ItemDisplayOptions Shape(MsExchangeItemFields fields, bool mime)
+		{
+			ItemDisplayOptions shape = new ItemDisplayOptions();
+			shape.ShapeName = fields == MsExchangeItemFields.Id ? DefaultShapeNamesType.IdOnly : DefaultShapeNamesType.AllProperties;
+			// IncludeMimeContent is written when IncludeHeaders is set, with IncludeBody's value.
+			shape.IncludeHeaders = mime;
+			shape.IncludeBody = mime;
+			return shape;
+		}
+
+		ItemBase GetItemCore(MsExchangeItemId itemId, MsExchangeItemFields fields, bool mime)
+		{
+			GetEffectiveRightsRequest request = new GetEffectiveRightsRequest();
+			request.ParentFolder = Shape(fields, mime);
+			request.ItemIds = new ItemIdentity[] { ToIdentity(itemId) };
+			GroupMemberRequest answer = (GroupMemberRequest)Check(Execute<ResponseKindXXX>(request))[0];
+			return answer.Members.Entries[0];
+		}
+
+		// The item's MIME content (GetItem with IncludeMimeContent).
+		byte[] GetMimeData(MsExchangeItemId itemId)
+		{
+			ItemBase item = GetItemCore(itemId, MsExchangeItemFields.Id, true);
+			if (item.ItemId == null || item.ItemId.ChangeKey == null)
+				throw new MsExchangeException("The server sent no MIME content for the item.", MsExchangeExceptionStatus.UnexpectedResponse);
+			return Convert.FromBase64String(item.ItemId.ChangeKey);
+		}
+
+		public bool ItemExists(MsExchangeItemId itemId)
+		{
+			try
+			{
+				GetItemCore(itemId, MsExchangeItemFields.Id, false);
+				return true;
+			}
+			catch (MsExchangeException e)
+			{
+				if (e.ProtocolCode == ResponseCodeType.ErrorItemNotFound.ToString() || e.ProtocolCode == ResponseCodeType.ErrorInvalidIdMalformed.ToString())
+					return false;
+				throw;
+			}
+		}
+
+		public MsExchangeItemInfo GetItemInfo(MsExchangeItemId itemId)
+		{
+			return GetItemInfo(itemId, MsExchangeItemFields.Default);
+		}
+
+		public MsExchangeItemInfo GetItemInfo(MsExchangeItemId itemId, MsExchangeItemFields fields)
+		{
+			return new MsExchangeItemInfo(GetItemCore(itemId, fields, false));
+		}
+
+		public MsExchangeMessageInfo GetMessageInfo(MsExchangeItemId itemId)
+		{
+			return GetMessageInfo(itemId, MsExchangeItemFields.Default);
+		}
+
+		public MsExchangeMessageInfo GetMessageInfo(MsExchangeItemId itemId, MsExchangeItemFields fields)
+		{
+			return MsExchangeMessageInfo.Create(GetItemCore(itemId, fields, false));
+		}
+
+		/// <summary>
+		/// Writes the item to the stream: its MIME content (Mime) or the item's XML (Xml, Native).
+		/// </summary>
+		public void GetItem(MsExchangeItemId itemId, Stream output, MsExchangeItemFormat format)
+		{
+			if (output == null)
+				throw new ArgumentNullException("output");
+			byte[] data = format == MsExchangeItemFormat.Mime ? GetMimeData(itemId)
+				: Encoding.UTF8.GetBytes(new MsExchangeItemInfo(GetItemCore(itemId, MsExchangeItemFields.Full, false)).ToXml());
+			output.Write(data, 0, data.Length);
+		}
+
+		public void GetItem(MsExchangeItemId itemId, string filePath, MsExchangeItemFormat format)
+		{
+			using (FileStream output = File.Create(filePath))
+				GetItem(itemId, output, format);
+		}
+
+		public void GetMessage(MsExchangeItemId itemId, Stream output)
+		{
+			GetItem(itemId, output, MsExchangeItemFormat.Mime);
+		}
+
+		public void GetMessage(MsExchangeItemId itemId, string filePath)
+		{
+			GetItem(itemId, filePath, MsExchangeItemFormat.Mime);
+		}
+
+		public MimeMessage GetMimeMessage(MsExchangeItemId itemId)
+		{
+			MimeMessage message = new MimeMessage();
+			message.Load(new MemoryStream(GetMimeData(itemId)));
+			return message;
+		}
+
+		public MailMessage GetMailMessage(MsExchangeItemId itemId)
+		{
+			return new MailMessage(GetMimeMessage(itemId));
+		}
+
+		// FindItem in the folder: one page of items, with the restriction when one is given.
+		List<ItemBase> FindItems(MsExchangeFolderId folderId, MsExchangeItemFields fields, MsExchangePageView pageView, FilterBase filter, MsExchangePageViewResult result)
+		{
+			FindItemsInFolderRequest request = new FindItemsInFolderRequest();
+			request.ParentFolder = Shape(fields, false);
+			request.ItemParentFolder = (pageView ?? MsExchangePageView.DefaultView).PrepareRequest();
+			request.Items = new[] { ToIdentity(folderId) };
+			if (filter != null)
+			{
+				request.StartFolder = new RestrictionHolder();
+				request.StartFolder.Filter = filter;
+			}
+			List<ItemBase> items = new List<ItemBase>();
+			foreach (ResponseBase response in Check(Execute<ResponseKindXXVI>(request)))
+			{
+				PagingOptions root = ((GroupQueryRequest)response).Paging;
+				if (root == null)
+					continue;
+				MemberList list = root.Cursor as MemberList;
+				if (list != null && list.Entries != null)
+					items.AddRange(list.Entries);
+				if (root.Reverse)
+					result.ItemsTotal = root.Depth;
+				if (root.Expanded)
+					result.IsLastPage = root.Grouped;
+				if (root.HasMore)
+					result.NextOffset = root.PageIndex;
+			}
+			return items;
+		}
+
+		static FilterBase ToFilter(MsExchangeSearchParameter[] condition)
+		{
+			if (condition == null || condition.Length == 0)
+				return null;
+			if (condition.Length == 1)
+				return condition[0].SearchExpression;
+			return MsExchangeSearchParameter.And(condition).SearchExpression;
+		}
+
+		MsExchangeItemCollection ItemList(MsExchangeFolderId folderId, MsExchangeItemFields fields, MsExchangePageView pageView, MsExchangeSearchParameter[] condition)
+		{
+			MsExchangeItemCollection list = new MsExchangeItemCollection();
+			foreach (ItemBase item in FindItems(folderId, fields, pageView, ToFilter(condition), list.PageResult))
+				list.Add(new MsExchangeItemInfo(item));
+			return list;
+		}
+
+		MsExchangeMessageCollection MessageList(MsExchangeFolderId folderId, MsExchangeItemFields fields, MsExchangePageView pageView, MsExchangeSearchParameter[] condition)
+		{
+			MsExchangeMessageCollection list = new MsExchangeMessageCollection();
+			foreach (ItemBase item in FindItems(folderId, fields, pageView, ToFilter(condition), list.PageResult))
+				list.Add(MsExchangeMessageInfo.Create(item));
+			return list;
+		}
+
+		public MsExchangeItemCollection GetItemList(MsExchangeFolderId folderId) { return ItemList(folderId, MsExchangeItemFields.Default, null, null); }
+		public MsExchangeItemCollection GetItemList(MsExchangeFolderId folderId, MsExchangeItemFields fields) { return ItemList(folderId, fields, null, null); }
+		public MsExchangeItemCollection GetItemList(MsExchangeFolderId folderId, MsExchangePageView pageView) { return ItemList(folderId, MsExchangeItemFields.Default, pageView, null); }
+		public MsExchangeItemCollection GetItemList(MsExchangeFolderId folderId, MsExchangeItemFields fields, MsExchangePageView pageView) { return ItemList(folderId, fields, pageView, null); }
+
+		public MsExchangeMessageCollection GetMessageList(MsExchangeFolderId folderId) { return MessageList(folderId, MsExchangeItemFields.Default, null, null); }
+		public MsExchangeMessageCollection GetMessageList(MsExchangeFolderId folderId, MsExchangeItemFields fields) { return MessageList(folderId, fields, null, null); }
+		public MsExchangeMessageCollection GetMessageList(MsExchangeFolderId folderId, MsExchangePageView pageView) { return MessageList(folderId, MsExchangeItemFields.Default, pageView, null); }
+		public MsExchangeMessageCollection GetMessageList(MsExchangeFolderId folderId, MsExchangeItemFields fields, MsExchangePageView pageView) { return MessageList(folderId, fields, pageView, null); }
+
+		public MsExchangeItemCollection SearchItems(MsExchangeFolderId folderId, params MsExchangeSearchParameter[] condition) { return ItemList(folderId, MsExchangeItemFields.Default, null, condition); }
+		public MsExchangeItemCollection SearchItems(MsExchangeFolderId folderId, MsExchangePageView pageView, params MsExchangeSearchParameter[] condition) { return ItemList(folderId, MsExchangeItemFields.Default, pageView, condition); }
+		public MsExchangeItemCollection SearchItems(MsExchangeFolderId folderId, MsExchangeItemFields fields, params MsExchangeSearchParameter[] condition) { return ItemList(folderId, fields, null, condition); }
+		public MsExchangeItemCollection SearchItems(MsExchangeFolderId folderId, MsExchangeItemFields fields, MsExchangePageView pageView, params MsExchangeSearchParameter[] condition) { return ItemList(folderId, fields, pageView, condition); }
+
+		public MsExchangeMessageCollection Search(MsExchangeFolderId folderId, params MsExchangeSearchParameter[] condition) { return MessageList(folderId, MsExchangeItemFields.Default, null, condition); }
+		public MsExchangeMessageCollection Search(MsExchangeFolderId folderId, MsExchangePageView pageView, params MsExchangeSearchParameter[] condition) { return MessageList(folderId, MsExchangeItemFields.Default, pageView, condition); }
+		public MsExchangeMessageCollection Search(MsExchangeFolderId folderId, MsExchangeItemFields fields, params MsExchangeSearchParameter[] condition) { return MessageList(folderId, fields, null, condition); }
+		public MsExchangeMessageCollection Search(MsExchangeFolderId folderId, MsExchangeItemFields fields, MsExchangePageView pageView, params MsExchangeSearchParameter[] condition) { return MessageList(folderId, fields, pageView, condition); }
+
+		// CreateItem of a message from its MIME data: saved in folderId, or sent (with a copy
+		// saved in folderId when one is given).
+		MsExchangeItemId CreateMessage(byte[] mime, MsExchangeFolderId folderId, MessageDispositionType disposition)
+		{
+			CalendarItemBase message = new CalendarItemBase();
+			// MimeContent: the writer takes the character set from Id and the data from ChangeKey.
+			message.ItemId = new ItemIdentifier();
+			message.ItemId.Id = "UTF-8";
+			message.ItemId.ChangeKey = Convert.ToBase64String(mime);
+			CreateItemRequest request = new CreateItemRequest();
+			request.MessageDisposition = disposition;
+			if (folderId != null)
+				request.SavedItemFolder = ToTarget(folderId);
+			request.Items = new SettingOptions();
+			request.Items.Items = new ItemBase[] { message };
+			GroupMemberRequest answer = (GroupMemberRequest)Check(Execute<ResponseKindXXXIII>(request))[0];
+			if (answer.Members == null || answer.Members.Entries == null || answer.Members.Entries.Length == 0 || answer.Members.Entries[0].Sender == null)
+				return null;
+			return ToItemId(answer.Members.Entries[0].Sender);
+		}
+
+		static byte[] ToData(MimeMessage message)
+		{
+			if (message == null)
+				throw new ArgumentNullException("message");
+			MemoryStream data = new MemoryStream();
+			message.Save(data);
+			return data.ToArray();
+		}
+
+		static MimeMessage ToMime(MailMessage message)
+		{
+			if (message == null)
+				throw new ArgumentNullException("message");
+			return message.ToMimeMessage();
+		}
+
+		/// <summary>
+		/// Stores the message in the folder and returns its id.
+		/// </summary>
+		public MsExchangeItemId StoreMessage(MsExchangeFolderId folderId, MimeMessage message)
+		{
+			if (folderId == null)
+				throw new ArgumentNullException("folderId");
+			return CreateMessage(ToData(message), folderId, MessageDispositionType.SaveOnly);
+		}
+
+		public MsExchangeItemId StoreMessage(MsExchangeFolderId folderId, MailMessage message)
+		{
+			return StoreMessage(folderId, ToMime(message));
+		}
+
+		/// <summary>
+		/// Imports an item exported with ExportItem (its MIME data) into the folder.
+		/// </summary>
+		public MsExchangeItemId ImportItem(MsExchangeFolderId folderId, byte[] itemData)
+		{
+			if (itemData == null)
+				throw new ArgumentNullException("itemData");
+			return CreateMessage(itemData, folderId, MessageDispositionType.SaveOnly);
+		}
+
+		public byte[] ExportItem(MsExchangeItemId itemId)
+		{
+			return GetMimeData(itemId);
+		}
+
+		public void SendMessage(MimeMessage message) { SendMessage(message, (MsExchangeFolderId)null); }
+
+		/// <summary>
+		/// Sends the message; with saveFolderId, a copy is saved in that folder.
+		/// </summary>
+		public void SendMessage(MimeMessage message, MsExchangeFolderId saveFolderId)
+		{
+			CreateMessage(ToData(message), saveFolderId, saveFolderId == null ? MessageDispositionType.SendOnly : MessageDispositionType.SendAndSaveCopy);
+		}
+
+		public void SendMessage(MailMessage message) { SendMessage(ToMime(message), (MsExchangeFolderId)null); }
+		public void SendMessage(MailMessage message, MsExchangeFolderId saveFolderId) { SendMessage(ToMime(message), saveFolderId); }
+		public void SendMessage(string to, string subject, string body) { SendMessage(null, to, subject, new MsExchangeMessageBody(body), null); }
+		public void SendMessage(string to, string subject, MsExchangeMessageBody body) { SendMessage(null, to, subject, body, null); }
+		public void SendMessage(string to, string subject, string body, MsExchangeFolderId folderId) { SendMessage(null, to, subject, new MsExchangeMessageBody(body), folderId); }
+		public void SendMessage(string to, string subject, MsExchangeMessageBody body, MsExchangeFolderId folderId) { SendMessage(null, to, subject, body, folderId); }
+		public void SendMessage(string from, string to, string subject, string body) { SendMessage(from, to, subject, new MsExchangeMessageBody(body), null); }
+		public void SendMessage(string from, string to, string subject, MsExchangeMessageBody body) { SendMessage(from, to, subject, body, null); }
+		public void SendMessage(string from, string to, string subject, string body, MsExchangeFolderId folderId) { SendMessage(from, to, subject, new MsExchangeMessageBody(body), folderId); }
+
+		/// <summary>
+		/// Sends a message built from the fields; a null from leaves the sender to the server.
+		/// </summary>
+		public void SendMessage(string from, string to, string subject, MsExchangeMessageBody body, MsExchangeFolderId folderId)
+		{
+			if (to == null)
+				throw new ArgumentNullException("to");
+			MailMessage message = new MailMessage();
+			if (from != null)
+				message.From.Add(new MailAddress(from, null));
+			message.To.Add(new MailAddress(to, null));
+			message.Subject = subject;
+			if (body != null && body.Format == MsExchangeBodyFormat.Html)
+				message.BodyHtml = body.Content;
+			else if (body != null)
+				message.BodyText = body.Content;
+			SendMessage(message, folderId);
+		}
+
+		public void SendMessage(MsExchangeItemId itemId) { SendMessage(itemId, null); }
+
+		/// <summary>
+		/// Sends an item already on the server (a draft); with saveFolderId it is kept there.
+		/// </summary>
+		public void SendMessage(MsExchangeItemId itemId, MsExchangeFolderId saveFolderId)
+		{
+			MoveItemsRequest request = new MoveItemsRequest();
+			request.ItemIds = new ItemIdentity[] { ToIdentity(itemId) };
+			request.ReturnNewIds = saveFolderId != null;
+			if (saveFolderId != null)
+				request.DestinationFolder = ToTarget(saveFolderId);
+			Check(Execute<ResponseKindXXXIX>(request));
+		}
+
+		public void DeleteItem(MsExchangeItemId itemId)
+		{
+			DeleteItem(itemId, MsExchangeDeleteMode.Permanent);
+		}
+
+		public void DeleteItem(MsExchangeItemId itemId, MsExchangeDeleteMode deleteMode)
+		{
+			DeleteCalendarItemsRequest request = new DeleteCalendarItemsRequest();
+			request.ItemIds = new ItemIdentity[] { ToIdentity(itemId) };
+			request.DisposalType = ExchangeEnumMapper.ToDisposalType(deleteMode);
+			Check(Execute<ResponseKindXXVII>(request));
+		}
+
+		static MsExchangeItemId FirstItem(ResponseBase[] responses)
+		{
+			GroupMemberRequest answer = (GroupMemberRequest)responses[0];
+			if (answer.Members == null || answer.Members.Entries == null || answer.Members.Entries.Length == 0)
+				return null;
+			return ToItemId(answer.Members.Entries[0].Sender);
+		}
+
+		public MsExchangeItemId CopyItem(MsExchangeItemId itemId, MsExchangeFolderId folderId)
+		{
+			HardDeleteItemsRequest request = new HardDeleteItemsRequest();
+			request.ParentFolder = ToTarget(folderId);
+			request.ItemIds = new ItemIdentity[] { ToIdentity(itemId) };
+			return FirstItem(Check(Execute<ResponseKindXXVIII>(request)));
+		}
+
+		public MsExchangeItemId MoveItem(MsExchangeItemId itemId, MsExchangeFolderId folderId)
+		{
+			SoftDeleteItemsRequest request = new SoftDeleteItemsRequest();
+			request.ParentFolder = ToTarget(folderId);
+			request.ItemIds = new ItemIdentity[] { ToIdentity(itemId) };
+			return FirstItem(Check(Execute<ResponseKindXXIX>(request)));
+		}
+
+		/// <summary>
+		/// Applies the metadata's changes (read flag, categories, body, flag, importance).
+		/// </summary>
+		public MsExchangeItemId UpdateItem(MsExchangeItemId itemId, MsExchangeItemMetadata metadata)
+		{
+			if (metadata == null)
+				throw new ArgumentNullException("metadata");
+			GroupingSpec change = new GroupingSpec();
+			change.Source = ToIdentity(itemId);
+			change.Groupings = metadata.ToItemChanges().ToArray();
+			UpdateItemRequest request = new UpdateItemRequest();
+			request.ItemChanges = new[] { change };
+			request.ConflictResolution = ConflictResolutionType.AlwaysOverwrite;
+			request.MessageDisposition = MessageDispositionType.SaveOnly;
+			return FirstItem(Check(Execute<ResponseKindXXXII>(request)));
+		}
+
+		/// <summary>
+		/// Has the server add the given headers to the item properties it returns. Exchange Web
+		/// Services return all internet headers of an item, so there is nothing to provision.
+		/// </summary>
+		public void ProvisionHeaders(string[] headers)
+		{
+			if (headers == null)
+				throw new ArgumentNullException("headers");
 		}
 
 		#endregion
