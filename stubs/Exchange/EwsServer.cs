@@ -368,7 +368,7 @@ namespace AlsaVia.Stubs
 						string aid = (string)id.Attribute("Id");
 						Item i = items.Values.FirstOrDefault(x => x.Attachments.Any(a => a.Id == aid));
 						Attachment at = i?.Attachments.First(a => a.Id == aid);
-						if (at == null) { messages.Add(Message(op, "ErrorAttachmentNotFound")); continue; }
+						if (at == null) { messages.Add(Message(op, "ErrorInvalidAttachmentId")); continue; }
 						if (op == "DeleteAttachment")
 						{
 							i.Attachments.Remove(at);

@@ -121,10 +121,57 @@ public class ExchangeTests : IDisposable
 	}
 
 	[Fact]
-	public void Debug_Dump()
+	public void SendMessage_SavesCopyToSentItems()
 	{
 		using MsExchange client = Open();
-		try { client.CreateFolder(MsExchangeFolderId.Inbox, "Projects"); } catch (Exception e) { Console.WriteLine(e); }
-		foreach (var r in server.Requests) Console.WriteLine(r);
+		client.SendMessage("alice@example.test", "bob@example.test", "Minutes", "See attached notes.", MsExchangeFolderId.SentItems);
+		MimeKit.MimeMessage sent = MimeKit.MimeMessage.Load(new MemoryStream(Assert.Single(server.Outbox)));
+		Assert.Equal("bob@example.test", sent.To.Mailboxes.Single().Address);
+		Assert.Equal("Minutes", Assert.Single(client.GetMessageList(MsExchangeFolderId.SentItems)).Subject);
+	}
+
+	[Fact]
+	public void CopyMoveDeleteAndMarkRead()
+	{
+		using MsExchange client = Open();
+		MsExchangeItemId id = client.StoreMessage(MsExchangeFolderId.Inbox, Mail("Invoice", "Due Friday"));
+		Assert.False(client.GetMessageInfo(id).IsRead);
+		id = client.UpdateItem(id, new MsExchangeItemMetadata { IsRead = true });
+		Assert.True(client.GetMessageInfo(id).IsRead);
+		MsExchangeItemId copy = client.CopyItem(id, MsExchangeFolderId.Drafts);
+		Assert.NotEqual(id.Value, copy.Value);
+		MsExchangeItemId moved = client.MoveItem(id, MsExchangeFolderId.JunkEmail);
+		Assert.Empty(client.GetItemList(MsExchangeFolderId.Inbox));
+		Assert.Single(client.GetItemList(MsExchangeFolderId.JunkEmail));
+		client.DeleteItem(moved);
+		client.DeleteItem(copy, MsExchangeDeleteMode.MoveToDeletedItems);
+		Assert.False(client.ItemExists(moved));
+		Assert.Empty(client.GetItemList(MsExchangeFolderId.Drafts));
+		Assert.Single(client.GetItemList(MsExchangeFolderId.DeletedItems));
+	}
+
+	[Fact]
+	public void AddGetDeleteAttachment()
+	{
+		using MsExchange client = Open();
+		MsExchangeItemId id = client.StoreMessage(MsExchangeFolderId.Drafts, Mail("Photos", "Two of them"));
+		MsExchangeAttachmentId attachmentId = client.AddAttachment(id, "notes.txt", new MemoryStream(Encoding.UTF8.GetBytes("first line")), "text/plain");
+		Attachment attachment = client.GetAttachment(attachmentId);
+		Assert.Equal("notes.txt", attachment.FileName);
+		Assert.Equal("text/plain", attachment.ContentType);
+		Assert.Equal("first line", Encoding.UTF8.GetString(attachment.Data));
+		Assert.Equal("notes.txt", Assert.Single(client.GetItemInfo(id).Attachments).Name);
+		client.DeleteAttachment(attachmentId);
+		Assert.Empty(client.GetItemInfo(id).Attachments);
+		Assert.Throws<MsExchangeException>(() => client.GetAttachment(attachmentId));
+	}
+
+	[Fact]
+	public void ResolveName()
+	{
+		using MsExchange client = Open();
+		MsExchangeResolvedName name = Assert.Single(client.ResolveNames("bob"));
+		Assert.Equal("Bob Jones", name.Name);
+		Assert.Equal("bob@example.test", name.EmailAddress);
 	}
 }

@@ -643,6 +643,7 @@ namespace AlsaVia.Net
 			message.ItemId.ChangeKey = Convert.ToBase64String(mime);
 			CreateItemRequest request = new CreateItemRequest();
 			request.MessageDisposition = disposition;
+			request.SuppressReadReceipts = true; // writes MessageDisposition
 			if (folderId != null)
 				request.SavedItemFolder = ToTarget(folderId);
 			request.Items = new SettingOptions();
@@ -804,6 +805,7 @@ namespace AlsaVia.Net
 			request.ItemChanges = new[] { change };
 			request.ConflictResolution = ConflictResolutionType.AlwaysOverwrite;
 			request.MessageDisposition = MessageDispositionType.SaveOnly;
+			request.SuppressReadReceipts = true; // writes MessageDisposition
 			return FirstItem(Check(Execute<ResponseKindXXXII>(request)));
 		}
 
@@ -815,6 +817,139 @@ namespace AlsaVia.Net
 		{
 			if (headers == null)
 				throw new ArgumentNullException("headers");
+		}
+
+		#endregion
+
+		#region Attachments and names
+
+		MsExchangeAttachmentId CreateAttachment(MsExchangeItemId itemId, AttachmentBase attachment)
+		{
+			GetItemInfoRequest request = new GetItemInfoRequest();
+			request.ItemShape = ToIdentity(itemId);
+			request.ItemIds = new[] { attachment };
+			ActionListRequest answer = (ActionListRequest)Check(Execute<ResponseKindXXXVI>(request))[0];
+			return new MsExchangeAttachmentId(answer.Actions[0].Occurrence.Id);
+		}
+
+		// A file attachment: the attachment writer keeps the name in AttachmentId and the
+		// content type in Name.
+		MsExchangeAttachmentId AddFile(MsExchangeItemId itemId, string name, byte[] content, string contentType)
+		{
+			if (name == null)
+				throw new ArgumentNullException("name");
+			FileAttachment attachment = new FileAttachment();
+			attachment.AttachmentId = name;
+			attachment.Name = contentType ?? "application/octet-stream";
+			attachment.Content = content;
+			return CreateAttachment(itemId, attachment);
+		}
+
+		// An item attachment holding a message, given as its MIME data.
+		MsExchangeAttachmentId AddMessage(MsExchangeItemId itemId, string name, byte[] mime)
+		{
+			CalendarItemBase message = new CalendarItemBase();
+			message.ItemId = new ItemIdentifier();
+			message.ItemId.Id = "UTF-8";
+			message.ItemId.ChangeKey = Convert.ToBase64String(mime);
+			ItemAttachment attachment = new ItemAttachment();
+			attachment.AttachmentId = name;
+			attachment.Item = message;
+			return CreateAttachment(itemId, attachment);
+		}
+
+		public MsExchangeAttachmentId AddAttachment(MsExchangeItemId itemId, string filePath)
+		{
+			return AddAttachment(itemId, filePath, (string)null);
+		}
+
+		public MsExchangeAttachmentId AddAttachment(MsExchangeItemId itemId, string filePath, string contentType)
+		{
+			return AddFile(itemId, Path.GetFileName(filePath), File.ReadAllBytes(filePath), contentType);
+		}
+
+		public MsExchangeAttachmentId AddAttachment(MsExchangeItemId itemId, string name, Stream input)
+		{
+			return AddAttachment(itemId, name, input, null);
+		}
+
+		/// <summary>
+		/// Attaches what remains of the stream, under the given file name.
+		/// </summary>
+		public MsExchangeAttachmentId AddAttachment(MsExchangeItemId itemId, string name, Stream input, string contentType)
+		{
+			if (input == null)
+				throw new ArgumentNullException("input");
+			MemoryStream content = new MemoryStream();
+			input.CopyTo(content);
+			return AddFile(itemId, name, content.ToArray(), contentType);
+		}
+
+		public MsExchangeAttachmentId AddAttachment(MsExchangeItemId itemId, MimeMessage message)
+		{
+			return AddMessage(itemId, message.Subject, ToData(message));
+		}
+
+		public MsExchangeAttachmentId AddAttachment(MsExchangeItemId itemId, MailMessage mail)
+		{
+			return AddAttachment(itemId, ToMime(mail));
+		}
+
+		public MsExchangeAttachmentId AddAttachment(MsExchangeItemId itemId, string name, byte[] mimeContent)
+		{
+			if (mimeContent == null)
+				throw new ArgumentNullException("mimeContent");
+			return AddMessage(itemId, name, mimeContent);
+		}
+
+		static OccurrenceReference ToIdentity(MsExchangeAttachmentId attachmentId)
+		{
+			if (attachmentId == null)
+				throw new ArgumentNullException("attachmentId");
+			OccurrenceReference id = new OccurrenceReference();
+			id.Id = attachmentId.GetNativeValue();
+			return id;
+		}
+
+		/// <summary>
+		/// A file attachment with its content.
+		/// </summary>
+		public Attachment GetAttachment(MsExchangeAttachmentId attachmentId)
+		{
+			FindCategoryRequest request = new FindCategoryRequest();
+			request.Categories = new[] { ToIdentity(attachmentId) };
+			ActionListRequest answer = (ActionListRequest)Check(Execute<ResponseKindXXXIV>(request))[0];
+			FileAttachment file = answer.Actions == null || answer.Actions.Length == 0 ? null : answer.Actions[0] as FileAttachment;
+			if (file == null)
+				throw new MsExchangeException("The attachment is not a file attachment.", MsExchangeExceptionStatus.UnexpectedResponse);
+			return new Attachment(file.AttachmentId, file.Name, file.Content ?? new byte[0]);
+		}
+
+		public void DeleteAttachment(MsExchangeAttachmentId attachmentId)
+		{
+			GetCategoryRequest request = new GetCategoryRequest();
+			request.Categories = new[] { ToIdentity(attachmentId) };
+			Check(Execute<ResponseKindXXXV>(request));
+		}
+
+		/// <summary>
+		/// The mailboxes and contacts whose names or addresses match the name.
+		/// </summary>
+		public IList<MsExchangeResolvedName> ResolveNames(string name)
+		{
+			if (name == null)
+				throw new ArgumentNullException("name");
+			ResolveNamesRequest request = new ResolveNamesRequest();
+			request.UnresolvedName = name;
+			List<MsExchangeResolvedName> names = new List<MsExchangeResolvedName>();
+			foreach (ResponseBase response in Check(Execute<ResponseKindXXIII>(request)))
+			{
+				CalendarQuery set = ((CalendarQueryRequest)response).Query;
+				if (set != null && set.Slots != null)
+					foreach (CalendarSlot resolution in set.Slots)
+						names.Add(new MsExchangeResolvedName(resolution));
+			}
+			return names;
 		}
 
 		#endregion

@@ -295,7 +295,8 @@ namespace AlsaVia.Net
 
 		internal static MsExchangeMessageInfo Create(ItemBase item)
 		{
-			return new MsExchangeMessageInfo(item);
+			CalendarItemBase message = item as CalendarItemBase;
+			return message != null ? new MsExchangeMessageInfo(message) : new MsExchangeMessageInfo(item);
 		}
 	}
 }
