@@ -174,4 +174,30 @@ public class ExchangeTests : IDisposable
 		Assert.Equal("Bob Jones", name.Name);
 		Assert.Equal("bob@example.test", name.EmailAddress);
 	}
+
+	[Fact]
+	public void DashedIds_TurnBackIntoTheServersIds()
+	{
+		using MsExchange client = Open();
+		MsExchangeItemId id = client.StoreMessage(MsExchangeFolderId.Inbox, Mail("Ids", "x"));
+		Assert.EndsWith("-", id.Value);
+		MsExchangeItemId copy = new MsExchangeItemId(id.Value, id.ChangeKey);
+		Assert.Equal(id.GetNativeValue(), copy.GetNativeValue());
+		Assert.Equal("Ids", client.GetMessageInfo(copy).Subject);
+		MsExchangeFolderId folder = client.GetFolderId(MsExchangeSpecialFolder.Inbox);
+		Assert.Equal("Inbox", client.GetFolderInfo(new MsExchangeFolderId(folder.Value)).Name);
+		Assert.Equal("Inbox", client.GetFolderInfo(new MsExchangeFolderId("[Inbox]")).Name);
+	}
+
+	[Fact]
+	public void BeginEnd_ReturnResultsAndRethrowFailures()
+	{
+		using MsExchange client = Open();
+		IAsyncResult info = client.BeginGetFolderInfo(MsExchangeFolderId.Drafts, null, "state");
+		Assert.Equal("state", info.AsyncState);
+		Assert.Equal("Drafts", client.EndGetFolderInfo(info).Name);
+		Assert.Throws<ArgumentException>(() => client.EndGetFolderList(client.BeginGetFolderInfo(MsExchangeFolderId.Inbox, null, null)));
+		IAsyncResult failing = client.BeginDeleteFolder(MsExchangeFolderId.Inbox, null, null);
+		Assert.Equal("ErrorDeleteDistinguishedFolder", Assert.Throws<MsExchangeException>(() => client.EndDeleteFolder(failing)).ProtocolCode);
+	}
 }

@@ -29,6 +29,7 @@ namespace AlsaVia.Net
 		MsExchangeServerInfo serverInfo;
 		bool loggedIn;
 		readonly MsExchangeSettings settings = new MsExchangeSettings();
+		readonly List<string> provisionedHeaders = new List<string>();
 
 		public MsExchangeSettings Settings
 		{
@@ -453,13 +454,25 @@ namespace AlsaVia.Net
 
 		#region Items
 
-		static ItemDisplayOptions Shape(MsExchangeItemFields fields, bool mime)
+		ItemDisplayOptions Shape(MsExchangeItemFields fields, bool mime)
 		{
 			ItemDisplayOptions shape = new ItemDisplayOptions();
 			shape.ShapeName = fields == MsExchangeItemFields.Id ? DefaultShapeNamesType.IdOnly : DefaultShapeNamesType.AllProperties;
 			// IncludeMimeContent is written when IncludeHeaders is set, with IncludeBody's value.
 			shape.IncludeHeaders = mime;
 			shape.IncludeBody = mime;
+			if (fields != MsExchangeItemFields.Id && provisionedHeaders.Count > 0)
+			{
+				List<PropertyPath> paths = new List<PropertyPath>();
+				foreach (string header in provisionedHeaders)
+				{
+					DictionaryPropertyPath path = new DictionaryPropertyPath();
+					path.DictionaryUri = DictionaryURIType.itemInternetMessageHeader;
+					path.DictionaryKey = header;
+					paths.Add(path);
+				}
+				shape.Items = paths.ToArray();
+			}
 			return shape;
 		}
 
@@ -810,13 +823,15 @@ namespace AlsaVia.Net
 		}
 
 		/// <summary>
-		/// Has the server add the given headers to the item properties it returns. Exchange Web
-		/// Services return all internet headers of an item, so there is nothing to provision.
+		/// Internet headers that item lists and item infos ask the server for, besides the
+		/// item's properties.
 		/// </summary>
 		public void ProvisionHeaders(string[] headers)
 		{
 			if (headers == null)
 				throw new ArgumentNullException("headers");
+			provisionedHeaders.Clear();
+			provisionedHeaders.AddRange(headers);
 		}
 
 		#endregion
