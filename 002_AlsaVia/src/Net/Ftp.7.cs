@@ -1,6 +1,7 @@
 namespace AlsaVia.Net {
     using System;
     using System.Threading.Tasks;
+    using AlsaVia.FileSystem;
 
     /// <summary>
     /// Provides a TLS-aware implementation of File Transfer Protocol.
@@ -22,7 +23,7 @@ namespace AlsaVia.Net {
                     Exception error;
                     // Failures come back through the out parameter. Anything thrown here or by the
                     // converter is handled by the catch blocks below.
-                    object result = Ftp.EndAsyncOperation(asyncResult, server, null, out error, new Enum[] { operation });
+                    object result = Ftp.EndOperation(asyncResult, server, null, out error, new Enum[] { operation });
                     if (error == null) {
                         T value;
                         if (converter != null) {
@@ -57,50 +58,50 @@ namespace AlsaVia.Net {
         private delegate T AsyncOperationDelegate<out T, U>(U source);
 
         private enum FtpOperation {
-            Operation0,
-            Operation1,
-            Operation2,
-            Operation3,
-            Operation4,
-            Operation5,
-            Operation6,
-            Operation7,
-            Operation8,
-            Operation9,
-            Operation10,
-            Operation11,
-            Operation12,
-            Operation13,
-            Operation14,
-            Operation15,
-            Operation16,
-            Operation17,
-            Operation18,
-            Operation19,
-            Operation20,
-            Operation21,
-            Operation22,
-            Operation23,
-            Operation24,
-            Operation25,
-            Operation26,
-            Operation27,
-            Operation28,
-            Operation29,
-            Operation30,
-            Operation31,
-            Operation32,
-            Operation33,
-            Operation34,
-            Operation35,
-            Operation36,
-            Operation37,
-            Operation38,
-            Operation39,
-            Operation40,
-            Operation41,
-            Operation42,
-            Operation43,
+            GetDownloadStream2,
+            GetUploadStream2,
+            Connect,
+            Reconnect,
+            SecureUpgrade,
+            Login2,
+            Rename2,
+            AppendFile2,
+            UploadStream,
+            DeleteFile2,
+            RemoveDirectory2,
+            CreateDirectory2,
+            Disconnect2,
+            MoveFile,
+            GetListing,
+            GetNameListing,
+            GetObjectInfo,
+            AppendStream,
+            DownloadFileRange,
+            DownloadMultipleFiles,
+            CopyFileTo,
+            UploadMultipleFiles,
+            CopyFileFrom,
+            GetFileSize,
+            RenameFile,
+            Noop,
+            SetModifiedTime,
+            FileExists2,
+            DirectoryExists2,
+            ChangeWorkingDirectory,
+            GetChecksum,
+            ChangeDirectory2,
+            GetCurrentDirectory2,
+            Abort,
+            GetSystemType,
+            GetRemoteFileHash,
+            SetFileAttributes,
+            SetItemPermissions,
+            SetCompression,
+            SetOwnership,
+            GetStatus,
+            ExecuteSite,
+            CalculateFileChecksum,
+            CalculateStreamChecksum,
         }
     }
 }
