@@ -56,11 +56,11 @@ namespace AlsaVia.Stubs
 			AddFolder(root, "Calendar", "calendar").Class = "IPF.Appointment";
 			AddFolder(root, "Contacts", "contacts").Class = "IPF.Contact";
 			AddFolder(root, "Tasks", "tasks").Class = "IPF.Task";
-			for (int port = 18000 + Environment.ProcessId % 1000; ; port++)
+			for (;;)
 			{
+				int port = FreePort();
 				try
 				{
-					listener.Prefixes.Clear();
 					listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
 					listener.Start();
 					Port = port;
@@ -76,6 +76,15 @@ namespace AlsaVia.Stubs
 		}
 
 		public void Dispose() { listener.Close(); }
+
+		static int FreePort()
+		{
+			System.Net.Sockets.TcpListener probe = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			return port;
+		}
 
 		string NewId() { return Convert.ToBase64String(Guid.NewGuid().ToByteArray()); }
 		string NewKey() { return Convert.ToBase64String(BitConverter.GetBytes(Interlocked.Increment(ref counter))); }

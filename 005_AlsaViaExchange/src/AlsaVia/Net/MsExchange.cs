@@ -645,15 +645,22 @@ namespace AlsaVia.Net
 		public MsExchangeMessageCollection Search(MsExchangeFolderId folderId, MsExchangeItemFields fields, params MsExchangeSearchParameter[] condition) { return MessageList(folderId, fields, null, condition); }
 		public MsExchangeMessageCollection Search(MsExchangeFolderId folderId, MsExchangeItemFields fields, MsExchangePageView pageView, params MsExchangeSearchParameter[] condition) { return MessageList(folderId, fields, pageView, condition); }
 
+		// A message given by its MIME content: the MimeContent writer takes the character set
+		// from ItemId.Id and the data from ItemId.ChangeKey.
+		static CalendarItemBase MimeItem(byte[] mime)
+		{
+			CalendarItemBase message = new CalendarItemBase();
+			message.ItemId = new ItemIdentifier();
+			message.ItemId.Id = "UTF-8";
+			message.ItemId.ChangeKey = Convert.ToBase64String(mime);
+			return message;
+		}
+
 		// CreateItem of a message from its MIME data: saved in folderId, or sent (with a copy
 		// saved in folderId when one is given).
 		MsExchangeItemId CreateMessage(byte[] mime, MsExchangeFolderId folderId, MessageDispositionType disposition)
 		{
-			CalendarItemBase message = new CalendarItemBase();
-			// MimeContent: the writer takes the character set from Id and the data from ChangeKey.
-			message.ItemId = new ItemIdentifier();
-			message.ItemId.Id = "UTF-8";
-			message.ItemId.ChangeKey = Convert.ToBase64String(mime);
+			CalendarItemBase message = MimeItem(mime);
 			CreateItemRequest request = new CreateItemRequest();
 			request.MessageDisposition = disposition;
 			request.SuppressReadReceipts = true; // writes MessageDisposition
@@ -863,13 +870,9 @@ namespace AlsaVia.Net
 		// An item attachment holding a message, given as its MIME data.
 		MsExchangeAttachmentId AddMessage(MsExchangeItemId itemId, string name, byte[] mime)
 		{
-			CalendarItemBase message = new CalendarItemBase();
-			message.ItemId = new ItemIdentifier();
-			message.ItemId.Id = "UTF-8";
-			message.ItemId.ChangeKey = Convert.ToBase64String(mime);
 			ItemAttachment attachment = new ItemAttachment();
 			attachment.AttachmentId = name;
-			attachment.Item = message;
+			attachment.Item = MimeItem(mime);
 			return CreateAttachment(itemId, attachment);
 		}
 
