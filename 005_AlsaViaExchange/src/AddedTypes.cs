@@ -676,8 +676,8 @@ namespace AlsaVia.Exchange
 		public bool IsFolderOwnerSet;
 		public bool IsFolderVisibleSet;
 		public bool IsReadAccessSet;
-		public System.Enum Level;
-		public System.Enum ReadAccess;
+		public PermissionLevelType Level;
+		public PermissionReadAccessType ReadAccess;
 	}
 	internal class NameEntry : ContactEntryBase
 	{
@@ -995,7 +995,11 @@ namespace AlsaVia.Exchange
 		public string[] Names;
 		public CalendarPermissionEntry[] Permissions;
 	}
-	internal class CalendarPermissionEntry : PermissionEntry { }
+	internal class CalendarPermissionEntry : PermissionEntry
+	{
+		public new CalendarPermissionLevelType Level;
+		public new CalendarPermissionReadAccessType ReadAccess;
+	}
 	internal class CalendarPermission : FolderPermissionBase
 	{
 		public bool IsReadAccessSet;
