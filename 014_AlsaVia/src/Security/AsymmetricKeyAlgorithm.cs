@@ -4,7 +4,7 @@ using System.Security.Cryptography;
 namespace AlsaVia.Security
 {
 	/// <summary>Signs and verifies hashes with an RSA (PKCS#1 v1.5) or DSA key; .NET does the work.</summary>
-	public class AsymmetricKeyAlgorithm : IDisposable
+	public partial class AsymmetricKeyAlgorithm : IDisposable
 	{
 		private AsymmetricAlgorithm algorithm;
 

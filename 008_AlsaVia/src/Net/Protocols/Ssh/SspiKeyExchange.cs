@@ -1,7 +1,7 @@
 using System;
 using AlsaVia.Net.Protocols.Ssh.Packets;
 using AlsaVia.Security;
-using FileSystem;
+using global::FileSystem;
 
 namespace AlsaVia.Net.Protocols.Ssh {
 	/// <summary>

@@ -69,7 +69,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
 		/// The host and port fields are read only for "direct-tcpip"; for other types they stay
 		/// null and zero.
 		/// </summary>
-		public ChannelOpenPacket(FileSystem.ByteBuffer buffer) : base(MessageType.ChannelWindowAdjust)
+		public ChannelOpenPacket(global::FileSystem.ByteBuffer buffer) : base(MessageType.ChannelWindowAdjust)
 		{
 			try
 			{
@@ -104,7 +104,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
 		/// Host and port are never written, so this serializer only produces opens without the
 		/// "direct-tcpip" extra fields.
 		/// </summary>
-		protected override void WriteTo(FileSystem.ByteBuffer buffer)
+		protected override void WriteTo(global::FileSystem.ByteBuffer buffer)
 		{
 			buffer.WriteString(this.channelType);
 			buffer.WriteInt32(this.senderChannel);

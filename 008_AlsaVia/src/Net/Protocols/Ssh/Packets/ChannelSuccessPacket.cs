@@ -11,7 +11,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
 		{
 		}
 
-		protected override void WriteTo(FileSystem.ByteBuffer buffer)
+		protected override void WriteTo(global::FileSystem.ByteBuffer buffer)
 		{
 		}
 	}
