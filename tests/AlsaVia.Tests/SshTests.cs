@@ -194,6 +194,18 @@ public sealed class SshTests : IDisposable
 		return ((IPEndPoint)echo.LocalEndpoint).Port;
 	}
 
+	// More than the client's and the server's windows (128 KiB and up) in each direction: the
+	// channel waits for window adjusts while sending and gives window back while receiving.
+	[Theory, MemberData(nameof(Servers))]
+	public void TunnelCarriesMoreThanOneWindow(string host)
+	{
+		using var ssh = Login(host);
+		int echoPort = StartEcho(), localPort = FileServerTests.FreePort();
+		ssh.StartOutgoingTunnel(new IPEndPoint(IPAddress.Loopback, localPort), "127.0.0.1", echoPort);
+		string text = string.Concat(Enumerable.Range(0, 40000).Select(i => i.ToString("D8")));
+		Assert.Equal(text, ThroughTunnel(localPort, text));
+	}
+
 	static string ThroughTunnel(int port, string text)
 	{
 		using var client = new TcpClient();
@@ -204,11 +216,12 @@ public sealed class SshTests : IDisposable
 		}
 		var stream = client.GetStream();
 		stream.ReadTimeout = 10000;
-		stream.Write(Encoding.ASCII.GetBytes(text));
-		var buffer = new byte[64];
-		int total = 0;
-		while (total < text.Length)
-			total += stream.Read(buffer, total, buffer.Length - total);
+		var writer = Task.Run(() => stream.Write(Encoding.ASCII.GetBytes(text)));
+		var buffer = new byte[text.Length];
+		int total = 0, n = 1;
+		while (total < text.Length && n > 0)
+			total += n = stream.Read(buffer, total, buffer.Length - total);
+		writer.Wait();
 		return Encoding.ASCII.GetString(buffer, 0, total);
 	}
 
