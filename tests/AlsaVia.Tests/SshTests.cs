@@ -150,7 +150,13 @@ public sealed class SshTests : IDisposable
 	{
 		using var ssh = Login(host);
 		Shell shell = ssh.StartCommand("echo hello; nosuchcommand");
-		Assert.StartsWith("hello", shell.ReadAll());
+		string output = shell.ReadAll().Replace("\r\n", "\n");
+		// bash reports the unknown command on stderr (extended data), which a command's output
+		// leaves out; FileServer's shell reports it on stdout.
+		if (host == "sshd")
+			Assert.Equal("hello\n", output);
+		else
+			Assert.StartsWith("hello\n", output);
 		Assert.Equal(127, shell.GetExitCode());
 	}
 
