@@ -22,7 +22,7 @@ namespace AlsaVia.Tests
         }
 
         // The licence check is the first statement of TelnetChannel's constructor: take an
-        // uninitialized channel and run what the constructor runs after the check (plain mode).
+        // uninitialized channel and run what the constructor runs after the check.
         static ShellChannel OpenChannel(Telnet telnet, TerminalOptions options, int columns, int rows)
         {
             Type type = typeof(Telnet).Assembly.GetType("AlsaVia.Net.TelnetChannel");
@@ -31,7 +31,9 @@ namespace AlsaVia.Tests
             Set("channelId", 1);
             Set("syncRoot", new object());
             Set("telnet", telnet);
-            Set("sslMode", SslMode.None);
+            var mode = (SslMode)typeof(Telnet).GetField("sslMode", Any).GetValue(telnet);
+            Set("sslMode", mode);
+            Set("tlsParameters", typeof(Telnet).GetMethod("CreateTlsParameters", Any).Invoke(telnet, null));
             Set("options", ShellChannelOptions.EmulateDumbTerminal);
             Set("terminalWidth", columns);
             Set("terminalHeight", rows);
@@ -46,7 +48,9 @@ namespace AlsaVia.Tests
             socket.Timeout = telnet.Timeout;
             socket.Connect(telnet.HostName, telnet.Port);
             Set("socket", socket);
-            if (socket is ProxySocket proxySocket)
+            if (mode == SslMode.Implicit)
+                type.GetMethod("UpgradeToTls", Any).Invoke(channel, null);
+            else if (socket is ProxySocket proxySocket)
                 proxySocket.Socket.SetSocketOption(System.Net.Sockets.SocketOptionLevel.Socket, System.Net.Sockets.SocketOptionName.OutOfBandInline, 1);
             if (!options.LocalEcho)
             {
@@ -57,19 +61,22 @@ namespace AlsaVia.Tests
             return (ShellChannel)channel;
         }
 
-        static VirtualTerminal Session(out Telnet telnet)
+        static VirtualTerminal Session(out Telnet telnet, int port = 10023, SslMode mode = SslMode.None)
         {
-            telnet = new Telnet("127.0.0.1", 10023, SslMode.None);
+            telnet = new Telnet("127.0.0.1", port, mode);
+            telnet.Settings.SslAcceptAllCertificates = true;
             var vt = new VirtualTerminal(80, 25);
             vt.Bind(new OpenedChannel { Channel = OpenChannel(telnet, vt.Options, 80, 25) });
             vt.Scripting.Timeout = 10000;
             return vt;
         }
 
-        [Fact]
-        public void Telnet_CommandThroughScriptingOnScreen()
+        [Theory]
+        [InlineData(10023, SslMode.None)]
+        [InlineData(10992, SslMode.Implicit)]
+        public void Telnet_CommandThroughScriptingOnScreen(int port, SslMode mode)
         {
-            using VirtualTerminal vt = Session(out _);
+            using VirtualTerminal vt = Session(out _, port, mode);
             Scripting s = vt.Scripting;
             s.WaitFor(ScriptEvent.FromString("# "));
             s.Send("echo $((6*7))done\r");
