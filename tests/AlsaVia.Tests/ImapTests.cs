@@ -23,9 +23,6 @@ public class ImapTests
 	{
 		Imap imap = new Imap();
 		imap.Settings.SslAcceptAllCertificates = true;
-		// TLS 1.2: after a TLS 1.3 STARTTLS the server's session tickets make 007's TlsSocket.Poll
-		// report data that holds no text, and the next read waits (see README).
-		imap.Settings.SslAllowedVersions = TlsVersion.TLS12;
 		imap.ConnectCore(Host, port, null, security);
 		if (login)
 			imap.Login(User, Password);
@@ -190,12 +187,10 @@ public class ImapTests
 	public void SelfSignedCertificate_RefusedUnlessTheHandlerAccepts()
 	{
 		using Imap refused = new Imap();
-		refused.Settings.SslAllowedVersions = TlsVersion.TLS12;
 		Assert.Throws<TlsException>(() => refused.ConnectCore(Host, TlsPort, null, SslMode.Implicit));
 		Assert.False(refused.IsConnected);
 
 		using Imap imap = new Imap();
-		imap.Settings.SslAllowedVersions = TlsVersion.TLS12;
 		string seen = null;
 		imap.ValidatingCertificate += (s, e) => { seen = e.CertificateChain.LeafCertificate.GetRawCertData().Length > 0 ? e.CommonName : null; e.Accept(); };
 		imap.ConnectCore(Host, TlsPort, null, SslMode.Implicit);

@@ -80,7 +80,7 @@ namespace AlsaVia.Net
 		EndPoint ISocket.LocalEndPoint { get { return socket.LocalEndPoint; } }
 		EndPoint ISocket.RemoteEndPoint { get { return socket.RemoteEndPoint; } }
 		SocketState ISocket.GetConnectionState() { return socket.GetConnectionState(); }
-		bool ISocket.Poll(int microSeconds, SocketSelectMode mode) { return socket.Poll(microSeconds, mode); }
+		bool ISocket.Poll(int microSeconds, SocketSelectMode mode) { return unprotected ? socket.Poll(microSeconds, mode) : Poll(microSeconds, mode); }
 		IAsyncResult ISocket.BeginConnect(EndPoint remoteEP, AsyncCallback callback, object state) { return socket.BeginConnect(remoteEP, callback, state); }
 		IAsyncResult ISocket.BeginConnect(string serverName, int serverPort, AsyncCallback callback, object state) { return socket.BeginConnect(serverName, serverPort, callback, state); }
 		void ISocket.EndConnect(IAsyncResult asyncResult) { socket.EndConnect(asyncResult); }

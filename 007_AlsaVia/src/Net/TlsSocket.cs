@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Net.Security;
 using System.Net.Sockets;
@@ -18,6 +19,7 @@ namespace AlsaVia.Net
 		private readonly ISocket socket;
 		private TlsParameters parameters = new TlsParameters();
 		private SslStream stream;
+		private SocketStream socketStream;
 		private SysCertificateChain serverCertificate;
 		private TlsSession session;
 		private TlsException rejection;
@@ -77,7 +79,8 @@ namespace AlsaVia.Net
 			options.EnabledSslProtocols = ToProtocols(parameters.Version);
 			options.CertificateRevocationCheckMode = X509RevocationMode.NoCheck;
 			options.RemoteCertificateValidationCallback = ValidateServerCertificate;
-			stream = new SslStream(new SocketStream(socket), false);
+			socketStream = new SocketStream(socket);
+			stream = new SslStream(socketStream, false);
 			rejection = null;
 			try
 			{
@@ -205,14 +208,40 @@ namespace AlsaVia.Net
 		}
 
 		/// <summary>
-		/// Readable when received plain text is waiting here or the socket has bytes (the
-		/// SslStream is given one record at a time, so it holds none beyond what it returns).
+		/// Readable when received plain text is waiting here or the server has closed. Records
+		/// that arrive within the time are read here, as they may hold no text (TLS 1.3 session
+		/// tickets); between records the socket is waited on only for what is left of the time.
 		/// </summary>
 		public bool Poll(int microSeconds, SocketSelectMode mode)
 		{
-			if (mode == SocketSelectMode.SelectRead && receivedCount > 0)
+			if (mode != SocketSelectMode.SelectRead || stream == null || !stream.IsAuthenticated)
+				return socket.Poll(microSeconds, mode);
+			if (receivedCount > 0)
 				return true;
-			return socket.Poll(microSeconds, mode);
+			long start = Stopwatch.GetTimestamp();
+			socketStream.WaitForRecord = () => socket.Poll(microSeconds < 0 ? -1 : (int)Math.Max(0, microSeconds - (long)Stopwatch.GetElapsedTime(start).TotalMicroseconds), SocketSelectMode.SelectRead);
+			try
+			{
+				receivedOffset = 0;
+				receivedCount = stream.Read(received, 0, received.Length);
+				return true;
+			}
+			catch (NoRecordException)
+			{
+				return false;
+			}
+			catch (IOException e)
+			{
+				throw Wrap(e);
+			}
+			finally
+			{
+				socketStream.WaitForRecord = null;
+			}
+		}
+
+		private sealed class NoRecordException : IOException
+		{
 		}
 
 		/// <summary>
@@ -246,6 +275,12 @@ namespace AlsaVia.Net
 			private int headerCount;
 			private int recordLeft;
 
+			/// <summary>
+			/// Set while polling: false when no record begins in time (the read then fails with
+			/// NoRecordException, leaving the SslStream between records).
+			/// </summary>
+			public Func<bool> WaitForRecord;
+
 			public SocketStream(ISocket socket)
 			{
 				this.socket = socket;
@@ -265,6 +300,8 @@ namespace AlsaVia.Net
 					// the length the header gives.
 					if (recordLeft == 0)
 					{
+						if (headerCount == 0 && WaitForRecord != null && !WaitForRecord())
+							throw new NoRecordException();
 						int n = socket.Receive(buffer, offset, Math.Min(count, 5 - headerCount), SocketFlags.None);
 						Array.Copy(buffer, offset, header, headerCount, n);
 						headerCount += n;
