@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Net.Security;
 using System.Net.Sockets;
@@ -13,14 +14,18 @@ namespace AlsaVia.Net
 	/// certificate goes to Parameters.CertificateVerifier (the standard validator when null),
 	/// which can refuse it; Negotiate then fails with a TlsException.
 	/// </summary>
-	public class TlsSocket
+	public partial class TlsSocket
 	{
 		private readonly ISocket socket;
 		private TlsParameters parameters = new TlsParameters();
 		private SslStream stream;
+		private SocketStream socketStream;
 		private SysCertificateChain serverCertificate;
 		private TlsSession session;
 		private TlsException rejection;
+		private readonly byte[] received = new byte[16384];
+		private int receivedOffset;
+		private int receivedCount;
 
 		public TlsSocket(ISocket socket)
 		{
@@ -74,7 +79,8 @@ namespace AlsaVia.Net
 			options.EnabledSslProtocols = ToProtocols(parameters.Version);
 			options.CertificateRevocationCheckMode = X509RevocationMode.NoCheck;
 			options.RemoteCertificateValidationCallback = ValidateServerCertificate;
-			stream = new SslStream(new SocketStream(socket), false);
+			socketStream = new SocketStream(socket);
+			stream = new SslStream(socketStream, false);
 			rejection = null;
 			try
 			{
@@ -182,7 +188,18 @@ namespace AlsaVia.Net
 		{
 			try
 			{
-				return Secured.Read(buffer, offset, count);
+				// A whole record's plain text (16384 bytes at most) is taken out of the SslStream
+				// at once, so nothing waits there unseen by Poll.
+				if (receivedCount == 0)
+				{
+					receivedOffset = 0;
+					receivedCount = Secured.Read(received, 0, received.Length);
+				}
+				int n = Math.Min(count, receivedCount);
+				Array.Copy(received, receivedOffset, buffer, offset, n);
+				receivedOffset += n;
+				receivedCount -= n;
+				return n;
 			}
 			catch (IOException e)
 			{
@@ -191,11 +208,40 @@ namespace AlsaVia.Net
 		}
 
 		/// <summary>
-		/// Whether data waits to be read on the socket underneath.
+		/// Readable when received plain text is waiting here or the server has closed. Records
+		/// that arrive within the time are read here, as they may hold no text (TLS 1.3 session
+		/// tickets); between records the socket is waited on only for what is left of the time.
 		/// </summary>
 		public bool Poll(int microSeconds, SocketSelectMode mode)
 		{
-			return socket.Poll(microSeconds, mode);
+			if (mode != SocketSelectMode.SelectRead || stream == null || !stream.IsAuthenticated)
+				return socket.Poll(microSeconds, mode);
+			if (receivedCount > 0)
+				return true;
+			long start = Stopwatch.GetTimestamp();
+			socketStream.WaitForRecord = () => socket.Poll(microSeconds < 0 ? -1 : (int)Math.Max(0, microSeconds - (long)Stopwatch.GetElapsedTime(start).TotalMicroseconds), SocketSelectMode.SelectRead);
+			try
+			{
+				receivedOffset = 0;
+				receivedCount = stream.Read(received, 0, received.Length);
+				return true;
+			}
+			catch (NoRecordException)
+			{
+				return false;
+			}
+			catch (IOException e)
+			{
+				throw Wrap(e);
+			}
+			finally
+			{
+				socketStream.WaitForRecord = null;
+			}
+		}
+
+		private sealed class NoRecordException : IOException
+		{
 		}
 
 		/// <summary>
@@ -225,6 +271,15 @@ namespace AlsaVia.Net
 		private sealed class SocketStream : Stream
 		{
 			private readonly ISocket socket;
+			private readonly byte[] header = new byte[5];
+			private int headerCount;
+			private int recordLeft;
+
+			/// <summary>
+			/// Set while polling: false when no record begins in time (the read then fails with
+			/// NoRecordException, leaving the SslStream between records).
+			/// </summary>
+			public Func<bool> WaitForRecord;
 
 			public SocketStream(ISocket socket)
 			{
@@ -241,7 +296,25 @@ namespace AlsaVia.Net
 			{
 				try
 				{
-					return socket.Receive(buffer, offset, count, SocketFlags.None);
+					// Never past the end of the current TLS record: first its 5-byte header, then
+					// the length the header gives.
+					if (recordLeft == 0)
+					{
+						if (headerCount == 0 && WaitForRecord != null && !WaitForRecord())
+							throw new NoRecordException();
+						int n = socket.Receive(buffer, offset, Math.Min(count, 5 - headerCount), SocketFlags.None);
+						Array.Copy(buffer, offset, header, headerCount, n);
+						headerCount += n;
+						if (headerCount == 5)
+						{
+							headerCount = 0;
+							recordLeft = (header[3] << 8) | header[4];
+						}
+						return n;
+					}
+					int read = socket.Receive(buffer, offset, Math.Min(count, recordLeft), SocketFlags.None);
+					recordLeft -= read;
+					return read;
 				}
 				catch (SocketException e)
 				{

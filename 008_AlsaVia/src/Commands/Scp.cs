@@ -1,5 +1,5 @@
 using System;
-using FileSystem;
+using global::FileSystem;
 
 namespace AlsaVia.Commands
 {
@@ -20,6 +20,7 @@ readonly char[] delimiters_;
 readonly char[] wrongChars_;
 readonly char[] wildcards_;
 string basePath_;
+string targetName_;
 string pattern_;
 readonly byte[] buffer_;
 int stackCounter_;
@@ -56,7 +57,7 @@ public ScpSinkCommand(ICommandContext context, CommandLineSplitter commandPacket
 	delimiters_ =
 		new char[] { p.DirectorySeparatorChar, p.AltDirectorySeparatorChar };
 
-	wrongChars_ = p.GetInvalidChars();
+	wrongChars_ = p.GetInvalidPathChars();
 
 	wildcards_ = new char[] { '?', '*' };
 }
@@ -152,14 +153,17 @@ protected override void Execute()
 		{
 			FileEntry entry;
 
-			// When the target has no '/', a name that is not an existing directory is taken as a
-			// file name, so its parent is used as the target directory.
+			// When the target has no '/', a name that is not an existing directory is taken as the
+			// name of the first item received, and its parent is used as the target directory.
 			if (filename.IndexOf('/') < 0)
 			{
 				entry = fileSystem.GetItemInfo(basePath_);
 
 				if ((entry == null) || (entry.Kind != ItemKind.Directory))
+				{
+					targetName_ = filename;
 					basePath_ = fileSystem.GetRelativePath(basePath_, "..");
+				}
 			}
 
 			entry = fileSystem.GetItemInfo(basePath_);
@@ -351,7 +355,8 @@ bool ProcessMessage(string response)
 					return true;
 				}
 
-				path = fileSystem.GetRelativePath(basePath_, filename);
+				path = fileSystem.GetRelativePath(basePath_, targetName_ ?? filename);
+				targetName_ = null;
 
 				FileEntry entry = fileSystem.GetItemInfo(path);
 
@@ -381,7 +386,8 @@ bool ProcessMessage(string response)
 					return true;
 				}
 
-				path = fileSystem.GetRelativePath(basePath_, directoryName);
+				path = fileSystem.GetRelativePath(basePath_, targetName_ ?? directoryName);
+				targetName_ = null;
 
 				FileEntry entry = fileSystem.GetItemInfo(path);
 
@@ -606,7 +612,7 @@ bool ProcessFileSystemEntry(FileEntry entry, string filename,
 							// System entries and reparse points are skipped, which keeps linked
 							// directories from being followed.
 							if (((entry.Attributes &
-									(ItemAttributes.System | ItemAttributes.ReparsePoint)) != 0) ||
+									(ItemAttributes.SystemFile | ItemAttributes.ReparsePoint)) != 0) ||
 								ProcessFileSystemEntry(entry,
 									fileSystem.GetRelativePath(filename, entry.Name),
 									null, false))
@@ -651,7 +657,7 @@ bool ProcessFileEntry(FileEntry entry, string filename)
 		if (preserveAttributes_)
 		{
 			dateTimeA_ = entry.ModifiedTime;
-			dateTimeB_ = entry.AccessTime;
+			dateTimeB_ = entry.AccessedTime;
 
 			if (winScp_)
 			{
@@ -674,7 +680,7 @@ bool ProcessFileEntry(FileEntry entry, string filename)
 
 		try
 		{
-			length = entry.Length;
+			length = entry.Size;
 
 			WriteDebug("C0700 {0} {1}", length, entry.Name);
 			ProcessAnswer();

@@ -242,15 +242,15 @@ namespace AlsaVia.Net
     }
 
     /// <summary>
-    /// While an asynchronous operation owns a runner, handlers run through ReportProgressAndWait,
+    /// While an asynchronous operation owns a runner, handlers run through PostEventAndWait,
     /// which blocks the worker until the handler returns, unless Settings asks for events on the
     /// current thread. Without a runner, handlers run directly.
     /// </summary>
-    private void Notify<T>(EventArgsCallback<T> eventHandler, T sender)
+    private void Notify<T>(AlsaVia.Threading.EventCallback<T> eventHandler, T sender)
       where T : EventArgs
     {
       if (operationRunner != null && !Settings.RaiseEventsFromCurrentThread)
-        operationRunner.ReportProgressAndWait(eventHandler, sender);
+        operationRunner.PostEventAndWait(eventHandler, sender);
       else
         eventHandler(sender);
     }

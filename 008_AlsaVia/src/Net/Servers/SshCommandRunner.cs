@@ -2,7 +2,7 @@ using System;
 using System.Security.Principal;
 using AlsaVia.Commands;
 using AlsaVia.Net.Protocols;
-using FileSystem;
+using global::FileSystem;
 
 namespace AlsaVia.Net.Servers
 {

@@ -80,7 +80,7 @@ namespace AlsaVia.Net.Protocols
 		private Int32 headerOffset;
 		private Int32 packetLength;
 		private Int32 remainingPacketBytes;
-		private readonly FileSystem.ByteBuffer buffer;
+		private readonly global::FileSystem.ByteBuffer buffer;
 		private Int32 bufferedBytes;
 		private readonly Object queueLock;
 		private readonly Object streamLock;
@@ -98,7 +98,7 @@ namespace AlsaVia.Net.Protocols
 		{
 			this.name = name;
 			this.lengthHeader = new Byte[4];
-			this.buffer = new FileSystem.ByteBuffer(new Byte[BufferSize]);
+			this.buffer = new global::FileSystem.ByteBuffer(new Byte[BufferSize]);
 			this.buffer.Length = 0;
 			this.queueLock = new Object();
 			this.streamLock = new Object();
@@ -107,7 +107,7 @@ namespace AlsaVia.Net.Protocols
 
 		// protected metods
 
-		protected abstract Boolean ProcessPacket(FileSystem.ByteBuffer packet);
+		protected abstract Boolean ProcessPacket(global::FileSystem.ByteBuffer packet);
 
 		protected virtual void OnOpen(ISshStream sshChannel)
 		{

@@ -1,7 +1,7 @@
 using AlsaVia.Net.Servers.Core;
 using AlsaVia.Net.Protocols;
 using AlsaVia.Net.Protocols.Ssh;
-using FileSystem;
+using global::FileSystem;
 
 namespace AlsaVia.Net.Servers.Core
 {

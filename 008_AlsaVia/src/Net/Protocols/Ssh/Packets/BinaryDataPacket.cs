@@ -1,5 +1,5 @@
 using System;
-using FileSystem;
+using global::FileSystem;
 using AlsaVia.Net.Protocols.Ssh;
 
 namespace AlsaVia.Net.Protocols.Ssh.Packets
@@ -19,7 +19,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
 		/// <summary>
 		/// The body is a single length-prefixed byte block.
 		/// </summary>
-		public BinaryDataPacket(FileSystem.ByteBuffer buffer) : base(MessageType.KexGexRequest)
+		public BinaryDataPacket(global::FileSystem.ByteBuffer buffer) : base(MessageType.KexGexRequest)
 		{
 			try
 			{
@@ -38,7 +38,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
 			this.data = data;
 		}
 
-		protected override void WriteTo(FileSystem.ByteBuffer buffer)
+		protected override void WriteTo(global::FileSystem.ByteBuffer buffer)
 		{
 			buffer.WriteSizedBytes(this.data);
 		}

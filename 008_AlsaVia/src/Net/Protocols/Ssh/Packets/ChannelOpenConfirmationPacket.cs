@@ -48,7 +48,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
 		/// <summary>
 		/// Fields are read in wire order: recipient, sender, window, maximum packet size.
 		/// </summary>
-		public ChannelOpenConfirmationPacket(FileSystem.ByteBuffer buffer) : base(MessageType.ChannelData)
+		public ChannelOpenConfirmationPacket(global::FileSystem.ByteBuffer buffer) : base(MessageType.ChannelData)
 		{
 			try
 			{
@@ -74,7 +74,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
 			this.maxPacketSize = 65536u;
 		}
 
-		protected override void WriteTo(FileSystem.ByteBuffer buffer)
+		protected override void WriteTo(global::FileSystem.ByteBuffer buffer)
 		{
 			buffer.WriteInt32(this.recipientChannel);
 			buffer.WriteInt32(this.senderChannel);

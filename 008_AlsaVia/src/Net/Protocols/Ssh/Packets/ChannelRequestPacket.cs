@@ -61,7 +61,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
 		/// Parses a channel request body; which fields follow the reply flag depends on the request
 		/// type, and unknown types read nothing further.
 		/// </summary>
-		public ChannelRequestPacket(FileSystem.ByteBuffer buffer) : base(MessageType.ChannelSubsystem)
+		public ChannelRequestPacket(global::FileSystem.ByteBuffer buffer) : base(MessageType.ChannelSubsystem)
 		{
 			string text;
 			try
@@ -132,7 +132,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
 			this.numericArgument = new int?(numericArgument);
 		}
 
-		public override void WriteBody(FileSystem.ByteBuffer buffer)
+		public override void WriteBody(global::FileSystem.ByteBuffer buffer)
 		{
 			buffer.WriteString(this.requestType);
 			buffer.WriteBool(this.wantReply);

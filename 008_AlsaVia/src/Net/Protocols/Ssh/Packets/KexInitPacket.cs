@@ -69,7 +69,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
 		/// Fields follow a fixed order: 16-byte cookie, ten name lists, the follows flag, then a
 		/// reserved 32-bit value that is read and discarded.
 		/// </summary>
-		public KexInitPacket(FileSystem.ByteBuffer buffer) : base(MessageType.KexInit)
+		public KexInitPacket(global::FileSystem.ByteBuffer buffer) : base(MessageType.KexInit)
 		{
 			try
 			{
@@ -99,7 +99,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
 		{
 			// A fresh random cookie per outgoing message makes each one differ even with identical
 			// lists.
-			this.cookie = CryptoHelper.GetRandomBytes(16);
+			this.cookie = System.Security.Cryptography.RandomNumberGenerator.GetBytes(16);
 			this.kexAlgorithms = kexAlgorithms;
 			this.hostKeyAlgorithms = hostKeyAlgorithms;
 			// The same list is used for both directions, so outgoing ciphers, MACs and
@@ -179,7 +179,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
             return FindFirstMatch(other.compressionServerToClient, this.compressionServerToClient);
         }
 
-        protected override void WriteTo(FileSystem.ByteBuffer buffer)
+        protected override void WriteTo(global::FileSystem.ByteBuffer buffer)
         {
             buffer.WriteBytes(this.cookie, 0, this.cookie.Length);
             buffer.WriteNameList(this.kexAlgorithms);
