@@ -246,11 +246,11 @@ namespace AlsaVia.Net
     /// which blocks the worker until the handler returns, unless Settings asks for events on the
     /// current thread. Without a runner, handlers run directly.
     /// </summary>
-    private void Notify<T>(EventArgsCallback<T> eventHandler, T sender)
+    private void Notify<T>(AlsaVia.Threading.EventCallback<T> eventHandler, T sender)
       where T : EventArgs
     {
       if (operationRunner != null && !Settings.RaiseEventsFromCurrentThread)
-        operationRunner.PostEventAndWait<T>(eventHandler.Invoke, sender);
+        operationRunner.PostEventAndWait(eventHandler, sender);
       else
         eventHandler(sender);
     }
