@@ -349,8 +349,8 @@ namespace AlsaVia.Net
 				}
 				this.Log(LogLevel.Debug, "Upgrading connection to SSL.", new object[0]);
 				// The TLS socket is set under the lock so Close cannot race with it. The handshake
-				// itself runs outside the lock. Data then goes through it; polls and the connection
-				// state still ask the plain socket under it.
+				// itself runs outside the lock. Data and polls then go through it; the connection
+				// state still asks the plain socket under it.
 				this.tlsSocket = new TlsSocket(this.socket);
 				this.tlsSocket.Timeout = this.socket.Timeout;
 			}
@@ -502,7 +502,8 @@ namespace AlsaVia.Net
 						{
 							return PollResult.Closed;
 						}
-						if (!current.Poll(timeout, SocketSelectMode.SelectRead))
+						TlsSocket secure = this.tlsSocket;
+						if (!(secure != null ? secure.Poll(timeout, SocketSelectMode.SelectRead) : current.Poll(timeout, SocketSelectMode.SelectRead)))
 						{
 							return PollResult.NoData;
 						}
