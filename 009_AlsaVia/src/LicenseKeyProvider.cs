@@ -5,7 +5,7 @@ using System.Reflection;
 
 namespace AlsaVia
 {
-	internal static class LicenseKeyProvider
+	internal static partial class LicenseKeyProvider
 	{
 		
 		public static bool SetLicenseKeyFromLocation()

@@ -13,6 +13,10 @@ namespace AlsaVia.Net
 		Timeout,
 		OperationFailure,
 		PasswordChangeRequired,
-		SocketError
+		SocketError,
+		NameResolutionFailure,
+		ProxyNameResolutionFailure,
+		OperationAborted,
+		AsyncError
 	}
 }

@@ -375,7 +375,7 @@ namespace AlsaVia.Net
 		private Exception HandleProxySocketException(ProxySocketException e)
 		{
 			this.HandleApplicationException(e);
-			return new SshException(e.Message, e, e.Status == ProxySocketExceptionStatus.DestinationHost ? SshExceptionStatus.DestinationHost : (e.Status == ProxySocketExceptionStatus.Proxy ? SshExceptionStatus.Proxy : SshExceptionStatus.ConnectFailure));
+			return new SshException(e.Message, e, e.Status == ProxySocketExceptionStatus.NameResolutionFailure ? SshExceptionStatus.NameResolutionFailure : (e.Status == ProxySocketExceptionStatus.ProxyNameResolutionFailure ? SshExceptionStatus.ProxyNameResolutionFailure : SshExceptionStatus.ConnectFailure));
 		}
 
 		/// <exception cref="SshException"/>
@@ -495,7 +495,7 @@ namespace AlsaVia.Net
 			}
 			if (serverPort < 1 || serverPort > 65535)
 			{
-				throw ArgumentErrorFactory.CreateOutOfRange("serverPort", serverPort, "Port is out of range of valid values.");
+				throw ArgumentErrors.ArgumentOutOfRange("serverPort", serverPort, "Port is out of range of valid values.");
 			}
 			this.ValidateEnvironment();
 			this.Connect2(serverName, serverPort, parameters, null);
@@ -923,7 +923,7 @@ namespace AlsaVia.Net
 			}
 			if (targetEndPoint.Port <= 0 || targetEndPoint.Port > 65535)
 			{
-				throw ArgumentErrorFactory.CreateOutOfRange("targetEndPoint", targetEndPoint, "Port is out of range of valid values.");
+				throw ArgumentErrors.ArgumentOutOfRange("targetEndPoint", targetEndPoint, "Port is out of range of valid values.");
 			}
 			return this.StartOutgoingTunnel2(localEndPoint, targetEndPoint.Address.ToString(), targetEndPoint.Port);
 		}
@@ -975,7 +975,7 @@ namespace AlsaVia.Net
 			}
 			if (targetPort <= 0 || targetPort > 65535)
 			{
-				throw ArgumentErrorFactory.CreateOutOfRange("targetPort", targetPort, "Port is out of range of valid values.");
+				throw ArgumentErrors.ArgumentOutOfRange("targetPort", targetPort, "Port is out of range of valid values.");
 			}
 			return this.StartOutgoingTunnel2(localEndPoint, targetHostName, targetPort);
 		}
@@ -1043,7 +1043,7 @@ namespace AlsaVia.Net
 			}
 			if (remotePort < 0 || remotePort > 65535)
 			{
-				throw ArgumentErrorFactory.CreateOutOfRange("remotePort", remotePort, "Port is out of range of valid values.");
+				throw ArgumentErrors.ArgumentOutOfRange("remotePort", remotePort, "Port is out of range of valid values.");
 			}
 			if (targetEndPoint == null)
 			{
@@ -1079,7 +1079,7 @@ namespace AlsaVia.Net
 			}
 			if (targetPort < 0 || targetPort > 65535)
 			{
-				throw ArgumentErrorFactory.CreateOutOfRange("targetPort", targetPort, "Port is out of range of valid values.");
+				throw ArgumentErrors.ArgumentOutOfRange("targetPort", targetPort, "Port is out of range of valid values.");
 			}
 			return this.StartIncomingTunnel2(remoteEndPoint.Address.ToString(), remoteEndPoint.Port, targetHostName, targetPort);
 		}
@@ -1103,7 +1103,7 @@ namespace AlsaVia.Net
 			}
 			if (remotePort < 0 || remotePort > 65535)
 			{
-				throw ArgumentErrorFactory.CreateOutOfRange("remotePort", remotePort, "Port is out of range of valid values.");
+				throw ArgumentErrors.ArgumentOutOfRange("remotePort", remotePort, "Port is out of range of valid values.");
 			}
 			if (targetHostName == null)
 			{
@@ -1115,7 +1115,7 @@ namespace AlsaVia.Net
 			}
 			if (targetPort < 0 || targetPort > 65535)
 			{
-				throw ArgumentErrorFactory.CreateOutOfRange("targetPort", targetPort, "Port is out of range of valid values.");
+				throw ArgumentErrors.ArgumentOutOfRange("targetPort", targetPort, "Port is out of range of valid values.");
 			}
 			return this.StartIncomingTunnel2(remoteAddress, remotePort, targetHostName, targetPort);
 		}
@@ -1299,7 +1299,7 @@ namespace AlsaVia.Net
 				SshSecureChannel sshSecureChannel = this.session.OpenSession();
 				sshSecureChannel.ExtendedDataMode = SshSecureChannelExtendedDataMode.IgnoreExtended;
 				sshSecureChannel.RequestExec(command);
-				SshShell sshShell = new SshShell(this, sshSecureChannel, ShellChannelOptions.StartedCommand);
+				SshShell sshShell = new SshShell(this, sshSecureChannel, ShellChannelOptions.RemoteExecute);
 				sshShell.Timeout = this.timeout;
 				sshShell.Encoding = this.encoding;
 				return sshShell;
@@ -1360,11 +1360,11 @@ namespace AlsaVia.Net
 		{
 			switch (mode)
 			{
-				case ShellMode.Normal:
-				case ShellMode.Raw:
+				case ShellMode.WellKnownShell:
+				case ShellMode.RawShell:
 					break;
 				default:
-					throw ArgumentErrorFactory.CreateOutOfRange("mode", mode, "Argument is out of range of valid values.");
+					throw ArgumentErrors.ArgumentOutOfRange("mode", mode, "Argument is out of range of valid values.");
 			}
 			return StartShell2(mode);
 		}
@@ -1376,16 +1376,16 @@ namespace AlsaVia.Net
 				this.CheckAuthenticated();
 				this.session.Options = this.sshSettings.BuildOptions();
 				SshSecureChannel sshSecureChannel = this.session.OpenSession();
-				ShellChannelOptions shellChannelOptions = ShellChannelOptions.StartedShell | ShellChannelOptions.ConvertStreamToScreen;
-				if(shellMode != ShellMode.Raw)
+				ShellChannelOptions shellChannelOptions = ShellChannelOptions.Shell | ShellChannelOptions.Terminal;
+				if(shellMode != ShellMode.RawShell)
 				{
-					shellChannelOptions |= ShellChannelOptions.ConvertScreenToStream;
+					shellChannelOptions |= ShellChannelOptions.AwaitingPrompt;
 					sshSecureChannel.RequestPseudoTerminal("vt100", Ssh.ColumnCount, Ssh.RowCount);
 				}
 				sshSecureChannel.RequestShell();
 				SshShell sshShell = new SshShell(this, sshSecureChannel, shellChannelOptions);
 				sshShell.Timeout = this.timeout;
-				if(shellMode == ShellMode.Raw)
+				if(shellMode == ShellMode.RawShell)
 				{
 					sshShell.InitializeShell();
 				}
@@ -1605,18 +1605,18 @@ namespace AlsaVia.Net
 			try
 			{
 				CheckAuthenticated();
-				ShellChannelOptions shellChannelOptions = ShellChannelOptions.ConvertStreamToScreen | ShellChannelOptions.ConvertScreenToStream;
+				ShellChannelOptions shellChannelOptions = ShellChannelOptions.Terminal | ShellChannelOptions.AwaitingPrompt;
 				SshSecureChannel sshSecureChannel = session.OpenChannel(SshSecureChannelType.Session, 32768);
 				sshSecureChannel.RequestPseudoTerminal(options.TerminalName, columns, rows);
 				if (options.RemoteCommand == null)
 				{
 					sshSecureChannel.RequestShell();
-					shellChannelOptions |= ShellChannelOptions.StartedShell;
+					shellChannelOptions |= ShellChannelOptions.Shell;
 				}
 				else
 				{
 					sshSecureChannel.RequestExec(options.RemoteCommand);
-					shellChannelOptions |= ShellChannelOptions.StartedCommand;
+					shellChannelOptions |= ShellChannelOptions.RemoteExecute;
 				}
 				return new SshShellChannel(this, sshSecureChannel, shellChannelOptions, options);
 			}
@@ -1818,7 +1818,7 @@ namespace AlsaVia.Net
 			{
 				if(value < -1)
 				{
-					throw ArgumentErrorFactory.CreateOutOfRange("value", value, "Timeout is out of range of valid values.");
+					throw ArgumentErrors.ArgumentOutOfRange("value", value, "Timeout is out of range of valid values.");
 				}
 				if(value < 1)
 				{
@@ -2231,7 +2231,7 @@ namespace AlsaVia.Net
 			}
 			if (serverPort < 1 || serverPort > 65535)
 			{
-				throw ArgumentErrorFactory.CreateOutOfRange("serverPort", serverPort, "Port is out of range of valid values.");
+				throw ArgumentErrors.ArgumentOutOfRange("serverPort", serverPort, "Port is out of range of valid values.");
 			}
 			this.ValidateEnvironment();
 			return BeginOperation(false, this, AsyncOperation.ConnectCore, callback, state, new object[]
@@ -2272,7 +2272,7 @@ namespace AlsaVia.Net
 			}
 			if (serverPort < 1 || serverPort > 65535)
 			{
-				throw ArgumentErrorFactory.CreateOutOfRange("serverPort", serverPort, "Port is out of range of valid values.");
+				throw ArgumentErrors.ArgumentOutOfRange("serverPort", serverPort, "Port is out of range of valid values.");
 			}
 			this.ValidateEnvironment();
 			return CreateTask<object>(this, AsyncOperation.ConnectCore, state, new object[]
@@ -2569,7 +2569,7 @@ namespace AlsaVia.Net
 			}
 			if (targetEndPoint.Port <= 0 || targetEndPoint.Port > 65535)
 			{
-				throw ArgumentErrorFactory.CreateOutOfRange("targetEndPoint", targetEndPoint, "Port is out of range of valid values.");
+				throw ArgumentErrors.ArgumentOutOfRange("targetEndPoint", targetEndPoint, "Port is out of range of valid values.");
 			}
 			return BeginOperation(false, this, AsyncOperation.StartOutgoingTunnel2, callback, state, new object[]
 			{
@@ -2593,7 +2593,7 @@ namespace AlsaVia.Net
 			}
 			if (targetEndPoint.Port <= 0 || targetEndPoint.Port > 65535)
 			{
-				throw ArgumentErrorFactory.CreateOutOfRange("targetEndPoint", targetEndPoint, "Port is out of range of valid values.");
+				throw ArgumentErrors.ArgumentOutOfRange("targetEndPoint", targetEndPoint, "Port is out of range of valid values.");
 			}
 			return CreateTask<SshTunnel>(this, AsyncOperation.StartOutgoingTunnel2, state, new object[]
 			{
@@ -2650,7 +2650,7 @@ namespace AlsaVia.Net
 			}
 			if(targetPort <= 0 || targetPort > 65535)
 			{
-				throw ArgumentErrorFactory.CreateOutOfRange("targetPort", targetPort, "Port is out of range of valid values.");
+				throw ArgumentErrors.ArgumentOutOfRange("targetPort", targetPort, "Port is out of range of valid values.");
 			}
 			return BeginOperation(false, this, AsyncOperation.StartOutgoingTunnel2, callback, state, new object[]
 			{
@@ -2679,7 +2679,7 @@ namespace AlsaVia.Net
 			}
 			if(targetPort <= 0 || targetPort > 65535)
 			{
-				throw ArgumentErrorFactory.CreateOutOfRange("targetPort", targetPort, "Port is out of range of valid values.");
+				throw ArgumentErrors.ArgumentOutOfRange("targetPort", targetPort, "Port is out of range of valid values.");
 			}
 			return CreateTask<SshTunnel>(this, AsyncOperation.StartOutgoingTunnel2, state, new object[]
 			{
@@ -2749,7 +2749,7 @@ namespace AlsaVia.Net
 			}
 			if (remotePort < 0 || remotePort > 65535)
 			{
-				throw ArgumentErrorFactory.CreateOutOfRange("remotePort", remotePort, "Port is out of range of valid values.");
+				throw ArgumentErrors.ArgumentOutOfRange("remotePort", remotePort, "Port is out of range of valid values.");
 			}
 			if (targetEndPoint == null)
 			{
@@ -2774,7 +2774,7 @@ namespace AlsaVia.Net
 			}
 			if (remotePort < 0 || remotePort > 65535)
 			{
-				throw ArgumentErrorFactory.CreateOutOfRange("remotePort", remotePort, "Port is out of range of valid values.");
+				throw ArgumentErrors.ArgumentOutOfRange("remotePort", remotePort, "Port is out of range of valid values.");
 			}
 			if (targetEndPoint == null)
 			{
@@ -2808,7 +2808,7 @@ namespace AlsaVia.Net
 			}
 			if (targetPort < 0 || targetPort > 65535)
 			{
-				throw ArgumentErrorFactory.CreateOutOfRange("targetPort", targetPort, "Port is out of range of valid values.");
+				throw ArgumentErrors.ArgumentOutOfRange("targetPort", targetPort, "Port is out of range of valid values.");
 			}
 			return BeginOperation(false, this, AsyncOperation.StartIncomingTunnel2, callback, state, new object[]
 			{
@@ -2838,7 +2838,7 @@ namespace AlsaVia.Net
 			}
 			if (targetPort < 0 || targetPort > 65535)
 			{
-				throw ArgumentErrorFactory.CreateOutOfRange("targetPort", targetPort, "Port is out of range of valid values.");
+				throw ArgumentErrors.ArgumentOutOfRange("targetPort", targetPort, "Port is out of range of valid values.");
 			}
 			return CreateTask<SshTunnel>(this, AsyncOperation.StartIncomingTunnel2, state, new object[]
 			{
@@ -2860,7 +2860,7 @@ namespace AlsaVia.Net
 			}
 			if (remotePort < 0 || remotePort > 65535)
 			{
-				throw ArgumentErrorFactory.CreateOutOfRange("remotePort", remotePort, "Port is out of range of valid values.");
+				throw ArgumentErrors.ArgumentOutOfRange("remotePort", remotePort, "Port is out of range of valid values.");
 			}
 			if (targetHostName == null)
 			{
@@ -2872,7 +2872,7 @@ namespace AlsaVia.Net
 			}
 			if (targetPort < 0 || targetPort > 65535)
 			{
-				throw ArgumentErrorFactory.CreateOutOfRange("targetPort", targetPort, "Port is out of range of valid values.");
+				throw ArgumentErrors.ArgumentOutOfRange("targetPort", targetPort, "Port is out of range of valid values.");
 			}
 			return BeginOperation(false, this, AsyncOperation.StartIncomingTunnel2, callback, state, new object[]
 			{
@@ -2894,7 +2894,7 @@ namespace AlsaVia.Net
 			}
 			if (remotePort < 0 || remotePort > 65535)
 			{
-				throw ArgumentErrorFactory.CreateOutOfRange("remotePort", remotePort, "Port is out of range of valid values.");
+				throw ArgumentErrors.ArgumentOutOfRange("remotePort", remotePort, "Port is out of range of valid values.");
 			}
 			if (targetHostName == null)
 			{
@@ -2906,7 +2906,7 @@ namespace AlsaVia.Net
 			}
 			if (targetPort < 0 || targetPort > 65535)
 			{
-				throw ArgumentErrorFactory.CreateOutOfRange("targetPort", targetPort, "Port is out of range of valid values.");
+				throw ArgumentErrors.ArgumentOutOfRange("targetPort", targetPort, "Port is out of range of valid values.");
 			}
 			return CreateTask<SshTunnel>(this, AsyncOperation.StartIncomingTunnel2, state, new object[]
 			{
@@ -3024,11 +3024,11 @@ namespace AlsaVia.Net
 		{
 			switch (mode)
 			{
-				case ShellMode.Normal:
-				case ShellMode.Raw:
+				case ShellMode.WellKnownShell:
+				case ShellMode.RawShell:
 					break;
 				default:
-					throw ArgumentErrorFactory.CreateOutOfRange("mode", mode, "Argument is out of range of valid values.");
+					throw ArgumentErrors.ArgumentOutOfRange("mode", mode, "Argument is out of range of valid values.");
 			}
 			return BeginOperation(false, this, AsyncOperation.StartShell2, callback, state, new object[]
 			{
@@ -3041,11 +3041,11 @@ namespace AlsaVia.Net
 		{
 			switch (mode)
 			{
-				case ShellMode.Normal:
-				case ShellMode.Raw:
+				case ShellMode.WellKnownShell:
+				case ShellMode.RawShell:
 					break;
 				default:
-					throw ArgumentErrorFactory.CreateOutOfRange("mode", mode, "Argument is out of range of valid values.");
+					throw ArgumentErrors.ArgumentOutOfRange("mode", mode, "Argument is out of range of valid values.");
 			}
 			return CreateTask<Shell>(this, AsyncOperation.StartShell2, state, new object[]
 			{

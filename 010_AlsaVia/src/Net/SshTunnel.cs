@@ -69,8 +69,8 @@ namespace AlsaVia.Net
 			m_connectionProvider = new LocalPortListener(hostEndpoint, null, this);
 			m_connectionProvider.method_0();
 
-			m_ssh.method_25(this, false);
-			m_ssh.method_6(LogLevel.Info, "SSH", "Started tunneling from local {0} to remote {1}:{2}.", new object[] { m_hostEndpoint, m_remoteHostName, m_remoteHostPort });
+			m_ssh.RegisterTunnel(this, false);
+			m_ssh.LogMessage(LogLevel.Info, "SSH", "Started tunneling from local {0} to remote {1}:{2}.", new object[] { m_hostEndpoint, m_remoteHostName, m_remoteHostPort });
 		}
 
 		/// <summary>
@@ -86,17 +86,17 @@ namespace AlsaVia.Net
 
 			// When this first call yields null, the name is looked up as a host entry and the
 			// endpoint is built from that entry.
-			m_hostEndpoint = HostAddressResolver.smethod_11(localHostName, localHostPort);
+			m_hostEndpoint = HostAddressResolver.TryParseEndPoint(localHostName, localHostPort);
 			if(m_hostEndpoint == null)
 			{
-				IPHostEntry host = HostAddressResolver.smethod_7(localHostName);
+				IPHostEntry host = HostAddressResolver.GetHostEntry(localHostName);
 				m_hostEndpoint = ProxySocket.ToEndPoint(host, localHostPort);
 			}
 
 			// Tag lets code that holds only the forwarding handle get back to this tunnel.
 			m_forwardingHandle.Tag = this;
-			m_ssh.method_25(this, true);
-			m_ssh.method_6(LogLevel.Info, "SSH", "Started tunneling from remote {0}:{1} to local {2}.", new object[] { m_remoteHostName, m_remoteHostPort, m_hostEndpoint });
+			m_ssh.RegisterTunnel(this, true);
+			m_ssh.LogMessage(LogLevel.Info, "SSH", "Started tunneling from remote {0}:{1} to local {2}.", new object[] { m_remoteHostName, m_remoteHostPort, m_hostEndpoint });
 		}
 
 		#region IProxyHost members
@@ -107,7 +107,7 @@ namespace AlsaVia.Net
 
 		private void OnAsyncLogSignaled(LogLevel logLevel, string message, Exception exception)
 		{
-			m_ssh.method_6(logLevel, "SSH", "{0}: {1}", new object[] { message, exception });
+			m_ssh.LogMessage(logLevel, "SSH", "{0}: {1}", new object[] { message, exception });
 		}
 
 		void IProxyHost.HandleSocket(Socket socket)
@@ -127,9 +127,9 @@ namespace AlsaVia.Net
 
 				// Create the channel proxy
 				var proxy = new SshChannelProxy(m_ssh, socket, channel);
-				m_ssh.method_27(proxy);
+				m_ssh.RegisterForwardedPort(proxy);
 
-				m_ssh.method_6(LogLevel.Info, "SSH", "Started tunnel {0} from local {1} to remote {2}:{3}.", new object[] { proxy.ConnectionId, m_hostEndpoint, m_remoteHostName, m_remoteHostPort });
+				m_ssh.LogMessage(LogLevel.Info, "SSH", "Started tunnel {0} from local {1} to remote {2}:{3}.", new object[] { proxy.ConnectionId, m_hostEndpoint, m_remoteHostName, m_remoteHostPort });
 			}
 			catch(Exception x)
 			{
@@ -176,7 +176,7 @@ namespace AlsaVia.Net
 						// ObjectDisposedException here means the timer already closed the socket,
 						// so it is logged as a timeout.
 						if(x is ObjectDisposedException)
-							m_ssh.method_6(LogLevel.Error, "SSH", "{0}: {1}", new object[] { "Error while establishing tunnel", "Connection timed out." });
+							m_ssh.LogMessage(LogLevel.Error, "SSH", "{0}: {1}", new object[] { "Error while establishing tunnel", "Connection timed out." });
 						else
 							OnAsyncLogSignaled(LogLevel.Error, "Error while establishing tunnel", x);
 						forwardingRequestEventArgs.Reject();
@@ -218,9 +218,9 @@ namespace AlsaVia.Net
 			try
 			{
 				var proxy = new SshChannelProxy(m_ssh, socket, sshChannel);
-				m_ssh.method_27(proxy);
+				m_ssh.RegisterForwardedPort(proxy);
 				
-				m_ssh.method_6(LogLevel.Info, "SSH", "Started tunnel {0} from remote {1}:{2} to local {3}.", new object[] { proxy.ConnectionId, m_remoteHostName, m_remoteHostPort, m_hostEndpoint });
+				m_ssh.LogMessage(LogLevel.Info, "SSH", "Started tunnel {0} from remote {1}:{2} to local {3}.", new object[] { proxy.ConnectionId, m_remoteHostName, m_remoteHostPort, m_hostEndpoint });
 			}
 			catch(Exception x)
 			{
@@ -263,14 +263,14 @@ namespace AlsaVia.Net
 					m_sshSession.StopTcpIpForward(m_forwardingHandle);
 
 				// Remove myself from the tunnels list
-				m_ssh.method_26(this);
+				m_ssh.UnregisterTunnel(this);
 
 				// Exactly one of these two holds, depending on which constructor built the tunnel.
 				if(m_connectionProvider != null)
-					m_ssh.method_6(LogLevel.Info, "SSH", "Stopped tunneling from local {0} to remote {1}:{2}.", new object[] { m_hostEndpoint, m_remoteHostName, m_remoteHostPort });
+					m_ssh.LogMessage(LogLevel.Info, "SSH", "Stopped tunneling from local {0} to remote {1}:{2}.", new object[] { m_hostEndpoint, m_remoteHostName, m_remoteHostPort });
 
 				if(m_forwardingHandle != null)
-					m_ssh.method_6(LogLevel.Info, "SSH", "Stopped tunneling from remote {0}:{1} to local {2}.", new object[] { m_remoteHostName, m_remoteHostPort, m_hostEndpoint });
+					m_ssh.LogMessage(LogLevel.Info, "SSH", "Stopped tunneling from remote {0}:{1} to local {2}.", new object[] { m_remoteHostName, m_remoteHostPort, m_hostEndpoint });
 			}
 		}
 
