@@ -72,6 +72,15 @@ namespace AlsaVia.Net
 		{
 			if (stream != null)
 				throw new InvalidOperationException(TlsErrorMessages.SocketAlreadySecured);
+#if NETFRAMEWORK
+			// .NET Framework takes the validation callback in the constructor and the options as arguments.
+			stream = new SslStream(new SocketStream(socket), false, ValidateServerCertificate);
+			rejection = null;
+			try
+			{
+				stream.AuthenticateAsClient(parameters.CommonName ?? "", null, ToProtocols(parameters.Version), false);
+			}
+#else
 			SslClientAuthenticationOptions options = new SslClientAuthenticationOptions();
 			options.TargetHost = parameters.CommonName ?? "";
 			options.EnabledSslProtocols = ToProtocols(parameters.Version);
@@ -83,6 +92,7 @@ namespace AlsaVia.Net
 			{
 				stream.AuthenticateAsClient(options);
 			}
+#endif
 			catch (AuthenticationException e)
 			{
 				throw rejection ?? new TlsException(e.Message, e);
@@ -91,8 +101,14 @@ namespace AlsaVia.Net
 			{
 				throw Wrap(e);
 			}
+#if NETFRAMEWORK
+			// .NET Framework does not expose the suite's number (0: unknown), only its algorithms.
+			session = new TlsSession(null, null, null, null, new CertificateMessage(serverCertificate), 0);
+			string info = string.Format("Negotiated {0} with {1}, {2}, {3}.", stream.SslProtocol, stream.KeyExchangeAlgorithm, stream.CipherAlgorithm, stream.HashAlgorithm);
+#else
 			session = new TlsSession(null, null, null, null, new CertificateMessage(serverCertificate), (int)stream.NegotiatedCipherSuite);
 			string info = string.Format("Negotiated {0} with {1}.", stream.SslProtocol, stream.NegotiatedCipherSuite);
+#endif
 			if (LogWriter != null)
 				LogWriter.Write(LogLevel.Debug, GetType(), 0, "TLS", info);
 			TlsDebugEventHandler handler = Debug;

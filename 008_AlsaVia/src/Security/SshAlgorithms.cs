@@ -75,7 +75,11 @@ namespace AlsaVia.Security
 
 		private static BigInteger ToInteger(byte[] value)
 		{
-			return new BigInteger(value, true, true);
+			// Unsigned big-endian: reversed, with a zero sign byte (a call .NET Framework has too).
+			byte[] littleEndian = new byte[value.Length + 1];
+			for (int i = 0; i < value.Length; i++)
+				littleEndian[i] = value[value.Length - 1 - i];
+			return new BigInteger(littleEndian);
 		}
 
 		private static byte[] ToBytes(BigInteger value)

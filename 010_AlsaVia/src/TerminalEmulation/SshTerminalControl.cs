@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Forms;
 using System.ComponentModel;
-using AlsaVia.Terminal;
+using AlsaVia.TerminalEmulation;
 using AlsaVia.Net;
 
 namespace AlsaVia.TerminalEmulation
