@@ -29,9 +29,9 @@ namespace AlsaVia.TerminalEmulation
 
 		public TelnetTerminalControl()
 		{
-			// Telnet sessions use the Unix new-line sequence rather than the base control's
+			// Telnet sessions send CR LF (the Telnet end of line) rather than the base control's
 			// setting.
-			Options.NewLineSequence = NewLineSequence.UnixLineSequence;
+			Options.NewLineSequence = NewLineSequence.CRLF;
 		}
 
 		[DefaultValue(DefaultHostName)]
@@ -190,16 +190,16 @@ namespace AlsaVia.TerminalEmulation
 
 		static IAsyncResult BeginInvoke(bool callback_on_current_context, TelnetTerminalControl control, ConnectOperation method, AsyncCallback callback, object state, params object[] args)
 		{
-			var ar = new AsyncInvocation(callback_on_current_context, new AsyncInvocation.InvokeCallback(Invoke), control, method, null, callback, state, args);
-			ar.Invoke();
+			var ar = new AsyncResult(callback_on_current_context, new AsyncResult.OperationDelegate(Invoke), control, method, null, callback, state, args);
+			ar.Start();
 			return ar;
 		}
 
 		static object EndInvoke(IAsyncResult iar, TelnetTerminalControl control, string method_name, out Exception exception, params Enum[] methods)
 		{
-			var ar = AsyncInvocation.Retrieve(iar, control, method_name, methods);
-			exception = ar.Exception;
-			return (ar.Object);
+			var ar = AsyncResult.End(iar, control, method_name, methods);
+			exception = ar.Error;
+			return (ar.Result);
 		}
 
 		static object EndInvoke(IAsyncResult iar, TelnetTerminalControl control, string method_name, params Enum[] methods)

@@ -142,7 +142,7 @@ namespace AlsaVia.TerminalEmulation
 				}
 				// Drawing into the back buffer when there is one keeps it the master copy that
 				// scrolling copies from.
-				font.method_3(this.backGraphics ?? this.targetGraphics, IntPtr.Zero, character, x, y, fontStyle, foreground, background);
+				font.DrawCharacter(this.backGraphics ?? this.targetGraphics, IntPtr.Zero, character, x, y, fontStyle, foreground, background);
 				if (this.backGraphics != null)
 				{
 					this.FlushGraphics(this.backGraphics);

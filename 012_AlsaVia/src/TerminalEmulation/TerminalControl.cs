@@ -100,7 +100,7 @@ namespace AlsaVia.TerminalEmulation
 			channelHost = new ChannelHost();
 			scripting = new Scripting(channelHost, this, screenBuffer);
 			fileTransfers = new FileTransfers(this, channelHost, channelHost, channelHost);
-			terminalScreen = new TerminalScreen(screenBuffer, scripting.Receiver.Emulator);
+			terminalScreen = new TerminalScreen(screenBuffer, scripting.Receiver.Terminal);
 			Options = new TerminalOptions();
 			scrollBar = new VScrollBar();
 			dispatcher = new UiDispatcher();
@@ -129,7 +129,7 @@ namespace AlsaVia.TerminalEmulation
 			UpdateStyles();
 			// Magenta is set as the base BackColor. The visible background is the buffer's current
 			// colour, painted in PaintCore.
-			BackColor = Color.Magenta;
+			BackColor = System.Drawing.Color.Magenta;
 			UpdateCursor();
 			scrollBar.Cursor = Cursors.Arrow;
 			if (this.DesignMode) {
@@ -695,7 +695,7 @@ namespace AlsaVia.TerminalEmulation
                 // silently.
                 if (value < 0)
                 {
-                    throw ArgumentHelper.CreateOutOfRange("value", value, "Argument is out of range of valid values.");
+                    throw ArgumentHelper.CreateOutOfRangeException("value", value, "Argument is out of range of valid values.");
                 }
                 if (value > 99999)
                 {
@@ -1957,7 +1957,7 @@ namespace AlsaVia.TerminalEmulation
             }
             try
             {
-                scripting.SendMouseEvent(column, row, screenBuffer.MouseEncoding, buttons, phase, shiftDown, altDown, controlDown);
+                scripting.SendMouseEvent(column, row, screenBuffer.LineMode, buttons, phase, shiftDown, altDown, controlDown);
             }
             catch (Exception ex)
             {
@@ -2551,12 +2551,12 @@ namespace AlsaVia.TerminalEmulation
                 }
                 else
                 {
-                    throw ArgumentHelper.CreateOutOfRange("rows", rows, "Argument is out of range of valid values.");
+                    throw ArgumentHelper.CreateOutOfRangeException("rows", rows, "Argument is out of range of valid values.");
                 }
             }
             else
             {
-                throw ArgumentHelper.CreateOutOfRange("columns", columns, "Argument is out of range of valid values.");
+                throw ArgumentHelper.CreateOutOfRangeException("columns", columns, "Argument is out of range of valid values.");
             }
             ResizeScreen(columns, rows);
         }
@@ -3124,19 +3124,19 @@ namespace AlsaVia.TerminalEmulation
         }
 
 		/// <summary>
-		/// The async bind runs BindCore through AsyncInvocation, with ExecuteAsync dispatching by
+		/// The async bind runs BindCore through AsyncResult, with ExecuteAsync dispatching by
 		/// AsyncMethod. BeginBind and BindAsync share this path.
 		/// </summary>
 		private static IAsyncResult BeginAsync(bool isTaskBased, TerminalControl control, TerminalControl.AsyncMethod method, AsyncCallback callback, object state, params object[] args)
 		{
-			AsyncInvocation invocation = new AsyncInvocation(isTaskBased, new AsyncInvocation.AsyncInvocationHandler(TerminalControl.ExecuteAsync), control, method, null, callback, state, args);
+			AsyncResult invocation = new AsyncResult(isTaskBased, new AsyncResult.OperationDelegate(TerminalControl.ExecuteAsync), control, method, null, callback, state, args);
 			invocation.Start();
 			return invocation;
 		}
 
 		private static object EndAsync(IAsyncResult asyncResult, TerminalControl control, string methodName, out Exception error, params Enum[] methods)
 		{
-			AsyncInvocation invocation = AsyncInvocation.End(asyncResult, control, methodName, methods);
+			AsyncResult invocation = AsyncResult.End(asyncResult, control, methodName, methods);
 			error = invocation.Error;
 			return invocation.Result;
 		}
