@@ -1755,7 +1755,10 @@ namespace AlsaVia.TerminalEmulation
         protected override void OnResize(EventArgs e)
         {
             base.OnResize(e);
-            ScheduleResize();
+            // Under Mono the renderer's CreateGraphics in the constructor already makes the
+            // handle and raises a resize, before the screen buffer and scroll bar exist.
+            if (screenBuffer != null && scrollBar != null)
+                ScheduleResize();
         }
 
         /// <summary>
