@@ -63,6 +63,27 @@ internal static class Net48RuntimeExtensions
 		public static DateTime UnixEpoch => new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 	}
 
+	extension(Enum)
+	{
+		public static TEnum[] GetValues<TEnum>() where TEnum : struct, Enum
+		{
+			return (TEnum[])Enum.GetValues(typeof(TEnum));
+		}
+	}
+
+	extension(TimeSpan span)
+	{
+		public double TotalMicroseconds => span.Ticks / 10.0;
+	}
+
+	extension(Stopwatch)
+	{
+		public static TimeSpan GetElapsedTime(long startingTimestamp)
+		{
+			return TimeSpan.FromSeconds((Stopwatch.GetTimestamp() - startingTimestamp) / (double)Stopwatch.Frequency);
+		}
+	}
+
 	extension(Environment)
 	{
 		/// <summary>Milliseconds of a monotonic clock (Stopwatch), without the 32-bit wrap of TickCount.</summary>

@@ -114,6 +114,24 @@ public sealed class SshTests : IDisposable
 	}
 
 	[Theory, MemberData(nameof(Servers))]
+	public void KeyboardInteractiveAnswersThroughAuthenticationRequest(string host)
+	{
+		using var ssh = Connect(host);
+		var prompts = new List<string>();
+		ssh.AuthenticationRequest += (s, e) =>
+		{
+			foreach (var request in e.Requests)
+			{
+				prompts.Add(request.Prompt);
+				request.Response = request.IsSecret ? Password(host) : User(host);
+			}
+		};
+		ssh.Login(User(host));
+		Assert.True(ssh.IsAuthenticated);
+		Assert.Contains(prompts, p => p.Contains("assword"));
+	}
+
+	[Theory, MemberData(nameof(Servers))]
 	public void WrongPasswordEndsInSshException(string host)
 	{
 		using var ssh = Connect(host);
@@ -132,8 +150,23 @@ public sealed class SshTests : IDisposable
 	{
 		using var ssh = Login(host);
 		Shell shell = ssh.StartCommand("echo hello; nosuchcommand");
-		Assert.StartsWith("hello", shell.ReadAll());
+		string output = shell.ReadAll().Replace("\r\n", "\n");
+		// bash reports the unknown command on stderr (extended data), which a command's output
+		// leaves out; FileServer's shell reports it on stdout.
+		if (host == "sshd")
+			Assert.Equal("hello\n", output);
+		else
+			Assert.StartsWith("hello\n", output);
 		Assert.Equal(127, shell.GetExitCode());
+	}
+
+	// The Legacy Begin/End extensions over Ssh's asynchronous operations.
+	[Fact]
+	public void CommandThroughBeginEnd()
+	{
+		using var ssh = Login("sshd");
+		IAsyncResult result = AlsaVia.Legacy.SshExtensions.BeginRunCommand(ssh, "echo begun", null, null);
+		Assert.Equal("begun\n", AlsaVia.Legacy.SshExtensions.EndRunCommand(ssh, result));
 	}
 
 	[Theory, MemberData(nameof(Servers))]
@@ -167,6 +200,18 @@ public sealed class SshTests : IDisposable
 		return ((IPEndPoint)echo.LocalEndpoint).Port;
 	}
 
+	// More than the client's and the server's windows (128 KiB and up) in each direction: the
+	// channel waits for window adjusts while sending and gives window back while receiving.
+	[Theory, MemberData(nameof(Servers))]
+	public void TunnelCarriesMoreThanOneWindow(string host)
+	{
+		using var ssh = Login(host);
+		int echoPort = StartEcho(), localPort = FileServerTests.FreePort();
+		ssh.StartOutgoingTunnel(new IPEndPoint(IPAddress.Loopback, localPort), "127.0.0.1", echoPort);
+		string text = string.Concat(Enumerable.Range(0, 40000).Select(i => i.ToString("D8")));
+		Assert.Equal(text, ThroughTunnel(localPort, text));
+	}
+
 	static string ThroughTunnel(int port, string text)
 	{
 		using var client = new TcpClient();
@@ -177,11 +222,12 @@ public sealed class SshTests : IDisposable
 		}
 		var stream = client.GetStream();
 		stream.ReadTimeout = 10000;
-		stream.Write(Encoding.ASCII.GetBytes(text));
-		var buffer = new byte[64];
-		int total = 0;
-		while (total < text.Length)
-			total += stream.Read(buffer, total, buffer.Length - total);
+		var writer = Task.Run(() => stream.Write(Encoding.ASCII.GetBytes(text)));
+		var buffer = new byte[text.Length];
+		int total = 0, n = 1;
+		while (total < text.Length && n > 0)
+			total += n = stream.Read(buffer, total, buffer.Length - total);
+		writer.Wait();
 		return Encoding.ASCII.GetString(buffer, 0, total);
 	}
 

@@ -246,7 +246,7 @@ namespace AlsaVia.Net
     /// which blocks the worker until the handler returns, unless Settings asks for events on the
     /// current thread. Without a runner, handlers run directly.
     /// </summary>
-    private void Notify<T>(Threading.EventCallback<T> eventHandler, T sender)
+    private void Notify<T>(AlsaVia.Threading.EventCallback<T> eventHandler, T sender)
       where T : EventArgs
     {
       if (operationRunner != null && !Settings.RaiseEventsFromCurrentThread)

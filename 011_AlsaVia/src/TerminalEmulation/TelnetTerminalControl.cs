@@ -190,14 +190,14 @@ namespace AlsaVia.TerminalEmulation
 
 		static IAsyncResult BeginInvoke(bool callback_on_current_context, TelnetTerminalControl control, ConnectOperation method, AsyncCallback callback, object state, params object[] args)
 		{
-			var ar = new AsyncResult(callback_on_current_context, new AsyncResult.OperationDelegate(Invoke), control, method, null, callback, state, args);
+			var ar = new AsyncOperationResult(callback_on_current_context, new AsyncOperationResult.OperationCallback(Invoke), control, method, null, callback, state, args);
 			ar.Start();
 			return ar;
 		}
 
 		static object EndInvoke(IAsyncResult iar, TelnetTerminalControl control, string method_name, out Exception exception, params Enum[] methods)
 		{
-			var ar = AsyncResult.End(iar, control, method_name, methods);
+			var ar = AsyncOperationResult.Finish(iar, control, method_name, methods);
 			exception = ar.Error;
 			return (ar.Result);
 		}

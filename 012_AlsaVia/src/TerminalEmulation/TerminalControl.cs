@@ -3127,19 +3127,19 @@ namespace AlsaVia.TerminalEmulation
         }
 
 		/// <summary>
-		/// The async bind runs BindCore through AsyncResult, with ExecuteAsync dispatching by
+		/// The async bind runs BindCore through AsyncOperationResult, with ExecuteAsync dispatching by
 		/// AsyncMethod. BeginBind and BindAsync share this path.
 		/// </summary>
 		private static IAsyncResult BeginAsync(bool isTaskBased, TerminalControl control, TerminalControl.AsyncMethod method, AsyncCallback callback, object state, params object[] args)
 		{
-			AsyncResult invocation = new AsyncResult(isTaskBased, new AsyncResult.OperationDelegate(TerminalControl.ExecuteAsync), control, method, null, callback, state, args);
+			AsyncOperationResult invocation = new AsyncOperationResult(isTaskBased, new AsyncOperationResult.OperationCallback(TerminalControl.ExecuteAsync), control, method, null, callback, state, args);
 			invocation.Start();
 			return invocation;
 		}
 
 		private static object EndAsync(IAsyncResult asyncResult, TerminalControl control, string methodName, out Exception error, params Enum[] methods)
 		{
-			AsyncResult invocation = AsyncResult.End(asyncResult, control, methodName, methods);
+			AsyncOperationResult invocation = AsyncOperationResult.Finish(asyncResult, control, methodName, methods);
 			error = invocation.Error;
 			return invocation.Result;
 		}
