@@ -1,6 +1,6 @@
 #region
 
-using FileSystem;
+using global::FileSystem;
 using System;
 using System.Collections.Generic;
 

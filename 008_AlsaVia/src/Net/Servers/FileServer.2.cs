@@ -11,11 +11,11 @@ namespace AlsaVia.Net.Servers
 	/// Wraps another file system, checking each path operation with the host, logging its outcome,
 	/// and tracking per-handle byte counts to report finished transfers on close.
 	/// </summary>
-	internal class AuthorizedFileSystem : FileSystem.IFileSystem
+	internal class AuthorizedFileSystem : global::FileSystem.IFileSystem
 	{
 		private readonly FileServer server;
 
-		private readonly FileSystem.IFileSystem innerFileSystem;
+		private readonly global::FileSystem.IFileSystem innerFileSystem;
 
 		private readonly string rootPath;
 
@@ -25,7 +25,7 @@ namespace AlsaVia.Net.Servers
 
 		private readonly bool showHiddenItems;
 
-		public AuthorizedFileSystem(FileServer server, FileSystem.IFileSystem innerFileSystem, string rootPath, FileServerUser user, AlsaVia.Net.Protocols.IProtocolSession session)
+		public AuthorizedFileSystem(FileServer server, global::FileSystem.IFileSystem innerFileSystem, string rootPath, FileServerUser user, AlsaVia.Net.Protocols.IProtocolSession session)
 		{
 			this.server = server;
 			this.innerFileSystem = innerFileSystem;
@@ -41,17 +41,17 @@ namespace AlsaVia.Net.Servers
 		/// Only handles created by this wrapper are accepted; any other enumerator is rejected as
 		/// InvalidHandle before the inner file system sees it.
 		/// </summary>
-		private static FileSystem.IEntryEnumerator GetInnerHandle(FileSystem.IEntryEnumerator handle, out PathNode node)
+		private static global::FileSystem.IEntryEnumerator GetInnerHandle(global::FileSystem.IEntryEnumerator handle, out PathNode node)
 		{
 			node = handle as PathNode;
 			if (node == null)
 			{
-				throw new FileSystem.FileSystemException(FileSystem.FileErrorCode.InvalidHandle, "Invalid handle.");
+				throw new global::FileSystem.FileSystemException(global::FileSystem.FileErrorCode.InvalidHandle, "Invalid handle.");
 			}
-			return node.InnerHandle;
+			return node.Enumerator;
 		}
 
-		private static FileSystem.IEntryEnumerator UnwrapHandle(FileSystem.IEntryEnumerator handle)
+		private static global::FileSystem.IEntryEnumerator UnwrapHandle(global::FileSystem.IEntryEnumerator handle)
 		{
 			PathNode node;
 			return GetInnerHandle(handle, out node);
@@ -83,7 +83,7 @@ namespace AlsaVia.Net.Servers
 			// surfaces as AccessDenied, which the callers' finally blocks log as failure.
 			if (!pathAccessAuthorizationEventArgs.IsAllowed)
 			{
-				throw new FileSystem.FileSystemException(FileSystem.FileErrorCode.AccessDenied, "Access denied.");
+				throw new global::FileSystem.FileSystemException(global::FileSystem.FileErrorCode.AccessDenied, "Access denied.");
 			}
 		}
 
@@ -113,7 +113,7 @@ namespace AlsaVia.Net.Servers
 			}
 		}
 
-		FileSystem.IEntryEnumerator FileSystem.IFileSystem.OpenDirectory(string path, string filter)
+		global::FileSystem.IEntryEnumerator global::FileSystem.IFileSystem.OpenDirectory(string path, string filter)
 		{
 			// Set only after the inner call returns, so the finally block logs failure for both
 			// denials and inner errors without catching them.
@@ -121,7 +121,7 @@ namespace AlsaVia.Net.Servers
 			try
 			{
 				Authorize(path, FileSystemOperation.List);
-				FileSystem.IEntryEnumerator inner = innerFileSystem.OpenDirectory(path, filter);
+				global::FileSystem.IEntryEnumerator inner = innerFileSystem.OpenDirectory(path, filter);
 				success = true;
 				// Directory handles are never new, so closing one through CloseFile reports an
 				// upload only if bytes were written.
@@ -133,7 +133,7 @@ namespace AlsaVia.Net.Servers
 			}
 		}
 
-		FileSystem.IEntryEnumerator FileSystem.IFileSystem.OpenFile(string path, FileSystem.FileOpenMode mode, FileSystem.FileAccessMode access)
+		global::FileSystem.IEntryEnumerator global::FileSystem.IFileSystem.OpenFile(string path, global::FileSystem.FileOpenMode mode, global::FileSystem.FileAccessMode access)
 		{
 			// Starts empty so an access value outside the three cases adds no rights; the open
 			// mode then ORs in Create and Write as needed, e.g. Create with Read asks for
@@ -141,34 +141,34 @@ namespace AlsaVia.Net.Servers
 			FileSystemOperation operation = 0;
 			switch (access)
 			{
-			case FileSystem.FileAccessMode.Read:
+			case global::FileSystem.FileAccessMode.Read:
 				operation = FileSystemOperation.Read;
 				break;
-			case FileSystem.FileAccessMode.Write:
+			case global::FileSystem.FileAccessMode.Write:
 				operation = FileSystemOperation.Write;
 				break;
-			case FileSystem.FileAccessMode.ReadWrite:
+			case global::FileSystem.FileAccessMode.ReadWrite:
 				operation = (FileSystemOperation.Write | FileSystemOperation.Read);
 				break;
 			}
 			bool? isNew = null;
 			switch (mode)
 			{
-			case FileSystem.FileOpenMode.CreateNew:
+			case global::FileSystem.FileOpenMode.CreateNew:
 				operation |= FileSystemOperation.Create;
 				isNew = true;
 				break;
-			case FileSystem.FileOpenMode.Create:
+			case global::FileSystem.FileOpenMode.Create:
 				operation |= (FileSystemOperation.Create | FileSystemOperation.Write);
 				isNew = true;
 				break;
-			case FileSystem.FileOpenMode.Open:
+			case global::FileSystem.FileOpenMode.Open:
 				isNew = false;
 				break;
-			case FileSystem.FileOpenMode.OpenOrCreate:
+			case global::FileSystem.FileOpenMode.OpenOrCreate:
 				operation |= FileSystemOperation.Create;
 				break;
-			case FileSystem.FileOpenMode.Truncate:
+			case global::FileSystem.FileOpenMode.Truncate:
 				operation |= FileSystemOperation.Write;
 				isNew = true;
 				break;
@@ -182,10 +182,10 @@ namespace AlsaVia.Net.Servers
 				// create the file.
 				if (server.HasFileUploadedHandlers && !isNew.HasValue)
 				{
-					FileSystem.FileEntry info = innerFileSystem.GetItemInfo(path);
+					global::FileSystem.FileEntry info = innerFileSystem.GetItemInfo(path);
 					isNew = (info == null);
 				}
-				FileSystem.IEntryEnumerator inner = innerFileSystem.OpenFile(path, mode, access);
+				global::FileSystem.IEntryEnumerator inner = innerFileSystem.OpenFile(path, mode, access);
 				success = true;
 				// An unresolved isNew, when no upload handlers exist, counts as not new.
 				return new PathNode(inner, path, isNew.GetValueOrDefault());
@@ -196,7 +196,7 @@ namespace AlsaVia.Net.Servers
 			}
 		}
 
-		void FileSystem.IFileSystem.CloseFile(FileSystem.IEntryEnumerator handle)
+		void global::FileSystem.IFileSystem.CloseFile(global::FileSystem.IEntryEnumerator handle)
 		{
 			PathNode node;
 			handle = GetInnerHandle(handle, out node);
@@ -229,10 +229,10 @@ namespace AlsaVia.Net.Servers
 			}
 		}
 
-		FileSystem.FileEntry FileSystem.IFileSystem.ReadEntry(FileSystem.IEntryEnumerator handle)
+		global::FileSystem.FileEntry global::FileSystem.IFileSystem.ReadEntry(global::FileSystem.IEntryEnumerator handle)
 		{
 			handle = UnwrapHandle(handle);
-			FileSystem.FileEntry entry;
+			global::FileSystem.FileEntry entry;
 			// Hidden entries are skipped in a loop so one call can consume several inner entries;
 			// null still ends the listing, so a directory holding only hidden items reads as
 			// empty.
@@ -240,11 +240,11 @@ namespace AlsaVia.Net.Servers
 			{
 				entry = innerFileSystem.ReadEntry(handle);
 			}
-			while (entry != null && !showHiddenItems && (entry.Attributes & FileSystem.ItemAttributes.Hidden) != 0);
+			while (entry != null && !showHiddenItems && (entry.Attributes & global::FileSystem.ItemAttributes.Hidden) != 0);
 			return entry;
 		}
 
-		int FileSystem.IFileSystem.ReadBytes(FileSystem.IEntryEnumerator handle, byte[] buffer, int offset, int count)
+		int global::FileSystem.IFileSystem.ReadBytes(global::FileSystem.IEntryEnumerator handle, byte[] buffer, int offset, int count)
 		{
 			PathNode node;
 			handle = GetInnerHandle(handle, out node);
@@ -255,7 +255,7 @@ namespace AlsaVia.Net.Servers
 			return num;
 		}
 
-		void FileSystem.IFileSystem.WriteBytes(FileSystem.IEntryEnumerator handle, byte[] buffer, int offset, int count)
+		void global::FileSystem.IFileSystem.WriteBytes(global::FileSystem.IEntryEnumerator handle, byte[] buffer, int offset, int count)
 		{
 			PathNode node;
 			handle = GetInnerHandle(handle, out node);
@@ -265,13 +265,13 @@ namespace AlsaVia.Net.Servers
 			node.Size += count;
 		}
 
-		long FileSystem.IFileSystem.Seek(FileSystem.IEntryEnumerator handle, FileSystem.SeekMode origin, long position)
+		long global::FileSystem.IFileSystem.Seek(global::FileSystem.IEntryEnumerator handle, global::FileSystem.SeekMode origin, long position)
 		{
 			handle = UnwrapHandle(handle);
 			return innerFileSystem.Seek(handle, origin, position);
 		}
 
-		void FileSystem.IFileSystem.CreateDirectory(string path)
+		void global::FileSystem.IFileSystem.CreateDirectory(string path)
 		{
 			bool success = false;
 			try
@@ -286,7 +286,7 @@ namespace AlsaVia.Net.Servers
 			}
 		}
 
-		void FileSystem.IFileSystem.RemoveDirectory(string path)
+		void global::FileSystem.IFileSystem.RemoveDirectory(string path)
 		{
 			bool success = false;
 			try
@@ -301,7 +301,7 @@ namespace AlsaVia.Net.Servers
 			}
 		}
 
-		void FileSystem.IFileSystem.DeleteFile(string path)
+		void global::FileSystem.IFileSystem.DeleteFile(string path)
 		{
 			bool success = false;
 			try
@@ -316,13 +316,13 @@ namespace AlsaVia.Net.Servers
 			}
 		}
 
-		FileSystem.FileEntry FileSystem.IFileSystem.GetItemInfo(string path)
+		global::FileSystem.FileEntry global::FileSystem.IFileSystem.GetItemInfo(string path)
 		{
 			bool success = false;
 			try
 			{
 				Authorize(path, FileSystemOperation.Read);
-				FileSystem.FileEntry result = innerFileSystem.GetItemInfo(path);
+				global::FileSystem.FileEntry result = innerFileSystem.GetItemInfo(path);
 				success = true;
 				return result;
 			}
@@ -332,7 +332,7 @@ namespace AlsaVia.Net.Servers
 			}
 		}
 
-		void FileSystem.IFileSystem.SetHandleItemInfo(FileSystem.IEntryEnumerator handle, FileSystem.FileEntry info)
+		void global::FileSystem.IFileSystem.SetHandleItemInfo(global::FileSystem.IEntryEnumerator handle, global::FileSystem.FileEntry info)
 		{
 			// Handle-based changes skip authorization; the right was checked when the handle was
 			// opened.
@@ -351,7 +351,7 @@ namespace AlsaVia.Net.Servers
 			}
 		}
 
-		void FileSystem.IFileSystem.SetPathItemInfo(string path, FileSystem.FileEntry info)
+		void global::FileSystem.IFileSystem.SetPathItemInfo(string path, global::FileSystem.FileEntry info)
 		{
 			// Authorization runs before the try, so a denied request is not logged here, unlike
 			// the other path operations.
@@ -368,7 +368,7 @@ namespace AlsaVia.Net.Servers
 			}
 		}
 
-		void FileSystem.IFileSystem.Rename(string oldPath, string newPath)
+		void global::FileSystem.IFileSystem.Rename(string oldPath, string newPath)
 		{
 			bool success = false;
 			try
@@ -389,17 +389,17 @@ namespace AlsaVia.Net.Servers
 		/// <summary>
 		/// Volume info and path translation pass through without authorization or logging.
 		/// </summary>
-		FileSystem.PathInfo FileSystem.IFileSystem.GetVolumeInfo()
+		global::FileSystem.PathInfo global::FileSystem.IFileSystem.GetVolumeInfo()
 		{
 			return innerFileSystem.GetVolumeInfo();
 		}
 
-		string FileSystem.IFileSystem.ResolvePath(string path)
+		string global::FileSystem.IFileSystem.ResolvePath(string path)
 		{
 			return innerFileSystem.ResolvePath(path);
 		}
 
-		string FileSystem.IFileSystem.GetRelativePath(string basePath, string path)
+		string global::FileSystem.IFileSystem.GetRelativePath(string basePath, string path)
 		{
 			return innerFileSystem.GetRelativePath(basePath, path);
 		}
@@ -714,12 +714,12 @@ namespace AlsaVia.Commands
 			get;
 		}
 
-		Net.Protocols.Ssh.ISshStream Stream
+		Net.Protocols.Ssh.ISshStream Channel
 		{
 			get;
 		}
 
-		FileSystem.IFileSystem FileSystem
+		global::FileSystem.IFileSystem FileSystem
 		{
 			get;
 		}
@@ -747,7 +747,7 @@ namespace AlsaVia.Commands
 
 	internal interface ICommandFactory
 	{
-		ICommand Create(ICommandContext context, string name, CommandOptions options);
+		ICommand Create(ICommandContext context, string name, CommandLineSplitter options);
 	}
 }
 
@@ -827,7 +827,7 @@ namespace AlsaVia.Net.Protocols
 
 		string Localize(ShellInfoField field, string value);
 
-		FileSystem.IFileSystem GetFileSystem();
+		global::FileSystem.IFileSystem GetFileSystem();
 
 		string GetCurrentDirectory();
 
@@ -941,9 +941,9 @@ namespace AlsaVia.Net.Protocols.Ssh
 
 	internal interface ISshRequestHandler
 	{
-		FileSystem.ByteBuffer Process(FileSystem.ByteBuffer buffer);
+		global::FileSystem.ByteBuffer Process(global::FileSystem.ByteBuffer buffer);
 
-		void Respond(FileSystem.IRequestSink sink, FileSystem.ByteBuffer buffer);
+		void Respond(global::FileSystem.IRequestSink sink, global::FileSystem.ByteBuffer buffer);
 	}
 
 	internal interface ISshInteractiveAuth

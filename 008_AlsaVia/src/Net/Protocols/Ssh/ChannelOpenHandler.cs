@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using AlsaVia.Net.Protocols.Ssh.Packets;
-using FileSystem;
+using global::FileSystem;
 
 namespace AlsaVia.Net.Protocols.Ssh
 {

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using AlsaVia.Security;
 using AlsaVia.Net.Protocols.Ssh.Packets;
-using FileSystem;
+using global::FileSystem;
 
 namespace AlsaVia.Net.Protocols.Ssh
 {

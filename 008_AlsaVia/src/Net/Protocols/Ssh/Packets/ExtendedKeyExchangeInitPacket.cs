@@ -1,4 +1,4 @@
-using FileSystem;
+using global::FileSystem;
 using AlsaVia.Net.Protocols.Ssh;
 
 namespace AlsaVia.Net.Protocols.Ssh.Packets

@@ -81,7 +81,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
         /// read and the method-specific properties stay null. Any read failure is rethrown as a
         /// parse SshException.
         /// </summary>
-        public UserAuthRequest(FileSystem.ByteBuffer buffer)
+        public UserAuthRequest(global::FileSystem.ByteBuffer buffer)
             : base(MessageType.UserAuthSuccess)
         {
             try
@@ -132,7 +132,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
         /// Any method name not matched below, including "none", is written as "none" with no
         /// further fields.
         /// </summary>
-        protected override void WriteBody(FileSystem.ByteBuffer buffer)
+        protected override void WriteTo(global::FileSystem.ByteBuffer buffer)
         {
             buffer.WriteString(this.userName);
             buffer.WriteString(this.serviceName);
