@@ -21,7 +21,7 @@ namespace AlsaVia
                 case 5:
                     return;
                 default:
-                    throw ArgumentErrorFactory.CreateOutOfRange(paramName, timeComparisonGranularity, "Invalid enum value.");
+                    throw ArgumentErrors.ArgumentOutOfRange(paramName, timeComparisonGranularity, "Invalid enum value.");
             }
         }
 
@@ -35,7 +35,7 @@ namespace AlsaVia
                 case 3:
                     return;
                 default:
-                    throw ArgumentErrorFactory.CreateOutOfRange(paramName, traversalMode, "Invalid enum value.");
+                    throw ArgumentErrors.ArgumentOutOfRange(paramName, traversalMode, "Invalid enum value.");
             }
         }
 
@@ -47,7 +47,7 @@ namespace AlsaVia
                 case 1:
                     return;
                 default:
-                    throw ArgumentErrorFactory.CreateOutOfRange(paramName, transferMethod, "Invalid enum value.");
+                    throw ArgumentErrors.ArgumentOutOfRange(paramName, transferMethod, "Invalid enum value.");
             }
         }
 
@@ -72,7 +72,7 @@ namespace AlsaVia
                         throw new ArgumentException(s.Format(LibraryInitializer.Culture, "Enum value '{0}' is not supported.", actionOnExistingFiles), paramName);
                     return;
                 default:
-                    throw ArgumentErrorFactory.CreateOutOfRange(paramName, actionOnExistingFiles, "Invalid enum value.");
+                    throw ArgumentErrors.ArgumentOutOfRange(paramName, actionOnExistingFiles, "Invalid enum value.");
             }
         }
 
@@ -85,7 +85,7 @@ namespace AlsaVia
                 case 2:
                     return;
                 default:
-                    throw ArgumentErrorFactory.CreateOutOfRange(paramName, linkProcessingMode, "Invalid enum value.");
+                    throw ArgumentErrors.ArgumentOutOfRange(paramName, linkProcessingMode, "Invalid enum value.");
             }
         }
 
@@ -97,7 +97,7 @@ namespace AlsaVia
                 case 1:
                     return;
                 default:
-                    throw ArgumentErrorFactory.CreateOutOfRange(paramName, moveMode, "Invalid enum value.");
+                    throw ArgumentErrors.ArgumentOutOfRange(paramName, moveMode, "Invalid enum value.");
             }
         }
 
@@ -106,7 +106,7 @@ namespace AlsaVia
             // Flags value: any mix of the low three bits (1, 2, 4) is valid, including 0. For
             // example, 5 passes, but 8 or 9 fails.
             if ((((int)itemDateTimes) & ~7) != 0)
-                throw ArgumentErrorFactory.CreateOutOfRange(paramName, itemDateTimes, "Invalid enum value.");
+                throw ArgumentErrors.ArgumentOutOfRange(paramName, itemDateTimes, "Invalid enum value.");
         }
     }
 }

@@ -50,7 +50,7 @@ namespace AlsaVia {
 					case TransferFileListMatchMode.RelativePath:
 						return fileSet.IsMatch(".", matchMode);
 					default:
-						throw ArgumentErrorFactory.CreateOutOfRange("mode", matchMode, "Invalid enum value.");
+						throw ArgumentErrors.ArgumentOutOfRange("mode", matchMode, "Invalid enum value.");
 				}
 			}
 			else {
@@ -107,7 +107,7 @@ namespace AlsaVia {
 									MatchesAllEntries = true;
 								break;
 							default:
-								throw ArgumentErrorFactory.CreateOutOfRange("action", transferType, "Invalid enum value.");
+								throw ArgumentErrors.ArgumentOutOfRange("action", transferType, "Invalid enum value.");
 						}
 						break;
 					case SearchMode.Recurse:
@@ -137,7 +137,7 @@ namespace AlsaVia {
 									MatchesAllEntries = true;
 								break;
 							default:
-								throw ArgumentErrorFactory.CreateOutOfRange("action", transferType, "Invalid enum value.");
+								throw ArgumentErrors.ArgumentOutOfRange("action", transferType, "Invalid enum value.");
 						}
 						break;
 					case SearchMode.Backward:
@@ -160,7 +160,7 @@ namespace AlsaVia {
 						}
 						break;
 					default:
-						throw ArgumentErrorFactory.CreateOutOfRange("mode", searchMode, "Invalid enum value.");
+						throw ArgumentErrors.ArgumentOutOfRange("mode", searchMode, "Invalid enum value.");
 				}
 				return;
 			}

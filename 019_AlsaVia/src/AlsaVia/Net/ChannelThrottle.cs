@@ -94,7 +94,7 @@ namespace AlsaVia.Net
         {
             if (value < 0)
             {
-                throw ArgumentErrorFactory.smethod_1("value", value, "Argument is out of range of valid values.");
+                throw ArgumentErrors.ArgumentOutOfRange("value", value, "Argument is out of range of valid values.");
             }
             // Zero and int.MaxValue both mean unlimited: the rate reads back as 0 and no pacing is
             // applied.

@@ -316,8 +316,8 @@ namespace AlsaVia.Net
         {
             // Arguments are checked before the prefix is written, so a rejected call leaves the
             // stream unchanged.
-            if (offset < 0) throw ArgumentErrorFactory.CreateArgumentOutOfRange("offset", offset, String.Format(CultureInfo.InvariantCulture, "Negative offset ({0}).", offset));
-            if (count < 0) throw ArgumentErrorFactory.CreateArgumentOutOfRange("count", count, String.Format(CultureInfo.InvariantCulture, "Negative byte count ({0}).", count));
+            if (offset < 0) throw ArgumentErrors.ArgumentOutOfRange("offset", offset, String.Format(CultureInfo.InvariantCulture, "Negative offset ({0}).", offset));
+            if (count < 0) throw ArgumentErrors.ArgumentOutOfRange("count", count, String.Format(CultureInfo.InvariantCulture, "Negative byte count ({0}).", count));
 
             if (!noLength)
             {

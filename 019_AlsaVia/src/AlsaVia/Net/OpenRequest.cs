@@ -4,7 +4,7 @@ namespace AlsaVia.Net
 {
 	internal class OpenRequest : BinarySerializable
 	{
-		public OpenRequest(uint requestId, string path, OpenFlags openFlags, SftpVersionPacket serverInfo)
+		public OpenRequest(uint requestId, string path, SftpOpenFlags openFlags, SftpVersionPacket serverInfo)
 		{
 			this.serverInfo = serverInfo;
 			this.requestId = requestId;

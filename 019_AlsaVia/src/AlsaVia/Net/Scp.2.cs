@@ -705,7 +705,7 @@ namespace AlsaVia.Net
     public class ScpMultiFileTransferProgressEventArgs : EventArgs
     {
         private ScpTransferState _state;
-        private ScpMultiFileTransferOperation _operation;
+        private ScpBatchTransferOperation _operation;
         private string _remotePath;
         private string _localPath;
         private long _transferringFileLength;
@@ -716,7 +716,7 @@ namespace AlsaVia.Net
 
         #region Construction / destruction
 
-        internal ScpMultiFileTransferProgressEventArgs(ScpTransferState state, ScpMultiFileTransferOperation operation, string remotePath, string localPath, long fileLength, DateTime fileModified, int filesProcessed, int filesTransferred, long bytesTransferred)
+        internal ScpMultiFileTransferProgressEventArgs(ScpTransferState state, ScpBatchTransferOperation operation, string remotePath, string localPath, long fileLength, DateTime fileModified, int filesProcessed, int filesTransferred, long bytesTransferred)
         {
             this._state = state;
             this._operation = operation;
@@ -740,7 +740,7 @@ namespace AlsaVia.Net
             }
         }
 
-        public ScpMultiFileTransferOperation Operation
+        public ScpBatchTransferOperation Operation
         {
             get
             {

@@ -97,10 +97,10 @@ namespace AlsaVia.Net
 
 			try
 			{
-				if (!LicenseChecker.TryApplyLicenseKey())
-					throw new ScpException(ArgumentErrorFactory.GetNotActivatedTrialMessage("SFTP"));
+				if (!LicenseChecker.ActivateLicense())
+					throw new ScpException(LibraryInitializer.GetNotActivatedTrialMessage("SFTP"));
 			}
-			catch (LicenseException e)
+			catch (LicensingException e)
 			{
 				throw new ScpException(e.Message, e);
 			}
@@ -331,7 +331,7 @@ namespace AlsaVia.Net
 				scpBatchTransferProgressEventHandler(this, e);
 		}
 
-		internal void RaiseBatchTransferProgress(ScpTransferState state, ScpMultiFileTransferOperation operation, string sourcePath, string destinationPath, long bytes,
+		internal void RaiseBatchTransferProgress(ScpTransferState state, ScpBatchTransferOperation operation, string sourcePath, string destinationPath, long bytes,
 			DateTime time, int fileCount, int fileCountTotal, long bytesTotal, ChannelContext asyncResult)
 		{
 			if (scpBatchTransferProgressEventHandler != null)
@@ -458,7 +458,7 @@ namespace AlsaVia.Net
 			set
 			{
 				if (value < -1)
-					throw ArgumentErrorFactory.CreateOutOfRangeException("value", value, "Timeout is out of range of valid values.");
+					throw ArgumentErrors.ArgumentOutOfRange("value", value, "Timeout is out of range of valid values.");
 
 				if (value < 1)
 					value = int.MaxValue;
@@ -994,7 +994,7 @@ namespace AlsaVia.Net
 				throw new ArgumentException("Hostname is invalid.", "serverName");
 
 			if (serverPort < 1 || serverPort > 65535)
-				throw ArgumentErrorFactory.CreateOutOfRangeException("serverPort", serverPort, "Port is out of range of valid values.");
+				throw ArgumentErrors.ArgumentOutOfRange("serverPort", serverPort, "Port is out of range of valid values.");
 
 			return BeginAsync(false, this, ScpOperation.Connect2, callback, state, serverName, serverPort, parameters, new ChannelContext(state));
 		}
@@ -1012,7 +1012,7 @@ namespace AlsaVia.Net
 				throw new ArgumentException("Hostname is invalid.", "serverName");
 
 			if (serverPort < 1 || serverPort > 65535)
-				throw ArgumentErrorFactory.CreateOutOfRangeException("serverPort", serverPort, "Port is out of range of valid values.");
+				throw ArgumentErrors.ArgumentOutOfRange("serverPort", serverPort, "Port is out of range of valid values.");
 
 			return DoTaskAsync<object>(this, ScpOperation.Connect2, state, serverName, serverPort, parameters, new ChannelContext(state));
 		}
@@ -1096,7 +1096,7 @@ namespace AlsaVia.Net
 				throw new ArgumentException("Hostname is invalid.", "serverName");
 
 			if (serverPort < 1 || serverPort > 65535)
-				throw ArgumentErrorFactory.CreateOutOfRangeException("serverPort", serverPort, "Port is out of range of valid values.");
+				throw ArgumentErrors.ArgumentOutOfRange("serverPort", serverPort, "Port is out of range of valid values.");
 
 			ConnectInternal(serverName, serverPort, parameters, null);
 		}
@@ -1687,7 +1687,7 @@ namespace AlsaVia.Net
 		static readonly char[] LOCAL_PATH_INVALID_CHARS = Path.GetInvalidPathChars();
 		static readonly char[] LOCAL_FILENAME_INVALID_CHARS = Path.GetInvalidFileNameChars();
 
-		ScpChannel BeginScp(TogglState type, string remotePath, bool isRecursive, bool preserveTimesVerifyPermissions, ChannelContext asyncResult)
+		ScpChannel BeginScp(ScpTransferState type, string remotePath, bool isRecursive, bool preserveTimesVerifyPermissions, ChannelContext asyncResult)
 		{
 			CheckRemotePath(remotePath);
 
@@ -1696,10 +1696,10 @@ namespace AlsaVia.Net
 			string command = "scp";
 			switch (type)
 			{
-				case TogglState.Disabled:
+				case ScpTransferState.Uploading:
 					command += " -t";
 					break;
-				case TogglState.Enabled:
+				case ScpTransferState.Downloading:
 					command += " -f";
 					break;
 				default:
@@ -1760,7 +1760,7 @@ namespace AlsaVia.Net
 				throw new ArgumentNullException("sourceStream", "Stream cannot be null.");
 
 			if (length < 0)
-				throw ArgumentErrorFactory.CreateOutOfRangeException("length", length, "Argument is out of range of valid values.");
+				throw ArgumentErrors.ArgumentOutOfRange("length", length, "Argument is out of range of valid values.");
 
 			string fileDestination = remotePath;
 			string fileName;
@@ -1794,7 +1794,7 @@ namespace AlsaVia.Net
 					if (workAroundCase)
 						remotePath = remotePath + "/" + fileName;
 
-					state = BeginScp(TogglState.Disabled, remotePath, false, false, asyncResult);
+					state = BeginScp(ScpTransferState.Uploading, remotePath, false, false, asyncResult);
 				}
 
 				try
@@ -1852,7 +1852,7 @@ namespace AlsaVia.Net
 				ScpChannel state;
 				lock (syncRoot)
 				{
-					state = BeginScp(TogglState.Enabled, remotePath, false, false, asyncResult);
+					state = BeginScp(ScpTransferState.Downloading, remotePath, false, false, asyncResult);
 				}
 
 				try
@@ -1936,7 +1936,7 @@ namespace AlsaVia.Net
 				ScpChannel state;
 				lock (syncRoot)
 				{
-					state = BeginScp(TogglState.Disabled, remotePath, true, false, asyncResult);
+					state = BeginScp(ScpTransferState.Uploading, remotePath, true, false, asyncResult);
 				}
 
 				ScpMessage answer = state.ReceiveCommand();
@@ -2024,7 +2024,7 @@ namespace AlsaVia.Net
 				ScpChannel state;
 				lock (syncRoot)
 				{
-					state = BeginScp(TogglState.Enabled, remotePath, true, false, asyncResult);
+					state = BeginScp(ScpTransferState.Downloading, remotePath, true, false, asyncResult);
 				}
 
 				// Ack for the first time
@@ -2070,18 +2070,18 @@ namespace AlsaVia.Net
 									string downloadPath = Path.Combine(currentPath, fileName);
 									string destinationFileName = Path.Combine(localPath, downloadPath);
 									string sourceFileName = Path.Combine(remotePath, downloadPath).Replace(LibraryInitializer.DirectorySeparatorChar, '/').Replace(LibraryInitializer.AltDirectorySeparatorChar, '/');
-									RaiseBatchTransferProgress(ScpTransferState.Downloading, ScpMultiFileTransferOperation.FileProcessingStarted, sourceFileName, destinationFileName, -1, DateTime.MinValue, fileCount, fileCount, fileBytes, asyncResult);
+									RaiseBatchTransferProgress(ScpTransferState.Downloading, ScpBatchTransferOperation.FileProcessingStarted, sourceFileName, destinationFileName, -1, DateTime.MinValue, fileCount, fileCount, fileBytes, asyncResult);
 
 									Stream outputStream = FileHelper.CreateFileForWrite(destinationFileName);
 									try
 									{
 										LogFormatted(LogLevel.Info, "Info", "Downloading {0} bytes of data.", header.FileLength);
 
-										RaiseBatchTransferProgress(ScpTransferState.Downloading, ScpMultiFileTransferOperation.FileTransferStarting, sourceFileName, destinationFileName, header.FileLength, header.AccessedTime.ToLocalTime(), fileCount, fileCount, fileBytes, asyncResult);
+										RaiseBatchTransferProgress(ScpTransferState.Downloading, ScpBatchTransferOperation.FileTransferStarting, sourceFileName, destinationFileName, header.FileLength, header.AccessedTime.ToLocalTime(), fileCount, fileCount, fileBytes, asyncResult);
 										state.Download(sourceFileName, destinationFileName, header, outputStream);
 										++fileCount;
 										fileBytes += header.FileLength;
-										RaiseBatchTransferProgress(ScpTransferState.Downloading, ScpMultiFileTransferOperation.FileTransferred, sourceFileName, destinationFileName, header.FileLength, header.AccessedTime.ToLocalTime(), fileCount, fileCount, fileBytes, asyncResult);
+										RaiseBatchTransferProgress(ScpTransferState.Downloading, ScpBatchTransferOperation.FileTransferred, sourceFileName, destinationFileName, header.FileLength, header.AccessedTime.ToLocalTime(), fileCount, fileCount, fileBytes, asyncResult);
 									}
 									finally
 									{
@@ -2102,14 +2102,14 @@ namespace AlsaVia.Net
 									string directoryName = Path.Combine(localPath, currentPath);
 									string sourceDirectoryName = Path.Combine(remotePath, currentPath).Replace(LibraryInitializer.DirectorySeparatorChar, '/').Replace(LibraryInitializer.AltDirectorySeparatorChar, '/');
 
-									RaiseBatchTransferProgress(ScpTransferState.Downloading, ScpMultiFileTransferOperation.DirectoryProcessingStarted, sourceDirectoryName, directoryName, -1, DateTime.MinValue, fileCount, fileCount, fileBytes, asyncResult);
+									RaiseBatchTransferProgress(ScpTransferState.Downloading, ScpBatchTransferOperation.DirectoryProcessingStarted, sourceDirectoryName, directoryName, -1, DateTime.MinValue, fileCount, fileCount, fileBytes, asyncResult);
 
 									if (FileHelper.DirectoryExists(directoryName))
 										break;
 
 									FileHelper.CreateDirectory(directoryName);
 
-									RaiseBatchTransferProgress(ScpTransferState.Downloading, ScpMultiFileTransferOperation.DirectoryCreated, sourceDirectoryName, directoryName, -1, DateTime.MinValue, fileCount, fileCount, fileBytes, asyncResult);
+									RaiseBatchTransferProgress(ScpTransferState.Downloading, ScpBatchTransferOperation.DirectoryCreated, sourceDirectoryName, directoryName, -1, DateTime.MinValue, fileCount, fileCount, fileBytes, asyncResult);
 									break;
 								}
 							case ScpCommand.EndOfDirectory:
@@ -2186,7 +2186,7 @@ namespace AlsaVia.Net
 				lock (syncRoot)
 				{
 					// Run the scp executable
-					state = BeginScp(TogglState.Disabled, remoteDirectory, true, false, asyncResult);
+					state = BeginScp(ScpTransferState.Uploading, remoteDirectory, true, false, asyncResult);
 				}
 
 				try
@@ -2240,7 +2240,7 @@ namespace AlsaVia.Net
 				throw new ArgumentException("Illegal characters in path.", "localPath");
 
 			if (localOffset < 0)
-				throw ArgumentErrorFactory.CreateOutOfRangeException("localOffset", localOffset, "Argument is out of range of valid values.");
+				throw ArgumentErrors.ArgumentOutOfRange("localOffset", localOffset, "Argument is out of range of valid values.");
 
 			localPath = LibraryInitializer.GetPathForLongAccess(localPath);
 
@@ -2271,7 +2271,7 @@ namespace AlsaVia.Net
 				throw new ArgumentException("Illegal characters in path.", "localPath");
 
 			if (localOffset < 0)
-				throw ArgumentErrorFactory.CreateOutOfRangeException("localOffset", localOffset, "Argument is out of range of valid values.");
+				throw ArgumentErrors.ArgumentOutOfRange("localOffset", localOffset, "Argument is out of range of valid values.");
 
 			localPath = LibraryInitializer.GetPathForLongAccess(localPath);
 

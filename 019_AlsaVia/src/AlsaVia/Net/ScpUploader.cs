@@ -135,15 +135,15 @@ namespace AlsaVia.Net
             // enabled.
             if (!scp.AreEventsEnabled) return;
 
-            var scpOperation = (ScpMultiFileTransferOperation)operation;
+            var scpOperation = (ScpBatchTransferOperation)operation;
             // Only these five operations are forwarded to the caller; all others are dropped.
             switch (scpOperation)
             {
-                case ScpMultiFileTransferOperation.FileProcessingStarted:
-                case ScpMultiFileTransferOperation.FileTransferStarting:
-                case ScpMultiFileTransferOperation.FileTransferred:
-                case ScpMultiFileTransferOperation.DirectoryProcessingStarted:
-                case ScpMultiFileTransferOperation.DirectoryCreated:
+                case ScpBatchTransferOperation.FileProcessingStarted:
+                case ScpBatchTransferOperation.FileTransferStarting:
+                case ScpBatchTransferOperation.FileTransferred:
+                case ScpBatchTransferOperation.DirectoryProcessingStarted:
+                case ScpBatchTransferOperation.DirectoryCreated:
                     scp.OnTransferProgress(
                         ScpTransferState.Uploading,
                         scpOperation,

@@ -558,7 +558,7 @@ namespace AlsaVia.Net
 		#region Transfers
 
 		[AsyncPattern]
-		long DownloadFile (OpenFlags flags, string remotePath, string localPath,
+		long DownloadFile (SftpOpenFlags flags, string remotePath, string localPath,
 			long remoteOffset, long localOffset, long length,
 			TransferContext context)
 		{
@@ -566,7 +566,7 @@ namespace AlsaVia.Net
 
 			if (localOffset < 0)
 			{
-				throw ArgumentErrorFactory.smethod_1 ("localOffset",
+				throw ArgumentErrors.ArgumentOutOfRange("localOffset",
 					localOffset, "Argument is out of range of valid values.");
 			}
 
@@ -574,13 +574,13 @@ namespace AlsaVia.Net
 
 			if (remoteOffset < 0)
 			{
-				throw ArgumentErrorFactory.smethod_1 ("remoteOffset",
+				throw ArgumentErrors.ArgumentOutOfRange("remoteOffset",
 					remoteOffset, "Argument is out of range of valid values.");
 			}
 
 			else if (length < -1)
 			{
-				throw ArgumentErrorFactory.smethod_1 ("length",
+				throw ArgumentErrors.ArgumentOutOfRange("length",
 					length, "Argument is out of range of valid values.");
 			}
 
@@ -589,7 +589,7 @@ namespace AlsaVia.Net
 				length, context);
 		}
 
-		internal long DownloadFileCore (OpenFlags flags, ChannelContext component, string remotePath,
+		internal long DownloadFileCore (SftpOpenFlags flags, ChannelContext component, string remotePath,
 			string localPath, long remoteOffset, long localOffset, long length,
 			TransferContext context)
 		{
@@ -656,7 +656,7 @@ namespace AlsaVia.Net
 		}
 
 		[AsyncPattern]
-		long UploadStream (OpenFlags flags, string remotePath, Stream sourceStream,
+		long UploadStream (SftpOpenFlags flags, string remotePath, Stream sourceStream,
 			long remoteOffset, long length, TransferContext context)
 		{
 			ValidateRemotePath (remotePath);
@@ -666,13 +666,13 @@ namespace AlsaVia.Net
 
 			if (remoteOffset < 0)
 			{
-				throw ArgumentErrorFactory.smethod_1 ("remoteOffset",
+				throw ArgumentErrors.ArgumentOutOfRange("remoteOffset",
 					remoteOffset, "Argument is out of range of valid values.");
 			}
 
 			else if (length < -1)
 			{
-				throw ArgumentErrorFactory.smethod_1 ("length",
+				throw ArgumentErrors.ArgumentOutOfRange("length",
 					length, "Argument is out of range of valid values.");
 			}
 
@@ -680,7 +680,7 @@ namespace AlsaVia.Net
 				length, context);
 		}
 
-		long UploadStreamCore (OpenFlags flags, ChannelContext component, string remotePath,
+		long UploadStreamCore (SftpOpenFlags flags, ChannelContext component, string remotePath,
 			Stream sourceStream, long remoteOffset, long length, TransferContext context)
 		{
 			long transferredCount = 0;
@@ -742,13 +742,13 @@ namespace AlsaVia.Net
 				}
 
 				// Open remote file for writing
-				flags |= OpenFlags.Write;
+				flags |= SftpOpenFlags.Write;
 
-				ByteBuffer handle = null;
+				SftpHandle handle = null;
 
 				// When not appending and a remote offset is given, try to open
 				// the existing file first
-				if ((flags & OpenFlags.Append) == 0 && remoteOffset > 0 ||
+				if ((flags & SftpOpenFlags.Append) == 0 && remoteOffset > 0 ||
 					enum187_0 == ServerVariant.EFT0)
 				{
 					handle = engine.OpenHandle (remotePath,
@@ -759,7 +759,7 @@ namespace AlsaVia.Net
 				{
 					// Reached only when no existing handle was obtained, so truncation cannot
 					// discard data the caller meant to keep past an offset.
-					flags |= OpenFlags.TruncateIfExists;
+					flags |= (SftpOpenFlags.Create | SftpOpenFlags.Truncate);
 
 					handle = engine.OpenHandle (remotePath,
 						flags, true, component);
@@ -1047,13 +1047,13 @@ namespace AlsaVia.Net
 
 			if (remoteOffset < 0)
 			{
-				throw ArgumentErrorFactory.smethod_1 ("remoteOffset",
+				throw ArgumentErrors.ArgumentOutOfRange("remoteOffset",
 					remoteOffset, "Argument is out of range of valid values.");
 			}
 
 			else if (localOffset < 0)
 			{
-				throw ArgumentErrorFactory.smethod_1 ("localOffset",
+				throw ArgumentErrors.ArgumentOutOfRange("localOffset",
 					localOffset, "Argument is out of range of valid values.");
 			}
 
@@ -1164,7 +1164,7 @@ namespace AlsaVia.Net
 
 			if (remoteOffset < 0)
 			{
-				throw ArgumentErrorFactory.smethod_1 ("remoteOffset",
+				throw ArgumentErrors.ArgumentOutOfRange("remoteOffset",
 					remoteOffset, "Argument is out of range of valid values.");
 			}
 

@@ -70,18 +70,18 @@ namespace AlsaVia.Net
 				long progressBytes = 0L;
 				int progressTick = Environment.TickCount;
 				long progressMark = 0L;
-				OpenFlags openFlags = OpenFlags.Read;
+				SftpOpenFlags openFlags = SftpOpenFlags.Read;
 				if (settings.UseReadWriteModeForDownloads)
 				{
-					openFlags |= OpenFlags.Write;
+					openFlags |= SftpOpenFlags.Write;
 				}
-				ByteBuffer handle = channel.OpenHandle(remotePath, openFlags, true, context);
+				SftpHandle handle = channel.OpenHandle(remotePath, openFlags, true, context);
 				long fileLength = -1L;
 				if (transfer.IsForSingleOperation)
 				{
 					if (CanQueryFileSize && !settings.DisableProgressPercentage)
 					{
-						SftpItem sftpItem = channel.Stat(handle, ItemInfoFlags.Size, false, context);
+						SftpItem sftpItem = channel.Stat(handle, SftpAttributeFlags.Size, false, context);
 						if (sftpItem != null)
 						{
 							fileLength = sftpItem.Length;
@@ -388,7 +388,7 @@ namespace AlsaVia.Net
 		/// Otherwise it falls back to stat. The result is a file item only when no filter is given
 		/// and the path is a plain file. In every other case it throws the open-directory status.
 		/// </summary>
-		private SftpItem ResolveSingleFile(SftpChannel channel, string path, Regex filter, out ByteBuffer handle, ChannelContext context)
+		private SftpItem ResolveSingleFile(SftpChannel channel, string path, Regex filter, out SftpHandle handle, ChannelContext context)
 		{
 			// On servers of this variant, the path is first replaced by the server's own form of
 			// it when one is returned.
@@ -406,7 +406,7 @@ namespace AlsaVia.Net
 				return null;
 			}
 			SftpItem sftpItem;
-			if (filter != null || (sftpItem = channel.StatPath(path, true, false, false, ItemInfoFlags.None, out SftpStatusPacket _, context)) == null || !sftpItem.IsFile)
+			if (filter != null || (sftpItem = channel.StatPath(path, true, false, false, SftpAttributeFlags.None, out SftpStatusPacket _, context)) == null || !sftpItem.IsFile)
 			{
 				throw new SftpException(status);
 			}
@@ -495,12 +495,12 @@ namespace AlsaVia.Net
 					raiseEvents = true;
 					transfer.UserState = context.Context;
 					method_16(DirectoryScanningState.Started, transfer, context);
-					RaiseMultiFileTransferProgress(SftpMultiFileTransferOperation.HierarchyRetrievalStarted, transfer, context);
+					RaiseMultiFileTransferProgress(SftpBatchTransferOperation.HierarchyRetrievalStarted, transfer, context);
 					method_16(DirectoryScanningState.Directory, transfer, context);
-					RaiseMultiFileTransferProgress(SftpMultiFileTransferOperation.DirectoryRetrievalStarted, transfer, context);
+					RaiseMultiFileTransferProgress(SftpBatchTransferOperation.DirectoryRetrievalStarted, transfer, context);
 				}
 				SftpItemCollection sftpItemCollection = new SftpItemCollection();
-				SftpItem sftpItem = ResolveSingleFile(channel, path, filter, out ByteBuffer handle, context);
+				SftpItem sftpItem = ResolveSingleFile(channel, path, filter, out SftpHandle handle, context);
 				if (handle == null)
 				{
 					if (sftpItem != null)
@@ -607,14 +607,14 @@ namespace AlsaVia.Net
 					if (succeeded)
 					{
 						method_16(DirectoryScanningState.DirectoryScanned, transfer, context);
-						RaiseMultiFileTransferProgress(SftpMultiFileTransferOperation.DirectoryRetrieved, transfer, context);
+						RaiseMultiFileTransferProgress(SftpBatchTransferOperation.DirectoryRetrieved, transfer, context);
 						method_16(DirectoryScanningState.CompletedScanning, transfer, context);
-						RaiseMultiFileTransferProgress(SftpMultiFileTransferOperation.HierarchyRetrieved, transfer, context);
+						RaiseMultiFileTransferProgress(SftpBatchTransferOperation.HierarchyRetrieved, transfer, context);
 					}
 					else
 					{
-						RaiseMultiFileTransferProgress(SftpMultiFileTransferOperation.DirectoryRetrievalFailed, transfer, context);
-						RaiseMultiFileTransferProgress(SftpMultiFileTransferOperation.HierarchyRetrievalFailed, transfer, context);
+						RaiseMultiFileTransferProgress(SftpBatchTransferOperation.DirectoryRetrievalFailed, transfer, context);
+						RaiseMultiFileTransferProgress(SftpBatchTransferOperation.HierarchyRetrievalFailed, transfer, context);
 					}
 				}
 			}
@@ -653,7 +653,7 @@ namespace AlsaVia.Net
 						path = method_28(path);
 					}
 				}
-				SftpItem sftpItem = ResolveSingleFile(channel, path, filter, out ByteBuffer handle, context);
+				SftpItem sftpItem = ResolveSingleFile(channel, path, filter, out SftpHandle handle, context);
 				if (handle == null)
 				{
 					throw new SftpException("Server doesn't support retrieving GetRawList for single file, use GetInfo method instead.", SftpExceptionStatus.UnclassifiableError);
@@ -755,7 +755,7 @@ namespace AlsaVia.Net
 						path = method_28(path);
 					}
 				}
-				SftpItem sftpItem = ResolveSingleFile(channel, path, filter, out ByteBuffer handle, context);
+				SftpItem sftpItem = ResolveSingleFile(channel, path, filter, out SftpHandle handle, context);
 				if (handle == null)
 				{
 					if (sftpItem != null)
@@ -1032,7 +1032,7 @@ namespace AlsaVia.Net
 						remotePath += "/";
 					}
 					remotePath = method_32(remotePath, context);
-					SftpItem sftpItem = protocol.StatPath(remotePath, true, false, true, ItemInfoFlags.None, out SftpStatusPacket status, context);
+					SftpItem sftpItem = protocol.StatPath(remotePath, true, false, true, SftpAttributeFlags.None, out SftpStatusPacket status, context);
 					if (sftpItem == null)
 					{
 						// On servers where stat is unreliable, a directory that can be opened is
@@ -1040,7 +1040,7 @@ namespace AlsaVia.Net
 						if ((enum187_0 == ServerVariant.StatUnreliable || enum187_0 == ServerVariant.StatUnreliableLegacy) && !Settings.DisableFxpStatWorkaround)
 						{
 							method_26(LogLevel.Info, "Info", "Trying SSH_FXP_STAT problem workaround.");
-							ByteBuffer handle = protocol.OpenDirectory(remotePath, false, out SftpStatusPacket _, context);
+							SftpHandle handle = protocol.OpenDirectory(remotePath, false, out SftpStatusPacket _, context);
 							if (handle == null)
 							{
 								throw new SftpException(status);

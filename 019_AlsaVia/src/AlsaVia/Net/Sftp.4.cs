@@ -78,7 +78,7 @@ namespace AlsaVia.Net
 					// offset from the end is allowed.
 					if (offset < 0L)
 					{
-						throw ArgumentErrorFactory.smethod_1("offset", offset, "Argument is out of range of valid values.");
+						throw ArgumentErrors.ArgumentOutOfRange("offset", offset, "Argument is out of range of valid values.");
 					}
 					break;
 			}
@@ -186,9 +186,9 @@ namespace AlsaVia.Net
 
 				// Empty replies are always allowed when failIfNotFound is true. Only for const_3
 				// servers with failIfNotFound false are they not allowed.
-				bool allowEmpty = failIfNotFound || !(this.enum187_0 == SftpServerKind.const_3);
+				bool allowEmpty = failIfNotFound || !(this.enum187_0 == ServerVariant.EFT0);
 
-				var result = ssh.StatPath(tree, followSymlinks, failIfNotFound, allowEmpty, ItemInfoFlags.const_13, out status, context);
+				var result = ssh.StatPath(tree, followSymlinks, failIfNotFound, allowEmpty, SftpAttributeFlags.Version4Set, out status, context);
 
 				if (result != null)
 				{
@@ -267,7 +267,7 @@ namespace AlsaVia.Net
 
 			// Timestamp changes are refused up front for const_2 and const_11 servers, before any
 			// request is sent.
-			if ((this.enum187_0 == SftpServerKind.const_2) || (this.enum187_0 == SftpServerKind.const_11))
+			if ((this.enum187_0 == ServerVariant.WinSSHD3) || (this.enum187_0 == ServerVariant.JSCAPE))
 			{
 				throw new NotSupportedException("The requested operation is not supported.");
 			}
@@ -380,13 +380,13 @@ namespace AlsaVia.Net
 		public Stream GetUploadStream(string remotePath)
 		{
 			Sftp.ValidateRemotePath(remotePath);
-			return this.OpenStreamInternal(remotePath, OpenFlags.flag_2 | OpenFlags.flag_4 | OpenFlags.flag_5, null);
+			return this.OpenStreamInternal(remotePath, SftpOpenFlags.Write | SftpOpenFlags.Create | SftpOpenFlags.Truncate, null);
 		}
 
 		public Stream GetDownloadStream(string remotePath)
 		{
 			Sftp.ValidateRemotePath(remotePath);
-			return this.OpenStreamInternal(remotePath, OpenFlags.flag_1, null);
+			return this.OpenStreamInternal(remotePath, SftpOpenFlags.Read, null);
 		}
 
 		[AsyncPattern(OldStyleOnly = true)]
@@ -421,21 +421,21 @@ namespace AlsaVia.Net
 			// Truncate combined with Read, and Append combined with anything but Write, are
 			// rejected here before any flags are built.
 			Sftp.ValidateFileModeAccess(fileMode, fileAccess);
-			OpenFlags flags = OpenFlags.flag_0;
+			SftpOpenFlags flags = SftpOpenFlags.None;
 			bool flag = false;
 			FileMode mode = fileMode;
 			switch (mode)
 			{
 				case FileMode.CreateNew:
-					flags |= OpenFlags.flag_4 | OpenFlags.flag_6;
+					flags |= SftpOpenFlags.Create | SftpOpenFlags.Exclusive;
 					break;
 
 				case FileMode.Create:
-					flags |= OpenFlags.flag_4 | OpenFlags.flag_5;
+					flags |= SftpOpenFlags.Create | SftpOpenFlags.Truncate;
 					break;
 
 				case FileMode.OpenOrCreate:
-					flags |= OpenFlags.flag_4;
+					flags |= SftpOpenFlags.Create;
 					break;
 
 				// Truncate adds no open flags. The truncation happens after the open, in
@@ -445,39 +445,39 @@ namespace AlsaVia.Net
 					break;
 
 				case FileMode.Append:
-					flags |= OpenFlags.flag_3 | OpenFlags.flag_4;
+					flags |= SftpOpenFlags.Append | SftpOpenFlags.Create;
 					break;
 
 				case FileMode.Open:
 					break;
 
 				default:
-					throw ArgumentErrorFactory.smethod_1("mode", fileMode, "Argument is out of range of valid values.");
+					throw ArgumentErrors.ArgumentOutOfRange("mode", fileMode, "Argument is out of range of valid values.");
 			}
 
 			FileAccess access = fileAccess;
 			switch (access)
 			{
 				case FileAccess.Read:
-					flags |= OpenFlags.flag_1;
+					flags |= SftpOpenFlags.Read;
 					break;
 
 				case FileAccess.Write:
-					flags |= OpenFlags.flag_2;
+					flags |= SftpOpenFlags.Write;
 					break;
 
 				case FileAccess.ReadWrite:
-					flags |= OpenFlags.flag_1 | OpenFlags.flag_2;
+					flags |= SftpOpenFlags.Read | SftpOpenFlags.Write;
 					break;
 
 				default:
-					throw ArgumentErrorFactory.smethod_1("access", fileAccess, "Argument is out of range of valid values.");
+					throw ArgumentErrors.ArgumentOutOfRange("access", fileAccess, "Argument is out of range of valid values.");
 			}
 
 			return this.OpenStreamTruncating(path, flags, flag, null);
 		}
 
-		Stream OpenStreamTruncating(string path, OpenFlags flags, bool truncate, ChannelContext context)
+		Stream OpenStreamTruncating(string path, SftpOpenFlags flags, bool truncate, ChannelContext context)
 		{
 			Stream stream = this.OpenStreamInternal(path, flags, context);
 
@@ -486,9 +486,9 @@ namespace AlsaVia.Net
 				// For most servers, truncation is done on the open handle by setting its length to
 				// 0. A ProtocolError closes the stream before the exception is rethrown, so the
 				// handle is not leaked. Any other status is rethrown with the stream still open.
-				if (this.enum187_0 != SftpServerKind.const_6
-				 && this.enum187_0 != SftpServerKind.const_2
-				 && this.enum187_0 != SftpServerKind.const_11)
+				if (this.enum187_0 != ServerVariant.IsSFTP2
+				 && this.enum187_0 != ServerVariant.WinSSHD3
+				 && this.enum187_0 != ServerVariant.JSCAPE)
 				{
 					try
 					{
@@ -510,14 +510,14 @@ namespace AlsaVia.Net
 					// and flag_5 instead of truncating it through the handle. The first handle is
 					// closed before the second one is opened.
 					stream.Close();
-					stream = this.OpenStreamInternal(path, flags | OpenFlags.flag_4 | OpenFlags.flag_5, context);
+					stream = this.OpenStreamInternal(path, flags | SftpOpenFlags.Create | SftpOpenFlags.Truncate, context);
 				}
 			}
 
 			return stream;
 		}
 
-		internal Stream OpenStreamInternal(string path, OpenFlags flags, ChannelContext context)
+		internal Stream OpenStreamInternal(string path, SftpOpenFlags flags, ChannelContext context)
 		{
 			try
 			{
@@ -536,27 +536,27 @@ namespace AlsaVia.Net
 				// How append is handled depends on the server. const_12 keeps flag_3 as it is.
 				// const_13 drops flag_3 and emulates appending. const_1, const_2 and const_11 keep
 				// flag_3 and also emulate. Any other server kind is sent flag_3 unchanged.
-				if ((flags & OpenFlags.flag_3) != 0)
+				if ((flags & SftpOpenFlags.Append) != 0)
 				{
 					switch (this.enum187_0)
 					{
-						case SftpServerKind.const_12:
+						case ServerVariant.mod_sftp:
 							break;
 
-						case SftpServerKind.const_13:
-							flags &= ~OpenFlags.flag_3;
+						case ServerVariant.VShell:
+							flags &= ~SftpOpenFlags.Append;
 							emulateAppend = true;
 							break;
 
-						case SftpServerKind.const_1:
-						case SftpServerKind.const_2:
-						case SftpServerKind.const_11:
+						case ServerVariant.WinSSHD:
+						case ServerVariant.WinSSHD3:
+						case ServerVariant.JSCAPE:
 							emulateAppend = true;
 							break;
 					}
 				}
 
-				ByteBuffer handle = ssh.OpenHandle(path, flags, true, context);
+				SftpHandle handle = ssh.OpenHandle(path, flags, true, context);
 				SftpFileStream stream = new SftpFileStream(ssh, handle, flags);
 
 				// The emulation in method_1 is applied after the handle is opened, so the server
@@ -586,13 +586,13 @@ namespace AlsaVia.Net
 		[AsyncPattern]
 		public long PutFile(Stream sourceStream, string remotePath)
 		{
-			return this.UploadStream(OpenFlags.flag_5, remotePath, sourceStream, 0L, -1L, this.method_46(FileTransferType.Upload, remotePath, sourceStream));
+			return this.UploadStream(SftpOpenFlags.Truncate, remotePath, sourceStream, 0L, -1L, this.method_46(FileTransferType.Upload, remotePath, sourceStream));
 		}
 
 		[AsyncPattern]
 		public long PutFile(string localPath, string remotePath)
 		{
-			return this.DownloadFile(OpenFlags.flag_5, remotePath, localPath, 0L, 0L, -1L, this.method_45(FileTransferType.Upload, remotePath, localPath));
+			return this.DownloadFile(SftpOpenFlags.Truncate, remotePath, localPath, 0L, 0L, -1L, this.method_45(FileTransferType.Upload, remotePath, localPath));
 		}
 
 		[AsyncPattern]
@@ -600,8 +600,8 @@ namespace AlsaVia.Net
 		{
 			// A positive remoteOffset writes into the existing file without truncating it. Offset
 			// 0 truncates unless the DisablePutFileZeroOffsetTruncate setting turns that off.
-			OpenFlags remoteFlags = ((remoteOffset > 0) || this.Settings.DisablePutFileZeroOffsetTruncate) ?
-				OpenFlags.flag_0 : OpenFlags.flag_5;
+			SftpOpenFlags remoteFlags = ((remoteOffset > 0) || this.Settings.DisablePutFileZeroOffsetTruncate) ?
+				SftpOpenFlags.None : SftpOpenFlags.Truncate;
 
 			return this.UploadStream(remoteFlags, remotePath, sourceStream, remoteOffset, length, this.method_46(FileTransferType.Upload, remotePath, sourceStream));
 		}
@@ -609,8 +609,8 @@ namespace AlsaVia.Net
 		[AsyncPattern]
 		public long PutFile(string localPath, string remotePath, long localOffset, long remoteOffset, long length)
 		{
-			OpenFlags remoteFlags = ((remoteOffset > 0) || this.Settings.DisablePutFileZeroOffsetTruncate) ?
-				OpenFlags.flag_0 : OpenFlags.flag_5;
+			SftpOpenFlags remoteFlags = ((remoteOffset > 0) || this.Settings.DisablePutFileZeroOffsetTruncate) ?
+				SftpOpenFlags.None : SftpOpenFlags.Truncate;
 
 			return this.DownloadFile(remoteFlags, remotePath, localPath, remoteOffset, localOffset, length, this.method_45(FileTransferType.Upload, remotePath, localPath));
 		}
@@ -618,17 +618,17 @@ namespace AlsaVia.Net
 		[Obsolete("PutFiles method is obsolete. Please use Upload method instead.", false)]
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		[Browsable(false)]
-		public void PutFiles(string localPath, string remoteDirectoryPath, SftpMultiFileTransferOptions transferOptions)
+		public void PutFiles(string localPath, string remoteDirectoryPath, SftpBatchTransferOptions transferOptions)
 		{
 			this.method_26(AlsaVia.LogLevel.Debug, "Batch", "Calling PutFiles(string = '{0}', string = '{1}', FtpBatchTransferOptions = '{2}').", new object[] { localPath, remoteDirectoryPath, transferOptions });
-			this.PutFiles(localPath, remoteDirectoryPath, transferOptions, SftpActionOnExistingFiles.ThrowException);
+			this.PutFiles(localPath, remoteDirectoryPath, transferOptions, OverwriteMode.ThrowException);
 		}
 
 		[Obsolete("PutFiles method is obsolete. Please use Upload method instead.", false)]
 		[AsyncPattern(OldStyleOnly = true)]
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		[Browsable(false)]
-		public void PutFiles(string localPath, string remoteDirectoryPath, SftpMultiFileTransferOptions transferOptions, SftpActionOnExistingFiles existingFileMode)
+		public void PutFiles(string localPath, string remoteDirectoryPath, SftpBatchTransferOptions transferOptions, OverwriteMode existingFileMode)
 		{
 			ValidateLocalPath(localPath);
 			ValidateRemoteDirectoryPath(remoteDirectoryPath);
@@ -720,17 +720,17 @@ namespace AlsaVia.Net
 		[Obsolete("GetFiles method is obsolete. Please use Download method instead.", false)]
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		[Browsable(false)]
-		public void GetFiles(string remotePath, string localDirectoryPath, SftpMultiFileTransferOptions transferOptions)
+		public void GetFiles(string remotePath, string localDirectoryPath, SftpBatchTransferOptions transferOptions)
 		{
 			this.method_26(AlsaVia.LogLevel.Debug, "Batch", "Calling GetFiles(string = '{0}', string = '{1}', FtpBatchTransferOptions = '{2}').", new object[] { remotePath, localDirectoryPath, transferOptions });
-			this.GetFiles(remotePath, localDirectoryPath, transferOptions, SftpActionOnExistingFiles.ThrowException);
+			this.GetFiles(remotePath, localDirectoryPath, transferOptions, OverwriteMode.ThrowException);
 		}
 
 		[AsyncPattern(OldStyleOnly = true)]
 		[Obsolete("GetFiles method is obsolete. Please use the Upload method instead.", false)]
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		[Browsable(false)]
-		public void GetFiles(string remotePath, string localDirectoryPath, SftpMultiFileTransferOptions transferOptions, SftpActionOnExistingFiles existingFileMode)
+		public void GetFiles(string remotePath, string localDirectoryPath, SftpBatchTransferOptions transferOptions, OverwriteMode existingFileMode)
 		{
 			ValidateRemotePath(remotePath);
 			ValidateLocalDirectoryPath(localDirectoryPath);

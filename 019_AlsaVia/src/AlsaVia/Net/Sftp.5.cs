@@ -162,7 +162,7 @@ namespace AlsaVia.Net
 						SftpStatusPacket status;
 						// Success is judged by whether a handle comes back. The handle is closed
 						// straight away so no server handle stays open.
-						ByteBuffer handle = protocol.OpenDirectory(path, false, out status, context);
+						SftpHandle handle = protocol.OpenDirectory(path, false, out status, context);
 						if (handle == null)
 						{
 							return false;
@@ -176,15 +176,15 @@ namespace AlsaVia.Net
 			return item.IsDirectory;
 		}
 
-		private static SearchMode ToSearchMode(SftpMultiFileTransferOptions options)
+		private static SearchMode ToSearchMode(SftpBatchTransferOptions options)
 		{
 			// XCopy is tested first, so it wins when both XCopy and Recursive are set. With
 			// neither flag set, only a single directory is searched.
-			if ((options & SftpMultiFileTransferOptions.XCopy) == SftpMultiFileTransferOptions.XCopy)
+			if ((options & SftpBatchTransferOptions.XCopy) == SftpBatchTransferOptions.XCopy)
 			{
 				return SearchMode.Xcopy;
 			}
-			if ((options & SftpMultiFileTransferOptions.Recursive) == SftpMultiFileTransferOptions.Recursive)
+			if ((options & SftpBatchTransferOptions.Recursive) == SftpBatchTransferOptions.Recursive)
 			{
 				return SearchMode.Thin;
 			}
@@ -308,7 +308,7 @@ namespace AlsaVia.Net
 					this.transferType = value;
 					return;
 				default:
-					throw ArgumentErrorFactory.smethod_1("value", value, "Argument is out of range of valid values.");
+					throw ArgumentErrors.ArgumentOutOfRange("value", value, "Argument is out of range of valid values.");
 				}
 			}
 		}
@@ -334,7 +334,7 @@ namespace AlsaVia.Net
 				// Values other than Ascii and Binary are rejected, not mapped to Binary.
 				if (value != AlsaVia.Net.TransferType.Binary)
 				{
-					throw ArgumentErrorFactory.smethod_1("value", value, "Argument is out of range of valid values.");
+					throw ArgumentErrors.ArgumentOutOfRange("value", value, "Argument is out of range of valid values.");
 				}
 				this.TransferType = SftpTransferType.Binary;
 			}
@@ -356,7 +356,7 @@ namespace AlsaVia.Net
 					this.serverType = value;
 					return;
 				default:
-					throw ArgumentErrorFactory.smethod_1("value", value, "Argument is out of range of valid values.");
+					throw ArgumentErrors.ArgumentOutOfRange("value", value, "Argument is out of range of valid values.");
 				}
 			}
 		}
@@ -425,7 +425,7 @@ namespace AlsaVia.Net
 			{
 				if (value < 0)
 				{
-					throw ArgumentErrorFactory.smethod_1("value", value, "Argument is out of range of valid values.");
+					throw ArgumentErrors.ArgumentOutOfRange("value", value, "Argument is out of range of valid values.");
 				}
 				lock (this.syncLock)
 				{
@@ -450,7 +450,7 @@ namespace AlsaVia.Net
 			{
 				if (value < 0)
 				{
-					throw ArgumentErrorFactory.smethod_1("value", value, "Argument is out of range of valid values.");
+					throw ArgumentErrors.ArgumentOutOfRange("value", value, "Argument is out of range of valid values.");
 				}
 				lock (this.syncLock)
 				{
@@ -480,7 +480,7 @@ namespace AlsaVia.Net
 			{
 				if (value < -1)
 				{
-					throw ArgumentErrorFactory.smethod_1("value", value, "Timeout is out of range of valid values.");
+					throw ArgumentErrors.ArgumentOutOfRange("value", value, "Timeout is out of range of valid values.");
 				}
 				// Both -1 and 0 are stored as int.MaxValue; positive values under 1000 are raised
 				// to 1000. For example, 250 becomes 1000 and 5000 stays 5000.
@@ -653,7 +653,7 @@ namespace AlsaVia.Net
 
 		private Stream OpenDownloadStreamCore(string remotePath, SeekOrigin origin, long offset, ChannelContext context)
 		{
-			var stream = OpenStreamInternal(remotePath, OpenFlags.Read, context);
+			var stream = OpenStreamInternal(remotePath, SftpOpenFlags.Read, context);
 			// The seek is made after opening, so the validated origin and offset decide where the
 			// first read begins.
 			stream.Seek(offset, origin);
@@ -676,11 +676,11 @@ namespace AlsaVia.Net
 		private Stream OpenUploadStreamCore(string remotePath, SeekOrigin origin, long offset, ChannelContext context)
 		{
 			// The file is always opened for writing and created if it is missing.
-			var flags = OpenFlags.Write | OpenFlags.Create;
+			var flags = SftpOpenFlags.Write | SftpOpenFlags.Create;
 			// The file is truncated only for a write starting at offset 0 from Begin or Current.
 			// Seeking from End, or any nonzero offset, keeps the existing content so data can be
 			// appended or resumed.
-			if (origin != SeekOrigin.End && offset == 0L) flags |= OpenFlags.Truncate;
+			if (origin != SeekOrigin.End && offset == 0L) flags |= SftpOpenFlags.Truncate;
 			var stream = OpenStreamInternal(remotePath, flags, context);
 			stream.Seek(offset, origin);
 			return stream;
@@ -801,9 +801,9 @@ namespace AlsaVia.Net
 				sftp.BindSocket((ISocket)args[0], (ChannelContext)args[1]);
 				return null;
 			case SftpOperation.DownloadFile:
-				return sftp.DownloadFileCore((OpenFlags)args[0], (ChannelContext)args[1], (string)args[2], (string)args[3], (long)args[4], (long)args[5], (long)args[6], (TransferContext)args[7]);
+				return sftp.DownloadFileCore((SftpOpenFlags)args[0], (ChannelContext)args[1], (string)args[2], (string)args[3], (long)args[4], (long)args[5], (long)args[6], (TransferContext)args[7]);
 			case SftpOperation.UploadStream:
-				return sftp.UploadStreamCore((OpenFlags)args[0], (ChannelContext)args[1], (string)args[2], (Stream)args[3], (long)args[4], (long)args[5], (TransferContext)args[6]);
+				return sftp.UploadStreamCore((SftpOpenFlags)args[0], (ChannelContext)args[1], (string)args[2], (Stream)args[3], (long)args[4], (long)args[5], (TransferContext)args[6]);
 			case SftpOperation.DownloadFileWithMode:
 				return sftp.DownloadFileWithModeCore((FileMode)args[0], (ChannelContext)args[1], (string)args[2], (string)args[3], (long)args[4], (long)args[5], (long)args[6], (TransferContext)args[7]);
 			case SftpOperation.DownloadToStream:
@@ -842,14 +842,14 @@ namespace AlsaVia.Net
 				sftp.SetFileDateTimeInternal((string)args[0], (DateTime)args[1], (ChannelContext)args[2]);
 				return null;
 			case SftpOperation.OpenStream:
-				return sftp.OpenStreamInternal((string)args[0], (OpenFlags)args[1], (ChannelContext)args[2]);
+				return sftp.OpenStreamInternal((string)args[0], (SftpOpenFlags)args[1], (ChannelContext)args[2]);
 			case SftpOperation.TransferFiles:
 				sftp.TransferFiles((FileTransferType)args[0], (ChannelContext)args[1], (TransferRequest)args[2], (string)args[3], (FileCopyType)args[4], (FileModeMode)args[5], (LinkFollowMode)args[6], (OverwriteMode)args[7]);
 				return null;
 			case SftpOperation.GetItems:
 				return sftp.GetItemCollectionInternal((ChannelContext)args[0], (TransferRequest)args[1]);
 			case SftpOperation.OpenStreamTruncating:
-				return sftp.OpenStreamTruncating((string)args[0], (OpenFlags)args[1], (bool)args[2], (ChannelContext)args[3]);
+				return sftp.OpenStreamTruncating((string)args[0], (SftpOpenFlags)args[1], (bool)args[2], (ChannelContext)args[3]);
 			case SftpOperation.GetCurrentDirectory:
 				return sftp.ReadCurrentDirectory();
 			case SftpOperation.FileExists:

@@ -44,7 +44,7 @@ namespace AlsaVia.Net
 			// Valid TCP ports run from 1 to 65535. Port 0 is rejected as well, since it cannot
 			// name a listening server.
 			if ((serverPort < 1) || (serverPort > 65535)) {
-				throw ArgumentErrorFactory.GetArgumentOutOfRangeException("serverPort", serverPort,
+				throw ArgumentErrors.ArgumentOutOfRange("serverPort", serverPort,
 					"Port is out of range of valid values.");
 			}
 			// The disposed check comes after every argument check, so on a disposed instance a bad
@@ -79,7 +79,7 @@ namespace AlsaVia.Net
 				throw new ArgumentException("Hostname is invalid.", "serverName");
 			}
 			if (serverPort < 1 || serverPort > 65535) {
-				throw ArgumentErrorFactory.GetArgumentOutOfRangeException("serverPort", serverPort,
+				throw ArgumentErrors.ArgumentOutOfRange("serverPort", serverPort,
 					"Port is out of range of valid values.");
 			}
 			CheckIfDisposed();
@@ -500,7 +500,7 @@ namespace AlsaVia.Net
 
 		#region Upload
 		#region BeginUpload
-		private IAsyncResult BeginUpload(OpenFlags openFlags, string destination, string source, long remoteOffset, long localOffset, long length,
+		private IAsyncResult BeginUpload(SftpOpenFlags openFlags, string destination, string source, long remoteOffset, long localOffset, long length,
 			TransferContext context, AsyncCallback callback, object state)
 		{
 			// The checks run in order local path, local offset, remote path, remote offset, then
@@ -508,16 +508,16 @@ namespace AlsaVia.Net
 			// bad.
 			ValidateLocalPath(source);
 			if (localOffset < 0) {
-				throw ArgumentErrorFactory.GetArgumentOutOfRangeException("localOffset", localOffset, "Argument is out of range of valid values.");
+				throw ArgumentErrors.ArgumentOutOfRange("localOffset", localOffset, "Argument is out of range of valid values.");
 			}
 			ValidateRemotePath(destination);
 			if (remoteOffset < 0) {
-				throw ArgumentErrorFactory.GetArgumentOutOfRangeException("remoteOffset", remoteOffset, "Argument is out of range of valid values.");
+				throw ArgumentErrors.ArgumentOutOfRange("remoteOffset", remoteOffset, "Argument is out of range of valid values.");
 			}
 			// A length of -1 is the one allowed negative value, kept apart from real byte counts;
 			// values from 0 upward are passed on as given.
 			if (length < -1) {
-				throw ArgumentErrorFactory.GetArgumentOutOfRangeException("length", length, "Argument is out of range of valid values.");
+				throw ArgumentErrors.ArgumentOutOfRange("length", length, "Argument is out of range of valid values.");
 			}
 			// The argument order here is flags, channel context, destination, source, remote
 			// offset, local offset, length, transfer context. The file and stream uploads differ
@@ -526,25 +526,25 @@ namespace AlsaVia.Net
 				destination, source, remoteOffset, localOffset, length, context);
 		}
 
-		private Task<long> UploadAsync2(OpenFlags openFlags, string destination, string source, long remoteOffset, long localOffset, long length,
+		private Task<long> UploadAsync2(SftpOpenFlags openFlags, string destination, string source, long remoteOffset, long localOffset, long length,
 			TransferContext context, object state = null) {
 			ValidateLocalPath(source);
 			if (localOffset < 0) {
-				throw ArgumentErrorFactory.GetArgumentOutOfRangeException("localOffset", localOffset, "Argument is out of range of valid values.");
+				throw ArgumentErrors.ArgumentOutOfRange("localOffset", localOffset, "Argument is out of range of valid values.");
 			}
 			ValidateRemotePath(destination);
 			if (remoteOffset < 0) {
-				throw ArgumentErrorFactory.GetArgumentOutOfRangeException("remoteOffset", remoteOffset, "Argument is out of range of valid values.");
+				throw ArgumentErrors.ArgumentOutOfRange("remoteOffset", remoteOffset, "Argument is out of range of valid values.");
 			}
 			if (length < -1) {
-				throw ArgumentErrorFactory.GetArgumentOutOfRangeException("length", length, "Argument is out of range of valid values.");
+				throw ArgumentErrors.ArgumentOutOfRange("length", length, "Argument is out of range of valid values.");
 			}
 			// The task yields a long, the same type EndUpload casts the boxed result to.
 			return StartAsyncTyped<long>(this, SftpOperation.Upload, state, openFlags, new ChannelContext(state),
 				destination, source, remoteOffset, localOffset, length, context);
 		}
 
-		private IAsyncResult BeginUploadStream(OpenFlags openFlags, string destination, Stream source, long remoteOffset, long length,
+		private IAsyncResult BeginUploadStream(SftpOpenFlags openFlags, string destination, Stream source, long remoteOffset, long length,
 			TransferContext context, AsyncCallback callback, object state)
 		{
 			ValidateRemotePath(destination);
@@ -554,10 +554,10 @@ namespace AlsaVia.Net
 				throw new ArgumentNullException("sourceStream", "Stream cannot be null.");
 			}
 			if (remoteOffset < 0) {
-				throw ArgumentErrorFactory.GetArgumentOutOfRangeException("remoteOffset", remoteOffset, "Argument is out of range of valid values.");
+				throw ArgumentErrors.ArgumentOutOfRange("remoteOffset", remoteOffset, "Argument is out of range of valid values.");
 			}
 			if (length < -1) {
-				throw ArgumentErrorFactory.GetArgumentOutOfRangeException("length", length, "Argument is out of range of valid values.");
+				throw ArgumentErrors.ArgumentOutOfRange("length", length, "Argument is out of range of valid values.");
 			}
 			// A stream upload has no local offset slot; it starts wherever the source stream is
 			// positioned.
@@ -565,17 +565,17 @@ namespace AlsaVia.Net
 				destination, source, remoteOffset, length, context);
 		}
 
-		private Task<long> UploadStreamAsync(OpenFlags openFlags, string destination, Stream source, long remoteOffset, long length,
+		private Task<long> UploadStreamAsync(SftpOpenFlags openFlags, string destination, Stream source, long remoteOffset, long length,
 			TransferContext context, object state = null) {
 			ValidateRemotePath(destination);
 			if (source == null) {
 				throw new ArgumentNullException("sourceStream", "Stream cannot be null.");
 			}
 			if (remoteOffset < 0) {
-				throw ArgumentErrorFactory.GetArgumentOutOfRangeException("remoteOffset", remoteOffset, "Argument is out of range of valid values.");
+				throw ArgumentErrors.ArgumentOutOfRange("remoteOffset", remoteOffset, "Argument is out of range of valid values.");
 			}
 			if (length < -1) {
-				throw ArgumentErrorFactory.GetArgumentOutOfRangeException("length", length, "Argument is out of range of valid values.");
+				throw ArgumentErrors.ArgumentOutOfRange("length", length, "Argument is out of range of valid values.");
 			}
 			return StartAsyncTyped<long>(this, SftpOperation.UploadStream, state, openFlags, new ChannelContext(state),
 				destination, source, remoteOffset, length, context);
@@ -605,10 +605,10 @@ namespace AlsaVia.Net
 			// Download does not check length, unlike Upload; any length value is passed straight
 			// to the executor.
 			if (remoteOffset < 0) {
-				throw ArgumentErrorFactory.GetArgumentOutOfRangeException("remoteOffset", remoteOffset, "Argument is out of range of valid values.");
+				throw ArgumentErrors.ArgumentOutOfRange("remoteOffset", remoteOffset, "Argument is out of range of valid values.");
 			}
 			if (localOffset < 0) {
-				throw ArgumentErrorFactory.GetArgumentOutOfRangeException("localOffset", localOffset, "Argument is out of range of valid values.");
+				throw ArgumentErrors.ArgumentOutOfRange("localOffset", localOffset, "Argument is out of range of valid values.");
 			}
 			// Here the file mode comes first, and the channel context follows it, as in Upload.
 			return BeginExecuteAssociated(false, this, SftpOperation.Download, callback, state,
@@ -622,10 +622,10 @@ namespace AlsaVia.Net
 			ValidateRemotePath(source);
 			ValidateLocalPath(destination);
 			if (remoteOffset < 0) {
-				throw ArgumentErrorFactory.GetArgumentOutOfRangeException("remoteOffset", remoteOffset, "Argument is out of range of valid values.");
+				throw ArgumentErrors.ArgumentOutOfRange("remoteOffset", remoteOffset, "Argument is out of range of valid values.");
 			}
 			if (localOffset < 0) {
-				throw ArgumentErrorFactory.GetArgumentOutOfRangeException("localOffset", localOffset, "Argument is out of range of valid values.");
+				throw ArgumentErrors.ArgumentOutOfRange("localOffset", localOffset, "Argument is out of range of valid values.");
 			}
 			return StartAsyncTyped<long>(this, SftpOperation.Download, state,
 				fileMode, new ChannelContext(state), source, destination,
@@ -642,7 +642,7 @@ namespace AlsaVia.Net
 				throw new ArgumentNullException("outputStream", "Stream cannot be null.");
 			}
 			if (remoteOffset < 0) {
-				throw ArgumentErrorFactory.GetArgumentOutOfRangeException("remoteOffset", remoteOffset, "Argument is out of range of valid values.");
+				throw ArgumentErrors.ArgumentOutOfRange("remoteOffset", remoteOffset, "Argument is out of range of valid values.");
 			}
 			// A stream download has no file mode slot, so the channel context is the first
 			// argument.
@@ -658,7 +658,7 @@ namespace AlsaVia.Net
 				throw new ArgumentNullException("outputStream", "Stream cannot be null.");
 			}
 			if (remoteOffset < 0) {
-				throw ArgumentErrorFactory.GetArgumentOutOfRangeException("remoteOffset", remoteOffset, "Argument is out of range of valid values.");
+				throw ArgumentErrors.ArgumentOutOfRange("remoteOffset", remoteOffset, "Argument is out of range of valid values.");
 			}
 			return StartAsyncTyped<long>(this, SftpOperation.DownloadStream, state, new ChannelContext(state), source, destination,
 				remoteOffset, length, context);

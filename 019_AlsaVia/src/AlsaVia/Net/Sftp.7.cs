@@ -206,7 +206,7 @@ namespace AlsaVia.Net
 {
 			ValidateRemotePath(remotePath);
 			ValidateFileModeAccess(mode, access);
-			OpenFlags openFlags = 0;
+			SftpOpenFlags openFlags = 0;
 			bool truncate = false;
 			// FileMode is mapped onto open flags first and FileAccess is OR-ed in afterwards, so
 			// the mode switch must assign and the access switch must only add bits; reversing the
@@ -216,13 +216,13 @@ namespace AlsaVia.Net
 				// CreateNew pairs Create with Exclusive so the open fails when the remote file
 				// already exists, which matches the local FileMode meaning.
 				case FileMode.CreateNew:
-				openFlags = OpenFlags.Create | OpenFlags.Exclusive;
+				openFlags = SftpOpenFlags.Create | SftpOpenFlags.Exclusive;
 				break;
 				case FileMode.Create:
-				openFlags = OpenFlags.Create | OpenFlags.Truncate;
+				openFlags = SftpOpenFlags.Create | SftpOpenFlags.Truncate;
 				break;
 				case FileMode.OpenOrCreate:
-				openFlags = OpenFlags.Create;
+				openFlags = SftpOpenFlags.Create;
 				break;
 				// FileMode.Truncate sets no Truncate flag and no Create flag; the separate
 				// truncate value is passed through instead, so the file must already exist and is
@@ -233,28 +233,28 @@ namespace AlsaVia.Net
 				// Append also carries Create, so appending to a missing remote file creates it
 				// rather than failing.
 				case FileMode.Append:
-				openFlags = OpenFlags.Append | OpenFlags.Create;
+				openFlags = SftpOpenFlags.Append | SftpOpenFlags.Create;
 				break;
 				case FileMode.Open:
 				break;
 				// ValidateFileModeAccess has already run, so this branch only catches values
 				// outside the FileMode enumeration, such as a cast integer.
 				default:
-				throw ArgumentErrorFactory.CreateOutOfRange("mode", mode, "Argument is out of range of valid values.");
+				throw ArgumentErrors.ArgumentOutOfRange("mode", mode, "Argument is out of range of valid values.");
 			}
 			switch(access)
 			{
 				case FileAccess.Read:
-				openFlags |= OpenFlags.Read;
+				openFlags |= SftpOpenFlags.Read;
 				break;
 				case FileAccess.Write:
-				openFlags |= OpenFlags.Write;
+				openFlags |= SftpOpenFlags.Write;
 				break;
 				case FileAccess.ReadWrite:
-				openFlags |= OpenFlags.Read | OpenFlags.Write;
+				openFlags |= SftpOpenFlags.Read | SftpOpenFlags.Write;
 				break;
 				default:
-				throw ArgumentErrorFactory.CreateOutOfRange("access", access, "Argument is out of range of valid values.");
+				throw ArgumentErrors.ArgumentOutOfRange("access", access, "Argument is out of range of valid values.");
 			}
 			return BeginAsyncOperation(false, this, SftpOperation.GetStream, asyncCallback, asyncState, remotePath, openFlags, truncate, new ChannelContext(asyncState));
 		}
@@ -263,45 +263,45 @@ namespace AlsaVia.Net
 {
 			ValidateRemotePath(remotePath);
 			ValidateFileModeAccess(mode, access);
-			OpenFlags openFlags = 0;
+			SftpOpenFlags openFlags = 0;
 			bool truncate = false;
 			// This mapping must stay identical to the one in BeginOpenRemoteStream, or the Task
 			// and IAsyncResult forms would open the same path with different flags.
 			switch(mode)
 			{
 				case FileMode.CreateNew:
-				openFlags = OpenFlags.Create | OpenFlags.Exclusive;
+				openFlags = SftpOpenFlags.Create | SftpOpenFlags.Exclusive;
 				break;
 				case FileMode.Create:
-				openFlags = OpenFlags.Create | OpenFlags.Truncate;
+				openFlags = SftpOpenFlags.Create | SftpOpenFlags.Truncate;
 				break;
 				case FileMode.OpenOrCreate:
-				openFlags = OpenFlags.Create;
+				openFlags = SftpOpenFlags.Create;
 				break;
 				case FileMode.Truncate:
 				truncate = true;
 				break;
 				case FileMode.Append:
-				openFlags = OpenFlags.Append | OpenFlags.Create;
+				openFlags = SftpOpenFlags.Append | SftpOpenFlags.Create;
 				break;
 				case FileMode.Open:
 				break;
 				default:
-				throw ArgumentErrorFactory.CreateOutOfRange("mode", mode, "Argument is out of range of valid values.");
+				throw ArgumentErrors.ArgumentOutOfRange("mode", mode, "Argument is out of range of valid values.");
 			}
 			switch(access)
 			{
 				case FileAccess.Read:
-				openFlags |= OpenFlags.Read;
+				openFlags |= SftpOpenFlags.Read;
 				break;
 				case FileAccess.Write:
-				openFlags |= OpenFlags.Write;
+				openFlags |= SftpOpenFlags.Write;
 				break;
 				case FileAccess.ReadWrite:
-				openFlags |= OpenFlags.Read | OpenFlags.Write;
+				openFlags |= SftpOpenFlags.Read | SftpOpenFlags.Write;
 				break;
 				default:
-				throw ArgumentErrorFactory.CreateOutOfRange("access", access, "Argument is out of range of valid values.");
+				throw ArgumentErrors.ArgumentOutOfRange("access", access, "Argument is out of range of valid values.");
 			}
 			return StartAsyncTyped<Stream>(this, SftpOperation.GetStream, state, remotePath, openFlags, truncate, new ChannelContext(state));
 		}
@@ -353,11 +353,11 @@ namespace AlsaVia.Net
 			// An offset of zero with a length of -1 means the whole stream is sent from its
 			// current start, and Truncate drops any remote content that was longer than the new
 			// data.
-			return BeginUploadStream(OpenFlags.Truncate, remotePath, sourceStream, 0L, -1L, CreateTransferInfo(FileTransferType.UploadFile, remotePath, sourceStream), asyncCallback, asyncState);
+			return BeginUploadStream(SftpOpenFlags.Truncate, remotePath, sourceStream, 0L, -1L, CreateTransferInfo(FileTransferType.UploadFile, remotePath, sourceStream), asyncCallback, asyncState);
 		}
 		public Task<long> PutFileAsync(Stream sourceStream, string remotePath, object state = null)
 		{
-			return UploadStreamAsync(OpenFlags.Truncate, remotePath, sourceStream, 0L, -1L, CreateTransferInfo(FileTransferType.UploadFile, remotePath, sourceStream), state);
+			return UploadStreamAsync(SftpOpenFlags.Truncate, remotePath, sourceStream, 0L, -1L, CreateTransferInfo(FileTransferType.UploadFile, remotePath, sourceStream), state);
 		}
 	
 		internal IAsyncResult BeginPutFile(string localPath, string remotePath, AsyncCallback asyncCallback, object asyncState)
@@ -365,11 +365,11 @@ namespace AlsaVia.Net
 {
 			// The two zero offsets are the remote offset and the local offset, in that order, and
 			// -1 means the whole file is copied.
-			return BeginUpload(OpenFlags.Truncate, remotePath, localPath, 0L, 0L, -1L, CreateTransferInfo(FileTransferType.UploadFile, remotePath, localPath), asyncCallback, asyncState);
+			return BeginUpload(SftpOpenFlags.Truncate, remotePath, localPath, 0L, 0L, -1L, CreateTransferInfo(FileTransferType.UploadFile, remotePath, localPath), asyncCallback, asyncState);
 		}
 		public Task<long> PutFileAsync(string localPath, string remotePath, object state = null)
 		{
-			return UploadAsync2(OpenFlags.Truncate, remotePath, localPath, 0L, 0L, -1L, CreateTransferInfo(FileTransferType.UploadFile, remotePath, localPath), state);
+			return UploadAsync2(SftpOpenFlags.Truncate, remotePath, localPath, 0L, 0L, -1L, CreateTransferInfo(FileTransferType.UploadFile, remotePath, localPath), state);
 		}
 	
 		internal IAsyncResult BeginPutFile(Stream sourceStream, string remotePath, long remoteOffset, long length, AsyncCallback asyncCallback, object asyncState)
@@ -379,26 +379,26 @@ namespace AlsaVia.Net
 			// it off; with a positive offset the existing remote content before that offset must
 			// survive, so no Truncate flag is sent. For example, offset 0 gives Truncate, while
 			// offset 4096 gives no flags and the write starts at byte 4096 of the current file.
-			OpenFlags flags = remoteOffset > 0L || Settings.DisablePutFileZeroOffsetTruncate ? 0 : OpenFlags.Truncate;
+			SftpOpenFlags flags = remoteOffset > 0L || Settings.DisablePutFileZeroOffsetTruncate ? 0 : SftpOpenFlags.Truncate;
 			return BeginUploadStream(flags, remotePath, sourceStream, remoteOffset, length, CreateTransferInfo(FileTransferType.UploadFile, remotePath, sourceStream), asyncCallback, asyncState);
 		}
 		public Task<long> PutFileAsync(Stream sourceStream, string remotePath, long remoteOffset, long length, object state = null)
 		{
-			OpenFlags flags = remoteOffset > 0L || Settings.DisablePutFileZeroOffsetTruncate ? 0 : OpenFlags.Truncate;
+			SftpOpenFlags flags = remoteOffset > 0L || Settings.DisablePutFileZeroOffsetTruncate ? 0 : SftpOpenFlags.Truncate;
 			return UploadStreamAsync(flags, remotePath, sourceStream, remoteOffset, length, CreateTransferInfo(FileTransferType.UploadFile, remotePath, sourceStream), state);
 		}
 	
 		internal IAsyncResult BeginPutFile(string localPath, string remotePath, long localOffset, long remoteOffset, long length, AsyncCallback asyncCallback, object asyncState)
 		
 {
-			OpenFlags flags = remoteOffset > 0L || Settings.DisablePutFileZeroOffsetTruncate ? 0 : OpenFlags.Truncate;
+			SftpOpenFlags flags = remoteOffset > 0L || Settings.DisablePutFileZeroOffsetTruncate ? 0 : SftpOpenFlags.Truncate;
 			// The remote offset comes before the local offset here, the reverse of the public
 			// parameter order, so both must be kept in this order.
 			return BeginUpload(flags, remotePath, localPath, remoteOffset, localOffset, length, CreateTransferInfo(FileTransferType.UploadFile, remotePath, localPath), asyncCallback, asyncState);
 		}
 		public Task<long> PutFileAsync(string localPath, string remotePath, long localOffset, long remoteOffset, long length, object state = null)
 		{
-			OpenFlags flags = remoteOffset > 0L || Settings.DisablePutFileZeroOffsetTruncate ? 0 : OpenFlags.Truncate;
+			SftpOpenFlags flags = remoteOffset > 0L || Settings.DisablePutFileZeroOffsetTruncate ? 0 : SftpOpenFlags.Truncate;
 			// The offsets are reordered here in the same way as in BeginPutFile, with the remote
 			// offset first.
 			return UploadAsync2(flags, remotePath, localPath, remoteOffset, localOffset, length, CreateTransferInfo(FileTransferType.UploadFile, remotePath, localPath), state);

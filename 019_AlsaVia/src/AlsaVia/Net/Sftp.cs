@@ -757,7 +757,7 @@ namespace AlsaVia.Net {
 			}
 		}
 
-		internal void RaiseMultiFileTransferProgress(SftpMultiFileTransferOperation operation, TransferContext context, ChannelContext channelContext) {
+		internal void RaiseMultiFileTransferProgress(SftpBatchTransferOperation operation, TransferContext context, ChannelContext channelContext) {
 			if (this.HasBatchTransferProgressHandlers) {
 				SftpTransferProgressChangedEventArgs progress = new SftpTransferProgressChangedEventArgs(AlsaVia.FileSystem.FileTransferProgressState.None, context, 0L, 0);
 				this.RaiseEvent<SftpMultiFileTransferProgressEventArgs>(new AlsaVia.Threading.EventRaiser<SftpMultiFileTransferProgressEventArgs>(this.RaiseBatchTransferProgress), new SftpMultiFileTransferProgressEventArgs(operation, progress), channelContext);

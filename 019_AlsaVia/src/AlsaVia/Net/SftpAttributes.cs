@@ -15,7 +15,7 @@ namespace AlsaVia.Net
         /// <summary>
         /// Records which fields are present; only flagged fields are sent by WriteAttributes.
         /// </summary>
-        private ItemInfoFlags _flags;
+        private SftpAttributeFlags _flags;
         private long _size;
         private uint _uid;
         private uint _gid;
@@ -58,12 +58,12 @@ namespace AlsaVia.Net
         {
         }
 
-        internal SftpAttributes(SshDataReader reader, int version)
+        internal SftpAttributes(PacketReader reader, int version)
         {
             uint rawFlags = reader.ReadUInt32();
             // Bits not in this mask are dropped, so unknown flags from the server are never sent
             // back.
-            this._flags = (ItemInfoFlags)(rawFlags & 0x800001ff);
+            this._flags = (SftpAttributeFlags)(rawFlags & 0x800001ff);
             if (version >= 4)
             {
                 // Version 4 and later sends a type byte before the other fields; it is mapped to
@@ -87,24 +87,24 @@ namespace AlsaVia.Net
                 // can replace them.
                 this._permissions |= 0x180;
             }
-            if ((this._flags & ItemInfoFlags.Size) != 0)
+            if ((this._flags & SftpAttributeFlags.Size) != 0)
             {
                 this._size = reader.ReadInt64();
             }
             if (version >= 4)
             {
-                if ((this._flags & ItemInfoFlags.OwnerGroup) != 0)
+                if ((this._flags & SftpAttributeFlags.OwnerGroup) != 0)
                 {
                     this._user = reader.ReadString();
                     this._group = reader.ReadString();
                 }
             }
-            else if ((this._flags & ItemInfoFlags.UidGid) != 0)
+            else if ((this._flags & SftpAttributeFlags.UidGid) != 0)
             {
                 this._uid = reader.ReadUInt32();
                 this._gid = reader.ReadUInt32();
             }
-            if ((this._flags & ItemInfoFlags.Permissions) != 0)
+            if ((this._flags & SftpAttributeFlags.Permissions) != 0)
             {
                 uint permissions = reader.ReadUInt32();
                 // A permissions value with no type bits is merged into the type taken from the
@@ -120,41 +120,41 @@ namespace AlsaVia.Net
             }
             if (version >= 4)
             {
-                if ((this._flags & ItemInfoFlags.AccessTime) != 0)
+                if ((this._flags & SftpAttributeFlags.AccessTime) != 0)
                 {
                     long accessTime = reader.ReadInt64();
                     // 64-bit times are clamped into 0..uint.MaxValue; e.g. -5 becomes 0.
                     this._atime = (uint) Math.Max((double) 0.0, Math.Min((double) accessTime, (double) uint.MaxValue));
                     this._atimeSet = true;
                     // Sub-second parts are read only to keep the stream in step and then dropped.
-                    if ((this._flags & ItemInfoFlags.SubsecondTimes) != 0)
+                    if ((this._flags & SftpAttributeFlags.SubsecondTimes) != 0)
                     {
                         reader.ReadUInt32();
                     }
                 }
                 // The order access, create, modify has to match the wire layout.
-                if ((this._flags & ItemInfoFlags.CreateTime) != 0)
+                if ((this._flags & SftpAttributeFlags.CreateTime) != 0)
                 {
                     long createTime = reader.ReadInt64();
                     this._ctime = (uint) Math.Max((double) 0.0, Math.Min((double) createTime, (double) uint.MaxValue));
                     this._ctimeSet = true;
-                    if ((this._flags & ItemInfoFlags.SubsecondTimes) != 0)
+                    if ((this._flags & SftpAttributeFlags.SubsecondTimes) != 0)
                     {
                         reader.ReadUInt32();
                     }
                 }
-                if ((this._flags & ItemInfoFlags.ModifyTime) != 0)
+                if ((this._flags & SftpAttributeFlags.ModifyTime) != 0)
                 {
                     long modifyTime = reader.ReadInt64();
                     this._mtime = (uint) Math.Max((double) 0.0, Math.Min((double) modifyTime, (double) uint.MaxValue));
                     this._mtimeSet = true;
-                    if ((this._flags & ItemInfoFlags.SubsecondTimes) != 0)
+                    if ((this._flags & SftpAttributeFlags.SubsecondTimes) != 0)
                     {
                         reader.ReadUInt32();
                     }
                 }
             }
-            else if ((this._flags & ItemInfoFlags.AccessTime) != 0)
+            else if ((this._flags & SftpAttributeFlags.AccessTime) != 0)
             {
                 // Before version 4 a single flag covers both times, access first, then modify.
                 this._atime = reader.ReadUInt32();
@@ -162,18 +162,18 @@ namespace AlsaVia.Net
                 this._mtime = reader.ReadUInt32();
                 this._mtimeSet = true;
             }
-            if ((this._flags & ItemInfoFlags.Acl) != 0)
+            if ((this._flags & SftpAttributeFlags.Acl) != 0)
             {
                 // ACL and extended pairs are read only to move past them; their content is not
                 // kept.
-                reader.ReadBytes();
+                reader.ReadPrefixedBytes();
             }
-            if ((this._flags & ItemInfoFlags.Extended) != 0)
+            if ((this._flags & SftpAttributeFlags.Extended) != 0)
             {
                 for (uint i = reader.ReadUInt32(); i > 0; i--)
                 {
-                    reader.ReadBytes();
-                    reader.ReadBytes();
+                    reader.ReadPrefixedBytes();
+                    reader.ReadPrefixedBytes();
                 }
             }
         }
@@ -223,39 +223,39 @@ namespace AlsaVia.Net
             this._atime = (uint) (this._atime + ((long) span.TotalSeconds));
         }
 
-        internal void WriteAttributes(PacketStream stream, SftpVersionPacket versionPacket)
+        internal void WriteAttributes(PacketWriter stream, SftpVersionPacket versionPacket)
         {
             int version = versionPacket.Version;
-            ItemInfoFlags flags = this._flags;
+            SftpAttributeFlags flags = this._flags;
             if (version >= 4)
             {
-                if ((flags & ItemInfoFlags.AccessTime) != 0)
+                if ((flags & SftpAttributeFlags.AccessTime) != 0)
                 {
                     // In version 4 and later the old combined time flag becomes separate flags;
                     // access time is left out for servers marked NoAccessTime.
-                    flags &= ~ItemInfoFlags.AccessTime;
-                    flags |= ItemInfoFlags.ModifyTime;
+                    flags &= ~SftpAttributeFlags.AccessTime;
+                    flags |= SftpAttributeFlags.ModifyTime;
                     if (versionPacket.ServerVariant != ServerVariant.NoAccessTime)
                     {
-                        flags |= ItemInfoFlags.AccessTime;
+                        flags |= SftpAttributeFlags.AccessTime;
                     }
                 }
-                if ((flags & ItemInfoFlags.UidGid) != 0)
+                if ((flags & SftpAttributeFlags.UidGid) != 0)
                 {
                     // Numeric owner ids are sent as owner and group strings in version 4 and
                     // later.
-                    flags &= ~ItemInfoFlags.UidGid;
-                    flags |= ItemInfoFlags.OwnerGroup;
+                    flags &= ~SftpAttributeFlags.UidGid;
+                    flags |= SftpAttributeFlags.OwnerGroup;
                 }
             }
             else
             {
                 // Version 3 has no create time field.
-                flags &= ~ItemInfoFlags.CreateTime;
+                flags &= ~SftpAttributeFlags.CreateTime;
             }
             // The 0xbf mask clears bit 0x40 and every higher bit, so extended and later flags are
             // never sent.
-            SftpMessage.WriteUInt32(stream, (uint) flags & 0xbf);
+            BinarySerializable.WriteUInt32(stream, (uint) flags & 0xbf);
             if (version >= 4)
             {
                 ItemTypeCode typeCode;
@@ -277,68 +277,68 @@ namespace AlsaVia.Net
                         typeCode = ItemTypeCode.Unknown;
                         break;
                 }
-                SftpMessage.WriteByte(stream, (byte) typeCode);
+                BinarySerializable.WriteByte(stream, (byte) typeCode);
             }
-            if ((flags & ItemInfoFlags.Size) != 0)
+            if ((flags & SftpAttributeFlags.Size) != 0)
             {
-                SftpMessage.WriteInt64(stream, this._size);
+                BinarySerializable.WriteInt64(stream, this._size);
             }
             if (version >= 4)
             {
-                if ((flags & ItemInfoFlags.OwnerGroup) != 0)
+                if ((flags & SftpAttributeFlags.OwnerGroup) != 0)
                 {
                     // Names are used when set; otherwise the numeric ids are sent as decimal text.
                     if (this._user != null)
                     {
-                        SftpMessage.WriteString(stream, this._user);
+                        BinarySerializable.WriteString(stream, this._user);
                     }
                     else
                     {
-                        SftpMessage.WriteString(stream, this._uid.ToString());
+                        BinarySerializable.WriteString(stream, this._uid.ToString());
                     }
                     if (this._group != null)
                     {
-                        SftpMessage.WriteString(stream, this._group);
+                        BinarySerializable.WriteString(stream, this._group);
                     }
                     else
                     {
-                        SftpMessage.WriteString(stream, this._gid.ToString());
+                        BinarySerializable.WriteString(stream, this._gid.ToString());
                     }
                 }
             }
-            else if ((flags & ItemInfoFlags.UidGid) != 0)
+            else if ((flags & SftpAttributeFlags.UidGid) != 0)
             {
-                SftpMessage.WriteUInt32(stream, this._uid);
-                SftpMessage.WriteUInt32(stream, this._gid);
+                BinarySerializable.WriteUInt32(stream, this._uid);
+                BinarySerializable.WriteUInt32(stream, this._gid);
             }
-            if ((flags & ItemInfoFlags.Permissions) != 0)
+            if ((flags & SftpAttributeFlags.Permissions) != 0)
             {
-                SftpMessage.WriteUInt32(stream, this._permissions);
+                BinarySerializable.WriteUInt32(stream, this._permissions);
             }
             if (version >= 4)
             {
                 // Same field order as the reader: access, create, modify.
-                if ((flags & ItemInfoFlags.AccessTime) != 0)
+                if ((flags & SftpAttributeFlags.AccessTime) != 0)
                 {
-                    SftpMessage.WriteInt64(stream, this._atime);
+                    BinarySerializable.WriteInt64(stream, this._atime);
                 }
-                if ((flags & ItemInfoFlags.CreateTime) != 0)
+                if ((flags & SftpAttributeFlags.CreateTime) != 0)
                 {
-                    SftpMessage.WriteInt64(stream, this._ctime);
+                    BinarySerializable.WriteInt64(stream, this._ctime);
                 }
-                if ((flags & ItemInfoFlags.ModifyTime) != 0)
+                if ((flags & SftpAttributeFlags.ModifyTime) != 0)
                 {
-                    SftpMessage.WriteInt64(stream, this._mtime);
+                    BinarySerializable.WriteInt64(stream, this._mtime);
                 }
             }
-            else if ((flags & ItemInfoFlags.AccessTime) != 0)
+            else if ((flags & SftpAttributeFlags.AccessTime) != 0)
             {
-                SftpMessage.WriteUInt32(stream, this._atime);
-                SftpMessage.WriteUInt32(stream, this._mtime);
+                BinarySerializable.WriteUInt32(stream, this._atime);
+                BinarySerializable.WriteUInt32(stream, this._mtime);
             }
         }
 
-        internal ItemInfoFlags Flags
+        internal SftpAttributeFlags Flags
         {
             get
             {
@@ -355,7 +355,7 @@ namespace AlsaVia.Net
             set
             {
                 this._size = value;
-                this._flags |= ItemInfoFlags.Size;
+                this._flags |= SftpAttributeFlags.Size;
             }
         }
 
@@ -397,15 +397,15 @@ namespace AlsaVia.Net
             // Negative ids are rejected, because they are stored as uint.
             if (userId < 0)
             {
-                throw ArgumentErrorFactory.ArgumentOutOfRange("userId", userId, "Argument is out of range of valid values.");
+                throw ArgumentErrors.ArgumentOutOfRange("userId", userId, "Argument is out of range of valid values.");
             }
             if (groupId < 0)
             {
-                throw ArgumentErrorFactory.ArgumentOutOfRange("groupId", groupId, "Argument is out of range of valid values.");
+                throw ArgumentErrors.ArgumentOutOfRange("groupId", groupId, "Argument is out of range of valid values.");
             }
             this._uid = (uint) userId;
             this._gid = (uint) groupId;
-            this._flags |= ItemInfoFlags.UidGid;
+            this._flags |= SftpAttributeFlags.UidGid;
         }
 
         public void SetUserAndGroup(string user, string group)
@@ -420,7 +420,7 @@ namespace AlsaVia.Net
             }
             this._user = user;
             this._group = group;
-            this._flags |= ItemInfoFlags.OwnerGroup;
+            this._flags |= SftpAttributeFlags.OwnerGroup;
         }
 
         public SftpPermissions Permissions
@@ -435,7 +435,7 @@ namespace AlsaVia.Net
             {
                 // The whole value is stored, so any type bits already there are replaced.
                 this._permissions = (uint) value;
-                this._flags |= ItemInfoFlags.Permissions;
+                this._flags |= SftpAttributeFlags.Permissions;
             }
         }
 
@@ -471,7 +471,7 @@ namespace AlsaVia.Net
                 // Only years 1970 through 2099 are accepted, after converting to UTC.
                 if ((value.Year < 0x7b2) || (value.Year > 0x833))
                 {
-                    throw ArgumentErrorFactory.ArgumentOutOfRange("value", value, "Index is out of the bounds of an array.");
+                    throw ArgumentErrors.ArgumentOutOfRange("value", value, "Index is out of the bounds of an array.");
                 }
                 this._mtime = ToUnixTime(value);
                 this._mtimeSet = true;
@@ -479,7 +479,7 @@ namespace AlsaVia.Net
                 // one flag.
                 this._atime = ToUnixTime(value);
                 this._atimeSet = true;
-                this._flags |= ItemInfoFlags.AccessTime;
+                this._flags |= SftpAttributeFlags.AccessTime;
             }
         }
 
@@ -494,11 +494,11 @@ namespace AlsaVia.Net
                 value = value.ToUniversalTime();
                 if ((value.Year < 0x7b2) || (value.Year > 0x833))
                 {
-                    throw ArgumentErrorFactory.ArgumentOutOfRange("value", value, "Index is out of the bounds of an array.");
+                    throw ArgumentErrors.ArgumentOutOfRange("value", value, "Index is out of the bounds of an array.");
                 }
                 this._ctime = ToUnixTime(value);
                 this._ctimeSet = true;
-                this._flags |= ItemInfoFlags.CreateTime;
+                this._flags |= SftpAttributeFlags.CreateTime;
             }
         }
 

@@ -36,10 +36,10 @@ namespace AlsaVia.Net
 		private int _bufferedLength;
 		/// <summary>
 		/// Maps request id to this channel (plain request), a ChunkState (streamed read), or the
-		/// already received SftpMessage once its reply has been parked.
+		/// already received BinarySerializable once its reply has been parked.
 		/// </summary>
 		private readonly Hashtable _pending = new Hashtable();
-		private readonly PacketStream _packetStream;
+		private readonly PacketWriter _packetStream;
 		private int _lastRequestId;
 		private int _lastActivityTick;
 		private SftpVersionPacket _version;
@@ -66,7 +66,7 @@ namespace AlsaVia.Net
 			}
 			_client = client;
 			_encoding = encoding;
-			_packetStream = new PacketStream(encoding);
+			_packetStream = new PacketWriter(encoding);
 			// Version 4 is requested unless disabled; the server may answer with a lower version.
 			_requestedVersion = (client.Settings.DisableSftp4 ? 3 : 4);
 			_serverVariant = serverVariant;
@@ -99,7 +99,7 @@ namespace AlsaVia.Net
 					return;
 				}
 				_encoding = value;
-				_packetStream.Encoding = value;
+				_packetStream.TextEncoding = value;
 			}
 		}
 
@@ -140,7 +140,7 @@ namespace AlsaVia.Net
 		{
 			SftpInitPacket init = new SftpInitPacket(_requestedVersion);
 			SendMessage(init, context);
-			SftpMessage reply;
+			BinarySerializable reply;
 			// Called before any request is pending, so the first message must be the version
 			// reply; ReceiveMessage discards junk only while _version is still null.
 			ReceiveMessage(out reply);
@@ -216,11 +216,11 @@ namespace AlsaVia.Net
 			return detectedType;
 		}
 
-		public ByteBuffer OpenHandle(string path, OpenFlags flags, bool throwIfMissing, ChannelContext context)
+		public SftpHandle OpenHandle(string path, SftpOpenFlags flags, bool throwIfMissing, ChannelContext context)
 		{
 			uint requestId = NextRequestId();
 			OpenRequest request = new OpenRequest(requestId, path, flags, _version);
-			SftpMessage reply = ExecuteRequest(request, requestId, context);
+			BinarySerializable reply = ExecuteRequest(request, requestId, context);
 			SftpStatusPacket status = reply as SftpStatusPacket;
 			// Status code 2 is returned as null only when the caller tolerates a missing file; any
 			// other status throws in CheckReply.
@@ -230,14 +230,14 @@ namespace AlsaVia.Net
 			}
 			CheckReply(reply, typeof(SftpHandlePacket));
 			SftpHandlePacket handle = (SftpHandlePacket)reply;
-			return new ByteBuffer(handle.Handle);
+			return new SftpHandle(handle.Handle);
 		}
 
-		public ByteBuffer OpenDirectory(string path, bool throwOnError, out SftpStatusPacket status, ChannelContext context)
+		public SftpHandle OpenDirectory(string path, bool throwOnError, out SftpStatusPacket status, ChannelContext context)
 		{
 			uint requestId = NextRequestId();
 			SftpOpenDirPacket request = new SftpOpenDirPacket(requestId, path);
-			SftpMessage reply = ExecuteRequest(request, requestId, context);
+			BinarySerializable reply = ExecuteRequest(request, requestId, context);
 			status = (reply as SftpStatusPacket);
 			// Any status reply yields null here, and the status is handed back through the out
 			// parameter.
@@ -247,14 +247,14 @@ namespace AlsaVia.Net
 			}
 			CheckReply(reply, typeof(SftpHandlePacket));
 			SftpHandlePacket handle = (SftpHandlePacket)reply;
-			return new ByteBuffer(handle.Handle);
+			return new SftpHandle(handle.Handle);
 		}
 
-		public void CloseHandle(ByteBuffer handle, bool ignoreErrors, ChannelContext context)
+		public void CloseHandle(SftpHandle handle, bool ignoreErrors, ChannelContext context)
 		{
 			uint requestId = NextRequestId();
 			CloseRequest request = new CloseRequest(requestId, handle.Data);
-			SftpMessage reply;
+			BinarySerializable reply;
 			try
 			{
 				reply = ExecuteRequest(request, requestId, context);
@@ -272,11 +272,11 @@ namespace AlsaVia.Net
 			CheckReply(reply, null);
 		}
 
-		public byte[] ReadData(ByteBuffer handle, long offset, int length, ChannelContext context)
+		public byte[] ReadData(SftpHandle handle, long offset, int length, ChannelContext context)
 		{
 			uint requestId = NextRequestId();
 			ReadRequest request = new ReadRequest(requestId, handle.Data, offset, length);
-			SftpMessage reply = ExecuteRequest(request, requestId, context);
+			BinarySerializable reply = ExecuteRequest(request, requestId, context);
 			SftpStatusPacket status = reply as SftpStatusPacket;
 			// Status code 1 means end of file and is returned as null.
 			if (status != null && status.StatusCode == 1u)
@@ -288,7 +288,7 @@ namespace AlsaVia.Net
 			return data.Data;
 		}
 
-		public void BeginRead(ByteBuffer handle, long offset, int length, ChunkState chunk, ChannelContext context)
+		public void BeginRead(SftpHandle handle, long offset, int length, ChunkState chunk, ChannelContext context)
 		{
 			uint requestId = NextRequestId();
 			// The request id is stored in the chunk so ProcessDataReply can label the summary
@@ -304,7 +304,7 @@ namespace AlsaVia.Net
 		{
 			// Returns null on end of file, otherwise the byte count already written by
 			// ProcessDataReply.
-			SftpMessage reply = WaitForReply(requestId, false);
+			BinarySerializable reply = WaitForReply(requestId, false);
 			_client.LogReply(typeof(ReadRequest), reply, context);
 			SftpStatusPacket status = reply as SftpStatusPacket;
 			if (status != null && status.StatusCode == 1u)
@@ -316,15 +316,15 @@ namespace AlsaVia.Net
 			return data.DataLength;
 		}
 
-		public void WriteData(ByteBuffer handle, long offset, byte[] buffer, int index, int count, ChannelContext context)
+		public void WriteData(SftpHandle handle, long offset, byte[] buffer, int index, int count, ChannelContext context)
 		{
 			uint requestId = NextRequestId();
 			WriteRequest request = new WriteRequest(requestId, handle.Data, offset, buffer, index, count);
-			SftpMessage reply = ExecuteRequest(request, requestId, context);
+			BinarySerializable reply = ExecuteRequest(request, requestId, context);
 			CheckReply(reply, null);
 		}
 
-		public uint BeginWrite(ByteBuffer handle, long offset, byte[] buffer, int index, int count, ChannelContext context)
+		public uint BeginWrite(SftpHandle handle, long offset, byte[] buffer, int index, int count, ChannelContext context)
 		{
 			uint requestId = NextRequestId();
 			WriteRequest request = new WriteRequest(requestId, handle.Data, offset, buffer, index, count);
@@ -334,31 +334,31 @@ namespace AlsaVia.Net
 
 		public void EndWrite(uint requestId, ChannelContext context)
 		{
-			SftpMessage reply = WaitForReply(requestId, false);
+			BinarySerializable reply = WaitForReply(requestId, false);
 			_client.LogReply(typeof(WriteRequest), reply, context);
 			CheckReply(reply, null);
 		}
 
-		public SftpItem Stat(ByteBuffer handle, ItemInfoFlags flags, bool throwOnError, ChannelContext context)
+		public SftpItem Stat(SftpHandle handle, SftpAttributeFlags flags, bool throwOnError, ChannelContext context)
 		{
 			uint requestId = NextRequestId();
 			StatRequest request = new StatRequest(requestId, handle.Data, flags, _version.Version);
-			SftpMessage reply = ExecuteRequest(request, requestId, context);
+			BinarySerializable reply = ExecuteRequest(request, requestId, context);
 			SftpStatusPacket status = reply as SftpStatusPacket;
 			if (status != null && !throwOnError)
 			{
 				return null;
 			}
-			CheckReply(reply, typeof(SftpAttributesReply));
-			SftpAttributesReply attributes = (SftpAttributesReply)reply;
+			CheckReply(reply, typeof(AttributesReply));
+			AttributesReply attributes = (AttributesReply)reply;
 			return new SftpItem(null, null, attributes.Attributes);
 		}
 
-		public SftpItem StatPath(string path, bool followLinks, bool throwIfMissing, bool throwIfDenied, ItemInfoFlags flags, out SftpStatusPacket status, ChannelContext context)
+		public SftpItem StatPath(string path, bool followLinks, bool throwIfMissing, bool throwIfDenied, SftpAttributeFlags flags, out SftpStatusPacket status, ChannelContext context)
 		{
 			uint requestId = NextRequestId();
 			StatPathRequest request = new StatPathRequest(requestId, path, followLinks, flags, _version.Version);
-			SftpMessage reply = ExecuteRequest(request, requestId, context);
+			BinarySerializable reply = ExecuteRequest(request, requestId, context);
 			status = (reply as SftpStatusPacket);
 			if (status != null)
 			{
@@ -377,8 +377,8 @@ namespace AlsaVia.Net
 					return null;
 				}
 			}
-			CheckReply(reply, typeof(SftpAttributesReply));
-			SftpAttributesReply attributes = (SftpAttributesReply)reply;
+			CheckReply(reply, typeof(AttributesReply));
+			AttributesReply attributes = (AttributesReply)reply;
 			return new SftpItem(path, path, attributes.Attributes);
 		}
 
@@ -386,30 +386,30 @@ namespace AlsaVia.Net
 		{
 			uint requestId = NextRequestId();
 			SetStatPathRequest request = new SetStatPathRequest(requestId, path, attributes, _version);
-			SftpMessage reply = ExecuteRequest(request, requestId, context);
+			BinarySerializable reply = ExecuteRequest(request, requestId, context);
 			CheckReply(reply, null);
 		}
 
-		public void SetStat(ByteBuffer handle, SftpAttributes attributes, ChannelContext context)
+		public void SetStat(SftpHandle handle, SftpAttributes attributes, ChannelContext context)
 		{
 			uint requestId = NextRequestId();
 			SetStatRequest request = new SetStatRequest(requestId, handle.Data, attributes, _version);
-			SftpMessage reply = ExecuteRequest(request, requestId, context);
+			BinarySerializable reply = ExecuteRequest(request, requestId, context);
 			CheckReply(reply, null);
 		}
 
-		public SftpItem[] ReadDirectory(ByteBuffer handle, ChannelContext context)
+		public SftpItem[] ReadDirectory(SftpHandle handle, ChannelContext context)
 		{
 			uint requestId = NextRequestId();
 			ReadDirectoryRequest request = new ReadDirectoryRequest(requestId, handle.Data);
-			SftpMessage reply = ExecuteRequest(request, requestId, context);
+			BinarySerializable reply = ExecuteRequest(request, requestId, context);
 			SftpStatusPacket status = reply as SftpStatusPacket;
 			if (status != null && status.StatusCode == 1u)
 			{
 				return null;
 			}
-			CheckReply(reply, typeof(SftpNameReply));
-			SftpNameReply names = (SftpNameReply)reply;
+			CheckReply(reply, typeof(NameReply));
+			NameReply names = (NameReply)reply;
 			return names.Items;
 		}
 
@@ -417,7 +417,7 @@ namespace AlsaVia.Net
 		{
 			uint requestId = NextRequestId();
 			RemoveDirectoryRequest request = new RemoveDirectoryRequest(requestId, path);
-			SftpMessage reply = ExecuteRequest(request, requestId, context);
+			BinarySerializable reply = ExecuteRequest(request, requestId, context);
 			CheckReply(reply, null);
 		}
 
@@ -425,7 +425,7 @@ namespace AlsaVia.Net
 		{
 			uint requestId = NextRequestId();
 			SymlinkRequest request = new SymlinkRequest(requestId, path, _version);
-			SftpMessage reply = ExecuteRequest(request, requestId, context);
+			BinarySerializable reply = ExecuteRequest(request, requestId, context);
 			CheckReply(reply, null);
 		}
 
@@ -433,14 +433,14 @@ namespace AlsaVia.Net
 		{
 			uint requestId = NextRequestId();
 			SftpRemovePacket request = new SftpRemovePacket(requestId, path);
-			SftpMessage reply = ExecuteRequest(request, requestId, context);
+			BinarySerializable reply = ExecuteRequest(request, requestId, context);
 			CheckReply(reply, null);
 		}
 
 		public void Rename(string oldPath, string newPath, bool overwrite, ChannelContext context)
 		{
 			uint requestId = NextRequestId();
-			SftpMessage request;
+			BinarySerializable request;
 			if (overwrite && _posixRenameSupported)
 			{
 				request = new SftpPosixRenamePacket(requestId, oldPath, newPath);
@@ -449,7 +449,7 @@ namespace AlsaVia.Net
 			{
 				request = new SftpRenamePacket(requestId, oldPath, newPath);
 			}
-			SftpMessage reply = ExecuteRequest(request, requestId, context);
+			BinarySerializable reply = ExecuteRequest(request, requestId, context);
 			CheckReply(reply, null);
 		}
 
@@ -457,9 +457,9 @@ namespace AlsaVia.Net
 		{
 			uint requestId = NextRequestId();
 			RealPathRequest request = new RealPathRequest(requestId, path);
-			SftpMessage reply = ExecuteRequest(request, requestId, context);
-			CheckReply(reply, typeof(SftpNameReply));
-			SftpNameReply names = (SftpNameReply)reply;
+			BinarySerializable reply = ExecuteRequest(request, requestId, context);
+			CheckReply(reply, typeof(NameReply));
+			NameReply names = (NameReply)reply;
 			SftpItem[] items = names.Items;
 			// Exactly one name is required; zero or several items are a protocol violation.
 			if (items.Length != 1)
@@ -473,7 +473,7 @@ namespace AlsaVia.Net
 		{
 			uint requestId = NextRequestId();
 			PathRequest request = new PathRequest(requestId, path);
-			SftpMessage reply = ExecuteRequest(request, requestId, context);
+			BinarySerializable reply = ExecuteRequest(request, requestId, context);
 			SftpStatusPacket status = reply as SftpStatusPacket;
 			// Status 2 always yields null; status 4 yields null only when the caller does not
 			// require a link.
@@ -481,8 +481,8 @@ namespace AlsaVia.Net
 			{
 				return null;
 			}
-			CheckReply(reply, typeof(SftpNameReply));
-			SftpNameReply names = (SftpNameReply)reply;
+			CheckReply(reply, typeof(NameReply));
+			NameReply names = (NameReply)reply;
 			SftpItem[] items = names.Items;
 			if (items.Length != 1)
 			{
@@ -506,7 +506,7 @@ namespace AlsaVia.Net
 		public bool TryReceiveReply(uint requestId)
 		{
 			// Poll mode returns null instead of blocking when no reply is ready.
-			SftpMessage reply = WaitForReply(requestId, true);
+			BinarySerializable reply = WaitForReply(requestId, true);
 			if (reply == null)
 			{
 				return false;
@@ -519,7 +519,7 @@ namespace AlsaVia.Net
 		{
 			uint requestId = NextRequestId();
 			SftpExtendedRequest request = new SftpExtendedRequest(requestId, name, data, _revertSymlinkArguments);
-			SftpMessage reply = ExecuteRequest(request, requestId, context);
+			BinarySerializable reply = ExecuteRequest(request, requestId, context);
 			CheckReply(reply, null);
 		}
 
@@ -527,7 +527,7 @@ namespace AlsaVia.Net
 		/// A null expectedType accepts only a status reply with code 0; any non-zero status becomes
 		/// an SftpException carrying that status.
 		/// </summary>
-		private static void CheckReply(SftpMessage message, Type expectedType)
+		private static void CheckReply(BinarySerializable message, Type expectedType)
 		{
 			// With a null expectedType this never matches, so a status reply falls through to the
 			// checks below.
@@ -556,7 +556,7 @@ namespace AlsaVia.Net
 			}
 		}
 
-		private void SendMessage(SftpMessage message, ChannelContext context)
+		private void SendMessage(BinarySerializable message, ChannelContext context)
 		{
 			byte[] buffer;
 			int length;
@@ -569,7 +569,7 @@ namespace AlsaVia.Net
 				_packetStream.WriteByte(0);
 				_packetStream.WriteByte(0);
 				_packetStream.WriteByte(0);
-				message.WriteTo(_packetStream);
+				message.WriteContents(_packetStream);
 				buffer = _packetStream.GetBuffer();
 				length = (int)(_packetStream.Length - 4L);
 				buffer[0] = (byte)(length >> 24 & 255);
@@ -590,7 +590,7 @@ namespace AlsaVia.Net
 			_client.LogRequest(message, context);
 		}
 
-		private void SendRequest(SftpMessage request, uint requestId, ChunkState chunk, ChannelContext context)
+		private void SendRequest(BinarySerializable request, uint requestId, ChunkState chunk, ChannelContext context)
 		{
 			object entry;
 			lock (_pending.SyncRoot)
@@ -616,10 +616,10 @@ namespace AlsaVia.Net
 			}
 		}
 
-		private SftpMessage ExecuteRequest(SftpMessage request, uint requestId, ChannelContext context)
+		private BinarySerializable ExecuteRequest(BinarySerializable request, uint requestId, ChannelContext context)
 		{
 			SendRequest(request, requestId, null, context);
-			SftpMessage reply = WaitForReply(requestId, false);
+			BinarySerializable reply = WaitForReply(requestId, false);
 			_client.LogReply(request.GetType(), reply, context);
 			return reply;
 		}
@@ -628,7 +628,7 @@ namespace AlsaVia.Net
 		/// Only one thread reads the connection at a time; a reply for another pending id is stored
 		/// under that id, and the loop repeats until our reply arrives or the timeout passes.
 		/// </summary>
-		private SftpMessage WaitForReply(uint requestId, bool poll)
+		private BinarySerializable WaitForReply(uint requestId, bool poll)
 		{
 			int tickCount = Environment.TickCount;
 			while (true)
@@ -638,7 +638,7 @@ namespace AlsaVia.Net
 					lock (_pending.SyncRoot)
 					{
 						// Another thread may already have received and parked this reply.
-						SftpMessage stored = _pending[requestId] as SftpMessage;
+						BinarySerializable stored = _pending[requestId] as BinarySerializable;
 						if (stored != null)
 						{
 							_pending.Remove(requestId);
@@ -663,7 +663,7 @@ namespace AlsaVia.Net
 							return null;
 						}
 					}
-					SftpMessage reply;
+					BinarySerializable reply;
 					uint replyId = ReceiveMessage(out reply);
 					lock (_pending.SyncRoot)
 					{
@@ -675,7 +675,7 @@ namespace AlsaVia.Net
 						object entry = _pending[replyId];
 						// A missing entry or one that already holds a reply means the id was never
 						// sent or was answered twice.
-						if (entry == null || entry is SftpMessage)
+						if (entry == null || entry is BinarySerializable)
 						{
 							throw new SftpException("Reply for an unknown request was received.", SftpExceptionStatus.ServerProtocolViolation);
 						}
@@ -738,7 +738,7 @@ namespace AlsaVia.Net
 			return value;
 		}
 
-		private uint ReceiveMessage(out SftpMessage message)
+		private uint ReceiveMessage(out BinarySerializable message)
 		{
 			while (true)
 			{
@@ -791,10 +791,10 @@ namespace AlsaVia.Net
 									message = new SftpDataPacket(_receiveBuffer, 4, packetLength - 4, _encoding);
 									break;
 								case 104:
-									message = new SftpNameReply(_receiveBuffer, 4, packetLength - 4, _encoding, _version.Version, _forceUtf8);
+									message = new NameReply(_receiveBuffer, 4, packetLength - 4, _encoding, _version.Version, _forceUtf8);
 									break;
 								case 105:
-									message = new SftpAttributesReply(_receiveBuffer, 4, packetLength - 4, _encoding, _version.Version);
+									message = new AttributesReply(_receiveBuffer, 4, packetLength - 4, _encoding, _version.Version);
 									break;
 								case 2:
 									message = new SftpVersionPacket(_receiveBuffer, 4, packetLength - 4, _encoding);
@@ -834,7 +834,7 @@ namespace AlsaVia.Net
 		/// Writes a data reply straight to the chunk's stream and returns an SftpDataPacket that
 		/// holds only the id and length; stream failures are stored in chunk.Error, not thrown.
 		/// </summary>
-		private SftpMessage ProcessDataReply(ChunkState chunk, byte[] buffer, int offset, int count)
+		private BinarySerializable ProcessDataReply(ChunkState chunk, byte[] buffer, int offset, int count)
 		{
 			if (count < 9)
 			{

@@ -4,13 +4,13 @@ using System.IO;
 namespace AlsaVia.Net
 {
     /// <summary>
-    /// Holds a reference to the array it is given; the array is not copied.
+    /// An SFTP file or directory handle. Holds a reference to the array it is given; the array is not copied.
     /// </summary>
-    internal class ByteBuffer
+    internal class SftpHandle
     {
         private byte[] data;
 
-        public ByteBuffer(byte[] data)
+        public SftpHandle(byte[] data)
         {
             this.data = data;
         }

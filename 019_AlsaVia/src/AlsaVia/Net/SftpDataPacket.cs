@@ -8,7 +8,7 @@ namespace AlsaVia.Net
     /// <summary>
     ///     SSH_FXP_DATA
     /// </summary>
-    internal class SftpDataPacket : SftpMessage
+    internal class SftpDataPacket : BinarySerializable
     {
         // Fields
         private uint _requestId;
@@ -27,14 +27,14 @@ namespace AlsaVia.Net
         /// </summary>
         public SftpDataPacket(byte[] buffer, int offset, int length, Encoding encoding)
         {
-            SshDataReader reader = new SshDataReader(buffer, offset, length, encoding);
+            PacketReader reader = new PacketReader(buffer, offset, length, encoding);
             byte num = reader.ReadByte();
             if (num != 0x67)
             {
                 throw new InvalidOperationException("Invalid message.");
             }
             this._requestId = reader.ReadUInt32();
-            this._data = reader.ReadBinary();
+            this._data = reader.ReadPrefixedBytes();
             this._dataLength = this._data.Length;
         }
 

@@ -152,15 +152,15 @@ namespace AlsaVia.Net
     {
       get { return Data["LocalPath"] as string; }
     }
-    public SftpMultiFileTransferProblemType ProblemType
+    public SftpBatchTransferProblemType ProblemType
     {
       get
       {
         object transferProblemType=Data["ProblemType"];
         // Stored as FileTransferIssueType and converted by numeric value; a missing value gives
         // None.
-        return transferProblemType is FileTransferIssueType? (SftpMultiFileTransferProblemType)transferProblemType:
-            SftpMultiFileTransferProblemType.None;
+        return transferProblemType is FileTransferIssueType? (SftpBatchTransferProblemType)transferProblemType:
+            default(SftpBatchTransferProblemType);
       }
     }
     /// <summary>

@@ -16,7 +16,7 @@ namespace AlsaVia.Net
 			get
 			{
 				CheckDisposed();
-				return (flags & OpenFlags.Read) != 0;
+				return (flags & SftpOpenFlags.Read) != 0;
 			}
 		}
 
@@ -27,7 +27,7 @@ namespace AlsaVia.Net
 				CheckDisposed();
 				// Append mode makes the stream non-seekable. Length, Position, Seek and SetLength
 				// then throw.
-				return (flags & OpenFlags.Append) == 0;
+				return (flags & SftpOpenFlags.Append) == 0;
 			}
 		}
 
@@ -36,7 +36,7 @@ namespace AlsaVia.Net
 			get
 			{
 				CheckDisposed();
-				return (flags & OpenFlags.Write) != 0;
+				return (flags & SftpOpenFlags.Write) != 0;
 			}
 		}
 
@@ -51,12 +51,12 @@ namespace AlsaVia.Net
 			get
 			{
 				CheckDisposed();
-				if ((flags & OpenFlags.Append) != 0)
+				if ((flags & SftpOpenFlags.Append) != 0)
 				{
 					throw new InvalidOperationException("Stream is not seekable.");
 				}
 				// Each call asks the server for the size, which costs a round trip.
-				return channel.Stat(handle, ItemInfoFlags.Bit1, true, null).Length;
+				return channel.Stat(handle, SftpAttributeFlags.Size, true, null).Length;
 			}
 		}
 
@@ -65,7 +65,7 @@ namespace AlsaVia.Net
 			get
 			{
 				CheckDisposed();
-				if ((flags & OpenFlags.Append) != 0)
+				if ((flags & SftpOpenFlags.Append) != 0)
 				{
 					throw new InvalidOperationException("Stream is not seekable.");
 				}
@@ -87,17 +87,17 @@ namespace AlsaVia.Net
 			}
 			if (offset < 0)
 			{
-				throw ArgumentErrorFactory.CreateArgumentOutOfRange("offset", offset, "Argument is out of range of valid values.");
+				throw ArgumentErrors.ArgumentOutOfRange("offset", offset, "Argument is out of range of valid values.");
 			}
 			if (count < 0)
 			{
-				throw ArgumentErrorFactory.CreateArgumentOutOfRange("count", count, "Argument is out of range of valid values.");
+				throw ArgumentErrors.ArgumentOutOfRange("count", count, "Argument is out of range of valid values.");
 			}
 			if (buffer.Length - offset < count)
 			{
 				throw new ArgumentException("Invalid offset.");
 			}
-			if ((flags & OpenFlags.Read) == 0)
+			if ((flags & SftpOpenFlags.Read) == 0)
 			{
 				throw new InvalidOperationException("Stream is not readable.");
 			}
@@ -125,7 +125,7 @@ namespace AlsaVia.Net
 		public override long Seek(long offset, SeekOrigin origin)
 		{
 			CheckDisposed();
-			if ((flags & OpenFlags.Append) != 0)
+			if ((flags & SftpOpenFlags.Append) != 0)
 			{
 				throw new InvalidOperationException("Stream is not seekable.");
 			}
@@ -143,7 +143,7 @@ namespace AlsaVia.Net
 				newPosition = this.Length + offset;
 				break;
 			default:
-				throw ArgumentErrorFactory.CreateArgumentOutOfRange("origin", origin, "Argument is out of range of valid values.");
+				throw ArgumentErrors.ArgumentOutOfRange("origin", origin, "Argument is out of range of valid values.");
 			}
 			if (newPosition < 0L)
 			{
@@ -156,11 +156,11 @@ namespace AlsaVia.Net
 		public override void SetLength(long value)
 		{
 			CheckDisposed();
-			if ((flags & OpenFlags.Append) != 0)
+			if ((flags & SftpOpenFlags.Append) != 0)
 			{
 				throw new InvalidOperationException("Stream is not seekable.");
 			}
-			if ((flags & OpenFlags.Write) == 0)
+			if ((flags & SftpOpenFlags.Write) == 0)
 			{
 				throw new InvalidOperationException("Stream is not writable.");
 			}
@@ -180,17 +180,17 @@ namespace AlsaVia.Net
 			}
 			if (offset < 0)
 			{
-				throw ArgumentErrorFactory.CreateArgumentOutOfRange("offset", offset, "Argument is out of range of valid values.");
+				throw ArgumentErrors.ArgumentOutOfRange("offset", offset, "Argument is out of range of valid values.");
 			}
 			if (count < 0)
 			{
-				throw ArgumentErrorFactory.CreateArgumentOutOfRange("count", count, "Argument is out of range of valid values.");
+				throw ArgumentErrors.ArgumentOutOfRange("count", count, "Argument is out of range of valid values.");
 			}
 			if (buffer.Length - offset < count)
 			{
 				throw new ArgumentException("Invalid offset.");
 			}
-			if ((flags & OpenFlags.Write) == 0)
+			if ((flags & SftpOpenFlags.Write) == 0)
 			{
 				throw new InvalidOperationException("Stream is not writable.");
 			}
@@ -206,7 +206,7 @@ namespace AlsaVia.Net
 			}
 		}
 
-		internal SftpFileStream(SftpChannel channel, ByteBuffer handle, OpenFlags flags)
+		internal SftpFileStream(SftpChannel channel, SftpHandle handle, SftpOpenFlags flags)
 		{
 			if (channel == null)
 			{
@@ -247,16 +247,16 @@ namespace AlsaVia.Net
 		/// </summary>
 		internal void InitializeLength()
 		{
-			position = channel.Stat(handle, ItemInfoFlags.Bit1, true, null).Length;
-			flags |= OpenFlags.Append;
+			position = channel.Stat(handle, SftpAttributeFlags.Size, true, null).Length;
+			flags |= SftpOpenFlags.Append;
 		}
 
 		private readonly SftpChannel channel;
 
 		private long position;
 
-		private ByteBuffer handle;
+		private SftpHandle handle;
 
-		private OpenFlags flags;
+		private SftpOpenFlags flags;
 	}
 }

@@ -8,7 +8,7 @@ namespace AlsaVia.Net
     /// <summary>
     ///     SSH_FXP_HANDLE
     /// </summary>
-    internal class SftpHandlePacket : SftpMessage
+    internal class SftpHandlePacket : BinarySerializable
     {
         // Fields
         private uint _requestId;
@@ -17,14 +17,14 @@ namespace AlsaVia.Net
         // Methods
         public SftpHandlePacket(byte[] buffer, int offset, int length, Encoding encoding)
         {
-            SshDataReader reader = new SshDataReader(buffer, offset, length, encoding);
+            PacketReader reader = new PacketReader(buffer, offset, length, encoding);
             byte num = reader.ReadByte();
             if (num != 0x66)
             {
                 throw new InvalidOperationException("Invalid message.");
             }
             this._requestId = reader.ReadUInt32();
-            this._handle = reader.ReadBinary();
+            this._handle = reader.ReadPrefixedBytes();
         }
 
         // Properties
@@ -49,7 +49,7 @@ namespace AlsaVia.Net
         {
             CultureInfo invariantCulture = CultureInfo.InvariantCulture;
             string format = "SSH_FXP_HANDLE ({0}, 0x{1})";
-            object[] args = new object[] { this._requestId, SftpMessage.ToHex(this._handle) };
+            object[] args = new object[] { this._requestId, BinarySerializable.ToHexStringTrimmed(this._handle) };
             return string.Format(invariantCulture, format, args);
         }
     }

@@ -6,7 +6,7 @@ namespace AlsaVia.Net
     /// <summary>
     ///     SSH_FXP_INIT
     /// </summary>
-    internal class SftpInitPacket : SftpMessage
+    internal class SftpInitPacket : BinarySerializable
     {
         // Fields
         private readonly uint _version;
@@ -17,12 +17,12 @@ namespace AlsaVia.Net
             this._version = (uint) version;
         }
 
-        public override void WriteTo(PacketStream stream)
+        public override void WriteContents(PacketWriter stream)
         {
             // Message type 1 (SSH_FXP_INIT) followed by the client's protocol version. It has no
             // request id.
-            SftpMessage.WriteByte(stream, 1);
-            SftpMessage.WriteUInt32(stream, this._version);
+            BinarySerializable.WriteByte(stream, 1);
+            BinarySerializable.WriteUInt32(stream, this._version);
         }
 
         public override string ToString()

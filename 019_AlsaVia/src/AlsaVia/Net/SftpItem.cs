@@ -40,7 +40,7 @@ namespace AlsaVia.Net
         /// long listing name, then the attribute block. The path starts out equal to the bare
         /// filename until a caller resolves it.
         /// </summary>
-        internal SftpItem(SshDataReader data, int version, bool utf8names)
+        internal SftpItem(PacketReader data, int version, bool utf8names)
         {
             _path = _filename = data.ReadString();
             // Only versions 1 to 3 carry the long name. When utf8names is set it is read with the
@@ -114,25 +114,25 @@ namespace AlsaVia.Net
                 throw new ArgumentException("String cannot have zero length.", "filename");
 
             if (size < 0)
-                throw ArgumentErrorFactory.CreateArgumentOutOfRangeException("size", size, "Argument is out of range of valid values.");
+                throw ArgumentErrors.ArgumentOutOfRange("size", size, "Argument is out of range of valid values.");
 
             if (!Enum.IsDefined(typeof(SftpItemType), type))
-                throw ArgumentErrorFactory.CreateArgumentOutOfRangeException("type", type, "Argument is out of range of valid values.");
+                throw ArgumentErrors.ArgumentOutOfRange("type", type, "Argument is out of range of valid values.");
 
             // Times are converted to UTC before the range check, so a local time near a year
             // boundary can pass or fail depending on its offset. Only years 1970 through 2099 are
             // accepted, and a null time skips the check.
             var utcAccessed = accessed?.ToUniversalTime();
             if (utcAccessed.HasValue && (utcAccessed.Value.Year < 1970 || utcAccessed.Value.Year > 2099))
-                throw ArgumentErrorFactory.CreateArgumentOutOfRangeException("accessed", utcAccessed, "Index is out of the bounds of an array.");
+                throw ArgumentErrors.ArgumentOutOfRange("accessed", utcAccessed, "Index is out of the bounds of an array.");
 
             var utcModified = modified?.ToUniversalTime();
             if (utcModified.HasValue && (utcModified.Value.Year < 1970 || utcModified.Value.Year > 2099))
-                throw ArgumentErrorFactory.CreateArgumentOutOfRangeException("modified", utcModified, "Index is out of the bounds of an array.");
+                throw ArgumentErrors.ArgumentOutOfRange("modified", utcModified, "Index is out of the bounds of an array.");
 
             var utcCreated = created?.ToUniversalTime();
             if (utcCreated.HasValue && (utcCreated.Value.Year < 1970 || utcCreated.Value.Year > 2099))
-                throw ArgumentErrorFactory.CreateArgumentOutOfRangeException("created", utcCreated, "Index is out of the bounds of an array.");
+                throw ArgumentErrors.ArgumentOutOfRange("created", utcCreated, "Index is out of the bounds of an array.");
 
             _path = path;
             _filename = filename;
@@ -492,7 +492,7 @@ namespace AlsaVia.Net
         /// <summary>
         /// Workaround for the WS_FTP SFTPv3 server encoding bug.
         /// </summary>
-        private static string ReadUtf8String(SshDataReader message)
+        private static string ReadUtf8String(PacketReader message)
         {
             // Reads a string whose length prefix counts characters rather than bytes. The loop
             // walks one UTF-8 sequence per character to find the real byte length, then decodes

@@ -56,7 +56,7 @@ namespace AlsaVia.Net
         /// </summary>
         public new IEnumerator<SftpItem> GetEnumerator()
         {
-            return EnumeratorAdapters.WrapEnumerator<SftpItem>(base.GetEnumerator());
+            return EnumeratorAdapters.AsGenericEnumerator<SftpItem>(base.GetEnumerator());
         }
 
         /// <summary>
@@ -147,7 +147,7 @@ namespace AlsaVia.Net
             if (collection == null)
                 throw new ArgumentNullException("collection");
 
-            base.AddRange(EnumeratorAdapters.WrapEnumerable<FileItem>(collection));
+            base.AddRange(EnumeratorAdapters.AsGenericEnumerable<FileItem>(collection));
         }
 
         /// <summary>

@@ -4,7 +4,7 @@ using AlsaVia.FileSystem;
 namespace AlsaVia.Net
 {
 	/// <summary>
-	/// Adapter over FileProblemArgs that exposes its reactions as SftpMultiFileTransferAction
+	/// Adapter over FileProblemArgs that exposes its reactions as SftpBatchTransferAction
 	/// values; the two enums are cast directly, so their numeric values must match.
 	/// </summary>
 	[Serializable]
@@ -32,7 +32,7 @@ namespace AlsaVia.Net
 		/// or <b>SftpTransferState.None</b> if direction of the transfer is not defined
 		/// (e.g. the transfer as aborted before it could have been started).
 		/// </value>
-		/// <seealso cref="SftpMultiFileTransferProblemType" />
+		/// <seealso cref="SftpBatchTransferProblemType" />
 		public SftpTransferState State
 		{
 			get
@@ -58,7 +58,7 @@ namespace AlsaVia.Net
 		/// <value>
 		/// Always returns valid <see cref="AlsaVia.Net.SftpMultiFileTransferException" />.
 		/// </value>
-		/// <seealso cref="SftpMultiFileTransferProblemType" />
+		/// <seealso cref="SftpBatchTransferProblemType" />
 		public SftpMultiFileTransferException Exception
 		{
 			get
@@ -198,13 +198,13 @@ namespace AlsaVia.Net
 		/// Gets type of problem that occured.
 		/// </summary>
 		/// <value>
-		/// One of the <see cref="AlsaVia.Net.SftpMultiFileTransferProblemType" /> values
+		/// One of the <see cref="AlsaVia.Net.SftpBatchTransferProblemType" /> values
 		/// identifying the exact problem that occured. Note that this property simply returns
 		/// value of <see cref="AlsaVia.Net.SftpMultiFileTransferException.ProblemType" />
 		/// of <see cref="Exception" /> property.
 		/// </value>
-		/// <seealso cref="SftpMultiFileTransferProblemType" />
-		public SftpMultiFileTransferProblemType ProblemType
+		/// <seealso cref="SftpBatchTransferProblemType" />
+		public SftpBatchTransferProblemType ProblemType
 		{
 			get
 			{
@@ -217,18 +217,18 @@ namespace AlsaVia.Net
 		/// Gets a bitwise combination of possible action values for the problematic file transfer.
 		/// </summary>
 		/// <value>
-		/// A bitwise combination of <see cref="AlsaVia.Net.SftpMultiFileTransferAction" /> values
+		/// A bitwise combination of <see cref="AlsaVia.Net.SftpBatchTransferAction" /> values
 		/// identifying possible actions that may be taken when the problem has been detected.
 		/// </value>
-		/// <seealso cref="SftpMultiFileTransferAction" />
+		/// <seealso cref="SftpBatchTransferAction" />
 		/// <seealso cref="IsActionPossible" />
 		/// <seealso cref="Action" />
-		public SftpMultiFileTransferAction PossibleActions
+		public SftpBatchTransferAction PossibleActions
 		{
 			get
 			{
 				// Bit 0x100 is cleared from the reactions before they are exposed as actions.
-				return (SftpMultiFileTransferAction)((int)_args.PossibleReactions & ~0x100);
+				return (SftpBatchTransferAction)((int)_args.PossibleReactions & ~0x100);
 			}
 		}
 
@@ -237,16 +237,16 @@ namespace AlsaVia.Net
 		/// </summary>
 		///
 		/// <value>
-		/// One of the <see cref="AlsaVia.Net.SftpMultiFileTransferAction" /> values identifying action
+		/// One of the <see cref="AlsaVia.Net.SftpBatchTransferAction" /> values identifying action
 		/// that SFTP will take when the problem has been detected. Always make sure the action is possible in
 		/// the particular case (you can check it e.g. by invoking <see cref="IsActionPossible" /> method or
 		/// accessing <see cref="PossibleActions" /> property).
 		/// </value>
-		public SftpMultiFileTransferAction Action
+		public SftpBatchTransferAction Action
 		{
 			get
 			{
-				return (SftpMultiFileTransferAction)_args.Reaction;
+				return (SftpBatchTransferAction)_args.Reaction;
 			}
 			set
 			{
@@ -259,12 +259,12 @@ namespace AlsaVia.Net
 
 		/// <summary>
 		/// Gets or sets name for which the file with the problem will be saved in the case of using
-		/// <see cref="SftpMultiFileTransferAction.SaveAs" /> <see cref="Action" />.
+		/// <see cref="SftpBatchTransferAction.Rename" /> <see cref="Action" />.
 		/// </summary>
 		/// <value>
 		/// Name for which a file that caused the problem will be saved in the case of using
-		/// <see cref="SftpMultiFileTransferAction.SaveAs" /> <see cref="Action" />. This value must not be
-		/// <b>null</b> if <b>AlsaVia.Net.SftpMultiFileTransferAction.SaveAs</b> <see cref="Action" /> is chosen.
+		/// <see cref="SftpBatchTransferAction.Rename" /> <see cref="Action" />. This value must not be
+		/// <b>null</b> if <b>AlsaVia.Net.SftpBatchTransferAction.Rename</b> <see cref="Action" /> is chosen.
 		/// </value>
 		public string NewName
 		{
@@ -286,7 +286,7 @@ namespace AlsaVia.Net
 		/// </summary>
 		///
 		/// <param name="action">
-		/// <see cref="AlsaVia.Net.SftpMultiFileTransferAction" /> action to test.
+		/// <see cref="AlsaVia.Net.SftpBatchTransferAction" /> action to test.
 		/// </param>
 		/// <returns>
 		/// <b>true</b> if the specified action is possible; otherwise, <b>false</b>.
@@ -294,8 +294,8 @@ namespace AlsaVia.Net
 		///
 		/// <seealso cref="Action" />
 		/// <seealso cref="PossibleActions" />
-		/// <seealso cref="AlsaVia.Net.SftpMultiFileTransferAction" />
-		public bool IsActionPossible(SftpMultiFileTransferAction action)
+		/// <seealso cref="AlsaVia.Net.SftpBatchTransferAction" />
+		public bool IsActionPossible(SftpBatchTransferAction action)
 		{
 			return _args.IsReactionPossible((BatchProblemReactions)action);
 		}

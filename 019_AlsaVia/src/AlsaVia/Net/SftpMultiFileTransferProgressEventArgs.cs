@@ -13,9 +13,9 @@ namespace AlsaVia.Net
     public class SftpMultiFileTransferProgressEventArgs : EventArgs
     {
         private FileTransferProgressEventArgs _args;
-        private SftpMultiFileTransferOperation _step;
+        private SftpBatchTransferOperation _step;
 
-        internal SftpMultiFileTransferProgressEventArgs(SftpMultiFileTransferOperation operation, FileTransferProgressEventArgs args)
+        internal SftpMultiFileTransferProgressEventArgs(SftpBatchTransferOperation operation, FileTransferProgressEventArgs args)
         {
             _args = args;
             _step = operation;
@@ -38,7 +38,7 @@ namespace AlsaVia.Net
             }
         }
 
-        public SftpMultiFileTransferOperation Operation
+        public SftpBatchTransferOperation Operation
         {
             get
             {

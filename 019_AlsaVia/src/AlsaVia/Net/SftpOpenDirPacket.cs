@@ -6,7 +6,7 @@ namespace AlsaVia.Net
     /// <summary>
     ///     SSH_FXP_OPENDIR
     /// </summary>
-    internal class SftpOpenDirPacket : SftpMessage
+    internal class SftpOpenDirPacket : BinarySerializable
     {
         // Fields
         private uint _requestId;
@@ -19,12 +19,12 @@ namespace AlsaVia.Net
             this._path = path;
         }
 
-        public override void WriteTo(PacketStream stream)
+        public override void WriteContents(PacketWriter stream)
         {
             // Type 11 (SSH_FXP_OPENDIR): request id, then the directory path.
-            SftpMessage.WriteByte(stream, 11);
-            SftpMessage.WriteUInt32(stream, this._requestId);
-            SftpMessage.WriteString(stream, this._path);
+            BinarySerializable.WriteByte(stream, 11);
+            BinarySerializable.WriteUInt32(stream, this._requestId);
+            BinarySerializable.WriteString(stream, this._path);
         }
 
         public override string ToString()

@@ -6,7 +6,7 @@ namespace AlsaVia.Net
     /// <summary>
     ///     SSH_FXP_EXTENDED
     /// </summary>
-    internal class SftpPosixRenamePacket : SftpMessage
+    internal class SftpPosixRenamePacket : BinarySerializable
     {
         // Fields
         public const string ExtensionName = "posix-rename@openssh.com";
@@ -22,15 +22,15 @@ namespace AlsaVia.Net
             this._newPath = newPath;
         }
 
-        public override void WriteTo(PacketStream stream)
+        public override void WriteContents(PacketWriter stream)
         {
             // Type 200 (SSH_FXP_EXTENDED): request id, extension name, then old and new paths. The
             // name sent here must match ExtensionName.
-            SftpMessage.WriteByte(stream, 200);
-            SftpMessage.WriteUInt32(stream, this._requestId);
-            SftpMessage.WriteString(stream, "posix-rename@openssh.com");
-            SftpMessage.WriteString(stream, this._oldPath);
-            SftpMessage.WriteString(stream, this._newPath);
+            BinarySerializable.WriteByte(stream, 200);
+            BinarySerializable.WriteUInt32(stream, this._requestId);
+            BinarySerializable.WriteString(stream, "posix-rename@openssh.com");
+            BinarySerializable.WriteString(stream, this._oldPath);
+            BinarySerializable.WriteString(stream, this._newPath);
         }
 
         public override string ToString()

@@ -6,7 +6,7 @@ namespace AlsaVia.Net
     /// <summary>
     ///     SSH_FXP_REMOVE
     /// </summary>
-    internal class SftpRemovePacket : SftpMessage
+    internal class SftpRemovePacket : BinarySerializable
     {
         // Fields
         private uint _requestId;
@@ -19,12 +19,12 @@ namespace AlsaVia.Net
             this._path = path;
         }
 
-        public override void WriteTo(PacketStream stream)
+        public override void WriteContents(PacketWriter stream)
         {
             // Type 13 (SSH_FXP_REMOVE): request id, then the path of the file to delete.
-            SftpMessage.WriteByte(stream, 13);
-            SftpMessage.WriteUInt32(stream, this._requestId);
-            SftpMessage.WriteString(stream, this._path);
+            BinarySerializable.WriteByte(stream, 13);
+            BinarySerializable.WriteUInt32(stream, this._requestId);
+            BinarySerializable.WriteString(stream, this._path);
         }
 
         public override string ToString()

@@ -6,7 +6,7 @@ namespace AlsaVia.Net
     /// <summary>
     ///     SSH_FXP_RENAME
     /// </summary>
-    internal class SftpRenamePacket : SftpMessage
+    internal class SftpRenamePacket : BinarySerializable
     {
         // Fields
         private uint _requestId;
@@ -21,14 +21,14 @@ namespace AlsaVia.Net
             this._newPath = newPath;
         }
 
-        public override void WriteTo(PacketStream stream)
+        public override void WriteContents(PacketWriter stream)
         {
             // Type 18 (0x12, SSH_FXP_RENAME): the old path is written before the new one, in that
             // order.
-            SftpMessage.WriteByte(stream, 0x12);
-            SftpMessage.WriteUInt32(stream, this._requestId);
-            SftpMessage.WriteString(stream, this._oldPath);
-            SftpMessage.WriteString(stream, this._newPath);
+            BinarySerializable.WriteByte(stream, 0x12);
+            BinarySerializable.WriteUInt32(stream, this._requestId);
+            BinarySerializable.WriteString(stream, this._oldPath);
+            BinarySerializable.WriteString(stream, this._newPath);
         }
 
         public override string ToString()

@@ -190,19 +190,19 @@ namespace AlsaVia.Net
         protected override long ReadFile(ItemInfo item, ItemInfo parentItem,
             string sourcePath, string targetPath, bool hasProgress)
         {
-            // Both overloads named TransferData go through the OpenFlags form: a full read with
+            // Both overloads named TransferData go through the SftpOpenFlags form: a full read with
             // Truncate and zero start and length, while UploadFile uses None with the requested
             // range.
-            return TransferData(OpenFlags.Truncate, sourcePath, targetPath, 0, 0);
+            return TransferData(SftpOpenFlags.Truncate, sourcePath, targetPath, 0, 0);
         }
 
         protected override long UploadFile(ItemInfo item, ItemInfo parentItem,
             string sourcePath, string targetPath, long start, long length)
         {
-            return TransferData(OpenFlags.None, sourcePath, targetPath, start, length);
+            return TransferData(SftpOpenFlags.None, sourcePath, targetPath, start, length);
         }
 
-        private long TransferData(OpenFlags openFlags,
+        private long TransferData(SftpOpenFlags openFlags,
             string sourcePath, string targetPath, long start, long length)
         {
             try
@@ -323,7 +323,7 @@ namespace AlsaVia.Net
             // Skipped operations are not reported; the cast assumes both enums share the same
             // values.
             if (sftp.HasBatchTransferProgressHandlers && operation != TransferOperation.Skipped)
-                sftp.RaiseMultiFileTransferProgress((SftpMultiFileTransferOperation)operation,
+                sftp.RaiseMultiFileTransferProgress((SftpBatchTransferOperation)operation,
                     retryState, batchState);
         }
 

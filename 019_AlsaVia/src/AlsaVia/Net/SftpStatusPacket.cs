@@ -8,7 +8,7 @@ namespace AlsaVia.Net
     /// <summary>
     ///     SSH_FXP_STATUS
     /// </summary>
-    internal class SftpStatusPacket : SftpMessage
+    internal class SftpStatusPacket : BinarySerializable
     {
         // Fields
         private uint _requestId;
@@ -18,7 +18,7 @@ namespace AlsaVia.Net
         // Methods
         public SftpStatusPacket(byte[] buffer, int offset, int length, Encoding encoding)
         {
-            SshDataReader reader = new SshDataReader(buffer, offset, length, encoding);
+            PacketReader reader = new PacketReader(buffer, offset, length, encoding);
             byte num = reader.ReadByte();
             if (num != 0x65)
             {
@@ -26,7 +26,7 @@ namespace AlsaVia.Net
             }
             this._requestId = reader.ReadUInt32();
             this._statusCode = reader.ReadUInt32();
-            if (reader.Length > 0)
+            if (reader.Remaining > 0)
             {
                 this._errorMessage = reader.ReadString();
             }

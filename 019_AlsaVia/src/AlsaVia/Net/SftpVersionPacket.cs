@@ -9,7 +9,7 @@ namespace AlsaVia.Net
     /// <summary>
     ///     SSH_FXP_VERSION
     /// </summary>
-    internal class SftpVersionPacket : SftpMessage
+    internal class SftpVersionPacket : BinarySerializable
     {
         // Fields
         private readonly int _version;
@@ -19,14 +19,14 @@ namespace AlsaVia.Net
         // Methods
         public SftpVersionPacket(byte[] buffer, int offset, int length, Encoding encoding)
         {
-            SshDataReader reader = new SshDataReader(buffer, offset, length, encoding);
+            PacketReader reader = new PacketReader(buffer, offset, length, encoding);
             byte num = reader.ReadByte();
             if (num != 2)
             {
                 throw new InvalidOperationException("Invalid message.");
             }
             this._version = (int) reader.ReadUInt32();
-            while (reader.Length > 0)
+            while (reader.Remaining > 0)
             {
                 string name = reader.ReadString();
                 string value = reader.ReadString();

@@ -4,7 +4,7 @@ namespace AlsaVia.Net
 {
 	internal class StatRequest : BinarySerializable
 	{
-		public StatRequest(uint requestId, string path, bool followLinks, ItemInfoFlags flags, int version)
+		public StatRequest(uint requestId, string path, bool followLinks, SftpAttributeFlags flags, int version)
 		{
 			this.version = version;
 			this.requestId = requestId;
@@ -60,6 +60,6 @@ namespace AlsaVia.Net
 
 		private readonly string path;
 
-		private readonly ItemInfoFlags flags;
+		private readonly SftpAttributeFlags flags;
 	}
 }
