@@ -8,7 +8,7 @@ namespace AlsaVia {
 	class FileMatchEntry {
 		const char Terminator = '\uffff';
 		FileTransferSpecification specification;
-		ItemInfo item;
+		TransferItem item;
 		string cachedPath;
 		string pattern;
 		public bool IsSelected;
@@ -16,13 +16,13 @@ namespace AlsaVia {
 		public bool IsCompleted;
 		public int Depth;
 
-		public FileMatchEntry(ItemInfo item, FileTransferSpecification specification, string pattern) {
+		public FileMatchEntry(TransferItem item, FileTransferSpecification specification, string pattern) {
 			this.item = item;
 			this.specification = specification;
 			this.pattern = pattern;
 		}
 
-		public ItemInfo Item {
+		public TransferItem Item {
 			get { return item; }
 		}
 
@@ -47,7 +47,7 @@ namespace AlsaVia {
 			return specification.MatchesPath(item.Path, separators, matchMode);
 		}
 
-		public void UpdateItem(ItemInfo newItem) {
+		public void UpdateItem(TransferItem newItem) {
 			this.item = newItem;
 			// For links without a pattern, the link's path becomes the pattern, so later
 			// terminator and loop checks have a value.
@@ -70,7 +70,7 @@ namespace AlsaVia {
 		/// "/a/b/a/b/a", a sign of a link loop.
 		/// </summary>
 		public bool HasRepeatedSegment(char[] separators) {
-			int lastSeparator = StringSearch.LastIndexOfAny(pattern, separators);
+			int lastSeparator = pattern.LastIndexOfAny(separators);
 			// A separator at index 0 or none at all gives no earlier segment to compare.
 			if (lastSeparator <= 0)
 				return false;

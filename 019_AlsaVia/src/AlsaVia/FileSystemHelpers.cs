@@ -8,55 +8,55 @@ namespace AlsaVia {
 		/// <summary>
 		/// Only scanning-related steps map; any other step throws ArgumentException.
 		/// </summary>
-		public static DirectoryScanningState ToDirectoryScanningState(TransferOperation step) {
+		public static DirectoryScanningState ToDirectoryScanningState(TransferStep step) {
 			switch (step) {
-				case TransferOperation.StartRecursing:
+				case TransferStep.StartRecursing:
 					return DirectoryScanningState.StartRecursing;
-				case TransferOperation.RecurseBackward:
+				case TransferStep.RecurseBackward:
 					return DirectoryScanningState.RecurseBackward;
-				case TransferOperation.Success:
+				case TransferStep.Success:
 					return DirectoryScanningState.Success;
-				case TransferOperation.Failure:
+				case TransferStep.Failure:
 					return DirectoryScanningState.Failure;
-				case TransferOperation.Cancel:
+				case TransferStep.Cancel:
 					return DirectoryScanningState.Cancel;
 				default:
 					throw new ArgumentException("Invalid BatchOperationStep to convert.", "step");
 			}
 		}
 
-		public static DeleteProgressState ToDeleteProgressState(TransferOperation step) {
+		public static DeleteProgressState ToDeleteProgressState(TransferStep step) {
 			switch (step) {
-				case TransferOperation.Success:
+				case TransferStep.Success:
 					return DeleteProgressState.Success;
-				case TransferOperation.StartFile:
+				case TransferStep.StartFile:
 					return DeleteProgressState.StartFile;
-				case TransferOperation.StartDirectoryBackward:
+				case TransferStep.StartDirectoryBackward:
 					return DeleteProgressState.StartDirectoryBackward;
-				case TransferOperation.Retry:
+				case TransferStep.Retry:
 					return DeleteProgressState.Retrying;
-				case TransferOperation.DirectoryNotEmpty:
+				case TransferStep.DirectoryNotEmpty:
 					return DeleteProgressState.DirectoryNotEmpty;
-				case TransferOperation.Skip:
+				case TransferStep.Skip:
 					return DeleteProgressState.SkipDirectory;
 				default:
 					throw new ArgumentException("Invalid BatchOperationStep to convert.", "step");
 			}
 		}
 
-		public static FileTransferProgressState ToFileTransferProgressState(TransferOperation step) {
+		public static FileTransferProgressState ToFileTransferProgressState(TransferStep step) {
 			switch (step) {
-				case TransferOperation.Success:
-					return FileTransferProgressState.Success;
-				case TransferOperation.StartFile:
-					return FileTransferProgressState.InitializingTransfer;
-				case TransferOperation.TransferData:
-					return FileTransferProgressState.TransferringData;
-				case TransferOperation.Retry:
-					return FileTransferProgressState.Retrying;
-				case TransferOperation.CompleteFile:
+				case TransferStep.Success:
 					return FileTransferProgressState.TransferComplete;
-				case TransferOperation.Skip:
+				case TransferStep.StartFile:
+					return FileTransferProgressState.InitializingTransfer;
+				case TransferStep.TransferData:
+					return FileTransferProgressState.TransferringData;
+				case TransferStep.Retry:
+					return FileTransferProgressState.Retrying;
+				case TransferStep.CompleteFile:
+					return FileTransferProgressState.TransferComplete;
+				case TransferStep.Skip:
 					return FileTransferProgressState.Skipping;
 				default:
 					throw new ArgumentException("Invalid BatchOperationStep to convert.", "step");
@@ -111,10 +111,10 @@ namespace AlsaVia {
 			// current directory; "C:\dir" is left as is.
 			if (resolveDrive && path.Length > 1 && char.IsLetter(path[0]) && path[1] == LibraryInitializer.VolumeSeparator) {
 				if (path.Length == 2)
-					path = FileHelper.GetFullPath(path);
+					path = FileHelper.GetFullPathSafe(path);
 				else {
 					if (path[2] != c) {
-						path = Path.Combine(FileHelper.GetFullPath(path.Substring(0, 2)), path.Remove(0, 2));
+						path = Path.Combine(FileHelper.GetFullPathSafe(path.Substring(0, 2)), path.Remove(0, 2));
 					}
 				}
 			}
@@ -153,7 +153,7 @@ namespace AlsaVia {
 
 		public static bool HasWildcardBeforeSeparator(string path, char[] separators) {
 			int wildcardIndex = path.IndexOfAny(LibraryInitializer.WildcardChars);
-			int separatorIndex = StringSearch.LastIndexOfAny(path, separators);
+			int separatorIndex = path.LastIndexOfAny(separators);
 			return wildcardIndex >= 0 && wildcardIndex < separatorIndex;
 		}
 	}

@@ -67,7 +67,7 @@ namespace AlsaVia {
 		protected void ParsePattern(string pattern, SearchMode searchMode, FileTransferType transferType) {
 			bool endsWithDot;
 			bool endsWithSeparator;
-			string path = FileSystemHelpers.NormalizePath(pattern, GetSeparators(transferType), transferType == FileTransferType.Receive,
+			string path = FileSystemHelpers.NormalizePath(pattern, GetSeparators(transferType), transferType == FileTransferType.Upload,
 				out endsWithSeparator, out endsWithDot);
 			// A pattern ending in a separator or dot names a directory, which conflicts with a
 			// backward search.
@@ -88,8 +88,8 @@ namespace AlsaVia {
 					case SearchMode.Single:
 						fileSet.Include("*", SearchMode.Single);
 						switch (transferType) {
-							case FileTransferType.Send:
-							case FileTransferType.Receive:
+							case FileTransferType.Download:
+							case FileTransferType.Upload:
 								// A bare name without a trailing separator or dot also matches the
 								// entry itself, not only its contents.
 								if (!endsWithDot && !endsWithSeparator)
@@ -97,7 +97,7 @@ namespace AlsaVia {
 								if (!endsWithDot)
 									ExcludesRoot = !IsRootPath(path, transferType);
 								break;
-							case FileTransferType.TextReceive:
+							case FileTransferType.List:
 								ExcludesRoot = (!IsRootPath(path, transferType) && !endsWithDot);
 								if (!endsWithDot && !endsWithSeparator)
 									MatchesAllEntries = true;
@@ -112,8 +112,8 @@ namespace AlsaVia {
 						break;
 					case SearchMode.Recurse:
 						switch (transferType) {
-							case FileTransferType.Send:
-							case FileTransferType.Receive:
+							case FileTransferType.Download:
+							case FileTransferType.Upload:
 								if (FromOldApi) {
 									fileSet.Include("*", SearchMode.Recurse);
 									fileSet.EmptyDirectoriesIncluded = false;
@@ -123,7 +123,7 @@ namespace AlsaVia {
 								if (!endsWithDot)
 									ExcludesRoot = !IsRootPath(path, transferType);
 								break;
-							case FileTransferType.TextReceive:
+							case FileTransferType.List:
 								ExcludesRoot = (!IsRootPath(path, transferType) && !endsWithDot);
 								if (!endsWithDot && !endsWithSeparator)
 									MatchesAllEntries = true;
@@ -179,8 +179,8 @@ namespace AlsaVia {
 				path = path.Substring(separatorIndex + 1);
 			}
 			fileSet.Include(path, searchMode);
-			if (searchMode == SearchMode.Recurse && FromOldApi && (transferType == FileTransferType.Receive ||
-				transferType == FileTransferType.Send))
+			if (searchMode == SearchMode.Recurse && FromOldApi && (transferType == FileTransferType.Upload ||
+				transferType == FileTransferType.Download))
 				fileSet.EmptyDirectoriesIncluded = false;
 		}
 
@@ -189,18 +189,18 @@ namespace AlsaVia {
 		/// with the default base path.
 		/// </summary>
 		bool IsRootPath(string path, FileTransferType transferType) {
-			if (transferType == FileTransferType.Receive) {
+			if (transferType == FileTransferType.Upload) {
 				if (path.Length == 1 && path[0] == LibraryInitializer.DirectorySeparator)
 					return true;
-				path = FileHelper.GetFullPath(path);
+				path = FileHelper.GetFullPathSafe(path);
 				return path == Path.GetPathRoot(path);
 			}
 			return path == DefaultBasePath;
 		}
 
 		protected char[] GetSeparators(FileTransferType transferType) {
-			if (transferType == FileTransferType.Receive)
-				return LibraryInitializer.LocalSeparators;
+			if (transferType == FileTransferType.Upload)
+				return LibraryInitializer.PathSeparators;
 			return SeparatorChars;
 		}
 

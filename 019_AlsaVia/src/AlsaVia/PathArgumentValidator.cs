@@ -32,7 +32,7 @@ namespace AlsaVia
             
             if (wildcardIndex >= 0)
             {
-                int separatorIndex = StringSearch.LastIndexOfAny(path, separators);
+                int separatorIndex = path.LastIndexOfAny(separators);
                 
                 if (wildcardIndex < separatorIndex)
                 {
@@ -40,10 +40,10 @@ namespace AlsaVia
                 }
             }
 
-            // In Files or Directories mode, a path ending in a separator or in a "." or ".."
+            // In Backward or RecurseBackward mode, a path ending in a separator or in a "." or ".."
             // segment counts as ambiguous and throws. "a/", ".", "..", "a/." and "a/.." all fail,
             // while "a." and "..." pass.
-            if (mode == SearchMode.Files || mode == SearchMode.Directories)
+            if (mode == SearchMode.Backward || mode == SearchMode.RecurseBackward)
             {
                 bool ambiguous = false;
                 int index = path.Length - 1;

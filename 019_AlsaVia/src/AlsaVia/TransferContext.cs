@@ -347,7 +347,7 @@ namespace AlsaVia
 		    {
 			    if (localPath == null)
 			    {
-				    fileTransferStatus.AssignPaths(TransferItem.CreateFile(null, null, -1), remotePath, localPath);
+				    fileTransferStatus.AssignPaths(SizedItem.CreateFile(null, null, -1), remotePath, localPath);
 			    }
 			    else
 			    {
@@ -358,7 +358,7 @@ namespace AlsaVia
 		    {
 			    string fileItemName = GetItemName(remotePath, separators);
 
-			    fileTransferStatus.AssignPaths(TransferItem.CreateFile(remotePath, fileItemName, -1), remotePath, localPath);
+			    fileTransferStatus.AssignPaths(SizedItem.CreateFile(remotePath, fileItemName, -1), remotePath, localPath);
 		    }
 
 		    // This copy is taken once, and a later SetLength on the item does not update it, so
@@ -385,10 +385,10 @@ namespace AlsaVia
 		    TransferContext fileTransferStatus = CreateTransfer(action, remotePath, streamPath, separators);
 		    
 			// Length is read only from seekable streams. The cast succeeds here because an upload
-			// with a null local path always gets a TransferItem from CreateTransfer.
+			// with a null local path always gets a SizedItem from CreateTransfer.
 			if (action == FileTransferType.Upload && streamPath == null && stream.CanSeek)
 		    {                
-				(fileTransferStatus.Item as TransferItem).SetLength(stream.Length);
+				(fileTransferStatus.Item as SizedItem).SetLength(stream.Length);
 			    
 			    fileTransferStatus.CurrentFileBytesTotal = fileTransferStatus.Item.Length;
 		    }
@@ -406,7 +406,7 @@ namespace AlsaVia
 			 
 		    string fileItemName = GetItemName(remotePath, separators);
 		    
-		    fileTransferStatus.AssignPaths(TransferItem.CreateDirectory(remotePath, fileItemName), remotePath, null);
+		    fileTransferStatus.AssignPaths(SizedItem.CreateDirectory(remotePath, fileItemName), remotePath, null);
 		    
 		    fileTransferStatus.FilesTotal = 1;
 
@@ -423,7 +423,7 @@ namespace AlsaVia
 
 		    string fileItemName = GetItemName(remotePath, separators);
 
-		    fileTransferStatus.AssignPaths(TransferItem.CreateDirectory(remotePath, fileItemName), remotePath, null);
+		    fileTransferStatus.AssignPaths(SizedItem.CreateDirectory(remotePath, fileItemName), remotePath, null);
 
 		    return fileTransferStatus;
 		}
@@ -435,7 +435,7 @@ namespace AlsaVia
         /// </summary>
         public static TransferContext CreateLockState(bool isUnlocked)
         {     
-            return new TransferContext(FileTransferType.Unknown, true, !isUnlocked);
+            return new TransferContext((FileTransferType)(-1), true, !isUnlocked);
         }
 
 
@@ -451,7 +451,7 @@ namespace AlsaVia
 				return null;
 			}
 			
-		    int i = StringSearch.LastIndexOfAny(path, separators);
+		    int i = path.LastIndexOfAny(separators);
 
 		    if (i < 0)
 		    {

@@ -1,3 +1,4 @@
+using AlsaVia.FileSystem;
 using System;
 using System.Collections.Generic;
 using FileTransferType = AlsaVia.FileSystem.FileTransferType;
@@ -53,15 +54,15 @@ namespace AlsaVia
         {
             // A remove has no byte progress, so an item is either not yet deleted (0) or deleted
             // (100).
-            if (transferType == FileTransferType.Remove)
+            if (transferType == FileTransferType.Delete)
             {
                 switch (statusType)
                 {
                     default:
                         return 0;
 
-                    case TransferOperation.ItemDeleted:
-                    case TransferOperation.Completed:
+                    case TransferOperation.FileDeleted:
+                    case TransferOperation.FileProcessed:
                         return 100;
                 }
             }
@@ -70,11 +71,11 @@ namespace AlsaVia
             // in.
             switch (statusType)
             {
-                case TransferOperation.Starting:
-                case TransferOperation.DirectoryRetrieving:
+                case TransferOperation.FileChecking:
+                case TransferOperation.DirectoryRetrievalStarted:
                 case TransferOperation.DirectoryRetrieved:
-                case TransferOperation.ItemSkipped:
-                case TransferOperation.ItemFailed:
+                case TransferOperation.FileSkipped:
+                case TransferOperation.FileProcessingFailed:
                     return 0;
             }
 
@@ -127,7 +128,7 @@ namespace AlsaVia
                 case FileTransferIssueReaction.Overwrite:
                     switch (overwriteCondition)
                     {
-                        case FileOverwriteCondition.IfDifferent:
+                        case FileOverwriteCondition.All:
                             return BatchProblemReactions.Overwrite;
 
                         case FileOverwriteCondition.DifferentSize:
@@ -136,7 +137,7 @@ namespace AlsaVia
                         case FileOverwriteCondition.DifferentChecksum:
                             return BatchProblemReactions.OverwriteIfDifferentChecksum;
 
-                        case FileOverwriteCondition.IfOlder:
+                        case FileOverwriteCondition.Older:
                             return BatchProblemReactions.OverwriteIfOlder;
 
                         default:
@@ -149,7 +150,7 @@ namespace AlsaVia
                 case FileTransferIssueReaction.Retry:
                     return BatchProblemReactions.Retry;
 
-                case FileTransferIssueReaction.FollowSymlink:
+                case FileTransferIssueReaction.FollowLink:
                     return BatchProblemReactions.FollowLink;
             }
 
@@ -179,7 +180,7 @@ namespace AlsaVia
                     return FileTransferIssueReaction.Cancel;
 
                 case BatchProblemReactions.FollowLink:
-                    return FileTransferIssueReaction.FollowSymlink;
+                    return FileTransferIssueReaction.FollowLink;
 
                 case BatchProblemReactions.Retry:
                     return FileTransferIssueReaction.Retry;
@@ -239,7 +240,7 @@ namespace AlsaVia
             }
             if ((reactions & BatchProblemReactions.FollowLink) != 0)
             {
-                result |= FileTransferIssueReaction.FollowSymlink;
+                result |= FileTransferIssueReaction.FollowLink;
                 reactions &= ~BatchProblemReactions.FollowLink;
             }
             if ((reactions & BatchProblemReactions.Append) != 0)
@@ -270,10 +271,10 @@ namespace AlsaVia
                     return FileOverwriteCondition.DifferentSize;
 
                 case BatchProblemReactions.OverwriteIfOlder:
-                    return FileOverwriteCondition.IfOlder;
+                    return FileOverwriteCondition.Older;
 
                 default:
-                    return FileOverwriteCondition.IfDifferent;
+                    return FileOverwriteCondition.All;
             }
         }
 
@@ -324,7 +325,7 @@ namespace AlsaVia
             dictionary.Add((int)ProgressKey.State, transferProgressState);
             dictionary.Add((int)ProgressKey.Action, bytesInfo.Action);
             dictionary.Add((int)ProgressKey.Item, bytesInfo.Item);
-            dictionary.Add((int)ProgressKey.FileName, bytesInfo.String_0);
+            dictionary.Add((int)ProgressKey.FileName, bytesInfo.SourcePath);
             dictionary.Add((int)ProgressKey.CurrentFileBytesTotal, bytesInfo.CurrentFileBytesTotal);
             dictionary.Add((int)ProgressKey.CurrentFileBytesTransferred, bytesInfo.CurrentFileBytesTransferred);
             dictionary.Add((int)ProgressKey.FilesTotal, bytesInfo.FilesTotal);

@@ -12,6 +12,7 @@ using Streams;
 
 namespace AlsaVia.Net.Servers
 {
+    using StreamState = global::Streams.StreamState; // 019's AlsaVia.Net.StreamState would hide it
     class SshSubsystemHost : ServerModuleHost
     {
         private readonly object _sessionsLock = new object();

@@ -1,3 +1,4 @@
+using AlsaVia.FileSystem;
 using System;
 using System.ComponentModel;
 #pragma warning disable 1591
@@ -223,7 +224,7 @@ namespace AlsaVia.Legacy {
     /// </summary>
     [EditorBrowsable(EditorBrowsableState.Never), Browsable(false)]
     [Obsolete("PutFiles method is obsolete. Please use Upload method instead.")]
-    public static IAsyncResult BeginPutFiles(this AlsaVia.Net.Sftp instance, string localPath, string remoteDirectoryPath, Net.SftpBatchTransferOptions transferOptions, Net.OverwriteMode existingFileMode, AsyncCallback callback, object state) {
+    public static IAsyncResult BeginPutFiles(this AlsaVia.Net.Sftp instance, string localPath, string remoteDirectoryPath, Net.SftpBatchTransferOptions transferOptions, OverwriteMode existingFileMode, AsyncCallback callback, object state) {
       return instance.BeginPutFiles(localPath, remoteDirectoryPath, transferOptions, existingFileMode, callback, state);
     }
     [EditorBrowsable(EditorBrowsableState.Never), Browsable(false)]
@@ -278,7 +279,7 @@ namespace AlsaVia.Legacy {
     /// </summary>
     [Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]
     [Obsolete("GetFiles method is obsolete. Please use the Upload method instead.")]
-    public static IAsyncResult BeginGetFiles(this AlsaVia.Net.Sftp instance, string remotePath, string localDirectoryPath, Net.SftpBatchTransferOptions transferOptions, Net.OverwriteMode existingFileMode, AsyncCallback callback, object state) {
+    public static IAsyncResult BeginGetFiles(this AlsaVia.Net.Sftp instance, string remotePath, string localDirectoryPath, Net.SftpBatchTransferOptions transferOptions, OverwriteMode existingFileMode, AsyncCallback callback, object state) {
       return instance.BeginGetFiles(remotePath, localDirectoryPath, transferOptions, existingFileMode, callback, state);
     }
     [Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]

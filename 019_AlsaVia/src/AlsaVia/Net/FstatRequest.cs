@@ -4,7 +4,7 @@ namespace AlsaVia.Net
 {
 	internal class FstatRequest : BinarySerializable
 	{
-		public FstatRequest(uint requestId, byte[] handle, ItemInfoFlags flags, int version)
+		public FstatRequest(uint requestId, byte[] handle, SftpAttributeFlags flags, int version)
 		{
 			this.version = version;
 			this.requestId = requestId;
@@ -41,6 +41,6 @@ namespace AlsaVia.Net
 
 		private readonly byte[] handle;
 
-		private readonly ItemInfoFlags flags;
+		private readonly SftpAttributeFlags flags;
 	}
 }

@@ -140,7 +140,7 @@ namespace AlsaVia.Net
                             // newline.
                             byte[] destinationArray = new byte[] { (byte)message.Command };
                             SendData(destinationArray, 0, 1);
-                            _scp.WriteLog(LogLevel.Debug3, "Command", ScpMessage.DescribeCommand(message.Command), new object[0]);
+                            _scp.WriteLog(LogLevel.Trace, "Command", ScpMessage.DescribeCommand(message.Command), new object[0]);
                             return;
                         }
                     case ScpCommand.CreateFile:
@@ -149,7 +149,7 @@ namespace AlsaVia.Net
                     case ScpCommand.SetTime:
                         buffer = message.ToBytes(_scp.Encoding);
                         SendData(buffer, 0, buffer.Length);
-                        _scp.WriteLog(LogLevel.Debug3, "Command", message.ToString(), new object[0]);
+                        _scp.WriteLog(LogLevel.Trace, "Command", message.ToString(), new object[0]);
                         break;
 
                     default:
@@ -195,14 +195,14 @@ namespace AlsaVia.Net
             switch (command)
             {
                 case ScpCommand.SetSuccess:
-                    _scp.WriteLog(LogLevel.Debug3, "Response", "{0}", new object[] { ScpMessage.DescribeCommand(command) });
+                    _scp.WriteLog(LogLevel.Trace, "Response", "{0}", new object[] { ScpMessage.DescribeCommand(command) });
                     return new ScpMessage(command);
 
                 case ScpCommand.SetWarning:
                 case ScpCommand.SetFatalError:
                     {
                         string message = ReadUntil('\n');
-                        _scp.WriteLog(LogLevel.Debug3, "Response", "{0}{1}", new object[] { ScpMessage.DescribeCommand(command), message });
+                        _scp.WriteLog(LogLevel.Trace, "Response", "{0}{1}", new object[] { ScpMessage.DescribeCommand(command), message });
                         // Warnings and fatal errors both end the operation with the server's text
                         // as the exception message.
                         throw new ScpException(message, ScpExceptionStatus.ProtocolError);
@@ -224,13 +224,13 @@ namespace AlsaVia.Net
                         }
                         string fileName = ReadUntil('\n');
                         ScpMessage fileMessage = new ScpMessage(command, mode, length, fileName);
-                        _scp.WriteLog(LogLevel.Debug3, "Response", "{0}", new object[] { fileMessage });
+                        _scp.WriteLog(LogLevel.Trace, "Response", "{0}", new object[] { fileMessage });
                         return fileMessage;
                     }
                 case ScpCommand.FinishDirectory:
                     // The rest of an end-of-directory line is read and thrown away.
                     ReadUntil('\n');
-                    _scp.WriteLog(LogLevel.Debug3, "Response", "{0}", new object[] { ScpMessage.DescribeCommand(command) });
+                    _scp.WriteLog(LogLevel.Trace, "Response", "{0}", new object[] { ScpMessage.DescribeCommand(command) });
                     return new ScpMessage(command);
 
                 case ScpCommand.SetTime:
@@ -256,13 +256,13 @@ namespace AlsaVia.Net
                         }
 
                         ScpMessage timeMessage = new ScpMessage(command, modified, accessed);
-                        _scp.WriteLog(LogLevel.Debug3, "Response", "{0}", new object[] { timeMessage });
+                        _scp.WriteLog(LogLevel.Trace, "Response", "{0}", new object[] { timeMessage });
                         return timeMessage;
                     }
             }
 
             // Any other leading byte is logged in printable or hex form, then rejected.
-            _scp.WriteLog(LogLevel.Debug3, "Response", "{0}", new object[] { ScpMessage.DescribeCommand(command) });
+            _scp.WriteLog(LogLevel.Trace, "Response", "{0}", new object[] { ScpMessage.DescribeCommand(command) });
             throw new InvalidOperationException("Invalid command.");
         }
 
@@ -282,7 +282,7 @@ namespace AlsaVia.Net
                 throw new ScpException("Unclassifiable SCP error.", ScpExceptionStatus.ProtocolError);
             }
 
-            _scp.WriteLog(LogLevel.Debug3, "Info", "Uploading {0} bytes of data.", new object[] { fileLength });
+            _scp.WriteLog(LogLevel.Trace, "Info", "Uploading {0} bytes of data.", new object[] { fileLength });
             _scp.OnTransferProgress(ScpTransferState.Uploading, remotePath, localPath, false, 0L, 0, _context);
 
             // copy content
@@ -316,7 +316,7 @@ namespace AlsaVia.Net
                 }
 
                 SendData(buffer, 0, length);
-                _scp.WriteLog(LogLevel.Debug2, "Command", "({0} bytes)", new object[] { length });
+                _scp.WriteLog(LogLevel.Verbose, "Command", "({0} bytes)", new object[] { length });
                 num += length;
                 _scp.OnTransferProgress(ScpTransferState.Uploading, remotePath, localPath, false, num, length, _context);
             }
@@ -359,7 +359,7 @@ namespace AlsaVia.Net
                     throw new ScpException("The server has closed the connection.", ScpExceptionStatus.ConnectionClosed);
                 }
 
-                _scp.WriteLog(LogLevel.Debug2, "Response", "({0} bytes)", new object[] { length });
+                _scp.WriteLog(LogLevel.Verbose, "Response", "({0} bytes)", new object[] { length });
                 num += length;
                 destination.Write(buffer, 0, length);
             }

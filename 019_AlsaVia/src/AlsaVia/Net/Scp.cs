@@ -1,3 +1,4 @@
+using AlsaVia.FileSystem;
 using System;
 using System.IO;
 using System.Net;
@@ -80,7 +81,7 @@ namespace AlsaVia.Net
 		ScpTransferProgressEventHandler scpTransferProgressEventHandler;
 		ScpMultiFileTransferProgressEventHandler scpBatchTransferProgressEventHandler;
 
-		Encoding miscEncoding = CharMap.Default;
+		Encoding miscEncoding = System.Text.Encoding.UTF8;
 		int timeout = 60 * 1000;
 		readonly object syncRoot = new object();
 
@@ -269,7 +270,7 @@ namespace AlsaVia.Net
 			}
 		}
 
-		void OnEvent<T>(EventRaiser<T> raiseEvent, T args, ChannelContext asyncResult) where T: EventArgs
+		void OnEvent<T>(AlsaVia.Threading.EventCallback<T> raiseEvent, T args, ChannelContext asyncResult) where T: EventArgs
 		{
 			if (asyncResult != null && asyncResult.Owner != null && !scpSettings.RaiseEventsFromCurrentThread)
 				asyncResult.Owner.PostEvent(raiseEvent, args);
@@ -277,7 +278,7 @@ namespace AlsaVia.Net
 				raiseEvent(args);
 		}
 
-		void OnAsyncEvent<T>(EventRaiser<T> raiseEvent, T args, ChannelContext asyncResult) where T: EventArgs
+		void OnAsyncEvent<T>(AlsaVia.Threading.EventCallback<T> raiseEvent, T args, ChannelContext asyncResult) where T: EventArgs
 		{
 			if (asyncResult != null && asyncResult.Owner != null && !scpSettings.RaiseEventsFromCurrentThread)
 				asyncResult.Owner.PostEventAndWait(raiseEvent, args);
@@ -1713,7 +1714,7 @@ namespace AlsaVia.Net
 
 			// Disallow manipulating remote paths. This is done to avoid SCP command injection altogether.
 			// See http://www.openwall.com/lists/oss-security/2015/10/15/2 for details.
-			if (StringSearch.IndexOfAny(remotePath, remoteCommandSpecialChars) >= 0)
+			if (remotePath.IndexOfAny(remoteCommandSpecialChars) >= 0)
 			{
 				remotePath = remotePath.Replace("\"", "\\\"");
 				remotePath = remotePath.Replace("$", "\\$");

@@ -1,3 +1,4 @@
+using AlsaVia.FileSystem;
 using System;
 using System.Net.Sockets;
 using System.Runtime.Serialization;
@@ -53,7 +54,7 @@ namespace AlsaVia.Net
         }
 
         internal ScpException(SocketException socketException, ScpExceptionStatus status)
-            : this(ConnectionHelper.GetSocketExceptionMessage(socketException), socketException, status) { }
+            : this(DnsHelper.GetSocketErrorMessage(socketException), socketException, status) { }
 
         internal ScpException(SshException sshException)
             : base(sshException.Message, sshException)

@@ -5,7 +5,7 @@ using AlsaVia.FileSystem;
 
 namespace AlsaVia.Net
 {
-    internal class ScpUploader : FileTransferBase
+    internal class ScpUploader : BaseFileTransferAdapter
     {
         private readonly Scp scp;
         private readonly ScpChannel connection;
@@ -63,7 +63,7 @@ namespace AlsaVia.Net
         /// <summary>
         /// Entries are never resolved, so no remote item is looked up before an upload.
         /// </summary>
-        protected override ItemInfo ResolveEntry(string path, ItemInfo item) => null;
+        protected override TransferItem ResolveEntry(string path, TransferItem item) => null;
 
         protected override void CreateDirectory(string directoryPath)
         {
@@ -85,7 +85,7 @@ namespace AlsaVia.Net
             PushDirectory(remote);
         }
 
-        protected override long UploadFile(ItemInfo source, ItemInfo target, string left, string right, bool isCopy)
+        protected override long UploadFile(TransferItem source, TransferItem target, string left, string right, bool isCopy)
         {
             var name = Path.GetFileName(right);
 
@@ -161,7 +161,7 @@ namespace AlsaVia.Net
             }
         }
 
-        protected override void OnProgress(FileProblemArgs e, ItemInfo source, ItemInfo target)
+        protected override void OnProgress(FileProblemArgs e, TransferItem source, TransferItem target)
         {
         }
 
@@ -178,27 +178,27 @@ namespace AlsaVia.Net
         protected override Exception CreateTransferException(string message, Exception exception, FileTransferIssueType transferProblemType) =>
             new ScpException(message, ScpExceptionStatus.OperationFailure);
 
-        protected override long ResumeUpload(ItemInfo localSource, ItemInfo localTarget, string left, string right, long localCreated, long localLastAccessed)
+        protected override long ResumeUpload(TransferItem localSource, TransferItem localTarget, string left, string right, long localCreated, long localLastAccessed)
         {
             throw new NotSupportedException();
         }
 
-        protected override long DownloadFile(ItemInfo localSource, ItemInfo localTarget, string left, string right, bool retainAttributes)
+        protected override long DownloadFile(TransferItem localSource, TransferItem localTarget, string left, string right, bool retainAttributes)
         {
             throw new NotSupportedException();
         }
 
-        protected override long ResumeDownload(ItemInfo localSource, ItemInfo localTarget, string left, string right, long localCreated, long localLastAccessed)
+        protected override long ResumeDownload(TransferItem localSource, TransferItem localTarget, string left, string right, long localCreated, long localLastAccessed)
         {
             throw new NotSupportedException();
         }
 
-        protected override void DeleteFile(ItemInfo localSource, string left)
+        protected override void DeleteFile(TransferItem localSource, string left)
         {
             throw new NotSupportedException();
         }
 
-        protected override ItemInfo GetFileInfo(string path, bool local, ItemInfo localSource)
+        protected override TransferItem GetFileInfo(string path, bool local, TransferItem localSource)
         {
             throw new NotSupportedException();
         }

@@ -1,3 +1,4 @@
+using AlsaVia.FileSystem;
 using System.Globalization;
 
 namespace AlsaVia.Net

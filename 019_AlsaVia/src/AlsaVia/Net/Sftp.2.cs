@@ -41,58 +41,58 @@ namespace AlsaVia.Net
 			// SSH-2.0-PSFTPd
             
 			if (systemType.IndexOf ("sshlib: WinSSHD 4", StringComparison.Ordinal) >=0)
-				enum187_0 = ServerVariant.WinSSHD3;
+				serverVariant = ServerVariant.WinSSHD3;
 
 			else if (systemType.IndexOf ("sshlib: WinSSHD 3", StringComparison.Ordinal) >=0)
-				enum187_0 = ServerVariant.WinSSHD3;
+				serverVariant = ServerVariant.WinSSHD3;
             
 			else if (systemType.IndexOf ("sshlib: WinSSHD", StringComparison.Ordinal) >=0)
-				enum187_0 = ServerVariant.WinSSHD;
+				serverVariant = ServerVariant.WinSSHD;
 
 			else if (systemType.IndexOf ("sshlib: GlobalScape", StringComparison.Ordinal) >=0)
-				enum187_0 = ServerVariant.EFT0;
+				serverVariant = ServerVariant.EFT0;
 
 			else if (systemType.IndexOf ("sshlib GlobalSCAPE", StringComparison.Ordinal) >=0)
-				enum187_0 = ServerVariant.EFT;
+				serverVariant = ServerVariant.EFT;
 
 			else if (systemType.IndexOf ("WeOnlyDo 1", StringComparison.Ordinal) >=0)
-				enum187_0 = ServerVariant.IsSFTP;
+				serverVariant = ServerVariant.IsSFTP;
 
 			else if (systemType.IndexOf ("WeOnlyDo", StringComparison.Ordinal) >=0)
-				enum187_0 = ServerVariant.IsSFTP2;
+				serverVariant = ServerVariant.IsSFTP2;
 
 			else if (systemType.IndexOf ("FTPshellSSH", StringComparison.Ordinal) >=0)
-				enum187_0 = ServerVariant.FTPshellSSH;
+				serverVariant = ServerVariant.FTPshellSSH;
 
 			else if (systemType.IndexOf ("-OpenSSH", StringComparison.Ordinal) >=0)
-				enum187_0 = ServerVariant.OpenSSH;
+				serverVariant = ServerVariant.OpenSSH;
 
 			else if (systemType.IndexOf ("WS_FTP", StringComparison.Ordinal) >=0)
-				enum187_0 = ServerVariant.WS_FTP;
+				serverVariant = ServerVariant.WS_FTP;
 
 			else if (systemType.IndexOf ("CoreFTP", StringComparison.Ordinal) >=0)
-				enum187_0 = ServerVariant.CoreFTP;
+				serverVariant = ServerVariant.CoreFTP;
 
 			else if (systemType.IndexOf ("JSCAPE", StringComparison.Ordinal) >=0)
-				enum187_0 = ServerVariant.JSCAPE;
+				serverVariant = ServerVariant.JSCAPE;
 
 			else if (systemType.IndexOf ("mod_sftp", StringComparison.Ordinal) >=0)
-				enum187_0 = ServerVariant.mod_sftp;
+				serverVariant = ServerVariant.mod_sftp;
 
 			else if (systemType.IndexOf ("VShell", StringComparison.Ordinal) >=0)
-				enum187_0 = ServerVariant.VShell;
+				serverVariant = ServerVariant.VShell;
 
 			else if (systemType.IndexOf ("PSFTPd", StringComparison.Ordinal) >=0)
-				enum187_0 = ServerVariant.PSFTPd;
+				serverVariant = ServerVariant.PSFTPd;
 
 			else if (systemType == "SSH-2.0-SSHD")
-				enum187_0 = ServerVariant.SSHD;
+				serverVariant = ServerVariant.SSHD;
 
 			else if (systemType == "SSH-2.0-0")
-				enum187_0 = ServerVariant.SSHD;
+				serverVariant = ServerVariant.SSHD;
 
 			else
-				enum187_0 = ServerVariant.Generic;
+				serverVariant = ServerVariant.Generic;
 		}
 
 		void ApplyWorkingDirectory (ChannelContext component)
@@ -100,7 +100,7 @@ namespace AlsaVia.Net
 			// Stays "/" for the IsSFTP variants and whenever the server cannot resolve ".".
 			currentDirectory = "/";
 
-			switch (enum187_0)
+			switch (serverVariant)
 			{
 				case ServerVariant.IsSFTP:
 				case ServerVariant.IsSFTP2:
@@ -113,13 +113,13 @@ namespace AlsaVia.Net
 
 					if (path == null)
 					{
-						method_26 (LogLevel.Info, "Info",
+						WriteLog(LogLevel.Info, "Info",
 							"Unable to determine current directory.");
 
 						break;
 					}
 
-					method_26 (LogLevel.Info, "Info",
+					WriteLog(LogLevel.Info, "Info",
 						"Current directory is '{0}'.", path);
 
 					// A trailing slash is dropped, so "/home/u/" becomes "/home/u". A bare "/"
@@ -233,7 +233,7 @@ namespace AlsaVia.Net
 					}
 
 					// Apply settings selected by user for just before connect
-					session.Options = settings.method_0 ();
+					session.Options = settings.GetSshOptions();
 
 					Sftp.AuthenticatingSshSession fs_p2p = session as Sftp.AuthenticatingSshSession;
 
@@ -257,7 +257,7 @@ namespace AlsaVia.Net
 				}
 				catch (SocketException socketException)
 				{
-					throw method_40 (socketException, component);
+					throw HandleSocketException(socketException, component);
 				}
 				catch (SshException exception)
 				{
@@ -270,22 +270,22 @@ namespace AlsaVia.Net
 							exception, SftpExceptionStatus.OperationFailure);
 					}
 
-					throw method_39 (exception, component);
+					throw HandleSshException(exception, component);
 				}
 				catch (Exception exception)
 				{
 					// Any other failure tears the connection state down before the exception is
 					// rethrown.
-					method_37 (component, false);
+					CloseConnection(component, false);
 
-					method_41 (exception);
+					HandleException(exception);
 					throw;
 				}
 			}
 
 			// The state changes to Ready only after the lock is released and authentication has
 			// succeeded.
-			method_34 (SftpState.Ready, component);
+			SetState(SftpState.Ready, component);
 		}
 
 		[AsyncPattern]
@@ -332,7 +332,7 @@ namespace AlsaVia.Net
 					}
 
 					// Apply settings selected by user for just before connect
-					session.Options = settings.method_0 ();
+					session.Options = settings.GetSshOptions();
 
 					Sftp.AuthenticatingSshSession fs_p2p = session as Sftp.AuthenticatingSshSession;
 
@@ -347,7 +347,7 @@ namespace AlsaVia.Net
 				}
 				catch (SocketException socketException)
 				{
-					throw method_40 (socketException, component);
+					throw HandleSocketException(socketException, component);
 				}
 				catch (SshException exception)
 				{
@@ -358,18 +358,18 @@ namespace AlsaVia.Net
 							exception, SftpExceptionStatus.OperationFailure);
 					}
 
-					throw method_39 (exception, component);
+					throw HandleSshException(exception, component);
 				}
 				catch (Exception exception)
 				{
-					method_37 (component, false);
+					CloseConnection(component, false);
 
-					method_41 (exception);
+					HandleException(exception);
 					throw;
 				}
 			}
 
-			method_34 (SftpState.Ready, component);
+			SetState(SftpState.Ready, component);
 		}
 
 		void OpenSftpChannel (ChannelContext component)
@@ -392,7 +392,7 @@ namespace AlsaVia.Net
 			this.sftpChannel.SendWindow = requestLimit;
 
 			this.protocol = new SftpChannel
-				(this, encoding, enum187_0);
+				(this, encoding, serverVariant);
 
 			this.protocol.Timeout = protocolVersion;
 
@@ -400,7 +400,7 @@ namespace AlsaVia.Net
 
 			// These variants are known to run on Windows. This initial guess is handed to protocol
 			// initialisation, which returns the final server type.
-			switch (enum187_0)
+			switch (serverVariant)
 			{
 				case ServerVariant.EFT0:
 				case ServerVariant.EFT:
@@ -443,7 +443,7 @@ namespace AlsaVia.Net
 			else if (!session.IsAuthenticated)
 				throw new InvalidOperationException ("Not authenticated to the server.");
 
-			method_27 ();
+			CheckIfDisposed();
 			BindSshSession (session, null);
 		}
 
@@ -481,27 +481,27 @@ namespace AlsaVia.Net
 				}
 				catch (SocketException socketException)
 				{
-					throw method_40 (socketException, component);
+					throw HandleSocketException(socketException, component);
 				}
 				catch (SshException exception)
 				{
-					throw method_39 (exception, component);
+					throw HandleSshException(exception, component);
 				}
 				catch (Exception exception)
 				{
-					method_37 (component, false);
+					CloseConnection(component, false);
 
-					method_41 (exception);
+					HandleException(exception);
 					throw;
 				}
 			}
 
-			method_34 (SftpState.Ready, component);
+			SetState(SftpState.Ready, component);
 		}
 
 		public void Bind (ISocket socket)
 		{
-			method_27 ();
+			CheckIfDisposed();
 			BindSocket (socket, null);
 		}
 
@@ -539,18 +539,18 @@ namespace AlsaVia.Net
 				}
 				catch (SocketException socketException)
 				{
-					throw method_40 (socketException, component);
+					throw HandleSocketException(socketException, component);
 				}
 				catch (Exception exception)
 				{
-					method_37 (component, false);
+					CloseConnection(component, false);
 
-					method_41 (exception);
+					HandleException(exception);
 					throw;
 				}
 			}
 
-			method_34 (SftpState.Ready, component);
+			SetState(SftpState.Ready, component);
 		}
 
 		#endregion
@@ -599,7 +599,7 @@ namespace AlsaVia.Net
 			{
 				try
 				{
-					fileStream = FileHelper.smethod_12 (localPath,
+					fileStream = FileHelper.OpenFileChecked(localPath,
 						System.IO.FileMode.Open,
 						System.IO.FileAccess.Read, System.IO.FileShare.Read,
 						new FileHelper.FileOpenCallback (CreateException));
@@ -610,7 +610,7 @@ namespace AlsaVia.Net
 				}
 				catch (Exception exception)
 				{
-					method_41 (exception);
+					HandleException(exception);
 					throw;
 				}
 
@@ -693,7 +693,7 @@ namespace AlsaVia.Net
 
 				lock (syncLock)
 				{
-					method_36 ();
+					EnsureReady();
 
 					engine = protocol;
 
@@ -708,7 +708,7 @@ namespace AlsaVia.Net
 					}
 
 					// Assign resource information
-					remotePath = method_28 (remotePath);
+					remotePath = CreatePathString(remotePath, true);
 					context.RemotePath = remotePath;
 				}
 
@@ -738,7 +738,7 @@ namespace AlsaVia.Net
 					context.BytesTotal = bytesTotal;
 					context.UserState = component.Context;
 
-					method_18 (FileTransferProgressState.FileStarted, context, component);
+					RaiseTransferProgressChanged(FileTransferProgressState.InitializingTransfer, context, component);
 				}
 
 				// Open remote file for writing
@@ -749,7 +749,7 @@ namespace AlsaVia.Net
 				// When not appending and a remote offset is given, try to open
 				// the existing file first
 				if ((flags & SftpOpenFlags.Append) == 0 && remoteOffset > 0 ||
-					enum187_0 == ServerVariant.EFT0)
+					serverVariant == ServerVariant.EFT0)
 				{
 					handle = engine.OpenHandle (remotePath,
 						flags, false, component);
@@ -773,7 +773,7 @@ namespace AlsaVia.Net
 				else
 				{
 					queueLength = 0;
-					method_26 (LogLevel.Trace, "Info", "Request queuing disabled.");
+					WriteLog(LogLevel.Trace, "Info", "Request queuing disabled.");
 				}
 
 				Queue requestQueue = new Queue ();
@@ -805,7 +805,7 @@ namespace AlsaVia.Net
 					IHashTransform hashTransform;
 
 					if (settings.LogChecksums)
-						hashTransform = new HashingAlgorithm (HashingAlgorithmId.SHA1).CreateTransform ();
+						hashTransform = new HashingAlgorithm (HashingAlgorithmId.Sha1).CreateTransform ();
 
 					else
 						hashTransform = null;
@@ -826,7 +826,7 @@ namespace AlsaVia.Net
 							// Abort check
 							if (component.IsActive)
 							{
-								method_26 (LogLevel.Trace, "Info", "Aborting operation.");
+								WriteLog(LogLevel.Trace, "Info", "Aborting operation.");
 
 								throw new SftpException ("The operation was aborted.",
 									null, SftpExceptionStatus.OperationAborted,
@@ -970,7 +970,7 @@ namespace AlsaVia.Net
 					{
 						byte[] hashBytes = hashTransform.GetHash ();
 
-						method_26 (LogLevel.Trace, "Info", "SHA-1 checksum of data uploaded to " +
+						WriteLog(LogLevel.Trace, "Info", "SHA-1 checksum of data uploaded to " +
 							"'{0}': {1}", remotePath, BitConverter.ToString (hashBytes).
 							Replace ("-", "").ToLower (CultureInfo.InvariantCulture));
 					}
@@ -1009,15 +1009,15 @@ namespace AlsaVia.Net
 			}
 			catch (SocketException socketException)
 			{
-				throw method_40 (socketException, component);
+				throw HandleSocketException(socketException, component);
 			}
 			catch (SshException exception)
 			{
-				throw method_39 (exception, component);
+				throw HandleSshException(exception, component);
 			}
 			catch (Exception exception)
 			{
-				method_41 (exception);
+				HandleException(exception);
 				throw;
 			}
 			finally
@@ -1031,7 +1031,7 @@ namespace AlsaVia.Net
 
 					context.BytesProcessed += transferredCount;
 
-					method_18 (FileTransferProgressState.FileCompleted,
+					RaiseTransferProgressChanged(FileTransferProgressState.TransferComplete,
 						context, component);
 				}
 			}
@@ -1068,7 +1068,7 @@ namespace AlsaVia.Net
 		{
 			lock (syncLock)
 			{
-				method_36 ();
+				EnsureReady();
 			}
 
 			FileStream fileStream = null;
@@ -1082,7 +1082,7 @@ namespace AlsaVia.Net
 					// file is created or truncated.
 					if (localOffset > 0)
 					{
-						fileStream = FileHelper.smethod_12 (localPath,
+						fileStream = FileHelper.OpenFileChecked(localPath,
 							fileMode, System.IO.FileAccess.Write,
 							System.IO.FileShare.Read, new FileHelper.FileOpenCallback (CreateException));
 
@@ -1093,14 +1093,14 @@ namespace AlsaVia.Net
 					{
 						// Refer ->
 						// http://msdn.microsoft.com/en-us/library/system.io.filemode.aspx
-						fileStream = FileHelper.smethod_12 (localPath,
+						fileStream = FileHelper.OpenFileChecked(localPath,
 							FileMode.Create, System.IO.FileAccess.Write,
 							System.IO.FileShare.Read, new FileHelper.FileOpenCallback (CreateException));
 					}
 				}
 				catch (Exception exception)
 				{
-					method_41 (exception);
+					HandleException(exception);
 					throw;
 				}
 
@@ -1133,12 +1133,12 @@ namespace AlsaVia.Net
 
 					try
 					{
-						FileHelper.smethod_17 (localPath,
+						FileHelper.ApplyItemDateTimes(localPath,
 							file, settings.RestoreDateTime);
 
 					} catch (Exception exception)
 					{
-						method_41 (exception);
+						HandleException(exception);
 						throw;
 					}
 				}

@@ -1,5 +1,4 @@
 using System;
-using AlsaVia.Util;
 using System.IO;
 using AlsaVia.FileSystem;
 using System.Text.RegularExpressions;
@@ -34,7 +33,7 @@ namespace AlsaVia.Net
 				bool ownsContext = false;
 				lock (syncLock)
 				{
-					method_36();
+					EnsureReady();
 					channel = protocol;
 					if (context == null)
 					{
@@ -44,7 +43,7 @@ namespace AlsaVia.Net
 						context = new ChannelContext(null);
 						activeOperations.Add(context);
 					}
-					remotePath = method_28(remotePath);
+					remotePath = CreatePathString(remotePath, true);
 					transfer.RemotePath = remotePath;
 				}
 				int queueLength;
@@ -55,7 +54,7 @@ namespace AlsaVia.Net
 				else
 				{
 					queueLength = 0;
-					method_26(LogLevel.Info, "Info", "Request queuing disabled.");
+					WriteLog(LogLevel.Info, "Info", "Request queuing disabled.");
 				}
 				// ASCII conversion only happens for Unix servers in ASCII transfer mode. Other
 				// servers get the bytes unchanged.
@@ -85,7 +84,7 @@ namespace AlsaVia.Net
 						if (sftpItem != null)
 						{
 							fileLength = sftpItem.Length;
-							((TransferItem)transfer.Item).method_0(fileLength);
+							((SizedItem)transfer.Item).SetLength(fileLength);
 						}
 					}
 				}
@@ -113,7 +112,7 @@ namespace AlsaVia.Net
 				{
 					transfer.BytesTotal = fileLength;
 					transfer.UserState = context.Context;
-					method_18(FileTransferProgressState.EntireOperationStarting, transfer, context);
+					RaiseTransferProgressChanged(FileTransferProgressState.InitializingTransfer, transfer, context);
 				}
 				UpdateTransferProgress(SftpTransferState.Downloading, false, 0L, transfer, ref progressMark, ref progressBytes, ref progressTick, context);
 				try
@@ -136,7 +135,7 @@ namespace AlsaVia.Net
 						{
 							if (context.IsActive)
 							{
-								method_26(LogLevel.Info, "Info", "Aborting operation.");
+								WriteLog(LogLevel.Info, "Info", "Aborting operation.");
 								state.IsDisposed = true;
 								throw new SftpException("The operation was aborted.", null, SftpExceptionStatus.OperationAborted, bytesTransferred);
 							}
@@ -196,7 +195,7 @@ namespace AlsaVia.Net
 									// fault rather than waited on forever.
 									if (emptyReadCount > 8)
 									{
-										method_26(LogLevel.Info, "Info", "Server is unable to read a block of data at offset {1}.", chunk.Size, chunk.Offset);
+										WriteLog(LogLevel.Info, "Info", "Server is unable to read a block of data at offset {1}.", chunk.Size, chunk.Offset);
 										state.IsDisposed = true;
 										throw new SftpException("Unable to read file data", null, SftpExceptionStatus.ServerProtocolViolation, bytesTransferred);
 									}
@@ -234,7 +233,7 @@ namespace AlsaVia.Net
 									outOfSyncCount++;
 									if (outOfSyncCount > 4)
 									{
-										method_26(LogLevel.Info, "Info", "Out of sync. Disabling transfer queue.");
+										WriteLog(LogLevel.Info, "Info", "Out of sync. Disabling transfer queue.");
 										queueLength = 0;
 									}
 								}
@@ -243,7 +242,7 @@ namespace AlsaVia.Net
 								if (pending.Count > 0)
 								{
 									bool firstDiscarded = true;
-									method_26(LogLevel.Info, "Info", "Waiting for {0} outstanding read requests to arrive.", pending.Count);
+									WriteLog(LogLevel.Info, "Info", "Waiting for {0} outstanding read requests to arrive.", pending.Count);
 									// The queued replies are read and thrown away. Their data is
 									// requested again from the new offset.
 									while (pending.Count > 0)
@@ -264,7 +263,7 @@ namespace AlsaVia.Net
 											throw chunk.Error;
 										}
 									}
-									method_26(LogLevel.Info, "Info", "Requests arrived.");
+									WriteLog(LogLevel.Info, "Info", "Requests arrived.");
 								}
 								// Re-enables writing to the output after the discarded replies
 								// have been consumed.
@@ -291,28 +290,28 @@ namespace AlsaVia.Net
 					// closed, including when an exception or abort occurred.
 					if (pending.Count > 0)
 					{
-						method_26(LogLevel.Info, "Info", "Waiting for {0} outstanding read requests to arrive.", pending.Count);
+						WriteLog(LogLevel.Info, "Info", "Waiting for {0} outstanding read requests to arrive.", pending.Count);
 						while (pending.Count > 0)
 						{
 							ChunkState leftover = (ChunkState)pending.Dequeue();
 							channel.GetReadCount(leftover.Checksum, context);
 						}
-						method_26(LogLevel.Info, "Info", "Requests arrived.");
+						WriteLog(LogLevel.Info, "Info", "Requests arrived.");
 					}
 					channel.CloseHandle(handle, true, context);
 				}
 			}
 			catch (SocketException ex)
 			{
-				throw method_40(ex, context);
+				throw HandleSocketException(ex, context);
 			}
 			catch (SshException ex2)
 			{
-				throw method_39(ex2, context);
+				throw HandleSshException(ex2, context);
 			}
 			catch (Exception e)
 			{
-				method_41(e);
+				HandleException(e);
 				throw;
 			}
 			finally
@@ -324,7 +323,7 @@ namespace AlsaVia.Net
 					transfer.FilesProcessed++;
 					transfer.FilesTransferred++;
 					transfer.BytesProcessed += bytesTransferred;
-					method_18(FileTransferProgressState.EntireOperationComplete, transfer, context);
+					RaiseTransferProgressChanged(FileTransferProgressState.TransferComplete, transfer, context);
 				}
 			}
 		}
@@ -357,24 +356,24 @@ namespace AlsaVia.Net
 				SftpChannel channel;
 				lock (syncLock)
 				{
-					method_36();
+					EnsureReady();
 					channel = protocol;
-					fromPath = method_28(fromPath);
-					toPath = method_28(toPath);
+					fromPath = CreatePathString(fromPath, true);
+					toPath = CreatePathString(toPath, true);
 				}
 				channel.Rename(fromPath, toPath, settings.UsePosixRename, context);
 			}
 			catch (SocketException ex)
 			{
-				throw method_40(ex, context);
+				throw HandleSocketException(ex, context);
 			}
 			catch (SshException ex2)
 			{
-				throw method_39(ex2, context);
+				throw HandleSshException(ex2, context);
 			}
 			catch (Exception e)
 			{
-				method_41(e);
+				HandleException(e);
 				throw;
 			}
 		}
@@ -392,7 +391,7 @@ namespace AlsaVia.Net
 		{
 			// On servers of this variant, the path is first replaced by the server's own form of
 			// it when one is returned.
-			if (enum187_0 == ServerVariant.RequiresCanonicalPaths && !Settings.DisableRealPathWorkaround)
+			if (serverVariant == ServerVariant.RequiresCanonicalPaths && !Settings.DisableRealPathWorkaround)
 			{
 				string text = channel.ReadLink(path, false, context);
 				if (text != null)
@@ -426,12 +425,12 @@ namespace AlsaVia.Net
 				{
 					if (context.IsActive)
 					{
-						method_26(LogLevel.Info, "Info", "Aborting operation.");
+						WriteLog(LogLevel.Info, "Info", "Aborting operation.");
 						throw new SftpException("The operation was aborted.", SftpExceptionStatus.OperationAborted);
 					}
 				}
 			}
-			item.ApplyAttributeUpdate(enum187_0, Settings.TreatUnknownItemsAsFiles);
+			item.ApplyAttributeUpdate(serverVariant, Settings.TreatUnknownItemsAsFiles);
 			string name = item.Name;
 			// Items filtered out by name are never passed to listeners.
 			if (filter != null && !filter.IsMatch(name))
@@ -442,7 +441,7 @@ namespace AlsaVia.Net
 			if (HasItemReceivedListeners)
 			{
 				SftpListItemReceivedEventArgs e = new SftpListItemReceivedEventArgs(line, item);
-				method_22(e, context);
+				RaiseListItemReceived(e, context);
 				ignored = e.Ignored;
 				if (e.Aborted)
 				{
@@ -472,7 +471,7 @@ namespace AlsaVia.Net
 				bool ownsContext = false;
 				lock (syncLock)
 				{
-					method_36();
+					EnsureReady();
 					channel = protocol;
 					if (context == null)
 					{
@@ -486,7 +485,7 @@ namespace AlsaVia.Net
 					}
 					else
 					{
-						path = method_29(path, true);
+						path = CreatePathString(path, true);
 					}
 					transfer.RemotePath = path;
 				}
@@ -494,9 +493,9 @@ namespace AlsaVia.Net
 				{
 					raiseEvents = true;
 					transfer.UserState = context.Context;
-					method_16(DirectoryScanningState.Started, transfer, context);
+					RaiseTraversing(DirectoryScanningState.StartRecursing, transfer, context);
 					RaiseMultiFileTransferProgress(SftpBatchTransferOperation.HierarchyRetrievalStarted, transfer, context);
-					method_16(DirectoryScanningState.Directory, transfer, context);
+					RaiseTraversing(DirectoryScanningState.StartRecursing, transfer, context);
 					RaiseMultiFileTransferProgress(SftpBatchTransferOperation.DirectoryRetrievalStarted, transfer, context);
 				}
 				SftpItemCollection sftpItemCollection = new SftpItemCollection();
@@ -547,7 +546,7 @@ namespace AlsaVia.Net
 								{
 									continue;
 								}
-								sftpItem.ResolveFullPath(originalPath, serverType, enum187_0);
+								sftpItem.ResolveFullPath(originalPath, serverType, serverVariant);
 								continueListing = FilterListItem(out bool ignored, sftpItem, sftpItem.LongName, context, filter);
 								if (!ignored)
 								{
@@ -587,15 +586,15 @@ namespace AlsaVia.Net
 			}
 			catch (SocketException ex)
 			{
-				throw method_40(ex, context);
+				throw HandleSocketException(ex, context);
 			}
 			catch (SshException ex2)
 			{
-				throw method_39(ex2, context);
+				throw HandleSshException(ex2, context);
 			}
 			catch (Exception e)
 			{
-				method_41(e);
+				HandleException(e);
 				throw;
 			}
 			finally
@@ -606,9 +605,9 @@ namespace AlsaVia.Net
 				{
 					if (succeeded)
 					{
-						method_16(DirectoryScanningState.DirectoryScanned, transfer, context);
+						RaiseTraversing(DirectoryScanningState.RecurseBackward, transfer, context);
 						RaiseMultiFileTransferProgress(SftpBatchTransferOperation.DirectoryRetrieved, transfer, context);
-						method_16(DirectoryScanningState.CompletedScanning, transfer, context);
+						RaiseTraversing(DirectoryScanningState.Success, transfer, context);
 						RaiseMultiFileTransferProgress(SftpBatchTransferOperation.HierarchyRetrieved, transfer, context);
 					}
 					else
@@ -636,7 +635,7 @@ namespace AlsaVia.Net
 				bool ownsContext = false;
 				lock (syncLock)
 				{
-					method_36();
+					EnsureReady();
 					channel = protocol;
 					if (context == null)
 					{
@@ -650,7 +649,7 @@ namespace AlsaVia.Net
 					}
 					else
 					{
-						path = method_28(path);
+						path = CreatePathString(path, true);
 					}
 				}
 				SftpItem sftpItem = ResolveSingleFile(channel, path, filter, out SftpHandle handle, context);
@@ -679,7 +678,7 @@ namespace AlsaVia.Net
 							{
 								continue;
 							}
-							sftpItem.ResolveFullPath(originalPath, serverType, enum187_0);
+							sftpItem.ResolveFullPath(originalPath, serverType, serverVariant);
 							string text = sftpItem.FormatLongName(now);
 							continueListing = FilterListItem(out bool ignored, sftpItem, text, context, filter);
 							if (!ignored)
@@ -708,15 +707,15 @@ namespace AlsaVia.Net
 			}
 			catch (SocketException ex)
 			{
-				throw method_40(ex, context);
+				throw HandleSocketException(ex, context);
 			}
 			catch (SshException ex2)
 			{
-				throw method_39(ex2, context);
+				throw HandleSshException(ex2, context);
 			}
 			catch (Exception e)
 			{
-				method_41(e);
+				HandleException(e);
 				throw;
 			}
 		}
@@ -738,7 +737,7 @@ namespace AlsaVia.Net
 				bool ownsContext = false;
 				lock (syncLock)
 				{
-					method_36();
+					EnsureReady();
 					channel = protocol;
 					if (context == null)
 					{
@@ -752,7 +751,7 @@ namespace AlsaVia.Net
 					}
 					else
 					{
-						path = method_28(path);
+						path = CreatePathString(path, true);
 					}
 				}
 				SftpItem sftpItem = ResolveSingleFile(channel, path, filter, out SftpHandle handle, context);
@@ -787,7 +786,7 @@ namespace AlsaVia.Net
 							{
 								continue;
 							}
-							sftpItem.ResolveFullPath(originalPath, serverType, enum187_0);
+							sftpItem.ResolveFullPath(originalPath, serverType, serverVariant);
 							continueListing = FilterListItem(out bool ignored, sftpItem, sftpItem.Name, context, filter);
 							if (!ignored)
 							{
@@ -815,15 +814,15 @@ namespace AlsaVia.Net
 			}
 			catch (SocketException ex)
 			{
-				throw method_40(ex, context);
+				throw HandleSocketException(ex, context);
 			}
 			catch (SshException ex2)
 			{
-				throw method_39(ex2, context);
+				throw HandleSshException(ex2, context);
 			}
 			catch (Exception e)
 			{
-				method_41(e);
+				HandleException(e);
 				throw;
 			}
 		}
@@ -840,7 +839,7 @@ namespace AlsaVia.Net
 		public void DeleteFile(string remotePath)
 		{
 			ValidateRemotePath(remotePath);
-			DeleteFileCore(null, remotePath, method_47(remotePath));
+			DeleteFileCore(null, remotePath, CreateRemoteEntry(remotePath));
 		}
 
 		/// <summary>
@@ -855,30 +854,30 @@ namespace AlsaVia.Net
 				SftpChannel channel;
 				lock (syncLock)
 				{
-					method_36();
+					EnsureReady();
 					channel = protocol;
-					remotePath = method_28(remotePath);
+					remotePath = CreatePathString(remotePath, true);
 					transfer.RemotePath = remotePath;
 				}
 				if (transfer.IsForSingleOperation)
 				{
 					transfer.UserState = ((context == null) ? null : context.Context);
-					method_21(DeleteProgressState.Started, transfer, context);
+					RaiseDeleteProgressChanged(DeleteProgressState.StartFile, transfer, context);
 				}
 				channel.MakeDirectory(remotePath, context);
 				deleted = true;
 			}
 			catch (SocketException ex)
 			{
-				throw method_40(ex, context);
+				throw HandleSocketException(ex, context);
 			}
 			catch (SshException ex2)
 			{
-				throw method_39(ex2, context);
+				throw HandleSshException(ex2, context);
 			}
 			catch (Exception e)
 			{
-				method_41(e);
+				HandleException(e);
 				throw;
 			}
 			finally
@@ -887,8 +886,8 @@ namespace AlsaVia.Net
 				{
 					transfer.FilesProcessed++;
 					transfer.FilesTransferred++;
-					method_21(DeleteProgressState.FileDeleted, transfer, context);
-					method_21(DeleteProgressState.Completed, transfer, context);
+					RaiseDeleteProgressChanged(DeleteProgressState.Success, transfer, context);
+					RaiseDeleteProgressChanged(DeleteProgressState.Success, transfer, context);
 				}
 			}
 		}
@@ -906,12 +905,12 @@ namespace AlsaVia.Net
 		public void Delete(string remotePath, SearchMode traversalMode)
 		{
 			ValidateRemotePath(remotePath);
-			ArgumentValidator.smethod_1(traversalMode, "traversalMode");
-			PathArgumentValidator.smethod_1(remotePath, traversalMode, method_44(), "remotePath");
-			method_26(LogLevel.Debugging, "Batch", "Calling Delete(string = '{0}', TraversalMode = '{1}').", remotePath, traversalMode);
+			ArgumentValidator.ValidateSearchMode(traversalMode, "traversalMode");
+			PathArgumentValidator.ValidatePathWithSeparators(remotePath, traversalMode, GetPathSeparators(), "remotePath");
+			WriteLog(LogLevel.Debug, "Batch", "Calling Delete(string = '{0}', TraversalMode = '{1}').", remotePath, traversalMode);
 			// Multi-file delete runs through the shared transfer engine and skips existing items
 			// rather than overwriting them.
-			TransferFiles(FileTransferType.Delete, null, new TransferRequest(method_44(), remotePath, traversalMode, FileTransferType.Delete, false), null, FileCopyType.None, FileModeMode.PreserveSource, Settings.MultiFileLinkMode, OverwriteMode.SkipExisting);
+			TransferFiles(FileTransferType.Delete, null, new TransferRequest(GetPathSeparators(), remotePath, traversalMode, FileTransferType.Delete, false), null, FileCopyType.Copy, FileModeMode.None, Settings.MultiFileLinkMode, OverwriteMode.Skip);
 		}
 
 		/// <summary>
@@ -926,8 +925,8 @@ namespace AlsaVia.Net
 			{
 				throw new ArgumentNullException("set", "Set cannot be null.");
 			}
-			method_26(LogLevel.Debugging, "Batch", "Calling Delete(FileSet = '{0}').", set.BasePath);
-			TransferFiles(FileTransferType.Delete, null, new TransferRequest(set), null, FileCopyType.None, FileModeMode.PreserveSource, Settings.MultiFileLinkMode, OverwriteMode.SkipExisting);
+			WriteLog(LogLevel.Debug, "Batch", "Calling Delete(FileSet = '{0}').", set.BasePath);
+			TransferFiles(FileTransferType.Delete, null, new TransferRequest(set), null, FileCopyType.Copy, FileModeMode.None, Settings.MultiFileLinkMode, OverwriteMode.Skip);
 		}
 
 		#endregion
@@ -954,24 +953,24 @@ namespace AlsaVia.Net
 				SftpChannel channel;
 				lock (syncLock)
 				{
-					method_36();
+					EnsureReady();
 					channel = protocol;
-					newLinkPath = method_28(newLinkPath);
-					existingPath = method_28(existingPath);
+					newLinkPath = CreatePathString(newLinkPath, true);
+					existingPath = CreatePathString(existingPath, true);
 				}
 				channel.SendExtended(newLinkPath, existingPath, context);
 			}
 			catch (SocketException ex)
 			{
-				throw method_40(ex, context);
+				throw HandleSocketException(ex, context);
 			}
 			catch (SshException ex2)
 			{
-				throw method_39(ex2, context);
+				throw HandleSshException(ex2, context);
 			}
 			catch (Exception e)
 			{
-				method_41(e);
+				HandleException(e);
 				throw;
 			}
 		}
@@ -1010,16 +1009,16 @@ namespace AlsaVia.Net
 			{
 				lock (syncLock)
 				{
-					method_36();
+					EnsureReady();
 					// "." is a no-op and needs no server round trip.
 					if (remotePath == ".")
 					{
 						return;
 					}
-					remotePath = method_28(remotePath);
+					remotePath = CreatePathString(remotePath, true);
 					// Servers of this variant take paths without a trailing slash, so "/" is kept
 					// when trimming leaves nothing. Other servers get a trailing slash.
-					if (enum187_0 == ServerVariant.RequiresCanonicalPaths)
+					if (serverVariant == ServerVariant.RequiresCanonicalPaths)
 					{
 						remotePath = remotePath.TrimEnd('/');
 						if (remotePath.Length == 0)
@@ -1031,15 +1030,15 @@ namespace AlsaVia.Net
 					{
 						remotePath += "/";
 					}
-					remotePath = method_32(remotePath, context);
+					remotePath = ResolveRealPath(remotePath, context);
 					SftpItem sftpItem = protocol.StatPath(remotePath, true, false, true, SftpAttributeFlags.None, out SftpStatusPacket status, context);
 					if (sftpItem == null)
 					{
 						// On servers where stat is unreliable, a directory that can be opened is
 						// accepted even though stat failed.
-						if ((enum187_0 == ServerVariant.StatUnreliable || enum187_0 == ServerVariant.StatUnreliableLegacy) && !Settings.DisableFxpStatWorkaround)
+						if ((serverVariant == ServerVariant.StatUnreliable || serverVariant == ServerVariant.StatUnreliableLegacy) && !Settings.DisableFxpStatWorkaround)
 						{
-							method_26(LogLevel.Info, "Info", "Trying SSH_FXP_STAT problem workaround.");
+							WriteLog(LogLevel.Info, "Info", "Trying SSH_FXP_STAT problem workaround.");
 							SftpHandle handle = protocol.OpenDirectory(remotePath, false, out SftpStatusPacket _, context);
 							if (handle == null)
 							{
@@ -1068,15 +1067,15 @@ namespace AlsaVia.Net
 			}
 			catch (SocketException ex)
 			{
-				throw method_40(ex, context);
+				throw HandleSocketException(ex, context);
 			}
 			catch (SshException ex2)
 			{
-				throw method_39(ex2, context);
+				throw HandleSshException(ex2, context);
 			}
 			catch (Exception e)
 			{
-				method_41(e);
+				HandleException(e);
 				throw;
 			}
 		}
@@ -1104,7 +1103,7 @@ namespace AlsaVia.Net
 				SftpChannel channel;
 				lock (syncLock)
 				{
-					method_36();
+					EnsureReady();
 					channel = protocol;
 					// A relative path is joined to the current directory with exactly one slash.
 					// For example, "/home/u" and "a" give "/home/u/a".
@@ -1122,19 +1121,19 @@ namespace AlsaVia.Net
 				}
 				channel.CreateSymlink(remotePath, context);
 				// Returns the server-resolved form of the new path.
-				return method_32(remotePath, context);
+				return ResolveRealPath(remotePath, context);
 			}
 			catch (SocketException ex)
 			{
-				throw method_40(ex, context);
+				throw HandleSocketException(ex, context);
 			}
 			catch (SshException ex2)
 			{
-				throw method_39(ex2, context);
+				throw HandleSshException(ex2, context);
 			}
 			catch (Exception e)
 			{
-				method_41(e);
+				HandleException(e);
 				throw;
 			}
 		}
@@ -1151,7 +1150,7 @@ namespace AlsaVia.Net
 		public void RemoveDirectory(string remotePath)
 		{
 			ValidateRemotePath(remotePath);
-			RemoveDirectoryCore(null, remotePath, method_47(remotePath));
+			RemoveDirectoryCore(null, remotePath, CreateRemoteEntry(remotePath));
 		}
 
 		/// <summary>
@@ -1166,30 +1165,30 @@ namespace AlsaVia.Net
 				SftpChannel channel;
 				lock (syncLock)
 				{
-					method_36();
+					EnsureReady();
 					channel = protocol;
-					remotePath = method_28(remotePath);
+					remotePath = CreatePathString(remotePath, true);
 					transfer.RemotePath = remotePath;
 				}
 				if (transfer.IsForSingleOperation)
 				{
 					transfer.UserState = ((context == null) ? null : context.Context);
-					method_21(DeleteProgressState.DirectoryStarted, transfer, context);
+					RaiseDeleteProgressChanged(DeleteProgressState.StartDirectoryBackward, transfer, context);
 				}
 				channel.RemoveDirectory(remotePath, context);
 				removed = true;
 			}
 			catch (SocketException ex)
 			{
-				throw method_40(ex, context);
+				throw HandleSocketException(ex, context);
 			}
 			catch (SshException ex2)
 			{
-				throw method_39(ex2, context);
+				throw HandleSshException(ex2, context);
 			}
 			catch (Exception e)
 			{
-				method_41(e);
+				HandleException(e);
 				throw;
 			}
 			finally
@@ -1198,8 +1197,8 @@ namespace AlsaVia.Net
 				{
 					transfer.FilesProcessed++;
 					transfer.FilesTransferred++;
-					method_21(DeleteProgressState.DirectoryDeleted, transfer, context);
-					method_21(DeleteProgressState.Completed, transfer, context);
+					RaiseDeleteProgressChanged(DeleteProgressState.Success, transfer, context);
+					RaiseDeleteProgressChanged(DeleteProgressState.Success, transfer, context);
 				}
 			}
 		}

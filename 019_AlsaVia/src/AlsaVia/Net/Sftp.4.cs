@@ -106,11 +106,11 @@ namespace AlsaVia.Net
 				// lock, so other calls are not blocked by it.
 				lock (this.syncLock)
 				{
-					this.method_36();
+					this.EnsureReady();
 
 					ssh = this.protocol;
 
-					path = this.method_28(path);
+					path = this.CreatePathString(path, true);
 				}
 
 				path = ssh.RealPath(path, context);
@@ -135,17 +135,17 @@ namespace AlsaVia.Net
 			}
 			catch (SocketException socketException)
 			{
-				throw this.method_40(socketException, context);
+				throw this.HandleSocketException(socketException, context);
 			}
 			catch (SshException sshException)
 			{
-				throw this.method_39(sshException, context);
+				throw this.HandleSshException(sshException, context);
 			}
 			catch (Exception exception)
 			{
 				// method_41 is called on any other exception, which is then rethrown unchanged.
 				// Socket and SSH errors are instead converted by method_40 and method_39.
-				this.method_41(exception);
+				this.HandleException(exception);
 				throw;
 			}
 		}
@@ -177,16 +177,16 @@ namespace AlsaVia.Net
 
 				lock (this.syncLock)
 				{
-					this.method_36();
+					this.EnsureReady();
 
 					ssh = this.protocol;
 
-					tree = this.method_29(path, true);
+					tree = this.CreatePathString(path, true);
 				}
 
 				// Empty replies are always allowed when failIfNotFound is true. Only for const_3
 				// servers with failIfNotFound false are they not allowed.
-				bool allowEmpty = failIfNotFound || !(this.enum187_0 == ServerVariant.EFT0);
+				bool allowEmpty = failIfNotFound || !(this.serverVariant == ServerVariant.EFT0);
 
 				var result = ssh.StatPath(tree, followSymlinks, failIfNotFound, allowEmpty, SftpAttributeFlags.Version4Set, out status, context);
 
@@ -194,7 +194,7 @@ namespace AlsaVia.Net
 				{
 					// Attributes are adjusted for the server kind before the path is assigned, so
 					// the file name is parsed from the final item.
-					result.ApplyAttributeUpdate(this.enum187_0, this.Settings.TreatUnknownItemsAsFiles);
+					result.ApplyAttributeUpdate(this.serverVariant, this.Settings.TreatUnknownItemsAsFiles);
 				}
 
 				if (result != null)
@@ -209,15 +209,15 @@ namespace AlsaVia.Net
 			}
 			catch (SocketException socketException)
 			{
-				throw this.method_40(socketException, context);
+				throw this.HandleSocketException(socketException, context);
 			}
 			catch (SshException sshException)
 			{
-				throw this.method_39(sshException, context);
+				throw this.HandleSshException(sshException, context);
 			}
 			catch (Exception exception)
 			{
-				this.method_41(exception);
+				this.HandleException(exception);
 				throw;
 			}
 		}
@@ -236,26 +236,26 @@ namespace AlsaVia.Net
 				SftpChannel ssh;
 				lock (this.syncLock)
 				{
-					this.method_36();
+					this.EnsureReady();
 
 					ssh = this.protocol;
 
-					path = this.method_28(path);
+					path = this.CreatePathString(path, true);
 				}
 
 				ssh.SetStatPath(path, attributes, context);
 			}
 			catch (SocketException socketException)
 			{
-				throw this.method_40(socketException, context);
+				throw this.HandleSocketException(socketException, context);
 			}
 			catch (SshException sshException)
 			{
-				throw this.method_39(sshException, context);
+				throw this.HandleSshException(sshException, context);
 			}
 			catch (Exception exception)
 			{
-				this.method_41(exception);
+				this.HandleException(exception);
 				throw;
 			}
 		}
@@ -267,7 +267,7 @@ namespace AlsaVia.Net
 
 			// Timestamp changes are refused up front for const_2 and const_11 servers, before any
 			// request is sent.
-			if ((this.enum187_0 == ServerVariant.WinSSHD3) || (this.enum187_0 == ServerVariant.JSCAPE))
+			if ((this.serverVariant == ServerVariant.WinSSHD3) || (this.serverVariant == ServerVariant.JSCAPE))
 			{
 				throw new NotSupportedException("The requested operation is not supported.");
 			}
@@ -282,11 +282,11 @@ namespace AlsaVia.Net
 				SftpChannel ssh;
 				lock (this.syncLock)
 				{
-					this.method_36();
+					this.EnsureReady();
 
 					ssh = this.protocol;
 
-					path = this.method_28(path);
+					path = this.CreatePathString(path, true);
 				}
 
 				// Only Modified is set, so the SETSTAT request changes the modification time and
@@ -297,15 +297,15 @@ namespace AlsaVia.Net
 			}
 			catch (SocketException socketException)
 			{
-				throw this.method_40(socketException, context);
+				throw this.HandleSocketException(socketException, context);
 			}
 			catch (SshException sshException)
 			{
-				throw this.method_39(sshException, context);
+				throw this.HandleSshException(sshException, context);
 			}
 			catch (Exception exception)
 			{
-				this.method_41(exception);
+				this.HandleException(exception);
 				throw;
 			}
 		}
@@ -486,9 +486,9 @@ namespace AlsaVia.Net
 				// For most servers, truncation is done on the open handle by setting its length to
 				// 0. A ProtocolError closes the stream before the exception is rethrown, so the
 				// handle is not leaked. Any other status is rethrown with the stream still open.
-				if (this.enum187_0 != ServerVariant.IsSFTP2
-				 && this.enum187_0 != ServerVariant.WinSSHD3
-				 && this.enum187_0 != ServerVariant.JSCAPE)
+				if (this.serverVariant != ServerVariant.IsSFTP2
+				 && this.serverVariant != ServerVariant.WinSSHD3
+				 && this.serverVariant != ServerVariant.JSCAPE)
 				{
 					try
 					{
@@ -524,11 +524,11 @@ namespace AlsaVia.Net
 				SftpChannel ssh;
 				lock (this.syncLock)
 				{
-					this.method_36();
+					this.EnsureReady();
 
 					ssh = this.protocol;
 
-					path = this.method_28(path);
+					path = this.CreatePathString(path, true);
 				}
 
 				bool emulateAppend = false;
@@ -538,7 +538,7 @@ namespace AlsaVia.Net
 				// flag_3 and also emulate. Any other server kind is sent flag_3 unchanged.
 				if ((flags & SftpOpenFlags.Append) != 0)
 				{
-					switch (this.enum187_0)
+					switch (this.serverVariant)
 					{
 						case ServerVariant.mod_sftp:
 							break;
@@ -563,22 +563,22 @@ namespace AlsaVia.Net
 				// sees the flags chosen above.
 				if (emulateAppend)
 				{
-					stream.method_1();
+					stream.InitializeLength();
 				}
 
 				return stream;
 			}
 			catch (SocketException socketException)
 			{
-				throw this.method_40(socketException, context);
+				throw this.HandleSocketException(socketException, context);
 			}
 			catch (SshException sshException)
 			{
-				throw this.method_39(sshException, context);
+				throw this.HandleSshException(sshException, context);
 			}
 			catch (Exception exception)
 			{
-				this.method_41(exception);
+				this.HandleException(exception);
 				throw;
 			}
 		}
@@ -586,13 +586,13 @@ namespace AlsaVia.Net
 		[AsyncPattern]
 		public long PutFile(Stream sourceStream, string remotePath)
 		{
-			return this.UploadStream(SftpOpenFlags.Truncate, remotePath, sourceStream, 0L, -1L, this.method_46(FileTransferType.Upload, remotePath, sourceStream));
+			return this.UploadStream(SftpOpenFlags.Truncate, remotePath, sourceStream, 0L, -1L, this.CreateTransferInfo(FileTransferType.Upload, remotePath, sourceStream));
 		}
 
 		[AsyncPattern]
 		public long PutFile(string localPath, string remotePath)
 		{
-			return this.DownloadFile(SftpOpenFlags.Truncate, remotePath, localPath, 0L, 0L, -1L, this.method_45(FileTransferType.Upload, remotePath, localPath));
+			return this.DownloadFile(SftpOpenFlags.Truncate, remotePath, localPath, 0L, 0L, -1L, this.CreateTransferInfo(FileTransferType.Upload, remotePath, localPath));
 		}
 
 		[AsyncPattern]
@@ -603,7 +603,7 @@ namespace AlsaVia.Net
 			SftpOpenFlags remoteFlags = ((remoteOffset > 0) || this.Settings.DisablePutFileZeroOffsetTruncate) ?
 				SftpOpenFlags.None : SftpOpenFlags.Truncate;
 
-			return this.UploadStream(remoteFlags, remotePath, sourceStream, remoteOffset, length, this.method_46(FileTransferType.Upload, remotePath, sourceStream));
+			return this.UploadStream(remoteFlags, remotePath, sourceStream, remoteOffset, length, this.CreateTransferInfo(FileTransferType.Upload, remotePath, sourceStream));
 		}
 
 		[AsyncPattern]
@@ -612,7 +612,7 @@ namespace AlsaVia.Net
 			SftpOpenFlags remoteFlags = ((remoteOffset > 0) || this.Settings.DisablePutFileZeroOffsetTruncate) ?
 				SftpOpenFlags.None : SftpOpenFlags.Truncate;
 
-			return this.DownloadFile(remoteFlags, remotePath, localPath, remoteOffset, localOffset, length, this.method_45(FileTransferType.Upload, remotePath, localPath));
+			return this.DownloadFile(remoteFlags, remotePath, localPath, remoteOffset, localOffset, length, this.CreateTransferInfo(FileTransferType.Upload, remotePath, localPath));
 		}
 
 		[Obsolete("PutFiles method is obsolete. Please use Upload method instead.", false)]
@@ -620,7 +620,7 @@ namespace AlsaVia.Net
 		[Browsable(false)]
 		public void PutFiles(string localPath, string remoteDirectoryPath, SftpBatchTransferOptions transferOptions)
 		{
-			this.method_26(AlsaVia.LogLevel.Debug, "Batch", "Calling PutFiles(string = '{0}', string = '{1}', FtpBatchTransferOptions = '{2}').", new object[] { localPath, remoteDirectoryPath, transferOptions });
+			this.WriteLog(AlsaVia.LogLevel.Debug, "Batch", "Calling PutFiles(string = '{0}', string = '{1}', FtpBatchTransferOptions = '{2}').", new object[] { localPath, remoteDirectoryPath, transferOptions });
 			this.PutFiles(localPath, remoteDirectoryPath, transferOptions, OverwriteMode.ThrowException);
 		}
 
@@ -632,10 +632,10 @@ namespace AlsaVia.Net
 		{
 			ValidateLocalPath(localPath);
 			ValidateRemoteDirectoryPath(remoteDirectoryPath);
-			this.method_26(AlsaVia.LogLevel.Debug, "Batch", "Calling PutFiles(string = '{0}', string = '{1}', FtpBatchTransferOptions = '{2}', FtpActionOnExistingFiles = '{3}').", new object[] { localPath, remoteDirectoryPath, transferOptions, existingFileMode });
+			this.WriteLog(AlsaVia.LogLevel.Debug, "Batch", "Calling PutFiles(string = '{0}', string = '{1}', FtpBatchTransferOptions = '{2}', FtpActionOnExistingFiles = '{3}').", new object[] { localPath, remoteDirectoryPath, transferOptions, existingFileMode });
 			// The obsolete overload maps transferOptions to a search mode and a link mode. It
 			// always uses the default copy type and the default move mode.
-			this.TransferFiles(FileTransferType.Upload, null, new TransferRequest(this.method_44(), localPath, Sftp.ToSearchMode(transferOptions), FileTransferType.Upload, true), remoteDirectoryPath, default(FileCopyType), default(FileModeMode), this.method_43(transferOptions), existingFileMode);
+			this.TransferFiles(FileTransferType.Upload, null, new TransferRequest(this.GetPathSeparators(), localPath, Sftp.ToSearchMode(transferOptions), FileTransferType.Upload, true), remoteDirectoryPath, default(FileCopyType), default(FileModeMode), ToLinkFollowMode(transferOptions), existingFileMode);
 		}
 
 		public void Upload(string localPath, string remoteDirectoryPath)
@@ -653,12 +653,12 @@ namespace AlsaVia.Net
 		{
 			ValidateLocalPath(localPath);
 			ValidateRemoteDirectoryPath(remoteDirectoryPath);
-			ArgumentValidator.smethod_1(traversalMode, "traversalMode");
-			ArgumentValidator.smethod_2(transferMethod, "transferMethod");
-			ArgumentValidator.smethod_3(existingFileMode, "existingFileMode", false);
-			PathArgumentValidator.smethod_0(localPath, traversalMode, "localPath");
-			this.method_26(AlsaVia.LogLevel.Debug, "Batch", "Calling Upload(string = '{0}', string = '{1}', TraversalMode = '{2}', TransferMethod = '{3}', ActionOnExistingFiles = '{4}').", new object[] { localPath, remoteDirectoryPath, traversalMode, transferMethod, existingFileMode });
-			this.TransferFiles(FileTransferType.Upload, null, new TransferRequest(this.method_44(), localPath, traversalMode, FileTransferType.Upload, false), remoteDirectoryPath, transferMethod, this.Settings.MultiFileMoveMode, this.Settings.MultiFileLinkMode, existingFileMode);
+			ArgumentValidator.ValidateSearchMode(traversalMode, "traversalMode");
+			ArgumentValidator.ValidateFileCopyType(transferMethod, "transferMethod");
+			ArgumentValidator.ValidateOverwriteMode(existingFileMode, "existingFileMode", false);
+			PathArgumentValidator.ValidatePath(localPath, traversalMode, "localPath");
+			this.WriteLog(AlsaVia.LogLevel.Debug, "Batch", "Calling Upload(string = '{0}', string = '{1}', TraversalMode = '{2}', TransferMethod = '{3}', ActionOnExistingFiles = '{4}').", new object[] { localPath, remoteDirectoryPath, traversalMode, transferMethod, existingFileMode });
+			this.TransferFiles(FileTransferType.Upload, null, new TransferRequest(this.GetPathSeparators(), localPath, traversalMode, FileTransferType.Upload, false), remoteDirectoryPath, transferMethod, this.Settings.MultiFileMoveMode, this.Settings.MultiFileLinkMode, existingFileMode);
 		}
 
 		public void Upload(TransferFileList set, string remoteDirectoryPath)
@@ -675,28 +675,28 @@ namespace AlsaVia.Net
 			}
 
 			ValidateRemoteDirectoryPath(remoteDirectoryPath);
-			ArgumentValidator.smethod_2(transferMethod, "transferMethod");
-			ArgumentValidator.smethod_3(existingFileMode, "existingFileMode", false);
-			this.method_26(AlsaVia.LogLevel.Debug, "Batch", "Calling Upload(FileSet = '{0}', string = '{1}', TransferMethod = '{2}', ActionOnExistingFiles = '{3}').", new object[] { set.BasePath, remoteDirectoryPath, transferMethod, existingFileMode });
+			ArgumentValidator.ValidateFileCopyType(transferMethod, "transferMethod");
+			ArgumentValidator.ValidateOverwriteMode(existingFileMode, "existingFileMode", false);
+			this.WriteLog(AlsaVia.LogLevel.Debug, "Batch", "Calling Upload(FileSet = '{0}', string = '{1}', TransferMethod = '{2}', ActionOnExistingFiles = '{3}').", new object[] { set.BasePath, remoteDirectoryPath, transferMethod, existingFileMode });
 			this.TransferFiles(FileTransferType.Upload, null, new TransferRequest(set), remoteDirectoryPath, transferMethod, this.Settings.MultiFileMoveMode, this.Settings.MultiFileLinkMode, existingFileMode);
 		}
 
 		[AsyncPattern]
 		public long GetFile(string remotePath, Stream outputStream)
 		{
-			return this.DownloadStream(remotePath, outputStream, 0L, -1L, method_46(FileTransferType.Download, remotePath, outputStream));
+			return this.DownloadStream(remotePath, outputStream, 0L, -1L, CreateTransferInfo(FileTransferType.Download, remotePath, outputStream));
 		}
 
 		[AsyncPattern]
 		public long GetFile(string remotePath, string localPath)
 		{
-			return this.DownloadFileWithMode(FileMode.Create, remotePath, localPath, 0L, 0L, -1L, method_45(FileTransferType.Download, remotePath, localPath));
+			return this.DownloadFileWithMode(FileMode.Create, remotePath, localPath, 0L, 0L, -1L, CreateTransferInfo(FileTransferType.Download, remotePath, localPath));
 		}
 
 		[AsyncPattern]
 		public long GetFile(string remotePath, Stream outputStream, long remoteOffset, long length)
 		{
-			return this.DownloadStream(remotePath, outputStream, remoteOffset, length, method_46(FileTransferType.Download, remotePath, outputStream));
+			return this.DownloadStream(remotePath, outputStream, remoteOffset, length, CreateTransferInfo(FileTransferType.Download, remotePath, outputStream));
 		}
 
 		long IFtpClient.GetFile(string remotePath, Stream outputStream, long remoteOffset)
@@ -709,7 +709,7 @@ namespace AlsaVia.Net
 		{
 			// This overload opens the local file with OpenOrCreate so existing content around
 			// localOffset is kept. The two-argument overload uses Create instead.
-			return this.DownloadFileWithMode(FileMode.OpenOrCreate, remotePath, localPath, remoteOffset, localOffset, length, method_45(FileTransferType.Download, remotePath, localPath));
+			return this.DownloadFileWithMode(FileMode.OpenOrCreate, remotePath, localPath, remoteOffset, localOffset, length, CreateTransferInfo(FileTransferType.Download, remotePath, localPath));
 		}
 
 		long IFtpClient.GetFile(string remotePath, string localPath, long remoteOffset, long localOffset)
@@ -722,7 +722,7 @@ namespace AlsaVia.Net
 		[Browsable(false)]
 		public void GetFiles(string remotePath, string localDirectoryPath, SftpBatchTransferOptions transferOptions)
 		{
-			this.method_26(AlsaVia.LogLevel.Debug, "Batch", "Calling GetFiles(string = '{0}', string = '{1}', FtpBatchTransferOptions = '{2}').", new object[] { remotePath, localDirectoryPath, transferOptions });
+			this.WriteLog(AlsaVia.LogLevel.Debug, "Batch", "Calling GetFiles(string = '{0}', string = '{1}', FtpBatchTransferOptions = '{2}').", new object[] { remotePath, localDirectoryPath, transferOptions });
 			this.GetFiles(remotePath, localDirectoryPath, transferOptions, OverwriteMode.ThrowException);
 		}
 
@@ -734,8 +734,8 @@ namespace AlsaVia.Net
 		{
 			ValidateRemotePath(remotePath);
 			ValidateLocalDirectoryPath(localDirectoryPath);
-			this.method_26(AlsaVia.LogLevel.Debug, "Batch", "Calling GetFiles(string = '{0}', string = '{1}', FtpBatchTransferOptions = '{2}', FtpActionOnExistingFiles = '{3}').", new object[] { remotePath, localDirectoryPath, transferOptions, existingFileMode });
-			this.TransferFiles(FileTransferType.Download, null, new TransferRequest(this.method_44(), remotePath, Sftp.ToSearchMode(transferOptions), FileTransferType.Download, true), localDirectoryPath, default(FileCopyType), default(FileModeMode), this.method_43(transferOptions), existingFileMode);
+			this.WriteLog(AlsaVia.LogLevel.Debug, "Batch", "Calling GetFiles(string = '{0}', string = '{1}', FtpBatchTransferOptions = '{2}', FtpActionOnExistingFiles = '{3}').", new object[] { remotePath, localDirectoryPath, transferOptions, existingFileMode });
+			this.TransferFiles(FileTransferType.Download, null, new TransferRequest(this.GetPathSeparators(), remotePath, Sftp.ToSearchMode(transferOptions), FileTransferType.Download, true), localDirectoryPath, default(FileCopyType), default(FileModeMode), ToLinkFollowMode(transferOptions), existingFileMode);
 		}
 
 		public void Download(string remotePath, string localDirectoryPath)
@@ -754,7 +754,7 @@ namespace AlsaVia.Net
 
 			lock (this.syncLock)
 			{
-				this.method_36();
+				this.EnsureReady();
 				
 				// A context is created and registered only when the caller passes none. The flag
 				// makes sure only that self-created context is removed from activeOperations, even
@@ -789,7 +789,7 @@ namespace AlsaVia.Net
 
 			lock (this.syncLock)
 			{
-				this.method_36();
+				this.EnsureReady();
 
 				// This has the same ownership rule as TransferFiles. Only a context created here
 				// is added to and later removed from activeOperations.
@@ -832,7 +832,7 @@ namespace AlsaVia.Net
 					throw new ObjectDisposedException(ProtocolName);
 				}
 
-				this.method_35();
+				this.EnsureConnected();
 			}
 
 			try
@@ -840,10 +840,10 @@ namespace AlsaVia.Net
 				var socket = this.socket;
 				// Each failure path below first calls method_37 and then returns error code 10054
 				// instead of throwing. CheckConnectionState maps that code to ConnectionClosed.
-				if (socket != null && socket.GetConnectionState() != SocketState.Established)
+				if (socket != null && socket.GetConnectionState() != SocketState.Connected)
 				{
-					method_26(AlsaVia.LogLevel.Info, "Info", "Connection closed.", new object[0]);
-					this.method_37(null, false);
+					WriteLog(AlsaVia.LogLevel.Info, "Info", "Connection closed.", new object[0]);
+					this.CloseConnection(null, false);
 					return new System.Net.Sockets.SocketException(10054);
 				}
 
@@ -860,8 +860,8 @@ namespace AlsaVia.Net
 
 					if (channel.State != SshSecureChannelState.Opened)
 					{
-						method_26(AlsaVia.LogLevel.Info, "Info", "SSH channel closed.", new object[0]);
-						this.method_37(null, false);
+						WriteLog(AlsaVia.LogLevel.Info, "Info", "SSH channel closed.", new object[0]);
+						this.CloseConnection(null, false);
 						return new System.Net.Sockets.SocketException(10054);
 					}
 				}
@@ -900,8 +900,8 @@ namespace AlsaVia.Net
 							int timeSinceExpectedResponse = Environment.TickCount - commandTimeout.Value;
 							if (timeSinceExpectedResponse > protocolVersion && protocolVersion > 0)
 							{
-								method_26(AlsaVia.LogLevel.Info, "Info", "Server is unresponsive, closing connection.", new object[0]);
-								this.method_37(null, false);
+								WriteLog(AlsaVia.LogLevel.Info, "Info", "Server is unresponsive, closing connection.", new object[0]);
+								this.CloseConnection(null, false);
 								return new System.Net.Sockets.SocketException(10054);
 							}
 						}
@@ -934,14 +934,14 @@ namespace AlsaVia.Net
 				// above. Any other SSH error is converted by method_39 and thrown.
 				if (e.Status != SshExceptionStatus.ConnectionClosed)
 				{
-					throw this.method_39(e, null);
+					throw this.HandleSshException(e, null);
 				}
 
 				return new System.Net.Sockets.SocketException(10054);
 			}
 			catch (Exception ex)
 			{
-				method_41(ex);
+				HandleException(ex);
 				throw;
 			}
 		}
@@ -989,7 +989,7 @@ namespace AlsaVia.Net
 					{
 						return new SftpConnectionState(false, e.NativeErrorCode);
 					}
-					return SftpConnectionState.sftpConnectionState_0;
+					return SftpConnectionState.ConnectedState;
 				}
 
 				return new SftpConnectionState(false, 0);

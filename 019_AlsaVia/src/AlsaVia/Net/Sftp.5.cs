@@ -21,14 +21,14 @@ namespace AlsaVia.Net
 			// started.
 			ValidateRemotePath(remotePath);
 			ValidateLocalDirectoryPath(localDirectoryPath);
-			ArgumentValidator.smethod_1(traversalMode, "traversalMode");
-			ArgumentValidator.smethod_2(transferMethod, "transferMethod");
-			ArgumentValidator.smethod_3(existingFileMode, "existingFileMode", false);
+			ArgumentValidator.ValidateSearchMode(traversalMode, "traversalMode");
+			ArgumentValidator.ValidateFileCopyType(transferMethod, "transferMethod");
+			ArgumentValidator.ValidateOverwriteMode(existingFileMode, "existingFileMode", false);
 			// The remote path is checked against the traversal mode and the value from method_44
 			// before any transfer begins.
-			PathArgumentValidator.smethod_1(remotePath, traversalMode, method_44(), "remotePath");
-			method_26(LogLevel.DebugInfo, "Batch", "Calling Download(string = '{0}', string = '{1}', TraversalMode = '{2}', TransferMethod = '{3}', ActionOnExistingFiles = '{4}').", remotePath, localDirectoryPath, traversalMode, transferMethod, existingFileMode);
-			TransferFiles(FileTransferType.Download, null, new TransferRequest(method_44(), remotePath, traversalMode, FileTransferType.Download, false), localDirectoryPath, transferMethod, Settings.MultiFileMoveMode, Settings.MultiFileLinkMode, existingFileMode);
+			PathArgumentValidator.ValidatePathWithSeparators(remotePath, traversalMode, GetPathSeparators(), "remotePath");
+			WriteLog(LogLevel.Debug, "Batch", "Calling Download(string = '{0}', string = '{1}', TraversalMode = '{2}', TransferMethod = '{3}', ActionOnExistingFiles = '{4}').", remotePath, localDirectoryPath, traversalMode, transferMethod, existingFileMode);
+			TransferFiles(FileTransferType.Download, null, new TransferRequest(GetPathSeparators(), remotePath, traversalMode, FileTransferType.Download, false), localDirectoryPath, transferMethod, Settings.MultiFileMoveMode, Settings.MultiFileLinkMode, existingFileMode);
 		}
 
 		public void Download(TransferFileList set, string localDirectoryPath)
@@ -46,16 +46,16 @@ namespace AlsaVia.Net
 				throw new ArgumentNullException("set", "Set cannot be null.");
 			}
 			ValidateLocalDirectoryPath(localDirectoryPath);
-			ArgumentValidator.smethod_2(transferMethod, "transferMethod");
-			ArgumentValidator.smethod_3(existingFileMode, "existingFileMode", false);
-			method_26(LogLevel.DebugInfo, "Batch", "Calling Download(FileSet = '{0}', string = '{1}', TransferMethod = '{2}', ActionOnExistingFiles = '{3}').", set.BasePath, localDirectoryPath, transferMethod, existingFileMode);
+			ArgumentValidator.ValidateFileCopyType(transferMethod, "transferMethod");
+			ArgumentValidator.ValidateOverwriteMode(existingFileMode, "existingFileMode", false);
+			WriteLog(LogLevel.Debug, "Batch", "Calling Download(FileSet = '{0}', string = '{1}', TransferMethod = '{2}', ActionOnExistingFiles = '{3}').", set.BasePath, localDirectoryPath, transferMethod, existingFileMode);
 			TransferFiles(FileTransferType.Download, null, new TransferRequest(set), localDirectoryPath, transferMethod, Settings.MultiFileMoveMode, Settings.MultiFileLinkMode, existingFileMode);
 		}
 
 		[AsyncPattern]
 		public SftpItemCollection GetList()
 		{
-			return ListDirectory(null, null, null, method_48(null));
+			return ListDirectory(null, null, null, CreateListInfo(null));
 		}
 
 		[AsyncPattern]
@@ -64,24 +64,24 @@ namespace AlsaVia.Net
 			Regex arg;
 			// method_33 may rewrite the path and yields a Regex; both are passed on together to
 			// the listing.
-			path = method_33(path, out arg);
-			return ListDirectory(path, arg, null, method_48(path));
+			path = SplitListPath(path, out arg);
+			return ListDirectory(path, arg, null, CreateListInfo(path));
 		}
 
 		public SftpItemCollection GetItems(string remotePath)
 		{
 			// By default the traversal uses Thin mode.
-			return GetItems(remotePath, SearchMode.Thin);
+			return GetItems(remotePath, SearchMode.Recurse);
 		}
 
 		[AsyncPattern]
 		public SftpItemCollection GetItems(string remotePath, SearchMode traversalMode)
 		{
 			ValidateRemotePath(remotePath);
-			ArgumentValidator.smethod_1(traversalMode, "traversalMode");
-			PathArgumentValidator.smethod_1(remotePath, traversalMode, method_44(), "remotePath");
-			method_26(LogLevel.DebugInfo, "Batch", "Calling GetItems(string = '{0}', TraversalMode = '{1}').", remotePath, traversalMode);
-			return GetItemCollectionInternal(null, new TransferRequest(method_44(), remotePath, traversalMode, FileTransferType.Ls, false));
+			ArgumentValidator.ValidateSearchMode(traversalMode, "traversalMode");
+			PathArgumentValidator.ValidatePathWithSeparators(remotePath, traversalMode, GetPathSeparators(), "remotePath");
+			WriteLog(LogLevel.Debug, "Batch", "Calling GetItems(string = '{0}', TraversalMode = '{1}').", remotePath, traversalMode);
+			return GetItemCollectionInternal(null, new TransferRequest(GetPathSeparators(), remotePath, traversalMode, FileTransferType.List, false));
 		}
 
 		[AsyncPattern]
@@ -91,7 +91,7 @@ namespace AlsaVia.Net
 			{
 				throw new ArgumentNullException("set", "Set cannot be null.");
 			}
-			method_26(LogLevel.DebugInfo, "Batch", "Calling GetItems(FileSet = '{0}').", set.BasePath);
+			WriteLog(LogLevel.Debug, "Batch", "Calling GetItems(FileSet = '{0}').", set.BasePath);
 			return GetItemCollectionInternal(null, new TransferRequest(set));
 		}
 
@@ -105,7 +105,7 @@ namespace AlsaVia.Net
 		public string[] GetRawList(string path)
 		{
 			Regex arg;
-			path = method_33(path, out arg);
+			path = SplitListPath(path, out arg);
 			return GetRawListing(path, arg, null);
 		}
 
@@ -119,7 +119,7 @@ namespace AlsaVia.Net
 		public string[] GetNameList(string path)
 		{
 			Regex arg;
-			path = method_33(path, out arg);
+			path = SplitListPath(path, out arg);
 			return GetNameList2(path, arg, null);
 		}
 
@@ -154,11 +154,11 @@ namespace AlsaVia.Net
 				// The directory is also looked up with a directory open when the stat finds
 				// nothing, but only for the NoDirectoryStat server variant and only while the
 				// workaround is left enabled.
-				if (this.enum187_0 == ServerVariant.NoDirectoryStat)
+				if (this.serverVariant == ServerVariant.NoDirectoryStat)
 				{
 					if (!Settings.DisableFxpStatWorkaround)
 					{
-						method_26(LogLevel.Info, "Info", "Trying SSH_FXP_STAT problem workaround.");
+						WriteLog(LogLevel.Info, "Info", "Trying SSH_FXP_STAT problem workaround.");
 						SftpStatusPacket status;
 						// Success is judged by whether a handle comes back. The handle is closed
 						// straight away so no server handle stays open.
@@ -182,13 +182,13 @@ namespace AlsaVia.Net
 			// neither flag set, only a single directory is searched.
 			if ((options & SftpBatchTransferOptions.XCopy) == SftpBatchTransferOptions.XCopy)
 			{
-				return SearchMode.Xcopy;
+				return SearchMode.Recurse;
 			}
 			if ((options & SftpBatchTransferOptions.Recursive) == SftpBatchTransferOptions.Recursive)
 			{
-				return SearchMode.Thin;
+				return SearchMode.Recurse;
 			}
-			return SearchMode.SingleDirectory;
+			return SearchMode.Single;
 		}
 
 		private SftpException CreateException(string message, Exception innerException)
@@ -258,7 +258,7 @@ namespace AlsaVia.Net
 					}
 					// The logger is wrapped for the session and tagged with this client's type and
 					// instance id; a null logger is passed on as null.
-					currentSession.LogWriter = new Class2972(value, base.GetType(), base.InstanceId, null);
+					currentSession.LogWriter = new PrefixedLogger(value, base.GetType(), base.InstanceId, null);
 				}
 			}
 		}
@@ -313,26 +313,26 @@ namespace AlsaVia.Net
 			}
 		}
 
-		TransferType IFtpClient.TransferType
+		AlsaVia.FileSystem.TransferType IFtpClient.TransferType
 		{
 			get
 			{
 				// Only Ascii maps to Ascii; every other value is reported as Binary.
 				if (this.TransferType == SftpTransferType.Ascii)
 				{
-					return AlsaVia.Net.TransferType.Ascii;
+					return AlsaVia.FileSystem.TransferType.Ascii;
 				}
-				return AlsaVia.Net.TransferType.Binary;
+				return AlsaVia.FileSystem.TransferType.Binary;
 			}
 			set
 			{
-				if (value == AlsaVia.Net.TransferType.Ascii)
+				if (value == AlsaVia.FileSystem.TransferType.Ascii)
 				{
 					this.TransferType = SftpTransferType.Ascii;
 					return;
 				}
 				// Values other than Ascii and Binary are rejected, not mapped to Binary.
-				if (value != AlsaVia.Net.TransferType.Binary)
+				if (value != AlsaVia.FileSystem.TransferType.Binary)
 				{
 					throw ArgumentErrors.ArgumentOutOfRange("value", value, "Argument is out of range of valid values.");
 				}
@@ -368,19 +368,19 @@ namespace AlsaVia.Net
 		{
 			get
 			{
-				return this.settings.method_1();
+				return this.settings.GetOptions();
 			}
 			set
 			{
 				// int_0 is increased each time Settings is assigned, so once Settings has been set
 				// more than once, this obsolete setter always throws.
-				if (this.settings.int_0 > 1)
+				if (this.settings.useCount > 1)
 				{
 					throw new InvalidOperationException("Invalid call of old API. Use the Settings properties instead.");
 				}
 				lock (this.syncLock)
 				{
-					this.settings.method_2(value);
+					this.settings.SetOptions(value);
 				}
 			}
 		}
@@ -402,7 +402,7 @@ namespace AlsaVia.Net
 					this.settings = value;
 					// This counter is what makes the obsolete Options setter refuse to run after
 					// repeated Settings assignments.
-					this.settings.int_0++;
+					this.settings.useCount++;
 				}
 			}
 		}
@@ -522,7 +522,7 @@ namespace AlsaVia.Net
 				{
 					// method_36 runs under the lock before protocol is read, so the version is
 					// read in the same locked step.
-					this.method_36();
+					this.EnsureReady();
 					result = this.protocol.ServerVersion;
 				}
 				return result;
@@ -611,7 +611,7 @@ namespace AlsaVia.Net
 		{
 			get
 			{
-				return LibraryInitializer.smethod_5(typeof(Sftp));
+				return LibraryInitializer.GetVersion(typeof(Sftp));
 			}
 		}
 
@@ -699,7 +699,7 @@ namespace AlsaVia.Net
 			{
 				// Only the session reference is taken under the lock. The keep-alive itself runs
 				// outside the lock so a slow round trip does not block other callers.
-				method_35();
+				EnsureConnected();
 				sshSession = this.session;
 			}
 			if (sshSession != null)
@@ -783,10 +783,10 @@ namespace AlsaVia.Net
 			switch (op)
 			{
 			case SftpOperation.Connect:
-				sftp.method_50((string)args[0], (int)args[1], (SshParameters)args[2], (ChannelContext)args[3]);
+				sftp.ConnectCore((string)args[0], (int)args[1], (SshParameters)args[2], (ChannelContext)args[3]);
 				return null;
 			case SftpOperation.Disconnect:
-				sftp.method_51((ChannelContext)args[0]);
+				sftp.DisconnectCore((ChannelContext)args[0]);
 				return null;
 			case SftpOperation.Login:
 				sftp.AuthenticateWithCredentials((string)args[0], (string)args[1], (SshPrivateKey)args[2], (ChannelContext)args[3]);
@@ -873,16 +873,16 @@ namespace AlsaVia.Net
 		/// completesSynchronously is worked out before the operation starts, so the completion
 		/// callback can read it as soon as the operation finishes.
 		/// </summary>
-		private static Task<T> StartAsync<T, U>(Sftp sftp, SftpOperation operation, CompletionCallback<T, U> callback, object state, params object[] args)
+		private static Task<T> StartAsync<T, U>(Sftp sftp, SftpOperation operation, AsyncCompletedCallback<T, U> callback, object state, params object[] args)
 		{
 			var operationState = new AsyncOperationState<T, U>();
 			operationState.sftp = sftp;
-			operationState.enum182_0 = operation;
-			operationState.delegate42_0 = callback;
+			operationState.operation = operation;
+			operationState.callback = callback;
 			operationState.completionSource = new TaskCompletionSource<T>(state);
-			operationState.completesSynchronously = smethod_3(operationState.sftp, operationState.enum182_0);
-			AsyncCallback asyncCallback = new AsyncCallback(operationState.method_0);
-			smethod_0(true, operationState.sftp, operationState.enum182_0, asyncCallback, state, args);
+			operationState.completesSynchronously = IsCompletedSynchronously(operationState.sftp, operationState.operation);
+			AsyncCallback asyncCallback = new AsyncCallback(operationState.HandleCompletion);
+			BeginAsyncOperation(true, operationState.sftp, operationState.operation, asyncCallback, state, args);
 			return operationState.completionSource.Task;
 		}
 

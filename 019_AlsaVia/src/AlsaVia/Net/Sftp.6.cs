@@ -53,7 +53,7 @@ namespace AlsaVia.Net
 			// The operation arguments are positional: host, port, SSH parameters, then a
 			// ChannelContext built from the caller's state. The executor reads them in this order,
 			// so the order must match the other Connect entry point.
-			return BeginExecuteAssociated(false, this, SftpOperation.Connect, callback, state, serverName, serverPort, sshParameters,
+			return BeginAsyncOperation(false, this, SftpOperation.Connect, callback, state, serverName, serverPort, sshParameters,
 				new ChannelContext(state));
 		}
 
@@ -106,7 +106,7 @@ namespace AlsaVia.Net
 		{
 			// The caller supplies the operation name used in diagnostics. The result is only
 			// accepted if it was started as a Connect operation.
-			EndExecuteAssociated(asyncResult, this, what, SftpOperation.Connect);
+			EndAsyncOperation(asyncResult, this, what, SftpOperation.Connect);
 		}
 		#endregion EndConnect
 		#endregion Connection
@@ -124,7 +124,7 @@ namespace AlsaVia.Net
 		{
 			// Disconnect takes no arguments apart from the channel context, and it does no
 			// disposed check before it starts.
-			return BeginExecuteAssociated(false, this, SftpOperation.Disconnect, callback, state, new ChannelContext(state));
+			return BeginAsyncOperation(false, this, SftpOperation.Disconnect, callback, state, new ChannelContext(state));
 		}
 
 		/// <summary>
@@ -150,7 +150,7 @@ namespace AlsaVia.Net
 		/// </remarks>
 		internal void EndDisconnect(IAsyncResult asyncResult)
 		{
-			EndExecuteAssociated(asyncResult, this, "Disconnect", SftpOperation.Disconnect);
+			EndAsyncOperation(asyncResult, this, "Disconnect", SftpOperation.Disconnect);
 		}
 		#endregion EndDisconnect
 		#endregion Disconnect
@@ -175,7 +175,7 @@ namespace AlsaVia.Net
 			// The user name, password and private key slots are passed as nulls. Every Login
 			// overload passes the same three positional slots, so the executor can tell from which
 			// slots are filled which method to use.
-			return BeginExecuteAssociated(false, this, SftpOperation.Login, callback, state, null, null, null, new ChannelContext(state));
+			return BeginAsyncOperation(false, this, SftpOperation.Login, callback, state, null, null, null, new ChannelContext(state));
 		}
 
 		/// <summary>
@@ -209,7 +209,7 @@ namespace AlsaVia.Net
 			}
 			// Only the user name is supplied; the password or key is still expected from the
 			// AuthenticationRequest handler, which is why the handler check stays.
-			return BeginExecuteAssociated(false, this, SftpOperation.Login, callback, state, userName, null, null, new ChannelContext(state));
+			return BeginAsyncOperation(false, this, SftpOperation.Login, callback, state, userName, null, null, new ChannelContext(state));
 		}
 
 		/// <summary>
@@ -252,7 +252,7 @@ namespace AlsaVia.Net
 			if (password == null) {
 				throw new ArgumentNullException("password");
 			}
-			return BeginExecuteAssociated(false, this, SftpOperation.Login, callback, state, userName, password, null, new ChannelContext(state));
+			return BeginAsyncOperation(false, this, SftpOperation.Login, callback, state, userName, password, null, new ChannelContext(state));
 		}
 
 		/// <summary>
@@ -296,7 +296,7 @@ namespace AlsaVia.Net
 				throw new ArgumentNullException("privateKey");
 			}
 			// The password slot is null here, so the executor is given only the key.
-			return BeginExecuteAssociated(false, this, SftpOperation.Login, callback, state, userName, null, privateKey, new ChannelContext(state));
+			return BeginAsyncOperation(false, this, SftpOperation.Login, callback, state, userName, null, privateKey, new ChannelContext(state));
 		}
 
 		/// <summary>
@@ -351,7 +351,7 @@ namespace AlsaVia.Net
 			if ((password == null) && (privateKey == null)) {
 				throw new ArgumentException("Either private key or password must be specified.");
 			}
-			return BeginExecuteAssociated(false, this, SftpOperation.Login, callback, state, userName, password, privateKey, new ChannelContext(state));
+			return BeginAsyncOperation(false, this, SftpOperation.Login, callback, state, userName, password, privateKey, new ChannelContext(state));
 		}
 
 		/// <summary>
@@ -400,7 +400,7 @@ namespace AlsaVia.Net
 			}
 			// GSSAPI uses its own operation kind with a single credentials argument, not the
 			// three-slot Login layout.
-			return BeginExecuteAssociated(false, this, SftpOperation.LoginGssApi, callback, state, credentials, new ChannelContext(state));
+			return BeginAsyncOperation(false, this, SftpOperation.LoginGssApi, callback, state, credentials, new ChannelContext(state));
 		}
 
 		/// <summary>
@@ -433,7 +433,7 @@ namespace AlsaVia.Net
 		{
 			// Both Login and LoginGssApi results are accepted, so one EndLogin serves every
 			// BeginLogin overload.
-			EndExecuteAssociated(asyncResult, this, "Login", SftpOperation.Login, SftpOperation.LoginGssApi);
+			EndAsyncOperation(asyncResult, this, "Login", SftpOperation.Login, SftpOperation.LoginGssApi);
 		}
 		#endregion EndLogin
 		#endregion Authentication
@@ -460,7 +460,7 @@ namespace AlsaVia.Net
 				throw new InvalidOperationException("Not authenticated to the server.");
 			}
 			CheckIfDisposed();
-			return BeginExecuteAssociated(false, this, SftpOperation.Bind, callback, state, session, new ChannelContext(state));
+			return BeginAsyncOperation(false, this, SftpOperation.BindSession, callback, state, session, new ChannelContext(state));
 		}
 
 		/// <summary>
@@ -477,7 +477,7 @@ namespace AlsaVia.Net
 				throw new InvalidOperationException("Not authenticated to the server.");
 			}
 			CheckIfDisposed();
-			return StartAsyncTyped<object>(this, SftpOperation.Bind, state, session, new ChannelContext(state));
+			return StartAsyncTyped<object>(this, SftpOperation.BindSession, state, session, new ChannelContext(state));
 		}
 		#endregion BeginBind
 
@@ -493,7 +493,7 @@ namespace AlsaVia.Net
 		/// </remarks>
 		internal void EndBind(IAsyncResult asyncResult)
 		{
-			EndExecuteAssociated(asyncResult, this, "Bind", SftpOperation.Bind);
+			EndAsyncOperation(asyncResult, this, "Bind", SftpOperation.BindSession);
 		}
 		#endregion EndBind
 		#endregion Bind
@@ -522,7 +522,7 @@ namespace AlsaVia.Net
 			// The argument order here is flags, channel context, destination, source, remote
 			// offset, local offset, length, transfer context. The file and stream uploads differ
 			// in these slots, so keep each in step with its operation kind.
-			return BeginExecuteAssociated(false, this, SftpOperation.Upload, callback, state, openFlags, new ChannelContext(state),
+			return BeginAsyncOperation(false, this, SftpOperation.DownloadFile, callback, state, openFlags, new ChannelContext(state),
 				destination, source, remoteOffset, localOffset, length, context);
 		}
 
@@ -540,7 +540,7 @@ namespace AlsaVia.Net
 				throw ArgumentErrors.ArgumentOutOfRange("length", length, "Argument is out of range of valid values.");
 			}
 			// The task yields a long, the same type EndUpload casts the boxed result to.
-			return StartAsyncTyped<long>(this, SftpOperation.Upload, state, openFlags, new ChannelContext(state),
+			return StartAsyncTyped<long>(this, SftpOperation.DownloadFile, state, openFlags, new ChannelContext(state),
 				destination, source, remoteOffset, localOffset, length, context);
 		}
 
@@ -561,7 +561,7 @@ namespace AlsaVia.Net
 			}
 			// A stream upload has no local offset slot; it starts wherever the source stream is
 			// positioned.
-			return BeginExecuteAssociated(false, this, SftpOperation.UploadStream, callback, state, openFlags, new ChannelContext(state),
+			return BeginAsyncOperation(false, this, SftpOperation.UploadStream, callback, state, openFlags, new ChannelContext(state),
 				destination, source, remoteOffset, length, context);
 		}
 
@@ -588,8 +588,8 @@ namespace AlsaVia.Net
 		private long EndUpload(IAsyncResult asyncResult, string what) {
 			// The boxed result is unboxed straight to long, which works only if the executor
 			// completes both upload kinds with a long value.
-			return (long)EndExecuteAssociated(asyncResult, this, what,
-				SftpOperation.Upload, SftpOperation.UploadStream);
+			return (long)EndAsyncOperation(asyncResult, this, what,
+				SftpOperation.DownloadFile, SftpOperation.UploadStream);
 		}
 		#endregion EndUpload
 		#endregion Upload
@@ -611,7 +611,7 @@ namespace AlsaVia.Net
 				throw ArgumentErrors.ArgumentOutOfRange("localOffset", localOffset, "Argument is out of range of valid values.");
 			}
 			// Here the file mode comes first, and the channel context follows it, as in Upload.
-			return BeginExecuteAssociated(false, this, SftpOperation.Download, callback, state,
+			return BeginAsyncOperation(false, this, SftpOperation.DownloadFileWithMode, callback, state,
 				fileMode, new ChannelContext(state), source, destination,
 					remoteOffset, localOffset, length, context);
 		}
@@ -627,7 +627,7 @@ namespace AlsaVia.Net
 			if (localOffset < 0) {
 				throw ArgumentErrors.ArgumentOutOfRange("localOffset", localOffset, "Argument is out of range of valid values.");
 			}
-			return StartAsyncTyped<long>(this, SftpOperation.Download, state,
+			return StartAsyncTyped<long>(this, SftpOperation.DownloadFileWithMode, state,
 				fileMode, new ChannelContext(state), source, destination,
 					remoteOffset, localOffset, length, context);
 		}
@@ -646,7 +646,7 @@ namespace AlsaVia.Net
 			}
 			// A stream download has no file mode slot, so the channel context is the first
 			// argument.
-			return BeginExecuteAssociated(false, this, SftpOperation.DownloadStream, callback, state, new ChannelContext(state), source, destination,
+			return BeginAsyncOperation(false, this, SftpOperation.DownloadToStream, callback, state, new ChannelContext(state), source, destination,
 				remoteOffset, length, context);
 		}
 
@@ -660,7 +660,7 @@ namespace AlsaVia.Net
 			if (remoteOffset < 0) {
 				throw ArgumentErrors.ArgumentOutOfRange("remoteOffset", remoteOffset, "Argument is out of range of valid values.");
 			}
-			return StartAsyncTyped<long>(this, SftpOperation.DownloadStream, state, new ChannelContext(state), source, destination,
+			return StartAsyncTyped<long>(this, SftpOperation.DownloadToStream, state, new ChannelContext(state), source, destination,
 				remoteOffset, length, context);
 		}
 		#endregion BeginDownload
@@ -671,8 +671,8 @@ namespace AlsaVia.Net
 		private long EndDownload(IAsyncResult asyncResult, string what)
 		{
 			// Both download kinds complete with a long, so one End method serves both.
-			return (long)EndExecuteAssociated(asyncResult, this, what,
-				SftpOperation.Download, SftpOperation.DownloadStream);
+			return (long)EndAsyncOperation(asyncResult, this, what,
+				SftpOperation.DownloadFileWithMode, SftpOperation.DownloadToStream);
 		}
 		#endregion EndDownload
 		#endregion Download
@@ -686,7 +686,7 @@ namespace AlsaVia.Net
 			// left to the server.
 			ValidatePath(fromPath, "fromPath", invalidPathChars);
 			ValidatePath(toPath, "toPath", invalidPathChars);
-			return BeginExecuteAssociated(false, this, SftpOperation.Rename, callback, state, fromPath, toPath, new ChannelContext(state));
+			return BeginAsyncOperation(false, this, SftpOperation.Rename, callback, state, fromPath, toPath, new ChannelContext(state));
 		}
 
 		/// <summary>
@@ -715,7 +715,7 @@ namespace AlsaVia.Net
 		/// </remarks>
 		internal void EndRename(IAsyncResult asyncResult)
 		{
-			EndExecuteAssociated(asyncResult, this, "Rename", SftpOperation.Rename);
+			EndAsyncOperation(asyncResult, this, "Rename", SftpOperation.Rename);
 		}
 		#endregion EndRename
 		#endregion Rename
@@ -735,8 +735,8 @@ namespace AlsaVia.Net
 			ValidateRemotePath(remotePath);
 			// The path is resolved with GetRemote now, at the call, and is passed alongside the
 			// raw path. The executor gets both forms, fixed before the operation starts.
-			return BeginExecuteAssociated(false, this, SftpOperation.DeleteFile, callback, state, new ChannelContext(state), remotePath,
-				GetRemote(remotePath));
+			return BeginAsyncOperation(false, this, SftpOperation.DeleteFile, callback, state, new ChannelContext(state), remotePath,
+				CreatePathString(remotePath, true));
 		}
 
 		/// <summary>
@@ -747,7 +747,7 @@ namespace AlsaVia.Net
 		/// <returns>A task that represents the asynchronous operation.</returns>
 		public Task DeleteFileAsync(string remotePath, object state = null) {
 			ValidateRemotePath(remotePath);
-			return StartAsyncTyped<object>(this, SftpOperation.DeleteFile, state, new ChannelContext(state), remotePath, GetRemote(remotePath));
+			return StartAsyncTyped<object>(this, SftpOperation.DeleteFile, state, new ChannelContext(state), remotePath, CreatePathString(remotePath, true));
 		}
 
 		#endregion BeginDeleteFile
@@ -764,7 +764,7 @@ namespace AlsaVia.Net
 		/// </remarks>
 		internal void EndDeleteFile(IAsyncResult asyncResult)
 		{
-			EndExecuteAssociated(asyncResult, this, "DeleteFile", SftpOperation.DeleteFile);
+			EndAsyncOperation(asyncResult, this, "DeleteFile", SftpOperation.DeleteFile);
 		}
 		#endregion
 		#endregion Delete
@@ -782,19 +782,19 @@ namespace AlsaVia.Net
 		internal IAsyncResult BeginDelete(string remotePath, SearchMode traversalMode, AsyncCallback callback, object state)
 		{
 			ValidateRemotePath(remotePath);
-			ArgumentValidator.CheckTraversalMode(traversalMode, "traversalMode");
+			ArgumentValidator.ValidateSearchMode(traversalMode, "traversalMode");
 			// The path is checked against the current file system for the chosen traversal mode
 			// before anything is queued. A bad combination therefore fails synchronously.
-			PathArgumentValidator.CheckTraversalPath(remotePath, traversalMode, GetFileSystem(), "remotePath");
+			PathArgumentValidator.ValidatePathWithSeparators(remotePath, traversalMode, GetPathSeparators(), "remotePath");
 			// The call is logged before the operation starts, so it appears in the log even if the
 			// operation later fails.
-			LogWrite(LogLevel.Info, "Batch", "Calling Delete(string = '{0}', TraversalMode = '{1}').", remotePath, traversalMode);
+			WriteLog(LogLevel.Info, "Batch", "Calling Delete(string = '{0}', TraversalMode = '{1}').", remotePath, traversalMode);
 			// Delete reuses the batch transfer request shape. The target slot is null, and the
 			// copy, mode, link and overwrite settings are fixed, since no data is copied. Only the
 			// link mode comes from Settings.
-			return BeginExecuteAssociated(false, this, SftpOperation.Delete, callback, state,
-				FileTransferType.Regular, new ChannelContext(state), new TransferRequest(GetFileSystem(), remotePath, traversalMode, FileTransferType.Regular, false),
-				null, FileCopyType.Basic, FileModeMode.None, Settings.MultiFileLinkMode, OverwriteMode.Overwrite);
+			return BeginAsyncOperation(false, this, SftpOperation.TransferFiles, callback, state,
+				FileTransferType.Delete, new ChannelContext(state), new TransferRequest(GetPathSeparators(), remotePath, traversalMode, FileTransferType.Delete, false),
+				null, FileCopyType.Copy, FileModeMode.None, Settings.MultiFileLinkMode, OverwriteMode.Overwrite);
 		}
 
 		/// <summary>
@@ -806,12 +806,12 @@ namespace AlsaVia.Net
 		/// <returns>A task that represents the asynchronous operation.</returns>
 		public Task DeleteAsync(string remotePath, SearchMode traversalMode, object state = null) {
 			ValidateRemotePath(remotePath);
-			ArgumentValidator.CheckTraversalMode(traversalMode, "traversalMode");
-			PathArgumentValidator.CheckTraversalPath(remotePath, traversalMode, GetFileSystem(), "remotePath");
-			LogWrite(LogLevel.Info, "Batch", "Calling Delete(string = '{0}', TraversalMode = '{1}').", remotePath, traversalMode);
-			return StartAsyncTyped<object>(this, SftpOperation.Delete, state,
-				FileTransferType.Regular, new ChannelContext(state), new TransferRequest(GetFileSystem(), remotePath, traversalMode, FileTransferType.Regular, false),
-				null, FileCopyType.Basic, FileModeMode.None, Settings.MultiFileLinkMode, OverwriteMode.Overwrite);
+			ArgumentValidator.ValidateSearchMode(traversalMode, "traversalMode");
+			PathArgumentValidator.ValidatePathWithSeparators(remotePath, traversalMode, GetPathSeparators(), "remotePath");
+			WriteLog(LogLevel.Info, "Batch", "Calling Delete(string = '{0}', TraversalMode = '{1}').", remotePath, traversalMode);
+			return StartAsyncTyped<object>(this, SftpOperation.TransferFiles, state,
+				FileTransferType.Delete, new ChannelContext(state), new TransferRequest(GetPathSeparators(), remotePath, traversalMode, FileTransferType.Delete, false),
+				null, FileCopyType.Copy, FileModeMode.None, Settings.MultiFileLinkMode, OverwriteMode.Overwrite);
 		}
 
 		internal IAsyncResult BeginDelete(TransferFileList fileSet, AsyncCallback callback, object state)
@@ -821,11 +821,11 @@ namespace AlsaVia.Net
 				// DeleteAsync overload.
 				throw new ArgumentNullException("set", "Set cannot be null.");
 			}
-			LogWrite(LogLevel.Info, "Batch", "Calling Delete(FileSet = '{0}').", fileSet.BasePath);
+			WriteLog(LogLevel.Info, "Batch", "Calling Delete(FileSet = '{0}').", fileSet.BasePath);
 			// The set is wrapped as is; its contents are not checked here.
-			return BeginExecuteAssociated(false, this, SftpOperation.Delete, callback, state,
-				FileTransferType.Regular, new ChannelContext(state), new TransferRequest(fileSet),
-				null, FileCopyType.Basic, FileModeMode.None, Settings.MultiFileLinkMode, OverwriteMode.Overwrite);
+			return BeginAsyncOperation(false, this, SftpOperation.TransferFiles, callback, state,
+				FileTransferType.Delete, new ChannelContext(state), new TransferRequest(fileSet),
+				null, FileCopyType.Copy, FileModeMode.None, Settings.MultiFileLinkMode, OverwriteMode.Overwrite);
 		}
 
 		/// <summary>
@@ -838,10 +838,10 @@ namespace AlsaVia.Net
 			if (set == null) {
 				throw new ArgumentNullException("set", "Set cannot be null.");
 			}
-			LogWrite(LogLevel.Info, "Batch", "Calling Delete(FileSet = '{0}').", set.BasePath);
-			return StartAsyncTyped<object>(this, SftpOperation.Delete, state,
-				FileTransferType.Regular, new ChannelContext(state), new TransferRequest(set),
-				null, FileCopyType.Basic, FileModeMode.None, Settings.MultiFileLinkMode, OverwriteMode.Overwrite);
+			WriteLog(LogLevel.Info, "Batch", "Calling Delete(FileSet = '{0}').", set.BasePath);
+			return StartAsyncTyped<object>(this, SftpOperation.TransferFiles, state,
+				FileTransferType.Delete, new ChannelContext(state), new TransferRequest(set),
+				null, FileCopyType.Copy, FileModeMode.None, Settings.MultiFileLinkMode, OverwriteMode.Overwrite);
 		}
 		#endregion BeginDelete
 		#endregion FileSystem
@@ -859,7 +859,7 @@ namespace AlsaVia.Net
 		internal void EndDelete(IAsyncResult asyncResult)
 		{
 			// Both Delete overloads share one operation kind, so one End method completes either.
-			EndExecuteAssociated(asyncResult, this, "Delete", SftpOperation.Delete);
+			EndAsyncOperation(asyncResult, this, "Delete", SftpOperation.TransferFiles);
 		}
 		#endregion EndDelete
 		#endregion Methods
@@ -881,7 +881,7 @@ namespace AlsaVia.Net
 			// only, and the link target is not required to exist here.
 			ValidatePath(newLinkPath, "newLinkPath", invalidPathChars);
 			ValidatePath(existingPath, "existingPath", invalidPathChars);
-			return BeginExecuteAssociated(false, this, SftpOperation.CreateLink, callback, state, newLinkPath, existingPath, new ChannelContext(state));
+			return BeginAsyncOperation(false, this, SftpOperation.CreateSymlink, callback, state, newLinkPath, existingPath, new ChannelContext(state));
 		}
 		#endregion BeginCreateLink
 		#endregion Methods (private)

@@ -72,12 +72,12 @@ namespace AlsaVia.Net
 			// Remove passes the channel context before the path and then the root of the path, the
 			// reverse of the other operations; the operation handler reads its arguments by
 			// position, so this order must be kept.
-			return StartAsyncTyped<object>(this, SftpOperation.DeleteDirectory, state, new ChannelContext(state), remotePath, GetRootPath(remotePath));
+			return StartAsyncTyped<object>(this, SftpOperation.RemoveDirectory, state, new ChannelContext(state), remotePath, CreateRemoteEntry(remotePath));
 		}
 		internal void EndRemoveDirectory(IAsyncResult iasyncResult)
 		
 {
-			EndAsyncOperation(iasyncResult, this, "RemoveDirectory", SftpOperation.DeleteDirectory);
+			EndAsyncOperation(iasyncResult, this, "RemoveDirectory", SftpOperation.RemoveDirectory);
 		}
 		internal IAsyncResult BeginRemoveDirectory(string remotePath, AsyncCallback asyncCallback, object asyncState)
 		
@@ -85,7 +85,7 @@ namespace AlsaVia.Net
 			ValidateRemotePath(remotePath);
 			// Keep the argument order the same as in RemoveDirectoryAsync, with the context first
 			// and then the path and its root.
-			return BeginAsyncOperation(false, this, SftpOperation.DeleteDirectory, asyncCallback, asyncState, new ChannelContext(asyncState), remotePath, GetRootPath(remotePath));
+			return BeginAsyncOperation(false, this, SftpOperation.RemoveDirectory, asyncCallback, asyncState, new ChannelContext(asyncState), remotePath, CreateRemoteEntry(remotePath));
 		}
 
 		public Task<string> ResolveSymlinkAsync(string remotePath, object state = null)
@@ -111,18 +111,18 @@ namespace AlsaVia.Net
 			// The failIfNotFound value decides whether a missing item throws an error or produces
 			// a null result. The two following true values match the ones GetInfo passes on the
 			// Begin path.
-			return StartAsyncTyped<SftpItem>(this, SftpOperation.GetAttributes, state, remotePath, failIfNotFound, true, true, new ChannelContext(state));
+			return StartAsyncTyped<SftpItem>(this, SftpOperation.GetItem, state, remotePath, failIfNotFound, true, true, new ChannelContext(state));
 		}
 		internal SftpItem EndGetInfo(IAsyncResult iasyncResult)
 		
 {
-			return (SftpItem)EndAsyncOperation(iasyncResult, this, "GetInfo", SftpOperation.GetAttributes);
+			return (SftpItem)EndAsyncOperation(iasyncResult, this, "GetInfo", SftpOperation.GetItem);
 		}
 		internal IAsyncResult BeginGetInfo(string remotePath, bool failIfNotFound, AsyncCallback asyncCallback, object asyncState)
 		
 {
 			ValidateRemotePath(remotePath);
-			return BeginAsyncOperation(false, this, SftpOperation.GetAttributes, asyncCallback, asyncState, remotePath, failIfNotFound, true, true, new ChannelContext(asyncState));
+			return BeginAsyncOperation(false, this, SftpOperation.GetItem, asyncCallback, asyncState, remotePath, failIfNotFound, true, true, new ChannelContext(asyncState));
 		}
 
 		public Task SetAttributesAsync(string remotePath, SftpAttributes attributes, object state = null)
@@ -147,7 +147,7 @@ namespace AlsaVia.Net
 			ValidateRemotePath(remotePath);
 			// Two server variants reject setting the file time, so the call fails here before any
 			// request is sent.
-			if(enum187_0 == ServerVariant.Variant2 || enum187_0 == ServerVariant.Variant11)
+			if(serverVariant == ServerVariant.Variant2 || serverVariant == ServerVariant.Variant11)
 				throw new NotSupportedException("The requested operation is not supported.");
 			return StartAsyncTyped<object>(this, SftpOperation.SetFileDateTime, state, remotePath, newDateTime, new ChannelContext(state));
 		}
@@ -162,7 +162,7 @@ namespace AlsaVia.Net
 			ValidateRemotePath(remotePath);
 			// This is the same server variant check as in SetFileDateTimeAsync, and both must list
 			// the same variants.
-			if(enum187_0 == ServerVariant.Variant2 || enum187_0 == ServerVariant.Variant11)
+			if(serverVariant == ServerVariant.Variant2 || serverVariant == ServerVariant.Variant11)
 				throw new NotSupportedException("The requested operation is not supported.");
 			return BeginAsyncOperation(false, this, SftpOperation.SetFileDateTime, asyncCallback, asyncState, remotePath, newDateTime, new ChannelContext(asyncState));
 		}
@@ -199,7 +199,7 @@ namespace AlsaVia.Net
 {
 			// Every stream open is checked against the GetStream operation code, whatever method
 			// name is passed in for error messages.
-			return (Stream)EndAsyncOperation(iasyncResult, this, methodName, SftpOperation.GetStream);
+			return (Stream)EndAsyncOperation(iasyncResult, this, methodName, SftpOperation.OpenStream);
 		}
 		internal IAsyncResult BeginOpenRemoteStream(string remotePath, FileMode mode, FileAccess access, AsyncCallback asyncCallback, object asyncState)
 		
@@ -256,7 +256,7 @@ namespace AlsaVia.Net
 				default:
 				throw ArgumentErrors.ArgumentOutOfRange("access", access, "Argument is out of range of valid values.");
 			}
-			return BeginAsyncOperation(false, this, SftpOperation.GetStream, asyncCallback, asyncState, remotePath, openFlags, truncate, new ChannelContext(asyncState));
+			return BeginAsyncOperation(false, this, SftpOperation.OpenStream, asyncCallback, asyncState, remotePath, openFlags, truncate, new ChannelContext(asyncState));
 		}
 		internal Task<Stream> OpenStreamAsync(string remotePath, FileMode mode, FileAccess access, object state = null)
 		
@@ -303,7 +303,7 @@ namespace AlsaVia.Net
 				default:
 				throw ArgumentErrors.ArgumentOutOfRange("access", access, "Argument is out of range of valid values.");
 			}
-			return StartAsyncTyped<Stream>(this, SftpOperation.GetStream, state, remotePath, openFlags, truncate, new ChannelContext(state));
+			return StartAsyncTyped<Stream>(this, SftpOperation.OpenStream, state, remotePath, openFlags, truncate, new ChannelContext(state));
 		}
 	
 		public Task<long> GetFileLengthAsync(string remotePath, object state = null)
@@ -312,20 +312,20 @@ namespace AlsaVia.Net
 			// The length is taken from a full attribute query on the item. The boolean arguments
 			// differ from GetInfo in their last value, false instead of true, and the first value
 			// is always true, so a missing file raises an error instead of returning null.
-			return StartAsync<long, SftpItem>(this, SftpOperation.GetAttributes, sftpItem => sftpItem.Length, state, remotePath, true, true, false, new ChannelContext(state));
+			return StartAsync<long, SftpItem>(this, SftpOperation.GetItem, sftpItem => sftpItem.Length, state, remotePath, true, true, false, new ChannelContext(state));
 		}
 		internal long EndGetFileLength(IAsyncResult iasyncResult)
 		
 {
 			// This must use the same operation code as BeginGetFileLength, because
 			// EndAsyncOperation checks the result against the expected operation.
-			return ((SftpItem)EndAsyncOperation(iasyncResult, this, "GetFileLength", SftpOperation.GetAttributes)).Length;
+			return ((SftpItem)EndAsyncOperation(iasyncResult, this, "GetFileLength", SftpOperation.GetItem)).Length;
 		}
 		internal IAsyncResult BeginGetFileLength(string remotePath, AsyncCallback asyncCallback, object asyncState)
 		
 {
 			ValidateRemotePath(remotePath);
-			return BeginAsyncOperation(false, this, SftpOperation.GetAttributes, asyncCallback, asyncState, remotePath, true, true, false, new ChannelContext(asyncState));
+			return BeginAsyncOperation(false, this, SftpOperation.GetItem, asyncCallback, asyncState, remotePath, true, true, false, new ChannelContext(asyncState));
 		}
 
 		public Task<DateTime> GetFileDateTimeAsync(string remotePath, object state = null)
@@ -333,18 +333,18 @@ namespace AlsaVia.Net
 			ValidateRemotePath(remotePath);
 			// The date is read through the same attribute query as the length, and only the
 			// Modified value is projected from the item.
-			return StartAsync<DateTime, SftpItem>(this, SftpOperation.GetAttributes, sftpItem => sftpItem.Modified, state, remotePath, true, true, false, new ChannelContext(state));
+			return StartAsync<DateTime, SftpItem>(this, SftpOperation.GetItem, sftpItem => sftpItem.Modified, state, remotePath, true, true, false, new ChannelContext(state));
 		}
 		internal DateTime EndGetFileDateTime(IAsyncResult iasyncResult)
 		
 {
-			return ((SftpItem)EndAsyncOperation(iasyncResult, this, "GetFileDateTime", SftpOperation.GetAttributes)).Modified;
+			return ((SftpItem)EndAsyncOperation(iasyncResult, this, "GetFileDateTime", SftpOperation.GetItem)).Modified;
 		}
 		internal IAsyncResult BeginGetFileDateTime(string remotePath, AsyncCallback asyncCallback, object asyncState)
 		
 {
 			ValidateRemotePath(remotePath);
-			return BeginAsyncOperation(false, this, SftpOperation.GetAttributes, asyncCallback, asyncState, remotePath, true, true, false, new ChannelContext(asyncState));
+			return BeginAsyncOperation(false, this, SftpOperation.GetItem, asyncCallback, asyncState, remotePath, true, true, false, new ChannelContext(asyncState));
 		}
 
 		internal IAsyncResult BeginPutFile(Stream sourceStream, string remotePath, AsyncCallback asyncCallback, object asyncState)
@@ -353,11 +353,11 @@ namespace AlsaVia.Net
 			// An offset of zero with a length of -1 means the whole stream is sent from its
 			// current start, and Truncate drops any remote content that was longer than the new
 			// data.
-			return BeginUploadStream(SftpOpenFlags.Truncate, remotePath, sourceStream, 0L, -1L, CreateTransferInfo(FileTransferType.UploadFile, remotePath, sourceStream), asyncCallback, asyncState);
+			return BeginUploadStream(SftpOpenFlags.Truncate, remotePath, sourceStream, 0L, -1L, CreateTransferInfo(FileTransferType.Upload, remotePath, sourceStream), asyncCallback, asyncState);
 		}
 		public Task<long> PutFileAsync(Stream sourceStream, string remotePath, object state = null)
 		{
-			return UploadStreamAsync(SftpOpenFlags.Truncate, remotePath, sourceStream, 0L, -1L, CreateTransferInfo(FileTransferType.UploadFile, remotePath, sourceStream), state);
+			return UploadStreamAsync(SftpOpenFlags.Truncate, remotePath, sourceStream, 0L, -1L, CreateTransferInfo(FileTransferType.Upload, remotePath, sourceStream), state);
 		}
 	
 		internal IAsyncResult BeginPutFile(string localPath, string remotePath, AsyncCallback asyncCallback, object asyncState)
@@ -365,11 +365,11 @@ namespace AlsaVia.Net
 {
 			// The two zero offsets are the remote offset and the local offset, in that order, and
 			// -1 means the whole file is copied.
-			return BeginUpload(SftpOpenFlags.Truncate, remotePath, localPath, 0L, 0L, -1L, CreateTransferInfo(FileTransferType.UploadFile, remotePath, localPath), asyncCallback, asyncState);
+			return BeginUpload(SftpOpenFlags.Truncate, remotePath, localPath, 0L, 0L, -1L, CreateTransferInfo(FileTransferType.Upload, remotePath, localPath), asyncCallback, asyncState);
 		}
 		public Task<long> PutFileAsync(string localPath, string remotePath, object state = null)
 		{
-			return UploadAsync2(SftpOpenFlags.Truncate, remotePath, localPath, 0L, 0L, -1L, CreateTransferInfo(FileTransferType.UploadFile, remotePath, localPath), state);
+			return UploadAsync2(SftpOpenFlags.Truncate, remotePath, localPath, 0L, 0L, -1L, CreateTransferInfo(FileTransferType.Upload, remotePath, localPath), state);
 		}
 	
 		internal IAsyncResult BeginPutFile(Stream sourceStream, string remotePath, long remoteOffset, long length, AsyncCallback asyncCallback, object asyncState)
@@ -380,12 +380,12 @@ namespace AlsaVia.Net
 			// survive, so no Truncate flag is sent. For example, offset 0 gives Truncate, while
 			// offset 4096 gives no flags and the write starts at byte 4096 of the current file.
 			SftpOpenFlags flags = remoteOffset > 0L || Settings.DisablePutFileZeroOffsetTruncate ? 0 : SftpOpenFlags.Truncate;
-			return BeginUploadStream(flags, remotePath, sourceStream, remoteOffset, length, CreateTransferInfo(FileTransferType.UploadFile, remotePath, sourceStream), asyncCallback, asyncState);
+			return BeginUploadStream(flags, remotePath, sourceStream, remoteOffset, length, CreateTransferInfo(FileTransferType.Upload, remotePath, sourceStream), asyncCallback, asyncState);
 		}
 		public Task<long> PutFileAsync(Stream sourceStream, string remotePath, long remoteOffset, long length, object state = null)
 		{
 			SftpOpenFlags flags = remoteOffset > 0L || Settings.DisablePutFileZeroOffsetTruncate ? 0 : SftpOpenFlags.Truncate;
-			return UploadStreamAsync(flags, remotePath, sourceStream, remoteOffset, length, CreateTransferInfo(FileTransferType.UploadFile, remotePath, sourceStream), state);
+			return UploadStreamAsync(flags, remotePath, sourceStream, remoteOffset, length, CreateTransferInfo(FileTransferType.Upload, remotePath, sourceStream), state);
 		}
 	
 		internal IAsyncResult BeginPutFile(string localPath, string remotePath, long localOffset, long remoteOffset, long length, AsyncCallback asyncCallback, object asyncState)
@@ -394,14 +394,14 @@ namespace AlsaVia.Net
 			SftpOpenFlags flags = remoteOffset > 0L || Settings.DisablePutFileZeroOffsetTruncate ? 0 : SftpOpenFlags.Truncate;
 			// The remote offset comes before the local offset here, the reverse of the public
 			// parameter order, so both must be kept in this order.
-			return BeginUpload(flags, remotePath, localPath, remoteOffset, localOffset, length, CreateTransferInfo(FileTransferType.UploadFile, remotePath, localPath), asyncCallback, asyncState);
+			return BeginUpload(flags, remotePath, localPath, remoteOffset, localOffset, length, CreateTransferInfo(FileTransferType.Upload, remotePath, localPath), asyncCallback, asyncState);
 		}
 		public Task<long> PutFileAsync(string localPath, string remotePath, long localOffset, long remoteOffset, long length, object state = null)
 		{
 			SftpOpenFlags flags = remoteOffset > 0L || Settings.DisablePutFileZeroOffsetTruncate ? 0 : SftpOpenFlags.Truncate;
 			// The offsets are reordered here in the same way as in BeginPutFile, with the remote
 			// offset first.
-			return UploadAsync2(flags, remotePath, localPath, remoteOffset, localOffset, length, CreateTransferInfo(FileTransferType.UploadFile, remotePath, localPath), state);
+			return UploadAsync2(flags, remotePath, localPath, remoteOffset, localOffset, length, CreateTransferInfo(FileTransferType.Upload, remotePath, localPath), state);
 		}
 	
 		internal long EndPutFile(IAsyncResult iasyncResult)
@@ -416,7 +416,7 @@ namespace AlsaVia.Net
 {
 			// This shares the Batch operation code with EndUpload, so results started by either
 			// Upload form can be ended here.
-			EndAsyncOperation(iasyncResult, this, "PutFiles", SftpOperation.Batch);
+			EndAsyncOperation(iasyncResult, this, "PutFiles", SftpOperation.TransferFiles);
 		}
 		internal IAsyncResult BeginUpload(string localPath, string remoteDirectoryPath, SearchMode traversalMode, FileCopyType transferMethod, OverwriteMode actionOnExistingFiles, AsyncCallback asyncCallback, object asyncState)
 		
@@ -424,28 +424,28 @@ namespace AlsaVia.Net
 			ValidateLocalPath(localPath);
 			ValidateRemoteDirectoryPath(remoteDirectoryPath);
 			ArgumentValidator.ValidateSearchMode(traversalMode, "traversalMode");
-			ArgumentValidator.ValidateCopyType(transferMethod, "transferMethod");
+			ArgumentValidator.ValidateFileCopyType(transferMethod, "transferMethod");
 			// The false value passed to ValidateOverwriteMode is the same for all upload forms and
 			// sets which overwrite modes are accepted for batch uploads.
 			ArgumentValidator.ValidateOverwriteMode(actionOnExistingFiles, "existingFileMode", false);
 			// The search path check runs after the basic argument checks, so a null or badly
 			// formed local path is reported by its own error first.
-			PathArgumentValidator.ValidateSearchPath(localPath, traversalMode, "localPath");
-			LogMessage(LogLevel.Information, "Batch", "Calling Upload(string = '{0}', string = '{1}', TraversalMode = '{2}', TransferMethod = '{3}', ActionOnExistingFiles = '{4}').", localPath, remoteDirectoryPath, traversalMode, transferMethod, actionOnExistingFiles);
+			PathArgumentValidator.ValidatePath(localPath, traversalMode, "localPath");
+			WriteLog(LogLevel.Info, "Batch", "Calling Upload(string = '{0}', string = '{1}', TraversalMode = '{2}', TransferMethod = '{3}', ActionOnExistingFiles = '{4}').", localPath, remoteDirectoryPath, traversalMode, transferMethod, actionOnExistingFiles);
 			// The move and link behaviour is read from Settings each time the call is made, so
 			// changing these settings only affects batches started afterwards.
-			return BeginAsyncOperation(false, this, SftpOperation.Batch, asyncCallback, asyncState, FileTransferType.UploadFile, new ChannelContext(asyncState), new TransferRequest(CreateFileSet(), localPath, traversalMode, FileTransferType.UploadFile, false), remoteDirectoryPath, transferMethod, Settings.MultiFileMoveMode, Settings.MultiFileLinkMode, actionOnExistingFiles);
+			return BeginAsyncOperation(false, this, SftpOperation.TransferFiles, asyncCallback, asyncState, FileTransferType.Upload, new ChannelContext(asyncState), new TransferRequest(GetPathSeparators(), localPath, traversalMode, FileTransferType.Upload, false), remoteDirectoryPath, transferMethod, Settings.MultiFileMoveMode, Settings.MultiFileLinkMode, actionOnExistingFiles);
 		}
 		public Task UploadAsync(string localPath, string remoteDirectoryPath, SearchMode traversalMode, FileCopyType transferMethod, OverwriteMode existingFileMode, object state = null)
 		{
 			ValidateLocalPath(localPath);
 			ValidateRemoteDirectoryPath(remoteDirectoryPath);
 			ArgumentValidator.ValidateSearchMode(traversalMode, "traversalMode");
-			ArgumentValidator.ValidateCopyType(transferMethod, "transferMethod");
+			ArgumentValidator.ValidateFileCopyType(transferMethod, "transferMethod");
 			ArgumentValidator.ValidateOverwriteMode(existingFileMode, "existingFileMode", false);
-			PathArgumentValidator.ValidateSearchPath(localPath, traversalMode, "localPath");
-			LogMessage(LogLevel.Information, "Batch", "Calling Upload(string = '{0}', string = '{1}', TraversalMode = '{2}', TransferMethod = '{3}', ActionOnExistingFiles = '{4}').", localPath, remoteDirectoryPath, traversalMode, transferMethod, existingFileMode);
-			return StartAsyncTyped<object>(this, SftpOperation.Batch, state, FileTransferType.UploadFile, new ChannelContext(state), new TransferRequest(CreateFileSet(), localPath, traversalMode, FileTransferType.UploadFile, false), remoteDirectoryPath, transferMethod, Settings.MultiFileMoveMode, Settings.MultiFileLinkMode, existingFileMode);
+			PathArgumentValidator.ValidatePath(localPath, traversalMode, "localPath");
+			WriteLog(LogLevel.Info, "Batch", "Calling Upload(string = '{0}', string = '{1}', TraversalMode = '{2}', TransferMethod = '{3}', ActionOnExistingFiles = '{4}').", localPath, remoteDirectoryPath, traversalMode, transferMethod, existingFileMode);
+			return StartAsyncTyped<object>(this, SftpOperation.TransferFiles, state, FileTransferType.Upload, new ChannelContext(state), new TransferRequest(GetPathSeparators(), localPath, traversalMode, FileTransferType.Upload, false), remoteDirectoryPath, transferMethod, Settings.MultiFileMoveMode, Settings.MultiFileLinkMode, existingFileMode);
 		}
 	
 		internal IAsyncResult BeginUpload(TransferFileList set, string remoteDirectoryPath, FileCopyType transferMethod, OverwriteMode actionOnExistingFiles, AsyncCallback asyncCallback, object asyncState)
@@ -456,26 +456,26 @@ namespace AlsaVia.Net
 			if(set == null)
 				throw new ArgumentNullException("set", "Set cannot be null.");
 			ValidateRemoteDirectoryPath(remoteDirectoryPath);
-			ArgumentValidator.ValidateCopyType(transferMethod, "transferMethod");
+			ArgumentValidator.ValidateFileCopyType(transferMethod, "transferMethod");
 			ArgumentValidator.ValidateOverwriteMode(actionOnExistingFiles, "existingFileMode", false);
-			LogMessage(LogLevel.Information, "Batch", "Calling Upload(FileSet = '{0}', string = '{1}', TransferMethod = '{2}', ActionOnExistingFiles = '{3}').", set.BasePath, remoteDirectoryPath, transferMethod, actionOnExistingFiles);
-			return BeginAsyncOperation(false, this, SftpOperation.Batch, asyncCallback, asyncState, FileTransferType.UploadFile, new ChannelContext(asyncState), new TransferRequest(set), remoteDirectoryPath, transferMethod, Settings.MultiFileMoveMode, Settings.MultiFileLinkMode, actionOnExistingFiles);
+			WriteLog(LogLevel.Info, "Batch", "Calling Upload(FileSet = '{0}', string = '{1}', TransferMethod = '{2}', ActionOnExistingFiles = '{3}').", set.BasePath, remoteDirectoryPath, transferMethod, actionOnExistingFiles);
+			return BeginAsyncOperation(false, this, SftpOperation.TransferFiles, asyncCallback, asyncState, FileTransferType.Upload, new ChannelContext(asyncState), new TransferRequest(set), remoteDirectoryPath, transferMethod, Settings.MultiFileMoveMode, Settings.MultiFileLinkMode, actionOnExistingFiles);
 		}
 		public Task UploadAsync(TransferFileList set, string remoteDirectoryPath, FileCopyType transferMethod, OverwriteMode existingFileMode, object state = null)
 		{
 			if(set == null)
 				throw new ArgumentNullException("set", "Set cannot be null.");
 			ValidateRemoteDirectoryPath(remoteDirectoryPath);
-			ArgumentValidator.ValidateCopyType(transferMethod, "transferMethod");
+			ArgumentValidator.ValidateFileCopyType(transferMethod, "transferMethod");
 			ArgumentValidator.ValidateOverwriteMode(existingFileMode, "existingFileMode", false);
-			LogMessage(LogLevel.Information, "Batch", "Calling Upload(FileSet = '{0}', string = '{1}', TransferMethod = '{2}', ActionOnExistingFiles = '{3}').", set.BasePath, remoteDirectoryPath, transferMethod, existingFileMode);
-			return StartAsyncTyped<object>(this, SftpOperation.Batch, state, FileTransferType.UploadFile, new ChannelContext(state), new TransferRequest(set), remoteDirectoryPath, transferMethod, Settings.MultiFileMoveMode, Settings.MultiFileLinkMode, existingFileMode);
+			WriteLog(LogLevel.Info, "Batch", "Calling Upload(FileSet = '{0}', string = '{1}', TransferMethod = '{2}', ActionOnExistingFiles = '{3}').", set.BasePath, remoteDirectoryPath, transferMethod, existingFileMode);
+			return StartAsyncTyped<object>(this, SftpOperation.TransferFiles, state, FileTransferType.Upload, new ChannelContext(state), new TransferRequest(set), remoteDirectoryPath, transferMethod, Settings.MultiFileMoveMode, Settings.MultiFileLinkMode, existingFileMode);
 		}
 	
 		internal void EndUpload(IAsyncResult iasyncResult)
 		
 {
-			EndAsyncOperation(iasyncResult, this, "Upload", SftpOperation.Batch);
+			EndAsyncOperation(iasyncResult, this, "Upload", SftpOperation.TransferFiles);
 		}
 
 		internal IAsyncResult BeginGetFile(string remotePath, Stream outputStream, AsyncCallback asyncCallback, object asyncState)
@@ -483,11 +483,11 @@ namespace AlsaVia.Net
 {
 			// With a stream target the data is written from the stream's current position, and -1
 			// reads the remote file to its end.
-			return BeginDownloadStream(remotePath, outputStream, 0L, -1L, CreateTransferInfo(FileTransferType.DownloadFile, remotePath, outputStream), asyncCallback, asyncState);
+			return BeginDownloadStream(remotePath, outputStream, 0L, -1L, CreateTransferInfo(FileTransferType.Download, remotePath, outputStream), asyncCallback, asyncState);
 		}
 		public Task<long> GetFileAsync(string remotePath, Stream outputStream, object state = null)
 		{
-			return DownloadStreamAsync(remotePath, outputStream, 0L, -1L, CreateTransferInfo(FileTransferType.DownloadFile, remotePath, outputStream), state);
+			return DownloadStreamAsync(remotePath, outputStream, 0L, -1L, CreateTransferInfo(FileTransferType.Download, remotePath, outputStream), state);
 		}
 	
 		internal IAsyncResult BeginGetFile(string remotePath, string localPath, AsyncCallback asyncCallback, object asyncState)
@@ -495,11 +495,11 @@ namespace AlsaVia.Net
 {
 			// FileMode.Create overwrites any existing local file, and the zero offsets with a
 			// length of -1 download the whole remote file.
-			return BeginDownload(FileMode.Create, remotePath, localPath, 0L, 0L, -1L, CreateTransferInfo(FileTransferType.DownloadFile, remotePath, localPath), asyncCallback, asyncState);
+			return BeginDownload(FileMode.Create, remotePath, localPath, 0L, 0L, -1L, CreateTransferInfo(FileTransferType.Download, remotePath, localPath), asyncCallback, asyncState);
 		}
 		public Task<long> GetFileAsync(string remotePath, string localPath, object state = null)
 		{
-			return DownloadAsync2(FileMode.Create, remotePath, localPath, 0L, 0L, -1L, CreateTransferInfo(FileTransferType.DownloadFile, remotePath, localPath), state);
+			return DownloadAsync2(FileMode.Create, remotePath, localPath, 0L, 0L, -1L, CreateTransferInfo(FileTransferType.Download, remotePath, localPath), state);
 		}
 	}
 }

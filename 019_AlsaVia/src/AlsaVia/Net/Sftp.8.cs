@@ -5,7 +5,6 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using AlsaVia.FileSystem;
 using AlsaVia.Threading;
-using AlsaVia.Util;
 
 namespace AlsaVia.Net
 {
@@ -18,7 +17,7 @@ namespace AlsaVia.Net
 
         internal IAsyncResult BeginGetFileToStream(string remotePath, Stream outputStream, long remoteOffset, long length, AsyncCallback callback, object state)
         {
-            return this.BeginDownloadStream(remotePath, outputStream, remoteOffset, length, this.method_46(FileTransferType.FolderSftp, remotePath, outputStream), callback, state);
+            return this.BeginDownloadStream(remotePath, outputStream, remoteOffset, length, this.CreateTransferInfo(FileTransferType.Download, remotePath, outputStream), callback, state);
         }
 
         /// <summary>
@@ -32,7 +31,7 @@ namespace AlsaVia.Net
         /// <returns>A Task that represents an asynchronous operation to download a file from the remote server.</returns>
         public Task<long> GetFileAsync(string remotePath, Stream outputStream, long remoteOffset, long length, object state = null)
         {
-            return this.DownloadStreamAsync(remotePath, outputStream, remoteOffset, length, this.method_46(FileTransferType.FolderSftp, remotePath, outputStream), state);
+            return this.DownloadStreamAsync(remotePath, outputStream, remoteOffset, length, this.CreateTransferInfo(FileTransferType.Download, remotePath, outputStream), state);
         }
 
         #endregion
@@ -43,7 +42,7 @@ namespace AlsaVia.Net
         {
             // OpenOrCreate keeps an existing local file, so bytes before localOffset are not
             // removed and a transfer can resume into it.
-            return this.BeginDownload(FileMode.OpenOrCreate, remotePath, localPath, remoteOffset, localOffset, length, this.method_45(FileTransferType.FolderSftp, remotePath, localPath), callback, state);
+            return this.BeginDownload(FileMode.OpenOrCreate, remotePath, localPath, remoteOffset, localOffset, length, this.CreateTransferInfo(FileTransferType.Download, remotePath, localPath), callback, state);
         }
 
         /// <summary>
@@ -58,7 +57,7 @@ namespace AlsaVia.Net
         /// <returns>A Task that represents an asynchronous operation to download a file from the remote server.</returns>
         public Task<long> GetFileAsync(string remotePath, string localPath, long remoteOffset, long localOffset, long length, object state = null)
         {            
-            return this.DownloadAsync2(FileMode.OpenOrCreate, remotePath, localPath, remoteOffset, localOffset, length, this.method_45(FileTransferType.FolderSftp, remotePath, localPath), state);
+            return this.DownloadAsync2(FileMode.OpenOrCreate, remotePath, localPath, remoteOffset, localOffset, length, this.CreateTransferInfo(FileTransferType.Download, remotePath, localPath), state);
         }
 
         internal long EndGetFile(IAsyncResult asyncResult)
@@ -75,7 +74,7 @@ namespace AlsaVia.Net
         {
             // This ends an operation started as a batch download; it checks against the same
             // operation value as EndDownload.
-            smethod_2(asyncResult, this, "GetFiles", new Enum[] { SftpOperation.const_24 });
+            EndAsyncOperation(asyncResult, this, "GetFiles", new Enum[] { SftpOperation.TransferFiles });
         }
 
         #endregion
@@ -86,22 +85,22 @@ namespace AlsaVia.Net
         {
             ValidateRemotePath(remotePath);
             ValidateLocalDirectoryPath(localDirectoryPath);
-            ArgumentValidator.smethod_1(traversalMode, "traversalMode");
-            ArgumentValidator.smethod_2(transferMethod, "transferMethod");
-            ArgumentValidator.smethod_3(existingFileMode, "existingFileMode", false);
+            ArgumentValidator.ValidateSearchMode(traversalMode, "traversalMode");
+            ArgumentValidator.ValidateFileCopyType(transferMethod, "transferMethod");
+            ArgumentValidator.ValidateOverwriteMode(existingFileMode, "existingFileMode", false);
             // The remote path is checked against the traversal mode only after each argument has
             // passed its own check, so a bad enum value is reported before any path rule.
-            PathArgumentValidator.smethod_1(remotePath, traversalMode, this.method_44(), "remotePath");
-            this.method_26(LogLevel.FileOperation, "Batch", "Calling Download(string = '{0}', string = '{1}', TraversalMode = '{2}', TransferMethod = '{3}', ActionOnExistingFiles = '{4}').", remotePath, localDirectoryPath, traversalMode, transferMethod, existingFileMode);
+            PathArgumentValidator.ValidatePathWithSeparators(remotePath, traversalMode, this.GetPathSeparators(), "remotePath");
+            this.WriteLog(LogLevel.Debug, "Batch", "Calling Download(string = '{0}', string = '{1}', TraversalMode = '{2}', TransferMethod = '{3}', ActionOnExistingFiles = '{4}').", remotePath, localDirectoryPath, traversalMode, transferMethod, existingFileMode);
             // The argument array is positional and must match what the batch download operation
             // reads: transfer type, context, request, local directory, method, move mode, link
             // mode, then overwrite mode. BeginDownloadBatch, both DownloadAsync overloads and
             // BeginDownloadFileSet build the same layout.
-            return smethod_0(false, this, SftpOperation.const_24, callback, state, new object[]
+            return BeginAsyncOperation(false, this, SftpOperation.TransferFiles, callback, state, new object[]
             {
-                FileTransferType.FolderSftp,
+                FileTransferType.Download,
                 new ChannelContext(state),
-                new TransferRequest(this.method_44(), remotePath, traversalMode, FileTransferType.FolderSftp, false),
+                new TransferRequest(this.GetPathSeparators(), remotePath, traversalMode, FileTransferType.Download, false),
                 localDirectoryPath,
                 transferMethod,               
                 this.Settings.MultiFileMoveMode,
@@ -124,18 +123,18 @@ namespace AlsaVia.Net
         {
             ValidateRemotePath(remotePath);
             ValidateLocalDirectoryPath(localDirectoryPath);
-            ArgumentValidator.smethod_1(traversalMode, "traversalMode");
-            ArgumentValidator.smethod_2(transferMethod, "transferMethod");
-            ArgumentValidator.smethod_3(existingFileMode, "existingFileMode", false);
-            PathArgumentValidator.smethod_1(remotePath, traversalMode, this.method_44(), "remotePath");
-            this.method_26(LogLevel.FileOperation, "Batch", "Calling Download(string = '{0}', string = '{1}', TraversalMode = '{2}', TransferMethod = '{3}', ActionOnExistingFiles = '{4}').", remotePath, localDirectoryPath, traversalMode, transferMethod, existingFileMode);
+            ArgumentValidator.ValidateSearchMode(traversalMode, "traversalMode");
+            ArgumentValidator.ValidateFileCopyType(transferMethod, "transferMethod");
+            ArgumentValidator.ValidateOverwriteMode(existingFileMode, "existingFileMode", false);
+            PathArgumentValidator.ValidatePathWithSeparators(remotePath, traversalMode, this.GetPathSeparators(), "remotePath");
+            this.WriteLog(LogLevel.Debug, "Batch", "Calling Download(string = '{0}', string = '{1}', TraversalMode = '{2}', TransferMethod = '{3}', ActionOnExistingFiles = '{4}').", remotePath, localDirectoryPath, traversalMode, transferMethod, existingFileMode);
             // Same argument layout as BeginDownloadBatch; only the way the operation is started
             // differs.
-            return StartAsyncTyped<object>(this, SftpOperation.const_24, state, new object[]
+            return StartAsyncTyped<object>(this, SftpOperation.TransferFiles, state, new object[]
             {
-                FileTransferType.FolderSftp,
+                FileTransferType.Download,
                 new ChannelContext(state),
-                new TransferRequest(this.method_44(), remotePath, traversalMode, FileTransferType.FolderSftp, false),
+                new TransferRequest(this.GetPathSeparators(), remotePath, traversalMode, FileTransferType.Download, false),
                 localDirectoryPath,
                 transferMethod,          
                 this.Settings.MultiFileMoveMode,
@@ -156,14 +155,14 @@ namespace AlsaVia.Net
             }
 
             ValidateLocalDirectoryPath(localDirectoryPath);
-            ArgumentValidator.smethod_2(transferMethod, "transferMethod");
-            ArgumentValidator.smethod_3(existingFileMode, "existingFileMode", false);
-            this.method_26(LogLevel.FileOperation, "Batch", "Calling Download(FileSet = '{0}', string = '{1}', TransferMethod = '{2}', ActionOnExistingFiles = '{3}').", fileSet.BasePath, localDirectoryPath, transferMethod, existingFileMode);
+            ArgumentValidator.ValidateFileCopyType(transferMethod, "transferMethod");
+            ArgumentValidator.ValidateOverwriteMode(existingFileMode, "existingFileMode", false);
+            this.WriteLog(LogLevel.Debug, "Batch", "Calling Download(FileSet = '{0}', string = '{1}', TransferMethod = '{2}', ActionOnExistingFiles = '{3}').", fileSet.BasePath, localDirectoryPath, transferMethod, existingFileMode);
             // A file set replaces the path and traversal mode inside the request; the other
             // entries keep the same positions as the path-based download.
-            return smethod_0(false, this, SftpOperation.const_24, callback, state, new object[]
+            return BeginAsyncOperation(false, this, SftpOperation.TransferFiles, callback, state, new object[]
             {
-                FileTransferType.FolderSftp,
+                FileTransferType.Download,
                 new ChannelContext(state),
                 new TransferRequest(fileSet),
                 localDirectoryPath,                
@@ -191,12 +190,12 @@ namespace AlsaVia.Net
             }
 
             ValidateLocalDirectoryPath(localDirectoryPath);
-            ArgumentValidator.smethod_2(transferMethod, "transferMethod");
-            ArgumentValidator.smethod_3(existingFileMode, "existingFileMode", false);
-            this.method_26(LogLevel.FileOperation, "Batch", "Calling Download(FileSet = '{0}', string = '{1}', TransferMethod = '{2}', ActionOnExistingFiles = '{3}').", set.BasePath, localDirectoryPath, transferMethod, existingFileMode);
-            return StartAsyncTyped<object>(this, SftpOperation.const_24, state, new object[]
+            ArgumentValidator.ValidateFileCopyType(transferMethod, "transferMethod");
+            ArgumentValidator.ValidateOverwriteMode(existingFileMode, "existingFileMode", false);
+            this.WriteLog(LogLevel.Debug, "Batch", "Calling Download(FileSet = '{0}', string = '{1}', TransferMethod = '{2}', ActionOnExistingFiles = '{3}').", set.BasePath, localDirectoryPath, transferMethod, existingFileMode);
+            return StartAsyncTyped<object>(this, SftpOperation.TransferFiles, state, new object[]
             {
-                FileTransferType.FolderSftp,
+                FileTransferType.Download,
                 new ChannelContext(state),
                 new TransferRequest(set),
                 localDirectoryPath,
@@ -210,7 +209,7 @@ namespace AlsaVia.Net
         internal void EndDownload(IAsyncResult asyncResult)
         {
             // Only results started with the batch download operation are accepted here.
-            smethod_2(asyncResult, this, "Download", new Enum[] { SftpOperation.const_24 });
+            EndAsyncOperation(asyncResult, this, "Download", new Enum[] { SftpOperation.TransferFiles });
         }
 
         #endregion
@@ -221,12 +220,12 @@ namespace AlsaVia.Net
         {
             // Listing arguments are positional: path, pattern, context, then the value from
             // method_48. Null path and pattern list the current directory.
-            return smethod_0(false, this, SftpOperation.const_11, callback, state, new object[]
+            return BeginAsyncOperation(false, this, SftpOperation.GetList, callback, state, new object[]
             {
                 null,
                 null,
                 new ChannelContext(state),
-                this.method_48(null)
+                this.CreateListInfo(null)
             });
         }
 
@@ -237,12 +236,12 @@ namespace AlsaVia.Net
         /// <returns>A Task that represents an asynchronous operation to return a list of SftpItem instances containing info for all files and folders in the current directory.</returns>
         public Task<SftpItemCollection> GetListAsync(object state = null)
         {
-            return StartAsyncTyped<SftpItemCollection>(this, SftpOperation.const_11, state, new object[]
+            return StartAsyncTyped<SftpItemCollection>(this, SftpOperation.GetList, state, new object[]
             {                
                 null,
                 null,
                 new ChannelContext(state),
-                this.method_48(null)
+                this.CreateListInfo(null)
             });
         }
 
@@ -251,13 +250,13 @@ namespace AlsaVia.Net
             Regex pattern;
             // method_33 may split the path and give back a pattern in addition to it; both go to
             // the operation, so the path used is the returned one, not the caller's original.
-            path = this.method_33(path, out pattern);
-            return smethod_0(false, this, SftpOperation.const_11, callback, state, new object[]
+            path = this.SplitListPath(path, out pattern);
+            return BeginAsyncOperation(false, this, SftpOperation.GetList, callback, state, new object[]
             {
                 path,
                 pattern,
                 new ChannelContext(state),
-                this.method_48(path)
+                this.CreateListInfo(path)
             });
         }
 
@@ -270,13 +269,13 @@ namespace AlsaVia.Net
         public Task<SftpItemCollection> GetListAsync(string path, object state = null)
         {
             Regex pattern;
-            path = this.method_33(path, out pattern);
-            return StartAsyncTyped<SftpItemCollection>(this, SftpOperation.const_11, state, new object[]
+            path = this.SplitListPath(path, out pattern);
+            return StartAsyncTyped<SftpItemCollection>(this, SftpOperation.GetList, state, new object[]
             {
                 path,
                 pattern,
                 new ChannelContext(state),
-                this.method_48(path)
+                this.CreateListInfo(path)
             });
         }
 
@@ -284,7 +283,7 @@ namespace AlsaVia.Net
         {
             // The cast assumes the listing operation produces an SftpItemCollection; a result from
             // a different operation is rejected by the operation check first.
-            return (SftpItemCollection)smethod_2(asyncResult, this, "GetList", new Enum[] { SftpOperation.const_11 });
+            return (SftpItemCollection)EndAsyncOperation(asyncResult, this, "GetList", new Enum[] { SftpOperation.GetList });
         }
 
         #endregion
@@ -294,15 +293,15 @@ namespace AlsaVia.Net
         internal IAsyncResult BeginGetItems(string remotePath, SearchMode traversalMode, AsyncCallback callback, object state)
         {
             ValidateRemotePath(remotePath);
-            ArgumentValidator.smethod_1(traversalMode, "traversalMode");
-            PathArgumentValidator.smethod_1(remotePath, traversalMode, this.method_44(), "remotePath");
-            this.method_26(LogLevel.FileOperation, "Batch", "Calling GetItems(string = '{0}', TraversalMode = '{1}').", remotePath, traversalMode);
+            ArgumentValidator.ValidateSearchMode(traversalMode, "traversalMode");
+            PathArgumentValidator.ValidatePathWithSeparators(remotePath, traversalMode, this.GetPathSeparators(), "remotePath");
+            this.WriteLog(LogLevel.Debug, "Batch", "Calling GetItems(string = '{0}', TraversalMode = '{1}').", remotePath, traversalMode);
             // The request uses the SftpItems transfer type, so the same traversal as a download
             // collects item descriptions instead of moving files.
-            return smethod_0(false, this, SftpOperation.const_25, callback, state, new object[]
+            return BeginAsyncOperation(false, this, SftpOperation.GetItems, callback, state, new object[]
             {
                 new ChannelContext(state),
-                new TransferRequest(this.method_44(), remotePath, traversalMode, FileTransferType.SftpItems, false)
+                new TransferRequest(this.GetPathSeparators(), remotePath, traversalMode, FileTransferType.List, false)
             });
         }
 
@@ -316,13 +315,13 @@ namespace AlsaVia.Net
         public Task<SftpItemCollection> GetItemsAsync(string remotePath, SearchMode traversalMode, object state = null)
         {
             ValidateRemotePath(remotePath);
-            ArgumentValidator.smethod_1(traversalMode, "traversalMode");
-            PathArgumentValidator.smethod_1(remotePath, traversalMode, this.method_44(), "remotePath");
-            this.method_26(LogLevel.FileOperation, "Batch", "Calling GetItems(string = '{0}', TraversalMode = '{1}').", remotePath, traversalMode);
-            return StartAsyncTyped<SftpItemCollection>(this, SftpOperation.const_25, state, new object[]
+            ArgumentValidator.ValidateSearchMode(traversalMode, "traversalMode");
+            PathArgumentValidator.ValidatePathWithSeparators(remotePath, traversalMode, this.GetPathSeparators(), "remotePath");
+            this.WriteLog(LogLevel.Debug, "Batch", "Calling GetItems(string = '{0}', TraversalMode = '{1}').", remotePath, traversalMode);
+            return StartAsyncTyped<SftpItemCollection>(this, SftpOperation.GetItems, state, new object[]
             {
                 new ChannelContext(state),
-                new TransferRequest(this.method_44(), remotePath, traversalMode, FileTransferType.SftpItems, false)
+                new TransferRequest(this.GetPathSeparators(), remotePath, traversalMode, FileTransferType.List, false)
             });
         }
 
@@ -333,8 +332,8 @@ namespace AlsaVia.Net
                 throw new ArgumentNullException("set", "Set cannot be null.");
             }
 
-            this.method_26(LogLevel.FileOperation, "Batch", "Calling GetItems(FileSet = '{0}').", fileSet.BasePath);
-            return smethod_0(false, this, SftpOperation.const_25, callback, state, new object[]
+            this.WriteLog(LogLevel.Debug, "Batch", "Calling GetItems(FileSet = '{0}').", fileSet.BasePath);
+            return BeginAsyncOperation(false, this, SftpOperation.GetItems, callback, state, new object[]
             {
                 new ChannelContext(state),
                 new TransferRequest(fileSet)
@@ -354,8 +353,8 @@ namespace AlsaVia.Net
                 throw new ArgumentNullException("set", "Set cannot be null.");
             }
 
-            this.method_26(LogLevel.FileOperation, "Batch", "Calling GetItems(FileSet = '{0}').", set.BasePath);
-            return StartAsyncTyped<SftpItemCollection>(this, SftpOperation.const_25, state, new object[]
+            this.WriteLog(LogLevel.Debug, "Batch", "Calling GetItems(FileSet = '{0}').", set.BasePath);
+            return StartAsyncTyped<SftpItemCollection>(this, SftpOperation.GetItems, state, new object[]
             {
                 new ChannelContext(state),
                 new TransferRequest(set)
@@ -365,7 +364,7 @@ namespace AlsaVia.Net
         internal SftpItemCollection EndGetItems(IAsyncResult asyncResult)
         {
             // The cast assumes the GetItems operation returns an SftpItemCollection.
-            return (SftpItemCollection)smethod_2(asyncResult, this, "GetItems", new Enum[] { SftpOperation.const_25 });
+            return (SftpItemCollection)EndAsyncOperation(asyncResult, this, "GetItems", new Enum[] { SftpOperation.GetItems });
         }
 
         /// <summary>
@@ -392,7 +391,7 @@ namespace AlsaVia.Net
         {
             // Raw listing takes path, pattern and context only; unlike GetList there is no fourth
             // entry.
-            return smethod_0(false, this, SftpOperation.const_12, callback, state, new object[]
+            return BeginAsyncOperation(false, this, SftpOperation.GetRawList, callback, state, new object[]
             {
                 null,
                 null,
@@ -407,7 +406,7 @@ namespace AlsaVia.Net
         /// <returns>A Task that represents an asynchronous operation to return a list of strings containing the raw data returned by the server for the remote directory listing.</returns>
         public Task<string[]> GetRawListAsync(object state = null)
         {
-            return StartAsyncTyped<string[]>(this, SftpOperation.const_12, state, new object[]
+            return StartAsyncTyped<string[]>(this, SftpOperation.GetRawList, state, new object[]
             {
                 null,
                 null,
@@ -419,8 +418,8 @@ namespace AlsaVia.Net
         {
             Regex pattern;
             // The pattern taken from the path is passed along with the path that is left.
-            path = this.method_33(path, out pattern);
-            return smethod_0(false, this, SftpOperation.const_12, callback, state, new object[]
+            path = this.SplitListPath(path, out pattern);
+            return BeginAsyncOperation(false, this, SftpOperation.GetRawList, callback, state, new object[]
             {
                 path,
                 pattern,
@@ -437,8 +436,8 @@ namespace AlsaVia.Net
         public Task<string[]> GetRawListAsync(string path, object state = null)
         {
             Regex pattern;
-            path = this.method_33(path, out pattern);
-            return StartAsyncTyped<string[]>(this, SftpOperation.const_12, state, new object[]
+            path = this.SplitListPath(path, out pattern);
+            return StartAsyncTyped<string[]>(this, SftpOperation.GetRawList, state, new object[]
             {
                 path,
                 pattern,
@@ -448,7 +447,7 @@ namespace AlsaVia.Net
 
         internal string[] EndGetRawList(IAsyncResult asyncResult)
         {
-            return (string[])smethod_2(asyncResult, this, "GetRawList", new Enum[] { SftpOperation.const_12 });
+            return (string[])EndAsyncOperation(asyncResult, this, "GetRawList", new Enum[] { SftpOperation.GetRawList });
         }
 
         #endregion
@@ -458,7 +457,7 @@ namespace AlsaVia.Net
         internal IAsyncResult BeginGetNameList(AsyncCallback callback, object state)
         {
             // Name listing takes the same three arguments as raw listing.
-            return smethod_0(false, this, SftpOperation.const_13, callback, state, new object[]
+            return BeginAsyncOperation(false, this, SftpOperation.GetNameList, callback, state, new object[]
             {
                 null,
                 null,
@@ -473,7 +472,7 @@ namespace AlsaVia.Net
         /// <returns>A Task that represents an asynchronous operation to return a list of strings containing the name of each entry in the current remote directory.</returns>
         public Task<string[]> GetNameListAsync(object state = null)
         {
-            return StartAsyncTyped<string[]>(this, SftpOperation.const_13, state, new object[]
+            return StartAsyncTyped<string[]>(this, SftpOperation.GetNameList, state, new object[]
             {
                 null,
                 null,
@@ -485,8 +484,8 @@ namespace AlsaVia.Net
         {
             Regex pattern;
             // As in the other listings, the path goes through method_33 before it is used.
-            path = this.method_33(path, out pattern);
-            return smethod_0(false, this, SftpOperation.const_13, callback, state, new object[]
+            path = this.SplitListPath(path, out pattern);
+            return BeginAsyncOperation(false, this, SftpOperation.GetNameList, callback, state, new object[]
             {
                 path,
                 pattern,
@@ -503,8 +502,8 @@ namespace AlsaVia.Net
         public Task<string[]> GetNameListAsync(string path, object state = null)
         {
             Regex pattern;
-            path = this.method_33(path, out pattern);
-            return StartAsyncTyped<string[]>(this, SftpOperation.const_13, state, new object[]
+            path = this.SplitListPath(path, out pattern);
+            return StartAsyncTyped<string[]>(this, SftpOperation.GetNameList, state, new object[]
             {
                 path,
                 pattern,
@@ -514,7 +513,7 @@ namespace AlsaVia.Net
 
         internal string[] EndGetNameList(IAsyncResult asyncResult)
         {
-            return (string[])smethod_2(asyncResult, this, "GetNameList", new Enum[] { SftpOperation.const_13 });
+            return (string[])EndAsyncOperation(asyncResult, this, "GetNameList", new Enum[] { SftpOperation.GetNameList });
         }
 
         #endregion
@@ -526,7 +525,7 @@ namespace AlsaVia.Net
             // The path is checked before the operation starts, so an invalid path fails the call
             // right away instead of failing the operation.
             ValidateRemotePath(remotePath);
-            return smethod_0(false, this, SftpOperation.const_28, callback, state, new object[]
+            return BeginAsyncOperation(false, this, SftpOperation.FileExists, callback, state, new object[]
             {
                 remotePath,
                 new ChannelContext(state)
@@ -542,7 +541,7 @@ namespace AlsaVia.Net
         public Task<bool> FileExistsAsync(string remotePath, object state = null)
         {
             ValidateRemotePath(remotePath);
-            return StartAsyncTyped<bool>(this, SftpOperation.const_28, state, new object[]
+            return StartAsyncTyped<bool>(this, SftpOperation.FileExists, state, new object[]
             {
                 remotePath,
                 new ChannelContext(state)
@@ -553,7 +552,7 @@ namespace AlsaVia.Net
         {
             // The result is unboxed to bool, so the existence operation must always produce a
             // boolean.
-            return (bool)smethod_2(asyncResult, this, "FileExists", new Enum[] { SftpOperation.const_28 });
+            return (bool)EndAsyncOperation(asyncResult, this, "FileExists", new Enum[] { SftpOperation.FileExists });
         }
 
         #endregion
@@ -564,7 +563,7 @@ namespace AlsaVia.Net
         {
             // Same early path check as FileExists.
             ValidateRemotePath(remotePath);
-            return smethod_0(false, this, SftpOperation.const_29, callback, state, new object[]
+            return BeginAsyncOperation(false, this, SftpOperation.DirectoryExists, callback, state, new object[]
             {
                 remotePath,
                 new ChannelContext(state)
@@ -580,7 +579,7 @@ namespace AlsaVia.Net
         public Task<bool> DirectoryExistsAsync(string remotePath, object state = null)
         {
             ValidateRemotePath(remotePath);
-            return StartAsyncTyped<bool>(this, SftpOperation.const_29, state, new object[]
+            return StartAsyncTyped<bool>(this, SftpOperation.DirectoryExists, state, new object[]
             {
                 remotePath,
                 new ChannelContext(state)
@@ -589,7 +588,7 @@ namespace AlsaVia.Net
 
         internal bool EndDirectoryExists(IAsyncResult asyncResult)
         {
-            return (bool)smethod_2(asyncResult, this, "DirectoryExists", new Enum[] { SftpOperation.const_29 });
+            return (bool)EndAsyncOperation(asyncResult, this, "DirectoryExists", new Enum[] { SftpOperation.DirectoryExists });
         }
 
         #endregion
@@ -603,7 +602,7 @@ namespace AlsaVia.Net
             // depends on the origin.
             ValidateSeekOrigin(origin, offset);
             // Stream arguments are positional: remote path, origin, offset, then context.
-            return smethod_0(false, this, SftpOperation.const_30, callback, state, new object[]
+            return BeginAsyncOperation(false, this, SftpOperation.OpenDownloadStream, callback, state, new object[]
             {
                 remotePath,
                 origin,
@@ -616,7 +615,7 @@ namespace AlsaVia.Net
         {
             ValidateRemotePath(remotePath);
             ValidateSeekOrigin(origin, offset);
-            return StartAsyncTyped<Stream>(this, SftpOperation.const_30, state, new object[]
+            return StartAsyncTyped<Stream>(this, SftpOperation.OpenDownloadStream, state, new object[]
             {
                 remotePath,
                 origin,
@@ -631,7 +630,7 @@ namespace AlsaVia.Net
         {
             // methodName lets the caller choose which name appears in errors reported for this end
             // call.
-            return (Stream)smethod_2(asyncResult, this, methodName, new Enum[] { SftpOperation.const_30 });
+            return (Stream)EndAsyncOperation(asyncResult, this, methodName, new Enum[] { SftpOperation.OpenDownloadStream });
         }
 
         #endregion
@@ -643,7 +642,7 @@ namespace AlsaVia.Net
             ValidateRemotePath(remotePath);
             ValidateSeekOrigin(origin, offset);
             // Uses the same argument layout as opening for read; only the operation value differs.
-            return smethod_0(false, this, SftpOperation.const_31, callback, state, new object[]
+            return BeginAsyncOperation(false, this, SftpOperation.OpenUploadStream, callback, state, new object[]
             {
                 remotePath,
                 origin,
@@ -656,7 +655,7 @@ namespace AlsaVia.Net
         {
             ValidateRemotePath(remotePath);
             ValidateSeekOrigin(origin, offset);
-            return StartAsyncTyped<Stream>(this, SftpOperation.const_31, state, new object[]
+            return StartAsyncTyped<Stream>(this, SftpOperation.OpenUploadStream, state, new object[]
             {
                 remotePath,
                 origin,
@@ -671,7 +670,7 @@ namespace AlsaVia.Net
         {
             // Accepts only results from the open-for-write operation, so a read stream's result
             // cannot be ended here.
-            return (Stream)smethod_2(asyncResult, this, methodName, new Enum[] { SftpOperation.const_31 });
+            return (Stream)EndAsyncOperation(asyncResult, this, methodName, new Enum[] { SftpOperation.OpenUploadStream });
         }
 
         #endregion
@@ -681,7 +680,7 @@ namespace AlsaVia.Net
         internal IAsyncResult BeginKeepAlive(AsyncCallback callback, object state)
         {
             // Keep-alive takes no arguments and uses no channel context.
-            return smethod_0(false, this, SftpOperation.const_32, callback, state, new object[0]);
+            return BeginAsyncOperation(false, this, SftpOperation.KeepAlive, callback, state, new object[0]);
         }
 
         /// <summary>
@@ -691,12 +690,12 @@ namespace AlsaVia.Net
         /// <returns>A Task that represents the asynchronous keep-alive operation.</returns>
         public Task KeepAliveAsync(object state = null)
         {
-            return StartAsyncTyped<object>(this, SftpOperation.const_32, state, new object[0]);
+            return StartAsyncTyped<object>(this, SftpOperation.KeepAlive, state, new object[0]);
         }
 
         internal void EndKeepAlive(IAsyncResult asyncResult)
         {
-            smethod_2(asyncResult, this, "KeepAlive", new Enum[] { SftpOperation.const_32 });
+            EndAsyncOperation(asyncResult, this, "KeepAlive", new Enum[] { SftpOperation.KeepAlive });
         }
 
         #endregion
@@ -706,12 +705,12 @@ namespace AlsaVia.Net
         internal IAsyncResult BeginGetWorkingDirectory(AsyncCallback callback, object state)
         {
             // Takes no arguments; the operation produces the working directory as a string.
-            return smethod_0(false, this, SftpOperation.const_27, callback, state, new object[0]);
+            return BeginAsyncOperation(false, this, SftpOperation.GetCurrentDirectory, callback, state, new object[0]);
         }
 
         internal Task<string> GetWorkingDirectoryAsync(object state = null)
         {            
-            return StartAsyncTyped<string>(this, SftpOperation.const_27, state, new object[0]);
+            return StartAsyncTyped<string>(this, SftpOperation.GetCurrentDirectory, state, new object[0]);
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
@@ -719,7 +718,7 @@ namespace AlsaVia.Net
         private string EndGetWorkingDirectory(IAsyncResult asyncResult, string methodName)
         {
             // The cast assumes the operation produces a string.
-            return (string)smethod_2(asyncResult, this, methodName, new Enum[] { SftpOperation.const_27 });
+            return (string)EndAsyncOperation(asyncResult, this, methodName, new Enum[] { SftpOperation.GetCurrentDirectory });
         }
 
         #endregion
@@ -813,7 +812,7 @@ namespace AlsaVia.Net
                 {
                     // The banner is raised with the context saved by the authenticating call, so
                     // the handler sees the state of the operation that triggered it.
-                    this.owner.RaiseEvent<SshMessageEventArgs>(new EventRaiser<SshMessageEventArgs>(this.owner.RaiseBannerReceived), e, this.bannerState);
+                    this.owner.RaiseEvent<SshMessageEventArgs>(new AlsaVia.Threading.EventCallback<SshMessageEventArgs>(this.owner.RaiseBannerReceived), e, this.bannerState);
                 }
 
                 // The base handler always runs after the client's handler, whether or not the
@@ -827,7 +826,7 @@ namespace AlsaVia.Net
                 {
                     // The fingerprint is raised with the negotiation context, which is set only
                     // while NegotiateSession runs; a check outside that call passes null.
-                    this.owner.RaiseEventAsync<SshFingerprintEventArgs>(new EventRaiser<SshFingerprintEventArgs>(this.owner.RaiseFingerprintCheck), e, this.negotiationState);
+                    this.owner.RaiseEventAsync<SshFingerprintEventArgs>(new AlsaVia.Threading.EventCallback<SshFingerprintEventArgs>(this.owner.RaiseFingerprintCheck), e, this.negotiationState);
                 }
 
                 // The base check runs only when the session has its own fingerprint handler, so
@@ -849,7 +848,7 @@ namespace AlsaVia.Net
                     // The prompt is raised with the banner context, because authentication
                     // requests arrive while AuthenticateUser or AuthenticateGssApi holds that
                     // context; outside those calls it is null.
-                    this.owner.RaiseEventAsync<SshAuthnRequestEventArgs>(new EventRaiser<SshAuthnRequestEventArgs>(this.owner.RaiseAuthenticationRequest), e, this.bannerState);
+                    this.owner.RaiseEventAsync<SshAuthnRequestEventArgs>(new AlsaVia.Threading.EventCallback<SshAuthnRequestEventArgs>(this.owner.RaiseAuthenticationRequest), e, this.bannerState);
                     ok = true;
                 }
 
@@ -886,7 +885,7 @@ namespace AlsaVia.Net
 
             public SftpOperation operation;
 
-            public CompletionCallback<T, U> callback;            
+            public AsyncCompletedCallback<T, U> callback;            
         }
 
         #endregion

@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using AlsaVia.FileSystem;
 using AlsaVia.SecureCom;
-using AlsaVia.Util;
 using System.Threading.Tasks;
 namespace AlsaVia.Net {
   public partial class Sftp : NetConnection, IDisposable, IFtpClient {
@@ -15,11 +14,11 @@ namespace AlsaVia.Net {
       public void HandleCompletion(IAsyncResult asyncResult) {
         try {
           Exception error;
-          object result = Sftp.CompleteAsyncOperation(asyncResult, sftp, null, out error, new Enum[] { enum182_0 });
+          object result = Sftp.CompleteAsyncOperation(asyncResult, sftp, null, out error, new Enum[] { operation });
           if (error == null) {
-            // With no delegate42_0, the raw result is cast straight to T. A mismatched type throws
+            // With no callback, the raw result is cast straight to T. A mismatched type throws
             // InvalidCastException, which the catch below turns into a faulted task.
-            T value = delegate42_0 != null ? delegate42_0((U)result) : (T)result;
+            T value = callback != null ? callback((U)result) : (T)result;
             completionSource.TrySetResult(value);
           } else if (error is OperationCanceledException) {
             completionSource.TrySetCanceled();
@@ -39,45 +38,45 @@ namespace AlsaVia.Net {
       }
     }
 
-    private delegate T CompletionCallback<out T, U>(U source);
+    private delegate T AsyncCompletedCallback<out T, U>(U source);
 
     /// <summary>
-    /// Explicit values keep each member's number fixed even if members are reordered.
+    /// The operations the asynchronous methods run through InvokeAsyncOperation. Explicit values keep each member's number fixed even if members are reordered.
     /// </summary>
     private enum SftpOperation {
-      Value0 = 0,
-      Value1 = 1,
-      Value2 = 2,
-      Value3 = 3,
-      Value4 = 4,
-      Value5 = 5,
-      Value6 = 6,
-      Value7 = 7,
-      Value8 = 8,
-      Value9 = 9,
-      Value10 = 10,
-      Value11 = 11,
-      Value12 = 12,
-      Value13 = 13,
-      Value14 = 14,
-      Value15 = 15,
-      Value16 = 16,
-      Value17 = 17,
-      Value18 = 18,
-      Value19 = 19,
-      Value20 = 20,
-      Value21 = 21,
-      Value22 = 22,
-      Value23 = 23,
-      Value24 = 24,
-      Value25 = 25,
-      Value26 = 26,
-      Value27 = 27,
-      Value28 = 28,
-      Value29 = 29,
-      Value30 = 30,
-      Value31 = 31,
-      Value32 = 32
+      Connect = 0,
+      Disconnect = 1,
+      Login = 2,
+      LoginGssApi = 3,
+      BindSession = 4,
+      BindSocket = 5,
+      DownloadFile = 6,
+      UploadStream = 7,
+      DownloadFileWithMode = 8,
+      DownloadToStream = 9,
+      Rename = 10,
+      GetList = 11,
+      GetRawList = 12,
+      GetNameList = 13,
+      DeleteFile = 14,
+      CreateSymlink = 15,
+      ChangeDirectory = 16,
+      CreateDirectory = 17,
+      RemoveDirectory = 18,
+      ResolveSymlink = 19,
+      GetItem = 20,
+      SetAttributes = 21,
+      SetFileDateTime = 22,
+      OpenStream = 23,
+      TransferFiles = 24,
+      GetItems = 25,
+      OpenStreamTruncating = 26,
+      GetCurrentDirectory = 27,
+      FileExists = 28,
+      DirectoryExists = 29,
+      OpenDownloadStream = 30,
+      OpenUploadStream = 31,
+      KeepAlive = 32
     }
   }
 }

@@ -1,3 +1,4 @@
+using AlsaVia.FileSystem;
 namespace AlsaVia.Net {
 
 	#region using directives
@@ -87,7 +88,7 @@ namespace AlsaVia.Net {
 		private EventHandler<AlsaVia.FileSystem.FileTransferProgressEventArgs> ftpTransferProgressChangedHandler;
 		private EventHandler<AlsaVia.FileSystem.DeleteProgressChangedEventArgs> ftpDeleteProgressChangedHandler;
 
-		private Encoding encoding = CharMap.Default;
+		private Encoding encoding = System.Text.Encoding.UTF8;
 		private int protocolVersion = 60000;
 		private readonly ArrayList activeOperations = new ArrayList();
 		private object syncLock = new object();
@@ -96,7 +97,7 @@ namespace AlsaVia.Net {
 		#region Constructors
 
 		public Sftp() {
-			LibraryInitializer.EnsureInitialized();
+			LibraryInitializer.Initialize();
 			if (InvalidPathChars == null) {
 				InvalidPathChars = Path.GetInvalidPathChars();
 			}
@@ -581,17 +582,17 @@ namespace AlsaVia.Net {
 		#endregion Properties
 		#region Event raising
 
-		private void RaiseEvent<T>(AlsaVia.Threading.EventRaiser<T> raiser, T args, ChannelContext context) where T : EventArgs {
+		private void RaiseEvent<T>(AlsaVia.Threading.EventCallback<T> raiser, T args, ChannelContext context) where T : EventArgs {
 			if (context != null && context.Owner != null && !this.settings.RaiseEventsFromCurrentThread) {
-				context.Owner.Invoke<T>(raiser, args);
+				context.Owner.PostEventAndWait<T>(raiser, args);
 				return;
 			}
 			raiser(args);
 		}
 
-		private void RaiseEventAsync<T>(AlsaVia.Threading.EventRaiser<T> raiser, T args, ChannelContext context) where T : EventArgs {
+		private void RaiseEventAsync<T>(AlsaVia.Threading.EventCallback<T> raiser, T args, ChannelContext context) where T : EventArgs {
 			if (context != null && context.Owner != null && !this.settings.RaiseEventsFromCurrentThread) {
-				context.Owner.BeginInvoke<T>(raiser, args);
+				context.Owner.PostEvent<T>(raiser, args);
 				return;
 			}
 			raiser(args);
@@ -740,27 +741,27 @@ namespace AlsaVia.Net {
 				if (context.CurrentFileBytesTransferred > context.CurrentFileBytesTotal) {
 					reported = context.CurrentFileBytesTotal;
 				}
-				this.RaiseFileTransferProgress(AlsaVia.FileSystem.FileTransferProgressState.DataBlockProcessed, context, reported, delta, channelContext);
+				this.RaiseFileTransferProgress(AlsaVia.FileSystem.FileTransferProgressState.TransferringData, context, reported, delta, channelContext);
 			}
 		}
 
 		private void RaiseStateChanged(SftpState oldState, SftpState newState, ChannelContext context) {
 			if (this.stateChangedHandler != null) {
-				this.RaiseEvent<SftpStateChangedEventArgs>(new AlsaVia.Threading.EventRaiser<SftpStateChangedEventArgs>(this.OnStateChanged), new SftpStateChangedEventArgs(oldState, newState), context);
+				this.RaiseEvent<SftpStateChangedEventArgs>(new AlsaVia.Threading.EventCallback<SftpStateChangedEventArgs>(this.OnStateChanged), new SftpStateChangedEventArgs(oldState, newState), context);
 			}
 		}
 
 		private void RaiseTransferProgress(TransferContext context, SftpTransferState transferState, bool isFinal, long bytesTransferred, int bytesSinceLastEvent, long bytesPerSecond, ChannelContext channelContext) {
 			if (this.transferProgressHandler != null) {
 				SftpTransferProgressEventArgs args = new SftpTransferProgressEventArgs(context.UserState, transferState, context.RemotePath, context.LocalPath, context.CurrentFileBytesTotal, isFinal, bytesTransferred, bytesSinceLastEvent, bytesPerSecond);
-				this.RaiseEvent<SftpTransferProgressEventArgs>(new AlsaVia.Threading.EventRaiser<SftpTransferProgressEventArgs>(this.OnTransferProgress), args, channelContext);
+				this.RaiseEvent<SftpTransferProgressEventArgs>(new AlsaVia.Threading.EventCallback<SftpTransferProgressEventArgs>(this.OnTransferProgress), args, channelContext);
 			}
 		}
 
 		internal void RaiseMultiFileTransferProgress(SftpBatchTransferOperation operation, TransferContext context, ChannelContext channelContext) {
 			if (this.HasBatchTransferProgressHandlers) {
-				SftpTransferProgressChangedEventArgs progress = new SftpTransferProgressChangedEventArgs(AlsaVia.FileSystem.FileTransferProgressState.None, context, 0L, 0);
-				this.RaiseEvent<SftpMultiFileTransferProgressEventArgs>(new AlsaVia.Threading.EventRaiser<SftpMultiFileTransferProgressEventArgs>(this.RaiseBatchTransferProgress), new SftpMultiFileTransferProgressEventArgs(operation, progress), channelContext);
+				SftpTransferProgressChangedEventArgs progress = new SftpTransferProgressChangedEventArgs(default(AlsaVia.FileSystem.FileTransferProgressState), context, 0L, 0);
+				this.RaiseEvent<SftpMultiFileTransferProgressEventArgs>(new AlsaVia.Threading.EventCallback<SftpMultiFileTransferProgressEventArgs>(this.RaiseBatchTransferProgress), new SftpMultiFileTransferProgressEventArgs(operation, progress), channelContext);
 			}
 		}
 

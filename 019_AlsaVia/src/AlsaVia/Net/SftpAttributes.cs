@@ -1,3 +1,4 @@
+using AlsaVia.FileSystem;
 namespace AlsaVia.Net
 {
     using AlsaVia;
@@ -68,18 +69,18 @@ namespace AlsaVia.Net
             {
                 // Version 4 and later sends a type byte before the other fields; it is mapped to
                 // file-type bits in _permissions.
-                ItemTypeCode typeCode = (ItemTypeCode) reader.ReadByte();
+                SftpFileType typeCode = (SftpFileType) reader.ReadByte();
                 switch (typeCode)
                 {
-                    case ItemTypeCode.Regular:
+                    case SftpFileType.Regular:
                         this._permissions = 0x8000;
                         break;
 
-                    case ItemTypeCode.Directory:
+                    case SftpFileType.Directory:
                         this._permissions = 0x4040;
                         break;
 
-                    case ItemTypeCode.Symlink:
+                    case SftpFileType.Symlink:
                         this._permissions = 0xa000;
                         break;
                 }
@@ -235,7 +236,7 @@ namespace AlsaVia.Net
                     // access time is left out for servers marked NoAccessTime.
                     flags &= ~SftpAttributeFlags.AccessTime;
                     flags |= SftpAttributeFlags.ModifyTime;
-                    if (versionPacket.ServerVariant != ServerVariant.NoAccessTime)
+                    if (versionPacket.Variant != ServerVariant.NoAccessTime)
                     {
                         flags |= SftpAttributeFlags.AccessTime;
                     }
@@ -258,23 +259,23 @@ namespace AlsaVia.Net
             BinarySerializable.WriteUInt32(stream, (uint) flags & 0xbf);
             if (version >= 4)
             {
-                ItemTypeCode typeCode;
+                SftpFileType typeCode;
                 switch ((SftpItemType) (this._permissions & 0xf000))
                 {
                     case SftpItemType.RegularFile:
-                        typeCode = ItemTypeCode.Regular;
+                        typeCode = SftpFileType.Regular;
                         break;
 
                     case SftpItemType.Directory:
-                        typeCode = ItemTypeCode.Directory;
+                        typeCode = SftpFileType.Directory;
                         break;
 
                     case SftpItemType.Symlink:
-                        typeCode = ItemTypeCode.Symlink;
+                        typeCode = SftpFileType.Symlink;
                         break;
 
                     default:
-                        typeCode = ItemTypeCode.Unknown;
+                        typeCode = SftpFileType.Unknown;
                         break;
                 }
                 BinarySerializable.WriteByte(stream, (byte) typeCode);

@@ -1,3 +1,4 @@
+using AlsaVia.FileSystem;
 using System;
 using System.Collections;
 using System.Globalization;
@@ -147,7 +148,7 @@ namespace AlsaVia.Net
 			_client.LogReply(init.GetType(), reply, context);
 			CheckReply(reply, typeof(SftpVersionPacket));
 			_version = (SftpVersionPacket)reply;
-			_version.ServerVariant = _serverVariant;
+			_version.Variant = _serverVariant;
 			// Above version 3 strings are always UTF-8; for version 3 the server may announce a
 			// charset, and an unknown one leaves the current encoding unchanged.
 			if (_version.Version > 3)
@@ -161,14 +162,14 @@ namespace AlsaVia.Net
 				{
 					try
 					{
-						_encoding = CharMap.GetEncoding(charset);
+						_encoding = System.Text.Encoding.GetEncoding(charset);
 					}
 					catch
 					{
 					}
 				}
 			}
-			_packetStream.Encoding = _encoding;
+			_packetStream.TextEncoding = _encoding;
 			string platform = "";
 			// The standard "newline" extension wins over the vendor one; with neither, the
 			// caller's hint is kept.
@@ -342,7 +343,7 @@ namespace AlsaVia.Net
 		public SftpItem Stat(SftpHandle handle, SftpAttributeFlags flags, bool throwOnError, ChannelContext context)
 		{
 			uint requestId = NextRequestId();
-			StatRequest request = new StatRequest(requestId, handle.Data, flags, _version.Version);
+			FstatRequest request = new FstatRequest(requestId, handle.Data, flags, _version.Version);
 			BinarySerializable reply = ExecuteRequest(request, requestId, context);
 			SftpStatusPacket status = reply as SftpStatusPacket;
 			if (status != null && !throwOnError)
@@ -357,7 +358,7 @@ namespace AlsaVia.Net
 		public SftpItem StatPath(string path, bool followLinks, bool throwIfMissing, bool throwIfDenied, SftpAttributeFlags flags, out SftpStatusPacket status, ChannelContext context)
 		{
 			uint requestId = NextRequestId();
-			StatPathRequest request = new StatPathRequest(requestId, path, followLinks, flags, _version.Version);
+			StatRequest request = new StatRequest(requestId, path, followLinks, flags, _version.Version);
 			BinarySerializable reply = ExecuteRequest(request, requestId, context);
 			status = (reply as SftpStatusPacket);
 			if (status != null)
@@ -385,7 +386,7 @@ namespace AlsaVia.Net
 		public void SetStatPath(string path, SftpAttributes attributes, ChannelContext context)
 		{
 			uint requestId = NextRequestId();
-			SetStatPathRequest request = new SetStatPathRequest(requestId, path, attributes, _version);
+			SetStatRequest request = new SetStatRequest(requestId, path, attributes, _version);
 			BinarySerializable reply = ExecuteRequest(request, requestId, context);
 			CheckReply(reply, null);
 		}
@@ -393,7 +394,7 @@ namespace AlsaVia.Net
 		public void SetStat(SftpHandle handle, SftpAttributes attributes, ChannelContext context)
 		{
 			uint requestId = NextRequestId();
-			SetStatRequest request = new SetStatRequest(requestId, handle.Data, attributes, _version);
+			FSetStatRequest request = new FSetStatRequest(requestId, handle.Data, attributes, _version);
 			BinarySerializable reply = ExecuteRequest(request, requestId, context);
 			CheckReply(reply, null);
 		}
@@ -401,7 +402,7 @@ namespace AlsaVia.Net
 		public SftpItem[] ReadDirectory(SftpHandle handle, ChannelContext context)
 		{
 			uint requestId = NextRequestId();
-			ReadDirectoryRequest request = new ReadDirectoryRequest(requestId, handle.Data);
+			ReadDirRequest request = new ReadDirRequest(requestId, handle.Data);
 			BinarySerializable reply = ExecuteRequest(request, requestId, context);
 			SftpStatusPacket status = reply as SftpStatusPacket;
 			if (status != null && status.StatusCode == 1u)
@@ -416,7 +417,7 @@ namespace AlsaVia.Net
 		public void RemoveDirectory(string path, ChannelContext context)
 		{
 			uint requestId = NextRequestId();
-			RemoveDirectoryRequest request = new RemoveDirectoryRequest(requestId, path);
+			RmdirRequest request = new RmdirRequest(requestId, path);
 			BinarySerializable reply = ExecuteRequest(request, requestId, context);
 			CheckReply(reply, null);
 		}
@@ -424,7 +425,7 @@ namespace AlsaVia.Net
 		public void CreateSymlink(string path, ChannelContext context)
 		{
 			uint requestId = NextRequestId();
-			SymlinkRequest request = new SymlinkRequest(requestId, path, _version);
+			MkdirRequest request = new MkdirRequest(requestId, path, _version);
 			BinarySerializable reply = ExecuteRequest(request, requestId, context);
 			CheckReply(reply, null);
 		}
@@ -456,7 +457,7 @@ namespace AlsaVia.Net
 		public string RealPath(string path, ChannelContext context)
 		{
 			uint requestId = NextRequestId();
-			RealPathRequest request = new RealPathRequest(requestId, path);
+			ReadLinkRequest request = new ReadLinkRequest(requestId, path);
 			BinarySerializable reply = ExecuteRequest(request, requestId, context);
 			CheckReply(reply, typeof(NameReply));
 			NameReply names = (NameReply)reply;
@@ -472,7 +473,7 @@ namespace AlsaVia.Net
 		public string ReadLink(string path, bool throwIfNotLink, ChannelContext context)
 		{
 			uint requestId = NextRequestId();
-			PathRequest request = new PathRequest(requestId, path);
+			RealPathRequest request = new RealPathRequest(requestId, path);
 			BinarySerializable reply = ExecuteRequest(request, requestId, context);
 			SftpStatusPacket status = reply as SftpStatusPacket;
 			// Status 2 always yields null; status 4 yields null only when the caller does not
@@ -493,12 +494,12 @@ namespace AlsaVia.Net
 
 		/// <summary>
 		/// Sent without waiting; the reply is collected later by TryReceiveReply, which logs it as
-		/// a PathRequest reply.
+		/// a RealPathRequest reply.
 		/// </summary>
 		public uint BeginGetCurrentDirectory()
 		{
 			uint requestId = NextRequestId();
-			PathRequest request = new PathRequest(requestId, ".");
+			RealPathRequest request = new RealPathRequest(requestId, ".");
 			SendRequest(request, requestId, null, null);
 			return requestId;
 		}
@@ -511,14 +512,14 @@ namespace AlsaVia.Net
 			{
 				return false;
 			}
-			_client.LogReply(typeof(PathRequest), reply, null);
+			_client.LogReply(typeof(RealPathRequest), reply, null);
 			return true;
 		}
 
 		public void SendExtended(string name, string data, ChannelContext context)
 		{
 			uint requestId = NextRequestId();
-			SftpExtendedRequest request = new SftpExtendedRequest(requestId, name, data, _revertSymlinkArguments);
+			SymlinkRequest request = new SymlinkRequest(requestId, name, data, _revertSymlinkArguments);
 			BinarySerializable reply = ExecuteRequest(request, requestId, context);
 			CheckReply(reply, null);
 		}

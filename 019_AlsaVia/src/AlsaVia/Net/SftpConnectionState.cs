@@ -1,3 +1,4 @@
+using AlsaVia.FileSystem;
 using AlsaVia.Net;
 
 namespace AlsaVia.Net

@@ -81,7 +81,7 @@ namespace AlsaVia.Net
       SetNetConnectionExceptionStatus();
     }
     internal SftpException(SocketException socketException, SftpExceptionStatus status):
-        this(ConnectionHelper.GetSocketErrorMessage(socketException), socketException, status) {}
+        this(DnsHelper.GetSocketErrorMessage(socketException), socketException, status) {}
     internal SftpException(SftpStatusPacket sftpStatus): this(sftpStatus.StatusCode, sftpStatus.ErrorMessage) {}
     internal SftpException(uint protocolCode, string protocolMessage): base(GetMessage(protocolCode, protocolMessage))
     {
@@ -99,7 +99,7 @@ namespace AlsaVia.Net
     /// </summary>
     internal SftpException(string message, SftpException sftpException, FileTransferIssueType transferProblemType,
         string remotePath, string localPath):
-        this(sftpException, message, transferProblemType==FileTransferIssueType.Canceled?
+        this(sftpException, message, transferProblemType==FileTransferIssueType.TransferAborted?
         SftpExceptionStatus.OperationAborted: sftpException.Status)
     {
       Data["RemotePath"]=remotePath;
@@ -111,7 +111,7 @@ namespace AlsaVia.Net
     /// </summary>
     internal SftpException(string message, System.Exception exception, FileTransferIssueType transferProblemType,
         string remotePath, string localPath):
-        this(message, exception, transferProblemType==FileTransferIssueType.Canceled?
+        this(message, exception, transferProblemType==FileTransferIssueType.TransferAborted?
         SftpExceptionStatus.OperationAborted: SftpExceptionStatus.UnclassifiableError)
     {
       Data["RemotePath"]=remotePath;

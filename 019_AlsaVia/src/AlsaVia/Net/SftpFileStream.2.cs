@@ -205,7 +205,7 @@ namespace AlsaVia.Net
             SftpAttributes attrs = new SftpAttributes();
             // Only this attribute field is set, so the request changes the remote file size alone.
             attrs.Int64_0 = value;
-            this.session.method_16(this.handle, attrs, null);
+            this.session.RaiseTraversing(this.handle, attrs, null);
         }
 
         public override void Write(byte[] buffer, int offset, int count)

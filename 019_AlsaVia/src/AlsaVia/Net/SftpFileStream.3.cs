@@ -221,7 +221,7 @@ namespace AlsaVia.Net
 
             // Only the size attribute is sent; the local position is left as is even if it now
             // lies past the new end.
-            session.method_16(handle, attributes, null);
+            session.RaiseTraversing(handle, attributes, null);
         }
 
         public override void Write(byte[] buffer, int offset, int count)

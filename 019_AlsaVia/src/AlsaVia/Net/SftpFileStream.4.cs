@@ -203,7 +203,7 @@ namespace AlsaVia.Net
 			sftpAttributes.Int64_0 = value;
 			// Only the size attribute is set, so the server resizes the file; position is left
 			// where it was, even past the new end.
-			session.method_16(handle, sftpAttributes, null);
+			session.RaiseTraversing(handle, sftpAttributes, null);
 		}
 
 		public override void Write(Byte[] buffer, Int32 offset, Int32 count)

@@ -369,7 +369,7 @@ namespace AlsaVia.Net
             // is reused, so a path like "C:\dir" gets "\" appended instead of "/".
             if (serverType == SftpServerType.Windows)
             {
-                var index = StringSearch.LastIndexOfAny(path, LibraryInitializer.PathDelimiterChars);
+                var index = path.LastIndexOfAny(LibraryInitializer.PathDelimiterChars);
                 if (index >= 0)
                     delimiter = path[index];
             }
@@ -382,7 +382,7 @@ namespace AlsaVia.Net
                 int index;
                 if (serverType == SftpServerType.Windows)
                 {
-                    index = StringSearch.LastIndexOfAny(_filename, LibraryInitializer.PathDelimiterChars);
+                    index = _filename.LastIndexOfAny(LibraryInitializer.PathDelimiterChars);
                 }
                 else
                 {
@@ -436,7 +436,7 @@ namespace AlsaVia.Net
                 int i;
                 if (serverType == SftpServerType.Windows)
                 {
-                    i = StringSearch.LastIndexOfAny(path, LibraryInitializer.PathDelimiterChars);
+                    i = path.LastIndexOfAny(LibraryInitializer.PathDelimiterChars);
                 }
                 else
                 {
@@ -499,8 +499,8 @@ namespace AlsaVia.Net
             // those bytes.
             var length = message.ReadUInt32();
             var data = message.GetBuffer();
-            var start = message.Start;
-            var available = message.Length;
+            var start = message.Position;
+            var available = message.Remaining;
 
             // Lengths above 65535 are rejected before scanning, which bounds the loop.
             if (length > ushort.MaxValue)
@@ -539,7 +539,7 @@ namespace AlsaVia.Net
 
             // Bytes consumed, counted from the reader's starting offset. Only this many bytes are
             // taken from the message.
-            var length16 = start - message.Start;
+            var length16 = start - message.Position;
             var buffer = message.ReadBytes(length16);
             return Encoding.UTF8.GetString(buffer, 0, buffer.Length);
         }

@@ -56,7 +56,7 @@ namespace AlsaVia.Net
         /// </summary>
         public new IEnumerator<SftpItem> GetEnumerator()
         {
-            return EnumeratorAdapters.AsGenericEnumerator<SftpItem>(base.GetEnumerator());
+            return EnumeratorAdapters.AsTypedEnumerator<SftpItem>(base.GetEnumerator());
         }
 
         /// <summary>
@@ -147,7 +147,7 @@ namespace AlsaVia.Net
             if (collection == null)
                 throw new ArgumentNullException("collection");
 
-            base.AddRange(EnumeratorAdapters.AsGenericEnumerable<FileItem>(collection));
+            base.AddRange(EnumeratorAdapters.CastEach<FileItem>(collection));
         }
 
         /// <summary>
@@ -262,7 +262,7 @@ namespace AlsaVia.Net
         {
             regex = null;
 
-            var starpos = StringSearch.LastIndexOfAny(path, LibraryInitializer.StarDelimiterChars);
+            var starpos = path.LastIndexOfAny(LibraryInitializer.WildcardChars);
             if (starpos < 0)
                 return path;
 

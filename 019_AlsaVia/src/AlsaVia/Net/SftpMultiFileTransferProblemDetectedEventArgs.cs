@@ -10,15 +10,15 @@ namespace AlsaVia.Net
 	[Serializable]
 	public class SftpMultiFileTransferProblemDetectedEventArgs : System.EventArgs
 	{
-		private AlsaVia.FileProblemArgs _args;
+		private AlsaVia.FileSystem.FileProblemArgs _args;
 
 		/// <summary>
 		/// Internal constructor.
 		/// </summary>
 		/// <param name="args">
-		/// <see cref="AlsaVia.FileProblemArgs" /> this object will act as an adapter to.
+		/// <see cref="AlsaVia.FileSystem.FileProblemArgs" /> this object will act as an adapter to.
 		/// </param>
-		internal SftpMultiFileTransferProblemDetectedEventArgs(AlsaVia.FileProblemArgs args)
+		internal SftpMultiFileTransferProblemDetectedEventArgs(AlsaVia.FileSystem.FileProblemArgs args)
 		{
 			_args = args;
 		}
@@ -252,7 +252,7 @@ namespace AlsaVia.Net
 			{
 				// The action is validated before it is stored, so an invalid action leaves the
 				// previous reaction in place.
-				_args.CheckReaction((BatchProblemReactions)value, value.ToString());
+				_args.TestReactionSupported((BatchProblemReactions)value, value.ToString());
 				_args.Reaction = (BatchProblemReactions)value;
 			}
 		}
@@ -276,7 +276,7 @@ namespace AlsaVia.Net
 			{
 				// The name is validated before it is stored; a rejected name leaves the previous
 				// value.
-				_args.CheckNewName(value);
+				_args.TestNewNameValid(value);
 				_args.NewName = value;
 			}
 		}

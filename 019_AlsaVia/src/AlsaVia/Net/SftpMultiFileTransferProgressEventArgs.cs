@@ -54,9 +54,9 @@ namespace AlsaVia.Net
                 // the reverse, as in LocalPath.
                 if (_args.Action == FileTransferType.Upload)
                 {
-                    return _args.TargetPath;
+                    return _args.Get<string>(ProgressKey.FileName);
                 }
-                return _args.SourceItem.Path;
+                return _args.Item.Path;
             }
         }
 
@@ -66,9 +66,9 @@ namespace AlsaVia.Net
             {
                 if (_args.Action == FileTransferType.Upload)
                 {
-                    return _args.SourceItem.Path;
+                    return _args.Item.Path;
                 }
-                return _args.TargetPath;
+                return _args.Get<string>(ProgressKey.FileName);
             }
         }
 
@@ -77,11 +77,11 @@ namespace AlsaVia.Net
             get
             {
                 // Directories and other non-file items report -1 instead of a length.
-                if (!_args.SourceItem.IsFile)
+                if (!_args.Item.IsFile)
                 {
                     return -1L;
                 }
-                return _args.SourceItem.Length;
+                return _args.Item.Length;
             }
         }
 
@@ -89,14 +89,14 @@ namespace AlsaVia.Net
         {
             get
             {
-                DateTime? nullable = _args.SourceItem.LastWriteTime;
+                DateTime? nullable = _args.Item.LastWriteTime;
                 // A missing write time comes back as DateTime.MinValue, so callers can't tell it
                 // from a real value.
                 if (!nullable.HasValue)
                 {
                     return DateTime.MinValue;
                 }
-                return _args.SourceItem.LastWriteTime.Value;
+                return _args.Item.LastWriteTime.Value;
             }
         }
 
@@ -138,7 +138,7 @@ namespace AlsaVia.Net
             {
                 // The percentage depends on the step as well as the action, so the same raw
                 // progress can map to different item percentages.
-                return TransferHelpers.GetItemPercent(_args.Action, (TransferOperation) _step, _args.ProgressPercentage);
+                return TransferHelpers.GetItemPercent(_args.Action, (TransferOperation) _step, _args.Get<int>(ProgressKey.ItemPercent));
             }
         }
     }

@@ -203,7 +203,7 @@ namespace AlsaVia.Net
 		Variant2 = WinSSHD3,
 		Variant11 = JSCAPE,
 		OpenSsh = OpenSSH,
-		LegacyOpenSsh = OpenSSH,
+		LegacyOpenSsh = 112,
 		NoDirectoryStat = 100,
 		RequiresCanonicalPaths = 101,
 		StatUnreliable = 102,

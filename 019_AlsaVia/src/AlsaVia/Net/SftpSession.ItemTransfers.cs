@@ -4,7 +4,7 @@ using AlsaVia.FileSystem;
 
 namespace AlsaVia.Net
 {
-    internal partial class SftpTransferAdapter : FileTransferBase
+    internal partial class SftpTransferAdapter : BaseFileTransferAdapter
     {
         /// <summary>
         /// Adapter over a single Sftp session; every engine callback is routed to that session
@@ -36,7 +36,7 @@ namespace AlsaVia.Net
         public SftpItemCollection CollectItems(FileTransferSpecification transferDetails,
             LinkFollowMode linkProcessingMode)
         {
-            TransferItems(FileTransferType.DirectoryTree, new FileTransferSpecificationList(transferDetails), null,
+            TransferItems(FileTransferType.List, new FileTransferSpecificationList(transferDetails), null,
                 FileCopyType.Overwrite, FileModeMode.Ignore, linkProcessingMode,
                 OverwriteMode.Overwrite, null);
 
@@ -46,7 +46,7 @@ namespace AlsaVia.Net
             // items in reverse of the order the engine gathered them.
             for (int i = transferList.Count - 1; i >= 0; i--)
             {
-                ItemInfo item = transferList[i].Item;
+                TransferItem item = transferList[i].Item;
 
                 // For a link the original link item is returned rather than the item it points to.
                 SftpItem fsItem = (item.IsLink ?

@@ -6,7 +6,7 @@ using AlsaVia.FileSystem;
 
 namespace AlsaVia.Net
 {
-    internal partial class SftpTransferAdapter : FileTransferBase
+    internal partial class SftpTransferAdapter : BaseFileTransferAdapter
     {
         /// <summary>
         /// Throws exactly when batchState.IsActive is true, so the engine stops with an
@@ -39,18 +39,18 @@ namespace AlsaVia.Net
             sftp.WriteLog(LogLevel.Info, "Batch", format, args);
         }
 
-        protected override ItemInfo ResolveItem(string rawPath, bool isRemoteTree,
-            ItemInfo parentItem)
+        protected override TransferItem ResolveItem(string rawPath, bool isRemoteTree,
+            TransferItem parentItem)
         {
             return FillTransferItem(rawPath, parentItem, isRemoteTree, true);
         }
 
-        protected override ItemInfo ResolveExistingItem(string path, ItemInfo parentItem)
+        protected override TransferItem ResolveExistingItem(string path, TransferItem parentItem)
         {
             return FillTransferItem(path, parentItem, false, false);
         }
 
-        private ItemInfo FillTransferItem(string rawPath, ItemInfo parentItem,
+        private TransferItem FillTransferItem(string rawPath, TransferItem parentItem,
             bool fillRemoteTree, bool checkItemExists)
         {
             try
@@ -72,7 +72,7 @@ namespace AlsaVia.Net
                 // The item keeps the raw path as given by the caller alongside its combined local
                 // path.
                 item.SetPathAndName(rawPath, transferPath);
-                return new ItemInfo(item, transferPath, rawPath);
+                return new TransferItem(item, transferPath, rawPath);
             }
             catch (SftpException ex)
             {
@@ -135,7 +135,7 @@ namespace AlsaVia.Net
                     {
                         item.SetPathAndName(locPath, finalLocPath);
                         AddRemoteTreeItem(parentItem,
-                            new ItemInfo(item, finalLocPath, locPath));
+                            new TransferItem(item, finalLocPath, locPath));
                     }
                 }
             }
@@ -187,7 +187,7 @@ namespace AlsaVia.Net
             }
         }
 
-        protected override long ReadFile(ItemInfo item, ItemInfo parentItem,
+        protected override long ReadFile(TransferItem item, TransferItem parentItem,
             string sourcePath, string targetPath, bool hasProgress)
         {
             // Both overloads named TransferData go through the SftpOpenFlags form: a full read with
@@ -196,7 +196,7 @@ namespace AlsaVia.Net
             return TransferData(SftpOpenFlags.Truncate, sourcePath, targetPath, 0, 0);
         }
 
-        protected override long UploadFile(ItemInfo item, ItemInfo parentItem,
+        protected override long UploadFile(TransferItem item, TransferItem parentItem,
             string sourcePath, string targetPath, long start, long length)
         {
             return TransferData(SftpOpenFlags.None, sourcePath, targetPath, start, length);
@@ -229,7 +229,7 @@ namespace AlsaVia.Net
             }
         }
 
-        protected override long OverwriteFile(ItemInfo item, ItemInfo parentItem,
+        protected override long OverwriteFile(TransferItem item, TransferItem parentItem,
             string sourcePath, string targetPath, bool hasProgress)
         {
             // A full download with FileMode.Create and zero start and length.
@@ -237,7 +237,7 @@ namespace AlsaVia.Net
             return TransferData(fileMode, sourcePath, targetPath, 0, 0);
         }
 
-        protected override long ResumeFile(ItemInfo item, ItemInfo parentItem,
+        protected override long ResumeFile(TransferItem item, TransferItem parentItem,
             string sourcePath, string targetPath, long start, long length)
         {
             // A resume uses OpenOrCreate with the caller's start offset and length.
@@ -268,7 +268,7 @@ namespace AlsaVia.Net
             }
         }
 
-        protected override void DeleteRemoteItem(ItemInfo item, string path)
+        protected override void DeleteRemoteItem(TransferItem item, string path)
         {
             try
             {
@@ -296,7 +296,7 @@ namespace AlsaVia.Net
         }
 
         protected override void HandleProblemDetected(FileProblemArgs e,
-            ItemInfo item, ItemInfo parentItem)
+            TransferItem item, TransferItem parentItem)
         {
             // Without subscribed handlers the event is never raised and e keeps the engine's
             // default reaction and name.
@@ -322,7 +322,7 @@ namespace AlsaVia.Net
 
             // Skipped operations are not reported; the cast assumes both enums share the same
             // values.
-            if (sftp.HasBatchTransferProgressHandlers && operation != TransferOperation.Skipped)
+            if (sftp.HasBatchTransferProgressHandlers && operation != TransferOperation.FileSkipped)
                 sftp.RaiseMultiFileTransferProgress((SftpBatchTransferOperation)operation,
                     retryState, batchState);
         }

@@ -20,7 +20,7 @@ namespace AlsaVia.Net
 			SshParameters = new SshParameters();
 			// Time comparisons default to minute accuracy. The other enum settings start at their
 			// zero value.
-			TimeComparisonGranularity = TimeComparisonType.TruncateToMinute;
+			TimeComparisonGranularity = TimeComparisonType.Second;
 			_uploadBufferSize = 28672;
 			_downloadBufferSize = 28672;
 			_uploadQueueLength = 4;

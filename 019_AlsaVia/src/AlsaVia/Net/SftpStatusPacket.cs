@@ -1,3 +1,4 @@
+using AlsaVia.FileSystem;
 using System;
 using System.Globalization;
 using System.Runtime.CompilerServices;

@@ -1,3 +1,4 @@
+using AlsaVia.FileSystem;
 using System;
 using System.Threading;
 using System.ComponentModel;
@@ -37,7 +38,7 @@ namespace AlsaVia.Threading {
 		/// <summary>
 		/// Completion may be raised only once; any later call, including event posts, throws.
 		/// </summary>
-		public void InvokeCompleted<T>(bool synchronous, CompletionCallback<T> callback, T args) where T : AsyncCompletedEventArgs {
+		public void InvokeCompleted<T>(bool synchronous, AsyncCompletedCallback<T> callback, T args) where T : AsyncCompletedEventArgs {
 			EnsureNotCompleted();
 			if (!synchronous && !IsFreeThreaded) {
 				asyncOperation.PostOperationCompleted(RunCompletionCallback<T>, new object[] { callback, args });
@@ -53,12 +54,12 @@ namespace AlsaVia.Threading {
 
 		static void RunCompletionCallback<T>(object state) where T : AsyncCompletedEventArgs {
 			object[] values = (object[])state;
-			CompletionCallback<T> callback = (CompletionCallback<T>)values[0];
+			AsyncCompletedCallback<T> callback = (AsyncCompletedCallback<T>)values[0];
 			T args = (T)values[1];
 			callback(args);
 		}
 
-		public void PostEvent<T>(EventRaiser<T> raiser, T args) where T : EventArgs {
+		public void PostEvent<T>(EventCallback<T> raiser, T args) where T : EventArgs {
 			EnsureNotCompleted();
 			if (IsFreeThreaded) {
 				raiser(args);
@@ -80,7 +81,7 @@ namespace AlsaVia.Threading {
 		/// Blocks the caller until the posted raiser has run; calling this from the context's own
 		/// thread would wait on itself and never return.
 		/// </summary>
-		public void PostEventAndWait<T>(EventRaiser<T> raiser, T args) where T : EventArgs {
+		public void PostEventAndWait<T>(EventCallback<T> raiser, T args) where T : EventArgs {
 			EnsureNotCompleted();
 			if (IsFreeThreaded) {
 				raiser(args);
@@ -116,7 +117,7 @@ namespace AlsaVia.Threading {
 
 		static void RunEventRaiser<T>(object state) where T : EventArgs {
 			object[] values = (object[])state;
-			EventRaiser<T> raiser = (EventRaiser<T>)values[0];
+			EventCallback<T> raiser = (EventCallback<T>)values[0];
 			T args = (T)values[1];
 			raiser(args);
 			// The third slot is null for fire-and-forget posts, so only waiting calls are

@@ -5,6 +5,7 @@ using global::FileSystem;
 
 namespace AlsaVia.Net.Servers.Core
 {
+	using SftpChannel = AlsaVia.Net.Protocols.SftpChannel; // 019's client AlsaVia.Net.SftpChannel would hide it
 	public class SftpModule : SshSubsystemModule {
 		public SftpModule() : base("SFTP", "sftp", FileServerProtocol.Sftp) { }
 
