@@ -4,8 +4,6 @@ namespace AlsaVia.Net
     using System.Net.Sockets;
     using System.Threading;
 
-    using AlsaVia.SecureCom;
-    using AlsaVia.Util;
 
     /// <summary>
     /// Relays bytes both ways between one local socket and one SSH channel; each direction keeps
@@ -65,7 +63,7 @@ namespace AlsaVia.Net
 
         private void log(string description, Exception e)
         {
-            this.ssh.log(LogLevel.Error, "SSH", "{0}: {1}", description, e);
+            this.ssh.LogMessage(LogLevel.Error, "SSH", "{0}: {1}", description, e);
         }
 
 
@@ -90,7 +88,7 @@ namespace AlsaVia.Net
                     {
                         if (this.sshChannel.State == SshSecureChannelState.ShutdownRequested)
                         {
-                            this.ssh.connectionClosed(this);
+                            this.ssh.UnregisterForwardedPort(this);
                         }
                         this.receivedEof = true;
                     }
@@ -274,7 +272,7 @@ namespace AlsaVia.Net
         /// </summary>
         private bool socketReceiveSshChannelForwardingClosed()
         {
-            return !this.receivedEof && this.sshChannel.State == SshSecureChannelState.Connected && this.ssh.ClientConnected;
+            return !this.receivedEof && this.sshChannel.State == SshSecureChannelState.Connected && this.ssh.IsReady;
         }
 
 

@@ -739,7 +739,7 @@ namespace AlsaVia.Net
 
 			ShutdownNoUnlock(false);
 
-			return new ScpException(SocketErrorMessages.GetErrorMessage(socketEx), socketEx, ScpExceptionStatus.SocketError);
+			return new ScpException(DnsHelper.GetSocketErrorMessage(socketEx), socketEx, ScpExceptionStatus.SocketError);
 		}
 
 		void LogException(Exception ex)
@@ -991,7 +991,7 @@ namespace AlsaVia.Net
 			if (serverName.Length == 0)
 				throw new ArgumentException("Hostname cannot be empty.", "serverName");
 
-			if (!SocketErrorMessages.IsValidHostName(serverName))
+			if (!ProxySocket.IsValidHost(serverName))
 				throw new ArgumentException("Hostname is invalid.", "serverName");
 
 			if (serverPort < 1 || serverPort > 65535)
@@ -1009,7 +1009,7 @@ namespace AlsaVia.Net
 			if (serverName.Length == 0)
 				throw new ArgumentException("Hostname cannot be empty.", "serverName");
 
-			if (!SocketErrorMessages.IsValidHostName(serverName))
+			if (!ProxySocket.IsValidHost(serverName))
 				throw new ArgumentException("Hostname is invalid.", "serverName");
 
 			if (serverPort < 1 || serverPort > 65535)
@@ -1093,7 +1093,7 @@ namespace AlsaVia.Net
 			if (serverName.Length == 0)
 				throw new ArgumentException("Hostname cannot be empty.", "serverName");
 
-			if (!SocketErrorMessages.IsValidHostName(serverName))
+			if (!ProxySocket.IsValidHost(serverName))
 				throw new ArgumentException("Hostname is invalid.", "serverName");
 
 			if (serverPort < 1 || serverPort > 65535)
@@ -1121,7 +1121,7 @@ namespace AlsaVia.Net
 				// Setup the connection
 				SetState(ScpState.Connecting);
 
-				ISocketFactory factory = SocketErrorMessages.CreateSocketFactory(socketFactory, LogWriter);
+				ISocketFactory factory = socketFactory ?? new NetProxy();
 
 				if (parameters == null)
 					parameters = scpSettings.SshParameters;
@@ -1801,7 +1801,7 @@ namespace AlsaVia.Net
 				try
 				{
 					ScpMessage answer = state.ReceiveCommand();
-					if (answer.Command != ScpCommand.Ok)
+					if (answer.Command != ScpCommand.SetSuccess)
 						throw new ScpException("Unclassifiable SCP error.", ScpExceptionStatus.ProtocolError);
 
 					long value = state.Upload(path, fileDestination, fileName, sourceStream, length);
@@ -1809,9 +1809,9 @@ namespace AlsaVia.Net
 					if (!workAroundCase)
 					{
 						// Wait for final acceptance
-						state.SendCommand(new ScpMessage(ScpCommand.EndOfDirectory));
+						state.SendCommand(new ScpMessage(ScpCommand.FinishDirectory));
 						answer = state.ReceiveCommand();
-						if (answer.Command != ScpCommand.Ok)
+						if (answer.Command != ScpCommand.SetSuccess)
 							throw new ScpException("Unclassifiable SCP error.", ScpExceptionStatus.ProtocolError);
 					}
 
@@ -1859,17 +1859,17 @@ namespace AlsaVia.Net
 				try
 				{
 					// Ack for the first time
-					state.SendCommand(new ScpMessage(ScpCommand.Ok), true);
+					state.SendCommand(new ScpMessage(ScpCommand.SetSuccess), true);
 
 					// Get file header
 					ScpMessage answer;
 					do
 					{
 						answer = state.ReceiveCommand();
-						state.SendCommand(new ScpMessage(ScpCommand.Ok));
-					} while (answer.Command == ScpCommand.TimeRecord);
+						state.SendCommand(new ScpMessage(ScpCommand.SetSuccess));
+					} while (answer.Command == ScpCommand.SetTime);
 
-					if (answer.Command != ScpCommand.FileRecord)
+					if (answer.Command != ScpCommand.CreateFile)
 						throw new ScpException("Unclassifiable SCP error.", ScpExceptionStatus.ProtocolError);
 
 					// Receive file data
@@ -1941,7 +1941,7 @@ namespace AlsaVia.Net
 				}
 
 				ScpMessage answer = state.ReceiveCommand();
-				if (answer.Command != ScpCommand.Ok)
+				if (answer.Command != ScpCommand.SetSuccess)
 					throw new ScpException("Unclassifiable SCP error.", ScpExceptionStatus.ProtocolError);
 
 				ScpUploader uploader = new ScpUploader(this, state, asyncResult);
@@ -2029,7 +2029,7 @@ namespace AlsaVia.Net
 				}
 
 				// Ack for the first time
-				state.SendCommand(new ScpMessage(ScpCommand.Ok));
+				state.SendCommand(new ScpMessage(ScpCommand.SetSuccess));
 				try
 				{
 					Stack<string> fileTree = new Stack<string>();
@@ -2045,7 +2045,7 @@ namespace AlsaVia.Net
 					while ((header = state.ReceiveCommand(true)) != null)
 					{
 						// Acknowledge the header
-						state.SendCommand(new ScpMessage(ScpCommand.Ok));
+						state.SendCommand(new ScpMessage(ScpCommand.SetSuccess));
 
 						string fileName = header.FileName;
 						if (fileName != null)
@@ -2062,7 +2062,7 @@ namespace AlsaVia.Net
 
 						switch (header.Command)
 						{
-							case ScpCommand.FileRecord:
+							case ScpCommand.CreateFile:
 								{
 									// Check file name
 									if (String.IsNullOrEmpty(fileName))
@@ -2091,7 +2091,7 @@ namespace AlsaVia.Net
 									}
 									break;
 								}
-							case ScpCommand.DirectoryRecord:
+							case ScpCommand.CreateDirectory:
 								{
 									// Check file name
 									if (fileName == null)
@@ -2113,10 +2113,10 @@ namespace AlsaVia.Net
 									RaiseBatchTransferProgress(ScpTransferState.Downloading, ScpBatchTransferOperation.DirectoryCreated, sourceDirectoryName, directoryName, -1, DateTime.MinValue, fileCount, fileCount, fileBytes, asyncResult);
 									break;
 								}
-							case ScpCommand.EndOfDirectory:
+							case ScpCommand.FinishDirectory:
 								currentPath = fileTree.Pop();
 								break;
-							case ScpCommand.TimeRecord:
+							case ScpCommand.SetTime:
 								break;
 							default:
 								throw new ScpException("Unclassifiable SCP error.", ScpExceptionStatus.ProtocolError);
@@ -2194,23 +2194,23 @@ namespace AlsaVia.Net
 				{
 					// Procedure must start with a response
 					ScpMessage answer = state.ReceiveCommand();
-					if (answer.Command != ScpCommand.Ok)
+					if (answer.Command != ScpCommand.SetSuccess)
 						throw new ScpException("Unclassifiable SCP error.", ScpExceptionStatus.ProtocolError);
 
 					// Send "prepare dir" command
-					state.SendCommand(new ScpMessage(ScpCommand.DirectoryRecord, DefaultDirectoryMode, 0, remoteDirName));
+					state.SendCommand(new ScpMessage(ScpCommand.CreateDirectory, DefaultDirectoryMode, 0, remoteDirName));
 
 					// Wait for the response
 					answer = state.ReceiveCommand();
-					if (answer.Command != ScpCommand.Ok)
+					if (answer.Command != ScpCommand.SetSuccess)
 						throw new ScpException("Unclassifiable SCP error.", ScpExceptionStatus.ProtocolError);
 
 					// Conclude the procedure
-					state.SendCommand(new ScpMessage(ScpCommand.EndOfDirectory));
+					state.SendCommand(new ScpMessage(ScpCommand.FinishDirectory));
 
 					// Wait for the response
 					answer = state.ReceiveCommand();
-					if (answer.Command != ScpCommand.Ok)
+					if (answer.Command != ScpCommand.SetSuccess)
 						throw new ScpException("Unclassifiable SCP error.", ScpExceptionStatus.ProtocolError);
 				}
 				finally

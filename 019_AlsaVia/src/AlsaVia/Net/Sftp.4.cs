@@ -5,7 +5,6 @@ using System.Net.Sockets;
 using System.ComponentModel;
 using System.IO;
 using AlsaVia.FileSystem;
-using AlsaVia.SecureCom;
 
 namespace AlsaVia.Net
 {

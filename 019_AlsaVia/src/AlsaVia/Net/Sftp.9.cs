@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
 using AlsaVia.FileSystem;
-using AlsaVia.SecureCom;
 using System.Threading.Tasks;
 namespace AlsaVia.Net {
   public partial class Sftp : NetConnection, IDisposable, IFtpClient {

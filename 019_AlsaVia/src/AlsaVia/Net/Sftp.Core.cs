@@ -47,8 +47,8 @@ namespace AlsaVia.Net
 		private static IAsyncResult BeginAsyncOperation(bool fromTask, Sftp sftp, SftpOperation operation, AsyncCallback callback, object state, params object[] args)
 		{
 			Func<object, Enum, object[], object> run = InvokeAsyncOperation;
-			AsyncInvokeResult result = new AsyncInvokeResult(operation.ToString(), run, callback, state, sftp, operation, args);
-			result.QueueInvocation();
+			MethodAsyncResult result = new MethodAsyncResult(operation.ToString(), run, callback, state, sftp, operation, args);
+			result.Start();
 			return result;
 		}
 
@@ -70,7 +70,7 @@ namespace AlsaVia.Net
 		{
 			if (asyncResult == null)
 				throw new ArgumentNullException("asyncResult");
-			AsyncInvokeResult result = asyncResult as AsyncInvokeResult;
+			MethodAsyncResult result = asyncResult as MethodAsyncResult;
 			bool known = false;
 			if (result != null)
 			{
@@ -187,12 +187,7 @@ namespace AlsaVia.Net
 			try
 			{
 				if (oldChannel != null)
-				{
-					if (graceful)
-						oldChannel.Close();
-					else
-						oldChannel.Dispose();
-				}
+					oldChannel.Close();
 			}
 			catch (Exception e)
 			{

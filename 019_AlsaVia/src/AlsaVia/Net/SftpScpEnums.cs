@@ -165,8 +165,8 @@ namespace AlsaVia.Net
 		WaitForServerWelcomeMessage = 0x80
 	}
 
-	/// <summary>SCP protocol lines and answers: the first byte of each.</summary>
-	internal enum ScpCommandType : byte
+	/// <summary>SCP protocol lines and answers (ScpMessage): the first byte of each.</summary>
+	internal enum ScpCommand : byte
 	{
 		SetSuccess = 0,
 		SetWarning = 1,

@@ -4,6 +4,10 @@ using AlsaVia.FileSystem;
 
 namespace AlsaVia.Net
 {
+    /// <summary>
+    /// Sftp's side of the multi-file engine (AlsaVia.FileSystem.BaseFileTransferAdapter): remote
+    /// items, listing, directory creation, transfers and deletes go through the Sftp session.
+    /// </summary>
     internal partial class SftpTransferAdapter : BaseFileTransferAdapter
     {
         /// <summary>
@@ -12,7 +16,7 @@ namespace AlsaVia.Net
         /// </summary>
         private Sftp sftp;
         private ChannelContext batchState;
-        private char[] invalidItemNameChars;
+        private TransferContext retryState;
 
         public SftpTransferAdapter(Sftp sftp, ChannelContext batchState)
         {
@@ -24,108 +28,70 @@ namespace AlsaVia.Net
             string destinationDirectory, FileCopyType transferMethod, FileModeMode moveMode,
             LinkFollowMode linkProcessingMode, OverwriteMode actionOnExistingFiles)
         {
-            TransferItems(transferAction, new FileTransferSpecificationList(transferDetails), destinationDirectory,
-                transferMethod, moveMode, linkProcessingMode,
-                actionOnExistingFiles, null);
+            retryState = new TransferContext(transferAction, false, false);
+            retryState.UserState = batchState.Context;
+            RunTransfer(transferAction, transferDetails.FileSet, destinationDirectory, transferMethod, moveMode,
+                linkProcessingMode, actionOnExistingFiles);
         }
 
         /// <summary>
-        /// Runs the engine in DirectoryTree mode with no destination only to fill transferList,
-        /// then returns the collected items instead of transferring anything.
+        /// Runs the engine in List mode only to select the items, then returns them instead of
+        /// transferring anything.
         /// </summary>
         public SftpItemCollection CollectItems(FileTransferSpecification transferDetails,
             LinkFollowMode linkProcessingMode)
         {
-            TransferItems(FileTransferType.List, new FileTransferSpecificationList(transferDetails), null,
-                FileCopyType.Overwrite, FileModeMode.Ignore, linkProcessingMode,
-                OverwriteMode.Overwrite, null);
+            retryState = new TransferContext(FileTransferType.List, false, false);
+            RunTransfer(FileTransferType.List, transferDetails.FileSet, null,
+                FileCopyType.Copy, FileModeMode.None, linkProcessingMode, OverwriteMode.Overwrite);
 
             SftpItemCollection collection = new SftpItemCollection();
             collection.UsePath = true;
-            // Walks transferList from the last entry to the first, so the collection holds the
-            // items in reverse of the order the engine gathered them.
-            for (int i = transferList.Count - 1; i >= 0; i--)
+            // Walks the selected items from the last entry to the first, so the collection holds
+            // the items in reverse of the order the engine gathered them.
+            for (int i = processedItems.Count - 1; i >= 0; i--)
             {
-                TransferItem item = transferList[i].Item;
-
-                // For a link the original link item is returned rather than the item it points to.
-                SftpItem fsItem = (item.IsLink ?
-                    item.OriginalLink : item.FileSystemItem) as SftpItem;
-                collection.Add(fsItem);
+                SftpItem item = processedItems[i].Item as SftpItem;
+                if (item != null)
+                    collection.Add(item);
             }
 
             return collection;
         }
 
-        protected override char ForwardSlashChar
+        protected override char RemoteSeparator
         {
             get { return '/'; }
         }
 
-        /// <summary>
-        /// Reported as a backslash only for servers typed as Windows; every other server type uses
-        /// a forward slash.
-        /// </summary>
-        protected override char PathSeparator
-        {
-            get
-            {
-                if (sftp.ServerType == SftpServerType.Windows)
-                    return '\\';
-
-                return '/';
-            }
-        }
-
-        protected override char[] InvalidPathChars
-        {
-            get
-            {
-                // Built once on first use and cached; the separator depends on ServerType, so the
-                // cache reflects the server type at the first call.
-                if (invalidItemNameChars == null)
-                {
-                    int index = Sftp.invalidPathChars.Length;
-                    // Four extra slots when both separators are '/', five when the backslash must
-                    // also be rejected.
-                    invalidItemNameChars = new char[index +
-                        (ForwardSlashChar == PathSeparator ? 4 : 5)];
-                    Array.Copy(Sftp.invalidPathChars, 0, invalidItemNameChars, 0, index);
-                    invalidItemNameChars[index] = '*';
-                    invalidItemNameChars[index + 1] = '?';
-                    invalidItemNameChars[index + 2] = ':';
-                    invalidItemNameChars[index + 3] = ForwardSlashChar;
-                    if (ForwardSlashChar != PathSeparator)
-                        invalidItemNameChars[index + 4] = PathSeparator;
-                }
-
-                return invalidItemNameChars;
-            }
-        }
-
-        protected override bool UseServerTime
-        {
-            get { return true; }
-        }
-
-        protected override TimeComparisonType TimeGranularity
+        protected override TimeComparisonType TimeComparisonGranularity
         {
             get { return sftp.Settings.TimeComparisonGranularity; }
         }
 
-        protected override bool RecheckExistence
+        protected override FileItemDateTimeType RestoreDateTime
         {
-            get { return sftp.Settings.RecheckItemExistence; }
+            get { return sftp.Settings.RestoreDateTime; }
         }
 
-        protected override bool IsSessionReady()
+        protected override object UserState
         {
-            return sftp.State == SftpState.Ready;
+            get { return batchState.Context; }
         }
 
-        protected override string ResolvePath(string path)
+        protected override bool TraversalEventsEnabled
         {
-            return sftp.CreatePathString(path, true);
+            get { return sftp.HasTraversingHandlers; }
+        }
+
+        protected override bool TransferEventsEnabled
+        {
+            get { return sftp.HasTransferProgressChangedHandlers; }
+        }
+
+        protected override bool DeleteEventsEnabled
+        {
+            get { return sftp.HasDeleteProgressChangedHandlers; }
         }
     }
 }
