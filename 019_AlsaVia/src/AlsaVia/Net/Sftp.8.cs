@@ -830,10 +830,14 @@ namespace AlsaVia.Net
                 }
 
                 // The base check runs only when the session has its own fingerprint handler, so
-                // with no handler at all the fingerprint is neither raised nor checked here.
+                // with no handler at all the fingerprint is not checked: the key is accepted.
                 if (this.HasFingerprintEventHandler)
                 {
                     base.OnFingerprintCheck(e);
+                }
+                else if (this.owner.fingerprintHandler == null)
+                {
+                    e.Accept = true;
                 }
             }
 
