@@ -64,4 +64,91 @@ public sealed class SftpTests : IDisposable
 		var items = sftp.GetList(dir);
 		Assert.Contains(items.Cast<SftpItem>(), i => i.Name == "a.txt" && i.Length == 5 && i.IsFile);
 	}
+
+	[Theory, MemberData(nameof(Servers))]
+	public void UploadAndDownloadWithResume(string host)
+	{
+		using var sftp = Login(host, out string dir);
+		string text = string.Concat(Enumerable.Repeat("0123456789", 20000));
+		Assert.Equal(text.Length, sftp.PutFile(LocalFile("big.txt", text), dir + "/big.txt"));
+		string copy = Path.Combine(local, "copy.txt");
+		sftp.GetFile(dir + "/big.txt", copy);
+		Assert.Equal(text, File.ReadAllText(copy));
+		// Resume: the local file holds the first part; the rest is fetched from the same offset.
+		File.WriteAllText(copy, text.Substring(0, 12345));
+		Assert.Equal(text.Length - 12345, sftp.GetFile(dir + "/big.txt", copy, 12345, 12345, -1));
+		Assert.Equal(text, File.ReadAllText(copy));
+	}
+
+	[Theory, MemberData(nameof(Servers))]
+	public void RenameDeleteAndDirectories(string host)
+	{
+		using var sftp = Login(host, out string dir);
+		sftp.PutFile(LocalFile("a.txt", "a"), dir + "/a.txt");
+		sftp.Rename(dir + "/a.txt", dir + "/b.txt");
+		Assert.False(sftp.FileExists(dir + "/a.txt"));
+		Assert.True(sftp.FileExists(dir + "/b.txt"));
+		sftp.DeleteFile(dir + "/b.txt");
+		Assert.False(sftp.FileExists(dir + "/b.txt"));
+		sftp.CreateDirectory(dir + "/sub");
+		Assert.True(sftp.DirectoryExists(dir + "/sub"));
+		sftp.RemoveDirectory(dir + "/sub");
+		Assert.False(sftp.DirectoryExists(dir + "/sub"));
+		sftp.RemoveDirectory(dir);
+	}
+
+	[Theory, MemberData(nameof(Servers))]
+	public void AttributesAndSize(string host)
+	{
+		using var sftp = Login(host, out string dir);
+		sftp.PutFile(LocalFile("a.txt", "12345678"), dir + "/a.txt");
+		Assert.Equal(8, sftp.GetFileLength(dir + "/a.txt"));
+		var when = new DateTime(2020, 5, 6, 7, 8, 9, DateTimeKind.Utc);
+		sftp.SetFileDateTime(dir + "/a.txt", when);
+		Assert.Equal(when, sftp.GetFileDateTime(dir + "/a.txt").ToUniversalTime());
+		SftpItem item = sftp.GetInfo(dir + "/a.txt");
+		Assert.True(item.IsFile);
+		Assert.Equal(8, item.Length);
+	}
+
+	[Theory, MemberData(nameof(Servers))]
+	public void RemoteReadAndWriteStreams(string host)
+	{
+		using var sftp = Login(host, out string dir);
+		using (var writer = new StreamWriter(sftp.GetUploadStream(dir + "/s.txt")))
+			writer.Write("streamed text");
+		using (var reader = new StreamReader(sftp.GetDownloadStream(dir + "/s.txt")))
+			Assert.Equal("streamed text", reader.ReadToEnd());
+	}
+
+	[Theory, MemberData(nameof(Servers))]
+	public void TreeUploadAndDownloadWithWildcards(string host)
+	{
+		using var sftp = Login(host, out string dir);
+		LocalFile("tree/a.txt", "a");
+		LocalFile("tree/b.log", "b");
+		LocalFile("tree/sub/c.txt", "c");
+		sftp.Upload(Path.Combine(local, "tree", "*.txt"), dir, SearchMode.RecurseBackward, FileCopyType.Copy, OverwriteMode.Overwrite);
+		Assert.True(sftp.FileExists(dir + "/a.txt"));
+		Assert.True(sftp.FileExists(dir + "/sub/c.txt"));
+		Assert.False(sftp.FileExists(dir + "/b.log"));
+		// An existing file is skipped with OverwriteMode.Skip and replaced with Overwrite.
+		LocalFile("tree/a.txt", "changed");
+		sftp.Upload(Path.Combine(local, "tree", "*.txt"), dir, SearchMode.RecurseBackward, FileCopyType.Copy, OverwriteMode.Skip);
+		Assert.Equal(1, sftp.GetFileLength(dir + "/a.txt"));
+		string back = Path.Combine(local, "back");
+		Directory.CreateDirectory(back);
+		sftp.Download(dir + "/*.txt", back, SearchMode.RecurseBackward, FileCopyType.Copy, OverwriteMode.Overwrite);
+		Assert.Equal("a", File.ReadAllText(Path.Combine(back, "a.txt")));
+		Assert.Equal("c", File.ReadAllText(Path.Combine(back, "sub", "c.txt")));
+	}
+
+	[Theory, MemberData(nameof(Servers))]
+	public void MissingRemoteFileEndsInSftpException(string host)
+	{
+		using var sftp = Login(host, out string dir);
+		var e = Assert.Throws<SftpException>(() => sftp.GetFile(dir + "/none.txt", Path.Combine(local, "none.txt")));
+		Assert.Equal(SftpExceptionStatus.ProtocolError, e.Status);
+		Assert.Equal(SftpErrorCode.NoSuchFile, e.Code);
+	}
 }
