@@ -37,10 +37,8 @@ namespace AlsaVia.Net
             TransferFileList fileSet;
             if (FileHelper.DirectoryExists(localPath))
             {
-                // For a folder upload, "/" is saved and a "." directory is opened first. The final
-                // loop then has one more entry to pop, which closes this root with its own E.
-                directoryStack.Push(currentRemoteDirectory);
-                PushDirectory(".");
+                // For a folder upload its contents go into the sink's directory (the remote
+                // path); no "." directory is opened for it, which OpenSSH's sink refuses.
                 fileSet = new TransferFileList(localPath, LibraryInitializer.PathSeparators);
                 fileSet.Include("*", SearchMode.Recurse);
             }
@@ -66,9 +64,10 @@ namespace AlsaVia.Net
         }
 
         /// <summary>
-        /// Entries are never resolved, so no remote item is looked up before an upload.
+        /// Entries are never resolved, so no remote item is looked up before an upload; only the
+        /// root of the run, the sink's directory, is known to be there.
         /// </summary>
-        protected override FileItem GetItem(string path) => null;
+        protected override FileItem GetItem(string path) => path == "/" ? SizedItem.CreateDirectory(path, "") : null;
 
         protected override IEnumerable<FileItem> EnumerateItems(string directoryPath)
         {
