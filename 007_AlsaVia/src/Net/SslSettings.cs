@@ -20,6 +20,9 @@ namespace AlsaVia.Net
 
 		public bool SslReuseSessions { get; set; } = true;
 
+		/// <summary>Asked for a client certificate when the server requests one (003's settings pass it on).</summary>
+		public IClientCertificateNeededHandler SslClientCertificateRequestHandler { get; set; }
+
 		/// <summary>
 		/// Never null: assigning null restores the standard validator.
 		/// </summary>

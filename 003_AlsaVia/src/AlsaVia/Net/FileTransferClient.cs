@@ -1,7 +1,7 @@
 namespace AlsaVia.Net
 {
 	using AlsaVia.FileSystem;
-	using AlsaVia.SecureCom;
+
 	using System;
 	using System.ComponentModel;
 	using System.IO;
@@ -27,8 +27,8 @@ namespace AlsaVia.Net
 			// protocol's own settings.
 			this.settings = new FileTransferSettings(this);
 			this.encoding = CharMap.Default;
-			this.transferType = TransferType.Binary;
-			this.ftpTransferMode = FtpTransferMode.Passive;
+			this.transferType = AlsaVia.FileSystem.TransferType.Binary;
+			this.ftpTransferMode = FtpTransferMode.Stream;
 			// This is the starting value held for Timeout. It is copied to each new inner client
 			// when Inner is assigned, so a value set before connecting still takes effect.
 			this.timeout = 60000;
@@ -149,11 +149,11 @@ namespace AlsaVia.Net
 					{
 						return SslMode.None;
 					}
-				case TransferProtocol.FtpExs:
+				case TransferProtocol.FtpSslExplicit:
 					{
 						return SslMode.Explicit;
 					}
-				case TransferProtocol.FtpImplicit:
+				case TransferProtocol.FtpSslImplicit:
 					{
 						return SslMode.Implicit;
 					}
@@ -178,7 +178,7 @@ namespace AlsaVia.Net
 			// Only the members listed below are carried over. A NetProxy subclass with extra state
 			// loses that state in the copy.
 			FtpProxy ftpProxy = new FtpProxy();
-			ftpProxy.AuthenticationMethod = this.proxy.AuthenticationMethod;
+			ftpProxy.AuthenticationMethod = (FtpProxyAuthentication)this.proxy.AuthenticationMethod;
 			ftpProxy.BypassList = this.proxy.BypassList;
 			ftpProxy.BypassProxyOnLocal = this.proxy.BypassProxyOnLocal;
 			ftpProxy.Credentials = this.proxy.Credentials;
@@ -189,7 +189,7 @@ namespace AlsaVia.Net
 			ftpProxy.LogWriter = this.proxy.LogWriter;
 			ftpProxy.Password = this.proxy.Password;
 			ftpProxy.Port = this.proxy.Port;
-			ftpProxy.ProxyType = this.proxy.ProxyType;
+			ftpProxy.ProxyType = (FtpProxyType)this.proxy.ProxyType;
 			ftpProxy.SendRetryTimeout = this.proxy.SendRetryTimeout;
 			ftpProxy.UserName = this.proxy.UserName;
 			return ftpProxy;
@@ -272,7 +272,7 @@ namespace AlsaVia.Net
 
 		private int timeout;
 
-		private TransferType transferType;
+		private AlsaVia.FileSystem.TransferType transferType;
 
 		/// <summary>
 		/// These handler fields let caller subscriptions survive from one inner instance to the
@@ -929,8 +929,8 @@ namespace AlsaVia.Net
 				switch (transferMode)
 				{
 					case TransferProtocol.Ftp:
-					case TransferProtocol.FtpExs:
-					case TransferProtocol.FtpImplicit:
+					case TransferProtocol.FtpSslExplicit:
+					case TransferProtocol.FtpSslImplicit:
 						{
 							// Assigning through Inner, before connecting, pushes cached options,
 							// handlers and the socket factory onto the instance before its
@@ -1011,8 +1011,8 @@ namespace AlsaVia.Net
 				switch (transferMode)
 				{
 					case TransferProtocol.Ftp:
-					case TransferProtocol.FtpExs:
-					case TransferProtocol.FtpImplicit:
+					case TransferProtocol.FtpSslExplicit:
+					case TransferProtocol.FtpSslImplicit:
 						{
 							this.Inner = new Ftp();
 							Ftp ftp = (Ftp)this.inner;
@@ -1187,8 +1187,8 @@ namespace AlsaVia.Net
 			switch (transferMode)
 			{
 				case TransferProtocol.Ftp:
-				case TransferProtocol.FtpExs:
-				case TransferProtocol.FtpImplicit:
+				case TransferProtocol.FtpSslExplicit:
+				case TransferProtocol.FtpSslImplicit:
 					{
 						this.Inner = new Ftp();
 						Ftp ftp = (Ftp)this.inner;
@@ -1257,8 +1257,8 @@ namespace AlsaVia.Net
 			switch (transferMode)
 			{
 				case TransferProtocol.Ftp:
-				case TransferProtocol.FtpExs:
-				case TransferProtocol.FtpImplicit:
+				case TransferProtocol.FtpSslExplicit:
+				case TransferProtocol.FtpSslImplicit:
 					{
 						this.Inner = new Ftp();
 						Ftp ftp = (Ftp)this.inner;
@@ -1478,7 +1478,7 @@ namespace AlsaVia.Net
 		/// <summary>
 		/// Type of the data to transfer
 		/// </summary>
-		public TransferType TransferType
+		public AlsaVia.FileSystem.TransferType TransferType
 		{
 			get
 			{
