@@ -151,4 +151,19 @@ public sealed class SftpTests : IDisposable
 		Assert.Equal(SftpExceptionStatus.ProtocolError, e.Status);
 		Assert.Equal(SftpErrorCode.NoSuchFile, e.Code);
 	}
+
+	[Theory, MemberData(nameof(Servers))]
+	public void FileTransferClientOverSftp(string host)
+	{
+		using var client = new FileTransferClient();
+		client.Connect("127.0.0.1", host == "sshd" ? 10222 : fsPort, TransferProtocol.Sftp);
+		client.Login(host == "sshd" ? SshdUser : FsUser, host == "sshd" ? SshdPassword : FsPassword);
+		string name = "f" + Guid.NewGuid().ToString("N").Substring(0, 8) + ".txt";
+		client.PutFile(LocalFile("f.txt", "over 003"), name);
+		Assert.Contains(client.GetList().Cast<FileItem>(), i => i.Name == name && i.Length == 8);
+		string back = Path.Combine(local, "f-back.txt");
+		client.GetFile(name, back);
+		Assert.Equal("over 003", File.ReadAllText(back));
+		client.DeleteFile(name);
+	}
 }
