@@ -7,34 +7,12 @@ using Xunit;
 
 namespace AlsaVia.Tests;
 
-// The Scp client (019) against the project's FileServer (008, started here, SCP through its
-// shell) and Debian's OpenSSH sshd on 127.0.0.1:10222 (tests/hosts/sshclient.start.sh).
-public sealed class ScpTests : IDisposable
+// The Scp client (019) against FileServer (SCP through its shell) and sshd.
+public sealed class ScpTests : SshFileHostTests
 {
-	const string FsUser = "alice", FsPassword = "Secret1!", SshdUser = "sshuser", SshdPassword = "SshPass1!";
-	readonly string root = Directory.CreateTempSubdirectory("scp").FullName;
-	readonly string local = Directory.CreateTempSubdirectory("scp-local").FullName;
-	readonly FileServer server;
-	readonly int fsPort;
-
-	public ScpTests()
+	public ScpTests() : base(FileServerProtocol.Shell)
 	{
-		server = FileServerTests.CreateBehindLicenceCheck();
-		server.Keys.Add(SshPrivateKey.Generate(SshHostKeyAlgorithm.RSA, 2048));
-		server.Users.Add(FsUser, FsPassword, root, ShellType.Scp);
-		fsPort = FileServerTests.FreePort();
-		server.Bind(new IPEndPoint(IPAddress.Loopback, fsPort), FileServerProtocol.Shell);
-		server.Start();
 	}
-
-	public void Dispose()
-	{
-		server.Stop();
-		Directory.Delete(root, true);
-		Directory.Delete(local, true);
-	}
-
-	public static TheoryData<string> Servers => new() { "FileServer", "sshd" };
 
 	// Scp's constructor checks the licence first (it refuses here): the test takes an uninitialized
 	// instance, sets the field initializers and runs what the constructor runs after the check.
@@ -66,8 +44,8 @@ public sealed class ScpTests : IDisposable
 			dir = "/" + dir;
 		}
 		var scp = CreateBehindLicenceCheck();
-		scp.Connect("127.0.0.1", host == "sshd" ? 10222 : fsPort);
-		scp.Login(host == "sshd" ? SshdUser : FsUser, host == "sshd" ? SshdPassword : FsPassword);
+		scp.Connect("127.0.0.1", Port(host));
+		scp.Login(User(host), Password(host));
 		return scp;
 	}
 

@@ -6,23 +6,23 @@ using Xunit;
 
 namespace AlsaVia.Tests;
 
-// The Sftp client (019) against the project's FileServer (008, started here) and Debian's OpenSSH
-// sshd on 127.0.0.1:10222 (tests/hosts/sshclient.start.sh, user sshuser, sftp subsystem).
-public sealed class SftpTests : IDisposable
+// A FileServer (008) started for the SFTP and SCP client tests (019), next to Debian's OpenSSH
+// sshd on 127.0.0.1:10222 (tests/hosts/sshclient.start.sh: user sshuser, sftp subsystem, scp).
+public abstract class SshFileHostTests : IDisposable
 {
-	const string FsUser = "alice", FsPassword = "Secret1!", SshdUser = "sshuser", SshdPassword = "SshPass1!";
-	readonly string root = Directory.CreateTempSubdirectory("sftp").FullName;
-	readonly string local = Directory.CreateTempSubdirectory("sftp-local").FullName;
+	protected const string FsUser = "alice", FsPassword = "Secret1!", SshdUser = "sshuser", SshdPassword = "SshPass1!";
+	protected readonly string root = Directory.CreateTempSubdirectory("sftp").FullName;
+	protected readonly string local = Directory.CreateTempSubdirectory("sftp-local").FullName;
 	readonly FileServer server;
-	readonly int fsPort;
+	protected readonly int fsPort;
 
-	public SftpTests()
+	protected SshFileHostTests(FileServerProtocol protocol)
 	{
 		server = FileServerTests.CreateBehindLicenceCheck();
 		server.Keys.Add(SshPrivateKey.Generate(SshHostKeyAlgorithm.RSA, 2048));
 		server.Users.Add(FsUser, FsPassword, root, ShellType.Scp);
 		fsPort = FileServerTests.FreePort();
-		server.Bind(new IPEndPoint(IPAddress.Loopback, fsPort), FileServerProtocol.Sftp);
+		server.Bind(new IPEndPoint(IPAddress.Loopback, fsPort), protocol);
 		server.Start();
 	}
 
@@ -35,13 +35,25 @@ public sealed class SftpTests : IDisposable
 
 	public static TheoryData<string> Servers => new() { "FileServer", "sshd" };
 
+	protected int Port(string host) => host == "sshd" ? 10222 : fsPort;
+	protected static string User(string host) => host == "sshd" ? SshdUser : FsUser;
+	protected static string Password(string host) => host == "sshd" ? SshdPassword : FsPassword;
+}
+
+// The Sftp client (019) against FileServer and sshd.
+public sealed class SftpTests : SshFileHostTests
+{
+	public SftpTests() : base(FileServerProtocol.Sftp)
+	{
+	}
+
 	// A fresh remote working folder: the FileServer user's root is a temp folder; on sshd a
 	// folder under sshuser's home.
 	Sftp Login(string host, out string dir)
 	{
 		var sftp = new Sftp { Timeout = 20000 };
-		sftp.Connect("127.0.0.1", host == "sshd" ? 10222 : fsPort);
-		sftp.Login(host == "sshd" ? SshdUser : FsUser, host == "sshd" ? SshdPassword : FsPassword);
+		sftp.Connect("127.0.0.1", Port(host));
+		sftp.Login(User(host), Password(host));
 		dir = "t" + Guid.NewGuid().ToString("N").Substring(0, 8);
 		sftp.CreateDirectory(dir);
 		return sftp;
@@ -156,8 +168,8 @@ public sealed class SftpTests : IDisposable
 	public void FileTransferClientOverSftp(string host)
 	{
 		using var client = new FileTransferClient();
-		client.Connect("127.0.0.1", host == "sshd" ? 10222 : fsPort, TransferProtocol.Sftp);
-		client.Login(host == "sshd" ? SshdUser : FsUser, host == "sshd" ? SshdPassword : FsPassword);
+		client.Connect("127.0.0.1", Port(host), TransferProtocol.Sftp);
+		client.Login(User(host), Password(host));
 		string name = "f" + Guid.NewGuid().ToString("N").Substring(0, 8) + ".txt";
 		client.PutFile(LocalFile("f.txt", "over 003"), name);
 		Assert.Contains(client.GetList().Cast<FileItem>(), i => i.Name == name && i.Length == 8);
