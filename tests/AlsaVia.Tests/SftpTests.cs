@@ -178,4 +178,20 @@ public sealed class SftpTests : SshFileHostTests
 		Assert.Equal("over 003", File.ReadAllText(back));
 		client.DeleteFile(name);
 	}
+
+	[Theory, MemberData(nameof(Servers))]
+	public void WrongPasswordAndExistingFileEndInSftpException(string host)
+	{
+		using (var sftp = new Sftp())
+		{
+			sftp.Connect("127.0.0.1", Port(host));
+			Assert.Throws<SftpException>(() => sftp.Login(User(host), "wrong"));
+			Assert.False(sftp.IsAuthenticated);
+		}
+		using var client = Login(host, out string dir);
+		string file = LocalFile("x.txt", "x");
+		client.Upload(file, dir, SearchMode.Single, FileCopyType.Copy, OverwriteMode.Overwrite);
+		var e = Assert.Throws<SftpException>(() => client.Upload(file, dir, SearchMode.Single, FileCopyType.Copy, OverwriteMode.ThrowException));
+		Assert.Equal(FileTransferIssueType.FileExists, e.Data["ProblemType"]);
+	}
 }
