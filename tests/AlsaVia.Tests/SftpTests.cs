@@ -194,4 +194,17 @@ public sealed class SftpTests : SshFileHostTests
 		var e = Assert.Throws<SftpException>(() => client.Upload(file, dir, SearchMode.Single, FileCopyType.Copy, OverwriteMode.ThrowException));
 		Assert.Equal(FileTransferIssueType.FileExists, e.Data["ProblemType"]);
 	}
+
+	// The Task forms run the operation on the thread pool and hand back its result or failure.
+	[Fact]
+	public async Task TaskFormsReturnResultsAndFailures()
+	{
+		using var sftp = Login("FileServer", out string dir);
+		Assert.Equal(3, await sftp.PutFileAsync(LocalFile("t.txt", "abc"), dir + "/t.txt"));
+		var output = new MemoryStream();
+		Assert.Equal(3, await sftp.GetFileAsync(dir + "/t.txt", output));
+		Assert.Equal("abc", System.Text.Encoding.ASCII.GetString(output.ToArray()));
+		var e = await Assert.ThrowsAsync<SftpException>(() => sftp.GetFileAsync(dir + "/none.txt", new MemoryStream()));
+		Assert.Equal(SftpErrorCode.NoSuchFile, e.Code);
+	}
 }
