@@ -1,10 +1,11 @@
+using AlsaVia.FileSystem;
 using System.Globalization;
 
 namespace AlsaVia.Net
 {
 	internal class OpenRequest : BinarySerializable
 	{
-		public OpenRequest(uint requestId, string path, OpenFlags openFlags, SftpVersionPacket serverInfo)
+		public OpenRequest(uint requestId, string path, SftpOpenFlags openFlags, SftpVersionPacket serverInfo)
 		{
 			this.serverInfo = serverInfo;
 			this.requestId = requestId;

@@ -52,7 +52,7 @@ namespace AlsaVia.Net
         /// </summary>
         private int ReceiveData(byte[] buffer, int offset, int count)
         {
-            _scp.EnsureNotAborted();
+            _scp.ThrowIfDisposed();
 
             // Serves at most what is buffered and returns at once, so a caller can get fewer bytes
             // than requested even when the channel has more waiting.
@@ -125,7 +125,7 @@ namespace AlsaVia.Net
         /// </summary>
         public void SendCommand(ScpMessage message, bool flag)
         {
-            _scp.EnsureNotAborted();
+            _scp.ThrowIfDisposed();
 
             try
             {
@@ -140,7 +140,7 @@ namespace AlsaVia.Net
                             // newline.
                             byte[] destinationArray = new byte[] { (byte)message.Command };
                             SendData(destinationArray, 0, 1);
-                            _scp.WriteLog(LogLevel.Debug3, "Command", ScpMessage.DescribeCommand(message.Command), new object[0]);
+                            _scp.LogFormatted(LogLevel.Trace, "Command", ScpMessage.DescribeCommand(message.Command), new object[0]);
                             return;
                         }
                     case ScpCommand.CreateFile:
@@ -149,7 +149,7 @@ namespace AlsaVia.Net
                     case ScpCommand.SetTime:
                         buffer = message.ToBytes(_scp.Encoding);
                         SendData(buffer, 0, buffer.Length);
-                        _scp.WriteLog(LogLevel.Debug3, "Command", message.ToString(), new object[0]);
+                        _scp.LogFormatted(LogLevel.Trace, "Command", message.ToString(), new object[0]);
                         break;
 
                     default:
@@ -183,7 +183,7 @@ namespace AlsaVia.Net
             int num = ReceiveData(buffer, 0, 1);
             if (num == 0)
             {
-                _scp.WriteLog(LogLevel.Debug, "Info", "Connection closed.", new object[0]);
+                _scp.LogFormatted(LogLevel.Debug, "Info", "Connection closed.", new object[0]);
                 if (allowClose)
                 {
                     return null;
@@ -195,14 +195,14 @@ namespace AlsaVia.Net
             switch (command)
             {
                 case ScpCommand.SetSuccess:
-                    _scp.WriteLog(LogLevel.Debug3, "Response", "{0}", new object[] { ScpMessage.DescribeCommand(command) });
+                    _scp.LogFormatted(LogLevel.Trace, "Response", "{0}", new object[] { ScpMessage.DescribeCommand(command) });
                     return new ScpMessage(command);
 
                 case ScpCommand.SetWarning:
                 case ScpCommand.SetFatalError:
                     {
                         string message = ReadUntil('\n');
-                        _scp.WriteLog(LogLevel.Debug3, "Response", "{0}{1}", new object[] { ScpMessage.DescribeCommand(command), message });
+                        _scp.LogFormatted(LogLevel.Trace, "Response", "{0}{1}", new object[] { ScpMessage.DescribeCommand(command), message });
                         // Warnings and fatal errors both end the operation with the server's text
                         // as the exception message.
                         throw new ScpException(message, ScpExceptionStatus.ProtocolError);
@@ -224,13 +224,13 @@ namespace AlsaVia.Net
                         }
                         string fileName = ReadUntil('\n');
                         ScpMessage fileMessage = new ScpMessage(command, mode, length, fileName);
-                        _scp.WriteLog(LogLevel.Debug3, "Response", "{0}", new object[] { fileMessage });
+                        _scp.LogFormatted(LogLevel.Trace, "Response", "{0}", new object[] { fileMessage });
                         return fileMessage;
                     }
                 case ScpCommand.FinishDirectory:
                     // The rest of an end-of-directory line is read and thrown away.
                     ReadUntil('\n');
-                    _scp.WriteLog(LogLevel.Debug3, "Response", "{0}", new object[] { ScpMessage.DescribeCommand(command) });
+                    _scp.LogFormatted(LogLevel.Trace, "Response", "{0}", new object[] { ScpMessage.DescribeCommand(command) });
                     return new ScpMessage(command);
 
                 case ScpCommand.SetTime:
@@ -256,13 +256,13 @@ namespace AlsaVia.Net
                         }
 
                         ScpMessage timeMessage = new ScpMessage(command, modified, accessed);
-                        _scp.WriteLog(LogLevel.Debug3, "Response", "{0}", new object[] { timeMessage });
+                        _scp.LogFormatted(LogLevel.Trace, "Response", "{0}", new object[] { timeMessage });
                         return timeMessage;
                     }
             }
 
             // Any other leading byte is logged in printable or hex form, then rejected.
-            _scp.WriteLog(LogLevel.Debug3, "Response", "{0}", new object[] { ScpMessage.DescribeCommand(command) });
+            _scp.LogFormatted(LogLevel.Trace, "Response", "{0}", new object[] { ScpMessage.DescribeCommand(command) });
             throw new InvalidOperationException("Invalid command.");
         }
 
@@ -282,8 +282,8 @@ namespace AlsaVia.Net
                 throw new ScpException("Unclassifiable SCP error.", ScpExceptionStatus.ProtocolError);
             }
 
-            _scp.WriteLog(LogLevel.Debug3, "Info", "Uploading {0} bytes of data.", new object[] { fileLength });
-            _scp.OnTransferProgress(ScpTransferState.Uploading, remotePath, localPath, false, 0L, 0, _context);
+            _scp.LogFormatted(LogLevel.Trace, "Info", "Uploading {0} bytes of data.", new object[] { fileLength });
+            _scp.RaiseTransferProgress(ScpTransferState.Uploading, remotePath, localPath, false, 0L, 0, _context);
 
             // copy content
             while (true)
@@ -316,12 +316,12 @@ namespace AlsaVia.Net
                 }
 
                 SendData(buffer, 0, length);
-                _scp.WriteLog(LogLevel.Debug2, "Command", "({0} bytes)", new object[] { length });
+                _scp.LogFormatted(LogLevel.Verbose, "Command", "({0} bytes)", new object[] { length });
                 num += length;
-                _scp.OnTransferProgress(ScpTransferState.Uploading, remotePath, localPath, false, num, length, _context);
+                _scp.RaiseTransferProgress(ScpTransferState.Uploading, remotePath, localPath, false, num, length, _context);
             }
 
-            _scp.OnTransferProgress(ScpTransferState.Uploading, remotePath, localPath, true, num, 0, _context);
+            _scp.RaiseTransferProgress(ScpTransferState.Uploading, remotePath, localPath, true, num, 0, _context);
             SendCommand(new ScpMessage(ScpCommand.SetSuccess));
             response = ReceiveCommand();
             if (response.Command != ScpCommand.SetSuccess)
@@ -348,22 +348,22 @@ namespace AlsaVia.Net
             {
                 // Progress is raised before each read with the previous chunk size, so the first
                 // event reports 0 bytes and the last chunk appears only in the final event.
-                _scp.OnTransferProgress(ScpTransferState.Downloading, remotePath, localPath, false, num, length, _context);
+                _scp.RaiseTransferProgress(ScpTransferState.Downloading, remotePath, localPath, false, num, length, _context);
                 length = (int)Math.Min(fileMessage.FileLength - num, (long)buffer.Length);
                 // Never asks for more than the bytes left, so the trailing status byte is not
                 // taken as file data.
                 length = ReceiveData(buffer, 0, length);
                 if (length == 0)
                 {
-                    _scp.WriteLog(LogLevel.Debug, "Info", "Connection closed.", new object[0]);
+                    _scp.LogFormatted(LogLevel.Debug, "Info", "Connection closed.", new object[0]);
                     throw new ScpException("The server has closed the connection.", ScpExceptionStatus.ConnectionClosed);
                 }
 
-                _scp.WriteLog(LogLevel.Debug2, "Response", "({0} bytes)", new object[] { length });
+                _scp.LogFormatted(LogLevel.Verbose, "Response", "({0} bytes)", new object[] { length });
                 num += length;
                 destination.Write(buffer, 0, length);
             }
-            _scp.OnTransferProgress(ScpTransferState.Downloading, remotePath, localPath, true, num, length, _context);
+            _scp.RaiseTransferProgress(ScpTransferState.Downloading, remotePath, localPath, true, num, length, _context);
             ScpMessage response = ReceiveCommand();
             if (response.Command != ScpCommand.SetSuccess)
             {
@@ -584,7 +584,7 @@ namespace AlsaVia.Net
         /// </summary>
         public RemotePathSpecification(string path) : base(true)
         {
-            this.ParsePattern(path, SearchMode.FilesAndDirectories, FileTransferType.Automatic);
+            this.ParsePattern(path, SearchMode.Recurse, FileTransferType.Download);
         }
         #region Implementations / Overrides
         protected override char[] SeparatorChars
@@ -705,7 +705,7 @@ namespace AlsaVia.Net
     public class ScpMultiFileTransferProgressEventArgs : EventArgs
     {
         private ScpTransferState _state;
-        private ScpMultiFileTransferOperation _operation;
+        private ScpBatchTransferOperation _operation;
         private string _remotePath;
         private string _localPath;
         private long _transferringFileLength;
@@ -716,7 +716,7 @@ namespace AlsaVia.Net
 
         #region Construction / destruction
 
-        internal ScpMultiFileTransferProgressEventArgs(ScpTransferState state, ScpMultiFileTransferOperation operation, string remotePath, string localPath, long fileLength, DateTime fileModified, int filesProcessed, int filesTransferred, long bytesTransferred)
+        internal ScpMultiFileTransferProgressEventArgs(ScpTransferState state, ScpBatchTransferOperation operation, string remotePath, string localPath, long fileLength, DateTime fileModified, int filesProcessed, int filesTransferred, long bytesTransferred)
         {
             this._state = state;
             this._operation = operation;
@@ -740,7 +740,7 @@ namespace AlsaVia.Net
             }
         }
 
-        public ScpMultiFileTransferOperation Operation
+        public ScpBatchTransferOperation Operation
         {
             get
             {

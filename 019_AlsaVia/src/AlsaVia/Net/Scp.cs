@@ -1,3 +1,4 @@
+using AlsaVia.FileSystem;
 using System;
 using System.IO;
 using System.Net;
@@ -80,7 +81,7 @@ namespace AlsaVia.Net
 		ScpTransferProgressEventHandler scpTransferProgressEventHandler;
 		ScpMultiFileTransferProgressEventHandler scpBatchTransferProgressEventHandler;
 
-		Encoding miscEncoding = CharMap.Default;
+		Encoding miscEncoding = System.Text.Encoding.UTF8;
 		int timeout = 60 * 1000;
 		readonly object syncRoot = new object();
 
@@ -97,10 +98,10 @@ namespace AlsaVia.Net
 
 			try
 			{
-				if (!LicenseChecker.TryApplyLicenseKey())
-					throw new ScpException(ArgumentErrorFactory.GetNotActivatedTrialMessage("SFTP"));
+				if (!LicenseChecker.ActivateLicense())
+					throw new ScpException(LibraryInitializer.GetNotActivatedTrialMessage("SFTP"));
 			}
-			catch (LicenseException e)
+			catch (LicensingException e)
 			{
 				throw new ScpException(e.Message, e);
 			}
@@ -269,7 +270,7 @@ namespace AlsaVia.Net
 			}
 		}
 
-		void OnEvent<T>(EventRaiser<T> raiseEvent, T args, ChannelContext asyncResult) where T: EventArgs
+		void OnEvent<T>(AlsaVia.Threading.EventCallback<T> raiseEvent, T args, ChannelContext asyncResult) where T: EventArgs
 		{
 			if (asyncResult != null && asyncResult.Owner != null && !scpSettings.RaiseEventsFromCurrentThread)
 				asyncResult.Owner.PostEvent(raiseEvent, args);
@@ -277,7 +278,7 @@ namespace AlsaVia.Net
 				raiseEvent(args);
 		}
 
-		void OnAsyncEvent<T>(EventRaiser<T> raiseEvent, T args, ChannelContext asyncResult) where T: EventArgs
+		void OnAsyncEvent<T>(AlsaVia.Threading.EventCallback<T> raiseEvent, T args, ChannelContext asyncResult) where T: EventArgs
 		{
 			if (asyncResult != null && asyncResult.Owner != null && !scpSettings.RaiseEventsFromCurrentThread)
 				asyncResult.Owner.PostEventAndWait(raiseEvent, args);
@@ -331,7 +332,7 @@ namespace AlsaVia.Net
 				scpBatchTransferProgressEventHandler(this, e);
 		}
 
-		internal void RaiseBatchTransferProgress(ScpTransferState state, ScpMultiFileTransferOperation operation, string sourcePath, string destinationPath, long bytes,
+		internal void RaiseBatchTransferProgress(ScpTransferState state, ScpBatchTransferOperation operation, string sourcePath, string destinationPath, long bytes,
 			DateTime time, int fileCount, int fileCountTotal, long bytesTotal, ChannelContext asyncResult)
 		{
 			if (scpBatchTransferProgressEventHandler != null)
@@ -458,7 +459,7 @@ namespace AlsaVia.Net
 			set
 			{
 				if (value < -1)
-					throw ArgumentErrorFactory.CreateOutOfRangeException("value", value, "Timeout is out of range of valid values.");
+					throw ArgumentErrors.ArgumentOutOfRange("value", value, "Timeout is out of range of valid values.");
 
 				if (value < 1)
 					value = int.MaxValue;
@@ -738,7 +739,7 @@ namespace AlsaVia.Net
 
 			ShutdownNoUnlock(false);
 
-			return new ScpException(SocketErrorMessages.GetErrorMessage(socketEx), socketEx, ScpExceptionStatus.SocketError);
+			return new ScpException(DnsHelper.GetSocketErrorMessage(socketEx), socketEx, ScpExceptionStatus.SocketError);
 		}
 
 		void LogException(Exception ex)
@@ -990,11 +991,11 @@ namespace AlsaVia.Net
 			if (serverName.Length == 0)
 				throw new ArgumentException("Hostname cannot be empty.", "serverName");
 
-			if (!SocketErrorMessages.IsValidHostName(serverName))
+			if (!ProxySocket.IsValidHost(serverName))
 				throw new ArgumentException("Hostname is invalid.", "serverName");
 
 			if (serverPort < 1 || serverPort > 65535)
-				throw ArgumentErrorFactory.CreateOutOfRangeException("serverPort", serverPort, "Port is out of range of valid values.");
+				throw ArgumentErrors.ArgumentOutOfRange("serverPort", serverPort, "Port is out of range of valid values.");
 
 			return BeginAsync(false, this, ScpOperation.Connect2, callback, state, serverName, serverPort, parameters, new ChannelContext(state));
 		}
@@ -1008,11 +1009,11 @@ namespace AlsaVia.Net
 			if (serverName.Length == 0)
 				throw new ArgumentException("Hostname cannot be empty.", "serverName");
 
-			if (!SocketErrorMessages.IsValidHostName(serverName))
+			if (!ProxySocket.IsValidHost(serverName))
 				throw new ArgumentException("Hostname is invalid.", "serverName");
 
 			if (serverPort < 1 || serverPort > 65535)
-				throw ArgumentErrorFactory.CreateOutOfRangeException("serverPort", serverPort, "Port is out of range of valid values.");
+				throw ArgumentErrors.ArgumentOutOfRange("serverPort", serverPort, "Port is out of range of valid values.");
 
 			return DoTaskAsync<object>(this, ScpOperation.Connect2, state, serverName, serverPort, parameters, new ChannelContext(state));
 		}
@@ -1092,11 +1093,11 @@ namespace AlsaVia.Net
 			if (serverName.Length == 0)
 				throw new ArgumentException("Hostname cannot be empty.", "serverName");
 
-			if (!SocketErrorMessages.IsValidHostName(serverName))
+			if (!ProxySocket.IsValidHost(serverName))
 				throw new ArgumentException("Hostname is invalid.", "serverName");
 
 			if (serverPort < 1 || serverPort > 65535)
-				throw ArgumentErrorFactory.CreateOutOfRangeException("serverPort", serverPort, "Port is out of range of valid values.");
+				throw ArgumentErrors.ArgumentOutOfRange("serverPort", serverPort, "Port is out of range of valid values.");
 
 			ConnectInternal(serverName, serverPort, parameters, null);
 		}
@@ -1120,7 +1121,7 @@ namespace AlsaVia.Net
 				// Setup the connection
 				SetState(ScpState.Connecting);
 
-				ISocketFactory factory = SocketErrorMessages.CreateSocketFactory(socketFactory, LogWriter);
+				ISocketFactory factory = socketFactory ?? new NetProxy();
 
 				if (parameters == null)
 					parameters = scpSettings.SshParameters;
@@ -1687,7 +1688,7 @@ namespace AlsaVia.Net
 		static readonly char[] LOCAL_PATH_INVALID_CHARS = Path.GetInvalidPathChars();
 		static readonly char[] LOCAL_FILENAME_INVALID_CHARS = Path.GetInvalidFileNameChars();
 
-		ScpChannel BeginScp(TogglState type, string remotePath, bool isRecursive, bool preserveTimesVerifyPermissions, ChannelContext asyncResult)
+		ScpChannel BeginScp(ScpTransferState type, string remotePath, bool isRecursive, bool preserveTimesVerifyPermissions, ChannelContext asyncResult)
 		{
 			CheckRemotePath(remotePath);
 
@@ -1696,10 +1697,10 @@ namespace AlsaVia.Net
 			string command = "scp";
 			switch (type)
 			{
-				case TogglState.Disabled:
+				case ScpTransferState.Uploading:
 					command += " -t";
 					break;
-				case TogglState.Enabled:
+				case ScpTransferState.Downloading:
 					command += " -f";
 					break;
 				default:
@@ -1713,7 +1714,7 @@ namespace AlsaVia.Net
 
 			// Disallow manipulating remote paths. This is done to avoid SCP command injection altogether.
 			// See http://www.openwall.com/lists/oss-security/2015/10/15/2 for details.
-			if (StringSearch.IndexOfAny(remotePath, remoteCommandSpecialChars) >= 0)
+			if (remotePath.IndexOfAny(remoteCommandSpecialChars) >= 0)
 			{
 				remotePath = remotePath.Replace("\"", "\\\"");
 				remotePath = remotePath.Replace("$", "\\$");
@@ -1760,7 +1761,7 @@ namespace AlsaVia.Net
 				throw new ArgumentNullException("sourceStream", "Stream cannot be null.");
 
 			if (length < 0)
-				throw ArgumentErrorFactory.CreateOutOfRangeException("length", length, "Argument is out of range of valid values.");
+				throw ArgumentErrors.ArgumentOutOfRange("length", length, "Argument is out of range of valid values.");
 
 			string fileDestination = remotePath;
 			string fileName;
@@ -1794,13 +1795,13 @@ namespace AlsaVia.Net
 					if (workAroundCase)
 						remotePath = remotePath + "/" + fileName;
 
-					state = BeginScp(TogglState.Disabled, remotePath, false, false, asyncResult);
+					state = BeginScp(ScpTransferState.Uploading, remotePath, false, false, asyncResult);
 				}
 
 				try
 				{
 					ScpMessage answer = state.ReceiveCommand();
-					if (answer.Command != ScpCommand.Ok)
+					if (answer.Command != ScpCommand.SetSuccess)
 						throw new ScpException("Unclassifiable SCP error.", ScpExceptionStatus.ProtocolError);
 
 					long value = state.Upload(path, fileDestination, fileName, sourceStream, length);
@@ -1808,9 +1809,9 @@ namespace AlsaVia.Net
 					if (!workAroundCase)
 					{
 						// Wait for final acceptance
-						state.SendCommand(new ScpMessage(ScpCommand.EndOfDirectory));
+						state.SendCommand(new ScpMessage(ScpCommand.FinishDirectory));
 						answer = state.ReceiveCommand();
-						if (answer.Command != ScpCommand.Ok)
+						if (answer.Command != ScpCommand.SetSuccess)
 							throw new ScpException("Unclassifiable SCP error.", ScpExceptionStatus.ProtocolError);
 					}
 
@@ -1852,23 +1853,23 @@ namespace AlsaVia.Net
 				ScpChannel state;
 				lock (syncRoot)
 				{
-					state = BeginScp(TogglState.Enabled, remotePath, false, false, asyncResult);
+					state = BeginScp(ScpTransferState.Downloading, remotePath, false, false, asyncResult);
 				}
 
 				try
 				{
 					// Ack for the first time
-					state.SendCommand(new ScpMessage(ScpCommand.Ok), true);
+					state.SendCommand(new ScpMessage(ScpCommand.SetSuccess), true);
 
 					// Get file header
 					ScpMessage answer;
 					do
 					{
 						answer = state.ReceiveCommand();
-						state.SendCommand(new ScpMessage(ScpCommand.Ok));
-					} while (answer.Command == ScpCommand.TimeRecord);
+						state.SendCommand(new ScpMessage(ScpCommand.SetSuccess));
+					} while (answer.Command == ScpCommand.SetTime);
 
-					if (answer.Command != ScpCommand.FileRecord)
+					if (answer.Command != ScpCommand.CreateFile)
 						throw new ScpException("Unclassifiable SCP error.", ScpExceptionStatus.ProtocolError);
 
 					// Receive file data
@@ -1936,11 +1937,11 @@ namespace AlsaVia.Net
 				ScpChannel state;
 				lock (syncRoot)
 				{
-					state = BeginScp(TogglState.Disabled, remotePath, true, false, asyncResult);
+					state = BeginScp(ScpTransferState.Uploading, remotePath, true, false, asyncResult);
 				}
 
 				ScpMessage answer = state.ReceiveCommand();
-				if (answer.Command != ScpCommand.Ok)
+				if (answer.Command != ScpCommand.SetSuccess)
 					throw new ScpException("Unclassifiable SCP error.", ScpExceptionStatus.ProtocolError);
 
 				ScpUploader uploader = new ScpUploader(this, state, asyncResult);
@@ -2024,11 +2025,11 @@ namespace AlsaVia.Net
 				ScpChannel state;
 				lock (syncRoot)
 				{
-					state = BeginScp(TogglState.Enabled, remotePath, true, false, asyncResult);
+					state = BeginScp(ScpTransferState.Downloading, remotePath, true, false, asyncResult);
 				}
 
 				// Ack for the first time
-				state.SendCommand(new ScpMessage(ScpCommand.Ok));
+				state.SendCommand(new ScpMessage(ScpCommand.SetSuccess));
 				try
 				{
 					Stack<string> fileTree = new Stack<string>();
@@ -2044,7 +2045,7 @@ namespace AlsaVia.Net
 					while ((header = state.ReceiveCommand(true)) != null)
 					{
 						// Acknowledge the header
-						state.SendCommand(new ScpMessage(ScpCommand.Ok));
+						state.SendCommand(new ScpMessage(ScpCommand.SetSuccess));
 
 						string fileName = header.FileName;
 						if (fileName != null)
@@ -2061,7 +2062,7 @@ namespace AlsaVia.Net
 
 						switch (header.Command)
 						{
-							case ScpCommand.FileRecord:
+							case ScpCommand.CreateFile:
 								{
 									// Check file name
 									if (String.IsNullOrEmpty(fileName))
@@ -2070,18 +2071,18 @@ namespace AlsaVia.Net
 									string downloadPath = Path.Combine(currentPath, fileName);
 									string destinationFileName = Path.Combine(localPath, downloadPath);
 									string sourceFileName = Path.Combine(remotePath, downloadPath).Replace(LibraryInitializer.DirectorySeparatorChar, '/').Replace(LibraryInitializer.AltDirectorySeparatorChar, '/');
-									RaiseBatchTransferProgress(ScpTransferState.Downloading, ScpMultiFileTransferOperation.FileProcessingStarted, sourceFileName, destinationFileName, -1, DateTime.MinValue, fileCount, fileCount, fileBytes, asyncResult);
+									RaiseBatchTransferProgress(ScpTransferState.Downloading, ScpBatchTransferOperation.FileProcessingStarted, sourceFileName, destinationFileName, -1, DateTime.MinValue, fileCount, fileCount, fileBytes, asyncResult);
 
 									Stream outputStream = FileHelper.CreateFileForWrite(destinationFileName);
 									try
 									{
 										LogFormatted(LogLevel.Info, "Info", "Downloading {0} bytes of data.", header.FileLength);
 
-										RaiseBatchTransferProgress(ScpTransferState.Downloading, ScpMultiFileTransferOperation.FileTransferStarting, sourceFileName, destinationFileName, header.FileLength, header.AccessedTime.ToLocalTime(), fileCount, fileCount, fileBytes, asyncResult);
+										RaiseBatchTransferProgress(ScpTransferState.Downloading, ScpBatchTransferOperation.FileTransferStarting, sourceFileName, destinationFileName, header.FileLength, header.AccessedTime.ToLocalTime(), fileCount, fileCount, fileBytes, asyncResult);
 										state.Download(sourceFileName, destinationFileName, header, outputStream);
 										++fileCount;
 										fileBytes += header.FileLength;
-										RaiseBatchTransferProgress(ScpTransferState.Downloading, ScpMultiFileTransferOperation.FileTransferred, sourceFileName, destinationFileName, header.FileLength, header.AccessedTime.ToLocalTime(), fileCount, fileCount, fileBytes, asyncResult);
+										RaiseBatchTransferProgress(ScpTransferState.Downloading, ScpBatchTransferOperation.FileTransferred, sourceFileName, destinationFileName, header.FileLength, header.AccessedTime.ToLocalTime(), fileCount, fileCount, fileBytes, asyncResult);
 									}
 									finally
 									{
@@ -2090,7 +2091,7 @@ namespace AlsaVia.Net
 									}
 									break;
 								}
-							case ScpCommand.DirectoryRecord:
+							case ScpCommand.CreateDirectory:
 								{
 									// Check file name
 									if (fileName == null)
@@ -2102,20 +2103,20 @@ namespace AlsaVia.Net
 									string directoryName = Path.Combine(localPath, currentPath);
 									string sourceDirectoryName = Path.Combine(remotePath, currentPath).Replace(LibraryInitializer.DirectorySeparatorChar, '/').Replace(LibraryInitializer.AltDirectorySeparatorChar, '/');
 
-									RaiseBatchTransferProgress(ScpTransferState.Downloading, ScpMultiFileTransferOperation.DirectoryProcessingStarted, sourceDirectoryName, directoryName, -1, DateTime.MinValue, fileCount, fileCount, fileBytes, asyncResult);
+									RaiseBatchTransferProgress(ScpTransferState.Downloading, ScpBatchTransferOperation.DirectoryProcessingStarted, sourceDirectoryName, directoryName, -1, DateTime.MinValue, fileCount, fileCount, fileBytes, asyncResult);
 
 									if (FileHelper.DirectoryExists(directoryName))
 										break;
 
 									FileHelper.CreateDirectory(directoryName);
 
-									RaiseBatchTransferProgress(ScpTransferState.Downloading, ScpMultiFileTransferOperation.DirectoryCreated, sourceDirectoryName, directoryName, -1, DateTime.MinValue, fileCount, fileCount, fileBytes, asyncResult);
+									RaiseBatchTransferProgress(ScpTransferState.Downloading, ScpBatchTransferOperation.DirectoryCreated, sourceDirectoryName, directoryName, -1, DateTime.MinValue, fileCount, fileCount, fileBytes, asyncResult);
 									break;
 								}
-							case ScpCommand.EndOfDirectory:
+							case ScpCommand.FinishDirectory:
 								currentPath = fileTree.Pop();
 								break;
-							case ScpCommand.TimeRecord:
+							case ScpCommand.SetTime:
 								break;
 							default:
 								throw new ScpException("Unclassifiable SCP error.", ScpExceptionStatus.ProtocolError);
@@ -2186,30 +2187,30 @@ namespace AlsaVia.Net
 				lock (syncRoot)
 				{
 					// Run the scp executable
-					state = BeginScp(TogglState.Disabled, remoteDirectory, true, false, asyncResult);
+					state = BeginScp(ScpTransferState.Uploading, remoteDirectory, true, false, asyncResult);
 				}
 
 				try
 				{
 					// Procedure must start with a response
 					ScpMessage answer = state.ReceiveCommand();
-					if (answer.Command != ScpCommand.Ok)
+					if (answer.Command != ScpCommand.SetSuccess)
 						throw new ScpException("Unclassifiable SCP error.", ScpExceptionStatus.ProtocolError);
 
 					// Send "prepare dir" command
-					state.SendCommand(new ScpMessage(ScpCommand.DirectoryRecord, DefaultDirectoryMode, 0, remoteDirName));
+					state.SendCommand(new ScpMessage(ScpCommand.CreateDirectory, DefaultDirectoryMode, 0, remoteDirName));
 
 					// Wait for the response
 					answer = state.ReceiveCommand();
-					if (answer.Command != ScpCommand.Ok)
+					if (answer.Command != ScpCommand.SetSuccess)
 						throw new ScpException("Unclassifiable SCP error.", ScpExceptionStatus.ProtocolError);
 
 					// Conclude the procedure
-					state.SendCommand(new ScpMessage(ScpCommand.EndOfDirectory));
+					state.SendCommand(new ScpMessage(ScpCommand.FinishDirectory));
 
 					// Wait for the response
 					answer = state.ReceiveCommand();
-					if (answer.Command != ScpCommand.Ok)
+					if (answer.Command != ScpCommand.SetSuccess)
 						throw new ScpException("Unclassifiable SCP error.", ScpExceptionStatus.ProtocolError);
 				}
 				finally
@@ -2240,7 +2241,7 @@ namespace AlsaVia.Net
 				throw new ArgumentException("Illegal characters in path.", "localPath");
 
 			if (localOffset < 0)
-				throw ArgumentErrorFactory.CreateOutOfRangeException("localOffset", localOffset, "Argument is out of range of valid values.");
+				throw ArgumentErrors.ArgumentOutOfRange("localOffset", localOffset, "Argument is out of range of valid values.");
 
 			localPath = LibraryInitializer.GetPathForLongAccess(localPath);
 
@@ -2271,7 +2272,7 @@ namespace AlsaVia.Net
 				throw new ArgumentException("Illegal characters in path.", "localPath");
 
 			if (localOffset < 0)
-				throw ArgumentErrorFactory.CreateOutOfRangeException("localOffset", localOffset, "Argument is out of range of valid values.");
+				throw ArgumentErrors.ArgumentOutOfRange("localOffset", localOffset, "Argument is out of range of valid values.");
 
 			localPath = LibraryInitializer.GetPathForLongAccess(localPath);
 

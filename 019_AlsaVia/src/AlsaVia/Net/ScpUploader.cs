@@ -5,7 +5,7 @@ using AlsaVia.FileSystem;
 
 namespace AlsaVia.Net
 {
-    internal class ScpUploader : FileTransferBase
+    internal class ScpUploader : BaseFileTransferAdapter
     {
         private readonly Scp scp;
         private readonly ScpChannel connection;
@@ -34,36 +34,45 @@ namespace AlsaVia.Net
         {
             // UploadFile and progress reports join remote paths onto this value.
             localRootPath = remoteRootPath;
+            TransferFileList fileSet;
             if (FileHelper.DirectoryExists(localPath))
             {
-                // For a folder upload, "/" is saved and a "." directory is opened first. The final
-                // loop then has one more entry to pop, which closes this root with its own E.
-                directoryStack.Push(currentRemoteDirectory);
-                PushDirectory(".");
+                // For a folder upload its contents go into the sink's directory (the remote
+                // path); no "." directory is opened for it, which OpenSSH's sink refuses.
+                fileSet = new TransferFileList(localPath, LibraryInitializer.PathSeparators);
+                fileSet.Include("*", SearchMode.Recurse);
             }
-
-            DoProcess(
-                FileTransferType.File
-                , new FileTransferSpecificationList(new LocalFileSource(localPath))
+            else
+            {
+                fileSet = new TransferFileList(Path.GetDirectoryName(Path.GetFullPath(localPath)), LibraryInitializer.PathSeparators);
+                fileSet.Include(Path.GetFileName(localPath), SearchMode.Single);
+            }
+            RunTransfer(
+                FileTransferType.Upload
+                , fileSet
                 , "/"
-                , FileCopyType.Respective
-                , FileModeMode.System
-                , LinkFollowMode.Follow
-                , OverwriteMode.Force
-                , null);
-
+                , FileCopyType.Copy
+                , FileModeMode.None
+                , LinkFollowMode.FollowLinks
+                , OverwriteMode.Overwrite);
             while (directoryStack.Count > 0) PullDirectory();
         }
 
-        protected override string NormalizeRemotePath(string path)
+        protected override char RemoteSeparator
         {
-            return LibraryInitializer.PreparePath(path, DirectorySeparatorChar, true, true);
+            get { return '/'; }
         }
 
         /// <summary>
-        /// Entries are never resolved, so no remote item is looked up before an upload.
+        /// Entries are never resolved, so no remote item is looked up before an upload; only the
+        /// root of the run, the sink's directory, is known to be there.
         /// </summary>
-        protected override ItemInfo ResolveEntry(string path, ItemInfo item) => null;
+        protected override FileItem GetItem(string path) => path == "/" ? SizedItem.CreateDirectory(path, "") : null;
+
+        protected override IEnumerable<FileItem> EnumerateItems(string directoryPath)
+        {
+            throw new NotSupportedException();
+        }
 
         protected override void CreateDirectory(string directoryPath)
         {
@@ -75,7 +84,6 @@ namespace AlsaVia.Net
             // InvalidOperationException.
             while (!directoryPath.StartsWith(currentRemoteDirectory, StringComparison.Ordinal))
                 PullDirectory();
-
             // The parent is saved before entering the directory, so PullDirectory can restore it
             // when the matching E is sent.
             directoryStack.Push(currentRemoteDirectory);
@@ -85,127 +93,77 @@ namespace AlsaVia.Net
             PushDirectory(remote);
         }
 
-        protected override long UploadFile(ItemInfo source, ItemInfo target, string left, string right, bool isCopy)
+        protected override long UploadFile(FileItem source, FileItem target, string left, string right, bool isCopy)
         {
             var name = Path.GetFileName(right);
-
-            using (var stream = FileHelper.OpenRead(left))
+            // The file goes into the directory its path names; directories entered for earlier
+            // items and not above this one are closed first, as in CreateDirectory.
+            while (!right.StartsWith(currentRemoteDirectory, StringComparison.Ordinal))
+                PullDirectory();
+            using (var stream = File.OpenRead(left))
             {
                 // The declared size comes from the opened stream's Length, read when the upload
                 // starts.
                 return connection.Upload(
                     left,
-                    RemoteJoin(localRootPath, right, false),
+                    RemoteJoin(localRootPath, right),
                     name,
                     stream,
                     stream.Length);
             }
         }
 
-        protected override bool SupportsResume => false;
-
-        protected override bool SupportsRename => false;
-
-        protected override char DirectorySeparator => '/';
-
-        protected override char AltDirectorySeparator => '/';
-
-        protected override char[] InvalidPathChars => wildcards;
-
-        protected override bool PreserveTimestamps() => true;
-
-        protected override object ExtraState => null;
-
-        protected override bool SupportsAttributes => false;
-
-        protected override bool SupportsOwnership => false;
-
-        protected override bool SupportsSymlinks => false;
-
-        protected override void SetAttributes(object localState) => throw new NotSupportedException();
-
-        protected override void SetLastWriteTime(object localState) => throw new NotSupportedException();
-
-        protected override void SetOwner(object localState) => throw new NotSupportedException();
-
-        protected override void OnOperationChanged(TransferOperation operation)
+        /// <summary>
+        /// Only these five steps are reported to the caller; all others are dropped.
+        /// </summary>
+        protected override void OnStep(TransferEntry entry)
         {
-            base.OnOperationChanged(operation);
-            // The base handler always runs; the progress callback is raised only when events are
-            // enabled.
-            if (!scp.AreEventsEnabled) return;
-
-            var scpOperation = (ScpMultiFileTransferOperation)operation;
-            // Only these five operations are forwarded to the caller; all others are dropped.
+            base.OnStep(entry);
+            var scpOperation = (ScpBatchTransferOperation)entry.State;
             switch (scpOperation)
             {
-                case ScpMultiFileTransferOperation.FileProcessingStarted:
-                case ScpMultiFileTransferOperation.FileTransferStarting:
-                case ScpMultiFileTransferOperation.FileTransferred:
-                case ScpMultiFileTransferOperation.DirectoryProcessingStarted:
-                case ScpMultiFileTransferOperation.DirectoryCreated:
-                    scp.OnTransferProgress(
+                case ScpBatchTransferOperation.FileProcessingStarted:
+                case ScpBatchTransferOperation.FileTransferStarting:
+                case ScpBatchTransferOperation.FileTransferred:
+                case ScpBatchTransferOperation.DirectoryProcessingStarted:
+                case ScpBatchTransferOperation.DirectoryCreated:
+                    scp.RaiseBatchTransferProgress(
                         ScpTransferState.Uploading,
                         scpOperation,
-                        RemoteJoin(localRootPath, Item.RemotePath, false),
-                        Item.LocalPath,
-                        Item.Item.Length,
-                        Item.Item.LastWriteTime == null
+                        RemoteJoin(localRootPath, entry.DestinationPath ?? "/"),
+                        entry.SourcePath,
+                        entry.Item.Length,
+                        entry.Item.LastWriteTime == null
                             ? DateTime.MinValue
-                            : Item.Item.LastWriteTime.Value,
-                        Item.FilesProcessed,
-                        Item.FilesTransferred,
-                        Item.BytesProcessed,
+                            : entry.Item.LastWriteTime.Value,
+                        FilesProcessed,
+                        FilesTransferred,
+                        BytesTransferred,
                         bookkeeper);
                     break;
             }
         }
 
-        protected override void OnProgress(FileProblemArgs e, ItemInfo source, ItemInfo target)
-        {
-        }
-
-        protected override void ResetState()
-        {
-        }
-
-        protected override Exception WrapException(Exception exception) =>
-            new ScpException(exception.Message, exception, ScpExceptionStatus.OperationFailure);
-
-        protected override Exception CreateException(string message) =>
+        protected override Exception CreateOperationException(string message) =>
             new ScpException(message, ScpExceptionStatus.OperationFailure);
 
         protected override Exception CreateTransferException(string message, Exception exception, FileTransferIssueType transferProblemType) =>
             new ScpException(message, ScpExceptionStatus.OperationFailure);
 
-        protected override long ResumeUpload(ItemInfo localSource, ItemInfo localTarget, string left, string right, long localCreated, long localLastAccessed)
+        protected override long DownloadFile(FileItem localSource, FileItem localTarget, string left, string right, bool retainAttributes)
         {
             throw new NotSupportedException();
         }
 
-        protected override long DownloadFile(ItemInfo localSource, ItemInfo localTarget, string left, string right, bool retainAttributes)
+        protected override void DeleteItem(FileItem localSource, string left)
         {
             throw new NotSupportedException();
         }
 
-        protected override long ResumeDownload(ItemInfo localSource, ItemInfo localTarget, string left, string right, long localCreated, long localLastAccessed)
+        /// <summary>The remote root with a path of this run ("/" based) under it.</summary>
+        private static string RemoteJoin(string root, string path)
         {
-            throw new NotSupportedException();
-        }
-
-        protected override void DeleteFile(ItemInfo localSource, string left)
-        {
-            throw new NotSupportedException();
-        }
-
-        protected override ItemInfo GetFileInfo(string path, bool local, ItemInfo localSource)
-        {
-            throw new NotSupportedException();
-        }
-
-        protected override int CompareEntries(FileMatchEntry entry, bool moveFile)
-        {
-            throw new NotSupportedException();
+            return root.TrimEnd('/') + path;
         }
 
         /// <summary>
@@ -222,17 +180,17 @@ namespace AlsaVia.Net
         {
             // A D message with mode 0755 and size 0 creates or enters the named directory. The
             // server has to answer Ok before anything else is sent.
-            connection.SendCommand(new ScpMessage(ScpCommand.D, "0755", 0L, remote));
+            connection.SendCommand(new ScpMessage(ScpCommand.CreateDirectory, "0755", 0L, remote));
             var response = connection.ReceiveCommand();
             // Any reply other than Ok ends the transfer with a protocol error. Nothing is retried.
-            if (response.Type != ScpCommand.Ok) throw new ScpException(@"Unclassifiable SCP error.", ScpExceptionStatus.ProtocolError);
+            if (response.Command != ScpCommand.SetSuccess) throw new ScpException(@"Unclassifiable SCP error.", ScpExceptionStatus.ProtocolError);
         }
 
         private void DoEndDirectory()
         {
-            connection.SendCommand(new ScpMessage(ScpCommand.E));
+            connection.SendCommand(new ScpMessage(ScpCommand.FinishDirectory));
             var response = connection.ReceiveCommand();
-            if (response.Type != ScpCommand.Ok) throw new ScpException(@"Unclassifiable SCP error.", ScpExceptionStatus.ProtocolError);
+            if (response.Command != ScpCommand.SetSuccess) throw new ScpException(@"Unclassifiable SCP error.", ScpExceptionStatus.ProtocolError);
         }
     }
 }

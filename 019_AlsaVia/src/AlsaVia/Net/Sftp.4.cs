@@ -5,7 +5,6 @@ using System.Net.Sockets;
 using System.ComponentModel;
 using System.IO;
 using AlsaVia.FileSystem;
-using AlsaVia.SecureCom;
 
 namespace AlsaVia.Net
 {
@@ -78,7 +77,7 @@ namespace AlsaVia.Net
 					// offset from the end is allowed.
 					if (offset < 0L)
 					{
-						throw ArgumentErrorFactory.smethod_1("offset", offset, "Argument is out of range of valid values.");
+						throw ArgumentErrors.ArgumentOutOfRange("offset", offset, "Argument is out of range of valid values.");
 					}
 					break;
 			}
@@ -106,11 +105,11 @@ namespace AlsaVia.Net
 				// lock, so other calls are not blocked by it.
 				lock (this.syncLock)
 				{
-					this.method_36();
+					this.EnsureReady();
 
 					ssh = this.protocol;
 
-					path = this.method_28(path);
+					path = this.CreatePathString(path, true);
 				}
 
 				path = ssh.RealPath(path, context);
@@ -135,17 +134,17 @@ namespace AlsaVia.Net
 			}
 			catch (SocketException socketException)
 			{
-				throw this.method_40(socketException, context);
+				throw this.HandleSocketException(socketException, context);
 			}
 			catch (SshException sshException)
 			{
-				throw this.method_39(sshException, context);
+				throw this.HandleSshException(sshException, context);
 			}
 			catch (Exception exception)
 			{
 				// method_41 is called on any other exception, which is then rethrown unchanged.
 				// Socket and SSH errors are instead converted by method_40 and method_39.
-				this.method_41(exception);
+				this.HandleException(exception);
 				throw;
 			}
 		}
@@ -177,24 +176,24 @@ namespace AlsaVia.Net
 
 				lock (this.syncLock)
 				{
-					this.method_36();
+					this.EnsureReady();
 
 					ssh = this.protocol;
 
-					tree = this.method_29(path, true);
+					tree = this.CreatePathString(path, true);
 				}
 
 				// Empty replies are always allowed when failIfNotFound is true. Only for const_3
 				// servers with failIfNotFound false are they not allowed.
-				bool allowEmpty = failIfNotFound || !(this.enum187_0 == SftpServerKind.const_3);
+				bool allowEmpty = failIfNotFound || !(this.serverVariant == ServerVariant.EFT0);
 
-				var result = ssh.StatPath(tree, followSymlinks, failIfNotFound, allowEmpty, ItemInfoFlags.const_13, out status, context);
+				var result = ssh.StatPath(tree, followSymlinks, failIfNotFound, allowEmpty, SftpAttributeFlags.Version4Set, out status, context);
 
 				if (result != null)
 				{
 					// Attributes are adjusted for the server kind before the path is assigned, so
 					// the file name is parsed from the final item.
-					result.ApplyAttributeUpdate(this.enum187_0, this.Settings.TreatUnknownItemsAsFiles);
+					result.ApplyAttributeUpdate(this.serverVariant, this.Settings.TreatUnknownItemsAsFiles);
 				}
 
 				if (result != null)
@@ -209,15 +208,15 @@ namespace AlsaVia.Net
 			}
 			catch (SocketException socketException)
 			{
-				throw this.method_40(socketException, context);
+				throw this.HandleSocketException(socketException, context);
 			}
 			catch (SshException sshException)
 			{
-				throw this.method_39(sshException, context);
+				throw this.HandleSshException(sshException, context);
 			}
 			catch (Exception exception)
 			{
-				this.method_41(exception);
+				this.HandleException(exception);
 				throw;
 			}
 		}
@@ -236,26 +235,26 @@ namespace AlsaVia.Net
 				SftpChannel ssh;
 				lock (this.syncLock)
 				{
-					this.method_36();
+					this.EnsureReady();
 
 					ssh = this.protocol;
 
-					path = this.method_28(path);
+					path = this.CreatePathString(path, true);
 				}
 
 				ssh.SetStatPath(path, attributes, context);
 			}
 			catch (SocketException socketException)
 			{
-				throw this.method_40(socketException, context);
+				throw this.HandleSocketException(socketException, context);
 			}
 			catch (SshException sshException)
 			{
-				throw this.method_39(sshException, context);
+				throw this.HandleSshException(sshException, context);
 			}
 			catch (Exception exception)
 			{
-				this.method_41(exception);
+				this.HandleException(exception);
 				throw;
 			}
 		}
@@ -267,7 +266,7 @@ namespace AlsaVia.Net
 
 			// Timestamp changes are refused up front for const_2 and const_11 servers, before any
 			// request is sent.
-			if ((this.enum187_0 == SftpServerKind.const_2) || (this.enum187_0 == SftpServerKind.const_11))
+			if ((this.serverVariant == ServerVariant.WinSSHD3) || (this.serverVariant == ServerVariant.JSCAPE))
 			{
 				throw new NotSupportedException("The requested operation is not supported.");
 			}
@@ -282,11 +281,11 @@ namespace AlsaVia.Net
 				SftpChannel ssh;
 				lock (this.syncLock)
 				{
-					this.method_36();
+					this.EnsureReady();
 
 					ssh = this.protocol;
 
-					path = this.method_28(path);
+					path = this.CreatePathString(path, true);
 				}
 
 				// Only Modified is set, so the SETSTAT request changes the modification time and
@@ -297,15 +296,15 @@ namespace AlsaVia.Net
 			}
 			catch (SocketException socketException)
 			{
-				throw this.method_40(socketException, context);
+				throw this.HandleSocketException(socketException, context);
 			}
 			catch (SshException sshException)
 			{
-				throw this.method_39(sshException, context);
+				throw this.HandleSshException(sshException, context);
 			}
 			catch (Exception exception)
 			{
-				this.method_41(exception);
+				this.HandleException(exception);
 				throw;
 			}
 		}
@@ -380,13 +379,13 @@ namespace AlsaVia.Net
 		public Stream GetUploadStream(string remotePath)
 		{
 			Sftp.ValidateRemotePath(remotePath);
-			return this.OpenStreamInternal(remotePath, OpenFlags.flag_2 | OpenFlags.flag_4 | OpenFlags.flag_5, null);
+			return this.OpenStreamInternal(remotePath, SftpOpenFlags.Write | SftpOpenFlags.Create | SftpOpenFlags.Truncate, null);
 		}
 
 		public Stream GetDownloadStream(string remotePath)
 		{
 			Sftp.ValidateRemotePath(remotePath);
-			return this.OpenStreamInternal(remotePath, OpenFlags.flag_1, null);
+			return this.OpenStreamInternal(remotePath, SftpOpenFlags.Read, null);
 		}
 
 		[AsyncPattern(OldStyleOnly = true)]
@@ -421,21 +420,21 @@ namespace AlsaVia.Net
 			// Truncate combined with Read, and Append combined with anything but Write, are
 			// rejected here before any flags are built.
 			Sftp.ValidateFileModeAccess(fileMode, fileAccess);
-			OpenFlags flags = OpenFlags.flag_0;
+			SftpOpenFlags flags = SftpOpenFlags.None;
 			bool flag = false;
 			FileMode mode = fileMode;
 			switch (mode)
 			{
 				case FileMode.CreateNew:
-					flags |= OpenFlags.flag_4 | OpenFlags.flag_6;
+					flags |= SftpOpenFlags.Create | SftpOpenFlags.Exclusive;
 					break;
 
 				case FileMode.Create:
-					flags |= OpenFlags.flag_4 | OpenFlags.flag_5;
+					flags |= SftpOpenFlags.Create | SftpOpenFlags.Truncate;
 					break;
 
 				case FileMode.OpenOrCreate:
-					flags |= OpenFlags.flag_4;
+					flags |= SftpOpenFlags.Create;
 					break;
 
 				// Truncate adds no open flags. The truncation happens after the open, in
@@ -445,39 +444,39 @@ namespace AlsaVia.Net
 					break;
 
 				case FileMode.Append:
-					flags |= OpenFlags.flag_3 | OpenFlags.flag_4;
+					flags |= SftpOpenFlags.Append | SftpOpenFlags.Create;
 					break;
 
 				case FileMode.Open:
 					break;
 
 				default:
-					throw ArgumentErrorFactory.smethod_1("mode", fileMode, "Argument is out of range of valid values.");
+					throw ArgumentErrors.ArgumentOutOfRange("mode", fileMode, "Argument is out of range of valid values.");
 			}
 
 			FileAccess access = fileAccess;
 			switch (access)
 			{
 				case FileAccess.Read:
-					flags |= OpenFlags.flag_1;
+					flags |= SftpOpenFlags.Read;
 					break;
 
 				case FileAccess.Write:
-					flags |= OpenFlags.flag_2;
+					flags |= SftpOpenFlags.Write;
 					break;
 
 				case FileAccess.ReadWrite:
-					flags |= OpenFlags.flag_1 | OpenFlags.flag_2;
+					flags |= SftpOpenFlags.Read | SftpOpenFlags.Write;
 					break;
 
 				default:
-					throw ArgumentErrorFactory.smethod_1("access", fileAccess, "Argument is out of range of valid values.");
+					throw ArgumentErrors.ArgumentOutOfRange("access", fileAccess, "Argument is out of range of valid values.");
 			}
 
 			return this.OpenStreamTruncating(path, flags, flag, null);
 		}
 
-		Stream OpenStreamTruncating(string path, OpenFlags flags, bool truncate, ChannelContext context)
+		Stream OpenStreamTruncating(string path, SftpOpenFlags flags, bool truncate, ChannelContext context)
 		{
 			Stream stream = this.OpenStreamInternal(path, flags, context);
 
@@ -486,9 +485,9 @@ namespace AlsaVia.Net
 				// For most servers, truncation is done on the open handle by setting its length to
 				// 0. A ProtocolError closes the stream before the exception is rethrown, so the
 				// handle is not leaked. Any other status is rethrown with the stream still open.
-				if (this.enum187_0 != SftpServerKind.const_6
-				 && this.enum187_0 != SftpServerKind.const_2
-				 && this.enum187_0 != SftpServerKind.const_11)
+				if (this.serverVariant != ServerVariant.IsSFTP2
+				 && this.serverVariant != ServerVariant.WinSSHD3
+				 && this.serverVariant != ServerVariant.JSCAPE)
 				{
 					try
 					{
@@ -510,25 +509,25 @@ namespace AlsaVia.Net
 					// and flag_5 instead of truncating it through the handle. The first handle is
 					// closed before the second one is opened.
 					stream.Close();
-					stream = this.OpenStreamInternal(path, flags | OpenFlags.flag_4 | OpenFlags.flag_5, context);
+					stream = this.OpenStreamInternal(path, flags | SftpOpenFlags.Create | SftpOpenFlags.Truncate, context);
 				}
 			}
 
 			return stream;
 		}
 
-		internal Stream OpenStreamInternal(string path, OpenFlags flags, ChannelContext context)
+		internal Stream OpenStreamInternal(string path, SftpOpenFlags flags, ChannelContext context)
 		{
 			try
 			{
 				SftpChannel ssh;
 				lock (this.syncLock)
 				{
-					this.method_36();
+					this.EnsureReady();
 
 					ssh = this.protocol;
 
-					path = this.method_28(path);
+					path = this.CreatePathString(path, true);
 				}
 
 				bool emulateAppend = false;
@@ -536,49 +535,49 @@ namespace AlsaVia.Net
 				// How append is handled depends on the server. const_12 keeps flag_3 as it is.
 				// const_13 drops flag_3 and emulates appending. const_1, const_2 and const_11 keep
 				// flag_3 and also emulate. Any other server kind is sent flag_3 unchanged.
-				if ((flags & OpenFlags.flag_3) != 0)
+				if ((flags & SftpOpenFlags.Append) != 0)
 				{
-					switch (this.enum187_0)
+					switch (this.serverVariant)
 					{
-						case SftpServerKind.const_12:
+						case ServerVariant.mod_sftp:
 							break;
 
-						case SftpServerKind.const_13:
-							flags &= ~OpenFlags.flag_3;
+						case ServerVariant.VShell:
+							flags &= ~SftpOpenFlags.Append;
 							emulateAppend = true;
 							break;
 
-						case SftpServerKind.const_1:
-						case SftpServerKind.const_2:
-						case SftpServerKind.const_11:
+						case ServerVariant.WinSSHD:
+						case ServerVariant.WinSSHD3:
+						case ServerVariant.JSCAPE:
 							emulateAppend = true;
 							break;
 					}
 				}
 
-				ByteBuffer handle = ssh.OpenHandle(path, flags, true, context);
+				SftpHandle handle = ssh.OpenHandle(path, flags, true, context);
 				SftpFileStream stream = new SftpFileStream(ssh, handle, flags);
 
 				// The emulation in method_1 is applied after the handle is opened, so the server
 				// sees the flags chosen above.
 				if (emulateAppend)
 				{
-					stream.method_1();
+					stream.InitializeLength();
 				}
 
 				return stream;
 			}
 			catch (SocketException socketException)
 			{
-				throw this.method_40(socketException, context);
+				throw this.HandleSocketException(socketException, context);
 			}
 			catch (SshException sshException)
 			{
-				throw this.method_39(sshException, context);
+				throw this.HandleSshException(sshException, context);
 			}
 			catch (Exception exception)
 			{
-				this.method_41(exception);
+				this.HandleException(exception);
 				throw;
 			}
 		}
@@ -586,13 +585,13 @@ namespace AlsaVia.Net
 		[AsyncPattern]
 		public long PutFile(Stream sourceStream, string remotePath)
 		{
-			return this.UploadStream(OpenFlags.flag_5, remotePath, sourceStream, 0L, -1L, this.method_46(FileTransferType.Upload, remotePath, sourceStream));
+			return this.UploadStream(SftpOpenFlags.Truncate, remotePath, sourceStream, 0L, -1L, this.CreateTransferInfo(FileTransferType.Upload, remotePath, sourceStream));
 		}
 
 		[AsyncPattern]
 		public long PutFile(string localPath, string remotePath)
 		{
-			return this.DownloadFile(OpenFlags.flag_5, remotePath, localPath, 0L, 0L, -1L, this.method_45(FileTransferType.Upload, remotePath, localPath));
+			return this.DownloadFile(SftpOpenFlags.Truncate, remotePath, localPath, 0L, 0L, -1L, this.CreateTransferInfo(FileTransferType.Upload, remotePath, localPath));
 		}
 
 		[AsyncPattern]
@@ -600,42 +599,42 @@ namespace AlsaVia.Net
 		{
 			// A positive remoteOffset writes into the existing file without truncating it. Offset
 			// 0 truncates unless the DisablePutFileZeroOffsetTruncate setting turns that off.
-			OpenFlags remoteFlags = ((remoteOffset > 0) || this.Settings.DisablePutFileZeroOffsetTruncate) ?
-				OpenFlags.flag_0 : OpenFlags.flag_5;
+			SftpOpenFlags remoteFlags = ((remoteOffset > 0) || this.Settings.DisablePutFileZeroOffsetTruncate) ?
+				SftpOpenFlags.None : SftpOpenFlags.Truncate;
 
-			return this.UploadStream(remoteFlags, remotePath, sourceStream, remoteOffset, length, this.method_46(FileTransferType.Upload, remotePath, sourceStream));
+			return this.UploadStream(remoteFlags, remotePath, sourceStream, remoteOffset, length, this.CreateTransferInfo(FileTransferType.Upload, remotePath, sourceStream));
 		}
 
 		[AsyncPattern]
 		public long PutFile(string localPath, string remotePath, long localOffset, long remoteOffset, long length)
 		{
-			OpenFlags remoteFlags = ((remoteOffset > 0) || this.Settings.DisablePutFileZeroOffsetTruncate) ?
-				OpenFlags.flag_0 : OpenFlags.flag_5;
+			SftpOpenFlags remoteFlags = ((remoteOffset > 0) || this.Settings.DisablePutFileZeroOffsetTruncate) ?
+				SftpOpenFlags.None : SftpOpenFlags.Truncate;
 
-			return this.DownloadFile(remoteFlags, remotePath, localPath, remoteOffset, localOffset, length, this.method_45(FileTransferType.Upload, remotePath, localPath));
+			return this.DownloadFile(remoteFlags, remotePath, localPath, remoteOffset, localOffset, length, this.CreateTransferInfo(FileTransferType.Upload, remotePath, localPath));
 		}
 
 		[Obsolete("PutFiles method is obsolete. Please use Upload method instead.", false)]
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		[Browsable(false)]
-		public void PutFiles(string localPath, string remoteDirectoryPath, SftpMultiFileTransferOptions transferOptions)
+		public void PutFiles(string localPath, string remoteDirectoryPath, SftpBatchTransferOptions transferOptions)
 		{
-			this.method_26(AlsaVia.LogLevel.Debug, "Batch", "Calling PutFiles(string = '{0}', string = '{1}', FtpBatchTransferOptions = '{2}').", new object[] { localPath, remoteDirectoryPath, transferOptions });
-			this.PutFiles(localPath, remoteDirectoryPath, transferOptions, SftpActionOnExistingFiles.ThrowException);
+			this.WriteLog(AlsaVia.LogLevel.Debug, "Batch", "Calling PutFiles(string = '{0}', string = '{1}', FtpBatchTransferOptions = '{2}').", new object[] { localPath, remoteDirectoryPath, transferOptions });
+			this.PutFiles(localPath, remoteDirectoryPath, transferOptions, OverwriteMode.ThrowException);
 		}
 
 		[Obsolete("PutFiles method is obsolete. Please use Upload method instead.", false)]
 		[AsyncPattern(OldStyleOnly = true)]
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		[Browsable(false)]
-		public void PutFiles(string localPath, string remoteDirectoryPath, SftpMultiFileTransferOptions transferOptions, SftpActionOnExistingFiles existingFileMode)
+		public void PutFiles(string localPath, string remoteDirectoryPath, SftpBatchTransferOptions transferOptions, OverwriteMode existingFileMode)
 		{
 			ValidateLocalPath(localPath);
 			ValidateRemoteDirectoryPath(remoteDirectoryPath);
-			this.method_26(AlsaVia.LogLevel.Debug, "Batch", "Calling PutFiles(string = '{0}', string = '{1}', FtpBatchTransferOptions = '{2}', FtpActionOnExistingFiles = '{3}').", new object[] { localPath, remoteDirectoryPath, transferOptions, existingFileMode });
+			this.WriteLog(AlsaVia.LogLevel.Debug, "Batch", "Calling PutFiles(string = '{0}', string = '{1}', FtpBatchTransferOptions = '{2}', FtpActionOnExistingFiles = '{3}').", new object[] { localPath, remoteDirectoryPath, transferOptions, existingFileMode });
 			// The obsolete overload maps transferOptions to a search mode and a link mode. It
 			// always uses the default copy type and the default move mode.
-			this.TransferFiles(FileTransferType.Upload, null, new TransferRequest(this.method_44(), localPath, Sftp.ToSearchMode(transferOptions), FileTransferType.Upload, true), remoteDirectoryPath, default(FileCopyType), default(FileModeMode), this.method_43(transferOptions), existingFileMode);
+			this.TransferFiles(FileTransferType.Upload, null, new TransferRequest(this.GetPathSeparators(), localPath, Sftp.ToSearchMode(transferOptions), FileTransferType.Upload, true), remoteDirectoryPath, default(FileCopyType), default(FileModeMode), ToLinkFollowMode(transferOptions), existingFileMode);
 		}
 
 		public void Upload(string localPath, string remoteDirectoryPath)
@@ -653,12 +652,12 @@ namespace AlsaVia.Net
 		{
 			ValidateLocalPath(localPath);
 			ValidateRemoteDirectoryPath(remoteDirectoryPath);
-			ArgumentValidator.smethod_1(traversalMode, "traversalMode");
-			ArgumentValidator.smethod_2(transferMethod, "transferMethod");
-			ArgumentValidator.smethod_3(existingFileMode, "existingFileMode", false);
-			PathArgumentValidator.smethod_0(localPath, traversalMode, "localPath");
-			this.method_26(AlsaVia.LogLevel.Debug, "Batch", "Calling Upload(string = '{0}', string = '{1}', TraversalMode = '{2}', TransferMethod = '{3}', ActionOnExistingFiles = '{4}').", new object[] { localPath, remoteDirectoryPath, traversalMode, transferMethod, existingFileMode });
-			this.TransferFiles(FileTransferType.Upload, null, new TransferRequest(this.method_44(), localPath, traversalMode, FileTransferType.Upload, false), remoteDirectoryPath, transferMethod, this.Settings.MultiFileMoveMode, this.Settings.MultiFileLinkMode, existingFileMode);
+			ArgumentValidator.ValidateSearchMode(traversalMode, "traversalMode");
+			ArgumentValidator.ValidateFileCopyType(transferMethod, "transferMethod");
+			ArgumentValidator.ValidateOverwriteMode(existingFileMode, "existingFileMode", false);
+			PathArgumentValidator.ValidatePath(localPath, traversalMode, "localPath");
+			this.WriteLog(AlsaVia.LogLevel.Debug, "Batch", "Calling Upload(string = '{0}', string = '{1}', TraversalMode = '{2}', TransferMethod = '{3}', ActionOnExistingFiles = '{4}').", new object[] { localPath, remoteDirectoryPath, traversalMode, transferMethod, existingFileMode });
+			this.TransferFiles(FileTransferType.Upload, null, new TransferRequest(this.GetPathSeparators(), localPath, traversalMode, FileTransferType.Upload, false), remoteDirectoryPath, transferMethod, this.Settings.MultiFileMoveMode, this.Settings.MultiFileLinkMode, existingFileMode);
 		}
 
 		public void Upload(TransferFileList set, string remoteDirectoryPath)
@@ -675,28 +674,28 @@ namespace AlsaVia.Net
 			}
 
 			ValidateRemoteDirectoryPath(remoteDirectoryPath);
-			ArgumentValidator.smethod_2(transferMethod, "transferMethod");
-			ArgumentValidator.smethod_3(existingFileMode, "existingFileMode", false);
-			this.method_26(AlsaVia.LogLevel.Debug, "Batch", "Calling Upload(FileSet = '{0}', string = '{1}', TransferMethod = '{2}', ActionOnExistingFiles = '{3}').", new object[] { set.BasePath, remoteDirectoryPath, transferMethod, existingFileMode });
+			ArgumentValidator.ValidateFileCopyType(transferMethod, "transferMethod");
+			ArgumentValidator.ValidateOverwriteMode(existingFileMode, "existingFileMode", false);
+			this.WriteLog(AlsaVia.LogLevel.Debug, "Batch", "Calling Upload(FileSet = '{0}', string = '{1}', TransferMethod = '{2}', ActionOnExistingFiles = '{3}').", new object[] { set.BasePath, remoteDirectoryPath, transferMethod, existingFileMode });
 			this.TransferFiles(FileTransferType.Upload, null, new TransferRequest(set), remoteDirectoryPath, transferMethod, this.Settings.MultiFileMoveMode, this.Settings.MultiFileLinkMode, existingFileMode);
 		}
 
 		[AsyncPattern]
 		public long GetFile(string remotePath, Stream outputStream)
 		{
-			return this.DownloadStream(remotePath, outputStream, 0L, -1L, method_46(FileTransferType.Download, remotePath, outputStream));
+			return this.DownloadStream(remotePath, outputStream, 0L, -1L, CreateTransferInfo(FileTransferType.Download, remotePath, outputStream));
 		}
 
 		[AsyncPattern]
 		public long GetFile(string remotePath, string localPath)
 		{
-			return this.DownloadFileWithMode(FileMode.Create, remotePath, localPath, 0L, 0L, -1L, method_45(FileTransferType.Download, remotePath, localPath));
+			return this.DownloadFileWithMode(FileMode.Create, remotePath, localPath, 0L, 0L, -1L, CreateTransferInfo(FileTransferType.Download, remotePath, localPath));
 		}
 
 		[AsyncPattern]
 		public long GetFile(string remotePath, Stream outputStream, long remoteOffset, long length)
 		{
-			return this.DownloadStream(remotePath, outputStream, remoteOffset, length, method_46(FileTransferType.Download, remotePath, outputStream));
+			return this.DownloadStream(remotePath, outputStream, remoteOffset, length, CreateTransferInfo(FileTransferType.Download, remotePath, outputStream));
 		}
 
 		long IFtpClient.GetFile(string remotePath, Stream outputStream, long remoteOffset)
@@ -709,7 +708,7 @@ namespace AlsaVia.Net
 		{
 			// This overload opens the local file with OpenOrCreate so existing content around
 			// localOffset is kept. The two-argument overload uses Create instead.
-			return this.DownloadFileWithMode(FileMode.OpenOrCreate, remotePath, localPath, remoteOffset, localOffset, length, method_45(FileTransferType.Download, remotePath, localPath));
+			return this.DownloadFileWithMode(FileMode.OpenOrCreate, remotePath, localPath, remoteOffset, localOffset, length, CreateTransferInfo(FileTransferType.Download, remotePath, localPath));
 		}
 
 		long IFtpClient.GetFile(string remotePath, string localPath, long remoteOffset, long localOffset)
@@ -720,22 +719,22 @@ namespace AlsaVia.Net
 		[Obsolete("GetFiles method is obsolete. Please use Download method instead.", false)]
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		[Browsable(false)]
-		public void GetFiles(string remotePath, string localDirectoryPath, SftpMultiFileTransferOptions transferOptions)
+		public void GetFiles(string remotePath, string localDirectoryPath, SftpBatchTransferOptions transferOptions)
 		{
-			this.method_26(AlsaVia.LogLevel.Debug, "Batch", "Calling GetFiles(string = '{0}', string = '{1}', FtpBatchTransferOptions = '{2}').", new object[] { remotePath, localDirectoryPath, transferOptions });
-			this.GetFiles(remotePath, localDirectoryPath, transferOptions, SftpActionOnExistingFiles.ThrowException);
+			this.WriteLog(AlsaVia.LogLevel.Debug, "Batch", "Calling GetFiles(string = '{0}', string = '{1}', FtpBatchTransferOptions = '{2}').", new object[] { remotePath, localDirectoryPath, transferOptions });
+			this.GetFiles(remotePath, localDirectoryPath, transferOptions, OverwriteMode.ThrowException);
 		}
 
 		[AsyncPattern(OldStyleOnly = true)]
 		[Obsolete("GetFiles method is obsolete. Please use the Upload method instead.", false)]
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		[Browsable(false)]
-		public void GetFiles(string remotePath, string localDirectoryPath, SftpMultiFileTransferOptions transferOptions, SftpActionOnExistingFiles existingFileMode)
+		public void GetFiles(string remotePath, string localDirectoryPath, SftpBatchTransferOptions transferOptions, OverwriteMode existingFileMode)
 		{
 			ValidateRemotePath(remotePath);
 			ValidateLocalDirectoryPath(localDirectoryPath);
-			this.method_26(AlsaVia.LogLevel.Debug, "Batch", "Calling GetFiles(string = '{0}', string = '{1}', FtpBatchTransferOptions = '{2}', FtpActionOnExistingFiles = '{3}').", new object[] { remotePath, localDirectoryPath, transferOptions, existingFileMode });
-			this.TransferFiles(FileTransferType.Download, null, new TransferRequest(this.method_44(), remotePath, Sftp.ToSearchMode(transferOptions), FileTransferType.Download, true), localDirectoryPath, default(FileCopyType), default(FileModeMode), this.method_43(transferOptions), existingFileMode);
+			this.WriteLog(AlsaVia.LogLevel.Debug, "Batch", "Calling GetFiles(string = '{0}', string = '{1}', FtpBatchTransferOptions = '{2}', FtpActionOnExistingFiles = '{3}').", new object[] { remotePath, localDirectoryPath, transferOptions, existingFileMode });
+			this.TransferFiles(FileTransferType.Download, null, new TransferRequest(this.GetPathSeparators(), remotePath, Sftp.ToSearchMode(transferOptions), FileTransferType.Download, true), localDirectoryPath, default(FileCopyType), default(FileModeMode), ToLinkFollowMode(transferOptions), existingFileMode);
 		}
 
 		public void Download(string remotePath, string localDirectoryPath)
@@ -754,7 +753,7 @@ namespace AlsaVia.Net
 
 			lock (this.syncLock)
 			{
-				this.method_36();
+				this.EnsureReady();
 				
 				// A context is created and registered only when the caller passes none. The flag
 				// makes sure only that self-created context is removed from activeOperations, even
@@ -789,7 +788,7 @@ namespace AlsaVia.Net
 
 			lock (this.syncLock)
 			{
-				this.method_36();
+				this.EnsureReady();
 
 				// This has the same ownership rule as TransferFiles. Only a context created here
 				// is added to and later removed from activeOperations.
@@ -832,7 +831,7 @@ namespace AlsaVia.Net
 					throw new ObjectDisposedException(ProtocolName);
 				}
 
-				this.method_35();
+				this.EnsureConnected();
 			}
 
 			try
@@ -840,10 +839,10 @@ namespace AlsaVia.Net
 				var socket = this.socket;
 				// Each failure path below first calls method_37 and then returns error code 10054
 				// instead of throwing. CheckConnectionState maps that code to ConnectionClosed.
-				if (socket != null && socket.GetConnectionState() != SocketState.Established)
+				if (socket != null && socket.GetConnectionState() != SocketState.Connected)
 				{
-					method_26(AlsaVia.LogLevel.Info, "Info", "Connection closed.", new object[0]);
-					this.method_37(null, false);
+					WriteLog(AlsaVia.LogLevel.Info, "Info", "Connection closed.", new object[0]);
+					this.CloseConnection(null, false);
 					return new System.Net.Sockets.SocketException(10054);
 				}
 
@@ -860,8 +859,8 @@ namespace AlsaVia.Net
 
 					if (channel.State != SshSecureChannelState.Opened)
 					{
-						method_26(AlsaVia.LogLevel.Info, "Info", "SSH channel closed.", new object[0]);
-						this.method_37(null, false);
+						WriteLog(AlsaVia.LogLevel.Info, "Info", "SSH channel closed.", new object[0]);
+						this.CloseConnection(null, false);
 						return new System.Net.Sockets.SocketException(10054);
 					}
 				}
@@ -900,8 +899,8 @@ namespace AlsaVia.Net
 							int timeSinceExpectedResponse = Environment.TickCount - commandTimeout.Value;
 							if (timeSinceExpectedResponse > protocolVersion && protocolVersion > 0)
 							{
-								method_26(AlsaVia.LogLevel.Info, "Info", "Server is unresponsive, closing connection.", new object[0]);
-								this.method_37(null, false);
+								WriteLog(AlsaVia.LogLevel.Info, "Info", "Server is unresponsive, closing connection.", new object[0]);
+								this.CloseConnection(null, false);
 								return new System.Net.Sockets.SocketException(10054);
 							}
 						}
@@ -934,14 +933,14 @@ namespace AlsaVia.Net
 				// above. Any other SSH error is converted by method_39 and thrown.
 				if (e.Status != SshExceptionStatus.ConnectionClosed)
 				{
-					throw this.method_39(e, null);
+					throw this.HandleSshException(e, null);
 				}
 
 				return new System.Net.Sockets.SocketException(10054);
 			}
 			catch (Exception ex)
 			{
-				method_41(ex);
+				HandleException(ex);
 				throw;
 			}
 		}
@@ -989,7 +988,7 @@ namespace AlsaVia.Net
 					{
 						return new SftpConnectionState(false, e.NativeErrorCode);
 					}
-					return SftpConnectionState.sftpConnectionState_0;
+					return SftpConnectionState.ConnectedState;
 				}
 
 				return new SftpConnectionState(false, 0);
