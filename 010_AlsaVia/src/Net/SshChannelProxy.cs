@@ -46,9 +46,16 @@ namespace AlsaVia.Net
             // each buffer is named for where its bytes go.
             this.socket.BeginReceive(this.sshBuffer, 0, this.sshBuffer.Length,
                 SocketFlags.None, this.socketReceiveCallback, null);
-            // Drains whatever the channel already holds before any notification arrives; this runs
-            // without the lock while the object is still being built.
-            this.processSshData();
+            // Drains whatever the channel already holds; notifications may already be running, so
+            // this takes the lock and the pending flag as they do.
+            lock (this.transferLock)
+            {
+                if (!this.sshNotificationPending)
+                {
+                    this.sshNotificationPending = true;
+                    this.processSshData();
+                }
+            }
         }
 
 
@@ -123,7 +130,7 @@ namespace AlsaVia.Net
 
 
         /// <summary>
-        /// Must be called under transferLock (the constructor aside). It either starts one
+        /// Must be called under transferLock. It either starts one
         /// BeginSend and leaves the pending flag set, or clears the flag.
         /// </summary>
         private void processSshData()
