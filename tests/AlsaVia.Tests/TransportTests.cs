@@ -18,13 +18,15 @@ namespace AlsaVia.Tests
 	{
 		const string User = "alsaproxy", Password = "ProxyPass1";
 
-		// Echoes every connection it accepts on 127.0.0.1; optionally TLS with the given certificate.
+		// Echoes every connection it accepts on 127.0.0.1; optionally TLS with the given certificate,
+		// asking for a client certificate (issued by one in clientTrust) when clientTrust is given.
 		sealed class EchoServer : IDisposable
 		{
 			readonly TcpListener listener;
 			public int Port => ((IPEndPoint)listener.LocalEndpoint).Port;
+			public X509Certificate ClientCertificate;
 
-			public EchoServer(int port = 0, X509Certificate2 certificate = null)
+			public EchoServer(int port = 0, X509Certificate2 certificate = null, SslCertificateTrust clientTrust = null)
 			{
 				listener = new TcpListener(IPAddress.Loopback, port);
 				listener.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
@@ -45,7 +47,15 @@ namespace AlsaVia.Tests
 									if (certificate != null)
 									{
 										var ssl = new SslStream(stream);
-										await ssl.AuthenticateAsServerAsync(certificate);
+										if (clientTrust == null)
+											await ssl.AuthenticateAsServerAsync(certificate);
+										else
+											await ssl.AuthenticateAsServerAsync(new SslServerAuthenticationOptions
+											{
+												ServerCertificateContext = SslStreamCertificateContext.Create(certificate, null, true, clientTrust),
+												ClientCertificateRequired = true,
+												RemoteCertificateValidationCallback = (_, c, _, _) => { ClientCertificate = c; return true; },
+											});
 										stream = ssl;
 									}
 									var buffer = new byte[4096];
@@ -77,12 +87,24 @@ namespace AlsaVia.Tests
 			}
 		}
 
-		static X509Certificate2 SelfSigned()
+		sealed class GivingHandler : IClientCertificateNeededHandler
+		{
+			public SysCertificateChain Chain;
+			public DistinguishedName[] Issuers;
+
+			public SysCertificateChain Request(TlsSocket socket, DistinguishedName[] issuers)
+			{
+				Issuers = issuers;
+				return Chain;
+			}
+		}
+
+		static X509Certificate2 SelfSigned(string name = "localhost")
 		{
 			using var rsa = RSA.Create(2048);
-			var request = new CertificateRequest("CN=localhost", rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+			var request = new CertificateRequest("CN=" + name, rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
 			var san = new SubjectAlternativeNameBuilder();
-			san.AddDnsName("localhost");
+			san.AddDnsName(name);
 			request.CertificateExtensions.Add(san.Build());
 			using var cert = request.CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddDays(1));
 			return X509CertificateLoader.LoadPkcs12(cert.Export(X509ContentType.Pfx), null);
@@ -144,6 +166,25 @@ namespace AlsaVia.Tests
 			// Without a verifier of its own, the standard one refuses a self-signed certificate.
 			tls = OpenTls(server.Port, null);
 			Assert.Throws<TlsException>(() => tls.Negotiate());
+			tls.Close();
+		}
+
+		[Fact]
+		public void Tls_ServerAsksForClientCertificate_HandlerGivesIt()
+		{
+			using var certificate = SelfSigned();
+			using var clientCertificate = SelfSigned("alsaclient");
+			var trust = SslCertificateTrust.CreateForX509Collection(new X509Certificate2Collection(clientCertificate), sendTrustInHandshake: true);
+			using var server = new EchoServer(0, certificate, trust);
+			var handler = new GivingHandler { Chain = new SysCertificateChain { new SysCertificate(clientCertificate) } };
+			var tls = OpenTls(server.Port, new RecordingVerifier { Answer = TlsCertificateAcceptance.Accept });
+			tls.Parameters.CertificateRequestHandler = handler;
+			tls.Negotiate();
+
+			Assert.Equal("hello", Exchange(b => tls.Send(b, 0, b.Length, SocketFlags.None), b => tls.Receive(b, 0, b.Length, SocketFlags.None), "hello"));
+			Assert.Equal(clientCertificate.RawData, server.ClientCertificate.GetRawCertData());
+			Assert.Equal("CN=alsaclient", Assert.Single(handler.Issuers).ToString());
+			Assert.Same(handler.Chain, tls.ClientCertificate);
 			tls.Close();
 		}
 

@@ -14,10 +14,10 @@ namespace AlsaVia.Net
 	{
 		private bool unprotected;
 
-		/// <summary>No client certificate is ever sent by this TLS client.</summary>
+		/// <summary>The chain Parameters.CertificateRequestHandler gave (null: none was sent).</summary>
 		public SysCertificateChain ClientCertificate
 		{
-			get { return null; }
+			get { return clientCertificate; }
 		}
 
 		/// <summary>Ends TLS (close notification) and goes on over the plain socket.</summary>

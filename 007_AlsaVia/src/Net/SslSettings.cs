@@ -38,6 +38,7 @@ namespace AlsaVia.Net
 			parameters.CommonName = SslServerName;
 			parameters.Version = SslAllowedVersions;
 			parameters.AllowedSuites = SslAllowedSuites;
+			parameters.CertificateRequestHandler = SslClientCertificateRequestHandler;
 			parameters.CertificateVerifier = SslAcceptAllCertificates ? new AcceptAllValidator() : serverCertificateVerifier;
 			TlsOptions options = TlsOptions.None;
 			if (SslDoNotInsertEmptyFragment)

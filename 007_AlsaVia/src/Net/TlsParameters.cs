@@ -4,7 +4,8 @@ namespace AlsaVia.Net
 	/// Settings of one TLS negotiation. CommonName is the name the server certificate must carry
 	/// (and the SNI name sent); CertificateVerifier decides on the server certificate (null: the
 	/// standard chain and name check). Version Any lets the system choose; SslStream picks the
-	/// cipher suite.
+	/// cipher suite. CertificateRequestHandler gives the client certificate when the server asks
+	/// for one (null: none is sent).
 	/// </summary>
 	public class TlsParameters
 	{
@@ -14,6 +15,7 @@ namespace AlsaVia.Net
 		private TlsCipherSuite allowedSuites = TlsCipherSuite.All;
 		private TlsOptions options;
 		private TlsSession session;
+		private IClientCertificateNeededHandler certificateRequestHandler;
 
 		public string CommonName
 		{
@@ -49,6 +51,12 @@ namespace AlsaVia.Net
 		{
 			get { return session; }
 			set { session = value; }
+		}
+
+		public IClientCertificateNeededHandler CertificateRequestHandler
+		{
+			get { return certificateRequestHandler; }
+			set { certificateRequestHandler = value; }
 		}
 
 		public TlsParameters Clone()

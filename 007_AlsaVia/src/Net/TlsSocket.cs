@@ -12,7 +12,8 @@ namespace AlsaVia.Net
 	/// <summary>
 	/// TLS client over a connected ISocket; .NET's SslStream does the protocol. The server
 	/// certificate goes to Parameters.CertificateVerifier (the standard validator when null),
-	/// which can refuse it; Negotiate then fails with a TlsException.
+	/// which can refuse it; Negotiate then fails with a TlsException. When the server asks for a
+	/// client certificate, Parameters.CertificateRequestHandler gives it.
 	/// </summary>
 	public partial class TlsSocket
 	{
@@ -21,6 +22,7 @@ namespace AlsaVia.Net
 		private SslStream stream;
 		private SocketStream socketStream;
 		private SysCertificateChain serverCertificate;
+		private SysCertificateChain clientCertificate;
 		private TlsSession session;
 		private TlsException rejection;
 		private readonly byte[] received = new byte[16384];
@@ -76,7 +78,7 @@ namespace AlsaVia.Net
 				throw new InvalidOperationException(TlsErrorMessages.SocketAlreadySecured);
 #if NETFRAMEWORK
 			// .NET Framework takes the validation callback in the constructor and the options as arguments.
-			stream = new SslStream(new SocketStream(socket), false, ValidateServerCertificate);
+			stream = new SslStream(new SocketStream(socket), false, ValidateServerCertificate, SelectClientCertificate);
 			rejection = null;
 			try
 			{
@@ -88,6 +90,7 @@ namespace AlsaVia.Net
 			options.EnabledSslProtocols = ToProtocols(parameters.Version);
 			options.CertificateRevocationCheckMode = X509RevocationMode.NoCheck;
 			options.RemoteCertificateValidationCallback = ValidateServerCertificate;
+			options.LocalCertificateSelectionCallback = SelectClientCertificate;
 			socketStream = new SocketStream(socket);
 			stream = new SslStream(socketStream, false);
 			rejection = null;
@@ -145,6 +148,22 @@ namespace AlsaVia.Net
 			}
 			serverCertificate = certificateChain;
 			return true;
+		}
+
+		/// <summary>
+		/// SslStream asks before the handshake too (no server certificate yet): the handler is
+		/// called only once the server has asked, with the issuers it accepts.
+		/// </summary>
+		private X509Certificate SelectClientCertificate(object sender, string targetHost, X509CertificateCollection localCertificates, X509Certificate remoteCertificate, string[] acceptableIssuers)
+		{
+			IClientCertificateNeededHandler handler = parameters.CertificateRequestHandler;
+			if (handler == null || remoteCertificate == null)
+				return null;
+			DistinguishedName[] issuers = new DistinguishedName[acceptableIssuers.Length];
+			for (int i = 0; i < issuers.Length; i++)
+				issuers[i] = new DistinguishedName(new X500DistinguishedName(acceptableIssuers[i]).RawData);
+			clientCertificate = handler.Request(this, issuers);
+			return clientCertificate == null ? null : clientCertificate.LeafCertificate;
 		}
 
 		private static SslProtocols ToProtocols(TlsVersion version)
