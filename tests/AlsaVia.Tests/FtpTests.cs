@@ -227,6 +227,35 @@ namespace AlsaVia.Tests
 			Assert.Throws<FtpException>(() => ConnectBehindLicence(refused, Port, SslMode.None));
 		}
 
+		// 003's FileTransferClient over FTP: what its Connect runs, with the Ftp's connect begun
+		// behind the check; the certificate setting goes through the client's settings.
+		[Theory]
+		[InlineData(Port, TransferProtocol.Ftp)]
+		[InlineData(Port, TransferProtocol.FtpSslExplicit)]
+		[InlineData(ImplicitPort, TransferProtocol.FtpSslImplicit)]
+		public void FileTransferClientOverFtp(int port, TransferProtocol protocol)
+		{
+			using var client = new FileTransferClient { Timeout = 20000 };
+			client.Settings.SslAcceptAllCertificates = true;
+			const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
+			var ftp = new Ftp();
+			typeof(FileTransferClient).GetProperty("Inner").SetValue(client, ftp);
+			ftp.Proxy = (FtpProxy)typeof(FileTransferClient).GetMethod("CreateFtpProxy", Private).Invoke(client, null);
+			var mode = (SslMode)typeof(FileTransferClient).GetMethod("GetSslMode", Private).Invoke(client, new object[] { protocol });
+			ConnectBehindLicence(ftp, port, mode, ftp.Settings.SslAcceptAllCertificates);
+			client.Login(User, Password);
+			Assert.Equal(protocol != TransferProtocol.Ftp, client.IsSecured);
+
+			string dir = Folder(ftp, "ftc" + protocol);
+			string local = Path.Combine(Path.GetTempPath(), "alsavia-ftc.txt");
+			File.WriteAllText(local, "over 003");
+			client.PutFile(local, dir + "/f.txt");
+			Assert.Contains(client.GetList(dir).Cast<FileItem>(), i => i.Name == "f.txt" && i.Length == 8);
+			string back = local + ".back";
+			client.GetFile(dir + "/f.txt", back);
+			Assert.Equal("over 003", File.ReadAllText(back));
+		}
+
 		[Fact]
 		public void RejectedCommandsFailAndLeaveSessionUsable()
 		{
