@@ -256,6 +256,43 @@ namespace AlsaVia.Tests
 			Assert.Equal("over 003", File.ReadAllText(back));
 		}
 
+		// FtpWebRequest's GetResponse and GetRequestStream connect inside (ConnectAndLogin), with no
+		// step of their own after Ftp's check: this runs their lines with the session begun behind it.
+		static Stream OpenByUrl(FtpWebRequest request, bool upload)
+		{
+			typeof(FtpWebRequest).GetMethod("CreateFtp", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(request, null);
+			var ftp = (Ftp)typeof(FtpWebRequest).GetField("ftp", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(request);
+			ftp.Timeout = request.Timeout;
+			ConnectBehindLicence(ftp, request.RequestUri.Port, request.SslMode);
+			var credentials = (System.Net.NetworkCredential)request.Credentials;
+			ftp.Login(credentials.UserName, credentials.Password);
+			ftp.TransferType = FtpTransferType.Binary;
+			string path = request.RequestUri.PathAndQuery;
+			return new FtpDataStream(upload ? ftp.GetUploadStream(path) : ftp.GetDownloadStream(path), ftp);
+		}
+
+		[Fact]
+		public void FtpWebRequestUploadsAndDownloadsByUrl()
+		{
+			using (var ftp = Open())
+				Folder(ftp, "web");
+			var url = new Uri("ftp://" + Host + ":" + Port + "/web/f.txt");
+			var put = (FtpWebRequest)FtpWebRequest.Creator.Create(url);
+			put.Method = "PUT";
+			put.Credentials = new System.Net.NetworkCredential(User, Password);
+			using (Stream upload = OpenByUrl(put, true))
+				upload.Write(Encoding.ASCII.GetBytes("by url"));
+			using (System.Net.WebResponse done = put.GetResponse())
+				Assert.Equal(0, done.GetResponseStream().Length);
+			Assert.Equal("by url", File.ReadAllText(Home + "/web/f.txt"));
+
+			var get = (FtpWebRequest)FtpWebRequest.Creator.Create(url);
+			get.Credentials = put.Credentials;
+			Assert.Equal("RETR", get.Method);
+			using var response = new FtpWebResponse(OpenByUrl(get, false), get.RequestUri);
+			Assert.Equal("by url", new StreamReader(response.GetResponseStream()).ReadToEnd());
+		}
+
 		[Fact]
 		public void RejectedCommandsFailAndLeaveSessionUsable()
 		{
