@@ -227,6 +227,72 @@ namespace AlsaVia.Tests
 			Assert.Throws<FtpException>(() => ConnectBehindLicence(refused, Port, SslMode.None));
 		}
 
+		// 003's FileTransferClient over FTP: what its Connect runs, with the Ftp's connect begun
+		// behind the check; the certificate setting goes through the client's settings.
+		[Theory]
+		[InlineData(Port, TransferProtocol.Ftp)]
+		[InlineData(Port, TransferProtocol.FtpSslExplicit)]
+		[InlineData(ImplicitPort, TransferProtocol.FtpSslImplicit)]
+		public void FileTransferClientOverFtp(int port, TransferProtocol protocol)
+		{
+			using var client = new FileTransferClient { Timeout = 20000 };
+			client.Settings.SslAcceptAllCertificates = true;
+			const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
+			var ftp = new Ftp();
+			typeof(FileTransferClient).GetProperty("Inner").SetValue(client, ftp);
+			ftp.Proxy = (FtpProxy)typeof(FileTransferClient).GetMethod("CreateFtpProxy", Private).Invoke(client, null);
+			var mode = (SslMode)typeof(FileTransferClient).GetMethod("GetSslMode", Private).Invoke(client, new object[] { protocol });
+			ConnectBehindLicence(ftp, port, mode, ftp.Settings.SslAcceptAllCertificates);
+			client.Login(User, Password);
+			Assert.Equal(protocol != TransferProtocol.Ftp, client.IsSecured);
+
+			string dir = Folder(ftp, "ftc" + protocol);
+			string local = Path.Combine(Path.GetTempPath(), "alsavia-ftc.txt");
+			File.WriteAllText(local, "over 003");
+			client.PutFile(local, dir + "/f.txt");
+			Assert.Contains(client.GetList(dir).Cast<FileItem>(), i => i.Name == "f.txt" && i.Length == 8);
+			string back = local + ".back";
+			client.GetFile(dir + "/f.txt", back);
+			Assert.Equal("over 003", File.ReadAllText(back));
+		}
+
+		// FtpWebRequest's GetResponse and GetRequestStream connect inside (ConnectAndLogin), with no
+		// step of their own after Ftp's check: this runs their lines with the session begun behind it.
+		static Stream OpenByUrl(FtpWebRequest request, bool upload)
+		{
+			typeof(FtpWebRequest).GetMethod("CreateFtp", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(request, null);
+			var ftp = (Ftp)typeof(FtpWebRequest).GetField("ftp", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(request);
+			ftp.Timeout = request.Timeout;
+			ConnectBehindLicence(ftp, request.RequestUri.Port, request.SslMode);
+			var credentials = (System.Net.NetworkCredential)request.Credentials;
+			ftp.Login(credentials.UserName, credentials.Password);
+			ftp.TransferType = FtpTransferType.Binary;
+			string path = request.RequestUri.PathAndQuery;
+			return new FtpDataStream(upload ? ftp.GetUploadStream(path) : ftp.GetDownloadStream(path), ftp);
+		}
+
+		[Fact]
+		public void FtpWebRequestUploadsAndDownloadsByUrl()
+		{
+			using (var ftp = Open())
+				Folder(ftp, "web");
+			var url = new Uri("ftp://" + Host + ":" + Port + "/web/f.txt");
+			var put = (FtpWebRequest)FtpWebRequest.Creator.Create(url);
+			put.Method = "PUT";
+			put.Credentials = new System.Net.NetworkCredential(User, Password);
+			using (Stream upload = OpenByUrl(put, true))
+				upload.Write(Encoding.ASCII.GetBytes("by url"));
+			using (System.Net.WebResponse done = put.GetResponse())
+				Assert.Equal(0, done.GetResponseStream().Length);
+			Assert.Equal("by url", File.ReadAllText(Home + "/web/f.txt"));
+
+			var get = (FtpWebRequest)FtpWebRequest.Creator.Create(url);
+			get.Credentials = put.Credentials;
+			Assert.Equal("RETR", get.Method);
+			using var response = new FtpWebResponse(OpenByUrl(get, false), get.RequestUri);
+			Assert.Equal("by url", new StreamReader(response.GetResponseStream()).ReadToEnd());
+		}
+
 		[Fact]
 		public void RejectedCommandsFailAndLeaveSessionUsable()
 		{
