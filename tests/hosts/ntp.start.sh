@@ -5,10 +5,12 @@
 set -euo pipefail
 here="$(cd "$(dirname "$0")" && pwd)"
 
-running() { [ -s "$1" ] && kill -0 "$(cat "$1")" 2>/dev/null; }
+# A pid file outlives its process (/run is kept between runs) and its number may be taken by
+# another process since: it counts only when that process has the server's name.
+running() { [ "$(ps -o comm= -p "$(cat "$1" 2>/dev/null)" 2>/dev/null)" = "$2" ] || { rm -f "$1"; false; }; }
 
-running /run/alsavia-chronyd.pid || chronyd -x -u root -f "$here/chrony.conf"
-running /run/alsavia-xinetd.pid || xinetd -f "$here/xinetd.conf" -pidfile /run/alsavia-xinetd.pid
+running /run/alsavia-chronyd.pid chronyd || chronyd -x -u root -f "$here/chrony.conf"
+running /run/alsavia-xinetd.pid xinetd || xinetd -f "$here/xinetd.conf" -pidfile /run/alsavia-xinetd.pid
 
 for i in $(seq 1 50); do
   if python3 - <<'PY' 2>/dev/null && (exec 3<>/dev/tcp/127.0.0.1/10037 && exec 3<>/dev/tcp/127.0.0.1/10013); then exit 0; fi

@@ -24,6 +24,7 @@ if [ ! -f "$dir/cert.pem" ]; then
 fi
 [ -f "$dir/dh.pem" ] || openssl dhparam -dsaparam -out "$dir/dh.pem" 2048 2>/dev/null
 
+rm -f "$dir/run/master.pid" # left by a dovecot that no longer answers (state in /tmp is kept)
 dovecot -c "$here/dovecot-pop3.conf"
 for _ in $(seq 1 50); do
   if answers 10110 && answers 10995; then exit 0; fi

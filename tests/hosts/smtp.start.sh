@@ -22,8 +22,11 @@ if ! answers 10025; then
   [ -f "$run/cert.pem" ] || openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj /CN=mail.alsavia.test \
     -keyout "$run/key.pem" -out "$run/cert.pem" 2>/dev/null
   sed "s#@RUN@#$run#g" "$here/smtp-dovecot.conf" > "$run/dovecot.conf"
-  # A socket file may outlive its dovecot (state in /tmp is kept): ask for the live process.
-  kill -0 "$(cat "$run/dovecot/master.pid" 2>/dev/null)" 2>/dev/null || dovecot -c "$run/dovecot.conf"
+  # Its socket and pid files outlive a dovecot (state in /tmp is kept): start it afresh.
+  pkill -f "dovecot -c $run/dovecot.conf" || true
+  for _ in $(seq 1 50); do pgrep -f "dovecot -c $run/dovecot.conf" >/dev/null || break; sleep 0.2; done
+  rm -f "$run/dovecot/master.pid"
+  dovecot -c "$run/dovecot.conf"
   sed "s#@RUN@#$run#g" "$here/smtp-postfix-main.cf" > "$run/postfix/main.cf"
   cp "$here/smtp-postfix-master.cf" "$run/postfix/master.cf"
   mkdir -p "$run/queue" "$run/data"
