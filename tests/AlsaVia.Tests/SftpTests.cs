@@ -207,4 +207,44 @@ public sealed class SftpTests : SshFileHostTests
 		var e = await Assert.ThrowsAsync<SftpException>(() => sftp.GetFileAsync(dir + "/none.txt", new MemoryStream()));
 		Assert.Equal(SftpErrorCode.NoSuchFile, e.Code);
 	}
+
+	[Fact]
+	public async Task DeleteFileAsyncAndGetStreamAsync()
+	{
+		using var sftp = Login("sshd", out string dir);
+		using (var writer = new StreamWriter(await sftp.GetStreamAsync(dir + "/s.txt", FileMode.Create, FileAccess.Write)))
+			writer.Write("via task");
+		using (var reader = new StreamReader(await sftp.GetStreamAsync(dir + "/s.txt", FileMode.Open, FileAccess.Read)))
+			Assert.Equal("via task", reader.ReadToEnd());
+		await sftp.DeleteFileAsync(dir + "/s.txt");
+		Assert.False(sftp.FileExists(dir + "/s.txt"));
+	}
+
+	// Recurse takes the named folder with everything below it.
+	[Fact]
+	public void FolderTreeWithRecurse()
+	{
+		using var sftp = Login("sshd", out string dir);
+		LocalFile("tree/a.txt", "a");
+		LocalFile("tree/sub/c.txt", "c");
+		sftp.Upload(Path.Combine(local, "tree"), dir, SearchMode.Recurse);
+		Assert.True(sftp.FileExists(dir + "/tree/sub/c.txt"));
+		Assert.Equal(4, sftp.GetItems(dir + "/tree", SearchMode.Recurse).Count);
+		string back = Directory.CreateDirectory(Path.Combine(local, "back")).FullName;
+		sftp.Download(dir + "/tree", back, SearchMode.Recurse);
+		Assert.Equal("c", File.ReadAllText(Path.Combine(back, "tree", "sub", "c.txt")));
+		sftp.Delete(dir + "/tree", SearchMode.Recurse);
+		Assert.False(sftp.DirectoryExists(dir + "/tree"));
+	}
+
+	[Fact]
+	public void SingleDeleteFileRaisesStartAndSuccessOnce()
+	{
+		using var sftp = Login("sshd", out string dir);
+		sftp.PutFile(LocalFile("d.txt", "d"), dir + "/d.txt");
+		var states = new List<DeleteProgressState>();
+		sftp.DeleteProgressChanged += (_, e) => states.Add(e.State);
+		sftp.DeleteFile(dir + "/d.txt");
+		Assert.Equal(new[] { DeleteProgressState.StartFile, DeleteProgressState.Success }, states);
+	}
 }

@@ -139,6 +139,13 @@ namespace AlsaVia {
 							default:
 								throw ArgumentErrors.ArgumentOutOfRange("action", transferType, "Invalid enum value.");
 						}
+						// The named entry is taken from its parent with all below it; the root or a
+						// path ending in a separator or dot gives what is below it.
+						if (!FromOldApi) {
+							if (MatchesAllEntries && !IsRootPath(path, transferType))
+								goto case SearchMode.Backward;
+							fileSet.Include("*", SearchMode.Recurse);
+						}
 						break;
 					case SearchMode.Backward:
 					case SearchMode.RecurseBackward:

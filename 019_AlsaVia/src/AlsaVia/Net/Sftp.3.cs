@@ -843,8 +843,8 @@ namespace AlsaVia.Net
 		}
 
 		/// <summary>
-		/// Resolves the path and raises the Started event before the server call. FileDeleted and
-		/// Completed are raised only on success.
+		/// Resolves the path and raises StartFile before the server call. Success is raised only
+		/// on success.
 		/// </summary>
 		internal void DeleteFileCore(ChannelContext context, string remotePath, TransferContext transfer)
 		{
@@ -886,7 +886,6 @@ namespace AlsaVia.Net
 				{
 					transfer.FilesProcessed++;
 					transfer.FilesTransferred++;
-					RaiseDeleteProgressChanged(DeleteProgressState.Success, transfer, context);
 					RaiseDeleteProgressChanged(DeleteProgressState.Success, transfer, context);
 				}
 			}
@@ -1154,8 +1153,8 @@ namespace AlsaVia.Net
 		}
 
 		/// <summary>
-		/// DirectoryStarted is raised before the server call. DirectoryDeleted and Completed are
-		/// raised only after success.
+		/// StartDirectoryBackward is raised before the server call. Success is raised only after
+		/// success.
 		/// </summary>
 		internal void RemoveDirectoryCore(ChannelContext context, string remotePath, TransferContext transfer)
 		{
@@ -1197,7 +1196,6 @@ namespace AlsaVia.Net
 				{
 					transfer.FilesProcessed++;
 					transfer.FilesTransferred++;
-					RaiseDeleteProgressChanged(DeleteProgressState.Success, transfer, context);
 					RaiseDeleteProgressChanged(DeleteProgressState.Success, transfer, context);
 				}
 			}

@@ -733,10 +733,8 @@ namespace AlsaVia.Net
 		internal IAsyncResult BeginDeleteFile(string remotePath, AsyncCallback callback, object state)
 		{
 			ValidateRemotePath(remotePath);
-			// The path is resolved with GetRemote now, at the call, and is passed alongside the
-			// raw path. The executor gets both forms, fixed before the operation starts.
 			return BeginAsyncOperation(false, this, SftpOperation.DeleteFile, callback, state, new ChannelContext(state), remotePath,
-				CreatePathString(remotePath, true));
+				CreateRemoteEntry(remotePath));
 		}
 
 		/// <summary>
@@ -747,7 +745,7 @@ namespace AlsaVia.Net
 		/// <returns>A task that represents the asynchronous operation.</returns>
 		public Task DeleteFileAsync(string remotePath, object state = null) {
 			ValidateRemotePath(remotePath);
-			return StartAsyncTyped<object>(this, SftpOperation.DeleteFile, state, new ChannelContext(state), remotePath, CreatePathString(remotePath, true));
+			return StartAsyncTyped<object>(this, SftpOperation.DeleteFile, state, new ChannelContext(state), remotePath, CreateRemoteEntry(remotePath));
 		}
 
 		#endregion BeginDeleteFile

@@ -197,9 +197,9 @@ namespace AlsaVia.Net
 		private Stream EndStreamOperation(IAsyncResult iasyncResult, string methodName)
 		
 {
-			// Every stream open is checked against the GetStream operation code, whatever method
-			// name is passed in for error messages.
-			return (Stream)EndAsyncOperation(iasyncResult, this, methodName, SftpOperation.OpenStream);
+			// Every stream open is checked against the OpenStreamTruncating operation code, whatever
+			// method name is passed in for error messages.
+			return (Stream)EndAsyncOperation(iasyncResult, this, methodName, SftpOperation.OpenStreamTruncating);
 		}
 		internal IAsyncResult BeginOpenRemoteStream(string remotePath, FileMode mode, FileAccess access, AsyncCallback asyncCallback, object asyncState)
 		
@@ -256,7 +256,7 @@ namespace AlsaVia.Net
 				default:
 				throw ArgumentErrors.ArgumentOutOfRange("access", access, "Argument is out of range of valid values.");
 			}
-			return BeginAsyncOperation(false, this, SftpOperation.OpenStream, asyncCallback, asyncState, remotePath, openFlags, truncate, new ChannelContext(asyncState));
+			return BeginAsyncOperation(false, this, SftpOperation.OpenStreamTruncating, asyncCallback, asyncState, remotePath, openFlags, truncate, new ChannelContext(asyncState));
 		}
 		internal Task<Stream> OpenStreamAsync(string remotePath, FileMode mode, FileAccess access, object state = null)
 		
@@ -303,7 +303,7 @@ namespace AlsaVia.Net
 				default:
 				throw ArgumentErrors.ArgumentOutOfRange("access", access, "Argument is out of range of valid values.");
 			}
-			return StartAsyncTyped<Stream>(this, SftpOperation.OpenStream, state, remotePath, openFlags, truncate, new ChannelContext(state));
+			return StartAsyncTyped<Stream>(this, SftpOperation.OpenStreamTruncating, state, remotePath, openFlags, truncate, new ChannelContext(state));
 		}
 	
 		public Task<long> GetFileLengthAsync(string remotePath, object state = null)
