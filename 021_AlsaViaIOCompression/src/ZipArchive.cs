@@ -1441,7 +1441,7 @@ namespace AlsaVia.IO.Compression
             try
             {
                 if (Unspanned)
-                    return CreateDirectoryCore(archiveDirectoryPath, null, CommitMode.Normal);
+                    return CreateDirectoryCore(archiveDirectoryPath, null, CommitMode.Immediate);
 
                 var item = CreateDirectoryCore(archiveDirectoryPath, null, CommitMode.Deferred);
                 // In delayed mode the directory is added with deferred commit, and the stream is
@@ -3427,6 +3427,9 @@ namespace AlsaVia.IO.Compression
                         break;
 
                     case ArchiveSaveAction.None:
+                        // Changes not saved are dropped: the file ends again at the end record last written.
+                        if (!_isDeleted && _dir != null && !_dir.Entries.IsCommitted)
+                            _baseStream.SetLength(_dir.CommittedEnd);
                         break;
 
                     default:

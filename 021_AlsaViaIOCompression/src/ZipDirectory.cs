@@ -66,11 +66,11 @@ namespace AlsaVia.IO.Compression
 
 		/// <summary>
 		/// The end of the archive as the file stands: past the end record once the directory is
-		/// committed, else past the last item's data (the directory written before is stale).
+		/// committed, else past the last item's data or the end record last written, whichever is later.
 		/// </summary>
 		public long ArchiveEnd
 		{
-			get { return _dir.Entries.IsCommitted ? _dir.CommittedEnd : _dir.NextHeaderOffset; }
+			get { return _dir.Entries.IsCommitted ? _dir.CommittedEnd : Math.Max(_dir.CommittedEnd, _dir.NextHeaderOffset); }
 		}
 	}
 
@@ -323,8 +323,8 @@ namespace AlsaVia.IO.Compression
 		{
 			_entries.IsModified = true;
 			_entries.IsCommitted = false;
-			// Deferred changes wait for the end of their batch (or Save).
-			if (mode != CommitMode.Deferred)
+			// Normal and deferred changes wait for Save (or the end of their batch).
+			if (mode == CommitMode.Immediate)
 				Commit();
 		}
 
@@ -334,12 +334,20 @@ namespace AlsaVia.IO.Compression
 				throw new ZipException(string.Format(ZipArchive.InvariantCulture, "File with the same name already exists within the ZIP archive ('{0}').", path), ArchiveProblemType.FileExists);
 		}
 
+		/// <summary>Where a new item goes: in delayed mode past the end record last written, so the last save stays readable.</summary>
+		private long NewItemOffset()
+		{
+			if (_archive.SaveMode == ArchiveSaveMode.Delayed)
+				NextHeaderOffset = Math.Max(NextHeaderOffset, CommittedEnd);
+			return NextHeaderOffset;
+		}
+
 		public ZipItem AddDirectory(string path, ItemMetadata attr, CommitMode mode)
 		{
 			path = ArchivePath.Normalize(_archive.Options, path, false);
 			CheckNew(path);
 			ZipFileRecord r = ZipFileRecord.CreateNew(this, path, true, attr, CompressionMethod.NoCompression, 0, ZipVersion.Directory, FileAttributes.Directory, Zip64Usage.Never);
-			r.HeaderOffset = NextHeaderOffset;
+			r.HeaderOffset = NewItemOffset();
 			_entries.Records.Add(r);
 			r.PrepareDataAccess();
 			r.SetCrcAndLengths(Zip64Usage.Never, 0, 0, 0);
@@ -352,9 +360,9 @@ namespace AlsaVia.IO.Compression
 			path = ArchivePath.Normalize(_archive.Options, path, false);
 			CheckNew(path);
 			ZipFileRecord r = ZipFileRecord.CreateNew(this, path, false, attr, method, flags, versionNeeded, attributes, zip64);
-			r.HeaderOffset = NextHeaderOffset;
+			r.HeaderOffset = NewItemOffset();
 			_entries.Records.Add(r);
-			// The item's data goes where the central directory stood.
+			// The item's data goes where the central directory stood (in delayed mode past its end record).
 			_entries.IsModified = true;
 			_entries.IsCommitted = false;
 			return r;

@@ -321,6 +321,36 @@ namespace AlsaVia.Tests
             Assert.Equal(ArchiveProblemType.CrcCheckFailed, e.ProblemType);
         }
 
+        [Fact]
+        public void DelayedAddAndDeleteReachTheDiskAtSave()
+        {
+            string src = SourceTree(), path = Built(src);
+            string[] saved = UnzipNames(path);
+            using var zip = OpenZip(path);
+            zip.SaveMode = ArchiveSaveMode.Delayed;
+            zip.DeleteFile("/logs/b.log");
+            zip.Add(Path.Combine(src, "sub"), "/", SearchMode.Recurse, FileCopyType.Copy, OverwriteMode.Skip); // all there: adds nothing
+            zip.AddFile(new MemoryStream(Sample(100)), "/new.bin");
+            Assert.Equal(saved, UnzipNames(path));
+            zip.Save();
+            Assert.Equal(0, Run("unzip", "-tq " + path).code);
+            Assert.Equal(saved.Where(n => n != "logs/b.log").Append("new.bin").Order(), UnzipNames(path));
+        }
+
+        [Fact]
+        public void DelayedAddDisposedWithoutSaveKeepsTheLastSave()
+        {
+            string src = SourceTree(), path = Built(src);
+            byte[] saved = File.ReadAllBytes(path);
+            using (var zip = OpenZip(path))
+            {
+                zip.SaveMode = ArchiveSaveMode.Delayed;
+                zip.Add(Path.Combine(src, "sub"), "/new", SearchMode.Recurse);
+            }
+            Assert.Equal(0, Run("unzip", "-tq " + path).code);
+            Assert.Equal(saved, File.ReadAllBytes(path));
+        }
+
         private static byte[] ReadAll(Stream s)
         {
             var m = new MemoryStream();
