@@ -80,6 +80,15 @@ namespace AlsaVia.Tests
 		}
 
 		[Fact]
+		public void WrongPasswordLeavesNoTargetFile()
+		{
+			File.WriteAllBytes(PathOf("plain"), Data(100));
+			Create("right").Encrypt(PathOf("plain"), PathOf("enc"));
+			Assert.Throws<LibraryException>(() => Create("wrong").Decrypt(PathOf("enc"), PathOf("back")));
+			Assert.False(File.Exists(PathOf("back")));
+		}
+
+		[Fact]
 		public void BeginEndFormsComplete()
 		{
 			byte[] plain = Data(5000);

@@ -101,6 +101,23 @@ public class MimeTests
 	}
 
 	[Fact]
+	public void SixtyRecipientsAndLongSubject_SavedWithNoLineOver998()
+	{
+		MimeMessage message = new MimeMessage();
+		MailAddressCollection to = message.To;
+		for (int i = 0; i < 60; i++)
+			to.Add(new MailAddress("recipient" + i + "@example.net", "Recipient " + i));
+		string subject = string.Join(" ", Enumerable.Repeat("Prüfung über lange Betreffzeilen", 70));
+		message.Subject = subject;
+
+		string saved = Encoding.ASCII.GetString(((MemoryStream)message.ToStream()).ToArray());
+		Assert.DoesNotContain(saved.Split("\r\n"), line => line.Length > 998);
+		MimeMessage loaded = Reload(message);
+		Assert.Equal(message.To, loaded.To);
+		Assert.Equal(subject, loaded.Subject);
+	}
+
+	[Fact]
 	public void MalformedHeader_FailsLoadUnlessIgnoreUnparsableHeaders()
 	{
 		byte[] raw = Encoding.ASCII.GetBytes("From: a@example.org\r\nDate: the day before yesterday\r\nSubject: x\r\n\r\nbody\r\n");

@@ -74,6 +74,17 @@ namespace AlsaVia.Tests
 			Assert.Contains("Socket error", Assert.Throws<NtpException>(() => Client<Ntp>(123, "no-such-host.invalid").GetTime()).Message);
 		}
 
+		[Fact]
+		public void LegacySynchronizeSystemClock_SilentServer_EndsInTimeout()
+		{
+			// Nothing answers on this port, so the clock is never set.
+			using var silent = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
+			Ntp ntp = Client<Ntp>(((IPEndPoint)silent.Client.LocalEndPoint).Port);
+			ntp.Timeout = 1000;
+			IAsyncResult ar = TimeBaseExtensions.BeginSynchronizeSystemClock(ntp, null, null);
+			Assert.Contains("timed out", Assert.Throws<TimeException>(() => TimeBaseExtensions.EndSynchronizeSystemClock(ntp, ar)).Message);
+		}
+
 		// A one-shot server that answers an NTP request with the given reply.
 		static int Answer(Func<byte[], byte[]> reply)
 		{

@@ -51,6 +51,17 @@ namespace AlsaVia.Tests
 		}
 
 		[Fact]
+		public void CertificationRequest_HasVersion0()
+		{
+			using RSA rsa = RSA.Create(2048);
+			var request = new SysCertificationRequest(Name("CN=version.test"), new PublicKeyInfo(rsa.ExportParameters(false)));
+			request.Sign(rsa, SignatureHashAlgorithm.Sha256);
+			string dir = TempDir();
+			File.WriteAllBytes(Path.Combine(dir, "req.der"), request.Encode());
+			Assert.Contains("Version: 1 (0x0)", Openssl("req -inform DER -in req.der -noout -text", dir));
+		}
+
+		[Fact]
 		public void CertificationRequest_FromOpensslPem_ValidatesAndGivesHostnames()
 		{
 			string dir = TempDir();

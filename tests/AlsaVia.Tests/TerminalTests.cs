@@ -123,6 +123,25 @@ namespace AlsaVia.Tests
         }
 
         [Fact]
+        public void Ymodem_EachFileProgressStartsAtZero()
+        {
+            using var pty = new PtyPair();
+            using VirtualTerminal a = new SerialPortChannel(pty.A).StartVirtualTerminal();
+            using VirtualTerminal b = new SerialPortChannel(pty.B).StartVirtualTerminal();
+            var received = Task.Run(() => { using FileReceiver r = b.Transfers.StartReceiver(); while (r.ReadNext()) r.Receive(new MemoryStream()); });
+            var starts = new List<(string, long)>();
+            a.Transfers.TransferProgressChanged += (s, e) => { if (e.State == FileTransferProgressState.FileTransferring) starts.Add((e.FileName, e.TransferredBytes)); };
+            using (FileSender sender = a.Transfers.StartSender())
+            {
+                sender.Send(new MemoryStream(Data(3000)), "one.bin");
+                sender.Send(new MemoryStream(Data(500)), "two.bin");
+                sender.Finish();
+            }
+            received.Wait();
+            Assert.Equal(new[] { ("one.bin", 0L), ("two.bin", 0L) }, starts);
+        }
+
+        [Fact]
         public void Xmodem_ReceiveFromLrzszSx()
         {
             using var pty = new PtyPair();

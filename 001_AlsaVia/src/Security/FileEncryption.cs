@@ -65,13 +65,18 @@ namespace AlsaVia.Security
 		public void Decrypt(string sourceFile, string targetFile)
 		{
 			using (Stream source = LocalStorageHelpers.OpenReadOnly(sourceFile))
-			using (Stream target = LocalStorageHelpers.OpenFile(targetFile))
 			{
-				Decrypt(source, target);
+				Decrypt(source, () => LocalStorageHelpers.OpenFile(targetFile));
 			}
 		}
 
 		public void Decrypt(Stream sourceStream, Stream targetStream)
+		{
+			Decrypt(sourceStream, () => new FlushOnDisposeStream(targetStream));
+		}
+
+		// The target is opened (a target file created) only once the password is checked.
+		private void Decrypt(Stream sourceStream, Func<Stream> openTarget)
 		{
 			byte[] header = new byte[HeaderLength];
 			if (sourceStream.ReadAtLeast(header, HeaderLength, false) < HeaderLength)
@@ -81,12 +86,13 @@ namespace AlsaVia.Security
 				keys.AsSpan(keys.Length - PasswordCheckLength), header.AsSpan(2 + SaltLength)))
 				throw new LibraryException("The password is not valid.");
 
+			using (Stream targetStream = openTarget())
 			using (ICryptoTransform transform = CreateTransform((FileEncryptionAlgorithm)header[0], keys, false))
 			using (TransformStream plainStream = new TransformStream(sourceStream, transform, TransformMode.Read))
 			{
 				plainStream.CopyTo(targetStream);
+				targetStream.Flush();
 			}
-			targetStream.Flush();
 		}
 
 		internal IAsyncResult BeginDecryptFile(string sourceFile, string targetFile, AsyncCallback callback, object state)

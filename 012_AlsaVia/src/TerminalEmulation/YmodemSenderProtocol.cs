@@ -60,6 +60,7 @@ namespace AlsaVia.TerminalEmulation
 					if (b == XmodemPacket.CRC || b == XmodemPacket.NAK)
 					{
 						crc = b == XmodemPacket.CRC;
+						sent = 0;
 						FileSendingEventArgs e = Raise(CharsetSlot.G0);
 						if (e.Finished)
 						{
@@ -72,7 +73,6 @@ namespace AlsaVia.TerminalEmulation
 							fileName = e.FileName;
 							length = e.Length;
 							lastWriteTime = e.LastWriteTime;
-							sent = 0;
 							blockNumber = 1;
 							SendBlock(BuildHeader());
 							phase = Phase.WaitHeaderAck;

@@ -406,6 +406,11 @@ namespace AlsaVia.Net
 			TimeBase timeBase = (TimeBase)instance;
 			MethodId methodId = (MethodId)method;
 			MethodId methodId2 = methodId;
+			if (methodId2 == MethodId.SynchronizeSystemClock)
+			{
+				SystemClock.SetClock(timeBase.GetTimeInternal());
+				return null;
+			}
 			if (methodId2 != MethodId.GetTime)
 			{
 				throw new InvalidOperationException("Invalid asynchronous method.");

@@ -27,8 +27,8 @@ namespace AlsaVia.Security
 		/// </summary>
 		internal CertificationRequestInfo() 
 		{
-			// A newly built request starts at version 1. Decoding replaces it with the value read.
-			this.version = new DsaInteger(1);
+			// A newly built request has version 0 (v1, RFC 2986). Decoding replaces it with the value read.
+			this.version = new DsaInteger(0);
 		}
 
 		#endregion Class Constructors

@@ -103,7 +103,7 @@ namespace AlsaVia.Mime
 			if (text != null)
 			{
 				string raw = Encoding.UTF8.GetString(new MK.Header(name, text).RawValue);
-				return raw.Replace("\r", "").Replace("\n", "").Trim();
+				return raw.Trim();
 			}
 			return value.ToString();
 		}

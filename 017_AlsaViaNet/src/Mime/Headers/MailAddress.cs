@@ -136,7 +136,7 @@ namespace AlsaVia.Mime.Headers
 			{
 				if (text.Length > 0)
 				{
-					text.Append(", ");
+					text.Append(",\r\n ");
 				}
 				text.Append(address.Encode());
 			}
