@@ -210,21 +210,54 @@ namespace AlsaVia.Tests
 			Assert.Equal("/", ftp.GetCurrentDirectory());
 		}
 
-		[Fact]
-		public void WorksThroughSocks5Proxy()
+		// Active mode (passive false): the proxy listens for the server's data connection (BIND).
+		[Theory]
+		[InlineData(true)]
+		[InlineData(false)]
+		public void WorksThroughSocks5Proxy(bool passive)
 		{
-			using var ftp = new Ftp { Timeout = 20000 };
+			using var ftp = new Ftp { Timeout = 20000, Passive = passive };
 			ftp.Proxy = new FtpProxy(FtpProxyType.Socks5, Host, 10080, new System.Net.NetworkCredential("alsaproxy", "ProxyPass1"));
 			ConnectBehindLicence(ftp, Port, SslMode.Explicit);
 			ftp.Login(User, Password);
-			string dir = Folder(ftp, "socks");
+			string dir = Folder(ftp, "socks" + passive);
 			ftp.PutFile(new MemoryStream(new byte[] { 1, 2, 3 }), dir + "/p.bin");
-			Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(Home + "/socks/p.bin"));
+			Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(Home + dir + "/p.bin"));
+			Assert.Equal(new[] { dir + "/p.bin" }, ftp.GetNameList(dir));
 
 			// The proxy is really in the way: with a wrong proxy password no session begins.
 			using var refused = new Ftp { Timeout = 20000 };
 			refused.Proxy = new FtpProxy(FtpProxyType.Socks5, Host, 10080, new System.Net.NetworkCredential("alsaproxy", "wrong"));
 			Assert.Throws<FtpException>(() => ConnectBehindLicence(refused, Port, SslMode.None));
+		}
+
+		// vsftpd negotiates TLS 1.3 and sends session tickets on each data connection; a close that
+		// left them unread cut one upload in two or more, hence five.
+		[Fact]
+		public void SecureTransfersKeepWholeFilesUnderTls13()
+		{
+			using var ftp = Open(Port, SslMode.Explicit);
+			ftp.SecureTransfers = true;
+			string dir = Folder(ftp, "prot");
+			byte[] data = new byte[300000];
+			new Random(21).NextBytes(data);
+			for (int i = 0; i < 5; i++)
+				ftp.PutFile(new MemoryStream(data), dir + "/" + i + ".bin");
+			Assert.Equal(data, File.ReadAllBytes(Home + "/prot/4.bin"));
+			var back = new MemoryStream();
+			ftp.GetFile(dir + "/4.bin", back);
+			Assert.Equal(data, back.ToArray());
+		}
+
+		[Fact]
+		public void ValidatingCertificateAcceptsSelfSignedCertificate()
+		{
+			using var ftp = new Ftp { Timeout = 20000 };
+			int raised = 0;
+			ftp.ValidatingCertificate += (sender, e) => { raised++; e.Accept(); };
+			ConnectBehindLicence(ftp, Port, SslMode.Explicit, acceptAnyCertificate: false);
+			Assert.True(ftp.IsSecured);
+			Assert.Equal(1, raised);
 		}
 
 		// 003's FileTransferClient over FTP: what its Connect runs, with the Ftp's connect begun

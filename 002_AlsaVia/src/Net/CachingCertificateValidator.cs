@@ -46,8 +46,8 @@ namespace AlsaVia.Net
 			}
 			TlsCertificateAcceptance? nullable = null;
 			// Order of sources: the accept-all setting first, then the session event, which is
-			// raised only on a secure control channel. If neither gives an answer, the custom
-			// verifier or the settings' verifier decides.
+			// raised once the control channel is secured or being secured (its own handshake). If
+			// neither gives an answer, the custom verifier or the settings' verifier decides.
 			if (session.SslSettings.SslAcceptAllCertificates)
 			{
 				nullable = TlsCertificateAcceptance.Accept;

@@ -360,7 +360,7 @@ namespace AlsaVia.Net
 
 		bool IFtpSession.IsControlChannelSecure
 		{
-			get { return isSecured; }
+			get { return controlChannel != null && controlChannel.SecureSocket != null; }
 		}
 
 		internal bool IsDataChannelSecure

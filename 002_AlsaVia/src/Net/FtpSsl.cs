@@ -422,7 +422,7 @@ namespace AlsaVia.Net {
 			secureSocket.Parameters = parameters;
 			// A cached session is offered only when acting as the TLS client and session reuse is
 			// enabled in the settings.
-			if ((parameters.Options & TlsOptions.None) == 0 && control.Settings.SslReuseSessions) {
+			if ((parameters.Options & TlsOptions.Server) == 0 && control.Settings.SslReuseSessions) {
 				secureSocket.Parameters.Session = session;
 			}
 

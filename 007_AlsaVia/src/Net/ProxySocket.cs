@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -18,6 +19,9 @@ namespace AlsaVia.Net
 		private int timeout;
 		private int sendBufferSize;
 		private int receiveBufferSize;
+		private string targetName;
+		private IPAddress targetAddress;
+		private int targetPort;
 		internal NetPortRange portRange = NetPortRange.Any;
 
 		public ProxySocket()
@@ -195,6 +199,9 @@ namespace AlsaVia.Net
 		private void Connect(string serverName, IPAddress serverAddress, int serverPort)
 		{
 			string target = serverName ?? serverAddress.ToString();
+			targetName = serverName;
+			targetAddress = serverAddress;
+			targetPort = serverPort;
 			if (proxy.ProxyType == NetProxyType.None || proxy.IsBypassed(target))
 			{
 				if (serverAddress == null)
@@ -202,7 +209,16 @@ namespace AlsaVia.Net
 				Open(new IPEndPoint(serverAddress, serverPort), ProxySocketExceptionStatus.ConnectFailure);
 				return;
 			}
+			Request(serverName, serverAddress, serverPort, 1);
+		}
 
+		/// <summary>
+		/// Connects to the proxy and asks it to connect to the server (command 1) or to listen for
+		/// it (command 2, BIND: SOCKS only); returns the address the proxy replies with.
+		/// </summary>
+		private IPEndPoint Request(string serverName, IPAddress serverAddress, int serverPort, byte command)
+		{
+			string target = serverName ?? serverAddress.ToString();
 			IPAddress proxyAddress = Resolve(proxy.Host, ProxySocketExceptionStatus.ProxyNameResolutionFailure, AddressFamily.Unspecified);
 			Open(new IPEndPoint(proxyAddress, proxy.Port), ProxySocketExceptionStatus.ConnectFailure);
 			try
@@ -212,17 +228,14 @@ namespace AlsaVia.Net
 					case NetProxyType.Socks4:
 						if (serverAddress == null)
 							serverAddress = Resolve(serverName, ProxySocketExceptionStatus.NameResolutionFailure, AddressFamily.InterNetwork);
-						Socks4(serverAddress, null, serverPort);
-						break;
+						return Socks4(serverAddress, null, serverPort, command);
 					case NetProxyType.Socks4a:
-						Socks4(serverAddress, serverName, serverPort);
-						break;
+						return Socks4(serverAddress, serverName, serverPort, command);
 					case NetProxyType.Socks5:
-						Socks5(target, serverPort);
-						break;
-					case NetProxyType.HttpConnect:
+						return Socks5(target, serverPort, command);
+					default:
 						HttpConnect(target, serverPort);
-						break;
+						return null;
 				}
 			}
 			catch (SocketException e)
@@ -284,7 +297,7 @@ namespace AlsaVia.Net
 			}
 		}
 
-		private void Socks4(IPAddress address, string hostName, int port)
+		private IPEndPoint Socks4(IPAddress address, string hostName, int port, byte command)
 		{
 			// SOCKS4a: address 0.0.0.1 and the name after the user id let the proxy resolve it.
 			byte[] ip = address != null ? address.GetAddressBytes() : new byte[] { 0, 0, 0, 1 };
@@ -295,7 +308,7 @@ namespace AlsaVia.Net
 			byte[] name = address == null ? encoding.GetBytes(hostName) : new byte[0];
 			byte[] request = new byte[9 + user.Length + (address == null ? name.Length + 1 : 0)];
 			request[0] = 4;
-			request[1] = 1;
+			request[1] = command;
 			request[2] = (byte)(port >> 8);
 			request[3] = (byte)port;
 			ip.CopyTo(request, 4);
@@ -303,12 +316,19 @@ namespace AlsaVia.Net
 			if (address == null)
 				name.CopyTo(request, 9 + user.Length);
 			SendAll(request);
+			return Socks4Reply();
+		}
+
+		/// <summary>A SOCKS4 reply: the address the proxy connected from or listens at.</summary>
+		private IPEndPoint Socks4Reply()
+		{
 			byte[] reply = ReceiveExactly(8);
 			if (reply[1] != 90)
 				throw new ProxySocketException(string.Format("SOCKS4 proxy refused the connection (code {0}).", reply[1]), ProxySocketExceptionStatus.ProtocolError);
+			return new IPEndPoint(new IPAddress(new byte[] { reply[4], reply[5], reply[6], reply[7] }), (reply[2] << 8) | reply[3]);
 		}
 
-		private void Socks5(string host, int port)
+		private IPEndPoint Socks5(string host, int port, byte command)
 		{
 			Encoding encoding = proxy.Encoding;
 			bool withPassword = !string.IsNullOrEmpty(proxy.UserName);
@@ -355,17 +375,27 @@ namespace AlsaVia.Net
 			}
 			byte[] request = new byte[5 + addressField.Length];
 			request[0] = 5;
-			request[1] = 1;
+			request[1] = command;
 			addressField.CopyTo(request, 3);
 			request[request.Length - 2] = (byte)(port >> 8);
 			request[request.Length - 1] = (byte)port;
 			SendAll(request);
+			return Socks5Reply();
+		}
 
-			reply = ReceiveExactly(4);
+		/// <summary>
+		/// A SOCKS5 reply: the address the proxy connected from or listens at (IPv4 0.0.0.0 when it
+		/// gives a name).
+		/// </summary>
+		private IPEndPoint Socks5Reply()
+		{
+			byte[] reply = ReceiveExactly(4);
 			if (reply[1] != 0)
 				throw new ProxySocketException(string.Format("SOCKS5 proxy refused the connection (code {0}).", reply[1]), ProxySocketExceptionStatus.ConnectFailure);
 			int addressLength = reply[3] == 1 ? 4 : reply[3] == 4 ? 16 : ReceiveExactly(1)[0];
-			ReceiveExactly(addressLength + 2);
+			byte[] bound = ReceiveExactly(addressLength + 2);
+			IPAddress address = reply[3] == 3 ? IPAddress.Any : new IPAddress(bound.Take(addressLength).ToArray());
+			return new IPEndPoint(address, (bound[addressLength] << 8) | bound[addressLength + 1]);
 		}
 
 		private void HttpConnect(string host, int port)
@@ -463,24 +493,35 @@ namespace AlsaVia.Net
 			FromAsyncResult<bool>(asyncResult);
 		}
 
+		/// <summary>
+		/// SOCKS BIND: the proxy listens for the server controlSocket is connected to and gives the
+		/// address it listens at (the proxy's own when it replies 0.0.0.0). HTTP CONNECT cannot listen.
+		/// </summary>
 		public virtual IAsyncResult BeginListen(ProxySocket controlSocket, AsyncCallback callback, object state)
 		{
-			throw new NotSupportedException("Listening through a proxy is not supported.");
+			if (proxy.ProxyType == NetProxyType.HttpConnect)
+				throw new NotSupportedException("Listening through a proxy is not supported.");
+			return ToAsyncResult(Task.Run(() =>
+			{
+				IPEndPoint bound = Request(controlSocket.targetName, controlSocket.targetAddress, controlSocket.targetPort, 2);
+				return bound.Address.Equals(IPAddress.Any) ? new IPEndPoint(((IPEndPoint)socket.RemoteEndPoint).Address, bound.Port) : bound;
+			}), callback, state);
 		}
 
 		public virtual IPEndPoint EndListen(IAsyncResult asyncResult)
 		{
-			throw new NotSupportedException("Listening through a proxy is not supported.");
+			return FromAsyncResult<IPEndPoint>(asyncResult);
 		}
 
+		/// <summary>The proxy's second BIND reply comes once the server has connected.</summary>
 		public virtual IAsyncResult BeginAccept(AsyncCallback callback, object state)
 		{
-			throw new NotSupportedException("Listening through a proxy is not supported.");
+			return ToAsyncResult(Task.Run(() => proxy.ProxyType == NetProxyType.Socks5 ? Socks5Reply() : Socks4Reply()), callback, state);
 		}
 
 		public virtual void EndAccept(IAsyncResult asyncResult)
 		{
-			throw new NotSupportedException("Listening through a proxy is not supported.");
+			FromAsyncResult<IPEndPoint>(asyncResult);
 		}
 
 		EndPoint ISocket.Listen(ISocket controlSocket)

@@ -224,6 +224,7 @@ namespace AlsaVia.Net
 		None = 0,
 		DoNotCacheSessions = 1,
 		StayConnected = 2,
+		Server = 4,
 		DoNotInsertEmptyFragment = 256,
 		SkipRollbackDetection = 512,
 		SilentUnprotect = 1024,

@@ -280,8 +280,10 @@ namespace AlsaVia.Net
 		}
 
 		/// <summary>
-		/// Sends the TLS close notification (unless the connection already failed) and closes
-		/// the socket.
+		/// Sends the TLS close notification (unless the connection already failed), stops sending
+		/// and reads to the server's close notification or end of stream (within Timeout), so no
+		/// unread record (TLS 1.3 session tickets) resets the connection before the server has read
+		/// all; then closes the socket.
 		/// </summary>
 		public void Close()
 		{
@@ -290,7 +292,12 @@ namespace AlsaVia.Net
 				try
 				{
 					if (stream.IsAuthenticated)
+					{
 						stream.ShutdownAsync().Wait(1000);
+						socket.Shutdown(SocketShutdown.Send);
+						long start = Stopwatch.GetTimestamp();
+						while (stream.Read(received, 0, received.Length) > 0 && (Timeout <= 0 || Stopwatch.GetElapsedTime(start).TotalMilliseconds < Timeout)) { }
+					}
 				}
 				catch (Exception)
 				{
