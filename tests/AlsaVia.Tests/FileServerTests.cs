@@ -76,12 +76,16 @@ public class FileServerTests : IDisposable
 	};
 
 	// Runs an OpenSSH client through sshpass; returns exit code, stdout and stderr.
-	(int Code, string Out, string Err) Run(string password, string program, params string[] args)
+	(int Code, string Out, string Err) Run(string password, string program, params string[] args) => Run(null, password, program, args);
+
+	// The same with input on the client's stdin.
+	(int Code, string Out, string Err) Run(string input, string password, string program, string[] args)
 	{
 		var info = new ProcessStartInfo("sshpass") { RedirectStandardOutput = true, RedirectStandardError = true, RedirectStandardInput = true };
 		foreach (var a in new[] { "-p", password, program }.Concat(ClientOptions).Concat(args))
 			info.ArgumentList.Add(a);
 		using var process = Process.Start(info)!;
+		process.StandardInput.Write(input);
 		process.StandardInput.Close();
 		var output = process.StandardOutput.ReadToEndAsync();
 		var error = process.StandardError.ReadToEndAsync();
@@ -122,6 +126,26 @@ public class FileServerTests : IDisposable
 		{
 			File.Delete(local);
 			File.Delete(local + ".back");
+		}
+	}
+
+	// More than the client's maximum packet (32768): the server's data packets must fit it.
+	[Fact]
+	public void SftpDownloadsFileLargerThanMaximumPacket()
+	{
+		byte[] data = new byte[100000];
+		Random.Shared.NextBytes(data);
+		File.WriteAllBytes(Path.Combine(root, "big.bin"), data);
+		string local = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".bin");
+		try
+		{
+			var result = Sftp($"get big.bin {local}\n");
+			Assert.True(result.Code == 0, result.Err);
+			Assert.Equal(data, File.ReadAllBytes(local));
+		}
+		finally
+		{
+			File.Delete(local);
 		}
 	}
 
@@ -168,21 +192,20 @@ public class FileServerTests : IDisposable
 		Assert.Equal("hello world\ndone\n", result.Out);
 	}
 
+	// Input that ends without Enter: the unfinished line runs once and the shell ends.
+	[Fact]
+	public void ShellInputEndingWithoutEnterEnds()
+	{
+		var result = Run("echo partial", Password, "ssh", new[] { "-tt", "-p", port.ToString(), User + "@127.0.0.1" });
+		Assert.True(result.Code == 0, result.Err);
+		// The terminal's echo of the line, then its output once.
+		Assert.Equal(2, result.Out.Replace("\r\n", "").Split("partial").Length - 1);
+	}
+
 	[Fact]
 	public void LocalPortForwardReachesEchoServer()
 	{
-		var echo = new TcpListener(IPAddress.Loopback, 0);
-		echo.Start();
-		int echoPort = ((IPEndPoint)echo.LocalEndpoint).Port, forwardPort = FreePort();
-		_ = Task.Run(async () =>
-		{
-			using var client = await echo.AcceptTcpClientAsync();
-			var stream = client.GetStream();
-			var buffer = new byte[256];
-			int n;
-			while ((n = await stream.ReadAsync(buffer)) > 0)
-				await stream.WriteAsync(buffer.AsMemory(0, n));
-		});
+		int echoPort = SshTests.StartEcho(), forwardPort = FreePort();
 		var info = new ProcessStartInfo("sshpass") { RedirectStandardError = true };
 		foreach (var a in new[] { "-p", Password, "ssh" }.Concat(ClientOptions).Concat(new[] { "-N", "-p", port.ToString(), "-L", $"{forwardPort}:127.0.0.1:{echoPort}", User + "@127.0.0.1" }))
 			info.ArgumentList.Add(a);
@@ -211,7 +234,6 @@ public class FileServerTests : IDisposable
 		finally
 		{
 			ssh.Kill();
-			echo.Stop();
 		}
 	}
 

@@ -160,6 +160,40 @@ public sealed class SshTests : IDisposable
 		Assert.Equal(127, shell.GetExitCode());
 	}
 
+	// sshd sends EOF before exit-status: the code read right after ReadAll is still the one it
+	// sends (a race: each command runs ten times).
+	[Fact]
+	public void ExitCodeRightAfterReadAllIsTheOneSent()
+	{
+		using var ssh = Login("sshd");
+		for (int i = 0; i < 10; i++)
+		{
+			Shell shell = ssh.StartCommand("expr 6 \\* 7; exit 3");
+			Assert.Equal("42\n", shell.ReadAll());
+			Assert.Equal(3, shell.GetExitCode());
+			shell = ssh.StartCommand("nosuchcommand");
+			shell.ReadAll();
+			Assert.Equal(127, shell.GetExitCode());
+		}
+	}
+
+	// WellKnownShell finds the shell's prompt itself; Prompt waits for the one set; RawShell is
+	// the mode of a command's output, not a shell to start.
+	[Fact]
+	public void StartShellStartsTheModeItNames()
+	{
+		using var ssh = Login("sshd");
+		Shell known = ssh.StartShell(ShellMode.WellKnownShell);
+		Assert.Equal(ShellMode.WellKnownShell, known.Mode);
+		known.SendCommand("echo known");
+		Assert.Equal("known\n", known.ReadAll());
+		Shell prompted = ssh.StartShell(ShellMode.Prompt);
+		prompted.Prompt = "$ ";
+		prompted.SendCommand("echo prompted");
+		Assert.Contains("prompted\n", prompted.ReadAll());
+		Assert.Throws<ArgumentOutOfRangeException>(() => ssh.StartShell(ShellMode.RawShell));
+	}
+
 	// The Legacy Begin/End extensions over Ssh's asynchronous operations.
 	[Fact]
 	public void CommandThroughBeginEnd()
@@ -182,19 +216,23 @@ public sealed class SshTests : IDisposable
 		Assert.Contains("@", line);
 	}
 
-	// An echo server on a free loopback port; returns its port.
-	static int StartEcho()
+	// An echo server on a free loopback port for connections one after the other; returns its
+	// port.
+	internal static int StartEcho(int connections = 1)
 	{
 		var echo = new TcpListener(IPAddress.Loopback, 0);
 		echo.Start();
 		_ = Task.Run(async () =>
 		{
-			using var client = await echo.AcceptTcpClientAsync();
-			var stream = client.GetStream();
-			var buffer = new byte[256];
-			int n;
-			while ((n = await stream.ReadAsync(buffer)) > 0)
-				await stream.WriteAsync(buffer.AsMemory(0, n));
+			for (int i = 0; i < connections; i++)
+			{
+				using var client = await echo.AcceptTcpClientAsync();
+				var stream = client.GetStream();
+				var buffer = new byte[256];
+				int n;
+				while ((n = await stream.ReadAsync(buffer)) > 0)
+					await stream.WriteAsync(buffer.AsMemory(0, n));
+			}
 			echo.Stop();
 		});
 		return ((IPEndPoint)echo.LocalEndpoint).Port;
@@ -212,7 +250,8 @@ public sealed class SshTests : IDisposable
 		Assert.Equal(text, ThroughTunnel(localPort, text));
 	}
 
-	static string ThroughTunnel(int port, string text)
+	// With toEnd, this side ends its sending and reads up to the end that comes back.
+	static string ThroughTunnel(int port, string text, bool toEnd = false)
 	{
 		using var client = new TcpClient();
 		for (int i = 0; !client.Connected; i++)
@@ -222,10 +261,10 @@ public sealed class SshTests : IDisposable
 		}
 		var stream = client.GetStream();
 		stream.ReadTimeout = 10000;
-		var writer = Task.Run(() => stream.Write(Encoding.ASCII.GetBytes(text)));
-		var buffer = new byte[text.Length];
+		var writer = Task.Run(() => { stream.Write(Encoding.ASCII.GetBytes(text)); if (toEnd) client.Client.Shutdown(SocketShutdown.Send); });
+		var buffer = new byte[text.Length + (toEnd ? 1 : 0)];
 		int total = 0, n = 1;
-		while (total < text.Length && n > 0)
+		while (total < buffer.Length && n > 0)
 			total += n = stream.Read(buffer, total, buffer.Length - total);
 		writer.Wait();
 		return Encoding.ASCII.GetString(buffer, 0, total);
@@ -238,6 +277,18 @@ public sealed class SshTests : IDisposable
 		int echoPort = StartEcho(), localPort = FileServerTests.FreePort();
 		ssh.StartOutgoingTunnel(new IPEndPoint(IPAddress.Loopback, localPort), "127.0.0.1", echoPort);
 		Assert.Equal("ping through tunnel", ThroughTunnel(localPort, "ping through tunnel"));
+	}
+
+	// The first connection's end closes its channel alone (EOF, then CLOSE): the second one
+	// goes through the same session.
+	[Fact]
+	public void OutgoingTunnelIntoFileServerCarriesTwoConnections()
+	{
+		using var ssh = Login("FileServer");
+		int echoPort = StartEcho(2), localPort = FileServerTests.FreePort();
+		ssh.StartOutgoingTunnel(new IPEndPoint(IPAddress.Loopback, localPort), "127.0.0.1", echoPort);
+		Assert.Equal("first", ThroughTunnel(localPort, "first", true));
+		Assert.Equal("second", ThroughTunnel(localPort, "second"));
 	}
 
 	// FileServer does not forward ports from its side (no tcpip-forward): sshd only.

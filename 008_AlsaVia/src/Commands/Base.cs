@@ -683,7 +683,9 @@ public string ReadLineEdited(bool maskChars)
 	if (currentLine_.Length == 0)
 		return null;
 
-	return currentLine_.ToString();
+	string rest = currentLine_.ToString();
+	currentLine_.Length = 0;
+	return rest;
 }
 
 //////////////////////////////////////////////////////////////////////////////

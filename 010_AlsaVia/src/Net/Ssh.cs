@@ -1360,8 +1360,8 @@ namespace AlsaVia.Net
 		{
 			switch (mode)
 			{
+				case ShellMode.Prompt:
 				case ShellMode.WellKnownShell:
-				case ShellMode.RawShell:
 					break;
 				default:
 					throw ArgumentErrors.ArgumentOutOfRange("mode", mode, "Argument is out of range of valid values.");
@@ -1377,7 +1377,7 @@ namespace AlsaVia.Net
 				this.session.Options = this.sshSettings.BuildOptions();
 				SshSecureChannel sshSecureChannel = this.session.OpenSession();
 				ShellChannelOptions shellChannelOptions = ShellChannelOptions.Shell | ShellChannelOptions.Terminal;
-				if(shellMode != ShellMode.RawShell)
+				if(shellMode != ShellMode.WellKnownShell)
 				{
 					shellChannelOptions |= ShellChannelOptions.AwaitingPrompt;
 					sshSecureChannel.RequestPseudoTerminal("vt100", Ssh.ColumnCount, Ssh.RowCount);
@@ -1385,7 +1385,7 @@ namespace AlsaVia.Net
 				sshSecureChannel.RequestShell();
 				SshShell sshShell = new SshShell(this, sshSecureChannel, shellChannelOptions);
 				sshShell.Timeout = this.timeout;
-				if(shellMode == ShellMode.RawShell)
+				if(shellMode == ShellMode.WellKnownShell)
 				{
 					sshShell.InitializeShell();
 				}
@@ -3024,8 +3024,8 @@ namespace AlsaVia.Net
 		{
 			switch (mode)
 			{
+				case ShellMode.Prompt:
 				case ShellMode.WellKnownShell:
-				case ShellMode.RawShell:
 					break;
 				default:
 					throw ArgumentErrors.ArgumentOutOfRange("mode", mode, "Argument is out of range of valid values.");
@@ -3041,8 +3041,8 @@ namespace AlsaVia.Net
 		{
 			switch (mode)
 			{
+				case ShellMode.Prompt:
 				case ShellMode.WellKnownShell:
-				case ShellMode.RawShell:
 					break;
 				default:
 					throw ArgumentErrors.ArgumentOutOfRange("mode", mode, "Argument is out of range of valid values.");

@@ -61,9 +61,12 @@ namespace AlsaVia.Net
 		{
 			get
 			{
-				// Until the server reports an exit status this returns 0, which looks the same as
-				// a real exit code of 0.
-				SshSecureChannelExitStatus exitStatus = m_sshChannel.ExitStatus;
+				// sshd may send EOF before exit-status: after EOF, the status or the channel's close
+				// is awaited (for the session's timeout at most). Without a status this returns 0.
+				SshSecureChannelExitStatus exitStatus;
+				int waited = 0, timeout = m_sshSession.Timeout > 0 ? m_sshSession.Timeout : int.MaxValue;
+				while ((exitStatus = m_sshChannel.ExitStatus) == null && m_sshChannel.State == SshSecureChannelState.Eof && waited++ < timeout)
+					Thread.Sleep(1);
                 return (exitStatus == null ? 0 : (int)exitStatus.ExitCode);
             }
 		}

@@ -255,8 +255,8 @@ namespace AlsaVia.Net.Servers
 								Thread.Sleep(1);
 						}
 					}
-					channel.SetTimeout(null);
 					channel.Close3();
+					channel.SetTimeout(null);
 				}
 				catch (Exception x)
 				{
@@ -265,7 +265,7 @@ namespace AlsaVia.Net.Servers
 						server.method_8(LogLevel.Debug, typeof(TunnelingModule), id, "Tunnel closed: {0}", x.Message);
 						try
 						{
-							channel.Close3();
+							channel.SetTimeout(null);
 						}
 						catch (Exception)
 						{
@@ -303,7 +303,7 @@ namespace AlsaVia.Net.Servers
 				socket.Close();
 				try
 				{
-					channel.Close3();
+					channel.SetTimeout(null);
 				}
 				catch (Exception)
 				{

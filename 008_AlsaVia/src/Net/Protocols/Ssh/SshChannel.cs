@@ -200,9 +200,10 @@ internal partial class SshChannel : ISshStream, IChannel
 				if (remoteWindowSize == 0) // No window space on remote site.
 					return isw;
 
-				// Each chunk is bounded by 33000, by the bytes left and by the remote window; e.g.
-				// count 50000 and window 40000 give 33000, then 7000.
-				num = (int)Math.Min(Math.Min(33000, count), remoteWindowSize);
+				// Each chunk is bounded by the peer's maximum packet, by the bytes left and by the
+				// remote window; e.g. count 50000, maximum 32768 and window 40000 give 32768,
+				// then 7232.
+				num = (int)Math.Min(Math.Min(maxPacketSize, count), remoteWindowSize);
 			}
 
 			// The shared message object is filled and sent under its own lock, so two writers
