@@ -24,7 +24,7 @@ namespace AlsaVia.Net
 			}
 		}
 
-		public CertificateRequestMessage(DistinguishedName[] certificateAuthorities, TlsProtocol protocol) : base(HandshakeType.CertificateRequest)
+		public CertificateRequestMessage(DistinguishedName[] certificateAuthorities, TlsProtocol protocol) : base(HandshakeType.Reserved13)
 		{
 			this.certificateAuthorities = certificateAuthorities;
 			this.certificateTypes = new byte[]
@@ -32,7 +32,7 @@ namespace AlsaVia.Net
 				1,
 				2
 			};
-			if (protocol >= TlsProtocol.Tls12)
+			if (protocol >= TlsProtocol.TLS12)
 			{
 				// Each entry is hash in the high byte and signature in the low byte, written
 				// big-endian as two bytes.
@@ -48,34 +48,34 @@ namespace AlsaVia.Net
 			}
 		}
 
-		public CertificateRequestMessage(byte[] data, int offset, int length, TlsProtocol protocol) : base(HandshakeType.CertificateRequest)
+		public CertificateRequestMessage(byte[] data, int offset, int length, TlsProtocol protocol) : base(HandshakeType.Reserved13)
 		{
 			int position = offset + 4;
 			if (offset + length < position + 1)
 			{
-				throw new TlsException(AlertDescription.DecodeError, string.Format("Invalid {0} message.", "CertificateRequest"));
+				throw new TlsException(AlertDescription.Aead50, string.Format("Invalid {0} message.", "CertificateRequest"));
 			}
 			int size = (int)data[position];
 			position++;
 			if (offset + length < position + size)
 			{
-				throw new TlsException(AlertDescription.DecodeError, string.Format("Invalid {0} message.", "CertificateRequest"));
+				throw new TlsException(AlertDescription.Aead50, string.Format("Invalid {0} message.", "CertificateRequest"));
 			}
 			this.certificateTypes = new byte[size];
 			Array.Copy(data, position, this.certificateTypes, 0, size);
 			position += size;
-			if (protocol >= TlsProtocol.Tls12)
+			if (protocol >= TlsProtocol.TLS12)
 			{
 				if (offset + length < position + 2)
 				{
-					throw new TlsException(AlertDescription.DecodeError, string.Format("Invalid {0} message.", "CertificateRequest"));
+					throw new TlsException(AlertDescription.Aead50, string.Format("Invalid {0} message.", "CertificateRequest"));
 				}
 				size = (int)data[position] * 256 + (int)data[position + 1];
 				position += 2;
 				// Each algorithm entry takes two bytes, so an odd list length cannot be decoded.
 				if (offset + length < position + size || (size & 1) != 0)
 				{
-					throw new TlsException(AlertDescription.DecodeError, string.Format("Invalid {0} message.", "CertificateRequest"));
+					throw new TlsException(AlertDescription.Aead50, string.Format("Invalid {0} message.", "CertificateRequest"));
 				}
 				size /= 2;
 				this.signatureAlgorithms = new ushort[size];
@@ -87,7 +87,7 @@ namespace AlsaVia.Net
 			}
 			if (offset + length < position + 2)
 			{
-				throw new TlsException(AlertDescription.DecodeError, string.Format("Invalid {0} message.", "CertificateRequest"));
+				throw new TlsException(AlertDescription.Aead50, string.Format("Invalid {0} message.", "CertificateRequest"));
 			}
 			size = (int)data[position] * 256 + (int)data[position + 1];
 			position += 2;
@@ -99,12 +99,12 @@ namespace AlsaVia.Net
 			{
 				if (offset + length < position + 2)
 				{
-					throw new TlsException(AlertDescription.DecodeError, string.Format("Invalid {0} message.", "CertificateRequest"));
+					throw new TlsException(AlertDescription.Aead50, string.Format("Invalid {0} message.", "CertificateRequest"));
 				}
 				size = (int)data[position] * 256 + (int)data[position + 1];
 				if (offset + length < position + 2 + size)
 				{
-					throw new TlsException(AlertDescription.DecodeError, string.Format("Invalid {0} message.", "CertificateRequest"));
+					throw new TlsException(AlertDescription.Aead50, string.Format("Invalid {0} message.", "CertificateRequest"));
 				}
 				byte[] encoded = new byte[size];
 				Array.Copy(data, position + 2, encoded, 0, size);
@@ -130,16 +130,16 @@ namespace AlsaVia.Net
 				for (int i = 0; i < this.certificateAuthorities.Length; i++)
 				{
 					// Each name is counted with its own two-byte length prefix, matching what
-					// WriteTo emits.
+					// Encode emits.
 					size += this.certificateAuthorities[i].ToArray().Length + 2;
 				}
 				return size;
 			}
 		}
 
-		public override void WriteTo(byte[] buffer, int offset)
+		public override void Encode(byte[] buffer, int offset)
 		{
-			base.WriteTo(buffer, offset);
+			base.Encode(buffer, offset);
 			offset += 4;
 			buffer[offset] = (byte)this.certificateTypes.Length;
 			offset++;

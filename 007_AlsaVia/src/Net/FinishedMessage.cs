@@ -5,12 +5,12 @@ namespace AlsaVia.Net
 	{
 		private byte[] verifyData;
 
-		public FinishedMessage(byte[] data, int offset, int length) : base(HandshakeType.Finished)
+		public FinishedMessage(byte[] data, int offset, int length) : base(HandshakeType.Reserved20)
 		{
 			// Needs at least one byte of verify data after the four-byte header.
 			if (length < 5)
 			{
-				throw new TlsException(AlertDescription.DecodeError, "Invalid Finished verify data.");
+				throw new TlsException(AlertDescription.Aead50, "Invalid Finished verify data.");
 			}
 			this.verifyData = new byte[length - 4];
 			Array.Copy(data, offset + 4, this.verifyData, 0, length - 4);
@@ -19,7 +19,7 @@ namespace AlsaVia.Net
 		/// <summary>
 		/// verifyData is kept by reference, not copied.
 		/// </summary>
-		public FinishedMessage(byte[] verifyData) : base(HandshakeType.Finished)
+		public FinishedMessage(byte[] verifyData) : base(HandshakeType.Reserved20)
 		{
 			this.verifyData = verifyData;
 		}
@@ -32,9 +32,9 @@ namespace AlsaVia.Net
 			}
 		}
 
-		public override void WriteTo(byte[] buffer, int offset)
+		public override void Encode(byte[] buffer, int offset)
 		{
-			base.WriteTo(buffer, offset);
+			base.Encode(buffer, offset);
 			this.verifyData.CopyTo(buffer, offset + 4);
 		}
 

@@ -5,11 +5,11 @@ namespace AlsaVia.Net
 	/// </summary>
 	internal class ServerHelloDoneMessage : TlsHandshakeMessage
 	{
-		public ServerHelloDoneMessage(byte[] data, int offset, int length) : base(HandshakeType.ServerHelloDone)
+		public ServerHelloDoneMessage(byte[] data, int offset, int length) : base(HandshakeType.Reserved14)
 		{
 		}
 
-		public ServerHelloDoneMessage() : base(HandshakeType.ServerHelloDone)
+		public ServerHelloDoneMessage() : base(HandshakeType.Reserved14)
 		{
 		}
 
@@ -21,9 +21,9 @@ namespace AlsaVia.Net
 			}
 		}
 
-		public override void WriteTo(byte[] buffer, int offset)
+		public override void Encode(byte[] buffer, int offset)
 		{
-			base.WriteTo(buffer, offset);
+			base.Encode(buffer, offset);
 		}
 	}
 }
