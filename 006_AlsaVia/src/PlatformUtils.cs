@@ -4,6 +4,7 @@ using System.Globalization;
 using System.IO;
 using System.Reflection;
 using System.Text.RegularExpressions;
+using AlsaVia.FileSystem;
 
 namespace AlsaVia
 {
@@ -552,14 +553,14 @@ namespace AlsaVia
 
 				switch (timeComparisonGranularity)
 				{
-					case TimeComparisonType.ToSeconds:
+					case TimeComparisonType.Second:
 						xx = new DateTime(xx.Year, xx.Month, xx.Day,
 							xx.Hour, xx.Minute, xx.Second);
 						xy = new DateTime(xy.Year, xy.Month, xy.Day,
 							xy.Hour, xy.Minute, xy.Second);
 						break;
 
-					case TimeComparisonType.ToTwoSeconds:
+					case TimeComparisonType.TwoSeconds:
 						// Clearing bit 0 rounds seconds down to an even number, so 10:00:07 and
 						// 10:00:06 compare equal. Rebuilding the DateTime also drops the Kind,
 						// which is then Unspecified.
@@ -569,7 +570,7 @@ namespace AlsaVia
 							xy.Hour, xy.Minute, xy.Second & (~0x1));
 						break;
 
-					case TimeComparisonType.ToDays:
+					case TimeComparisonType.Date:
 						xx = xx.Date;
 						xy = xy.Date;
 						break;

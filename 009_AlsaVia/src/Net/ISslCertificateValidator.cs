@@ -2,7 +2,6 @@ using System.Net.Security;
 using System.Security.Authentication;
 
 using Rb = AlsaVia;
-using AlsaVia.Util;
 using System.Security.Cryptography.X509Certificates;
 
 namespace AlsaVia.Net
