@@ -15,6 +15,7 @@ namespace AlsaVia
         Off = 4,
         Information = Info,
         Command = Info,
+        Response = Info,
         Warn = Warning,
         Disabled = Off
     }
