@@ -29,8 +29,8 @@ namespace AlsaVia.Net
 		private uint remoteId, remoteMaxPacket;
 		private long remoteWindow;
 		private bool eofReceived, eofSent, closeSent, closed;
-		private SshSecureChannelState state;
-		private SshSecureChannelExitStatus exitStatus;
+		private volatile SshSecureChannelState state;
+		private volatile SshSecureChannelExitStatus exitStatus;
 		private int terminalWidth, terminalHeight;
 
 		internal readonly ClientConnection.Reply OpenReply = new ClientConnection.Reply();

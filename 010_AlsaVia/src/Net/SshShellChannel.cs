@@ -62,12 +62,13 @@ namespace AlsaVia.Net
 			get
 			{
 				// sshd may send EOF before exit-status: after EOF, the status or the channel's close
-				// is awaited (for the session's timeout at most). Without a status this returns 0.
+				// is awaited (for the session's timeout at most); the status is read again after the
+				// wait, as the close may come with it. Without a status this returns 0.
 				SshSecureChannelExitStatus exitStatus;
 				int waited = 0, timeout = m_sshSession.Timeout > 0 ? m_sshSession.Timeout : int.MaxValue;
 				while ((exitStatus = m_sshChannel.ExitStatus) == null && m_sshChannel.State == SshSecureChannelState.Eof && waited++ < timeout)
 					Thread.Sleep(1);
-                return (exitStatus == null ? 0 : (int)exitStatus.ExitCode);
+                return ((exitStatus = m_sshChannel.ExitStatus) == null ? 0 : (int)exitStatus.ExitCode);
             }
 		}
 
