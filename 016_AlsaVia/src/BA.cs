@@ -6,10 +6,9 @@ internal interface IDataTransferChannel
     DataChannelDirection Direction { get; }
 
     /// <summary>
-    /// The completion argument's type is used as it stands; Write hands it the callback to run once
-    /// the buffered bytes are sent.
+    /// mode tells how far to flush the written bytes (None, Flush or Finish).
     /// </summary>
-    void Write(byte[] buffer, int offset, int count, ___ddCKC completion);
+    void Write(byte[] buffer, int offset, int count, FlushMode mode);
     int Read(byte[] buffer, int offset, int count);
     int Complete();
 }
