@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Reflection;
 using System.Threading;
 
@@ -48,7 +49,7 @@ namespace AlsaVia
 			// the pool thread.
 			if (methodInfo.GetParameters().Length != parameters.Length)
 			{
-				throw new NotSupportedException(string.Format(CultureInfos.DefaultCulture, "Unable to asynchronously call non-existent method {0}.", methodName));
+				throw new NotSupportedException(string.Format(CultureInfo.InvariantCulture, "Unable to asynchronously call non-existent method {0}.", methodName));
 			}
 		}
 
@@ -102,7 +103,7 @@ namespace AlsaVia
 				methodInfo.ReturnType != endInvokeMethodInfo.ReturnType ||
 				asyncDelegate != begunAsyncDelegate)
 			{
-				throw new ArgumentException(string.Format(CultureInfos.DefaultCulture,
+				throw new ArgumentException(string.Format(CultureInfo.InvariantCulture,
 					"The IAsyncResult object supplied to End{0} was not returned from the corresponding Begin{0} method on this class.",
 					endInvokeMethodInfo.Name));
 			}
@@ -121,7 +122,7 @@ namespace AlsaVia
 			// throws even when two threads race.
 			if (Interlocked.Exchange(ref endCalled, 1) != 0)
 			{
-				throw new InvalidOperationException(string.Format(CultureInfos.DefaultCulture,
+				throw new InvalidOperationException(string.Format(CultureInfo.InvariantCulture,
 					"End{0} can only be called once for each asynchronous operation.", methodName));
 			}
 

@@ -1,5 +1,4 @@
 using System.IO;
-using AlsaVia.Connection;
 namespace AlsaVia.Net
 {
     /// <summary>
