@@ -15,15 +15,13 @@ using AlsaVia.IO;
 using AlsaVia.Mime;
 using AlsaVia.Mime.Headers;
 using AlsaVia.Mail;
-using AlsaVia.Text;
 using System.Net.Sockets;
 using System.Security.Authentication;
-using AlsaVia.Connection;
 using AlsaVia;
 
 namespace AlsaVia.Net
 {
-    public partial class Imap : AlsaVia.Net.ClientConnector, TlsSocketContainer, IDisposable
+    public partial class Imap
     {
         #region Methods
 
@@ -42,7 +40,7 @@ namespace AlsaVia.Net
         {
             // Wraps the single sequence number in a message set so that every flag change goes
             // through the set-based overload.
-            this.SetMessageFlags(ImapMessageSet.CreateFromSequenceNumber(sequenceNumber), action, flags, keywords);
+            this.SetMessageFlags(ImapMessageSet.FromSingle(sequenceNumber), action, flags, keywords);
         }
         /// <summary>
         /// Sets messages flags.
@@ -55,7 +53,7 @@ namespace AlsaVia.Net
         {
             // Same as the sequence-number overload, but the message is identified by its unique
             // id.
-            this.SetMessageFlags(ImapMessageSet.CreateFromUniqueId(uniqueId), action, flags, keywords);
+            this.SetMessageFlags(ImapMessageSet.FromSingle(uniqueId), action, flags, keywords);
         }
 
         #endregion
@@ -70,7 +68,7 @@ namespace AlsaVia.Net
         {
             // Deleting only adds the Deleted flag. It calls SetMessageFlagsCore directly with no
             // keywords, so the message stays in the folder until a purge.
-            this.SetMessageFlagsCore(ImapMessageSet.CreateFromSequenceNumber(sequenceNumber), ImapFlagAction.Add, ImapMessageFlags.Deleted, null);
+            this.SetMessageFlagsInternal(ImapMessageSet.FromSingle(sequenceNumber), ImapFlagAction.Add, ImapMessageFlags.Deleted, null);
         }
         /// <summary>
         /// Deletes a message.
@@ -78,7 +76,7 @@ namespace AlsaVia.Net
         /// <param name="uniqueId">Unique identifier of the message.</param>
         public void DeleteMessage(string uniqueId)
         {
-            this.SetMessageFlagsCore(ImapMessageSet.CreateFromUniqueId(uniqueId), ImapFlagAction.Add, ImapMessageFlags.Deleted, null);
+            this.SetMessageFlagsInternal(ImapMessageSet.FromSingle(uniqueId), ImapFlagAction.Add, ImapMessageFlags.Deleted, null);
         }
 
         #endregion
@@ -93,7 +91,7 @@ namespace AlsaVia.Net
         {
             // Undeleting removes the Deleted flag. This only helps before a purge has removed the
             // message.
-            this.SetMessageFlagsCore(ImapMessageSet.CreateFromSequenceNumber(sequenceNumber), ImapFlagAction.Remove, ImapMessageFlags.Deleted, null);
+            this.SetMessageFlagsInternal(ImapMessageSet.FromSingle(sequenceNumber), ImapFlagAction.Remove, ImapMessageFlags.Deleted, null);
         }
         /// <summary>
         /// Undeletes a message.
@@ -101,7 +99,7 @@ namespace AlsaVia.Net
         /// <param name="uniqueId">Unique identifier of the message.</param>
         public void UndeleteMessage(string uniqueId)
         {
-            this.SetMessageFlagsCore(ImapMessageSet.CreateFromUniqueId(uniqueId), ImapFlagAction.Remove, ImapMessageFlags.Deleted, null);
+            this.SetMessageFlagsInternal(ImapMessageSet.FromSingle(uniqueId), ImapFlagAction.Remove, ImapMessageFlags.Deleted, null);
         }
 
         #endregion
@@ -121,7 +119,7 @@ namespace AlsaVia.Net
         {
             // Builds a one-message set and delegates, so single-message and multi-message copies
             // share one code path.
-            return this.CopyMessage(ImapMessageSet.CreateFromSequenceNumber(sequenceNumber), destinationFolder);
+            return this.CopyMessage(ImapMessageSet.FromSingle(sequenceNumber), destinationFolder);
         }
         /// <summary>
         /// Copies message to the specific folder.
@@ -134,7 +132,7 @@ namespace AlsaVia.Net
         /// property and <see cref="M:AlsaVia.Net.Imap.SupportedExtensions"/> property.</remarks>
         public ImapCopyResult CopyMessage(string uniqueId, string destinationFolder)
         {
-            return this.CopyMessage(ImapMessageSet.CreateFromUniqueId(uniqueId), destinationFolder);
+            return this.CopyMessage(ImapMessageSet.FromSingle(uniqueId), destinationFolder);
         }
 
         #endregion
@@ -153,194 +151,86 @@ namespace AlsaVia.Net
             // Each case unpacks args by position. The order and types must match the object arrays
             // built by the matching Begin or Async method, or the casts throw
             // InvalidCastException.
-            switch ((AsyncMethod)method)
+            switch ((ImapCommand)method)
             {
-                case AsyncMethod.ExecuteCommand:
-                    return imap.ExecuteCommandCore((string)args[0], (object[])args[1]);
-                case AsyncMethod.Connect:
+                case ImapCommand.ExecuteCommand:
+                    return imap.SendCommandSafely((string)args[0], (object[])args[1]);
+                case ImapCommand.Connect:
                     // The port reaching this point has already been defaulted and range-checked,
-                    // so ConnectCore never sees zero.
-                    return imap.ConnectCore((string)args[0], (int)args[1], (TlsParameters)args[2], (ImapSecurity)args[3]);
-                case AsyncMethod.Disconnect:
-                    return imap.DisconnectCore();
-                case AsyncMethod.Secure:
-                    imap.SecureCore((TlsParameters)args[0]);
+                    // so ConnectSession (Connect's licence check, then ConnectCore) never sees zero.
+                    return imap.ConnectSession((string)args[0], (int)args[1], (TlsParameters)args[2], (SslMode)(ImapSecurity)args[3]);
+                case ImapCommand.Disconnect:
+                    return imap.Disconnect();
+                case ImapCommand.Secure:
+                    imap.SecureConnection((TlsParameters)args[0]);
                     return null;
-                case AsyncMethod.Login:
-                    imap.LoginCore((ImapAuthentication)args[0]);
+                case ImapCommand.LoginGssApi:
+                    imap.LoginInternal((GssApiProvider)args[0]);
                     return null;
-                case AsyncMethod.LoginGssApi:
-                    imap.LoginCore((GssApiProvider)args[0]);
-                    return null;
-                case AsyncMethod.LoginPassword:
+                case ImapCommand.LoginPassword:
                     // For token login args[0] is null and args[1] holds the token, because the
                     // token overloads reuse the password slot.
-                    imap.LoginCore((string)args[0], (string)args[1], (ImapAuthentication)args[2]);
+                    imap.LoginInternal((string)args[0], (string)args[1], (ImapAuthentication)args[2]);
                     return null;
-                case AsyncMethod.CheckForUpdates:
-                    return imap.CheckForUpdatesCore((int)args[0]);
-                case AsyncMethod.FolderExists:
-                    return imap.FolderExistsCore((string)args[0]);
-                case AsyncMethod.GetFolderList:
-                    return imap.GetFolderListCore((string)args[0], (ImapFolderListMode)args[1], (bool)args[2]);
-                case AsyncMethod.UnselectFolder:
-                    imap.UnselectFolderCore((bool)args[0]);
+                case ImapCommand.CheckForUpdates:
+                    return imap.CheckForUpdatesInternal((int)args[0]);
+                case ImapCommand.FolderExists:
+                    return imap.FolderExistsInternal((string)args[0]);
+                case ImapCommand.GetFolderList:
+                    return imap.GetFolderListInternal((string)args[0], (ImapFolderListMode)args[1], (bool)args[2]);
+                case ImapCommand.UnselectFolder:
+                    imap.UnselectFolderInternal((bool)args[0]);
                     return null;
-                case AsyncMethod.SelectFolder:
-                    imap.SelectFolderCore((string)args[0], (bool)args[1]);
+                case ImapCommand.SelectFolder:
+                    imap.SelectFolderInternal((string)args[0], (bool)args[1]);
                     return null;
-                case AsyncMethod.GetFolderInfo:
-                    return imap.GetFolderInfoCore((string)args[0]);
-                case AsyncMethod.Purge:
-                    imap.PurgeCore();
+                case ImapCommand.GetFolderInfo:
+                    return imap.GetFolderInfoInternal((string)args[0]);
+                case ImapCommand.Purge:
+                    imap.PurgeInternal(null);
                     return null;
-                case AsyncMethod.PurgeMessageSet:
-                    imap.PurgeCore((ImapMessageSet)args[0]);
+                case ImapCommand.PurgeMessageSet:
+                    imap.PurgeInternal((ImapMessageSet)args[0]);
                     return null;
-                case AsyncMethod.Search:
-                    return imap.SearchCore((ImapMessageSet)args[0], (ImapListFields)args[1], (ImapSearchParameter[])args[2]);
-                case AsyncMethod.SetMessageFlags:
-                    imap.SetMessageFlagsCore((ImapMessageSet)args[0], (ImapFlagAction)args[1], (ImapMessageFlags)args[2], (string[])args[3]);
+                case ImapCommand.Search:
+                    return imap.SearchInternal((ImapMessageSet)args[0], (ImapListFields)args[1], (ImapSearchParameter[])args[2]);
+                case ImapCommand.SetMessageFlags:
+                    imap.SetMessageFlagsInternal((ImapMessageSet)args[0], (ImapFlagAction)args[1], (ImapMessageFlags)args[2], (string[])args[3]);
                     return null;
-                case AsyncMethod.CopyMessage:
-                    return imap.CopyMessageCore((ImapMessageSet)args[0], (string)args[1]);
-                case AsyncMethod.StoreMimeMessage:
+                case ImapCommand.CopyMessage:
+                    return imap.CopyMessageInternal((ImapMessageSet)args[0], (string)args[1]);
+                case ImapCommand.StoreMimeMessage:
                     // The Store cases all overload StoreMessageCore. The cast types in each case
                     // select the overload, so the arity of each args array must stay as it is.
                     return imap.StoreMessageCore((string)args[0], (AlsaVia.Mime.MimeMessage)args[1], (ImapMessageFlags)args[2], (string[])args[3]);
-                case AsyncMethod.StoreMailMessage:
+                case ImapCommand.StoreMailMessage:
                     return imap.StoreMessageCore((string)args[0], (AlsaVia.Mail.MailMessage)args[1], (ImapMessageFlags)args[2], (string[])args[3]);
-                case AsyncMethod.StoreTextMessage:
+                case ImapCommand.StoreTextMessage:
                     return imap.StoreMessageCore((string)args[0], (string)args[1], (string)args[2], (string)args[3], (string)args[4], (ImapMessageFlags)args[5], (string[])args[6]);
-                case AsyncMethod.StoreStreamMessage:
+                case ImapCommand.StoreStreamMessage:
                     return imap.StoreMessageCore((string)args[0], (Stream)args[1], (ImapMessageFlags)args[2], (string[])args[3]);
-                case AsyncMethod.StoreStreamMessageWithDate:
-                    return imap.StoreMessageWithDateCore((string)args[0], (Stream)args[1], (ImapMessageFlags)args[2], (AlsaVia.Mime.Headers.MailDateTime)args[3], (string[])args[4]);
-                case AsyncMethod.StoreFileMessage:
+                case ImapCommand.StoreStreamMessageWithDate:
+                    return imap.StoreRawMessageCore((string)args[0], (Stream)args[1], (ImapMessageFlags)args[2], (AlsaVia.Mime.Headers.MailDateTime)args[3], (string[])args[4]);
+                case ImapCommand.StoreFileMessage:
                     return imap.StoreMessageCore((string)args[0], (string)args[1], (ImapMessageFlags)args[2], (string[])args[3]);
-                case AsyncMethod.SendCommand:
+                case ImapCommand.SendCommand:
                     imap.SendCommandCore((string)args[0], (object[])args[1]);
                     return null;
-                case AsyncMethod.ReadResponse:
+                case ImapCommand.ReadResponse:
                     return imap.ReadResponseCore();
-                case AsyncMethod.GetMessageRange:
-                    return imap.GetMessageCore((int)args[0], (Stream)args[1], (long)args[2], (int)args[3]);
-                case AsyncMethod.GetMessageRangeById:
-                    return imap.GetMessageCore((string)args[0], (Stream)args[1], (long)args[2], (int)args[3]);
-                case AsyncMethod.GetMessageFileRange:
-                    return imap.GetMessageCore((int)args[0], (string)args[1], (long)args[2], (int)args[3]);
-                case AsyncMethod.GetMessageFileRangeById:
-                    return imap.GetMessageCore((string)args[0], (string)args[1], (long)args[2], (int)args[3]);
-                case AsyncMethod.GetMessageFile:
-                    return imap.GetMessageCore((int)args[0], (string)args[1]);
-                case AsyncMethod.GetMessageFileById:
-                    return imap.GetMessageCore((string)args[0], (string)args[1]);
-                case AsyncMethod.GetMailMessage:
-                    return imap.GetMailMessageCore((int)args[0]);
-                case AsyncMethod.GetMailMessageById:
-                    return imap.GetMailMessageCore((string)args[0]);
-                case AsyncMethod.GetMimeMessage:
-                    return imap.GetMimeMessageCore((int)args[0]);
-                case AsyncMethod.GetMimeMessageById:
-                    return imap.GetMimeMessageCore((string)args[0]);
-                case AsyncMethod.GetMessageHeaders:
-                    return imap.GetMessageHeadersCore((int)args[0], (Stream)args[1]);
-                case AsyncMethod.GetMessageHeadersById:
-                    return imap.GetMessageHeadersCore((string)args[0], (Stream)args[1]);
-                case AsyncMethod.GetMessagePart:
-                    return imap.GetMessagePartCore((ImapMessageSet)args[0], (string)args[1], (Stream)args[2], (bool)args[3]);
-                case AsyncMethod.GetMessageList:
-                    return imap.GetMessageListCore((ImapMessageSet)args[0], (ImapListFields)args[1]);
-                case AsyncMethod.GetMessageInfo:
-                    return imap.GetMessageInfoCore((int)args[0], (ImapListFields)args[1]);
-                case AsyncMethod.GetMessageInfoById:
-                    return imap.GetMessageInfoCore((string)args[0], (ImapListFields)args[1]);
+                case ImapCommand.RequestCheckpoint:
+                    imap.RequestCheckpointInternal();
+                    return null;
+                case ImapCommand.DeleteMessage:
+                    imap.SetMessageFlagsInternal((ImapMessageSet)args[0], (ImapFlagAction)args[1], (ImapMessageFlags)args[2], null);
+                    return null;
                 default:
-                    // This is reached only if an AsyncMethod value is added without a matching
+                    // This is reached only if an ImapCommand value is added without a matching
                     // case here.
                     throw new InvalidOperationException("Invalid asynchronous method.");
             }
         }
 
-        // Starts an asynchronous method and exposes its completion as a task.
-        private static Task<TResult> StartTask<TResult, TInnerResult>(Imap client, AsyncMethod method, ResultConverter<TResult, TInnerResult> converter, object state, params object[] args)
-        {
-            // The caller's state becomes Task.AsyncState, so the task carries the same user state
-            // as the IAsyncResult path.
-            TaskCompletionSource<TResult> completion = new TaskCompletionSource<TResult>(state);
-            // This is computed once, before the operation starts, so it cannot change while the
-            // callback runs.
-            bool observeException = ShouldObserveException(client, method);
-
-            // The callback runs when the background operation finishes. It turns the outcome into
-            // exactly one terminal task state.
-            AsyncCallback callback = delegate(IAsyncResult asyncResult)
-            {
-                try
-                {
-                    Exception error;
-                    // Errors come back through the out parameter instead of being thrown, so they
-                    // can be sorted into cancellation and failure below.
-                    object result = EndMethodCore(asyncResult, client, null, out error, new Enum[] { method });
-
-                    if (error == null)
-                    {
-                        TResult value;
-                        // Without a converter, the raw result is cast straight to TResult. For
-                        // void operations that is null, cast to object.
-                        if (converter != null)
-                            value = converter((TInnerResult)result);
-                        else
-                            value = (TResult)result;
-
-                        // The TrySet* calls are used so that a second completion attempt is
-                        // ignored rather than throwing.
-                        completion.TrySetResult(value);
-                    }
-                    else if (error is OperationCanceledException)
-                    {
-                        // Cancellation is reported as a cancelled task, not as a faulted one, so
-                        // awaiting callers see TaskCanceledException.
-                        completion.TrySetCanceled();
-                    }
-                    else
-                    {
-                        completion.TrySetException(error);
-                    }
-                }
-                catch (OperationCanceledException)
-                {
-                    completion.TrySetCanceled();
-                }
-                catch (Exception ex)
-                {
-                    completion.TrySetException(ex);
-                }
-
-                if (observeException)
-                {
-                    // Reading Task.Exception marks a fault as observed. On .NET 4.0 an unobserved
-                    // task exception is otherwise rethrown on the finalizer thread and ends the
-                    // process.
-                    Exception observed = completion.Task.Exception;
-                }
-            };
-
-            // The task path passes true as the first argument, while the IAsyncResult Begin
-            // methods pass false.
-            BeginMethod(true, client, method, callback, state, args);
-
-            return completion.Task;
-        }
-
-        /// <summary>
-        /// This shortcut applies when the operation's result already has the task's type and needs
-        /// no conversion.
-        /// </summary>
-        private static Task<TResult> StartTask<TResult>(Imap client, AsyncMethod method, object state, params object[] args)
-        {
-            return StartTask<TResult, TResult>(client, method, null, state, args);
-        }
 
         #region Connect
 
@@ -431,7 +321,7 @@ namespace AlsaVia.Net
             if (serverPort < 1 || serverPort > 65535)
                 throw new ArgumentOutOfRangeException("serverPort", serverPort, "Port is out of range of valid values.");
 
-            return BeginMethod(false, this, AsyncMethod.Connect, callback, state, new object[] { serverName, serverPort, parameters, security });
+            return BeginOperation(false, this, ImapCommand.Connect, callback, state, new object[] { serverName, serverPort, parameters, security });
         }
 
         /// <summary>
@@ -461,7 +351,7 @@ namespace AlsaVia.Net
             if (serverPort < 1 || serverPort > 65535)
                 throw new ArgumentOutOfRangeException("serverPort", serverPort, "Port is out of range of valid values.");
 
-            return StartTask<string>(this, AsyncMethod.Connect, state, new object[] { serverName, serverPort, parameters, security });
+            return StartTask<string>(this, ImapCommand.Connect, state, new object[] { serverName, serverPort, parameters, security });
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
@@ -470,7 +360,7 @@ namespace AlsaVia.Net
         {
             // Only an IAsyncResult started as Connect is accepted here. The method name is passed
             // along for the error raised when it does not match.
-            return (string)EndMethod(asyncResult, this, methodName, new Enum[] { AsyncMethod.Connect });
+            return (string)EndOperation(asyncResult, this, methodName, new Enum[] { ImapCommand.Connect });
         }
 
         #endregion
@@ -479,7 +369,7 @@ namespace AlsaVia.Net
 
         internal IAsyncResult BeginDisconnect(AsyncCallback callback, object state)
         {
-            return BeginMethod(false, this, AsyncMethod.Disconnect, callback, state, new object[0]);
+            return BeginOperation(false, this, ImapCommand.Disconnect, callback, state, new object[0]);
         }
 
         /// <summary>
@@ -489,12 +379,12 @@ namespace AlsaVia.Net
         /// <returns>A task returning the server response.</returns>
         public Task<string> DisconnectAsync(object state = null)
         {
-            return StartTask<string>(this, AsyncMethod.Disconnect, state, new object[0]);
+            return StartTask<string>(this, ImapCommand.Disconnect, state, new object[0]);
         }
 
         internal string EndDisconnect(IAsyncResult asyncResult)
         {
-            return (string)EndMethod(asyncResult, this, "Disconnect", new Enum[] { AsyncMethod.Disconnect });
+            return (string)EndOperation(asyncResult, this, "Disconnect", new Enum[] { ImapCommand.Disconnect });
         }
 
         #endregion
@@ -505,13 +395,13 @@ namespace AlsaVia.Net
         [Browsable(false)]
         internal IAsyncResult BeginSecure(TlsParameters parameters, AsyncCallback callback, object state)
         {
-            return BeginMethod(false, this, AsyncMethod.Secure, callback, state, new object[] { parameters });
+            return BeginOperation(false, this, ImapCommand.Secure, callback, state, new object[] { parameters });
         }
 
         internal IAsyncResult BeginSecure(AsyncCallback callback, object state)
         {
             // Null parameters let SecureCore use its default TLS settings.
-            return BeginMethod(false, this, AsyncMethod.Secure, callback, state, new object[] { null });
+            return BeginOperation(false, this, ImapCommand.Secure, callback, state, new object[] { null });
         }
 
         /// <summary>
@@ -521,39 +411,24 @@ namespace AlsaVia.Net
         /// <returns>A task representing the operation.</returns>
         public Task SecureAsync(object state = null)
         {
-            return StartTask<object>(this, AsyncMethod.Secure, state, new object[] { null });
+            return StartTask<object>(this, ImapCommand.Secure, state, new object[] { null });
         }
 
         [Browsable(false)]
         [EditorBrowsable(EditorBrowsableState.Never)]
         internal void EndSecure(IAsyncResult asyncResult)
         {
-            EndMethod(asyncResult, this, "Secure", new Enum[] { AsyncMethod.Secure });
+            EndOperation(asyncResult, this, "Secure", new Enum[] { ImapCommand.Secure });
         }
 
         #endregion
 
         #region Login
 
-        internal IAsyncResult BeginLogin(ImapAuthentication method, AsyncCallback callback, object state)
-        {
-            return BeginMethod(false, this, AsyncMethod.Login, callback, state, new object[] { method });
-        }
-
-        /// <summary>
-        /// Authenticates the session asynchronously using the specified method.
-        /// </summary>
-        /// <param name="method">Authentication method.</param>
-        /// <param name="state">User state of the task.</param>
-        /// <returns>A task representing the operation.</returns>
-        public Task LoginAsync(ImapAuthentication method, object state = null)
-        {
-            return StartTask<object>(this, AsyncMethod.Login, state, new object[] { method });
-        }
 
         internal IAsyncResult BeginLogin(GssApiProvider provider, AsyncCallback callback, object state)
         {
-            return BeginMethod(false, this, AsyncMethod.LoginGssApi, callback, state, new object[] { provider });
+            return BeginOperation(false, this, ImapCommand.LoginGssApi, callback, state, new object[] { provider });
         }
 
         /// <summary>
@@ -564,7 +439,7 @@ namespace AlsaVia.Net
         /// <returns>A task representing the operation.</returns>
         public Task LoginAsync(GssApiProvider provider, object state = null)
         {
-            return StartTask<object>(this, AsyncMethod.LoginGssApi, state, new object[] { provider });
+            return StartTask<object>(this, ImapCommand.LoginGssApi, state, new object[] { provider });
         }
 
         internal IAsyncResult BeginLogin(string userName, string password, ImapAuthentication method, AsyncCallback callback, object state)
@@ -580,7 +455,7 @@ namespace AlsaVia.Net
             if (password.Trim().Length == 0)
                 throw new ArgumentException("String cannot have zero length.", "password");
 
-            return BeginMethod(false, this, AsyncMethod.LoginPassword, callback, state, new object[] { userName, password, method });
+            return BeginOperation(false, this, ImapCommand.LoginPassword, callback, state, new object[] { userName, password, method });
         }
 
         /// <summary>
@@ -602,7 +477,7 @@ namespace AlsaVia.Net
             if (password.Trim().Length == 0)
                 throw new ArgumentException("String cannot have zero length.", "password");
 
-            return StartTask<object>(this, AsyncMethod.LoginPassword, state, new object[] { userName, password, method });
+            return StartTask<object>(this, ImapCommand.LoginPassword, state, new object[] { userName, password, method });
         }
 
         internal IAsyncResult BeginLogin(string token, ImapAuthentication method, AsyncCallback callback, object state)
@@ -618,7 +493,7 @@ namespace AlsaVia.Net
 
             // A null user name in the first slot is what marks this as token login inside
             // LoginCore.
-            return BeginMethod(false, this, AsyncMethod.LoginPassword, callback, state, new object[] { null, token, method });
+            return BeginOperation(false, this, ImapCommand.LoginPassword, callback, state, new object[] { null, token, method });
         }
 
         /// <summary>
@@ -637,14 +512,14 @@ namespace AlsaVia.Net
             if (method != ImapAuthentication.OAuth20)
                 throw new ImapException(string.Format("Authentication method {0} is not token-based.", method), ImapExceptionStatus.OperationFailure);
 
-            return StartTask<object>(this, AsyncMethod.LoginPassword, state, new object[] { null, token, method });
+            return StartTask<object>(this, ImapCommand.LoginPassword, state, new object[] { null, token, method });
         }
 
         internal void EndLogin(IAsyncResult asyncResult)
         {
             // One End method serves all three login variants, so any of the three method kinds is
             // accepted.
-            EndMethod(asyncResult, this, "Login", new Enum[] { AsyncMethod.Login, AsyncMethod.LoginGssApi, AsyncMethod.LoginPassword });
+            EndOperation(asyncResult, this, "Login", new Enum[] { ImapCommand.Login, ImapCommand.LoginGssApi, ImapCommand.LoginPassword });
         }
 
         #endregion
@@ -657,7 +532,7 @@ namespace AlsaVia.Net
             if (duration < 1)
                 throw new ArgumentOutOfRangeException("duration", duration, "Argument is out of range of valid values.");
 
-            return BeginMethod(false, this, AsyncMethod.CheckForUpdates, callback, state, new object[] { duration });
+            return BeginOperation(false, this, ImapCommand.CheckForUpdates, callback, state, new object[] { duration });
         }
 
         /// <summary>
@@ -671,7 +546,7 @@ namespace AlsaVia.Net
             if (duration < 1)
                 throw new ArgumentOutOfRangeException("duration", duration, "Argument is out of range of valid values.");
 
-            return StartTask<bool>(this, AsyncMethod.CheckForUpdates, state, new object[] { duration });
+            return StartTask<bool>(this, ImapCommand.CheckForUpdates, state, new object[] { duration });
         }
 
         internal IAsyncResult BeginCheckForUpdates(AsyncCallback callback, object state)
@@ -691,7 +566,7 @@ namespace AlsaVia.Net
 
         internal bool EndCheckForUpdates(IAsyncResult asyncResult)
         {
-            return (bool)EndMethod(asyncResult, this, "CheckForUpdates", new Enum[] { AsyncMethod.CheckForUpdates });
+            return (bool)EndOperation(asyncResult, this, "CheckForUpdates", new Enum[] { ImapCommand.CheckForUpdates });
         }
 
         #endregion
@@ -702,10 +577,10 @@ namespace AlsaVia.Net
         {
             // A null folder is allowed through. A name containing any character of
             // FolderFilterArgs is refused, because it would be read as a list pattern.
-            if (folder != null && folder.IndexOfAny(FolderFilterArgs) >= 0)
+            if (folder != null && folder.IndexOfAny(WildcardChars) >= 0)
                 throw new ArgumentException("The specified folder ame contains special wildcard characters.", "folder");
 
-            return BeginMethod(false, this, AsyncMethod.FolderExists, callback, state, new object[] { folder });
+            return BeginOperation(false, this, ImapCommand.FolderExists, callback, state, new object[] { folder });
         }
 
         /// <summary>
@@ -716,15 +591,15 @@ namespace AlsaVia.Net
         /// <returns>A task returning a value indicating whether the folder exists.</returns>
         public Task<bool> FolderExistsAsync(string folder, object state = null)
         {
-            if (folder != null && folder.IndexOfAny(FolderFilterArgs) >= 0)
+            if (folder != null && folder.IndexOfAny(WildcardChars) >= 0)
                 throw new ArgumentException("The specified folder ame contains special wildcard characters.", "folder");
 
-            return StartTask<bool>(this, AsyncMethod.FolderExists, state, new object[] { folder });
+            return StartTask<bool>(this, ImapCommand.FolderExists, state, new object[] { folder });
         }
 
         internal bool EndFolderExists(IAsyncResult asyncResult)
         {
-            return (bool)EndMethod(asyncResult, this, "FolderExists", new Enum[] { AsyncMethod.FolderExists });
+            return (bool)EndOperation(asyncResult, this, "FolderExists", new Enum[] { ImapCommand.FolderExists });
         }
 
         #endregion
@@ -733,7 +608,7 @@ namespace AlsaVia.Net
 
         internal IAsyncResult BeginGetFolderList(string folder, ImapFolderListMode mode, bool recursive, AsyncCallback callback, object state)
         {
-            return BeginMethod(false, this, AsyncMethod.GetFolderList, callback, state, new object[] { folder, mode, recursive });
+            return BeginOperation(false, this, ImapCommand.GetFolderList, callback, state, new object[] { folder, mode, recursive });
         }
 
         /// <summary>
@@ -746,12 +621,12 @@ namespace AlsaVia.Net
         /// <returns>A task returning the folder collection.</returns>
         public Task<ImapFolderCollection> GetFolderListAsync(string folder, ImapFolderListMode mode, bool recursive, object state = null)
         {
-            return StartTask<ImapFolderCollection>(this, AsyncMethod.GetFolderList, state, new object[] { folder, mode, recursive });
+            return StartTask<ImapFolderCollection>(this, ImapCommand.GetFolderList, state, new object[] { folder, mode, recursive });
         }
 
         internal ImapFolderCollection EndGetFolderList(IAsyncResult asyncResult)
         {
-            return (ImapFolderCollection)EndMethod(asyncResult, this, "GetFolderList", new Enum[] { AsyncMethod.GetFolderList });
+            return (ImapFolderCollection)EndOperation(asyncResult, this, "GetFolderList", new Enum[] { ImapCommand.GetFolderList });
         }
 
         #endregion
@@ -760,7 +635,7 @@ namespace AlsaVia.Net
 
         internal IAsyncResult BeginUnselectFolder(bool purge, AsyncCallback callback, object state)
         {
-            return BeginMethod(false, this, AsyncMethod.UnselectFolder, callback, state, new object[] { purge });
+            return BeginOperation(false, this, ImapCommand.UnselectFolder, callback, state, new object[] { purge });
         }
 
         #endregion
@@ -772,24 +647,6 @@ namespace AlsaVia.Net
         #region Properties
 
         /// <summary>
-        /// Gets information about containing IMAP folder.
-        /// </summary>
-        /// <returns>A structure that contains information about current IMAP folder.</returns>
-        public ImapFolder CurrentFolder
-        {
-            [DebuggerStepThrough]
-            get
-            {
-                // This read goes through EnsureNotBusy under lockObject, unlike State or
-                // Connected, which read their fields without a check.
-                lock (this.lockObject)
-                {
-                    this.EnsureNotBusy();
-
-                    return this.currentFolder;
-                }
-            }
-        }
 
         /// <summary>
         /// Gets or sets value indicating proxy settings.
@@ -797,17 +654,17 @@ namespace AlsaVia.Net
         /// <exception cref="T:System.ArgumentNullException"><paramref name="value"/> is null.</exception>
         /// <exception cref="T:System.InvalidOperationException">An asynchronous operation has not ended yet,
         /// or client is still attached to the server which prevents you from changing this property value.</exception>
-        public Proxy Proxy
+        public NetProxy Proxy
         {
             [DebuggerStepThrough]
             get
             {
-                // The default Proxy is created lazily under the lock. If SetSocketFactory
-                // installed a factory that is not a Proxy, the "as" cast makes this getter return
+                // The default NetProxy is created lazily under the lock. If SetSocketFactory
+                // installed a factory that is not a NetProxy, the "as" cast makes this getter return
                 // null.
-                lock (this.lockObject)
-                    return (this.factory == null) ?
-                        (this.factory = new Proxy()) as Proxy : this.factory as Proxy;
+                lock (this.syncRoot)
+                    return (this.socketFactory == null) ?
+                        (this.socketFactory = new NetProxy()) as NetProxy : this.socketFactory as NetProxy;
             }
             set
             {
@@ -816,9 +673,9 @@ namespace AlsaVia.Net
 
                 // Setters follow the order CheckChange, assign, OnMethodCompleted. Keep that
                 // sequence when adding settable properties.
-                this.CheckChange();
-                this.factory = value;
-                this.OnMethodCompleted();
+                this.LockOperation();
+                this.socketFactory = value;
+                this.UnlockOperation();
             }
         }
 
@@ -830,34 +687,13 @@ namespace AlsaVia.Net
         /// or client is still attached to the server which prevents you from changing this property value.</exception>
         public void SetSocketFactory(ISocketFactory factory)
         {
-            this.CheckChange();
-            // Null is accepted here. The Proxy getter then creates a fresh Proxy on its next read.
-            this.factory = factory;
-            this.OnMethodCompleted();
+            this.LockOperation();
+            // Null is accepted here. The Proxy getter then creates a fresh NetProxy on its next read.
+            this.socketFactory = factory;
+            this.UnlockOperation();
         }
 
         /// <summary>
-        /// Gets or sets character encoding used while sending/receiving data.
-        /// </summary>
-        /// <exception cref="T:System.ArgumentNullException"><paramref name="value"/> is null.</exception>
-        /// <exception cref="T:System.InvalidOperationException">An asynchronous operation has not ended yet,
-        /// or client is still attached to the server which prevents you from changing this property value.</exception>
-        public Encoding Encoding
-        {
-            get
-            {
-                return this.encoding;
-            }
-            set
-            {
-                if (value == null)
-                    throw new ArgumentNullException("value");
-
-                this.CheckChange();
-                this.encoding = value;
-                this.OnMethodCompleted();
-            }
-        }
 
         /// <summary>
         /// Obsolete. Use <see cref="M:AlsaVia.Net.Imap.Settings"/> property instead.
@@ -872,46 +708,30 @@ namespace AlsaVia.Net
             }
             set
             {
-                // Assigning Settings increments Version. Once Version exceeds 1, the old Options
+                // Assigning Settings increments usageCount. Once it exceeds 1, the old Options
                 // setter refuses to run, so the two APIs are not mixed.
-                if (this.settings.Version > 1)
+                if (this.settings.usageCount > 1)
                     throw new InvalidOperationException("Invalid call of old API. Use the Settings properties instead.");
 
-                this.CheckChange();
+                this.LockOperation();
 
                 this.settings.SetOptions(value);
 
-                this.OnMethodCompleted();
+                this.UnlockOperation();
             }
         }
         /// <summary>
-        /// Gets or sets value indicating client configuration parameters.
-        /// </summary>
-        /// <exception cref="T:System.ArgumentNullException"><paramref name="value"/> is null.</exception>
-        public ImapSettings Settings
+
+        /// <summary>
+
+        // What 017's base (ClientConnector, built nowhere) checked before the reads below: no
+        // operation runs and the client is connected (the exceptions their documentation names).
+        private void EnsureNotBusy()
         {
-            [DebuggerStepThrough]
-            get
-            {
-                return this.settings;
-            }
-            set
-            {
-                if (value == null)
-                    throw new ArgumentNullException("value", "Value cannot be null.");
-
-                // The assigned object itself is stored and its Version is bumped, so the caller's
-                // instance is changed too. No CheckChange is done here.
-                this.settings = value;
-                this.settings.Version++;
-            }
+            if (this.isBusy)
+                throw new ImapException("Another operation is pending.", ImapExceptionStatus.Pending);
+            this.EnsureConnected();
         }
-
-        /// <summary>
-        /// The explicit interface member hands the TLS layer the same settings object that the
-        /// Settings property exposes.
-        /// </summary>
-        SslSettings TlsSocketContainer.TlsSettings { get { return this.Settings; } }
 
         /// <summary>
         /// Gets IMAP extensions available on server.
@@ -923,11 +743,11 @@ namespace AlsaVia.Net
             [DebuggerStepThrough]
             get
             {
-                lock (this.lockObject)
+                lock (this.syncRoot)
                 {
                     this.EnsureNotBusy();
 
-                    return this.availableExtensions;
+                    return this.serverExtensions;
                 }
             }
         }
@@ -945,11 +765,11 @@ namespace AlsaVia.Net
             }
             set
             {
-                this.CheckChange();
+                this.LockOperation();
 
                 this.enabledExtensions = value;
 
-                this.OnMethodCompleted();
+                this.UnlockOperation();
             }
         }
 
@@ -959,13 +779,13 @@ namespace AlsaVia.Net
         /// <exception cref="T:System.InvalidOperationException">Client is disconnected.</exception>
         public ImapAuthentication[] GetSupportedAuthenticationMethods()
         {
-            lock (this.lockObject)
+            lock (this.syncRoot)
             {
                 this.EnsureNotBusy();
 
                 // The stored array itself is returned, not a copy, so callers can see and change
                 // the client's own list.
-                return this.authenticationMethods;
+                return this.supportedAuthentications;
             }
         }
 
@@ -978,11 +798,11 @@ namespace AlsaVia.Net
             [DebuggerStepThrough]
             get
             {
-                lock (this.lockObject)
+                lock (this.syncRoot)
                 {
                     this.EnsureNotBusy();
 
-                    return this.isSecured;
+                    return this.isTlsActive;
                 }
             }
         }
@@ -999,51 +819,18 @@ namespace AlsaVia.Net
             [DebuggerStepThrough]
             get
             {
-                lock (this.lockObject)
+                lock (this.syncRoot)
                 {
                     this.EnsureNotBusy();
 
-                    // This comes from the connector. Per the summary above, it is null when the
+                    // This comes from the connection. Per the summary above, it is null when the
                     // connection is not encrypted.
-                    return this.connector.TlsSocket;
+                    return this.connection.SecureSocket;
                 }
             }
         }
 
         /// <summary>
-        /// Gets or sets socket timeout in milliseconds. Minimum value is 1000. This timeout is used
-        /// in commands that block thread, i.e. wait for response until this timeout elapses. -1 means indefinite socket timeout.
-        /// </summary>
-        /// <exception cref="T:System.ArgumentOutOfRangeException">Argument is out of range of valid values.</exception>
-        /// <exception cref="T:System.InvalidOperationException">An asynchronous operation has not ended yet,
-        /// or client is still attached to the server which prevents you from changing this property value.</exception>
-        public int Timeout
-        {
-            get
-            {
-                return this.timeout;
-            }
-            set
-            {
-                // Values below -1 throw. For example, -1 and 0 become -1 (no limit), 500 becomes
-                // 1000, and 5000 stays 5000.
-                if (value < -1)
-                    throw new ArgumentOutOfRangeException("value", value, "Timeout is out of range of valid values.");
-
-                // Clamping happens before CheckChange. A value outside the range therefore throws
-                // before any change check takes place.
-                if (value < 1)
-                    value = -1;
-                else if (value < 1000)
-                    value = 1000;
-
-                this.CheckChange();
-
-                this.timeout = value;
-
-                this.OnMethodCompleted();
-            }
-        }
 
         /// <summary>
         /// Gets or sets value indicating duration before abort timeout occurs when thread executing asynchronous request is aborted.
@@ -1063,11 +850,11 @@ namespace AlsaVia.Net
                 if (value < 1000)
                     value = 1000;
 
-                this.CheckChange();
+                this.LockOperation();
 
                 this.abortTimeout = value;
 
-                this.OnMethodCompleted();
+                this.UnlockOperation();
             }
         }
 
@@ -1093,11 +880,11 @@ namespace AlsaVia.Net
             [DebuggerStepThrough]
             get
             {
-                lock (this.lockObject)
+                lock (this.syncRoot)
                 {
                     this.EnsureNotBusy();
 
-                    return this.connector.LocalEndPoint;
+                    return this.connection.LocalEndPoint;
                 }
             }
         }
@@ -1110,11 +897,11 @@ namespace AlsaVia.Net
             [DebuggerStepThrough]
             get
             {
-                lock (this.lockObject)
+                lock (this.syncRoot)
                 {
                     this.EnsureNotBusy();
 
-                    return this.connector.RemoteEndPoint;
+                    return this.connection.RemoteEndPoint;
                 }
             }
         }
@@ -1122,23 +909,23 @@ namespace AlsaVia.Net
         /// <summary>
         /// Gets a value indicating whether client is connected to the server.
         /// </summary>
-        public override bool Connected
+        public bool Connected
         {
             [DebuggerStepThrough]
             get
             {
                 // This is read without EnsureNotBusy, so it is usable during a background
                 // operation.
-                return this.connected;
+                return this.isConnected;
             }
         }
         /// <summary>
         /// Gets a value indicating whether current session is authenticated to the server.
         /// </summary>
-        public override bool Authenticated
+        public bool Authenticated
         {
             [DebuggerStepThrough]
-            get { return this.authenticated; }
+            get { return this.isAuthenticated; }
         }
         /// <summary>
         /// Gets a value indicating whether server denies access to the cleartext authentication unless connection is secured.
@@ -1149,7 +936,7 @@ namespace AlsaVia.Net
             [DebuggerStepThrough]
             get
             {
-                return this.cleartextAuthenticationDenied;
+                return this.loginDisabled;
             }
         }
         /// <summary>
@@ -1169,7 +956,7 @@ namespace AlsaVia.Net
             get
             {
                 // This is the assembly version, shared by all instances.
-                return Assembly.Version;
+                return PathUtilities.GetTypeVersion(typeof(Imap));
             }
         }
 

@@ -7,11 +7,11 @@ using AlsaVia.Mail;
 
 namespace AlsaVia.Net
 {
-	public partial class Imap : ClientConnector
+	public partial class Imap
 	{
 		public Task UnselectFolderAsync(bool purgeDeleted, object state = null)
 		{
-			return CreateTask<object>(this, Operation.UnselectFolder, state, new object[] { purgeDeleted });
+			return StartTask<object>(this, ImapCommand.UnselectFolder, state, new object[] { purgeDeleted });
 		}
 
 		internal IAsyncResult BeginUnselectFolder(AsyncCallback callback, object state)
@@ -31,7 +31,7 @@ namespace AlsaVia.Net
 		{
 			// The Enum list must name the operation the Begin call started, or the result is not
 			// accepted.
-			EndOperation(asyncResult, this, "UnselectFolder", new Enum[] { Operation.UnselectFolder });
+			EndOperation(asyncResult, this, "UnselectFolder", new Enum[] { ImapCommand.UnselectFolder });
 		}
 
 		internal IAsyncResult BeginSelectFolder(string folder, bool readOnly, AsyncCallback callback, object state)
@@ -41,7 +41,7 @@ namespace AlsaVia.Net
 			if(folder == null)
 				throw new ArgumentNullException("folder");
 
-			return BeginOperation(false, this, Operation.SelectFolder, callback, state, new object[] { folder, readOnly });
+			return BeginOperation(false, this, ImapCommand.SelectFolder, callback, state, new object[] { folder, readOnly });
 		}
 
 		public Task SelectFolderAsync(string folder, bool readOnly, object state = null)
@@ -50,12 +50,12 @@ namespace AlsaVia.Net
 			if(folder == null)
 				throw new ArgumentNullException("folder");
 		
-			return CreateTask<object>(this, Operation.SelectFolder, state, new object[] { folder, readOnly });
+			return StartTask<object>(this, ImapCommand.SelectFolder, state, new object[] { folder, readOnly });
 		}
 
 		internal void EndSelectFolder(IAsyncResult asyncResult)
 		{
-			EndOperation(asyncResult, this, "SelectFolder", new Enum[] { Operation.SelectFolder });
+			EndOperation(asyncResult, this, "SelectFolder", new Enum[] { ImapCommand.SelectFolder });
 		}
 
 		internal IAsyncResult BeginCreateFolder(string folder, AsyncCallback callback, object state)
@@ -68,7 +68,7 @@ namespace AlsaVia.Net
 
 			// The name is quoted before it is handed to the generic command, so a name with spaces
 			// reaches the server as a single argument.
-			return BeginOperation(false, this, Operation.Command, callback, state, new object[] { "CREATE", new object[] { Utility.QuoteString(folder) } });
+			return BeginOperation(false, this, ImapCommand.ExecuteCommand, callback, state, new object[] { "CREATE", new object[] { ImapHelpers.EncodeMailboxName(folder) } });
 		}
 	
 		public Task CreateFolderAsync(string folder, object state = null)
@@ -79,14 +79,14 @@ namespace AlsaVia.Net
 			if(folder.Length == 0)
 				throw new ArgumentException("String cannot have zero length.", "folder");
 
-			return CreateTask<object>(this, Operation.Command, state, new object[] { "CREATE", new object[] { Utility.QuoteString(folder) } });
+			return StartTask<object>(this, ImapCommand.ExecuteCommand, state, new object[] { "CREATE", new object[] { ImapHelpers.EncodeMailboxName(folder) } });
 		}
 
 		internal void EndCreateFolder(IAsyncResult asyncResult)
 		{
-			// Create, delete, rename and the subscribe calls all run as Operation.Command, so each
+			// Create, delete, rename and the subscribe calls all run as ImapCommand.ExecuteCommand, so each
 			// End method accepts that one value.
-			EndOperation(asyncResult, this, "CreateFolder", new Enum[] { Operation.Command });
+			EndOperation(asyncResult, this, "CreateFolder", new Enum[] { ImapCommand.ExecuteCommand });
 		}
 
 		internal IAsyncResult BeginDeleteFolder(string folder, AsyncCallback callback, object state)
@@ -97,7 +97,7 @@ namespace AlsaVia.Net
 			if(folder.Length == 0)
 				throw new ArgumentException("String cannot have zero length.", "folder");
 
-			return BeginOperation(false, this, Operation.Command, callback, state, new object[] { "DELETE", new object[] { Utility.QuoteString(folder) } });
+			return BeginOperation(false, this, ImapCommand.ExecuteCommand, callback, state, new object[] { "DELETE", new object[] { ImapHelpers.EncodeMailboxName(folder) } });
 		}
 
 		public Task DeleteFolderAsync(string folder, object state = null)
@@ -108,12 +108,12 @@ namespace AlsaVia.Net
 			if(folder.Length == 0)
 				throw new ArgumentException("String cannot have zero length.", "folder");
 
-			return CreateTask<object>(this, Operation.Command, state, new object[] { "DELETE", new object[] { Utility.QuoteString(folder) } });
+			return StartTask<object>(this, ImapCommand.ExecuteCommand, state, new object[] { "DELETE", new object[] { ImapHelpers.EncodeMailboxName(folder) } });
 		}
 
 		internal void EndDeleteFolder(IAsyncResult asyncResult)
 		{
-			EndOperation(asyncResult, this, "DeleteFolder", new Enum[] { Operation.Command });
+			EndOperation(asyncResult, this, "DeleteFolder", new Enum[] { ImapCommand.ExecuteCommand });
 		}
 
 		internal IAsyncResult BeginRenameFolder(string folder, string newFolderName, AsyncCallback callback, object state)
@@ -132,7 +132,7 @@ namespace AlsaVia.Net
 
 			// Both names are quoted so either may contain spaces; the old name goes first, then
 			// the new one.
-			return BeginOperation(false, this, Operation.Command, callback, state, new object[] { "RENAME", new object[] { Utility.QuoteString(folder), Utility.QuoteString(newFolderName) } });
+			return BeginOperation(false, this, ImapCommand.ExecuteCommand, callback, state, new object[] { "RENAME", new object[] { ImapHelpers.EncodeMailboxName(folder), ImapHelpers.EncodeMailboxName(newFolderName) } });
 		}
     
 		public Task RenameFolderAsync(string folder, string newFolderName, object state = null)
@@ -151,12 +151,12 @@ namespace AlsaVia.Net
 
 
 			// The old name comes first in the argument list, then the new one, each quoted.
-			return CreateTask<object>(this, Operation.Command, state, new object[] { "RENAME", new object[] { Utility.QuoteString(folder), Utility.QuoteString(newFolderName) } });
+			return StartTask<object>(this, ImapCommand.ExecuteCommand, state, new object[] { "RENAME", new object[] { ImapHelpers.EncodeMailboxName(folder), ImapHelpers.EncodeMailboxName(newFolderName) } });
 		}
 
 		internal void EndRenameFolder(IAsyncResult asyncResult)
 		{
-			EndOperation(asyncResult, this, "RenameFolder", new Enum[] { Operation.Command });
+			EndOperation(asyncResult, this, "RenameFolder", new Enum[] { ImapCommand.ExecuteCommand });
 		}
 
 		internal IAsyncResult BeginSubscribe(string folder, AsyncCallback callback, object state)
@@ -167,7 +167,7 @@ namespace AlsaVia.Net
 			if(folder.Length == 0)
 				throw new ArgumentException("String cannot have zero length.", "folder");
 
-			return BeginOperation(false, this, Operation.Command, callback, state, new object[] { "SUBSCRIBE", new object[] { Utility.QuoteString(folder) } });
+			return BeginOperation(false, this, ImapCommand.ExecuteCommand, callback, state, new object[] { "SUBSCRIBE", new object[] { ImapHelpers.EncodeMailboxName(folder) } });
 		}
 
 		public Task SubscribeAsync(string folder, object state = null)
@@ -178,12 +178,12 @@ namespace AlsaVia.Net
 			if(folder.Length == 0)
 				throw new ArgumentException("String cannot have zero length.", "folder");
 
-			return CreateTask<object>(this, Operation.Command, state, new object[] { "SUBSCRIBE", new object[] { Utility.QuoteString(folder) } });
+			return StartTask<object>(this, ImapCommand.ExecuteCommand, state, new object[] { "SUBSCRIBE", new object[] { ImapHelpers.EncodeMailboxName(folder) } });
 		}
 
 		internal void EndSubscribe(IAsyncResult asyncResult)
 		{
-			EndOperation(asyncResult, this, "Subscribe", new Enum[] { Operation.Command });
+			EndOperation(asyncResult, this, "Subscribe", new Enum[] { ImapCommand.ExecuteCommand });
 		}
 
 		internal IAsyncResult BeginUnsubscribe(string folder, AsyncCallback callback, object state)
@@ -194,7 +194,7 @@ namespace AlsaVia.Net
 			if(folder.Length == 0)
 				throw new ArgumentException("String cannot have zero length.", "folder");
 
-			return BeginOperation(false, this, Operation.Command, callback, state, new object[] { "UNSUBSCRIBE", new object[] { Utility.QuoteString(folder) } });
+			return BeginOperation(false, this, ImapCommand.ExecuteCommand, callback, state, new object[] { "UNSUBSCRIBE", new object[] { ImapHelpers.EncodeMailboxName(folder) } });
 		}
 
 		public Task UnsubscribeAsync(string folder, object state = null)
@@ -205,12 +205,12 @@ namespace AlsaVia.Net
 			if(folder.Length == 0)
 				throw new ArgumentException("String cannot have zero length.", "folder");
 
-			return CreateTask<object>(this, Operation.Command, state, new object[] { "UNSUBSCRIBE", new object[] { Utility.QuoteString(folder) } });
+			return StartTask<object>(this, ImapCommand.ExecuteCommand, state, new object[] { "UNSUBSCRIBE", new object[] { ImapHelpers.EncodeMailboxName(folder) } });
 		}
 
 		internal void EndUnsubscribe(IAsyncResult asyncResult)
 		{
-			EndOperation(asyncResult, this, "Unsubscribe", new Enum[] { Operation.Command });
+			EndOperation(asyncResult, this, "Unsubscribe", new Enum[] { ImapCommand.ExecuteCommand });
 		}
 
 		internal IAsyncResult BeginGetFolderInfo(string folder, AsyncCallback callback, object state)
@@ -223,7 +223,7 @@ namespace AlsaVia.Net
 
 			// The name is passed unquoted here, unlike the generic commands above, since
 			// GetFolderInfo is its own operation.
-			return BeginOperation(false, this, Operation.GetFolderInfo, callback, state, new object[] { folder });
+			return BeginOperation(false, this, ImapCommand.GetFolderInfo, callback, state, new object[] { folder });
 		}
 
 		public Task<ImapFolder> GetFolderInfoAsync(string folder, object state = null)
@@ -234,30 +234,30 @@ namespace AlsaVia.Net
 			if(folder.Length == 0)
 				throw new ArgumentException("String cannot have zero length.", "folder");
 
-			return CreateTask<ImapFolder>(this, Operation.GetFolderInfo, state, new object[] { folder });
+			return StartTask<ImapFolder>(this, ImapCommand.GetFolderInfo, state, new object[] { folder });
 		}
 
 		internal ImapFolder EndGetFolderInfo(IAsyncResult asyncResult)
 		{
 			// The result of GetFolderInfo is cast to ImapFolder; the End call must match a
 			// GetFolderInfo start.
-			return (ImapFolder)EndOperation(asyncResult, this, "GetFolderInfo", new Enum[] { Operation.GetFolderInfo });
+			return (ImapFolder)EndOperation(asyncResult, this, "GetFolderInfo", new Enum[] { ImapCommand.GetFolderInfo });
 		}
 
 		internal IAsyncResult BeginRequestCheckpoint(AsyncCallback callback, object state)
 		{
 			// Checkpoint takes no arguments, so an empty array is passed rather than null.
-			return BeginOperation(false, this, Operation.RequestCheckpoint, callback, state, new object[0]);
+			return BeginOperation(false, this, ImapCommand.RequestCheckpoint, callback, state, new object[0]);
 		}
 	
 		public Task RequestCheckpointAsync(object state = null)
 		{
-			return CreateTask<object>(this, Operation.RequestCheckpoint, state, new object[0]);
+			return StartTask<object>(this, ImapCommand.RequestCheckpoint, state, new object[0]);
 		}
 
 		internal void EndRequestCheckpoint(IAsyncResult asyncResult)
 		{
-			EndOperation(asyncResult, this, "RequestCheckpoint", new Enum[] { Operation.RequestCheckpoint });
+			EndOperation(asyncResult, this, "RequestCheckpoint", new Enum[] { ImapCommand.RequestCheckpoint });
 		}
 
 		internal IAsyncResult BeginPurge(ImapMessageSet messageSet, AsyncCallback callback, object state)
@@ -265,31 +265,31 @@ namespace AlsaVia.Net
 			// A null set and a read-only set pass through unchecked; any other set must be built
 			// from unique IDs, since sequence numbers would make the purge hit messages by
 			// position.
-			if(messageSet != null && !messageSet.ReadOnly && !messageSet.IsUniqueIdSet)
+			if(messageSet != null && !messageSet.IsAll && !messageSet.IsUniqueIdSet)
 				throw new ArgumentException("Purge method only accepts message sets based on unique IDs.", "messageSet");
 
 			// A non-null, non-read-only set can only be honoured when both masks include UidPlus;
 			// a null or read-only set skips this check and goes straight to the request.
-			if(messageSet != null && !messageSet.ReadOnly && (___ddD9C & ___ddJ8C & ImapExtensions.UidPlus) == 0)
+			if(messageSet != null && !messageSet.IsAll && (serverExtensions & enabledExtensions & ImapExtensions.UniqueIdPlus) == 0)
 				throw new InvalidOperationException("Purge method can only accept message sets on servers that support the UIDPLUS extension.");
 
-			return BeginOperation(false, this, Operation.Purge, callback, state, new object[] { messageSet });
+			return BeginOperation(false, this, ImapCommand.PurgeMessageSet, callback, state, new object[] { messageSet });
 		}
 
 		public Task PurgeAsync(ImapMessageSet messageSet, object state = null)
 		{
 			// Same rule as the Begin form: null and read-only sets are accepted, any other set
 			// must be based on unique IDs.
-			if(messageSet != null && !messageSet.ReadOnly && !messageSet.IsUniqueIdSet)
+			if(messageSet != null && !messageSet.IsAll && !messageSet.IsUniqueIdSet)
 				throw new ArgumentException("Purge method only accepts message sets based on unique IDs.", "messageSet");
 
 			// Both extension masks must contain UidPlus for a caller-supplied set; the check runs
 			// before the task is created, so the caller gets the exception synchronously rather
 			// than from a faulted task.
-			if(messageSet != null && !messageSet.ReadOnly && (___ddD9C & ___ddJ8C & ImapExtensions.UidPlus) == 0)
+			if(messageSet != null && !messageSet.IsAll && (serverExtensions & enabledExtensions & ImapExtensions.UniqueIdPlus) == 0)
 				throw new InvalidOperationException("Purge method can only accept message sets on servers that support the UIDPLUS extension.");
 
-			return CreateTask<object>(this, Operation.Purge, state, new object[] { messageSet });
+			return StartTask<object>(this, ImapCommand.PurgeMessageSet, state, new object[] { messageSet });
 		}
 
 		internal IAsyncResult BeginPurge(AsyncCallback callback, object state)
@@ -308,7 +308,7 @@ namespace AlsaVia.Net
 
 		internal void EndPurge(IAsyncResult asyncResult)
 		{
-			EndOperation(asyncResult, this, "Purge", new Enum[] { Operation.Purge });
+			EndOperation(asyncResult, this, "Purge", new Enum[] { ImapCommand.PurgeMessageSet });
 		}
 
 		internal IAsyncResult BeginSearch(ImapMessageSet messageSet, ImapListFields fields, ImapSearchParameter[] parameters, AsyncCallback callback, object state)
@@ -326,7 +326,7 @@ namespace AlsaVia.Net
 			if(fields == ImapListFields.None)
 				throw new ArgumentException("No fields specified.", "fields");
 
-			return BeginOperation(false, this, Operation.Search, callback, state, new object[] { messageSet, fields, parameters });
+			return BeginOperation(false, this, ImapCommand.Search, callback, state, new object[] { messageSet, fields, parameters });
 		}
 
 		public Task<ImapMessageCollection> SearchAsync(ImapMessageSet messageSet, ImapListFields fields, ImapSearchParameter[] parameters, object state = null)
@@ -340,7 +340,7 @@ namespace AlsaVia.Net
 			if(fields == ImapListFields.None)
 				throw new ArgumentException("No fields specified.", "fields");
 
-			return CreateTask<ImapMessageCollection>(this, Operation.Search, state, new object[] { messageSet, fields, parameters });
+			return StartTask<ImapMessageCollection>(this, ImapCommand.Search, state, new object[] { messageSet, fields, parameters });
 		}
 
 		internal IAsyncResult BeginSearch(ImapListFields fields, ImapSearchParameter[] parameters, AsyncCallback callback, object state)
@@ -359,7 +359,7 @@ namespace AlsaVia.Net
 
 		internal ImapMessageCollection EndSearch(IAsyncResult asyncResult)
 		{
-			return (ImapMessageCollection)EndOperation(asyncResult, this, "Search", new Enum[] { Operation.Search });
+			return (ImapMessageCollection)EndOperation(asyncResult, this, "Search", new Enum[] { ImapCommand.Search });
 		}
 
 		internal IAsyncResult BeginSetMessageFlags(ImapMessageSet messageSet, ImapFlagAction action, ImapMessageFlags flags, string[] keywords, AsyncCallback callback, object state)
@@ -374,9 +374,9 @@ namespace AlsaVia.Net
 
 			// Runs after the flag check, so a call with both a bad flag and bad keywords reports
 			// the flag first.
-			Utility.CheckKeywords(keywords);
+			ImapHelpers.ValidateKeywords(keywords);
 
-			return BeginOperation(false, this, Operation.SetMessageFlags, callback, state, new object[] { messageSet, action, flags, keywords });
+			return BeginOperation(false, this, ImapCommand.SetMessageFlags, callback, state, new object[] { messageSet, action, flags, keywords });
 		}
 
 		public Task SetMessageFlagsAsync(ImapMessageSet messageSet, ImapFlagAction action, ImapMessageFlags flags, string[] keywords, object state = null)
@@ -388,9 +388,9 @@ namespace AlsaVia.Net
 			if((flags & ImapMessageFlags.Recent) != 0)
 				throw new ArgumentException(@"The 'Recent' flag cannot be set by the client, it is assigned and cleared automatically by the server.", "flags");
 			
-			Utility.CheckKeywords(keywords);
+			ImapHelpers.ValidateKeywords(keywords);
 		
-			return CreateTask<object>(this, Operation.SetMessageFlags, state, new object[] { messageSet, action, flags, keywords });
+			return StartTask<object>(this, ImapCommand.SetMessageFlags, state, new object[] { messageSet, action, flags, keywords });
 		}
 
 		internal IAsyncResult BeginSetMessageFlags(ImapMessageSet messageSet, ImapFlagAction action, ImapMessageFlags flags, AsyncCallback callback, object state)
@@ -403,39 +403,39 @@ namespace AlsaVia.Net
 		{
 			// The sequence number is turned into a set here; the main overload then applies the
 			// null and Recent checks.
-			return BeginSetMessageFlags(ImapMessageSet.FromIndex(sequenceNumber), action, flags, (string[])null, callback, state);
+			return BeginSetMessageFlags(ImapMessageSet.FromSingle(sequenceNumber), action, flags, (string[])null, callback, state);
 		}
 
 		internal IAsyncResult BeginSetMessageFlags(string uniqueId, ImapFlagAction action, ImapMessageFlags flags, AsyncCallback callback, object state)
 		{
 			// The unique ID is turned into a set here; the main overload then applies the null and
 			// Recent checks.
-			return BeginSetMessageFlags(ImapMessageSet.FromUniqueId(uniqueId), action, flags, (string[])null, callback, state);
+			return BeginSetMessageFlags(ImapMessageSet.FromSingle(uniqueId), action, flags, (string[])null, callback, state);
 		}
 
 		internal IAsyncResult BeginSetMessageFlags(int sequenceNumber, ImapFlagAction action, ImapMessageFlags flags, string[] keywords, AsyncCallback callback, object state)
 		{
-			return BeginSetMessageFlags(ImapMessageSet.FromIndex(sequenceNumber), action, flags, keywords, callback, state);
+			return BeginSetMessageFlags(ImapMessageSet.FromSingle(sequenceNumber), action, flags, keywords, callback, state);
 		}
 
 		public Task SetMessageFlagsAsync(int sequenceNumber, ImapFlagAction action, ImapMessageFlags flags, string[] keywords, object state = null)
 		{
-			return SetMessageFlagsAsync(ImapMessageSet.FromIndex(sequenceNumber), action, flags, keywords, state);
+			return SetMessageFlagsAsync(ImapMessageSet.FromSingle(sequenceNumber), action, flags, keywords, state);
 		}
 
 		internal IAsyncResult BeginSetMessageFlags(string uniqueId, ImapFlagAction action, ImapMessageFlags flags, string[] keywords, AsyncCallback callback, object state)
 		{
-			return BeginSetMessageFlags(ImapMessageSet.FromUniqueId(uniqueId), action, flags, keywords, callback, state);
+			return BeginSetMessageFlags(ImapMessageSet.FromSingle(uniqueId), action, flags, keywords, callback, state);
 		}
 
 		public Task SetMessageFlagsAsync(string uniqueId, ImapFlagAction action, ImapMessageFlags flags, string[] keywords, object state = null)
 		{
-			return SetMessageFlagsAsync(ImapMessageSet.FromUniqueId(uniqueId), action, flags, keywords, state);
+			return SetMessageFlagsAsync(ImapMessageSet.FromSingle(uniqueId), action, flags, keywords, state);
 		}
 
 		internal void EndSetMessageFlags(IAsyncResult asyncResult)
 		{
-			EndOperation(asyncResult, this, "SetMessageFlags", new Enum[] { Operation.SetMessageFlags });
+			EndOperation(asyncResult, this, "SetMessageFlags", new Enum[] { ImapCommand.SetMessageFlags });
 		}
 
 		internal IAsyncResult BeginCopyMessage(ImapMessageSet messageSet, string destinationFolder, AsyncCallback callback, object state)
@@ -450,7 +450,7 @@ namespace AlsaVia.Net
 			if(destinationFolder.Length == 0)
 				throw new ArgumentException("String cannot have zero length.", "destinationFolder");
 
-			return BeginOperation(false, this, Operation.CopyMessage, callback, state, new object[] { messageSet, destinationFolder });
+			return BeginOperation(false, this, ImapCommand.CopyMessage, callback, state, new object[] { messageSet, destinationFolder });
 		}
 
 		public Task<ImapCopyResult> CopyMessageAsync(ImapMessageSet messageSet, string destinationFolder, object state = null)
@@ -465,35 +465,35 @@ namespace AlsaVia.Net
 				throw new ArgumentException("String cannot have zero length.", "destinationFolder");
 		
 		
-			return CreateTask<ImapCopyResult>(this, Operation.CopyMessage, state, new object[] { messageSet, destinationFolder });
+			return StartTask<ImapCopyResult>(this, ImapCommand.CopyMessage, state, new object[] { messageSet, destinationFolder });
 		}
 
 		internal IAsyncResult BeginCopyMessage(int sequenceNumber, string destinationFolder, AsyncCallback callback, object state)
 		{
 			// Builds the set from a sequence number; the main overload does the argument checks.
-			return BeginCopyMessage(ImapMessageSet.FromIndex(sequenceNumber), destinationFolder, callback, state);
+			return BeginCopyMessage(ImapMessageSet.FromSingle(sequenceNumber), destinationFolder, callback, state);
 		}
 
 		public Task<ImapCopyResult> CopyMessageAsync(int sequenceNumber, string destinationFolder, object state = null)
 		{
-			return CopyMessageAsync(ImapMessageSet.FromIndex(sequenceNumber), destinationFolder, state);
+			return CopyMessageAsync(ImapMessageSet.FromSingle(sequenceNumber), destinationFolder, state);
 		}
 
 		internal IAsyncResult BeginCopyMessage(string uniqueId, string destinationFolder, AsyncCallback callback, object state)
 		{
 			// Builds the set from a unique ID; the main overload does the argument checks.
-			return BeginCopyMessage(ImapMessageSet.FromUniqueId(uniqueId), destinationFolder, callback, state);
+			return BeginCopyMessage(ImapMessageSet.FromSingle(uniqueId), destinationFolder, callback, state);
 		}
 
 		public Task<ImapCopyResult> CopyMessageAsync(string uniqueId, string destinationFolder, object state = null)
 		{
-			return CopyMessageAsync(ImapMessageSet.FromUniqueId(uniqueId), destinationFolder, state);
+			return CopyMessageAsync(ImapMessageSet.FromSingle(uniqueId), destinationFolder, state);
 		}
 
 		internal ImapCopyResult EndCopyMessage(IAsyncResult asyncResult)
 		{
 			// The result is cast to ImapCopyResult and is only accepted from a CopyMessage start.
-			return (ImapCopyResult)EndOperation(asyncResult, this, "CopyMessage", new Enum[] { Operation.CopyMessage });
+			return (ImapCopyResult)EndOperation(asyncResult, this, "CopyMessage", new Enum[] { ImapCommand.CopyMessage });
 		}
 
 		internal IAsyncResult BeginStoreMessage(string folder, MimeMessage message, ImapMessageFlags flags, string[] keywords, AsyncCallback callback, object state)
@@ -509,7 +509,7 @@ namespace AlsaVia.Net
 			if((object)message == null)
 				throw new ArgumentNullException("message");
 
-			return BeginOperation(false, this, Operation.StoreMimeMessage, callback, state, new object[] { folder, message, flags, keywords });
+			return BeginOperation(false, this, ImapCommand.StoreMimeMessage, callback, state, new object[] { folder, message, flags, keywords });
 		}
 
 		public Task<string> StoreMessageAsync(string folder, MimeMessage message, ImapMessageFlags flags, string[] keywords, object state = null)
@@ -523,7 +523,7 @@ namespace AlsaVia.Net
 			if((object)message == null)
 				throw new ArgumentNullException("message");
 		
-			return CreateTask<string>(this, Operation.StoreMimeMessage, state, new object[] { folder, message, flags, keywords });
+			return StartTask<string>(this, ImapCommand.StoreMimeMessage, state, new object[] { folder, message, flags, keywords });
 		}
 
 		public Task<string> StoreMessageAsync(string folder, MimeMessage message, ImapMessageFlags flags, object state = null)
@@ -544,7 +544,7 @@ namespace AlsaVia.Net
 			if((object)message == null)
 				throw new ArgumentNullException("message");
 
-			return BeginOperation(false, this, Operation.StoreMailMessage, callback, state, new object[] { folder, message, flags, keywords });
+			return BeginOperation(false, this, ImapCommand.StoreMailMessage, callback, state, new object[] { folder, message, flags, keywords });
 		}
 
 		public Task<string> StoreMessageAsync(string folder, MailMessage message, ImapMessageFlags flags, string[] keywords, object state = null)
@@ -558,7 +558,7 @@ namespace AlsaVia.Net
 			if((object)message == null)
 				throw new ArgumentNullException("message");
 		
-			return CreateTask<string>(this, Operation.StoreMailMessage, state, new object[] { folder, message, flags, keywords });
+			return StartTask<string>(this, ImapCommand.StoreMailMessage, state, new object[] { folder, message, flags, keywords });
 		}
 
 		internal IAsyncResult BeginStoreMessage(string folder, string from, string to, string subject, string body, ImapMessageFlags flags, string[] keywords, AsyncCallback callback, object state)
@@ -571,7 +571,7 @@ namespace AlsaVia.Net
 
 			// From, to, subject and body are passed on without checks here, so null or empty
 			// values reach the operation as given.
-			return BeginOperation(false, this, Operation.StoreText, callback, state, new object[] { folder, from, to, subject, body, flags, keywords });
+			return BeginOperation(false, this, ImapCommand.StoreTextMessage, callback, state, new object[] { folder, from, to, subject, body, flags, keywords });
 		}
 
 		public Task<string> StoreMessageAsync(string folder, string from, string to, string subject, string body, ImapMessageFlags flags, string[] keywords, object state = null)
@@ -582,7 +582,7 @@ namespace AlsaVia.Net
 			if(folder.Length == 0)
 				throw new ArgumentException("String cannot have zero length.", "folder");
 
-			return CreateTask<string>(this, Operation.StoreText, state, new object[] { folder, from, to, subject, body, flags, keywords });
+			return StartTask<string>(this, ImapCommand.StoreTextMessage, state, new object[] { folder, from, to, subject, body, flags, keywords });
 		}
 
 		internal IAsyncResult BeginStoreMessage(string folder, Stream input, ImapMessageFlags flags, string[] keywords, AsyncCallback callback, object state)
@@ -596,7 +596,7 @@ namespace AlsaVia.Net
 			if(input == null)
 				throw new ArgumentNullException("input");
 
-			return BeginOperation(false, this, Operation.StoreStream, callback, state, new object[] { folder, input, flags, keywords });
+			return BeginOperation(false, this, ImapCommand.StoreStreamMessage, callback, state, new object[] { folder, input, flags, keywords });
 		}
 
 		public Task<string> StoreMessageAsync(string folder, Stream input, ImapMessageFlags flags, string[] keywords, object state = null)
@@ -610,7 +610,7 @@ namespace AlsaVia.Net
 			if(input == null)
 				throw new ArgumentNullException("input");
 		
-			return CreateTask<string>(this, Operation.StoreStream, state, new object[] { folder, input, flags, keywords });
+			return StartTask<string>(this, ImapCommand.StoreStreamMessage, state, new object[] { folder, input, flags, keywords });
 		}
 
 		internal IAsyncResult BeginStoreMessage(string folder, string path, ImapMessageFlags flags, string[] keywords, AsyncCallback callback, object state)
@@ -625,7 +625,7 @@ namespace AlsaVia.Net
 			if(path == null)
 				throw new ArgumentNullException("path");
 
-			return BeginOperation(false, this, Operation.StoreFile, callback, state, new object[] { folder, path, flags, keywords });
+			return BeginOperation(false, this, ImapCommand.StoreFileMessage, callback, state, new object[] { folder, path, flags, keywords });
 		}
 
 		public Task<string> StoreMessageAsync(string folder, string path, ImapMessageFlags flags, string[] keywords, object state = null)
@@ -641,7 +641,7 @@ namespace AlsaVia.Net
 			if(path == null)
 				throw new ArgumentNullException("path");
 		
-			return CreateTask<string>(this, Operation.StoreFile, state, new object[] { folder, path, flags, keywords });
+			return StartTask<string>(this, ImapCommand.StoreFileMessage, state, new object[] { folder, path, flags, keywords });
 		}
 
 		internal IAsyncResult BeginStoreMessage(string folder, MimeMessage message, ImapMessageFlags flags, AsyncCallback callback, object state)
@@ -673,7 +673,7 @@ namespace AlsaVia.Net
 		{
 			// One End method serves all five store variants, so each Operation value they start
 			// must be listed here or the matching End call will not accept its result.
-			return (string)EndOperation(asyncResult, this, "StoreMessage", new Enum[] { Operation.StoreMimeMessage, Operation.StoreMailMessage, Operation.StoreText, Operation.StoreStream, Operation.StoreFile });
+			return (string)EndOperation(asyncResult, this, "StoreMessage", new Enum[] { ImapCommand.StoreMimeMessage, ImapCommand.StoreMailMessage, ImapCommand.StoreTextMessage, ImapCommand.StoreStreamMessage, ImapCommand.StoreFileMessage });
 		}
 
 		/// <summary>
@@ -704,7 +704,7 @@ namespace AlsaVia.Net
 			if(length > int.MaxValue)
 				throw new InvalidOperationException("Stream is too long.");
 
-			return BeginOperation(false, this, Operation.StoreStreamWithDate, callback, state, new object[] { folder, input, flags, internalDate, keywords });
+			return BeginOperation(false, this, ImapCommand.StoreStreamMessageWithDate, callback, state, new object[] { folder, input, flags, internalDate, keywords });
 		}
 	}
 }

@@ -4,17 +4,15 @@ using System.Net.Sockets;
 using System.Threading.Tasks;
 using System.ComponentModel;
 
-using AlsaVia.Core;
 using AlsaVia.Mail;
 using AlsaVia.Mime;
 using AlsaVia.Mime.Headers;
-using AlsaVia.Connection;
 
 namespace AlsaVia.Net {
 	/// <summary>
 	/// Implements the IMAP service.
 	/// </summary>
-	public partial class Imap : ClientConnector {
+	public partial class Imap {
 
 		/// <summary>
 		/// The two IMAP mailbox-name wildcards: '*' matches across hierarchy levels and '%' stops
@@ -27,158 +25,20 @@ namespace AlsaVia.Net {
 		/// </summary>
 		private static readonly string[] AuthExt = new string[]{"IMAP4", "IMAP4rev1"};
 
-		/// <summary>
-		/// Each asynchronous call is tagged with one of these values, and the End side checks the
-		/// tag, so a result can only be ended by a method that names a matching operation. The
-		/// values are explicit, so inserting a member does not renumber the others.
-		/// </summary>
-		private enum Operation : int {
-			None = 0,
-			Connect = 1,
-			Disconnect = 2,
-			Secure = 3,
-			Login = 4,
-			CheckForUpdates = 5,
-			FolderExists = 6,
-			GetFolderList = 7,
-			UnselectFolder = 8,
-			SelectFolder = 9,
-			CreateFolder = 10,
-			DeleteFolder = 11,
-			RenameFolder = 12,
-			Subscribe = 13,
-			Unsubscribe = 14,
-			GetFolderInfo = 15,
-			RequestCheckpoint = 16,
-			Purge = 17,
-			Search = 18,
-			SetMessageFlags = 19,
-			CopyMessage = 20,
-			StoreMessage = 21,
-			StoreRawMessage = 22,
-			DeleteMessage = 23,
-			SendCommand = 24,
-			ReadResponse = 25,
-			KeepAlive = 26,
-			UndeleteMessage = 27,
-			GetMessageBySequenceNumber = 28,
-			GetMessageByUniqueId = 29,
-			GetMimeMessageBySequenceNumber = 30,
-			GetMimeMessageByUniqueId = 31,
-			GetMailMessageBySequenceNumber = 32,
-			GetMailMessageByUniqueId = 33,
-			GetMessageHeadersBySequenceNumber = 34,
-			GetMessageHeadersByUniqueId = 35,
-			GetMessagePartBySequenceNumber = 36,
-			GetMessagePartByUniqueId = 37,
-			Idle = 38,
-			GetMessageList = 39,
-			GetMessageInfoBySequenceNumber = 40,
-			GetMessageInfoByUniqueId = 41,
-		}
-
-		/// <summary>
-		/// TOutput is covariant, so a converter producing a derived type can be used where one
-		/// producing its base type is expected.
-		/// </summary>
-		private delegate TOutput ValueConverter<out TOutput, TInput>(TInput input);
-
 #region Methods
 		
-		/// <summary>
-		/// Asynchronously gets the list of messages in a folder.
-		/// </summary>
-		/// <remarks>
-		/// Operation's state must contains:<br/>
-		/// String "messageSet" indicating the sequence numbers of the messages;<br/>
-		/// Int32 "fields" with the combination of "ImapListFields" values indicating information to retrieve for each message.
-		/// </remarks>
-		/// <param name="fields">Combination of "ImapListFields" values indicating the information to retrieve.</param>
-		/// <param name="state">Stores any user defined state.</param>
-		public Task<ImapMessageCollection> GetMessageListAsync(ImapListFields fields, object state = null) {
-			// An empty field mask is rejected before any asynchronous work starts, so the caller
-			// gets the exception synchronously instead of through the returned task.
-			if(fields == ImapListFields.None) {
-				throw new ArgumentException("No fields specified.", "fields");
-			}
-			// This task form always lists the whole folder (ImapMessageSet.All). The set and the
-			// fields are passed positionally after the state, and that order must match what the
-			// GetMessageList operation reads.
-			return BeginAsyncTask<ImapMessageCollection>(this, Operation.GetMessageList, state, ImapMessageSet.All, fields);
-		}
-
 		internal ImapMessageCollection DoGetMessageList(IAsyncResult asyncResult) {
-			// The result only has to carry the GetMessageList tag; EndApm validates it against
+			// The result only has to carry the GetMessageList tag; EndOperation validates it against
 			// this operation and the name is used for that check. The cast assumes the operation
 			// stored an ImapMessageCollection as its result.
-			return (ImapMessageCollection) EndApm(asyncResult, this, "GetMessageList", Operation.GetMessageList);
+			return (ImapMessageCollection) EndOperation(asyncResult, this, "GetMessageList", ImapCommand.GetMessageList);
 		}
 		
-		/// <summary>
-		/// Begins an asynchronous call to "GetMessageInfo" function.
-		/// </summary>
-		/// <param name="sequenceNumber">Message sequence number.</param>
-		/// <param name="fields">Combination of "ImapListFields" values indicating the information to retrieve.</param>
-		/// <param name="callback">User defined callback function.</param>
-		/// <param name="state">Stores any user defined state.</param>
-		internal IAsyncResult BeginGetMessageInfo(int sequenceNumber, ImapListFields fields, AsyncCallback callback, object state) {
-			// This passes the same operation tag and argument order (sequence number, then fields)
-			// as the task form, so both entry points share one operation body.
-			return BeginApm(false, this, Operation.GetMessageInfoBySequenceNumber, callback, state, sequenceNumber, fields);
-		}
-		
-		/// <summary>
-		/// Asynchronously gets selected information for a message identified by its sequence number.
-		/// </summary>
-		/// <remarks>
-		/// Operation's state must contains:<br/>
-		/// Int32 "sequenceNumber" indicating the sequence number of the message to retrieve;<br/>
-		/// Int32 "fields" with the combination of "ImapListFields" values indicating information to retrieve for the message.
-		/// </remarks>
-		/// <param name="sequenceNumber">Message sequence number.</param>
-		/// <param name="fields">Combination of "ImapListFields" values indicating the information to retrieve.</param>
-		/// <param name="state">Stores any user defined state.</param>
-		public Task<ImapMessageInfo> GetMessageInfoAsync(int sequenceNumber, ImapListFields fields, object state = null) {
-			// The fields mask is passed through unchecked. The arguments follow the state in the
-			// same order as the Begin form.
-			return BeginAsyncTask<ImapMessageInfo>(this, Operation.GetMessageInfoBySequenceNumber, state, sequenceNumber, fields);
-		}
-		
-		/// <summary>
-		/// Begins an asynchronous call to "GetMessageInfo" function.
-		/// </summary>
-		/// <param name="uniqueId">Message unique ID.</param>
-		/// <param name="fields">Combination of "ImapListFields" values indicating the information to retrieve.</param>
-		/// <param name="callback">User defined callback function.</param>
-		/// <param name="state">Stores any user defined state.</param>
-		internal IAsyncResult BeginGetMessageInfo(string uniqueId, ImapListFields fields, AsyncCallback callback, object state) {
-			// The unique-ID overload uses its own operation tag, so its operation body reads a
-			// string as the first argument rather than an Int32.
-			return BeginApm(false, this, Operation.GetMessageInfoByUniqueId, callback, state, uniqueId, fields);
-		}
-		
-		/// <summary>
-		/// Asynchronously gets selected information for a message identified by its unique ID.
-		/// </summary>
-		/// <remarks>
-		/// Operation's state must contains:<br/>
-		/// String "uniqueId" indicating the unique ID of the message to retrieve;<br/>
-		/// Int32 "fields" with the combination of "ImapListFields" values indicating information to retrieve for the message.
-		/// </remarks>
-		/// <param name="uniqueId">Message unique ID.</param>
-		/// <param name="fields">Combination of "ImapListFields" values indicating the information to retrieve.</param>
-		/// <param name="state">Stores any user defined state.</param>
-		public Task<ImapMessageInfo> GetMessageInfoAsync(string uniqueId, ImapListFields fields, object state = null) {
-			// This mirrors the sequence-number overload except for the operation tag and the
-			// string identifier.
-			return BeginAsyncTask<ImapMessageInfo>(this, Operation.GetMessageInfoByUniqueId, state, uniqueId, fields);
-		}
-
 		internal ImapMessageInfo DoGetMessageInfo(IAsyncResult asyncResult) {
 			// Both operation tags are accepted here, so a single End call completes either
 			// GetMessageInfo overload. A new overload that adds another tag must also be listed
 			// here, or its results are rejected.
-			return (ImapMessageInfo) EndApm(asyncResult, this, "GetMessageInfo", Operation.GetMessageInfoBySequenceNumber, Operation.GetMessageInfoByUniqueId);
+			return (ImapMessageInfo) EndOperation(asyncResult, this, "GetMessageInfo", ImapCommand.GetMessageInfo, ImapCommand.GetMessageInfoUid);
 		}
 
 #endregion Methods
@@ -307,15 +167,6 @@ namespace AlsaVia.Legacy {
 			instance.EndSecure(asyncResult);
 		}
 		
-		/// <summary>
-		/// Begins an asynchronous call to "Login" function.
-		/// </summary>
-		/// <param name="method">Authentication method, defaults to 'PLAIN'.</param>
-		/// <param name="callback">User defined callback function.</param>
-		/// <param name="state">Stores any user defined state.</param>
-		public static IAsyncResult BeginLogin(this Imap instance, ImapAuthentication method, AsyncCallback callback, object state) {
-			return instance.BeginLogin(method, callback, state);
-		}
 		
 		/// <summary>
 		/// Begins an asynchronous call to "Login" function.
@@ -927,7 +778,7 @@ namespace AlsaVia.Legacy {
 		/// <param name="callback">User defined callback function.</param>
 		/// <param name="state">Stores any user defined state.</param>
 		public static IAsyncResult BeginStoreRawMessage(this Imap instance, string folder, Stream input, ImapMessageFlags flags, MailDateTime internalDate, string[] keywords, AsyncCallback callback, object state) {
-			return instance.BeginStoreRawMessage(folder, input, flags, internalDate, keywords, callback, state);
+			return instance.BeginStoreMessageWithDate(folder, input, flags, internalDate, keywords, callback, state);
 		}
 
 		/// <summary>

@@ -1,7 +1,9 @@
+using System.Net;
 using System.Text;
 using AlsaVia.Mime;
 using AlsaVia.Net;
 using Xunit;
+using ImapLegacy = AlsaVia.Legacy.ImapExtensions;
 
 namespace AlsaVia.Tests;
 
@@ -228,5 +230,68 @@ public class ImapTests
 		imap.GetMessage(info.UniqueId, whole);
 		imap.GetMessage(info.UniqueId, piece, 10, 20);
 		Assert.Equal(whole.ToArray().Skip(10).Take(20), piece.ToArray());
+	}
+
+	[Fact]
+	public async Task TaskForms_RunAWholeSession()
+	{
+		using Imap imap = Connect(login: false);
+		await imap.LoginAsync(User, Password, ImapAuthentication.Auto);
+		Assert.True(imap.IsAuthenticated);
+		string source = "t" + Guid.NewGuid().ToString("N").Substring(0, 10), target = source + "c";
+		await imap.CreateFolderAsync(source);
+		await imap.CreateFolderAsync(target);
+		await imap.StoreMessageAsync(source, Message("one"), ImapMessageFlags.None);
+		await imap.StoreMessageAsync(source, Message("two"), ImapMessageFlags.None);
+		await imap.SelectFolderAsync(source, false);
+		Assert.Equal(2, imap.CurrentFolder.TotalMessageCount);
+
+		string two = Assert.Single(await imap.SearchAsync(ImapListFields.UniqueId, new[] { ImapSearchParameter.Subject("two") })).UniqueId;
+		await imap.SetMessageFlagsAsync(two, ImapFlagAction.Add, ImapMessageFlags.Flagged, null);
+		Assert.Single((await imap.CopyMessageAsync(two, target)).GetTargetUniqueIds());
+		await imap.DeleteMessageAsync(two);
+		await imap.PurgeAsync();
+		Assert.Equal(new[] { "one" }, imap.GetMessageList(ImapListFields.Envelope).Select(m => m.Subject));
+
+		imap.SelectFolder(target);
+		ImapMessageInfo copied = Assert.Single(imap.GetMessageList(ImapListFields.Envelope | ImapListFields.Flags));
+		Assert.Equal("two", copied.Subject);
+		Assert.True(copied.IsFlagged);
+		Assert.Contains(await imap.GetFolderListAsync("", ImapFolderListMode.All, false), f => f.Name == target);
+		await imap.DisconnectAsync();
+		Assert.False(imap.IsConnected);
+	}
+
+	[Fact]
+	public void LegacyBeginEnd_LoginListSelect_CallBackWithTheirState()
+	{
+		using Imap imap = Connect(login: false);
+		List<object> called = new List<object>();
+		AsyncCallback callback = ar => { lock (called) called.Add(ar.AsyncState); };
+
+		ImapLegacy.EndLogin(imap, ImapLegacy.BeginLogin(imap, User, Password, ImapAuthentication.Auto, callback, "login"));
+		Assert.True(imap.IsAuthenticated);
+		IAsyncResult list = ImapLegacy.BeginGetFolderList(imap, "", ImapFolderListMode.All, false, callback, "list");
+		Assert.Contains(ImapLegacy.EndGetFolderList(imap, list), f => f.Name.Equals("INBOX", StringComparison.OrdinalIgnoreCase));
+		ImapLegacy.EndSelectFolder(imap, ImapLegacy.BeginSelectFolder(imap, "INBOX", true, callback, "select"));
+		Assert.True(imap.CurrentFolder.ReadOnly);
+		Assert.True(SpinWait.SpinUntil(() => { lock (called) return called.Count == 3; }, 5000));
+		Assert.Equal(new object[] { "login", "list", "select" }, called);
+	}
+
+	[Fact]
+	public void ThroughDanteSocks5_LoginAndFolderList()
+	{
+		using Imap imap = new Imap();
+		imap.Proxy = new NetProxy(NetProxyType.Socks5, ProxyAuthenticationType.Basic, Host, 10080, new NetworkCredential("alsaproxy", "ProxyPass1"));
+		imap.ConnectCore(Host, PlainPort, null, SslMode.None);
+		imap.Login(User, Password);
+		Assert.Contains(imap.GetFolderList(), f => f.Name.Equals("INBOX", StringComparison.OrdinalIgnoreCase));
+
+		// The factory is what connects: a wrong proxy password is refused before IMAP starts.
+		using Imap refused = new Imap();
+		refused.SetSocketFactory(new NetProxy(NetProxyType.Socks5, ProxyAuthenticationType.Basic, Host, 10080, new NetworkCredential("alsaproxy", "wrong")));
+		Assert.ThrowsAny<Exception>(() => refused.ConnectCore(Host, PlainPort, null, SslMode.None));
+		Assert.False(refused.IsConnected);
 	}
 }

@@ -581,37 +581,37 @@ namespace AlsaVia.Net
 
         /// <summary>
         /// Members are numbered by position, starting at zero. Inserting or removing a member
-        /// anywhere shifts the value of every member after it, including the Command0 to Command25
-        /// entries that fill the lower values.
+        /// anywhere shifts the value of every member after it. The first 26 are the operations of
+        /// 017's Imap.6–9 (InvokeMethod runs them), the GetMessage ones ExecuteOperation's.
         /// </summary>
         private enum ImapCommand
         {
-            Command0,
-            Command1,
-            Command2,
-            Command3,
-            Command4,
-            Command5,
-            Command6,
-            Command7,
-            Command8,
-            Command9,
-            Command10,
-            Command11,
-            Command12,
-            Command13,
-            Command14,
-            Command15,
-            Command16,
-            Command17,
-            Command18,
-            Command19,
-            Command20,
-            Command21,
-            Command22,
-            Command23,
-            Command24,
-            Command25,
+            ExecuteCommand,
+            Connect,
+            Disconnect,
+            Secure,
+            Login,
+            LoginGssApi,
+            LoginPassword,
+            CheckForUpdates,
+            FolderExists,
+            GetFolderList,
+            UnselectFolder,
+            SelectFolder,
+            GetFolderInfo,
+            Purge,
+            PurgeMessageSet,
+            Search,
+            SetMessageFlags,
+            CopyMessage,
+            StoreMimeMessage,
+            StoreMailMessage,
+            StoreTextMessage,
+            StoreStreamMessage,
+            StoreStreamMessageWithDate,
+            StoreFileMessage,
+            SendCommand,
+            ReadResponse,
             GetMessageStream,
             GetMessageUidStream,
             GetMessageRange,
@@ -628,6 +628,8 @@ namespace AlsaVia.Net
             GetMessageList,
             GetMessageInfo,
             GetMessageInfoUid,
+            RequestCheckpoint,
+            DeleteMessage,
         }
 
         /// <summary>

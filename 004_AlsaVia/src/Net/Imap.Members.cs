@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 
 namespace AlsaVia.Net
 {
-	// Members of Imap that neither core file holds (017's Imap.6 has them over its own base).
+	// Members of Imap that neither core file holds (017's Imap.6 held copies over its own base, left out of it).
 	public partial class Imap
 	{
 		public override bool IsConnected
@@ -25,6 +25,8 @@ namespace AlsaVia.Net
 				if (value == null)
 					throw new ArgumentNullException("value", "Value cannot be null.");
 				this.settings = value;
+				// Counted for the Options setter (017's Imap.6), which refuses once Settings was assigned.
+				this.settings.usageCount++;
 			}
 		}
 
@@ -85,7 +87,7 @@ namespace AlsaVia.Net
 		private const int FullMessageFlag = 0x20000000;
 	
 		// Runs the operation an asynchronous method queued (the ImapCommand values Imap.5 uses) through
-		// the synchronous methods of 017's Imap.5.
+		// the synchronous methods of 017's Imap.5; the others go to 017's Imap.6 InvokeMethod.
 		private static object ExecuteOperation(object obj, Enum id, object[] args)
 		{
 			Imap imap = (Imap)obj;
@@ -124,7 +126,7 @@ namespace AlsaVia.Net
 			case ImapCommand.GetMessageInfoUid:
 				return imap.GetMessageInfoCore((string)args[0], (ImapListFields)args[1]);
 			default:
-				throw new InvalidOperationException("Invalid asynchronous method.");
+				return InvokeMethod(obj, id, args);
 			}
 		}
 

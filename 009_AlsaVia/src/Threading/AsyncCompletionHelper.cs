@@ -130,6 +130,10 @@ namespace AlsaVia.Threading
 
 		public void Dispose()
 		{
+			// Ends the operation the constructor began (as PostCompleted would): a context that
+			// counts its operations (ASP.NET's, a test runner's) waits for it otherwise.
+			if (!completed) asyncOperation.OperationCompleted();
+			completed = true;
 			ReleaseResources(true);
 			GC.SuppressFinalize(this);
 		} // Dispose
