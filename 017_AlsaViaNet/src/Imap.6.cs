@@ -400,7 +400,7 @@ namespace AlsaVia.Net
 
         internal IAsyncResult BeginSecure(AsyncCallback callback, object state)
         {
-            // Null parameters let SecureCore use its default TLS settings.
+            // Null parameters let SecureConnection use its default TLS settings.
             return BeginOperation(false, this, ImapCommand.Secure, callback, state, new object[] { null });
         }
 
@@ -492,7 +492,7 @@ namespace AlsaVia.Net
                 throw new ImapException(string.Format("Authentication method {0} is not token-based.", method), ImapExceptionStatus.OperationFailure);
 
             // A null user name in the first slot is what marks this as token login inside
-            // LoginCore.
+            // LoginInternal.
             return BeginOperation(false, this, ImapCommand.LoginPassword, callback, state, new object[] { null, token, method });
         }
 
