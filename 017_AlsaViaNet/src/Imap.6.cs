@@ -164,6 +164,9 @@ namespace AlsaVia.Net
                 case ImapCommand.Secure:
                     imap.SecureConnection((TlsParameters)args[0]);
                     return null;
+                case ImapCommand.Login:
+                    imap.LoginWithMethod((ImapAuthentication)args[0]);
+                    return null;
                 case ImapCommand.LoginGssApi:
                     imap.LoginInternal((GssApiProvider)args[0]);
                     return null;
@@ -425,6 +428,21 @@ namespace AlsaVia.Net
 
         #region Login
 
+        internal IAsyncResult BeginLogin(ImapAuthentication method, AsyncCallback callback, object state)
+        {
+            return BeginOperation(false, this, ImapCommand.Login, callback, state, new object[] { method });
+        }
+
+        /// <summary>
+        /// Authenticates the session asynchronously using the specified method.
+        /// </summary>
+        /// <param name="method">Authentication method.</param>
+        /// <param name="state">User state of the task.</param>
+        /// <returns>A task representing the operation.</returns>
+        public Task LoginAsync(ImapAuthentication method, object state = null)
+        {
+            return StartTask<object>(this, ImapCommand.Login, state, new object[] { method });
+        }
 
         internal IAsyncResult BeginLogin(GssApiProvider provider, AsyncCallback callback, object state)
         {

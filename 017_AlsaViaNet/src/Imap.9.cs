@@ -167,6 +167,15 @@ namespace AlsaVia.Legacy {
 			instance.EndSecure(asyncResult);
 		}
 		
+		/// <summary>
+		/// Begins an asynchronous call to "Login" function.
+		/// </summary>
+		/// <param name="method">Authentication method, defaults to 'PLAIN'.</param>
+		/// <param name="callback">User defined callback function.</param>
+		/// <param name="state">Stores any user defined state.</param>
+		public static IAsyncResult BeginLogin(this Imap instance, ImapAuthentication method, AsyncCallback callback, object state) {
+			return instance.BeginLogin(method, callback, state);
+		}
 		
 		/// <summary>
 		/// Begins an asynchronous call to "Login" function.

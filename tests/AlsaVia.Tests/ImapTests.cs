@@ -236,6 +236,8 @@ public class ImapTests
 	public async Task TaskForms_RunAWholeSession()
 	{
 		using Imap imap = Connect(login: false);
+		// Auto without credentials takes GSSAPI, NTLM or EXTERNAL, none of which dovecot offers here.
+		await Assert.ThrowsAsync<ImapException>(() => imap.LoginAsync(ImapAuthentication.Auto));
 		await imap.LoginAsync(User, Password, ImapAuthentication.Auto);
 		Assert.True(imap.IsAuthenticated);
 		string source = "t" + Guid.NewGuid().ToString("N").Substring(0, 10), target = source + "c";

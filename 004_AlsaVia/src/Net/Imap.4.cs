@@ -121,69 +121,6 @@ public partial class Imap : NetConnection
   }
 
   [MethodStyle]
-  public void Login(ImapAuthentication method) => this.LoginWithMethod(method);
-
-  private void LoginWithMethod(ImapAuthentication method)
-  {
-    switch (method)
-    {
-      case ImapAuthentication.OAuth20:
-        throw new ImapException(string.Format("You have to specify token for '{0}' authentication method.", (object) method), ImapExceptionStatus.OperationFailure);
-      case ImapAuthentication.Auto:
-        // Auto without credentials tries GssApi first, then Ntlm, then External, and uses the
-        // first one the server advertises.
-        if (Array.IndexOf<ImapAuthentication>(this.authenticationMethods, ImapAuthentication.GssApi, 0, this.authenticationMethods.Length) >= 0)
-        {
-          method = ImapAuthentication.GssApi;
-          break;
-        }
-        if (Array.IndexOf<ImapAuthentication>(this.authenticationMethods, ImapAuthentication.Ntlm, 0, this.authenticationMethods.Length) >= 0)
-        {
-          method = ImapAuthentication.Ntlm;
-          break;
-        }
-        if (Array.IndexOf<ImapAuthentication>(this.authenticationMethods, ImapAuthentication.External, 0, this.authenticationMethods.Length) < 0)
-          throw new ImapException("None of the supported authentication methods is accepted by the server. Try using TLS/SSL connection.", ImapExceptionStatus.OperationFailure);
-        method = ImapAuthentication.External;
-        break;
-      case ImapAuthentication.Ntlm:
-      case ImapAuthentication.External:
-      case ImapAuthentication.GssApi:
-        break;
-      default:
-        throw new ImapException(string.Format("You have to specify username and password for '{0}' authentication method.", (object) method), ImapExceptionStatus.OperationFailure);
-    }
-    this.method_12();
-    try
-    {
-      this.method_16();
-      // Logging in a second time on the same session throws instead of sending anything to the
-      // server.
-      if (this.isAuthenticated)
-        throw new InvalidOperationException("Already authenticated.");
-      // An explicit method must appear in the server's advertised list, or the login fails before
-      // AUTHENTICATE is sent.
-      if (Array.IndexOf<ImapAuthentication>(this.authenticationMethods, method, 0, this.authenticationMethods.Length) < 0)
-        throw new ImapException(string.Format((IFormatProvider) CultureInfo.InvariantCulture, "Authentication method '{0}' is not supported by the server. Consider using 'Auto' or use another method from the list returned by GetSupportedAuthenticationMethods.", new object[1]
-        {
-          (object) method
-        }), ImapExceptionStatus.OperationFailure);
-      this.Authenticate((string) null, (string) null, method, (GssApiProvider) null);
-    }
-    catch (Exception ex)
-    {
-      // Every failure is passed to method_23 and then rethrown unchanged. method_13 in the finally
-      // block runs on every path.
-      this.method_23(ex);
-      throw;
-    }
-    finally
-    {
-      this.method_13();
-    }
-  }
-
-  [MethodStyle]
   public void Login(GssApiProvider provider) => this.LoginWithGssApiProvider(provider);
 
   private void LoginWithGssApiProvider(GssApiProvider provider)
