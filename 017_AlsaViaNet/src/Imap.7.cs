@@ -262,14 +262,14 @@ namespace AlsaVia.Net
 
 		internal IAsyncResult BeginPurge(ImapMessageSet messageSet, AsyncCallback callback, object state)
 		{
-			// A null set and a read-only set pass through unchecked; any other set must be built
+			// A null set and the set of all messages (IsAll) pass through unchecked; any other set must be built
 			// from unique IDs, since sequence numbers would make the purge hit messages by
 			// position.
 			if(messageSet != null && !messageSet.IsAll && !messageSet.IsUniqueIdSet)
 				throw new ArgumentException("Purge method only accepts message sets based on unique IDs.", "messageSet");
 
-			// A non-null, non-read-only set can only be honoured when both masks include UidPlus;
-			// a null or read-only set skips this check and goes straight to the request.
+			// A set other than null or all messages can only be honoured when both masks include UidPlus;
+			// a null or all-messages set skips this check and goes straight to the request.
 			if(messageSet != null && !messageSet.IsAll && (serverExtensions & enabledExtensions & ImapExtensions.UniqueIdPlus) == 0)
 				throw new InvalidOperationException("Purge method can only accept message sets on servers that support the UIDPLUS extension.");
 
@@ -278,7 +278,7 @@ namespace AlsaVia.Net
 
 		public Task PurgeAsync(ImapMessageSet messageSet, object state = null)
 		{
-			// Same rule as the Begin form: null and read-only sets are accepted, any other set
+			// Same rule as the Begin form: null and all-messages sets are accepted, any other set
 			// must be based on unique IDs.
 			if(messageSet != null && !messageSet.IsAll && !messageSet.IsUniqueIdSet)
 				throw new ArgumentException("Purge method only accepts message sets based on unique IDs.", "messageSet");
