@@ -25,23 +25,6 @@ namespace AlsaVia.Net {
 		/// </summary>
 		private static readonly string[] AuthExt = new string[]{"IMAP4", "IMAP4rev1"};
 
-#region Methods
-		
-		internal ImapMessageCollection DoGetMessageList(IAsyncResult asyncResult) {
-			// The result only has to carry the GetMessageList tag; EndOperation validates it against
-			// this operation and the name is used for that check. The cast assumes the operation
-			// stored an ImapMessageCollection as its result.
-			return (ImapMessageCollection) EndOperation(asyncResult, this, "GetMessageList", ImapCommand.GetMessageList);
-		}
-		
-		internal ImapMessageInfo DoGetMessageInfo(IAsyncResult asyncResult) {
-			// Both operation tags are accepted here, so a single End call completes either
-			// GetMessageInfo overload. A new overload that adds another tag must also be listed
-			// here, or its results are rejected.
-			return (ImapMessageInfo) EndOperation(asyncResult, this, "GetMessageInfo", ImapCommand.GetMessageInfo, ImapCommand.GetMessageInfoUid);
-		}
-
-#endregion Methods
 	}
 }
 
@@ -1200,10 +1183,10 @@ namespace AlsaVia.Legacy {
 		/// </summary>
 		/// <param name="asyncResult">Asynchronous call returned object.</param>
 		public static ImapMessageCollection EndGetMessageList(this Imap instance, IAsyncResult asyncResult) {
-			// This completes through DoGetMessageList, which checks the GetMessageList tag. It
+			// This completes through EndGetMessageList, which checks the GetMessageList tag. It
 			// therefore accepts results from both BeginGetMessageList overloads above, provided
 			// they start that operation.
-			return instance.DoGetMessageList(asyncResult);
+			return instance.EndGetMessageList(asyncResult);
 		}
 
 		/// <summary>
@@ -1240,9 +1223,9 @@ namespace AlsaVia.Legacy {
 		/// </summary>
 		/// <param name="asyncResult">Asynchronous call returned object.</param>
 		public static ImapMessageInfo EndGetMessageInfo(this Imap instance, IAsyncResult asyncResult) {
-			// This completes through DoGetMessageInfo, which accepts results started by either the
+			// This completes through EndGetMessageInfo, which accepts results started by either the
 			// sequence-number overload or the unique-ID overload.
-			return instance.DoGetMessageInfo(asyncResult);
+			return instance.EndGetMessageInfo(asyncResult);
 		}
 
 	}
