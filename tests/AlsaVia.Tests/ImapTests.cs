@@ -59,6 +59,9 @@ public class ImapTests
 		Assert.Contains(imap.GetFolderList(), f => f.Name.Equals("INBOX", StringComparison.OrdinalIgnoreCase));
 		imap.Disconnect();
 		Assert.False(imap.IsConnected);
+		// A plain session on the same object is not secured, whatever the one before was.
+		imap.ConnectCore(Host, PlainPort, null, SslMode.None);
+		Assert.False(imap.IsSecured);
 	}
 
 	[Fact]

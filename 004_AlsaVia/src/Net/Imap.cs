@@ -810,6 +810,7 @@ namespace AlsaVia.Net
 				this.lastResponseLine = null;
 				this.connectionPhase = ConnectionPhase.Idle;
 				this.compressionActive = false;
+				this.isTlsActive = false;
 			}
 			finally
 			{
