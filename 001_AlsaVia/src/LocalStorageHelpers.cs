@@ -237,6 +237,8 @@ namespace AlsaVia
                     throw new System.ArgumentOutOfRangeException("mode", "Unsupported file mode.");
             }
 
+            try
+            {
             StorageFolder containingFolder = localItem.GetStorageFolder();
             if (containingFolder == null)
                 throw LocalStorageHelpers.CreateMissingDirectoryException("Directory '{0}' does not exist.",
@@ -292,7 +294,12 @@ namespace AlsaVia
             }
 
             IRandomAccessStream ras = storageFile.OpenAsync(fileAccess).AsTask().AwaitResult();
-            return new StorageFileStream(ras, localItem.Name, mode, access);
+            return new StorageFileStream(ras, path, mode, access);
+            }
+            catch (Exception ex)
+            {
+                throw exceptionWrapper(ex.Message, ex);
+            }
         }
 
 
