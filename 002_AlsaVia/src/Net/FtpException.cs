@@ -39,6 +39,8 @@ namespace AlsaVia.Net
 		internal FtpException(string message, FtpExceptionStatus status, FtpResponse response) : this(message, null, status)
 		{
 			SetResponse(response);
+			Data["FtpStatus"] = status;
+			UpdateBaseStatus();
 		}
 
 		internal FtpException(FtpException source) : this(source, source.Message)

@@ -104,6 +104,8 @@ namespace AlsaVia.Net
 			: this(message, null, status)
 		{
 			this.ProcessResponse(response);
+			this.Data["FtpStatus"] = status;
+			this.ProcessSessionExceptionStatus();
 		}
 		
 		internal FtpException([NotNull] FtpException ex) : this(ex, ex.Message)
