@@ -83,7 +83,10 @@ namespace AlsaVia.Tests
 			ftp.CreateDirectory(dir + "/sub");
 			ftp.ChangeDirectory(dir);
 
+			var seen = new List<string>();
+			ftp.ListItemReceived += (sender, e) => seen.Add(e.RawLine);
 			FtpItemCollection items = ftp.GetList();
+			Assert.Equal(2, seen.Count);
 			FtpItem file = items["a.bin"] as FtpItem;
 			Assert.NotNull(file);
 			Assert.True(file.IsFile);

@@ -48,8 +48,8 @@ namespace AlsaVia.Net
         }
 
         /// <summary>
-        /// Returns false once the listing has been aborted. The event is raised only when the
-        /// control channel is secure; a handler may abort, or may ignore the item, which nulls the
+        /// Returns false once the listing has been aborted. The event is raised for every item;
+        /// a handler may abort, or may ignore the item, which nulls the
         /// line so it is not stored.
         /// </summary>
         protected bool ProcessItem(ref string line, ref FtpItem item)
@@ -61,7 +61,7 @@ namespace AlsaVia.Net
             }
             else
             {
-                if (this.ftp != null && this.ftp.IsControlChannelSecure)
+                if (this.ftp != null)
                 {
                     FtpListItemReceivedEventArgs ftpListItemReceivedEventArgs = new FtpListItemReceivedEventArgs(this.listingType, line, item);
                     this.ftp.OnListItemReceived(ftpListItemReceivedEventArgs);
