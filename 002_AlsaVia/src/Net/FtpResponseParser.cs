@@ -467,7 +467,7 @@ namespace AlsaVia.Net
             }
             // Multiline pattern that removes leading spaces, the reply code with its '-' or space
             // at a line start, and trailing whitespace on each line.
-            string pattern = string.Format(CultureInfo.InvariantCulture, "(?:^\\x20*|(?:^{0}(?:-{1}| )|[ \t\r]*$))", response.Code, "");
+            string pattern = string.Format(CultureInfo.InvariantCulture, "(?:(?:^{0}(?:-{1}| ))|^\\x20*|[ \t\r]*$)", response.Code, "");
             Regex regex = new Regex(pattern, RegexOptions.Multiline);
             return regex.Replace(response.Raw, "");
         }

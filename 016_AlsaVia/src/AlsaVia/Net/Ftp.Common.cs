@@ -325,7 +325,7 @@ namespace AlsaVia.Net {
 
 			// Removes leading spaces, the code prefix on each line (with a dash or a space) and
 			// trailing whitespace, leaving only the message text.
-			String pattern = String.Format(CultureInfo.InvariantCulture, @"(?:^\x20*|(?:^{0}(?:-{1}| )|[ \t\r]*$))", response.Code, "");
+			String pattern = String.Format(CultureInfo.InvariantCulture, @"(?:(?:^{0}(?:-{1}| ))|^\x20*|[ \t\r]*$)", response.Code, "");
 			Regex re = new Regex(pattern, RegexOptions.Multiline);
 			String text = re.Replace(response.Raw, "");
 
