@@ -127,7 +127,7 @@ namespace AlsaVia.Net
 			bool result;
 			try
 			{
-				date = DateTime.ParseExact(value, "yyyy-MM-dd", CultureInfo.InvariantCulture).ToLocalTime();
+				date = DateTime.ParseExact(value, "yyyy-MM-dd", CultureInfo.InvariantCulture);
 				result = true;
 			}
 			catch (FormatException)
@@ -200,7 +200,7 @@ namespace AlsaVia.Net
 							itemType = FtpItemType.Directory;
 							break;
 						case 's':
-							size = ParseInt(line.Substring(factStart + 1, index - factStart - 1));
+							size = ParseLong(line.Substring(factStart + 1, index - factStart - 1));
 							break;
 						case 'm':
 							try
@@ -831,12 +831,13 @@ namespace AlsaVia.Net
 			token = NextToken(line, ref position);
 			while (true)
 			{
-				if (token == "DIR")
-					itemType = FtpItemType.Directory;
-				if ((token = NextToken(line, ref position)) == null)
+				if (token == null)
 					return null;
 				if (token.Length == 10 && (dateParts = token.Split('-')).Length == 3)
 					break;
+				if (token == "DIR")
+					itemType = FtpItemType.Directory;
+				token = NextToken(line, ref position);
 			}
 			int month = ParseInt(dateParts[0]);
 			int day = ParseInt(dateParts[1]);
