@@ -301,7 +301,7 @@ namespace AlsaVia.Net
 				return num;
 			}
 			int num2 = 0;
-			// Unlike the unlimited path, this loops until count is filled or the stream ends,
+			// Like the unlimited path, this returns the bytes from a single inner read,
 			// reading at most one block per slot.
 			while (count > 0)
 			{
@@ -317,6 +317,7 @@ namespace AlsaVia.Net
 					break;
 				}
 				this.AdvanceSchedule(ThrottledStream.ThrottleDirection.Read2, num3, num4, this.readBlockSize);
+				break;
 			}
 			return num2;
 		}
