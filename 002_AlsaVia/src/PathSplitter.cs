@@ -224,8 +224,8 @@ namespace AlsaVia
 		}
 
 		/// <summary>
-		/// Only the characters are checked, not their count. A value above FF is left to
-		/// Convert.ToByte.
+		/// Only the characters are checked, not their count. A value above FF, or empty text,
+		/// returns false.
 		/// </summary>
 		public static bool TryParseHexByte(string text, out byte value)
 		{
@@ -238,8 +238,7 @@ namespace AlsaVia
 					return false;
 				}
 			}
-			value = Convert.ToByte(text, 16);
-			return true;
+			return byte.TryParse(text, NumberStyles.AllowHexSpecifier, CultureInfo.InvariantCulture, out value);
 		}
 
 		public static string ToBase32(byte[] data)
