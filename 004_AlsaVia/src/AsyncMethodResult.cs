@@ -145,8 +145,9 @@ namespace AlsaVia
 
 		protected virtual void Dispose2(bool disposing)
 		{
-			// The first time we are called, dispose of the event wait handle.
-			if (disposing && !IsDisposed)
+			// The first time we are called once the work has finished, dispose of the event wait handle.
+			if (disposing && !IsDisposed &&
+				(Interlocked.CompareExchange(ref endCalled, 0, 0) != 0 || manualResetEvent.WaitOne(0)))
 			{
 				manualResetEvent.Close();
 				manualResetEvent = null;

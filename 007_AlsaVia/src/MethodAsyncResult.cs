@@ -181,7 +181,8 @@ namespace AlsaVia
 		/// <param name="disposing">true if called from Dispose; otherwise, false</param>
 		protected virtual void Dispose2(bool disposing)
 		{
-			if (disposing && !this.IsDisposed)
+			if (disposing && !this.IsDisposed &&
+				(Interlocked.CompareExchange(ref this.ended, 0, 0) != 0 || this.waitHandle.WaitOne(0)))
 			{
 				this.waitHandle.Close();
 				this.waitHandle = null;

@@ -189,7 +189,8 @@ namespace AlsaVia {
 		protected virtual void Dispose2(bool disposing) {
 			if(disposing) {
 				// IsDisposed tests for null, so a second Dispose does nothing.
-				if(!IsDisposed) {
+				if(!IsDisposed &&
+					(Interlocked.CompareExchange(ref resultTaken, 0, 0) != 0 || completedEvent.WaitOne(0))) {
 					completedEvent.Close();
 					completedEvent = null;
 				}

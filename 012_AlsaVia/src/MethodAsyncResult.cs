@@ -136,7 +136,8 @@ namespace AlsaVia {
 		#region protected Dispose Pattern
 
 		protected virtual void ReleaseHandles(bool disposing) {
-			if (disposing && !IsDisposed) {
+			if (disposing && !IsDisposed &&
+				(Interlocked.CompareExchange(ref endcalled, 0, 0) != 0 || asyncEvent.WaitOne(0))) {
 				asyncEvent.Close();
 				asyncEvent = null;
 			}
