@@ -94,8 +94,10 @@ namespace AlsaVia
             }
 
             primaryIndex = fileName.LastIndexOf('.');
-            // A dot at position 0 is not treated as an extension: ".txt" becomes ".txt[1]".
-            if (primaryIndex > 0)
+            int nameStart = fileName.LastIndexOfAny(new[] { Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar }) + 1;
+            // A dot at the start of the file name is not treated as an extension: ".txt" becomes
+            // ".txt[1]". Nor is a dot in a folder name.
+            if (primaryIndex > nameStart)
                 return string.Format(CompatibilityHelpers.InvariantCulture, "{0}[1]{1}",
                         fileName.Substring(0, primaryIndex), fileName.Substring(primaryIndex));
             else

@@ -81,9 +81,10 @@ namespace AlsaVia
             }
             // Find last dot
             iClosing = path.LastIndexOf('.');
-            // A dot at index 0, as in ".txt", is not treated as an extension start, so the result
-            // is ".txt[1]".
-            if (0 < iClosing)
+            int nameStart = path.LastIndexOfAny(new[] { Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar }) + 1;
+            // A dot at the start of the file name, as in ".txt", is not treated as an extension
+            // start, so the result is ".txt[1]"; nor is a dot in a folder name.
+            if (nameStart < iClosing)
             {
                 return string.Format(PathUtilities.InvariantCulture,
                                                 "{0}[1]{1}",

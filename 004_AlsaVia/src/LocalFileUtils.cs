@@ -55,8 +55,10 @@ namespace AlsaVia
 			}
 
 			int dot = path.LastIndexOf('.');
+			int separator = path.LastIndexOfAny(new[] { Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar });
 			// A dot at index 0 is not an extension, so ".txt" becomes ".txt[1]".
-			if (dot > 0)
+			// A dot in a folder name is not an extension either.
+			if (dot > 0 && dot > separator)
 				return String.Format(CultureInfos.Default, "{0}[1]{1}", path.Substring(0, dot), path.Substring(dot));
 
 			return String.Concat(path, "[1]");

@@ -66,8 +66,10 @@ namespace AlsaVia
 				}
 			}
 			int dotIndex = fileName.LastIndexOf('.');
-			// A leading dot is not treated as an extension, so ".profile" becomes ".profile[1]".
-			if (dotIndex > 0)
+			int nameStart = fileName.LastIndexOfAny(new[] { Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar }) + 1;
+			// A leading dot of the file name is not treated as an extension, so ".profile" becomes
+			// ".profile[1]"; nor is a dot in a folder name.
+			if (dotIndex > nameStart)
 			{
 				return string.Format(PlatformUtils.Culture, "{0}[1]{1}", new object[]
 				{

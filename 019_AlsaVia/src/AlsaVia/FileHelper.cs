@@ -63,9 +63,10 @@ namespace AlsaVia
                 }
             }
             var dot = name.LastIndexOf('.');
-            // dot > 0, so a name that only starts with a dot has no extension and gets "[1]" at
-            // the end.
-            if (dot > 0)
+            var nameStart = name.LastIndexOfAny(new[] { Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar }) + 1;
+            // dot > nameStart, so a name that only starts with a dot has no extension and gets "[1]"
+            // at the end, and a dot in a folder name is no extension either.
+            if (dot > nameStart)
                 return s.Format(LibraryInitializer.Culture, "{0}[1]{1}", name.Substring(0, dot), name.Substring(dot));
             return name + "[1]";
         }
