@@ -67,9 +67,11 @@ namespace AlsaVia.Exchange
                     switch (reader.LocalName)
                     {
                         case "True":
-                            // Unlike ConditionReader, this has no empty-element check. An empty
-                            // True element adds whatever node follows.
-                            reader.Read();
+                            // An empty True element adds an empty value.
+                            if (!reader.IsEmptyElement)
+                            {
+                                reader.Read();
+                            }
                             list.Add(reader.Value);
                             list2.Add(ItemsChoiceType3.True);
                             break;
@@ -80,7 +82,10 @@ namespace AlsaVia.Exchange
                             list2.Add(ItemsChoiceType3.SenderDepartments);
                             break;
                         case "AllInternal":
-                            reader.Read();
+                            if (!reader.IsEmptyElement)
+                            {
+                                reader.Read();
+                            }
                             list.Add(reader.Value);
                             list2.Add(ItemsChoiceType3.AllInternal);
                             break;
