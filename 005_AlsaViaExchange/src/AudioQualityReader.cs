@@ -1,5 +1,6 @@
 namespace AlsaVia.Exchange {
     using System;
+    using System.Globalization;
     using System.Xml;
 
     /// <summary>
@@ -35,57 +36,57 @@ namespace AlsaVia.Exchange {
                             // empty string.
                             if (!reader.IsEmptyElement) {
                                 reader.Read();
-                                // Convert.ToSingle uses the current culture and keeps about seven
+                                // Convert.ToSingle uses the invariant culture and keeps about seven
                                 // significant digits, so longer values are rounded.
-                                metrics.Left = Convert.ToSingle(reader.Value);
+                                metrics.Left = Convert.ToSingle(reader.Value, CultureInfo.InvariantCulture);
                             }
                             break;
                         case "NMOSDegradation":
                             if (!reader.IsEmptyElement) {
                                 reader.Read();
-                                metrics.Top = Convert.ToSingle(reader.Value);
+                                metrics.Top = Convert.ToSingle(reader.Value, CultureInfo.InvariantCulture);
                             }
                             break;
                         case "NMOSDegradationPacketLoss":
                             if (!reader.IsEmptyElement) {
                                 reader.Read();
-                                metrics.Right = Convert.ToSingle(reader.Value);
+                                metrics.Right = Convert.ToSingle(reader.Value, CultureInfo.InvariantCulture);
                             }
                             break;
                         case "NMOSDegradationJitter":
                             if (!reader.IsEmptyElement) {
                                 reader.Read();
-                                metrics.Bottom = Convert.ToSingle(reader.Value);
+                                metrics.Bottom = Convert.ToSingle(reader.Value, CultureInfo.InvariantCulture);
                             }
                             break;
                         case "Jitter":
                             if (!reader.IsEmptyElement) {
                                 reader.Read();
-                                metrics.Width = Convert.ToSingle(reader.Value);
+                                metrics.Width = Convert.ToSingle(reader.Value, CultureInfo.InvariantCulture);
                             }
                             break;
                         case "PacketLoss":
                             if (!reader.IsEmptyElement) {
                                 reader.Read();
-                                metrics.Height = Convert.ToSingle(reader.Value);
+                                metrics.Height = Convert.ToSingle(reader.Value, CultureInfo.InvariantCulture);
                             }
                             break;
                         case "RoundTrip":
                             if (!reader.IsEmptyElement) {
                                 reader.Read();
-                                metrics.OffsetX = Convert.ToSingle(reader.Value);
+                                metrics.OffsetX = Convert.ToSingle(reader.Value, CultureInfo.InvariantCulture);
                             }
                             break;
                         case "BurstDensity":
                             if (!reader.IsEmptyElement) {
                                 reader.Read();
-                                metrics.OffsetY = Convert.ToSingle(reader.Value);
+                                metrics.OffsetY = Convert.ToSingle(reader.Value, CultureInfo.InvariantCulture);
                             }
                             break;
                         case "BurstDuration":
                             if (!reader.IsEmptyElement) {
                                 reader.Read();
-                                metrics.Scale = Convert.ToSingle(reader.Value);
+                                metrics.Scale = Convert.ToSingle(reader.Value, CultureInfo.InvariantCulture);
                             }
                             break;
                         case "AudioCodec":

@@ -1,5 +1,6 @@
 namespace AlsaVia.Exchange {
     using System;
+    using System.Globalization;
     using System.Xml;
 
     /// <summary>
@@ -34,13 +35,13 @@ namespace AlsaVia.Exchange {
                             // An empty element leaves the field unchanged.
                             if (!reader.IsEmptyElement) {
                                 reader.Read();
-                                metric.Bytes = Convert.ToDouble(reader.Value);
+                                metric.Bytes = Convert.ToDouble(reader.Value, CultureInfo.InvariantCulture);
                             }
                             break;
                         case "TotalCount":
                             if (!reader.IsEmptyElement) {
                                 reader.Read();
-                                metric.Percent = Convert.ToDouble(reader.Value);
+                                metric.Percent = Convert.ToDouble(reader.Value, CultureInfo.InvariantCulture);
                             }
                             break;
                     }
