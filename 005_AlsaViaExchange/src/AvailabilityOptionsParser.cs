@@ -48,14 +48,13 @@ namespace AlsaVia.Exchange {
                             var subtree = reader.ReadSubtree();
                             var list = new List<MeetingAttendee>();
                             while (this.HasMoreContent(subtree)) {
-                                // The element check reads the outer reader's node type, while the
-                                // name comes from the subtree.
-                                if (reader.NodeType == XmlNodeType.Element) {
+                                // The element check and the name both come from the subtree.
+                                if (subtree.NodeType == XmlNodeType.Element) {
                                     var childName = subtree.LocalName;
                                     if (childName == "MailboxData") {
                                         this.mailboxDataReader = AttendeeReader2.GetOrCreate("MailboxData");
                                         list.Add(this.mailboxDataReader.CreateAndRead(subtree.ReadSubtree()));
-                                        this.SkipAttributesOfElement(reader, "MailboxData");
+                                        this.SkipAttributesOfElement(subtree, "MailboxData");
                                     }
                                 }
                                 this.AdvanceReader(subtree);
