@@ -65,8 +65,12 @@ namespace AlsaVia.Exchange
                         case "Value":
                             {
                                 // Serialize string element
-                                reader.Read();
-                                string valueText = reader.Value;
+                                string valueText = string.Empty;
+                                if (!reader.IsEmptyElement)
+                                {
+                                    reader.Read();
+                                    valueText = reader.Value;
+                                }
                                 values.Add(valueText);
                                 break;
                             }
