@@ -66,7 +66,10 @@ internal class EndDateReader : ElementReader<EndDateRange>
                         reader.Read();
                         var str2 = reader.Value;
                         // An empty EndDate keeps the earlier value; unparsable text throws.
-                        range.EndDate = Convert.ToDateTime(str2);
+                        if (!string.IsNullOrWhiteSpace(str2))
+                        {
+                            range.EndDate = XmlConvert.ToDateTime(str2, XmlDateTimeSerializationMode.Unspecified);
+                        }
                     }
                 }
                 else

@@ -55,9 +55,8 @@ internal class StartDateReader : XmlElementObject
             {
                 reader.Read();
                 var str2 = reader.Value;
-                // Convert.ToDateTime uses the current culture and throws FormatException on text
-                // it cannot parse, ending the read.
-                range.StartDate = Convert.ToDateTime(str2);
+                // A zone suffix is dropped, so the date stays as sent; unparsable text throws.
+                range.StartDate = XmlConvert.ToDateTime(str2, XmlDateTimeSerializationMode.Unspecified);
             }
 
             if (HasElementName)
