@@ -805,11 +805,10 @@ internal class XmlValueWriter {
 	public void PutEnumValue(System.Xml.XmlWriter writer, SysEnum value, string name, string xmlNamespace, WriteOptions options) { WriteEnum(writer, value, name, xmlNamespace, options); }
 
 	public void WriteNil(System.Xml.XmlWriter writer, string name, string xmlNamespace, WriteOptions options) {
-		// The nil marker is written as an attribute inside the element just started. Its namespace
-		// argument is used only for the prefix lookup, which succeeds because the xsi namespace is
-		// registered at startup.
+		// The nil marker is written as an attribute in the xsi namespace inside the element just
+		// started, using the xsi prefix registered at startup.
 		WriteStart(writer, name, xmlNamespace, options);
-		WriteStart(writer, "nil", "http://www.w3.org/2001/XMLSchema-instance", WriteOptions.NameOnly);
+		writer.WriteStartAttribute(XmlNamespaceRegistry.XsiPrefix, "nil", XmlNamespaceRegistry.XsiNamespace);
 		// A bool is written as the XML text "true".
 		writer.WriteValue(true);
 		WriteEnd(writer, WriteOptions.NameOnly);
