@@ -14,14 +14,12 @@ namespace AlsaVia.Exchange
     {
         /// <summary>
         /// These fields only hold the writer fetched most recently. Each one is looked up again
-        /// just before it is used, so nothing depends on its value between calls. Because instances
-        /// are shared, one call can overwrite a field while another call is still using the
-        /// instance.
+        /// just before it is used, so nothing depends on its value between calls. A writer fetched
+        /// under more than one element name is held in a local instead, since instances are shared
+        /// between calls.
         /// </summary>
         CharacterSetBodySerializer characterSetBodySerializer;
-        ItemIdWriter itemIdWriter;
         ItemIdentitySerializer itemIdentitySerializer;
-        BodySerializer bodySerializer;
         ItemAttachmentSerializer itemAttachmentSerializer;
         ContactPhotoAttachmentSerializer contactPhotoAttachmentSerializer;
         InternetHeaderWriter internetHeaderWriter;
@@ -42,7 +40,6 @@ namespace AlsaVia.Exchange
         FolderPermissionWriter folderPermissionWriter;
         FlagWriter flagWriter;
         SuggestionsWriter suggestionsWriter;
-        ExplicitValueWriter explicitValueWriter;
         RightsManagementWriter rightsManagementWriter;
 
         /// <summary>
@@ -88,7 +85,7 @@ namespace AlsaVia.Exchange
             }
             if (item.Sender != null)
             {
-                itemIdWriter = ItemIdWriter.GetOrCreate("ItemId", "http://schemas.microsoft.com/exchange/services/2006/types");
+                ItemIdWriter itemIdWriter = ItemIdWriter.GetOrCreate("ItemId", "http://schemas.microsoft.com/exchange/services/2006/types");
                 itemIdWriter.WriteXml(writer, item.Sender);
             }
             if (item.Alias != null)
@@ -106,8 +103,8 @@ namespace AlsaVia.Exchange
             }
             if (item.BodyPreview != null)
             {
-                bodySerializer = BodySerializer.GetCached("Body", "http://schemas.microsoft.com/exchange/services/2006/types");
-                bodySerializer.WriteXml(writer, item.BodyPreview);
+                BodySerializer itemBodySerializer = BodySerializer.GetCached("Body", "http://schemas.microsoft.com/exchange/services/2006/types");
+                itemBodySerializer.WriteXml(writer, item.BodyPreview);
             }
             // A null array writes no Attachments element. An empty array writes an empty
             // Attachments wrapper.
@@ -345,13 +342,13 @@ namespace AlsaVia.Exchange
             // passed to GetOrCreate decides which element comes out.
             if (item.From != null)
             {
-                itemIdWriter = ItemIdWriter.GetOrCreate("ConversationId", "http://schemas.microsoft.com/exchange/services/2006/types");
-                itemIdWriter.WriteXml(writer, item.From);
+                ItemIdWriter conversationIdWriter = ItemIdWriter.GetOrCreate("ConversationId", "http://schemas.microsoft.com/exchange/services/2006/types");
+                conversationIdWriter.WriteXml(writer, item.From);
             }
             if (item.TextBody != null)
             {
-                bodySerializer = BodySerializer.GetCached("UniqueBody", "http://schemas.microsoft.com/exchange/services/2006/types");
-                bodySerializer.WriteXml(writer, item.TextBody);
+                BodySerializer uniqueBodySerializer = BodySerializer.GetCached("UniqueBody", "http://schemas.microsoft.com/exchange/services/2006/types");
+                uniqueBodySerializer.WriteXml(writer, item.TextBody);
             }
             if (item.Reminder != null)
             {
@@ -364,8 +361,8 @@ namespace AlsaVia.Exchange
             ValueWriter.WriteBytes(writer, item.Preview2, "InstanceKey", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             if (item.HtmlBody != null)
             {
-                bodySerializer = BodySerializer.GetCached("NormalizedBody", "http://schemas.microsoft.com/exchange/services/2006/types");
-                bodySerializer.WriteXml(writer, item.HtmlBody);
+                BodySerializer normalizedBodySerializer = BodySerializer.GetCached("NormalizedBody", "http://schemas.microsoft.com/exchange/services/2006/types");
+                normalizedBodySerializer.WriteXml(writer, item.HtmlBody);
             }
             if (item.Contact != null)
             {
@@ -376,13 +373,13 @@ namespace AlsaVia.Exchange
             // on each fetch.
             if (item.ToRecipients != null)
             {
-                explicitValueWriter = ExplicitValueWriter.GetOrCreate("PolicyTag", "http://schemas.microsoft.com/exchange/services/2006/types");
-                explicitValueWriter.WriteXml(writer, item.ToRecipients);
+                ExplicitValueWriter policyTagWriter = ExplicitValueWriter.GetOrCreate("PolicyTag", "http://schemas.microsoft.com/exchange/services/2006/types");
+                policyTagWriter.WriteXml(writer, item.ToRecipients);
             }
             if (item.CcRecipients != null)
             {
-                explicitValueWriter = ExplicitValueWriter.GetOrCreate("ArchiveTag", "http://schemas.microsoft.com/exchange/services/2006/types");
-                explicitValueWriter.WriteXml(writer, item.CcRecipients);
+                ExplicitValueWriter archiveTagWriter = ExplicitValueWriter.GetOrCreate("ArchiveTag", "http://schemas.microsoft.com/exchange/services/2006/types");
+                archiveTagWriter.WriteXml(writer, item.CcRecipients);
             }
             // An explicit == true comparison is used here. If HasReceived is a nullable bool, null
             // counts as false and RetentionDate is left out.
@@ -431,8 +428,8 @@ namespace AlsaVia.Exchange
             }
             if (item.Summary != null)
             {
-                bodySerializer = BodySerializer.GetCached("TextBody", "http://schemas.microsoft.com/exchange/services/2006/types");
-                bodySerializer.WriteXml(writer, item.Summary);
+                BodySerializer textBodySerializer = BodySerializer.GetCached("TextBody", "http://schemas.microsoft.com/exchange/services/2006/types");
+                textBodySerializer.WriteXml(writer, item.Summary);
             }
             if (item.HasIconIndex)
             {
