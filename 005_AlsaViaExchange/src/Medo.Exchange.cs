@@ -412,8 +412,9 @@ namespace AlsaVia.Exchange {
         /// </summary>
         private void WritePlain(System.Xml.XmlWriter writer, string elementName, ResponseBase response) {
             RequireNotNull(response);
-            responseMessageSerializer = ResponseMessageSerializer2.GetOrCreate(elementName, MessagesNamespace);
-            responseMessageSerializer.WriteContent(writer, response);
+            ResponseMessageSerializer2 fetchedWriter = ResponseMessageSerializer2.GetOrCreate(elementName, MessagesNamespace);
+            responseMessageSerializer = fetchedWriter;
+            fetchedWriter.WriteContent(writer, response);
         }
 
         /// <summary>
@@ -422,8 +423,9 @@ namespace AlsaVia.Exchange {
         /// </summary>
         private void WriteItemResponse(System.Xml.XmlWriter writer, string elementName, ResponseBase response) {
             GroupMemberRequest typed = RequireType<GroupMemberRequest>(response);
-            itemResponseWriter = ItemResponseWriter2.GetOrCreate(elementName, MessagesNamespace);
-            itemResponseWriter.WriteXml(writer, typed);
+            ItemResponseWriter2 fetchedWriter = ItemResponseWriter2.GetOrCreate(elementName, MessagesNamespace);
+            itemResponseWriter = fetchedWriter;
+            fetchedWriter.WriteXml(writer, typed);
         }
 
         /// <summary>
@@ -432,8 +434,9 @@ namespace AlsaVia.Exchange {
         /// </summary>
         private void WriteFolderArray(System.Xml.XmlWriter writer, string elementName, ResponseBase response) {
             TargetListRequest typed = RequireType<TargetListRequest>(response);
-            folderArrayWriter = FolderArrayResponseWriter.GetOrCreate(elementName, MessagesNamespace);
-            folderArrayWriter.WriteXml(writer, typed);
+            FolderArrayResponseWriter fetchedWriter = FolderArrayResponseWriter.GetOrCreate(elementName, MessagesNamespace);
+            folderArrayWriter = fetchedWriter;
+            fetchedWriter.WriteXml(writer, typed);
         }
 
         /// <summary>
@@ -442,8 +445,9 @@ namespace AlsaVia.Exchange {
         /// </summary>
         private void WriteAttachments(System.Xml.XmlWriter writer, string elementName, ResponseBase response) {
             ActionListRequest typed = RequireType<ActionListRequest>(response);
-            itemAttachmentsWriter = ItemAttachmentsWriter.GetOrCreate(elementName, MessagesNamespace);
-            itemAttachmentsWriter.WriteXml(writer, typed);
+            ItemAttachmentsWriter fetchedWriter = ItemAttachmentsWriter.GetOrCreate(elementName, MessagesNamespace);
+            itemAttachmentsWriter = fetchedWriter;
+            fetchedWriter.WriteXml(writer, typed);
         }
     }
 }
