@@ -137,8 +137,8 @@ namespace AlsaVia.Exchange
             // MailboxSerializer type serves both, under different element names.
             if (value.PrimaryContact != null)
             {
-                this.mailboxSerializer = MailboxSerializer.GetOrCreate("EmailAddress", "http://schemas.microsoft.com/exchange/services/2006/types");
-                this.mailboxSerializer.WriteXml(writer, value.PrimaryContact);
+                MailboxSerializer primarySerializer = MailboxSerializer.GetOrCreate("EmailAddress", "http://schemas.microsoft.com/exchange/services/2006/types");
+                primarySerializer.WriteXml(writer, value.PrimaryContact);
             }
             if (value.Contacts != null)
             {
