@@ -67,9 +67,9 @@ namespace AlsaVia.Exchange
 							{
 								reader.Read();
 								string removeOutlookRuleBlob = reader.Value;
-								// Convert.ToBoolean throws on "1" or "0"; the flag below marks the
-								// value as supplied.
-								request.IncludeItemCount = System.Convert.ToBoolean(removeOutlookRuleBlob);
+								// XmlConvert.ToBoolean accepts "true", "false", "1" or "0"; the flag
+								// below marks the value as supplied.
+								request.IncludeItemCount = XmlConvert.ToBoolean(removeOutlookRuleBlob);
 								request.IncludeErrors = true;
 							}
 							break;
