@@ -62,9 +62,9 @@ namespace AlsaVia.Exchange
 							{
 								reader.Read();
 								string expandGroupMembership = reader.Value;
-								// Convert.ToBoolean throws on text other than "true" or "false";
-								// the flag below is set only after it succeeds.
-								request.IncludeStatistics = System.Convert.ToBoolean(expandGroupMembership);
+								// XmlConvert.ToBoolean throws on text other than "true", "false", "1"
+								// or "0"; the flag below is set only after it succeeds.
+								request.IncludeStatistics = XmlConvert.ToBoolean(expandGroupMembership);
 								request.IncludeQuery = true;
 							}
 							break;
@@ -76,7 +76,7 @@ namespace AlsaVia.Exchange
 								string inPlaceHoldConfigurationOnly = reader.Value;
 								// As above, the parsed value and its flag are set together and
 								// only for a non-empty element.
-								request.IncludeMailboxes = System.Convert.ToBoolean(inPlaceHoldConfigurationOnly);
+								request.IncludeMailboxes = XmlConvert.ToBoolean(inPlaceHoldConfigurationOnly);
 								request.IncludeHoldStatus = true;
 							}
 							break;
