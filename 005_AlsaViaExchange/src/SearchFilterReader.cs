@@ -64,9 +64,9 @@ namespace AlsaVia.Exchange
 							{
 								reader.Read();
 								string expandGroupMembership = reader.Value;
-								// Convert.ToBoolean throws on "1" or "0"; the flag is set only
+								// XmlConvert.ToBoolean accepts "1" or "0" too; the flag is set only
 								// after a successful parse.
-								request.IncludeDeleted = System.Convert.ToBoolean(expandGroupMembership);
+								request.IncludeDeleted = XmlConvert.ToBoolean(expandGroupMembership);
 								request.IncludeArchive = true;
 							}
 							break;
