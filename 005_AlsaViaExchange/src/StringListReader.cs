@@ -38,11 +38,13 @@ namespace AlsaVia.Exchange {
                     string text = name;
                     if (name != null) {
                         // Only "Value" children are kept; any other element is passed over. Read()
-                        // steps onto the text node, so an empty <Value/> adds the value of
-                        // whatever node follows.
+                        // steps onto the text node; an empty <Value/> adds an empty string.
                         if (text == "Value") {
-                            reader.Read();
-                            value = reader.Value;
+                            value = string.Empty;
+                            if (!reader.IsEmptyElement) {
+                                reader.Read();
+                                value = reader.Value;
+                            }
                             list.Add(value);
                         }
                     }

@@ -61,11 +61,14 @@ namespace AlsaVia.Exchange
 		                                // array, not null.
 		                                if (LocalName != null && LocalName == "Value" )
 		                                {
-			                                // Moves onto the text node; for an empty element the
-			                                // value read is the next node's value instead of the
-			                                // text.
-			                                values_subtree.Read();
-			                                string value = values_subtree.Value;
+			                                // Moves onto the text node; an empty element gives an
+			                                // empty string.
+			                                string value = string.Empty;
+			                                if (!values_subtree.IsEmptyElement)
+			                                {
+			                                    values_subtree.Read();
+			                                    value = values_subtree.Value;
+			                                }
 			                                values.Add(value);
 		                                }
 

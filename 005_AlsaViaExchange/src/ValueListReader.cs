@@ -41,10 +41,13 @@ namespace AlsaVia.Exchange
 				{
 					if (xmlReader.LocalName == "Value")
 					{
-						// Moves onto the text node; an empty Value element yields whatever node
-						// follows instead of its text.
-						xmlReader.Read();
-						string text = xmlReader.Value;
+						// Moves onto the text node; an empty Value element yields an empty string.
+						string text = string.Empty;
+						if (!xmlReader.IsEmptyElement)
+						{
+							xmlReader.Read();
+							text = xmlReader.Value;
+						}
 						list.Add(text);
 					}
 				}
