@@ -53,10 +53,14 @@ namespace AlsaVia.Exchange
                     {
                         if (localName == "Value")
                         {
-                            // Steps onto the text node. Values are kept in document order, and
-                            // duplicates are kept.
-                            reader.Read();
-                            string item = reader.Value;
+                            // Steps onto the text node unless the element is empty. Values are kept
+                            // in document order, and duplicates are kept.
+                            string item = string.Empty;
+                            if (!reader.IsEmptyElement)
+                            {
+                                reader.Read();
+                                item = reader.Value;
+                            }
                             list.Add(item);
                         }
                     }
