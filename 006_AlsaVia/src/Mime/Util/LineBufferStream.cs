@@ -145,9 +145,9 @@ namespace AlsaVia.Mime.Util
 				{
 					// CR followed by CR: the first CR is dropped unless line endings are kept, and
 					// the second is examined again.
-					if (buffer[i] == 13 && !this.keepLineEndings)
+					if (buffer[i] == 13)
 					{
-						this.AppendToLine(buffer, start, i - start - 1);
+						this.AppendToLine(buffer, start, this.keepLineEndings ? i - start : i - start - 1);
 						start = i;
 						continue;
 					}

@@ -152,9 +152,9 @@ namespace AlsaVia.Mime.Util
 				{
 					// For "\r\r" without KeepLineEndings the first CR is discarded and the second
 					// is scanned again.
-					if (buffer[pos] == 13 && !this.keepLineEndings)
+					if (buffer[pos] == 13)
 					{
-						this.AppendToLine(buffer, start, pos - start - 1);
+						this.AppendToLine(buffer, start, this.keepLineEndings ? pos - start : pos - start - 1);
 						start = pos;
 						continue;
 					}
