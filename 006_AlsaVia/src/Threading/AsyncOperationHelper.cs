@@ -221,15 +221,20 @@ namespace AlsaVia.Threading
 			object[] args2 = (object[])args;
 			EventCallback<T> eventToRaise = (EventCallback<T>)args2[0];
 			T eventArgs = (T)args2[1];
-
-			eventToRaise(eventArgs);
-
-			// Set only after the handler returns, so the waiting caller resumes once the event has
-			// been handled; if the handler throws, the handle is never set.
 			ManualResetEvent syncEvent = (ManualResetEvent)args2[2];
-			if (syncEvent != null)
+
+			try
 			{
-				syncEvent.Set();
+				eventToRaise(eventArgs);
+			}
+			finally
+			{
+				// Set only after the handler returns or throws, so the waiting caller resumes once
+				// the event has been handled.
+				if (syncEvent != null)
+				{
+					syncEvent.Set();
+				}
 			}
 		}
 
@@ -247,13 +252,18 @@ namespace AlsaVia.Threading
 			EventHandler<T> eventToRaise = (EventHandler<T>)args2[0];
 			object sender = args2[1];
 			T eventArgs = (T)args2[2];
-
-			eventToRaise(sender, eventArgs);
-			
 			ManualResetEvent syncEvent = (ManualResetEvent)args2[3];
-			if (syncEvent != null)
+
+			try
 			{
-				syncEvent.Set();
+				eventToRaise(sender, eventArgs);
+			}
+			finally
+			{
+				if (syncEvent != null)
+				{
+					syncEvent.Set();
+				}
 			}
 		}
 

@@ -143,11 +143,17 @@ namespace AlsaVia.Threading
 			var items = (object[])state;
 			var del = (EventArgsHandler<T>)items[0];
 			var arg = (T)items[1];
-			del(arg);
 			// The last slot is null for fire-and-forget posts and the wait event otherwise.
 			var queueHasItems = (System.Threading.ManualResetEvent)items[2];
-			if (queueHasItems != null)
-				queueHasItems.Set();
+			try
+			{
+				del(arg);
+			}
+			finally
+			{
+				if (queueHasItems != null)
+					queueHasItems.Set();
+			}
 		} // InvokeEvent
 
 		private static void InvokeEventHandler<T>(object state) where T : EventArgs
@@ -156,10 +162,16 @@ namespace AlsaVia.Threading
 			var del = (System.EventHandler<T>)items[0];
 			var sender = items[1];
 			var arg = (T)items[2];
-			del(sender, arg);
 			var queueHasItems = (System.Threading.ManualResetEvent)items[3];
-			if (queueHasItems != null)
-				queueHasItems.Set();
+			try
+			{
+				del(sender, arg);
+			}
+			finally
+			{
+				if (queueHasItems != null)
+					queueHasItems.Set();
+			}
 		} // InvokeEventHandler
 	} // AsyncCompletionHelper
 }

@@ -133,18 +133,24 @@ namespace AlsaVia.Threading
 
         /// <summary>
         /// The state array layout is [callback, args, wait handle or null]. Set comes after the
-        /// callback, so a waiter resumes only once the handler has returned.
+        /// callback, so a waiter resumes only once the handler has returned or thrown.
         /// </summary>
         private static void InvokeCallback<T>(object state) where T : System.EventArgs
         {
             object[] array = (object[])state;
             EventCallback<T> callback = (EventCallback<T>)array[0];
             T arg = (T)((object)array[1]);
-            callback(arg);
             System.Threading.ManualResetEvent manualResetEvent = (System.Threading.ManualResetEvent)array[2];
-            if (manualResetEvent != null)
+            try
             {
-                manualResetEvent.Set();
+                callback(arg);
+            }
+            finally
+            {
+                if (manualResetEvent != null)
+                {
+                    manualResetEvent.Set();
+                }
             }
         }
 
@@ -157,11 +163,17 @@ namespace AlsaVia.Threading
             EventHandler<T> eventHandler = (EventHandler<T>)array[0];
             object arg = array[1];
             T arg2 = (T)((object)array[2]);
-            eventHandler(arg, arg2);
             System.Threading.ManualResetEvent manualResetEvent = (System.Threading.ManualResetEvent)array[3];
-            if (manualResetEvent != null)
+            try
             {
-                manualResetEvent.Set();
+                eventHandler(arg, arg2);
+            }
+            finally
+            {
+                if (manualResetEvent != null)
+                {
+                    manualResetEvent.Set();
+                }
             }
         }
 
