@@ -135,8 +135,7 @@ namespace AlsaVia
 		}
 
 		/// <summary>
-		/// An empty string passes the character check and is then handed to Convert.ToByte; strings
-		/// longer than two digits can overflow a byte.
+		/// An empty string, or a string whose value does not fit in a byte, returns false.
 		/// </summary>
 		public static bool TryParseHexByte(string s, out byte result)
 		{
@@ -149,8 +148,7 @@ namespace AlsaVia
 					return false;
 				}
 			}
-			result = Convert.ToByte(s, 16);
-			return true;
+			return byte.TryParse(s, System.Globalization.NumberStyles.AllowHexSpecifier, System.Globalization.CultureInfo.InvariantCulture, out result);
 		}
 
 		public static string EncodeBase32(byte[] data)

@@ -226,9 +226,8 @@ namespace AlsaVia.Internal
             }
 
             // Only the characters are checked, not the length: "1FF" passes the loop, but 511 does
-            // not fit a byte and Convert.ToByte throws OverflowException.
-            retVal = Convert.ToByte(input, 16);
-            return true;
+            // not fit a byte, so it returns false, as does an empty input.
+            return byte.TryParse(input, System.Globalization.NumberStyles.AllowHexSpecifier, System.Globalization.CultureInfo.InvariantCulture, out retVal);
         }
     }
 }
