@@ -338,6 +338,11 @@ namespace AlsaVia.Compression
 			literalLengths = null;
 			literalCodes = null;
 			distanceLengths = null;
+			pendingCount = 0;
+			pendingOffset = 0;
+			carryBits = 0;
+			carryBitCount = 0;
+			bitPosition = 0;
 			state = CompressorState.const_0;
 			isInitialState = true;
 		}
