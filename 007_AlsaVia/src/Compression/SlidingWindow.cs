@@ -34,7 +34,8 @@ namespace AlsaVia.Compression
 				Array.Copy(this.int_2, num, this.int_2, 0, this.int_7 + this.int_14);
 				return;
 			}
-			num += this.int_16;
+			Array.Copy(this.int_2, num, this.int_2, 0, this.int_7 + this.int_14);
+			num = this.int_16;
 			this.int_16 = 0;
 			for (int i = 0; i < this.int_4; i++)
 			{
