@@ -21,7 +21,7 @@ namespace AlsaVia.Net
 			// allow only MD5+SHA1 for non-DSA keys and SHA1 for DSA, and store nothing.
 			if (protocol >= TlsProtocol.Tls12)
 			{
-				if (signatureHashAlgorithm == SignatureHashAlgorithm.Md5)
+				if (signatureHashAlgorithm == SignatureHashAlgorithm.Md5Sha1)
 				{
 					throw new TlsException(AlertDescription.InternalError, "Unexpected algorithm.");
 				}
