@@ -41,8 +41,8 @@ namespace AlsaVia.Net
 			{
 				this.hashTransform.Reset();
 				this.hashTransform.Process(this.keyPrefix, 0, this.keyPrefix.Length);
-				this.hashTransform.Process(array, 0, array.Length);
-				// Each later block hashes the prefix followed by the previous block, not the label
+				this.hashTransform.Process(i == 0 ? array : array2, 0, i == 0 ? array.Length : i);
+				// Each later block hashes the prefix followed by all previous blocks, not the label
 				// and session id.
 				array = (byte[])this.hashTransform.GetHash().Clone();
 				array.CopyTo(array2, i);
