@@ -274,7 +274,21 @@ namespace AlsaVia.Net
 					throw new TlsException(AlertDescription.InternalError, "Unsupported algorithm.");
 				}
 				CombinedHashTransform transform = new CombinedHashTransform(hashingAlgorithmId, false, false);
-				this.HashParameters(transform, clientRandom, serverRandom);
+				// The RSA key variant was signed before publicValue held the signature, so it is left
+				// out of the hash.
+				byte[] storedPublicValue = this.publicValue;
+				if (this.signature == null)
+				{
+					this.publicValue = null;
+				}
+				try
+				{
+					this.HashParameters(transform, clientRandom, serverRandom);
+				}
+				finally
+				{
+					this.publicValue = storedPublicValue;
+				}
 				return certificate.VerifyHash(transform.method_0(hashingAlgorithmId), signatureHashAlgorithm, signatureData);
 			}
 			if (this.signature == null)
