@@ -72,7 +72,7 @@ namespace AlsaVia.Security
 				}
 				// The whole buffer of counter blocks is encrypted in place in one call to produce
 				// the keystream.
-				transform.TransformBlock(keystream, 0, num, keystream, 0);
+				transform.TransformBlock(keystream, 0, num2, keystream, 0);
 				for (int j = 0; j < num; j++)
 				{
 					// Encryption and decryption are the same XOR. Keystream for a partial last
