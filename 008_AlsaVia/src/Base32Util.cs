@@ -116,8 +116,8 @@ namespace AlsaVia {
 		}
 
 		/// <summary>
-		/// An empty string passes the character loop and reaches Convert.ToByte. Longer text can
-		/// overflow a byte there.
+		/// An empty string passes the character loop and reaches the final parse, which returns
+		/// false. Longer text that overflows a byte also returns false there.
 		/// </summary>
 		public static bool TryParseHexByte(string text, out byte value) {
 			foreach (char c in text) {
@@ -127,8 +127,7 @@ namespace AlsaVia {
 					return false;
 				}
 			}
-			value = Convert.ToByte(text, 16);
-			return true;
+			return byte.TryParse(text, NumberStyles.AllowHexSpecifier, CultureInfo.InvariantCulture, out value);
 		}
 
 		public static string ToBase32(byte[] data) {
