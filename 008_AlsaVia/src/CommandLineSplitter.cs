@@ -135,7 +135,7 @@ namespace AlsaVia
 						{
 							this.AddArgument(buffer.ToString());
 						}
-						else if(state == ParseState.LongOption)
+						else if(state == ParseState.LongOption || state == ParseState.QuotedOption)
 						{
 							this.AddOption(buffer.ToString());
 						}
@@ -173,7 +173,7 @@ namespace AlsaVia
 				{
 					this.AddArgument(buffer.ToString());
 				}
-				else if(state == ParseState.LongOption)
+				else if(state == ParseState.LongOption || state == ParseState.QuotedOption)
 				{
 					this.AddOption(buffer.ToString());
 				}
