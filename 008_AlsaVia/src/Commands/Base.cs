@@ -39,6 +39,7 @@ int cursorPosition_;
 bool insertMode_;
 List<string> lines_ = new List<string>();
 int historyIndex_ = -1;
+char? pendingChar_;
 StringBuilder escapeSequence_ = new StringBuilder();
 StringBuilder currentLine_ = new StringBuilder();
 
@@ -350,8 +351,17 @@ void SaveInHistory(string line)
 
 public char? ReadChar()
 {
-	char[] charBuffer = new char[1];
+	// The second half of a surrogate pair decoded by the previous call.
+	if (pendingChar_.HasValue)
+	{
+		char pending = pendingChar_.Value;
+		pendingChar_ = null;
+		return pending;
+	}
+
+	char[] charBuffer = new char[2];
 	byte[] byteBuffer = new byte[1];
+	Decoder decoder = encoding_.GetDecoder();
 
 	while (true)
 	{
@@ -365,9 +375,12 @@ public char? ReadChar()
 		// Bytes are decoded one at a time. With a multibyte encoding, GetChars returns 0 until a
 		// character is complete, so the loop keeps reading. A null return means the stream has
 		// ended.
-		int length = encoding_.GetChars(byteBuffer, 0, 1, charBuffer, 0);
+		int length = decoder.GetChars(byteBuffer, 0, 1, charBuffer, 0);
 
-		if (length == 1)
+		if (length == 2)
+			pendingChar_ = charBuffer[1];
+
+		if (length > 0)
 			return charBuffer[0];
 	}
 }
@@ -441,7 +454,7 @@ public string ReadLineEdited(bool maskChars)
 								if (historyIndex_ == -1)
 								{
 									SaveInHistory(currentLine_.ToString());
-									historyIndex_ = 1;
+									historyIndex_ = Math.Min(1, lines_.Count - 1);
 								}
 								else
 								{
