@@ -367,6 +367,10 @@ namespace AlsaVia.Commands
 			}
 			if (entry == null)
 			{
+				if (force)
+				{
+					return true;
+				}
 				errorMessage = "cannot remove `" + path + "': No such file or directory";
 				return false;
 			}
