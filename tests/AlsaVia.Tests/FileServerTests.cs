@@ -165,7 +165,7 @@ public class FileServerTests : IDisposable
 	[Fact]
 	public void ScpUploadAndDownload()
 	{
-		string local = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
+		string local = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt"), folder = Directory.CreateTempSubdirectory("scp").FullName;
 		File.WriteAllText(local, "hello scp");
 		try
 		{
@@ -175,11 +175,18 @@ public class FileServerTests : IDisposable
 			var down = Run(Password, "scp", "-O", "-P", port.ToString(), User + "@127.0.0.1:up.txt", local + ".back");
 			Assert.True(down.Code == 0, down.Err);
 			Assert.Equal("hello scp", File.ReadAllText(local + ".back"));
+			// A wildcard source without -r.
+			Directory.CreateDirectory(Path.Combine(root, "d"));
+			File.Copy(Path.Combine(root, "up.txt"), Path.Combine(root, "d", "up.txt"));
+			var matched = Run(Password, "scp", "-O", "-P", port.ToString(), User + "@127.0.0.1:d/u*.txt", folder);
+			Assert.True(matched.Code == 0, matched.Err);
+			Assert.Equal("hello scp", File.ReadAllText(Path.Combine(folder, "up.txt")));
 		}
 		finally
 		{
 			File.Delete(local);
 			File.Delete(local + ".back");
+			Directory.Delete(folder, true);
 		}
 	}
 

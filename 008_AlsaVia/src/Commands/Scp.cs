@@ -595,7 +595,7 @@ bool ProcessFileSystemEntry(FileEntry entry, string filename,
 				if (pattern == null)
 					pattern = "*";
 
-				if (robust_)
+				if (robust_ || patternApplied)
 				{
 					IEntryEnumerator handle =
 						fileSystem.OpenDirectory(filename, pattern);
