@@ -39,7 +39,7 @@ namespace AlsaVia.Commands
 			promptFormat = promptFormat.Replace("{USERNAME}", "{0}").Replace("{HOSTNAME}", "{1}").Replace("{CURRENTPATH}", "{2}");
 
 			String helpHint = commandContext.Matches("help") ? "\nFor a list of supported commands, type 'help'." : "";
-			welcomeMessage = session.Localize(ShellInfoField.Prompt, String.Format(CultureInfo.InvariantCulture, "Welcome to {0}!{1}", systemName, helpHint));
+			welcomeMessage = session.Localize(ShellInfoField.WelcomeMessage, String.Format(CultureInfo.InvariantCulture, "Welcome to {0}!{1}", systemName, helpHint));
 
 			String client = null;
 			commandContext.Variables.TryGetValue("SSH_CLIENT", out client);
