@@ -220,8 +220,8 @@ namespace AlsaVia.Commands
 		public void ClearScreen()
 		{
 			WriteSequence("\u001b[2J");
-			// The column is set to 0 here while other code treats 1 as the first column.
-			column = 0;
+			// The column is set to 1, which other code treats as the first column.
+			column = 1;
 			row = 0;
 		}
 
