@@ -111,6 +111,7 @@ namespace AlsaVia.Net.Protocols
                     // The ACL is read and discarded only to move the buffer past it. Any fields
                     // after it depend on this skip.
                     buffer.ReadSizedBytes();
+                    flags &= ~FileAttributeFlags.Acl;
                 }
             }
         }
