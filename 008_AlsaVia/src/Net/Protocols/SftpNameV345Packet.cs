@@ -259,7 +259,7 @@ namespace AlsaVia.Net.Protocols
 		{
 			this.version = version;
 			name = buffer.ReadRawString();
-			longName = buffer.ReadRawString();
+			longName = version < 4 ? buffer.ReadRawString() : name;
 			attributes = new SftpFileAttributes(buffer, version);
 		}
 
