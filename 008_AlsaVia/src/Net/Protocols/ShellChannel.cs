@@ -266,6 +266,10 @@ namespace AlsaVia.Net.Protocols
                             Thread.Sleep(1);
                         }
                     }
+                    if (cleanUp)
+                    {
+                        break;
+                    }
                 }
             }
             catch (Exception exception)
