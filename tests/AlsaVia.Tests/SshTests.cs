@@ -52,7 +52,7 @@ public sealed class SshTests : IDisposable
 
 	// Connect runs the licence check (ValidateEnvironment, which refuses here) and then Connect2:
 	// the test calls Connect2.
-	Ssh Connect(string host, Action<SshFingerprintEventArgs> check = null)
+	Ssh Connect(string host, Action<SshFingerprintEventArgs> check = null, SshParameters parameters = null)
 	{
 		var ssh = new Ssh { Timeout = 20000 };
 		if (check != null)
@@ -60,7 +60,7 @@ public sealed class SshTests : IDisposable
 		try
 		{
 			typeof(Ssh).GetMethod("Connect2", BindingFlags.NonPublic | BindingFlags.Instance)!
-				.Invoke(ssh, new object[] { "127.0.0.1", Port(host), null, null });
+				.Invoke(ssh, new object[] { "127.0.0.1", Port(host), parameters, null });
 		}
 		catch (TargetInvocationException e)
 		{
@@ -110,6 +110,16 @@ public sealed class SshTests : IDisposable
 		using var ssh = Connect(host);
 		ssh.Login(User(host), clientKey);
 		Assert.True(ssh.IsAuthenticated);
+		Assert.StartsWith("hi", ssh.RunCommand("echo hi"));
+	}
+
+	// A SHA-1 exchange gives 20-byte hashes, so the 64-byte hmac-sha2-512 keys take four rounds.
+	[Fact]
+	public void Sha1ExchangeWithSha512MacRunsCommand()
+	{
+		var parameters = new SshParameters { KeyExchangeAlgorithms = SshKeyExchangeAlgorithm.DiffieHellmanGroup14SHA1, MacAlgorithms = SshMacAlgorithm.SHA512 };
+		using var ssh = Connect("sshd", parameters: parameters);
+		ssh.Login(SshdUser, SshdPassword);
 		Assert.StartsWith("hi", ssh.RunCommand("echo hi"));
 	}
 

@@ -8,7 +8,7 @@ namespace AlsaVia.Net.Protocols.Ssh
 {
     /// <summary>
     /// Derives key material as HASH(mpint K || H || X || session id) for the first block, then
-    /// HASH(mpint K || H || previous block) for each further block, concatenating blocks until the
+    /// HASH(mpint K || H || all previous blocks) for each further block, concatenating blocks until the
     /// requested length is reached.
     /// </summary>
     internal class KeyDeriver
@@ -69,18 +69,20 @@ namespace AlsaVia.Net.Protocols.Ssh
                 // would interfere with each other.
                 seed2[0] = (byte)X;
                 byte[] prev = seed2;
+                int prevLength = seed2.Length;
                 // With a 20-byte hash and length 32 there are two rounds, producing 20 + 12 bytes.
                 // With length 0 the loop is skipped and an empty array is returned.
                 while (length > 0)
                 {
                     hash1.Process(seed, 0, seed.Length);
-                    hash1.Process(prev, 0, prev.Length);
+                    hash1.Process(prev, 0, prevLength);
                     byte[] H = hash1.GetHash();
                     int l = Math.Min(H.Length, length);
                     Array.Copy(H, 0, ret, offset, l);
                     offset += l;
                     length -= l;
-                    prev = H;
+                    prev = ret;
+                    prevLength = offset;
                     // The transform is reused across rounds, so it must be reset before the next
                     // one.
                     hash1.Reset();
