@@ -307,7 +307,7 @@ namespace AlsaVia.Net.Protocols.Ssh
                     {
                         // Parsed only to validate the body. The result is not kept.
                         new NewKeysPacket(buffer);
-                        ISshRequestHandler decompressor = this.algorithmRegistry.CreateCompression(this.pendingInboundCompression, true);
+                        ISshRequestHandler decompressor = this.algorithmRegistry.CreateCompression(this.pendingInboundCompression, false);
                         this.session.PushInboundTransform(
                             this.pendingInboundMac, this.pendingInboundTransform, decompressor);
                         StringBuilder message = new StringBuilder();
