@@ -80,7 +80,7 @@ namespace AlsaVia.Net.Protocols.Ssh
 			if (serverKey == null)
 				throw new ArgumentNullException("serverKey");
 			if (this.hostKeyVerifier == null)
-				return;
+				throw new SshException(false, SftpPacketType.Open, "Server key could not be verified.");
 			if (!this.hostKeyVerifier.VerifyHostKey(serverKey))
 				throw new SshException(false, SftpPacketType.Open, "Server key was rejected.");
 		}
