@@ -597,6 +597,9 @@ namespace AlsaVia.Net.Protocols.Ssh {
 
             // With no LF yet, wait for at least one more byte beyond what is buffered.
             if (!flag) {
+                if (receiveBuffer.Length > 8192) {
+                    throw new SshException(true, SftpPacketType.Version, "Invalid welcome message.");
+                }
                 ReceiveData(receiveBuffer.Length + 1);
                 return;
             }
@@ -1045,7 +1048,7 @@ namespace AlsaVia.Net.Protocols.Ssh {
             // running, since authentication starts right after the first exchange.
             int num2 = (tickCount - this.keyExchangeTime) / 1000;
             if (this.service == null) {
-                if (this.authentication != null && authenticationTimeout >= 10 && num2 >= authenticationTimeout) {
+                if ((this.authentication != null || this.mode == ChannelType.Direct) && authenticationTimeout >= 10 && num2 >= authenticationTimeout) {
                     LogFormat(LogLevel.Warning, "Closing session because of incomplete authentication after {0} seconds.", num2);
                     Disconnect("Closing session because of incomplete authentication.", SftpPacketType.Opendir);
                 }
