@@ -77,15 +77,14 @@ namespace AlsaVia.Net.Servers {
 		}
 
 		/// <summary>
-		/// A binding is included if any one criterion matches, not all of them. A port of -1 or a
-		/// null address disables that test. A null module still matches any binding whose module is
-		/// null.
+		/// A binding is included only if every criterion matches. A port of -1, a null address or a
+		/// null module disables that test.
 		/// </summary>
 		private BindingCollection Filter(IPAddress address, int port, Core.ServerModule module) {
 			BindingCollection result = new BindingCollection();
 			foreach (Binding binding in items) {
-				bool addressMatches = address != null && address.Equals(binding.Address);
-				if (binding.Module == module || addressMatches || (binding.Port == port && port > 0)) {
+				bool addressMatches = address == null || address.Equals(binding.Address);
+				if ((module == null || binding.Module == module) && addressMatches && (port <= 0 || binding.Port == port)) {
 					result.items.Add(binding);
 				}
 			}
