@@ -60,9 +60,8 @@ namespace AlsaVia.Net.Servers.Core
             }
             set
             {
-                // Values under 16 MiB (16777216 bytes) are rejected unless the session duration is
-                // 0 or -1.
-                if ((value < 16777216) && (maxSessionDuration != 0) && (maxSessionDuration != -1))
+                // Values under 16 MiB (16777216 bytes) are rejected unless the value is 0 or -1.
+                if ((value < 16777216) && (value != 0) && (value != -1))
                 {
                     throw ArgumentErrors.ArgumentOutOfRange("value", value, "Invalid value.");
                 }
@@ -79,9 +78,8 @@ namespace AlsaVia.Net.Servers.Core
             }
             set
             {
-                // Values under 300 seconds are rejected unless the duration currently held is 0 or
-                // -1, so the value already stored decides whether a small value is accepted.
-                if ((value < 300) && (maxSessionDuration != 0) && (maxSessionDuration != -1))
+                // Values under 300 seconds are rejected unless the new value is 0 or -1.
+                if ((value < 300) && (value != 0) && (value != -1))
                 {
                     throw ArgumentErrors.ArgumentOutOfRange("value", value, "Invalid value.");
                 }
