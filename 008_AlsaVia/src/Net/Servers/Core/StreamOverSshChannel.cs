@@ -68,6 +68,7 @@ namespace AlsaVia.Net.Servers.Core
 		private void MarkClosed()
 		{
 			this.closed = true;
+			((System.Threading.EventWaitHandle)((IAsyncResult)pendingRead).AsyncWaitHandle).Set();
 			base.Close();
 		}
 
@@ -227,7 +228,7 @@ namespace AlsaVia.Net.Servers.Core
 
 		Boolean IAsyncResult.IsCompleted
 		{
-			get { return (this.ended); }
+			get { return (this.completedEvent.WaitOne(0)); }
 		}
 	}
 }
