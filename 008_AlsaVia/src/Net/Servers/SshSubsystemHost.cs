@@ -209,7 +209,8 @@ namespace AlsaVia.Net.Servers
             // The iteration runs over a snapshot, because closing a session can remove it from the
             // dictionary through its ErrorOccurred handler.
             foreach (ServerSession session in GetSessions())
-                session.Close();
+                if (session != null)
+                    session.Close();
         }
 
         protected internal override void OnAccepted(Socket socket)
