@@ -104,7 +104,7 @@ namespace Streams
                     length -= num;
                     if (length > this.Position)
                     {
-                        distance = 0;
+                        distance = this.Position;
                         global::System.Array.Copy(this.Buffer, 0, destination, destinationOffset, this.Position);
                         destinationOffset += this.Position;
                         length -= this.Position;

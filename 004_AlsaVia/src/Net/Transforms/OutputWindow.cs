@@ -105,7 +105,7 @@ namespace AlsaVia.Net.Transforms
                     }
                     Array.Copy(this.Buffer, distance, output, offset, tail);
                     Array.Copy(output, offset, this.Buffer, this.position, tail);
-                    distance = 0;
+                    distance = this.position + tail;
                     this.position += tail;
                     offset += tail;
                     length -= tail;
