@@ -215,6 +215,9 @@ namespace AlsaVia.Tests
 			var configuration = new SmtpConfiguration { ServerName = "127.0.0.1", ServerPort = 10025, DeliveryEngine = SmtpDeliveryEngine.System };
 			Smtp.Deliver(Message(marker, "mailuser2@alsavia.test").ToMimeMessage(), configuration);
 			Assert.Contains("Hello from " + marker, Delivered("mailuser2", marker));
+			// Every refused recipient is listed, not only the first.
+			var e = Assert.Throws<SmtpException>(() => Smtp.Deliver(Message(Marker(), "nosuchuser@alsavia.test", "nosuchuser2@alsavia.test").ToMimeMessage(), configuration));
+			Assert.Equal(2, e.GetRejectedRecipients().Count(r => r.Address.Contains("nosuchuser")));
 		}
 
 		[Fact]

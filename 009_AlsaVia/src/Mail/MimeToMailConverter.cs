@@ -257,10 +257,15 @@ namespace AlsaVia.Mail
 			}
 			catch (SNM.SmtpFailedRecipientException ex)
 			{
-				// The framework reports one failed recipient per exception, so the rejected list
-				// always holds a single entry.
-				SmtpRejectedRecipient[] rejected = new SmtpRejectedRecipient[1];
-				rejected[0] = new SmtpRejectedRecipient(ex.FailedRecipient, ex);
+				// The framework reports several failed recipients through its multi-recipient
+				// subclass, so each of its inner failures becomes one entry in the rejected list.
+				SNM.SmtpFailedRecipientsException multiple = ex as SNM.SmtpFailedRecipientsException;
+				SNM.SmtpFailedRecipientException[] failures = (multiple != null && multiple.InnerExceptions != null && multiple.InnerExceptions.Length > 0) ? multiple.InnerExceptions : new SNM.SmtpFailedRecipientException[] { ex };
+				SmtpRejectedRecipient[] rejected = new SmtpRejectedRecipient[failures.Length];
+				for (int i = 0; i < failures.Length; i++)
+				{
+					rejected[i] = new SmtpRejectedRecipient(failures[i].FailedRecipient, failures[i]);
+				}
 				array = rejected;
 				throw new SmtpException("One or more recipients rejected. Call SmtpException.GetRejectedRecipients() to get a collection of rejected email addresses.", SmtpExceptionStatus.OperationFailure, array);
 			}
