@@ -801,7 +801,8 @@ namespace AlsaVia
 						// thrown by onError itself is not caught here.
 						onError(ex);
 					}
-				}, null, milliseconds, -1);
+				}, null, -1, -1);
+			timer.Change(milliseconds, -1);
 		}
 
 

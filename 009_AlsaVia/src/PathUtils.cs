@@ -418,7 +418,8 @@ namespace AlsaVia
 				{
 					errorHandler(ex);
 				} // try-catch
-			}, null, delay, Timeout.Infinite);
+			}, null, Timeout.Infinite, Timeout.Infinite);
+			timer.Change(delay, Timeout.Infinite);
 		} // RunDelayed
 
 		public static T Minimum<T>(params T[] values) where T : IComparable
