@@ -172,7 +172,17 @@ namespace AlsaVia
                 // This runs in finally, so the flag, the event and the callback happen even when
                 // invocation fails. The callback comes after the event, so it may call End.
                 Interlocked.Exchange(ref completed, 1);
-                completedEvent.Set();
+                ManualResetEvent doneEvent = completedEvent;
+                if (doneEvent != null)
+                {
+                    try
+                    {
+                        doneEvent.Set();
+                    }
+                    catch (ObjectDisposedException)
+                    {
+                    }
+                }
                 if (callback != null)
                 {
                     callback(this);

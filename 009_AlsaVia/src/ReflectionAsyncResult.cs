@@ -235,7 +235,17 @@ namespace AlsaVia
 				// In finally so waiters are always released. The flag is set before the event, so
 				// anyone woken sees IsCompleted as true.
 				Interlocked.Exchange(ref this.completed, 1);
-				this.completedEvent.Set();
+				ManualResetEvent doneEvent = this.completedEvent;
+				if (doneEvent != null)
+				{
+					try
+					{
+						doneEvent.Set();
+					}
+					catch (ObjectDisposedException)
+					{
+					}
+				}
 
 				bool hasCallback = this.callback != null;
 				if (hasCallback)
