@@ -197,6 +197,9 @@ public sealed class SshTests : IDisposable
 		Assert.Equal(ShellMode.WellKnownShell, known.Mode);
 		known.SendCommand("echo known");
 		Assert.Equal("known\n", known.ReadAll());
+		// A shell decodes with the Ssh's Encoding (UTF-8), as a command does.
+		known.SendCommand("printf '\\303\\251\\n'");
+		Assert.Equal("\u00e9\n", known.ReadAll());
 		Shell prompted = ssh.StartShell(ShellMode.Prompt);
 		prompted.Prompt = "$ ";
 		prompted.SendCommand("echo prompted");

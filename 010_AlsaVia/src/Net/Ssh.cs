@@ -503,6 +503,8 @@ namespace AlsaVia.Net
 
 		private void Connect2(string serverName, int serverPort, SshParameters parameters, ConnectionToken mainAsync)
 		{
+			ISocket createdSocket = null;
+			SessionWrapper createdSession = null;
 			try
 			{
 				try
@@ -535,9 +537,11 @@ namespace AlsaVia.Net
 					}
 					ISocket socket;
 					socket = socketFactory.CreateSocket();
+					createdSocket = socket;
 					socket.Timeout = this.timeout;
 					socket.Connect(serverName, serverPort);
 					SessionWrapper sshSession = new SessionWrapper(this, socket);
+					createdSession = sshSession;
 					if (this.LogWriter != null)
 					{
 						sshSession.LogWriter = new PrefixedLogger(this.LogWriter, this.GetType(), base.InstanceId, null);
@@ -577,6 +581,24 @@ namespace AlsaVia.Net
 				lock (this.syncRoot)
 				{
 					this.connecting = false;
+				}
+				if (this.session != createdSession)
+				{
+					try
+					{
+						if (createdSession != null)
+						{
+							createdSession.Dispose();
+						}
+						else if (createdSocket != null)
+						{
+							createdSocket.Close();
+						}
+					}
+					catch (Exception ex)
+					{
+						this.LogMessage(LogLevel.Error, "Info", "Error while shutting down the SSH session: {0}", ex);
+					}
 				}
 			}
 		}
@@ -1385,6 +1407,7 @@ namespace AlsaVia.Net
 				sshSecureChannel.RequestShell();
 				SshShell sshShell = new SshShell(this, sshSecureChannel, shellChannelOptions);
 				sshShell.Timeout = this.timeout;
+				sshShell.Encoding = this.encoding;
 				if(shellMode == ShellMode.WellKnownShell)
 				{
 					sshShell.InitializeShell();

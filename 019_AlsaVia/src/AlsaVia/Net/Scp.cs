@@ -1116,6 +1116,7 @@ namespace AlsaVia.Net
 			if (sshSession != null)
 				throw new InvalidOperationException("Already connected to the server.");
 
+			ISocket createdSocket = null;
 			try
 			{
 				// Setup the connection
@@ -1132,6 +1133,7 @@ namespace AlsaVia.Net
 
 				// Connect and authenticate
 				ISocket socket = factory.CreateSocket();
+				createdSocket = socket;
 				socket.Timeout = timeout;
 				socket.Connect(serverName, serverPort);
 
@@ -1200,6 +1202,19 @@ namespace AlsaVia.Net
 				lock (syncRoot)
 				{
 					connecting = false;
+				}
+
+				// A failed connect closes the socket it opened, which the session was built on.
+				if (sshSession == null && createdSocket != null)
+				{
+					try
+					{
+						createdSocket.Close();
+					}
+					catch (Exception e)
+					{
+						LogFormatted(LogLevel.Error, "Info", "Error while shutting down the SSH session: {0}", e);
+					}
 				}
 			}
 		}
