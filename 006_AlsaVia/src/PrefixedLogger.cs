@@ -23,8 +23,8 @@ namespace AlsaVia
 
         public LogLevel Level
         {
-            get { return inner.Level; }
-            set { inner.Level = value; }
+            get { return inner != null ? inner.Level : LogLevel.Off; }
+            set { if (inner != null) inner.Level = value; }
         }
 
         /// <summary>

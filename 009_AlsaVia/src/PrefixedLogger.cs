@@ -22,11 +22,12 @@ namespace AlsaVia
 		{
 		  get
 			{
-				return _innerLogger.Level;
+				return _innerLogger != null ? _innerLogger.Level : LogLevel.Off;
 			}
 		  set
 			{
-				_innerLogger.Level = value;
+				if (_innerLogger != null)
+					_innerLogger.Level = value;
 			}
 		}
 		

@@ -52,11 +52,12 @@ namespace AlsaVia
 		{
 			get
 			{
-            return this.innerLogger.Level;
+            return this.innerLogger != null ? this.innerLogger.Level : LogLevel.Off;
 			}
 			set
 			{
-            this.innerLogger.Level = value;
+            if (this.innerLogger != null)
+               this.innerLogger.Level = value;
 			}
 		}
 

@@ -4,7 +4,7 @@ namespace AlsaVia
 {
 	/// <summary>
 	/// Stamps every message with the owner's type and id and puts the prefix in front of it when
-	/// one is set. Level assumes the logger is not null, while Write checks for null.
+	/// one is set. A null logger reads as Off and drops writes.
 	/// </summary>
 	internal class PrefixedLogger:IVerboseLogger
 	{
@@ -28,11 +28,12 @@ namespace AlsaVia
 		{
 			get
 			{
-				return logger.Level;
+				return logger!=null ? logger.Level : LogLevel.Off;
 			}
 			set
 			{
-				logger.Level=value;
+				if(logger!=null)
+					logger.Level=value;
 			}
 		}
 

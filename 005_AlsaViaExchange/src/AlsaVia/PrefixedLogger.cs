@@ -19,7 +19,7 @@ namespace AlsaVia
         readonly int _objectId;
 
         /// <summary>
-        /// The writer may be null; writes then do nothing, but Level would throw.
+        /// The writer may be null; writes then do nothing, and Level reads as Off.
         /// </summary>
         public PrefixedLogger(
             IVerboseLogger logWriter,
@@ -37,8 +37,8 @@ namespace AlsaVia
 
         public LogLevel Level
         {
-            set { this._logWriter.Level = value; }
-            get { return this._logWriter.Level; }
+            set { if (this._logWriter != null) this._logWriter.Level = value; }
+            get { return this._logWriter != null ? this._logWriter.Level : LogLevel.Off; }
         }
 
         public void Write(LogLevel level, Type objectType, int objectId,

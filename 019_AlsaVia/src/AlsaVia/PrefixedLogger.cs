@@ -23,8 +23,8 @@ namespace AlsaVia
 
         public LogLevel Level
         {
-            get { return logger.Level; }
-            set { logger.Level = value; }
+            get { return logger != null ? logger.Level : LogLevel.Off; }
+            set { if (logger != null) logger.Level = value; }
         }
 
         public void Write(LogLevel level, Type objectType, int objectId, string area, string message)
