@@ -172,12 +172,17 @@ namespace AlsaVia.Threading
 			EventCallback<T> callback = (EventCallback<T>)arguments[0];
 			T args = (T)arguments[1];
 
-			callback(args);
-
-			// Signal that operation has been completed.
-			ManualResetEvent completedEvent = (ManualResetEvent)arguments[2];
-			if (completedEvent != null)
-				completedEvent.Set();
+			try
+			{
+				callback(args);
+			}
+			finally
+			{
+				// Signal that operation has been completed.
+				ManualResetEvent completedEvent = (ManualResetEvent)arguments[2];
+				if (completedEvent != null)
+					completedEvent.Set();
+			}
 		}
 
 		/// <summary>
@@ -224,12 +229,17 @@ namespace AlsaVia.Threading
 			object sender = arguments[1];
 			T args = (T)arguments[2];
 
-			handler(sender, args);
-
-			// Signal that operation has been completed.
-			ManualResetEvent completedEvent = (ManualResetEvent)arguments[3];
-			if (completedEvent != null)
-				completedEvent.Set();
+			try
+			{
+				handler(sender, args);
+			}
+			finally
+			{
+				// Signal that operation has been completed.
+				ManualResetEvent completedEvent = (ManualResetEvent)arguments[3];
+				if (completedEvent != null)
+					completedEvent.Set();
+			}
 		}
 
 		#endregion

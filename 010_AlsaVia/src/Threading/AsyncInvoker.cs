@@ -153,8 +153,8 @@ internal class AsyncInvoker : IDisposable
    }
 
    /// <summary>
-   /// Expects the state layout { handler, args, event or null }. The event is set only after the
-   /// handler returns.
+   /// Expects the state layout { handler, args, event or null }. The event is set once the
+   /// handler has finished, whether it returns or throws.
    /// </summary>
    private static void InvokeEventCallback<T> (object state) where T : EventArgs
    {
@@ -162,11 +162,16 @@ internal class AsyncInvoker : IDisposable
 
       EventArgsHandler<T> handler = (EventArgsHandler<T>) os[0];
       T t = (T) os[1];
-      handler (t);
       ManualResetEvent manualReset = (ManualResetEvent) os[2];
-
-      if (manualReset != null)
-         manualReset.Set ();
+      try
+      {
+         handler (t);
+      }
+      finally
+      {
+         if (manualReset != null)
+            manualReset.Set ();
+      }
    }
 
    /// <summary>
@@ -179,10 +184,16 @@ internal class AsyncInvoker : IDisposable
       EventHandler<T> eventHandler = (EventHandler<T>) os[0];
       object sender = os[1];
       T gparam = (T) os[2];
-      eventHandler(sender, gparam);
       ManualResetEvent manualReset = (ManualResetEvent) os[3];
-      if (manualReset != null)
-         manualReset.Set();
+      try
+      {
+         eventHandler(sender, gparam);
+      }
+      finally
+      {
+         if (manualReset != null)
+            manualReset.Set();
+      }
    }
 
    protected virtual void ReleaseResources (bool disposing)

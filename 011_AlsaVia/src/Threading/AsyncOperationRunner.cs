@@ -123,8 +123,7 @@ namespace AlsaVia.Threading
 				asyncOperation.Post(
 					InvokeCallback<T>,
 					new object[] {callback,args,waitHandle});
-				// If the callback throws on the context thread, Set is never reached and this wait
-				// does not return.
+				// Set runs even if the callback throws on the context thread, so this wait returns.
 				waitHandle.WaitOne();
 			}
 			else
@@ -165,13 +164,18 @@ namespace AlsaVia.Threading
 			object[] array=(object[])state;
 			EventArgsCallback<T> callback=(EventArgsCallback<T>)array[0];
 			T args=(T)array[1];
-			
-			callback(args);
 			// A null third slot marks a fire-and-forget post, so no waiter needs releasing.
 			ManualResetEvent manualResetEvent=(ManualResetEvent)array[2];
-			if(manualResetEvent!=null)
+			try
 			{
-				manualResetEvent.Set();
+				callback(args);
+			}
+			finally
+			{
+				if(manualResetEvent!=null)
+				{
+					manualResetEvent.Set();
+				}
 			}
 		}
 
@@ -182,12 +186,17 @@ namespace AlsaVia.Threading
 			EventHandler<T> eventHandler=(EventHandler<T>)array[0];
 			object sender=array[1];
 			T args=(T)array[2];
-			
-			eventHandler(sender,args);
 			ManualResetEvent manualResetEvent=(ManualResetEvent)array[3];
-			if(manualResetEvent!=null)
+			try
 			{
-				manualResetEvent.Set();
+				eventHandler(sender,args);
+			}
+			finally
+			{
+				if(manualResetEvent!=null)
+				{
+					manualResetEvent.Set();
+				}
 			}
 		}
 

@@ -119,13 +119,16 @@ namespace AlsaVia.Threading {
 			object[] values = (object[])state;
 			EventCallback<T> raiser = (EventCallback<T>)values[0];
 			T args = (T)values[1];
-			raiser(args);
 			// The third slot is null for fire-and-forget posts, so only waiting calls are
 			// signalled.
 			ManualResetEvent doneEvent = (ManualResetEvent)values[2];
-			// If the raiser throws, Set is never reached and a waiting caller stays blocked.
-			if (doneEvent != null) {
-				doneEvent.Set();
+			try {
+				raiser(args);
+			}
+			finally {
+				if (doneEvent != null) {
+					doneEvent.Set();
+				}
 			}
 		}
 
@@ -134,10 +137,14 @@ namespace AlsaVia.Threading {
 			EventHandler<T> handler = (EventHandler<T>)values[0];
 			object sender = values[1];
 			T args = (T)values[2];
-			handler(sender, args);
 			ManualResetEvent doneEvent = (ManualResetEvent)values[3];
-			if (doneEvent != null) {
-				doneEvent.Set();
+			try {
+				handler(sender, args);
+			}
+			finally {
+				if (doneEvent != null) {
+					doneEvent.Set();
+				}
 			}
 		}
 
