@@ -231,14 +231,17 @@ namespace AlsaVia.Net
 			}
 			catch (ProxySocketException ex2)
 			{
+				this.Close();
 				throw new TelnetException("Unable to connect to a remote host.", this.CreateProxyException(ex2), NetConnectionExceptionStatus.ConnectFailure);
 			}
 			catch (System.Net.Sockets.SocketException ex3)
 			{
+				this.Close();
 				throw new TelnetException("Unable to connect to a remote host.", this.CreateSocketException(ex3), NetConnectionExceptionStatus.ConnectFailure);
 			}
 			catch (Exception ex4)
 			{
+				this.Close();
 				this.LogException(ex4);
 				throw new TelnetException("Unable to connect to a remote host.", ex4, NetConnectionExceptionStatus.ConnectFailure);
 			}
@@ -306,14 +309,17 @@ namespace AlsaVia.Net
 			}
 			catch (ProxySocketException ex6)
 			{
+				this.Close();
 				throw this.CreateProxyException(ex6);
 			}
 			catch (System.Net.Sockets.SocketException ex7)
 			{
+				this.Close();
 				throw this.CreateSocketException(ex7);
 			}
 			catch (Exception ex)
 			{
+				this.Close();
 				this.LogException(ex);
 				throw;
 			}
@@ -949,10 +955,9 @@ namespace AlsaVia.Net
 		public void ParseTelnetStream(byte[] data, ref int offset, int length, byte[] output, ref int outputOffset, ref int outputCount, int outputSpace, out bool hasData)
 		{
 			hasData = false;
-			// Subnegotiation payload is cleared on every call. An IAC SB ... IAC SE block split
-			// across two socket reads therefore loses the bytes that came before the split.
+			// Subnegotiation payload is cleared when a new IAC SB block starts, so a block split
+			// across two socket reads keeps the bytes that came before the split.
 			// subnegotiationCommand is a field and keeps its value across calls.
-			this.subnegotiationData.Clear();
 			while (offset < length)
 			{
 				byte b = data[offset++];
@@ -1054,6 +1059,7 @@ namespace AlsaVia.Net
 						}
 
 					case ParserState.SubnegotiationStarted:
+						this.subnegotiationData.Clear();
 						this.currentOption = this.GetOption(b);
 						this.parserState = ParserState.SubnegotiationData;
 						continue;
