@@ -725,7 +725,8 @@ namespace AlsaVia
 				{
                errorCallback(ex);
 				}
-         }, null, dueTime, Timeout.Infinite);
+         }, null, Timeout.Infinite, Timeout.Infinite);
+         timer.Change (dueTime, Timeout.Infinite);
 		}
 
 		#region Min

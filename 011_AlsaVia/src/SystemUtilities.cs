@@ -546,7 +546,8 @@ namespace AlsaVia
 			delayedAction.ErrorCallback=errorCallback;
 			
 			delayedAction.TimerHandle=null;
-			delayedAction.TimerHandle=new System.Threading.Timer(delayedAction.Run,null,delay,-1);
+			delayedAction.TimerHandle=new System.Threading.Timer(delayedAction.Run,null,-1,-1);
+			delayedAction.TimerHandle.Change(delay,-1);
 		}
 		
 			

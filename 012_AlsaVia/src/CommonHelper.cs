@@ -599,7 +599,8 @@ namespace AlsaVia
             exceptionHandler(e);
           }
         },
-        null, delay, Timeout.Infinite);
+        null, Timeout.Infinite, Timeout.Infinite);
+      timer.Change(delay, Timeout.Infinite);
     }
 
     public static T MinOf<T>(params T[] args)
