@@ -90,7 +90,7 @@ namespace AlsaVia.TerminalEmulation
 
 		/// <summary>
 		/// Moves the window's pixels; without a control (bitmap or Graphics targets) nothing is
-		/// moved. No area is reported for repainting.
+		/// moved, so the target area is reported for repainting.
 		/// </summary>
 		public override Rectangle[] ScrollRegion(int sourceX, int sourceY, int width, int height, int targetX, int targetY)
 		{
@@ -100,6 +100,10 @@ namespace AlsaVia.TerminalEmulation
 				{
 					NativeRect clip = new NativeRect(Rectangle.Union(new Rectangle(sourceX, sourceY, width, height), new Rectangle(targetX, targetY, width, height)));
 					NativeMethods.ScrollWindowEx(this.control.Handle, targetX - sourceX, targetY - sourceY, IntPtr.Zero, ref clip, IntPtr.Zero, IntPtr.Zero, 0);
+				}
+				else if (!this.disposed && this.control == null)
+				{
+					return new Rectangle[] { new Rectangle(targetX, targetY, width, height) };
 				}
 				return new Rectangle[0];
 			}

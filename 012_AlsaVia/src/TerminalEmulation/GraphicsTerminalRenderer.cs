@@ -30,6 +30,7 @@ namespace AlsaVia.TerminalEmulation
 			this.backGraphics.SmoothingMode = SmoothingMode.HighSpeed;
 			this.backGraphics.TextRenderingHint = TextRenderingHint.SystemDefault;
 			this.control = targetControl;
+			this.ownsGraphics = true;
 			this.control.SizeChanged += new EventHandler(this.Control_SizeChanged);
 			this.syncRoot = new object();
 		}
@@ -114,6 +115,10 @@ namespace AlsaVia.TerminalEmulation
 				try
 				{
 					Monitor.Enter(this.syncRoot, ref lockTaken);
+					if (this.control != null)
+					{
+						this.control.SizeChanged -= new EventHandler(this.Control_SizeChanged);
+					}
 					this.targetGraphics.Dispose();
 					if (this.backBuffer != null)
 					{
@@ -212,7 +217,7 @@ namespace AlsaVia.TerminalEmulation
 				}
 				else
 				{
-					result = new Rectangle[0];
+					result = this.disposed ? new Rectangle[0] : new Rectangle[] { new Rectangle(targetX, targetY, width, height) };
 				}
 			}
 			finally
