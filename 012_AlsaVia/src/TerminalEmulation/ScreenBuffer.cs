@@ -46,12 +46,12 @@ namespace AlsaVia.TerminalEmulation
 
         public string ScreenText
         {
-            get { return this.screenLine.ToString(); }
+            get { lock (this.syncRoot) { return this.screenLine.ToString(); } }
         }
 
         public string PendingText
         {
-            get { return this.pending.ToString(); }
+            get { lock (this.syncRoot) { return this.pending.ToString(); } }
         }
 
         public bool AutoWrapEnabled
