@@ -450,7 +450,7 @@ namespace AlsaVia.TerminalEmulation
                             return;
                         }
                     } finally {
-                        manualResetEvent.Set ();
+                        try { manualResetEvent.Set (); } catch (ObjectDisposedException) { }
                     }
                 }
 
