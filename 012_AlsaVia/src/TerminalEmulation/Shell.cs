@@ -1137,7 +1137,7 @@ namespace AlsaVia.TerminalEmulation
 			else
 			{
 				// With echo on, the marker is printed before each command instead of after it.
-				promptCommand = "echo " + knownPrompt + ":$" + exitCodeEcho + " ; ";
+				promptCommand = "echo " + knownPrompt + "$" + exitCodeEcho + " ; ";
 			}
 
 			SendCommand("unset TERM");
