@@ -546,7 +546,21 @@ namespace AlsaVia.TerminalEmulation
 		}
 		void IScreenBuffer.MoveCursor(int column, int row)
 		{
-			this.buffer.MoveCursor(column, row);
+			bool lockTaken = false;
+			object obj2 = null;
+			try
+			{
+				Monitor.Enter(obj2 = (this.syncRoot), ref lockTaken);
+				this.FlushPending();
+				this.buffer.MoveCursor(column, row);
+			}
+			finally
+			{
+				if (lockTaken)
+				{
+					Monitor.Exit(obj2);
+				}
+			}
 		}
 		public void Flush2()
 		{
