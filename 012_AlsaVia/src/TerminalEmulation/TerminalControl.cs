@@ -1006,6 +1006,11 @@ namespace AlsaVia.TerminalEmulation
 				{
 					backgroundBrush.Dispose();
 				}
+				updateTimer.Dispose();
+				if (blinkTimer != null)
+				{
+					blinkTimer.Dispose();
+				}
 				windowHandle = IntPtr.Zero;
 				screenBuffer.Release();
 				channelHost.Detach();
