@@ -655,7 +655,7 @@ namespace AlsaVia.TerminalEmulation {
 					);
 				}
 				if ((fontStyleValue & STYLE_UNDERLINE) != 0) {
-					if (rectTgt.Height >= 16) {
+					if (rectTgt.Height >= 16 && !this.dosFont) {
 						// In tall cells the underline is two underscores drawn in the regular
 						// font, one shifted left and one shifted right by a fifth of the cell
 						// width. A transparent background keeps the glyph already drawn visible.
@@ -682,7 +682,8 @@ namespace AlsaVia.TerminalEmulation {
 							NativeMethods.SelectObject(hdc, this.hfonts[fontIndex]);
 						}
 					} else {
-						// In short cells, a one-pixel line on the bottom row is used instead.
+						// In short cells and for bitmap fonts, a one-pixel line on the bottom row
+						// is used instead.
 						r1 = new NativeRect(0, rectTgt.Height - 1, rectTgt.Width, 1);
 						r1.Offset(x, y);
 						NativeMethods.FillRect(hdc, ref r1, foreBrush.Handle);
