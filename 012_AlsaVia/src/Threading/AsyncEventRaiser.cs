@@ -144,17 +144,22 @@ namespace AlsaVia.Threading
       object[] args = (object[])param;
       EventArgsCallback<T> handler = (EventArgsCallback<T>)args[0];
       T eventArgs = (T)args[1];
-      handler(eventArgs);
-
-      // The waiting variants pass the event as the last element; PostEvent passes null, so no
-      // signal is sent.
-      if (args.Length > 2)
+      try
       {
-        ManualResetEvent mre = (ManualResetEvent)args[2];
-        if (mre != null)
+        handler(eventArgs);
+      }
+      finally
+      {
+        // The waiting variants pass the event as the last element; PostEvent passes null, so no
+        // signal is sent.
+        if (args.Length > 2)
         {
-          // Not reached if the handler throws, which leaves a waiting caller blocked.
-          mre.Set();
+          ManualResetEvent mre = (ManualResetEvent)args[2];
+          if (mre != null)
+          {
+            // Also reached if the handler throws, so a waiting caller is released.
+            mre.Set();
+          }
         }
       }
     }
@@ -166,14 +171,19 @@ namespace AlsaVia.Threading
       EventHandler<T> handler = (EventHandler<T>)args[0];
       object sender = args[1];
       T eventArgs = (T)args[2];
-      handler(sender, eventArgs);
-
-      if (args.Length > 3)
+      try
       {
-        ManualResetEvent mre = (ManualResetEvent)args[3];
-        if (mre != null)
+        handler(sender, eventArgs);
+      }
+      finally
+      {
+        if (args.Length > 3)
         {
-          mre.Set();
+          ManualResetEvent mre = (ManualResetEvent)args[3];
+          if (mre != null)
+          {
+            mre.Set();
+          }
         }
       }
     }
