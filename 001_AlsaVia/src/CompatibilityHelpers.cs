@@ -441,15 +441,20 @@ namespace AlsaVia
 
         public static TResult AwaitResult<TResult>(this Task<TResult> task)
         {
-            // Blocks the calling thread. Task.Wait itself throws AggregateException for a faulted
-            // or canceled task.
+            // Blocks the calling thread.
             task.AwaitTask();
             return task.Result;
         }
 
         public static void AwaitTask(this Task task)
         {
-            task.Wait();
+            try
+            {
+                task.Wait();
+            }
+            catch (AggregateException)
+            {
+            }
             task.ThrowIfFaulted();
         }
 

@@ -759,7 +759,13 @@ namespace AlsaVia
 
         public static void WaitForCompletion(this System.Threading.Tasks.Task task)
         {
-            task.Wait();
+            try
+            {
+                task.Wait();
+            }
+            catch (AggregateException)
+            {
+            }
             task.ValidateTaskOutcome();
         }
 
