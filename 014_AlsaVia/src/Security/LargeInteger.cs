@@ -656,14 +656,14 @@ namespace AlsaVia.Security
                 if (m > 0)
                 {
                     qHatDividend = ((ulong)remainder.data[m] << 32) + remainder.data[m - 1];
-                    // When the remainder's top two words equal the divisor's, the digit at this
-                    // position is taken as 1.
-                    if (qHatDividend == b)
+                    // When the remainder is as long as the divisor and its top two words equal the
+                    // divisor's, the digit at this position is taken as 1.
+                    if (qHatDividend == b && m == n)
                     {
                         j = 0;
                         qHat = 1;
                     }
-                    else if (b > qHatDividend)
+                    else if (b >= qHatDividend)
                     {
                         j = 1;
                         qHat = qHatDividend / ((b >> 32) + 1);
@@ -701,6 +701,7 @@ namespace AlsaVia.Security
                 // scratch array is made instead.
                 if (ReferenceEquals(quotient.data, modulusAdjustment.data))
                 {
+                    quotient = new LargeInteger(quotient.data, 1);
                     modulusAdjustment = new LargeInteger(new uint[remainder.data.Length], 1, false);
                 }
                 else
@@ -1108,7 +1109,7 @@ namespace AlsaVia.Security
                 result[result.Length - 1] = 0;
             }
 
-            if (result[result.Length - 2] != 0 || result[result.Length - 3] > modulus[modulus.Length - 1])
+            if (result[result.Length - 2] != 0 || CompareValues(new LargeInteger(result, 1), new LargeInteger(modulus, 1)) >= 0)
                 result = SubtractWords(result, modulus);
 
             Array.Copy(result, 0, x, 0, size);
