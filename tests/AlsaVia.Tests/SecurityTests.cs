@@ -42,6 +42,7 @@ namespace AlsaVia.Tests
 			var back = new SysCertificationRequest(der);
 			Assert.True(back.Validate(subject));
 			Assert.False(back.Validate(Name("CN=other.test")));
+			Assert.Null(back.GetAlternativeHostnames());
 
 			string dir = TempDir();
 			File.WriteAllBytes(Path.Combine(dir, "req.der"), der);

@@ -630,6 +630,7 @@ namespace AlsaVia.Security
 			Asn1Encoder.Decode( this.certificationRequestInfo, this.encodedCertificateRequestInfo.Content );
 
 			this.subject = this.certificationRequestInfo.Subject.Clone( );
+			this.certificateExtensions = new SysCertificateExtCollection( );
 
 			// find extensions
 			foreach ( CryptographicAttributeNode cryptographicAttribute in this.certificationRequestInfo.Attributes )
