@@ -863,7 +863,8 @@ namespace AlsaVia
                         }
                     }
                     ,
-                    null, delay, System.Threading.Timeout.Infinite);
+                    null, System.Threading.Timeout.Infinite, System.Threading.Timeout.Infinite);
+            timer.Change(delay, System.Threading.Timeout.Infinite);
         }
         #endregion // Timer implementation compatibility
 
