@@ -365,7 +365,7 @@ namespace AlsaVia.Compression
 					}
 					this.archive.method_62(zipItem, false);
 				}
-				result = this.archive.method_73(archivePath, localPath, new ZipProgressChangedEventArgs(ArchiveOperation.Add, ArchiveOperationStep.FileDataBlockProcessed, localPath, archivePath, source.Length, source.LastWriteTime, 0L, this.class3187_0.FilesTotal, this.class3187_0.FilesProcessed, this.class3187_0.FilesTransferred, this.class3187_0.BytesTotal, this.class3187_0.BytesProcessed));
+				result = this.archive.method_73(archivePath, localPath, new ZipProgressChangedEventArgs(ArchiveOperation.Add, ArchiveOperationStep.FileDataBlockProcessed, localPath, archivePath, source.Length, source.LastWriteTime ?? DateTime.MinValue, 0L, this.class3187_0.FilesTotal, this.class3187_0.FilesProcessed, this.class3187_0.FilesTransferred, this.class3187_0.BytesTotal, this.class3187_0.BytesProcessed));
 			}
 			catch (UnauthorizedAccessException ex)
 			{
