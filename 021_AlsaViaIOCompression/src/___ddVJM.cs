@@ -159,8 +159,7 @@ internal class ___ddVJM
     
     /// <summary>
     /// This builds a fresh block for another header. Only the sizes part of the large-size record
-    /// carries over, and it is dropped when no size is set. The encryption record is shared, not
-    /// copied.
+    /// carries over, and it is dropped when no size is set. The encryption record is copied.
     /// </summary>
     public ___ddVJM ___ddKKM(___ddZJM header, Boolean addPadding)
     {
@@ -178,7 +177,8 @@ internal class ___ddVJM
         
         if (___ddECM != null)
         {
-            result.___ddECM = ___ddECM;
+            ___ddFKM aes = ___ddECM;
+            result.___ddECM = new ___ddFKM(result, aes.___ddB2A, aes.___ddPSB, aes.___ddVYH);
             result.length += result.___ddECM.___ddC5;
             result.isDirty = true;
         }

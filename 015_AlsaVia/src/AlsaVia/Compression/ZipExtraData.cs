@@ -226,8 +226,9 @@ namespace AlsaVia.Compression {
       }
 
       if (this.AesField != null) {
-        // The same AES field object is shared with the original rather than copied.
-        clone.AesField = this.AesField;
+        // The clone gets its own AES field built from the original's values.
+        ZipExtraData.AesExtraField aes = this.AesField;
+        clone.AesField = new ZipExtraData.AesExtraField(clone, aes.Algorithm2, aes.VersionNumber, aes.Compression);
         clone.dataLength += clone.AesField.size;
         clone.needsRebuild = true;
       }
