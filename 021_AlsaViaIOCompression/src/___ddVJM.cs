@@ -919,11 +919,10 @@ internal class ___ddVJM
         private ___ddGKM(___ddVJM owner, ushort size) : base(owner, 0, size, true) { }
         
         /// <summary>
-        /// The record size is 14 fixed bytes plus the link text length, which is counted in chars
-        /// here. Writing encodes the text with the header encoding, so a multi-byte encoding can
-        /// produce more bytes than this size allows.
+        /// The record size is the 4-byte record header, 14 fixed bytes and the link text as the
+        /// header encoding writes it.
         /// </summary>
-        public ___ddGKM(___ddVJM owner, Int32 mode, Int32 userId, Int32 groupId, Int32 sizeOrDevice, String linkPath) : this(owner, (ushort)(14 + linkPath.Length))
+        public ___ddGKM(___ddVJM owner, Int32 mode, Int32 userId, Int32 groupId, Int32 sizeOrDevice, String linkPath) : this(owner, (ushort)(18 + owner.header.___ddH4E.GetByteCount(linkPath)))
         {
             if (linkPath.Length + 14 > 65535) throw new ZipException("Cannot perform operation. Symlink path is too long.",
                                                                      ArchiveProblemType.OperationFailure);

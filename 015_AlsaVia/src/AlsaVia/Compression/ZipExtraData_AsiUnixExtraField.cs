@@ -19,7 +19,7 @@ namespace AlsaVia.Compression {
       }
 
       public AsiUnixExtraField(ZipExtraData owner, int permissions, int uid, int gid, int sizeDev, string symlink)
-        : this(owner, (ushort)(14 + symlink.Length)) {
+        : this(owner, (ushort)(18 + owner.header.NameEncoding.GetByteCount(symlink))) {
         if (symlink.Length + 14 > 65535) {
           throw new ZipException("Cannot perform operation. Symlink path is too long.", ArchiveProblemType.OperationFailure);
         }
