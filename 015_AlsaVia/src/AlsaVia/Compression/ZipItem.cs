@@ -84,15 +84,12 @@ namespace AlsaVia.Compression {
 
 
 		/// <summary>
-		/// Turns a virtual entry into a real one on its first change; real entries are left alone
-		/// because their change is already tracked.
+		/// Turns a virtual entry into a real one on its first change; real entries already are.
 		/// </summary>
 		private void CommitChange() {
-			if (_header.Exists) {
-				return;
+			if (!_header.Exists) {
+				_header.Materialize();
 			}
-
-			_header.Materialize();
 
 			// With SaveImmediately set, the change is written at once instead of at the next save.
 			if (_header.Context.Archive.SaveImmediately) {
