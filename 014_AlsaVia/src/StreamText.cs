@@ -64,7 +64,8 @@ namespace AlsaVia
                 }
             }
             int num4 = path.LastIndexOf('.');
-            if (num4 > 0)
+            int nameStart = path.LastIndexOfAny(new[] { Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar }) + 1;
+            if (num4 > nameStart)
             {
                 return string.Format(Utilities.Culture, "{0}[1]{1}",
                     path.Substring(0, num4), path.Substring(num4));

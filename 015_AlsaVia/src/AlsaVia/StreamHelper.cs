@@ -112,11 +112,12 @@ namespace AlsaVia
                     }
                 }
             }
-            // The index goes before the last dot, so "report.txt" becomes "report[1].txt". With
-            // extStart > 0, a name such as ".profile", whose only dot is first, becomes
-            // ".profile[1]".
+            // The index goes before the last dot of the file name, so "report.txt" becomes
+            // "report[1].txt". With extStart > nameStart, a name such as ".profile", whose only
+            // dot is first, becomes ".profile[1]".
+            int nameStart = path.LastIndexOfAny(new[] { Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar }) + 1;
             int extStart = path.LastIndexOf('.');
-            if (extStart > 0)
+            if (extStart > nameStart)
             {
                 return string.Format(PathChars.Culture, "{0}[1]{1}", path.Substring(0, extStart), path.Substring(extStart));
             }
