@@ -39,14 +39,14 @@ namespace AlsaVia
 		}
 
 		/// <summary>
-		/// Uploads act on the remote path; every other action, including deletion and listing, acts
-		/// on the local path.
+		/// Uploads act on the remote path, as do deletion and listing when there is no local path;
+		/// every other action acts on the local path.
 		/// </summary>
 		public string ActivePath
 		{
 			get
 			{
-				if (this.Action == FileTransferType.Upload)
+				if (this.Action == FileTransferType.Upload || ((this.IsDeletion || this.IsListing) && this.LocalPath == null))
 				{
 					return this.RemotePath;
 				}
