@@ -78,10 +78,10 @@ namespace CompressionStreams {
 					{
 						DeflateEncoder[] array = new DeflateEncoder[settings.ThreadCount];
 						for(int i = 0; i < array.Length; i++) {
-							// Each parallel encoder is given one level higher than requested and
-							// the argument 10 instead of 9.
-							int compressionLevel = settings.Level + 1;
-							array[i] = new DeflateEncoder(flag, compressionLevel, 49152, 10);
+							// Each parallel encoder is given the requested level and the same
+							// arguments as the single encoder.
+							int compressionLevel = settings.Level;
+							array[i] = new DeflateEncoder(flag, compressionLevel, 49152, 9);
 						}
 						return new ParallelDeflateEncoder(array, settings.BlockSize);
 					}
