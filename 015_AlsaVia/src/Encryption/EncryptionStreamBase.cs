@@ -226,6 +226,7 @@ namespace AlsaVia.IO.Compression
 				num = CopyHeader(workBuffer, 0, workBuffer.Length);
 				inner.Write(workBuffer, 0, num);
 				state = StreamState.Data;
+				num = 0;
 				break;
 			case StreamState.Data:
 				num = Math.Min(count, workBuffer.Length);
@@ -316,6 +317,10 @@ namespace AlsaVia.IO.Compression
 				// writer never signals the end.
 				if (CanWrite && finishOnDispose)
 				{
+					if (state == StreamState.Header)
+					{
+						WriteBlock(workBuffer, 0, 0);
+					}
 					state = StreamState.Trailer;
 					WriteBlock(workBuffer, 0, 0);
 				}
