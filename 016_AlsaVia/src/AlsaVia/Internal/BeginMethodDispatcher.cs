@@ -239,7 +239,17 @@ namespace AlsaVia.Internal
                 // block.
                 Interlocked.Exchange(ref _completed, 1);
 
-                _waitHandle.Set();
+                ManualResetEvent handle = _waitHandle;
+                if (handle != null)
+                {
+                    try
+                    {
+                        handle.Set();
+                    }
+                    catch (ObjectDisposedException)
+                    {
+                    }
+                }
 
                 // The callback runs on the pooled thread before it is marked idle, so that thread
                 // is not reused until the callback returns.
