@@ -209,7 +209,7 @@ namespace AlsaVia.Net
             {
                 // "No such file" for "." may just mean the server cannot resolve relative names.
                 // The absolute current directory from PWD is retried. Success then means
-                // directories are answered too, and failure means unsupported.
+                // directories are answered too, and failure means files only.
                 if (ftpResponse.Description.IndexOf("no such file or directory", StringComparison.OrdinalIgnoreCase) >= 0)
                 {
                     WriteCommand("PWD");
@@ -226,7 +226,7 @@ namespace AlsaVia.Net
                             {
                                 return SupportLevel.Medium;
                             }
-                            return SupportLevel.Critical;
+                            return SupportLevel.Low;
                         }
                     }
                 }

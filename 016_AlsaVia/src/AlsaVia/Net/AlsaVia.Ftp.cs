@@ -179,9 +179,9 @@ namespace AlsaVia.Net
                             response = this.___ddO1C(0);
                             if (response.Group == 2)
                                 return ___ddZG.___ddXG;
-                            // The absolute path failed as well, so the command is treated the same
-                            // as one the server rejects outright with 500.
-                            return ___ddZG.___ddAH;
+                            // The absolute path failed as well, so the command is treated as
+                            // answering for files only, like any other 550 on ".".
+                            return ___ddZG.___ddWG;
                         }
                     }
                 }
