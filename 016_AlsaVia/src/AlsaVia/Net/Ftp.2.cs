@@ -513,7 +513,10 @@ namespace AlsaVia.Net
 						throw new ObjectDisposedException(___ddSMA, "Ftp object was disposed.");
 					
 					if(CanAcquireLock())
+					{
+						___ddV8C = true;
 						break;
+					}
 				}
 				finally
 				{
