@@ -331,7 +331,7 @@ namespace AlsaVia.Net
                     if (___ddV9C == FtpSecurityMode.Protected) {
                         // TLS is negotiated after connecting, except in passive mode with
                         // DataTlsFirst, where the handshake already happened before the command.
-                        if (!tlsFirst || !___ddK8C) {
+                        if (!tlsFirst || !(___ddK8C || ___ddG9C.ForcesPassive)) {
                             try {
                                 channel.NegotiateTls(___ddW8A, ___ddX9C, transferState, ___ddD8C.PauseBeforeUploadClose);
                             }
