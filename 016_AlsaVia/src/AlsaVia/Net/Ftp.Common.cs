@@ -347,6 +347,7 @@ namespace AlsaVia.Net {
 		private readonly FtpListingType listingType;
 		private readonly ArrayList items;
 		private Boolean stopped;
+		private Boolean flushed;
 
 		public FtpListStream(Ftp ftp, FtpListingType listingType, ArrayList items) {
 			client = ftp;
@@ -456,7 +457,8 @@ namespace AlsaVia.Net {
 		}
 
 		private void FlushRemaining() {
-			if (stopped) return;
+			if (stopped || flushed) return;
+			flushed = true;
 
 			AddLine(GetBuffer(), 0, (Int32) Length);
 			base.Close();
