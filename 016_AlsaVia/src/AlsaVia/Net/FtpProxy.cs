@@ -60,8 +60,8 @@ namespace AlsaVia.Net
 		}
 		
 		/// <summary>
-		/// Shallow copy: the credential instance and the bypass array are shared with the copy, and
-		/// Encoding is not copied, so the copy falls back to Encoding.Default.
+		/// Shallow copy: the credential instance, the bypass array and the Encoding instance are
+		/// shared with the copy.
 		/// </summary>
 		internal FtpProxy Dup()
 		{
@@ -73,7 +73,8 @@ namespace AlsaVia.Net
 				Port = this.Port,
 				BypassProxyOnLocal = this.BypassProxyOnLocal,
 				BypassList = this.BypassList,
-				Credentials = this.Credentials
+				Credentials = this.Credentials,
+				Encoding = this.Encoding
 			};
 		}
 
