@@ -96,6 +96,7 @@ namespace AlsaVia.Net
 				// Closing the TLS wrapper also releases the underlying socket, so only the
 				// reference needs clearing.
 				this.tlsData.Close();
+				this.tlsData = null;
 				this.dataSocket = null;
 			}
 			else if (this.dataSocket != null)
@@ -564,7 +565,7 @@ namespace AlsaVia.Net
 				{
 					this.dataSocket.Send(buffer, offset, size, SocketFlags.None);
 				}
-				count += size;
+				count += currentMode == FtpTransferMode.Block ? size - 3 : size;
 				ftp.CheckControlConnection();
 			}
 			catch (SocketException ex)
