@@ -411,10 +411,6 @@ namespace AlsaVia.Net
                 {
                     throw new System.InvalidOperationException("Another operation is pending.");
                 }
-                else if (_verbs.PUT != _method)
-                {
-                    throw new ProtocolViolationException("Cannot send data with this verb-type.");
-                }
             }
             _asyncResult = new AsyncResult(this, AsyncMethod.GetResponse, callback, state, new object[0]);
             _asyncResult.Start();
