@@ -180,7 +180,7 @@ internal static class FtpListingParser {
                         type = FtpItemType.File;
                         break;
                     case 's':
-                        size = ParseInt(line.Substring(pos + 1, i - pos - 1));
+                        size = ParseLong(line.Substring(pos + 1, i - pos - 1));
                         break;
                     case 'm':
                         // date given as a UNIX timestamp
@@ -999,10 +999,6 @@ internal static class FtpListingParser {
         string service = token;
         token = NextToken(line, ref idx);
 
-        if (token != null) {
-            return null;
-        }
-
         string referencia = token;
 
         if (sender == "Sender" &&
@@ -1013,6 +1009,10 @@ internal static class FtpListingParser {
             service == "Service" &&
             referencia == "Ref.") {
             isHeader = true;
+            return null;
+        }
+
+        if (referencia != null) {
             return null;
         }
 
