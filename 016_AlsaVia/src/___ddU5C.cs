@@ -255,7 +255,9 @@ internal class ___ddU5C : BaseFileTransferAdapter
                 }
             }
         }
-        else if (path.StartsWith(CurrentDirectory, StringComparison.Ordinal))
+        else if (path.StartsWith(CurrentDirectory, StringComparison.Ordinal) &&
+                 (path.Length == CurrentDirectory.Length || CurrentDirectory.Length == 1 ||
+                  path[CurrentDirectory.Length] == ___ddFGC || path[CurrentDirectory.Length] == ___ddXGC))
         {
             string rest = path.Remove(0, CurrentDirectory.Length).TrimStart(___ddFGC, ___ddXGC);
             if (rest.Length != 0)

@@ -176,6 +176,11 @@ namespace AlsaVia.Tests
 			ftp.Download(dir + "/*.txt", dst, SearchMode.RecurseBackward, FileCopyType.Copy, OverwriteMode.Overwrite);
 			Assert.Equal("one", File.ReadAllText(Path.Combine(dst, "a", "one.txt")));
 			Assert.Equal("two", File.ReadAllText(Path.Combine(dst, "a", "b", "two.txt")));
+
+			// A sibling folder whose name begins with the current folder's name.
+			ftp.ChangeDirectory(dir);
+			ftp.Upload(src + "/top.txt", Folder(ftp, "treex"), SearchMode.Single, FileCopyType.Copy, OverwriteMode.Overwrite);
+			Assert.Equal("changed", File.ReadAllText(Home + "/treex/top.txt"));
 		}
 
 		[Theory]

@@ -168,7 +168,8 @@ namespace AlsaVia.Net
 			else
 			{
 				string cd = this.GetCurrentDirectoryPath();
-				if(path.StartsWith(cd, StringComparison.Ordinal))
+				if(path.StartsWith(cd, StringComparison.Ordinal) &&
+					((path.Length == cd.Length) || (cd.Length == 1) || (path[cd.Length] == this.ForwardSlashChar) || (path[cd.Length] == this.BackslashChar)))
 				{
 					string tmp = path.Remove(0, cd.Length).TrimStart(this.ForwardSlashChar, this.BackslashChar);
 					if(tmp.Length != 0)
