@@ -285,8 +285,8 @@ internal class ___ddWYC : ___ddRG, IDisposable
 
         int totalRead = 0;
 
-        // Keeps reading chunks until count is filled or the inner stream ends, so one call may
-        // block across many slots.
+        // Reads at most one chunk per call and returns whatever the inner stream delivered, so a
+        // call waits for one slot only.
         while (count > 0)
         {
             long startTime;
@@ -308,6 +308,7 @@ internal class ___ddWYC : ___ddRG, IDisposable
             // Uses the full chunk size as the divisor, so a short read is charged only for the
             // bytes it returned.
             UpdateNextTime(Direction.Read, startTime, read, _readChunkSize);
+            break;
         }
 
         return totalRead;
