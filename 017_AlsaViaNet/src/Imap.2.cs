@@ -231,9 +231,9 @@ namespace AlsaVia.Net
 					if (listMarker == ListMarker.End)
 					{
 						// Removes the space appended after the last list item so "(A B )" becomes
-						// "(A B)"; after an empty list "(" is removed instead, giving "()" only
-						// because of the flag below.
-						commandline.Remove(commandline.Length - 1, 1);
+						// "(A B)"; after an empty list nothing is removed, giving "()".
+						if (commandline.Length > 0 && commandline[commandline.Length - 1] == ' ')
+							commandline.Remove(commandline.Length - 1, 1);
 						commandline.Append(')');
 						continue;
 					}
@@ -722,7 +722,7 @@ namespace AlsaVia.Net
 						___ddZOD = null;
 						throw new ImapException("The server has closed the connection.", ImapExceptionStatus.ConnectionClosed);
 					}
-					ImapResponseLine lines = response.GetTerminatedResponse("OK");
+					ImapResponseLine lines = response.GetTerminatedResponse("OK") ?? response.GetTerminatedResponse("PREAUTH");
 					if (lines == null)
 					{
 						___ddZOD.Disconnect();

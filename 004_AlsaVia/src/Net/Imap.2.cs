@@ -341,9 +341,9 @@ namespace AlsaVia.Net
                     if (ms == ImapToken.CloseParenthesis)
                     {
                         // Removes the space just added for this close marker, so the list ends
-                        // "B)" instead of "B )". An empty list still renders as "()", because the
-                        // open marker suppressed that space.
-                        stringBuilder.Remove(stringBuilder.Length - 1, 1);
+                        // "B)" instead of "B )". After an empty list nothing is removed, giving "()".
+                        if (stringBuilder.Length > 0 && stringBuilder[stringBuilder.Length - 1] == ' ')
+                            stringBuilder.Remove(stringBuilder.Length - 1, 1);
                         stringBuilder.Append(')');
                         continue;
                     }
@@ -1138,7 +1138,7 @@ namespace AlsaVia.Net
                         throw new ImapException("The server has closed the connection.", ImapExceptionStatus.ConnectionClosed);
                     }
                     // OK
-                    var greetingOk = greeting.FindLine("OK");
+                    var greetingOk = greeting.FindLine("OK") ?? greeting.FindLine("PREAUTH");
                     if (greetingOk == null)
                     {
                         connection.Close();
