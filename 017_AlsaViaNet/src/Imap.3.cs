@@ -168,10 +168,12 @@ namespace AlsaVia.Net
 							// are fetched. Other text subtypes are skipped.
 							if (partno_plain != null)
 								continue;
+							partno_plain = part.SectionString;
 							break;
 						case "html":
 							if (partno_html != null)
 								continue;
+							partno_html = part.SectionString;
 							break;
 						default:
 							continue;

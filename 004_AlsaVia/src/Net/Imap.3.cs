@@ -460,12 +460,14 @@ namespace AlsaVia.Net
                             {
                                 continue;
                             }
+                            plainSection = part.SectionId;
                             break;
                         case "html":
                             if (htmlSection != null)
                             {
                                 continue;
                             }
+                            htmlSection = part.SectionId;
                             break;
                         default:
                             continue;
