@@ -235,7 +235,7 @@ namespace AlsaVia.Net
                       // the message count needs to change.
 
                       int postpone = ImapHelpers.ParseInt(value, int.MaxValue);
-                      if (postpone < m_total)
+                      if (postpone <= m_total)
                       {
                         m_total--;
                       }

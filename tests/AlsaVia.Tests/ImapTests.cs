@@ -160,6 +160,7 @@ public class ImapTests
 		imap.DeleteMessage(new ImapMessageSet(list[1].UniqueId));
 		Assert.True(imap.GetMessageList(ImapListFields.Flags)[1].IsDeleted);
 		imap.Purge();
+		Assert.Equal(1, imap.CurrentFolder.TotalMessageCount); // the last message went
 		Assert.Equal(new[] { "one" }, imap.GetMessageList(ImapListFields.Envelope).Select(m => m.Subject));
 
 		imap.SelectFolder(target);
