@@ -39,7 +39,7 @@ namespace AlsaVia.Net
             for (int i = 0; i < m_results.Count; ++i)
             {
                 ImapFolder folder = (ImapFolder)m_results[i];
-                if (!m_htFolders.Contains(folder.Name))
+                if (folder.Name != null && !m_htFolders.Contains(folder.Name))
                     m_htFolders.Add(folder.Name, folder);
             }
         }
