@@ -180,8 +180,7 @@ namespace AlsaVia.Net
 						throw new ArgumentException(String.Format(CultureInfo.InvariantCulture, "ImapMessageCollection already contains message with unique ID '{0}'.", item.UniqueId), "item");
 						}
 					// The UID entry is added before the sequence-number check, so a duplicate
-					// sequence number throws after the UID table has already gained the item while
-					// the list has not.
+					// sequence number takes the UID entry out again before it throws.
 					this.__uidLookupTable.Add(item.UniqueId, item);
 					}
 
@@ -189,6 +188,10 @@ namespace AlsaVia.Net
 					{
 					if (this.__sequenceLookupTable.Contains(item.SequenceNumber))
 						{
+						if (item.UniqueId != null)
+							{
+							this.__uidLookupTable.Remove(item.UniqueId);
+							}
 						throw new ArgumentException(String.Format(CultureInfo.InvariantCulture, "ImapMessageCollection already contains message with sequence number '{0}'.", item.SequenceNumber), "item");
 						}
 					this.__sequenceLookupTable.Add(item.SequenceNumber, item);
