@@ -227,7 +227,7 @@ namespace AlsaVia.Net
 						{
 							description = "";
 						}
-						rawLines.Add(string.Format(CultureInfo.InvariantCulture, "* {0} {1}", code, rest.Substring(0, closingIndex + 1)));
+						rawLines.Add(string.Format(CultureInfo.InvariantCulture, "* {0} {1}", status, rest.Substring(0, closingIndex + 1)));
 					}
 					else
 					{
