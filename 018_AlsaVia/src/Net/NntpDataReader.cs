@@ -116,7 +116,7 @@ namespace AlsaVia.Net
 			// A leading dot matters only at the start of a line, meaning the previous write ended
 			// with an end of line. A line holding just "." marks the end of the data. A line such
 			// as "..x" is written as ".x".
-			if (this.wasCompleteLineWrite && count > 0 && buffer[0] == '.')
+			if (this.wasCompleteLineWrite && count > 0 && buffer[offset] == '.')
 			{
 				if (count == 1)
 				{
