@@ -161,13 +161,11 @@ namespace AlsaVia.Net
 					throw new ArgumentNullException("item");
 				if (item.UniqueId != null)
 				{
-					// The ID is added before the sequence number is checked. A duplicate sequence
-					// number below therefore leaves this ID indexed without the item being in the
-					// list.
+					// The ID is added only after the sequence number is checked, so a duplicate
+					// sequence number leaves no ID indexed for an item that is not in the list.
 					if(hashtableByUniqueId.Contains(item.UniqueId))
 						throw new ArgumentException(string.Format(CultureInfo.InvariantCulture, "Pop3MessageCollection already contains message with unique ID '{0}'.", item.UniqueId), "item");
 
-					hashtableByUniqueId.Add(item.UniqueId, item);
 				}
 				if(item.SequenceNumber != 0)
 				{
@@ -175,6 +173,8 @@ namespace AlsaVia.Net
 						throw new ArgumentException(string.Format(CultureInfo.InvariantCulture, "Pop3MessageCollection already contains message with sequence number '{0}'.", item.SequenceNumber), "item");
 					hashtableBySequenceNumber.Add(item.SequenceNumber, item);
 				}
+				if (item.UniqueId != null)
+					hashtableByUniqueId.Add(item.UniqueId, item);
 
 				// An index above Count makes ArrayList throw after both tables were already
 				// updated for this item.
