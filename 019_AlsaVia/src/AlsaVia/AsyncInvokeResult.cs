@@ -112,10 +112,18 @@ namespace AlsaVia
         {
             // Exchange makes a second End call throw, even when two calls race.
             if (Interlocked.Exchange(ref _ended, 1) != 0) throw new InvalidOperationException(String.Format(LibraryInitializer.Culture, "End{0} can only be called once for each asynchronous operation.", _methodName));
-            if (_event != null)
+            ManualResetEvent waitEvent = _event;
+            if (waitEvent != null)
             {
-                _event.WaitOne();
-                _event.Close();
+                waitEvent.WaitOne();
+                waitEvent.Close();
+            }
+            else
+            {
+                while (!IsCompleted)
+                {
+                    Thread.Sleep(1);
+                }
             }
             // An error thrown by the method is handed back as the return value, not rethrown, so
             // callers must test for Exception.
@@ -159,7 +167,17 @@ namespace AlsaVia
                 // The flag is set before the event and the callback, so a callback sees
                 // IsCompleted true and its End call does not block.
                 Interlocked.Exchange(ref _completed, 1);
-                _event.Set();
+                ManualResetEvent doneEvent = _event;
+                if (doneEvent != null)
+                {
+                    try
+                    {
+                        doneEvent.Set();
+                    }
+                    catch (ObjectDisposedException)
+                    {
+                    }
+                }
 
                 if (_callback != null)
                 {
