@@ -104,9 +104,14 @@ namespace AlsaVia.Net
                     throw new ScpException("Unparsable server response.", ScpExceptionStatus.ServerProtocolViolation);
                 }
 
-                // This loop does not check for a zero-byte receive, so a channel that closes
-                // mid-line leaves the loop waiting here.
+                // A zero-byte receive means the channel closed mid-line, which is reported as a
+                // closed connection.
                 int received = _channel.Receive(_receiveBuffer, _bufferedCount, freeSpace);
+                if (received == 0)
+                {
+                    _scp.LogFormatted(LogLevel.Debug, "Info", "Connection closed.", new object[0]);
+                    throw new ScpException("The server has closed the connection.", ScpExceptionStatus.ConnectionClosed);
+                }
                 _bufferedCount += received;
             }
         }
@@ -302,7 +307,7 @@ namespace AlsaVia.Net
                     length = source.Read(buffer, 0, length);
                     // Ending before the announced length means the source shrank; the remote side
                     // would expect bytes that never come, so the upload fails.
-                    if (length == 0)
+                    if (length == 0 && fileLength >= 0L)
                     {
                         throw new ScpException("Local file changed while uploading.", ScpExceptionStatus.OperationFailure);
                     }
