@@ -1134,17 +1134,28 @@ namespace AlsaVia.Net
 				// Connect and authenticate
 				ISocket socket = factory.CreateSocket();
 				createdSocket = socket;
-				socket.Timeout = timeout;
-				socket.Connect(serverName, serverPort);
+				ScpSession session = null;
+				try
+				{
+					socket.Timeout = timeout;
+					socket.Connect(serverName, serverPort);
 
-				ScpSession session = new ScpSession(this, socket);
-				if (LogWriter != null)
-					session.LogWriter = new PrefixedLogger(LogWriter, GetType(), InstanceId, null);
-				session.Timeout = timeout;
-				session.Parameters = parameters;
-				session.Encoding = miscEncoding;
-				session.Options = scpSettings.BuildSshOptions();
-				session.NegotiateWithContext(asyncResult);
+					session = new ScpSession(this, socket);
+					if (LogWriter != null)
+						session.LogWriter = new PrefixedLogger(LogWriter, GetType(), InstanceId, null);
+					session.Timeout = timeout;
+					session.Parameters = parameters;
+					session.Encoding = miscEncoding;
+					session.Options = scpSettings.BuildSshOptions();
+					session.NegotiateWithContext(asyncResult);
+				}
+				catch
+				{
+					// Without a session, the finally below closes the socket.
+					if (session != null)
+						session.Dispose();
+					throw;
+				}
 
 				sshSession = session;
 				shutdown = true;
