@@ -168,10 +168,10 @@ namespace AlsaVia.Net
                     case ScpBatchTransferOperation.FileTransferred:
                     case ScpBatchTransferOperation.DirectoryProcessingStarted:
                     case ScpBatchTransferOperation.DirectoryCreated:
-                        // The source path reported to handlers is the upload path combined with
-                        // the relative source path. A missing modification time is reported as
+                        // The target path reported to handlers is the upload path combined with
+                        // the relative target path. A missing modification time is reported as
                         // DateTime.MinValue.
-                        _scp.RaiseBatchTransferProgress(ScpTransferState.Uploading, scpOperation, CombinePath(_remotePath, CurrentItem.SourcePath, false), CurrentItem.TargetPath, CurrentItem.Item.Length, CurrentItem.Item.LastWriteTime.HasValue ? CurrentItem.Item.LastWriteTime.Value : DateTime.MinValue, CurrentItem.ProcessedFiles, CurrentItem.TotalFiles, CurrentItem.ProcessedBytes, _state);
+                        _scp.RaiseBatchTransferProgress(ScpTransferState.Uploading, scpOperation, CurrentItem.SourcePath, CombinePath(_remotePath, CurrentItem.TargetPath, false), CurrentItem.Item.Length, CurrentItem.Item.LastWriteTime.HasValue ? CurrentItem.Item.LastWriteTime.Value : DateTime.MinValue, CurrentItem.ProcessedFiles, CurrentItem.TotalFiles, CurrentItem.ProcessedBytes, _state);
                         break;
                 }
             }
