@@ -141,9 +141,12 @@ namespace AlsaVia.Net
 				case ScpCommandType.SetTime:
 					// The zero fields after each time are the microsecond parts, which are always
 					// sent as 0.
-					return "T" + this.fModificationTime + " 0 " + this.fAccessTime + " 0 ";
+					return "T" + this.fModificationTime + " 0 " + this.fAccessTime + " 0";
 				case ScpCommandType.FinishDirectory:
 					return "E";
+				case ScpCommandType.SetWarning:
+				case ScpCommandType.SetFatalError:
+					return ((char) this.fCommandType).ToString() + this.fMessage;
 				default:
 					return "X"; // Invalid command
 			}
