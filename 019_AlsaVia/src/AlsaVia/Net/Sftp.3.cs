@@ -241,6 +241,7 @@ namespace AlsaVia.Net
 								offset = chunk.Offset + received;
 								if (pending.Count > 0)
 								{
+									state.IsDisposed = true;
 									bool firstDiscarded = true;
 									WriteLog(LogLevel.Info, "Info", "Waiting for {0} outstanding read requests to arrive.", pending.Count);
 									// The queued replies are read and thrown away. Their data is
