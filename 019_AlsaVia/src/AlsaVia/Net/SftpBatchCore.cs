@@ -99,7 +99,7 @@ namespace AlsaVia.Net
     ///<summary>Indicates the possible actions.</summary>
     public SftpBatchTransferAction PossibleActions
     { get
-      { return( (SftpBatchTransferAction)problem.PossibleActions & ~SftpBatchTransferAction.RenameRemote );
+      { return( (SftpBatchTransferAction)problem.PossibleActions );
       }
     }
     ///<summary>Retry or Skip the transfer.</summary>
