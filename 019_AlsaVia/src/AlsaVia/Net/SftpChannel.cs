@@ -749,7 +749,7 @@ namespace AlsaVia.Net
 				if (length >= 5u)
 				{
 					int packetLength = (int)length + 4;
-					if (packetLength <= MaxPacketLength)
+					if (length <= (uint)(MaxPacketLength - 4))
 					{
 						EnsureBuffered(packetLength);
 						byte type = _receiveBuffer[4];
