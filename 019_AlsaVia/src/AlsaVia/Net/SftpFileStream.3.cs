@@ -148,9 +148,9 @@ namespace AlsaVia.Net
                 var bytesRead = Math.Min(count, 65536);
                 var data = session.method_7(handle, position, bytesRead, null);
 
-                // Stops on a null reply, or on an empty reply once some bytes were copied; an
-                // empty first reply copies nothing and leaves count unchanged.
-                if (data == null || data.Length == 0 && offset > result)
+                // Stops on a null or empty reply; an empty first reply copies nothing, so the
+                // call returns zero.
+                if (data == null || data.Length == 0)
                     break;
 
                 data.CopyTo(buffer, offset);
