@@ -139,9 +139,9 @@ namespace AlsaVia.Net
 				// reads at advancing positions.
 				Int32 chunkSize = Math.Min(count, 65536);
 				Byte[] data = session.method_7(handle, position, chunkSize, null);
-				// A null reply ends the read. An empty reply ends it only after some bytes were
-				// copied, so a read that gets nothing returns 0.
-				if (data == null || (data.Length == 0 && offset > start))
+				// A null reply ends the read. An empty reply ends it too, so a read that gets
+				// nothing returns 0.
+				if (data == null || data.Length == 0)
 				{
 					break;
 				}
