@@ -143,9 +143,8 @@ namespace AlsaVia.Net
                 // requests of 65536, 65536 and 18928 bytes.
                 int chunkSize = Math.Min(count, 65536);
                 byte[] data = this.session.method_7(this.handle, this.position, chunkSize, null);
-                // Stops on null, or on an empty chunk once some data has been copied. If the very
-                // first chunk comes back empty, nothing advances and the loop asks again.
-                if (data == null || (data.Length == 0 && offset > start))
+                // Stops on null or on an empty chunk, so a read that gets nothing returns 0.
+                if (data == null || data.Length == 0)
                 {
                     break;
                 }

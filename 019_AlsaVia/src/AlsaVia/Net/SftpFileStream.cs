@@ -109,9 +109,8 @@ namespace AlsaVia.Net
 				// 65536 and 18928.
 				int chunkSize = Math.Min(count, 65536);
 				byte[] data = channel.ReadData(handle, position, chunkSize, null);
-				// A null chunk ends the read. An empty chunk ends it only once some bytes were
-				// copied. The return value can be smaller than count.
-				if (data == null || (data.Length == 0 && offset > start))
+				// A null or empty chunk ends the read. The return value can be smaller than count.
+				if (data == null || data.Length == 0)
 				{
 					break;
 				}
