@@ -815,7 +815,7 @@ namespace AlsaVia.Net
                 // Lengths under 5 cannot hold the type byte plus a request id; anything whose
                 // total would pass MaxPacketLength is also rejected. A length of 5 gives a
                 // packetLength of 9.
-                if (length >= 1 + 4)
+                if (length >= 1 + 4 && length <= MaxPacketLength - 4)
                 {
                     packetLength = unchecked((int)length) + 4;
                     if (packetLength <= MaxPacketLength)
