@@ -251,10 +251,17 @@ internal class SystemSmtpClient
 			Send(_message);
 		}
 		catch (SmtpFailedRecipientException exc) {
-			// A single failed recipient is wrapped as a one-element rejected list, so callers read
+			// Each failed recipient, or the single one, is wrapped in a rejected list, so callers read
 			// it the same way as other rejections.
-			SmtpRejectedRecipient[] rejectedrecipients = new SmtpRejectedRecipient[] { new SmtpRejectedRecipient(exc.FailedRecipient, exc) };
-			throw new SmtpException("One or more recipients rejected. Call SmtpException.GetRejectedRecipients() to get a collection of rejected email addresses.", SmtpExceptionStatus.OperationFailure, rejectedrecipients);
+			SmtpFailedRecipientsException multiple = exc as SmtpFailedRecipientsException;
+			SmtpFailedRecipientException[] failures = multiple != null ? multiple.InnerExceptions : new SmtpFailedRecipientException[] { exc };
+			SmtpRejectedRecipient[] rejectedrecipients = new SmtpRejectedRecipient[failures.Length];
+			for (int i = 0; i < failures.Length; i++) {
+				rejectedrecipients[i] = new SmtpRejectedRecipient(failures[i].FailedRecipient, failures[i]);
+			}
+			SmtpException nexc = new SmtpException("One or more recipients rejected. Call SmtpException.GetRejectedRecipients() to get a collection of rejected email addresses.", SmtpExceptionStatus.OperationFailure, rejectedrecipients);
+			LogException(nexc);
+			throw nexc;
 		}
 		catch (System.Net.Mail.SmtpException exc) {
 			// Framework SMTP errors are turned into library errors with a status, and the
