@@ -369,12 +369,12 @@ namespace AlsaVia.IO.Compression.Internal
 		/// <param name="i">The index of the item.</param>
 		bool IsLocationContinuous(int i)
 		{
-			// The previous entry must end before this one starts, and this entry's target must end
-			// before the next entry's target starts; otherwise the move would overwrite data still
-			// needed.
-			if (i > 0 && this[i - 1].InternalStructure.EndOffset > this[i].InternalStructure.StartOffset)
+			// The previous entry's current data must end before this entry's target starts, and this
+			// entry's target must end before the next entry's current data starts; otherwise the move
+			// would overwrite data still needed.
+			if (i > 0 && this[i - 1].InternalStructure.EndOffset > this[i].InternalStructure.TargetStartOffset)
 				return false;
-			if (i + 1 < _headers.Count && this[i].InternalStructure.TargetEndOffset > this[i + 1].InternalStructure.TargetStartOffset)
+			if (i + 1 < _headers.Count && this[i].InternalStructure.TargetEndOffset > this[i + 1].InternalStructure.StartOffset)
 				return false;
 			return true;
 		}
