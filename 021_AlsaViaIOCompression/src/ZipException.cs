@@ -163,7 +163,7 @@ namespace AlsaVia.IO.Compression
                 }
                 else if (archiveItemPath.Length > 1 && archiveItemPath[0] == '.' && archiveItemPath[1] == Path.DirectorySeparatorChar)
                 {
-                    this.Data["ArchiveItemPath"] = archiveItemPath.Remove(0, 2);
+                    this.Data["ArchiveItemPath"] = archiveItemPath.Remove(0, 1);
                 }
                 else if (archiveItemPath[0] != Path.DirectorySeparatorChar)
                 {

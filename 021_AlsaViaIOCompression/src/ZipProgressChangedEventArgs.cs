@@ -266,7 +266,7 @@ namespace AlsaVia.IO.Compression
                 }
                 else if (currentArchiveItemPath[0] == '.' && (currentArchiveItemPath[1] == '/' || currentArchiveItemPath[1] == '\\'))
                 {
-                    _currentArchiveItemPath = currentArchiveItemPath.Remove(0, 2);
+                    _currentArchiveItemPath = currentArchiveItemPath.Remove(0, 1);
                 }
                 else if (currentArchiveItemPath[0] != '/' && currentArchiveItemPath[0] != '\\')
                 {
