@@ -550,7 +550,7 @@ namespace AlsaVia.IO.Compression
                 // gives 0x81A4. A zero value means the mode is unknown.
                 if (fExtraFieldHandling.Unix != null && fExtraFieldHandling.Unix.Mode != 0)
                     return (Int32)fExtraFieldHandling.Unix.Mode;
-                else if (fApplicationCompatibility == ZipHostSystem.Unix && fExternalFileAttributes != 0)
+                else if (fApplicationCompatibility == ZipHostSystem.Unix && (fExternalFileAttributes >> 16) != 0)
                     return (Int32)((fExternalFileAttributes >> 16) & 0xffff);
                 else
                     return null;
@@ -1326,9 +1326,9 @@ namespace AlsaVia.IO.Compression
                 if (fExtraFieldHandling.Zip64 != null)
                 {
                     var hadRelativeOffset = fExtraFieldHandling.Zip64.RelativeOffset.HasValue;
-                    // The Zip64 field itself stays, and fExtraFieldLength is not updated on this
-                    // path.
+                    // The Zip64 field itself stays, and fExtraFieldLength follows its new length.
                     fExtraFieldHandling.Zip64.RelativeOffset = null;
+                    fExtraFieldLength = fExtraFieldHandling.Length;
                     return hadRelativeOffset;
                 }
                 return false;
