@@ -165,7 +165,7 @@ namespace AlsaVia.IO.Compression
 		{
 			if ((extraFields.Timestamp != null) && (extraFields.Timestamp.HasLastAccessTime))
 			{
-				extraFields.Timestamp.LastWriteTime = lastAccessTime;
+				extraFields.Timestamp.LastAccessTime = lastAccessTime;
 				isModified = true;
 			}
 		}
