@@ -20,7 +20,7 @@ namespace AlsaVia.IO.Compression
         /// </summary>
         private long _itemCompressedBytesTotal, _itemCompressedBytesProcessed;
         private int _itemsTotal, _itemsProcessed;
-        private long _compressedBytesProcessed;
+        private long _compressedBytesTotal, _compressedBytesProcessed;
 
 
 
@@ -57,9 +57,8 @@ namespace AlsaVia.IO.Compression
         /// </summary>
         public new int ProgressPercentage
         {
-            // Reads the value fixed at construction. Coalescing updates the counters but not this
-            // value, so it only changes in a new instance.
-            get { return base.ProgressPercentage; }
+            // Computed from the overall counters, so coalescing updates this value.
+            get { return GetProgressPercentage(_compressedBytesProcessed, _compressedBytesTotal); }
         }
 
 
@@ -125,6 +124,7 @@ namespace AlsaVia.IO.Compression
         {
             _operation = operation;
             _itemsTotal = itemsTotal;
+            _compressedBytesTotal = compressedBytesTotal;
         }
 
 
@@ -136,6 +136,7 @@ namespace AlsaVia.IO.Compression
             _itemCompressedBytesProcessed = itemCompressedBytesProcessed;
             _itemsTotal = itemsTotal;
             _itemsProcessed = itemsProcessed;
+            _compressedBytesTotal = compressedBytesTotal;
             _compressedBytesProcessed = compressedBytesProcessed;
         }
 

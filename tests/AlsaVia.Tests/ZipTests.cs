@@ -237,14 +237,17 @@ namespace AlsaVia.Tests
         public void DeleteAndMoveItems()
         {
             string path = Built(SourceTree());
+            int shrunk = -1;
             using (var zip = OpenZip(path))
             {
+                zip.ShrinkProgress += (sender, e) => shrunk = e.ProgressPercentage;
                 zip.DeleteFile("/logs/b.log");
                 zip.Delete("/texts/sub", SearchMode.Recurse);
                 zip.Move("/texts/a.txt", "/moved/renamed.txt");
                 zip.Move("/sub", "/other/");
                 zip["/made"].Rename("built");
             }
+            Assert.Equal(100, shrunk);
             Assert.Equal(0, Run("unzip", "-tq " + path).code);
             Assert.Equal(new[] { "built/", "moved/renamed.txt", "other/sub/", "other/sub/c.txt", "other/sub/deep/", "other/sub/deep/d.txt", "texts/" }, UnzipNames(path));
             using var again = OpenZip(path);
