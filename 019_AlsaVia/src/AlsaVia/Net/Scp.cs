@@ -1117,6 +1117,7 @@ namespace AlsaVia.Net
 				throw new InvalidOperationException("Already connected to the server.");
 
 			ISocket createdSocket = null;
+			ScpSession createdSession = null;
 			try
 			{
 				// Setup the connection
@@ -1134,28 +1135,18 @@ namespace AlsaVia.Net
 				// Connect and authenticate
 				ISocket socket = factory.CreateSocket();
 				createdSocket = socket;
-				ScpSession session = null;
-				try
-				{
-					socket.Timeout = timeout;
-					socket.Connect(serverName, serverPort);
+				socket.Timeout = timeout;
+				socket.Connect(serverName, serverPort);
 
-					session = new ScpSession(this, socket);
-					if (LogWriter != null)
-						session.LogWriter = new PrefixedLogger(LogWriter, GetType(), InstanceId, null);
-					session.Timeout = timeout;
-					session.Parameters = parameters;
-					session.Encoding = miscEncoding;
-					session.Options = scpSettings.BuildSshOptions();
-					session.NegotiateWithContext(asyncResult);
-				}
-				catch
-				{
-					// Without a session, the finally below closes the socket.
-					if (session != null)
-						session.Dispose();
-					throw;
-				}
+				ScpSession session = new ScpSession(this, socket);
+				createdSession = session;
+				if (LogWriter != null)
+					session.LogWriter = new PrefixedLogger(LogWriter, GetType(), InstanceId, null);
+				session.Timeout = timeout;
+				session.Parameters = parameters;
+				session.Encoding = miscEncoding;
+				session.Options = scpSettings.BuildSshOptions();
+				session.NegotiateWithContext(asyncResult);
 
 				sshSession = session;
 				shutdown = true;
@@ -1215,12 +1206,16 @@ namespace AlsaVia.Net
 					connecting = false;
 				}
 
-				// A failed connect closes the socket it opened, which the session was built on.
+				// A failed connect disposes the session it built, which closes its socket, or closes
+				// the socket alone when no session was built yet.
 				if (sshSession == null && createdSocket != null)
 				{
 					try
 					{
-						createdSocket.Close();
+						if (createdSession != null)
+							createdSession.Dispose();
+						else
+							createdSocket.Close();
 					}
 					catch (Exception e)
 					{
