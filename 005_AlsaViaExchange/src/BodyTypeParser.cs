@@ -11,9 +11,9 @@ namespace AlsaVia.Exchange
         /// Matching is exact and case-sensitive, so "html" or " HTML" falls to the default branch
         /// and throws instead of being coerced.
         /// </summary>
-        public static BodyTypeType ParseBodyType(string string_0)
+        public static BodyTypeType ParseBodyType(string value)
         {
-            switch (string_0)
+            switch (value)
             {
                 case "HTML":
                     return BodyTypeType.HTML;
@@ -22,7 +22,7 @@ namespace AlsaVia.Exchange
                 default:
                     // A null input also reaches this branch, and the message then shows empty
                     // quotes.
-                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'BodyTypeType'.", string_0));
+                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'BodyTypeType'.", value));
             }
         }
     }

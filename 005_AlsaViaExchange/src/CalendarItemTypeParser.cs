@@ -11,9 +11,9 @@ namespace AlsaVia.Exchange
         /// Four exact spellings are accepted. The distinction between "Occurrence" and "Exception"
         /// rests only on the text received.
         /// </summary>
-        public static CalendarItemTypeType ParseCalendarItemType(string string_0)
+        public static CalendarItemTypeType ParseCalendarItemType(string value)
         {
-            switch (string_0)
+            switch (value)
             {
                 case "Single":
                     return CalendarItemTypeType.Single;
@@ -26,7 +26,7 @@ namespace AlsaVia.Exchange
                 default:
                     // Unmatched text, null or wrong case throws InvalidOperationException rather
                     // than guessing Single.
-                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'CalendarItemTypeType'.", string_0));
+                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'CalendarItemTypeType'.", value));
             }
         }
     }

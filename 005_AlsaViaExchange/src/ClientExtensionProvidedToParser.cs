@@ -11,9 +11,9 @@ namespace AlsaVia.Exchange
         /// Only two exact spellings are accepted. There is no default audience, so any other text,
         /// including null, throws.
         /// </summary>
-        public static ClientExtensionProvidedToType ParseClientExtensionProvidedTo(string string_0)
+        public static ClientExtensionProvidedToType ParseClientExtensionProvidedTo(string value)
         {
-            switch (string_0)
+            switch (value)
             {
                 case "Everyone":
                     return ClientExtensionProvidedToType.Everyone;
@@ -22,7 +22,7 @@ namespace AlsaVia.Exchange
                 default:
                     // The message names the rejected text and the target enum to help trace bad
                     // response data.
-                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'ClientExtensionProvidedToType'.", string_0));
+                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'ClientExtensionProvidedToType'.", value));
             }
         }
     }

@@ -11,9 +11,9 @@ namespace AlsaVia.Exchange
         /// "None" and "Default" are separate members, each reached only by its own exact text.
         /// Unmatched input is never mapped to either.
         /// </summary>
-        public static ClientExtensionScopeType ParseClientExtensionScope(string string_0)
+        public static ClientExtensionScopeType ParseClientExtensionScope(string value)
         {
-            switch (string_0)
+            switch (value)
             {
                 case "None":
                     return ClientExtensionScopeType.None;
@@ -26,7 +26,7 @@ namespace AlsaVia.Exchange
                 default:
                     // Null, empty or differently cased text ends here and throws
                     // InvalidOperationException.
-                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'ClientExtensionScopeType'.", string_0));
+                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'ClientExtensionScopeType'.", value));
             }
         }
     }

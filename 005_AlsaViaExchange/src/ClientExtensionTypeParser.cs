@@ -11,9 +11,9 @@ namespace AlsaVia.Exchange
         /// Only these three spellings map. Note the capital P in "MarketPlace": "Marketplace" would
         /// be rejected.
         /// </summary>
-        public static ClientExtensionTypeType ParseClientExtensionType(string string_0)
+        public static ClientExtensionTypeType ParseClientExtensionType(string value)
         {
-            switch (string_0)
+            switch (value)
             {
                 case "Default":
                     return ClientExtensionTypeType.Default;
@@ -23,7 +23,7 @@ namespace AlsaVia.Exchange
                     return ClientExtensionTypeType.MarketPlace;
                 default:
                     // Null or unlisted text throws rather than returning Default.
-                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'ClientExtensionTypeType'.", string_0));
+                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'ClientExtensionTypeType'.", value));
             }
         }
     }

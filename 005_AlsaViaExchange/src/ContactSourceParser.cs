@@ -10,9 +10,9 @@ namespace AlsaVia.Exchange
         /// <summary>
         /// Only "ActiveDirectory" and "Store" are accepted, with exact case.
         /// </summary>
-        public static ContactSourceType ParseContactSource(string string_0)
+        public static ContactSourceType ParseContactSource(string value)
         {
-            switch (string_0)
+            switch (value)
             {
                 case "ActiveDirectory":
                     return ContactSourceType.ActiveDirectory;
@@ -20,7 +20,7 @@ namespace AlsaVia.Exchange
                     return ContactSourceType.Store;
                 default:
                     // Any other source, null or empty, throws.
-                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'ContactSourceType'.", string_0));
+                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'ContactSourceType'.", value));
             }
         }
     }

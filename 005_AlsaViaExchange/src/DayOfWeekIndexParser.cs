@@ -11,9 +11,9 @@ namespace AlsaVia.Exchange
         /// The accepted spellings are "First" through "Fourth" and "Last". There is no "Fifth", so
         /// that text throws.
         /// </summary>
-        public static DayOfWeekIndexType ParseDayOfWeekIndex(string string_0)
+        public static DayOfWeekIndexType ParseDayOfWeekIndex(string value)
         {
-            switch (string_0)
+            switch (value)
             {
                 case "First":
                     return DayOfWeekIndexType.First;
@@ -27,7 +27,7 @@ namespace AlsaVia.Exchange
                     return DayOfWeekIndexType.Last;
                 default:
                     // Null, numeric or differently cased input throws InvalidOperationException.
-                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'DayOfWeekIndexType'.", string_0));
+                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'DayOfWeekIndexType'.", value));
             }
         }
     }

@@ -10,9 +10,9 @@ namespace AlsaVia.Exchange
         /// <summary>
         /// Besides the seven named days, this accepts three group values.
         /// </summary>
-        public static DayOfWeekType ParseDayOfWeek(string string_0)
+        public static DayOfWeekType ParseDayOfWeek(string value)
         {
-            switch (string_0)
+            switch (value)
             {
                 case "Sunday":
                     return DayOfWeekType.Sunday;
@@ -39,7 +39,7 @@ namespace AlsaVia.Exchange
                 default:
                     // Abbreviations such as "Mon", lower case, null and empty all throw rather
                     // than being interpreted.
-                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'DayOfWeekType'.", string_0));
+                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'DayOfWeekType'.", value));
             }
         }
     }

@@ -12,9 +12,9 @@ namespace AlsaVia.Exchange
         /// Each case returns the enum member of the same spelling, which keeps the mapping one to
         /// one.
         /// </summary>
-        public static DistinguishedFolderIdNameType ParseDistinguishedFolderIdName(string string_0)
+        public static DistinguishedFolderIdNameType ParseDistinguishedFolderIdName(string value)
         {
-            switch (string_0)
+            switch (value)
             {
                 case "calendar":
                     return DistinguishedFolderIdNameType.calendar;
@@ -110,7 +110,7 @@ namespace AlsaVia.Exchange
                 // the failure and no default folder is chosen silently. A new folder name from the
                 // server needs a case here before it can be read.
                 default:
-                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'DistinguishedFolderIdNameType'.", string_0));
+                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'DistinguishedFolderIdNameType'.", value));
             }
         }
     }

@@ -11,9 +11,9 @@ namespace AlsaVia.Exchange
         /// Only the slots "EmailAddress1" to "EmailAddress3" are accepted. "EmailAddress4" or
         /// "EmailAddress" without a number throws.
         /// </summary>
-        public static EmailAddressKeyType ParseEmailAddressKey(string string_0)
+        public static EmailAddressKeyType ParseEmailAddressKey(string value)
         {
-            switch (string_0)
+            switch (value)
             {
                 case "EmailAddress1":
                     return EmailAddressKeyType.EmailAddress1;
@@ -23,7 +23,7 @@ namespace AlsaVia.Exchange
                     return EmailAddressKeyType.EmailAddress3;
                 default:
                     // Null or empty input also reaches this branch and throws.
-                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'EmailAddressKeyType'.", string_0));
+                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'EmailAddressKeyType'.", value));
             }
         }
     }

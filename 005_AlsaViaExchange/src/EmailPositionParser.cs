@@ -10,9 +10,9 @@ namespace AlsaVia.Exchange
         /// <summary>
         /// Four exact positions are accepted, each mapped to the member of the same name.
         /// </summary>
-        public static EmailPositionType ParseEmailPosition(string string_0)
+        public static EmailPositionType ParseEmailPosition(string value)
         {
-            switch (string_0)
+            switch (value)
             {
                 case "LatestReply":
                     return EmailPositionType.LatestReply;
@@ -25,7 +25,7 @@ namespace AlsaVia.Exchange
                 default:
                     // Null, empty or differently cased text throws InvalidOperationException with
                     // the rejected text.
-                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'EmailPositionType'.", string_0));
+                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'EmailPositionType'.", value));
             }
         }
     }

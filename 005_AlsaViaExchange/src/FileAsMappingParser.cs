@@ -11,9 +11,9 @@ namespace AlsaVia.Exchange
         /// Eighteen exact spellings are accepted, each mapped to the member of the same name.
         /// Similar names are distinct and must not be merged.
         /// </summary>
-        public static FileAsMappingType ParseFileAsMapping(string string_0)
+        public static FileAsMappingType ParseFileAsMapping(string value)
         {
-            switch (string_0)
+            switch (value)
             {
                 // "None" and "Empty" are two separate values, each returned only for its own text.
                 // Neither stands in for null, empty string or unknown input.
@@ -59,7 +59,7 @@ namespace AlsaVia.Exchange
                     return FileAsMappingType.Empty;
                 default:
                     // Unlisted or differently cased mappings, and null, throw.
-                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'FileAsMappingType'.", string_0));
+                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'FileAsMappingType'.", value));
             }
         }
     }

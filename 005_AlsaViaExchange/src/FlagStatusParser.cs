@@ -11,9 +11,9 @@ namespace AlsaVia.Exchange
         /// Three exact spellings are accepted. Note that the value is "Complete", not "Completed"
         /// as in TaskStatusParser.
         /// </summary>
-        public static FlagStatusType ParseFlagStatus(string string_0)
+        public static FlagStatusType ParseFlagStatus(string value)
         {
-            switch (string_0)
+            switch (value)
             {
                 case "NotFlagged":
                     return FlagStatusType.NotFlagged;
@@ -23,7 +23,7 @@ namespace AlsaVia.Exchange
                     return FlagStatusType.Complete;
                 default:
                     // Null or unlisted flag text throws.
-                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'FlagStatusType'.", string_0));
+                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'FlagStatusType'.", value));
             }
         }
     }

@@ -10,9 +10,9 @@ namespace AlsaVia.Exchange
         /// <summary>
         /// Only the slots "ImAddress1" to "ImAddress3" are accepted, with exact case.
         /// </summary>
-        public static ImAddressKeyType ParseImAddressKey(string string_0)
+        public static ImAddressKeyType ParseImAddressKey(string value)
         {
-            switch (string_0)
+            switch (value)
             {
                 case "ImAddress1":
                     return ImAddressKeyType.ImAddress1;
@@ -22,7 +22,7 @@ namespace AlsaVia.Exchange
                     return ImAddressKeyType.ImAddress3;
                 default:
                     // Null, unnumbered or out-of-range slots throw InvalidOperationException.
-                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'ImAddressKeyType'.", string_0));
+                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'ImAddressKeyType'.", value));
             }
         }
     }

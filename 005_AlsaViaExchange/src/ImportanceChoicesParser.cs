@@ -10,9 +10,9 @@ namespace AlsaVia.Exchange
         /// <summary>
         /// Only "Low", "Normal" and "High" are accepted, with exact case.
         /// </summary>
-        public static ImportanceChoicesType ParseImportanceChoices(string string_0)
+        public static ImportanceChoicesType ParseImportanceChoices(string value)
         {
-            switch (string_0)
+            switch (value)
             {
                 case "Low":
                     return ImportanceChoicesType.Low;
@@ -22,7 +22,7 @@ namespace AlsaVia.Exchange
                     return ImportanceChoicesType.High;
                 default:
                     // Null or unknown importance throws instead of returning Normal.
-                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'ImportanceChoicesType'.", string_0));
+                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'ImportanceChoicesType'.", value));
             }
         }
     }

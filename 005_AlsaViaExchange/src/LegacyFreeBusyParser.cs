@@ -10,9 +10,9 @@ namespace AlsaVia.Exchange
         /// <summary>
         /// Five of the texts map to the member of the same name.
         /// </summary>
-        public static LegacyFreeBusyType ParseLegacyFreeBusy(string string_0)
+        public static LegacyFreeBusyType ParseLegacyFreeBusy(string value)
         {
-            switch (string_0)
+            switch (value)
             {
                 case "Free":
                     return LegacyFreeBusyType.Free;
@@ -29,7 +29,7 @@ namespace AlsaVia.Exchange
                 default:
                     // Null or unlisted text throws. "NoData" is returned only when the server
                     // sends it.
-                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'LegacyFreeBusyType'.", string_0));
+                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'LegacyFreeBusyType'.", value));
             }
         }
     }

@@ -11,9 +11,9 @@ namespace AlsaVia.Exchange
         /// Only the two exact spellings are accepted. There is no default, so null or an unlisted
         /// value throws.
         /// </summary>
-        public static LobbyBypassType ParseLobbyBypass(string string_0)
+        public static LobbyBypassType ParseLobbyBypass(string value)
         {
-            switch (string_0)
+            switch (value)
             {
                 case "Disabled":
                     return LobbyBypassType.Disabled;
@@ -22,7 +22,7 @@ namespace AlsaVia.Exchange
                 default:
                     // New server values need a case here before responses that carry them can be
                     // read.
-                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'LobbyBypassType'.", string_0));
+                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'LobbyBypassType'.", value));
             }
         }
     }

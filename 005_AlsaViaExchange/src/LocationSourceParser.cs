@@ -11,9 +11,9 @@ namespace AlsaVia.Exchange
         /// The match is exact and case-sensitive. "None" is an explicit value here and is not used
         /// for unmatched input, which throws instead.
         /// </summary>
-        public static LocationSourceType ParseLocationSource(string string_0)
+        public static LocationSourceType ParseLocationSource(string value)
         {
-            switch (string_0)
+            switch (value)
             {
                 case "None":
                     return LocationSourceType.None;
@@ -30,7 +30,7 @@ namespace AlsaVia.Exchange
                 default:
                     // Null and empty input reach this branch too. string.Format then prints the
                     // value as empty.
-                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'LocationSourceType'.", string_0));
+                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'LocationSourceType'.", value));
             }
         }
     }

@@ -11,9 +11,9 @@ namespace AlsaVia.Exchange
         /// Only the eight listed spellings are accepted. Any other text, null or empty, throws
         /// rather than mapping to Unknown.
         /// </summary>
-        public static MailboxTypeType ParseMailboxType(string string_0)
+        public static MailboxTypeType ParseMailboxType(string value)
         {
-            switch (string_0)
+            switch (value)
             {
                 // "Unknown" is a real value sent by the server, not a fallback for unrecognised
                 // text.
@@ -36,7 +36,7 @@ namespace AlsaVia.Exchange
                 default:
                     // A new kind of mailbox needs a new case here, or responses that carry it will
                     // fail to parse.
-                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'MailboxTypeType'.", string_0));
+                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'MailboxTypeType'.", value));
             }
         }
     }

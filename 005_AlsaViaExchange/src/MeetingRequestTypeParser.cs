@@ -11,9 +11,9 @@ namespace AlsaVia.Exchange
         /// Seven exact spellings are accepted. "None" is a real value, not the result of unknown
         /// input.
         /// </summary>
-        public static MeetingRequestTypeType ParseMeetingRequestType(string string_0)
+        public static MeetingRequestTypeType ParseMeetingRequestType(string value)
         {
-            switch (string_0)
+            switch (value)
             {
                 case "None":
                     return MeetingRequestTypeType.None;
@@ -33,7 +33,7 @@ namespace AlsaVia.Exchange
                     return MeetingRequestTypeType.SilentUpdate;
                 default:
                     // Null, empty or unlisted request types throw instead of defaulting to None.
-                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'MeetingRequestTypeType'.", string_0));
+                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'MeetingRequestTypeType'.", value));
             }
         }
     }

@@ -11,9 +11,9 @@ namespace AlsaVia.Exchange
         /// Only full English month names in exact case are accepted. Abbreviations like "Jan",
         /// numbers like "1", and lower case all throw.
         /// </summary>
-        public static MonthNamesType ParseMonthNames(string string_0)
+        public static MonthNamesType ParseMonthNames(string value)
         {
-            switch (string_0)
+            switch (value)
             {
                 // Each month maps to the member of the same name. This file does not show or rely
                 // on the members' numeric values.
@@ -44,7 +44,7 @@ namespace AlsaVia.Exchange
                 default:
                     // The input is not culture-aware. Localised month names fail here just as null
                     // or empty input does.
-                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'MonthNamesType'.", string_0));
+                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'MonthNamesType'.", value));
             }
         }
     }

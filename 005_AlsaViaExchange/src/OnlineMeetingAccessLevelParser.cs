@@ -11,9 +11,9 @@ namespace AlsaVia.Exchange
         /// The four access levels map one to one by exact, case-sensitive text. None is used as a
         /// fallback.
         /// </summary>
-        public static OnlineMeetingAccessLevelType ParseOnlineMeetingAccessLevel(string string_0)
+        public static OnlineMeetingAccessLevelType ParseOnlineMeetingAccessLevel(string value)
         {
-            switch (string_0)
+            switch (value)
             {
                 case "Locked":
                     return OnlineMeetingAccessLevelType.Locked;
@@ -26,7 +26,7 @@ namespace AlsaVia.Exchange
                 default:
                     // Null, empty or unknown levels throw InvalidOperationException instead of
                     // picking a level silently.
-                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'OnlineMeetingAccessLevelType'.", string_0));
+                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'OnlineMeetingAccessLevelType'.", value));
             }
         }
     }

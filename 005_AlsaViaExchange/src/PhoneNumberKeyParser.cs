@@ -11,9 +11,9 @@ namespace AlsaVia.Exchange
         /// Nineteen phone keys are accepted, each mapped to the member of the same name by exact,
         /// case-sensitive text.
         /// </summary>
-        public static PhoneNumberKeyType ParsePhoneNumberKey(string string_0)
+        public static PhoneNumberKeyType ParsePhoneNumberKey(string value)
         {
-            switch (string_0)
+            switch (value)
             {
                 case "AssistantPhone":
                     return PhoneNumberKeyType.AssistantPhone;
@@ -61,7 +61,7 @@ namespace AlsaVia.Exchange
                 default:
                     // Unlisted keys and null throw rather than being dropped, so a single new
                     // server key fails the whole parse at this call.
-                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'PhoneNumberKeyType'.", string_0));
+                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'PhoneNumberKeyType'.", value));
             }
         }
     }

@@ -11,9 +11,9 @@ namespace AlsaVia.Exchange
         /// Unlike PhysicalAddressKeyParser, this accepts "None" as an explicit value on top of the
         /// three address kinds.
         /// </summary>
-        public static PhysicalAddressIndexType ParsePhysicalAddressIndex(string string_0)
+        public static PhysicalAddressIndexType ParsePhysicalAddressIndex(string value)
         {
-            switch (string_0)
+            switch (value)
             {
                 case "None":
                     return PhysicalAddressIndexType.None;
@@ -25,7 +25,7 @@ namespace AlsaVia.Exchange
                     return PhysicalAddressIndexType.Other;
                 default:
                     // Null and unlisted text still throw. "None" is returned only when it is sent.
-                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'PhysicalAddressIndexType'.", string_0));
+                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'PhysicalAddressIndexType'.", value));
             }
         }
     }

@@ -11,9 +11,9 @@ namespace AlsaVia.Exchange
         /// Three exact keys are accepted. This type has no "None", unlike the address index parser,
         /// so "None" throws here.
         /// </summary>
-        public static PhysicalAddressKeyType ParsePhysicalAddressKey(string string_0)
+        public static PhysicalAddressKeyType ParsePhysicalAddressKey(string value)
         {
-            switch (string_0)
+            switch (value)
             {
                 case "Business":
                     return PhysicalAddressKeyType.Business;
@@ -23,7 +23,7 @@ namespace AlsaVia.Exchange
                     return PhysicalAddressKeyType.Other;
                 default:
                     // Null, empty or differently cased keys throw InvalidOperationException.
-                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'PhysicalAddressKeyType'.", string_0));
+                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'PhysicalAddressKeyType'.", value));
             }
         }
     }

@@ -11,9 +11,9 @@ namespace AlsaVia.Exchange
         /// Seventeen reasons are accepted by exact, case-sensitive text, each mapped to the member
         /// of the same name.
         /// </summary>
-        public static PredictedActionReasonType ParsePredictedActionReason(string string_0)
+        public static PredictedActionReasonType ParsePredictedActionReason(string value)
         {
-            switch (string_0)
+            switch (value)
             {
                 // "None" is returned only for that text, never for unmatched input.
                 case "None":
@@ -57,7 +57,7 @@ namespace AlsaVia.Exchange
                 default:
                     // Null, empty or unlisted reasons throw, so one unknown reason fails the whole
                     // parse at this call.
-                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'PredictedActionReasonType'.", string_0));
+                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'PredictedActionReasonType'.", value));
             }
         }
     }

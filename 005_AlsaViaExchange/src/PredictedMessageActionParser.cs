@@ -10,15 +10,15 @@ namespace AlsaVia.Exchange
         /// <summary>
         /// Only "None" is accepted, so every other action text the server sends throws here.
         /// </summary>
-        public static PredictedMessageActionType ParsePredictedMessageAction(string string_0)
+        public static PredictedMessageActionType ParsePredictedMessageAction(string value)
         {
-            switch (string_0)
+            switch (value)
             {
                 case "None":
                     return PredictedMessageActionType.None;
                 default:
                     // Null or empty input also ends here.
-                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'PredictedMessageActionType'.", string_0));
+                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'PredictedMessageActionType'.", value));
             }
         }
     }

@@ -11,9 +11,9 @@ namespace AlsaVia.Exchange
         /// Three exact spellings map to the members of the same name. "Disabled" is not a fallback
         /// for unknown text.
         /// </summary>
-        public static PresentersType ParsePresenters(string string_0)
+        public static PresentersType ParsePresenters(string value)
         {
-            switch (string_0)
+            switch (value)
             {
                 case "Disabled":
                     return PresentersType.Disabled;
@@ -23,7 +23,7 @@ namespace AlsaVia.Exchange
                     return PresentersType.Everyone;
                 default:
                     // Any other text, including null, throws.
-                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'PresentersType'.", string_0));
+                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'PresentersType'.", value));
             }
         }
     }

@@ -11,9 +11,9 @@ namespace AlsaVia.Exchange
         /// "Unknown" is a value the server sends, and it is accepted only as that exact text. Other
         /// strings are never mapped to it.
         /// </summary>
-        public static ResponseTypeType ParseResponseType(string string_0)
+        public static ResponseTypeType ParseResponseType(string value)
         {
-            switch (string_0)
+            switch (value)
             {
                 case "Unknown":
                     return ResponseTypeType.Unknown;
@@ -30,7 +30,7 @@ namespace AlsaVia.Exchange
                 default:
                     // Null, empty or unlisted responses throw, naming the text and the target enum
                     // in the message.
-                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'ResponseTypeType'.", string_0));
+                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'ResponseTypeType'.", value));
             }
         }
     }

@@ -11,9 +11,9 @@ namespace AlsaVia.Exchange
         /// The match is exact and case-sensitive. "None" is a value the server sends, and it is not
         /// used as a fallback.
         /// </summary>
-        public static SendPromptType ParseSendPrompt(string string_0)
+        public static SendPromptType ParseSendPrompt(string value)
         {
-            switch (string_0)
+            switch (value)
             {
                 case "None":
                     return SendPromptType.None;
@@ -23,7 +23,7 @@ namespace AlsaVia.Exchange
                     return SendPromptType.VotingOption;
                 default:
                     // Any other text, including null, throws.
-                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'SendPromptType'.", string_0));
+                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'SendPromptType'.", value));
             }
         }
     }

@@ -11,9 +11,9 @@ namespace AlsaVia.Exchange
         /// The four accepted spellings map one to one. "Normal" is returned only for that exact
         /// text, never for unknown input.
         /// </summary>
-        public static SensitivityChoicesType ParseSensitivityChoices(string string_0)
+        public static SensitivityChoicesType ParseSensitivityChoices(string value)
         {
-            switch (string_0)
+            switch (value)
             {
                 case "Normal":
                     return SensitivityChoicesType.Normal;
@@ -25,7 +25,7 @@ namespace AlsaVia.Exchange
                     return SensitivityChoicesType.Confidential;
                 default:
                     // Null, empty or unknown sensitivity text throws instead of assuming Normal.
-                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'SensitivityChoicesType'.", string_0));
+                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'SensitivityChoicesType'.", value));
             }
         }
     }

@@ -10,9 +10,9 @@ namespace AlsaVia.Exchange
         /// <summary>
         /// Six exact spellings are accepted, including "Max", which is mapped like any other value.
         /// </summary>
-        public static TaskDelegateStateType ParseTaskDelegateState(string string_0)
+        public static TaskDelegateStateType ParseTaskDelegateState(string value)
         {
-            switch (string_0)
+            switch (value)
             {
                 // "NoMatch" is returned only for that exact text. Unknown input does not fall back
                 // to it.
@@ -30,7 +30,7 @@ namespace AlsaVia.Exchange
                     return TaskDelegateStateType.Max;
                 default:
                     // Null or unlisted states throw InvalidOperationException.
-                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'TaskDelegateStateType'.", string_0));
+                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'TaskDelegateStateType'.", value));
             }
         }
     }

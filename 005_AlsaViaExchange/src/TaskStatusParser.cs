@@ -11,9 +11,9 @@ namespace AlsaVia.Exchange
         /// Five exact, case-sensitive spellings are accepted. Spaced or lower-case forms such as
         /// "Not Started" throw.
         /// </summary>
-        public static TaskStatusType ParseTaskStatus(string string_0)
+        public static TaskStatusType ParseTaskStatus(string value)
         {
-            switch (string_0)
+            switch (value)
             {
                 case "NotStarted":
                     return TaskStatusType.NotStarted;
@@ -27,7 +27,7 @@ namespace AlsaVia.Exchange
                     return TaskStatusType.Deferred;
                 default:
                     // Null or unknown status text throws rather than assuming NotStarted.
-                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'TaskStatusType'.", string_0));
+                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'TaskStatusType'.", value));
             }
         }
     }

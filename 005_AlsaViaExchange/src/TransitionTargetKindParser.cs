@@ -10,9 +10,9 @@ namespace AlsaVia.Exchange
         /// <summary>
         /// Only "Period" and "Group" are accepted, both case-sensitive.
         /// </summary>
-        public static TransitionTargetKindType ParseTransitionTargetKind(string string_0)
+        public static TransitionTargetKindType ParseTransitionTargetKind(string value)
         {
-            switch (string_0)
+            switch (value)
             {
                 case "Period":
                     return TransitionTargetKindType.Period;
@@ -21,7 +21,7 @@ namespace AlsaVia.Exchange
                 default:
                     // Any other target kind, including null, throws with the text and the enum
                     // name.
-                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'TransitionTargetKindType'.", string_0));
+                    throw new InvalidOperationException(string.Format("Could not parse string enum value '{0}' to enum type 'TransitionTargetKindType'.", value));
             }
         }
     }
