@@ -36,7 +36,7 @@ namespace AlsaVia.Exchange
 	        if (decision.IsVisible) {
 	            ValueWriter.WriteInt(writer, decision.MinutesBefore, "ApprovalDecision", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 	        }
-	        // Written without a flag; what happens when Text is null depends on method_6 and
+	        // Written without a flag; what happens when Text is null depends on WriteNullableString and
 	        // WriteOptions.Default2.
 	        ValueWriter.WriteNullableString(writer, decision.Text, "ApprovalDecisionMaker", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 	        // The time is emitted only when HasTime is set, so an unset time never sends a

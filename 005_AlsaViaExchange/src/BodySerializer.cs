@@ -32,7 +32,7 @@ namespace AlsaVia.Exchange
 	        if (body.IsEmpty) {
 	            ValueWriter.WriteBoolean(writer, body.IsTruncated, "IsTruncated", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
 	        }
-	        // Content is written last, through method_0, as the element's own text.
+	        // Content is written last, through WriteString, as the element's own text.
 	        ValueWriter.WriteString(writer, body.Content);
 	        if (ElementName != null) {
 	            writer.WriteEndElement();

@@ -29,7 +29,7 @@ namespace AlsaVia.Exchange
 	            writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName, XmlNamespace);
 	        }
 	        ValueWriter.WriteNullableString(writer, body.Id, "CharacterSet", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
-	        // ChangeKey goes out through method_0 with no element name, as direct content of the
+	        // ChangeKey goes out through WriteString with no element name, as direct content of the
 	        // current element.
 	        ValueWriter.WriteString(writer, body.ChangeKey);
 	        if (ElementName != null) {

@@ -37,7 +37,7 @@ namespace AlsaVia.Exchange
 	        if (attachment.IsReference) {
 	            ValueWriter.WriteBoolean(writer, attachment.IsContentIncluded, "IsContactPhoto", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 	        }
-	        // Content is written through method_7, a different value path from the string fields.
+	        // Content is written through WriteBytes, a different value path from the string fields.
 	        ValueWriter.WriteBytes(writer, attachment.Content, "Content", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 	        if (ElementName != null) {
 	            writer.WriteEndElement();

@@ -33,7 +33,7 @@ internal class DisableReasonWriter:ElementWriter<DisableAppRequest>
 		this.baseWriter.WriteElement(writer,value);
 		// ID comes before DisableReason, so this order is fixed in the output.
 		ValueWriter.WriteNullableString(writer,value.AppId,"ID","http://schemas.microsoft.com/exchange/services/2006/messages",WriteOptions.Default2);
-		// DisableReason goes through method_8 while ID uses method_6, so the two values are
+		// DisableReason goes through WriteEnum while ID uses WriteNullableString, so the two values are
 		// written by different value writers.
 		ValueWriter.WriteEnum(writer,value.DisableReason,"DisableReason","http://schemas.microsoft.com/exchange/services/2006/messages",WriteOptions.Default2);
 		if(this.ElementName!=null)

@@ -42,7 +42,7 @@ namespace AlsaVia.Exchange
 			{
 				ValueWriter.WriteEnum(writer, entry.MailboxType, "MailboxType", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
 			}
-			// RoutingType goes through method_0, a different call from the named child elements
+			// RoutingType goes through WriteString, a different call from the named child elements
 			// above. It is written last, after the optional MailboxType.
 			ValueWriter.WriteString(writer, entry.RoutingType);
 			if (ElementName != null)

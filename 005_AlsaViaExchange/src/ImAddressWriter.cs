@@ -32,7 +32,7 @@ namespace AlsaVia.Exchange
 				writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName, XmlNamespace);
 			}
 			ValueWriter.WriteEnum(writer, entry.Key, "Key", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
-			// The address goes through method_0, the same call the phone writer uses for its
+			// The address goes through WriteString, the same call the phone writer uses for its
 			// number.
 			ValueWriter.WriteString(writer, entry.Address);
 			if (ElementName != null)

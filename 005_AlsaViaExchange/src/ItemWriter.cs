@@ -355,7 +355,7 @@ namespace AlsaVia.Exchange
                 flagWriter = FlagWriter.GetOrCreate("Flag", "http://schemas.microsoft.com/exchange/services/2006/types");
                 flagWriter.WriteXml(writer, item.Reminder);
             }
-            // method_7 is used for these two members instead of method_6, so their values go
+            // WriteBytes is used for these two members instead of WriteNullableString, so their values go
             // through a different ValueWriter path.
             ValueWriter.WriteBytes(writer, item.Thumbnail, "StoreEntryId", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             ValueWriter.WriteBytes(writer, item.Preview2, "InstanceKey", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);

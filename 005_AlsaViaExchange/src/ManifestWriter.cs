@@ -31,8 +31,8 @@ internal class ManifestWriter:ElementWriter<UploadAttachmentRequest>
 			writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(this.XmlNamespace),this.ElementName,this.XmlNamespace);
 		}
 		this.baseWriter.WriteElement(writer,value);
-		// Content goes through method_7, unlike the text fields in the other writers, which use
-		// method_6.
+		// Content goes through WriteBytes, unlike the text fields in the other writers, which use
+		// WriteNullableString.
 		ValueWriter.WriteBytes(writer,value.Content,"Manifest","http://schemas.microsoft.com/exchange/services/2006/messages",WriteOptions.Default2);
 		if(this.ElementName!=null)
 		{

@@ -33,8 +33,8 @@ namespace AlsaVia.Exchange
                 writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(base.XmlNamespace), base.ElementName, base.XmlNamespace);
             }
             ValueWriter.WriteNullableString(writer, statistic.Name, "Mailbox", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            // Size is written as ItemCount through method_2, a different value writer from the
-            // method_1 used for counts elsewhere.
+            // Size is written as ItemCount through WriteLong, a different value writer from the
+            // WriteInt used for counts elsewhere.
             ValueWriter.WriteLong(writer, statistic.Size, "ItemCount", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             // Path is written as ErrorMessage.
             ValueWriter.WriteNullableString(writer, statistic.Path, "ErrorMessage", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);

@@ -77,7 +77,7 @@ namespace AlsaVia.Exchange
                 this.itemIdWriter = ItemIdWriter.GetOrCreate("PersonaId", "http://schemas.microsoft.com/exchange/services/2006/types");
                 this.itemIdWriter.WriteXml(writer, value.Owner);
             }
-            // Each method_6 call writes one named child for a single value, passing
+            // Each WriteNullableString call writes one named child for a single value, passing
             // WriteOptions.Default2. The outline says only present values are written, so a
             // missing value leaves out its element and does not write an empty one.
             ValueWriter.WriteNullableString(writer, value.FolderId, "PersonaType", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);

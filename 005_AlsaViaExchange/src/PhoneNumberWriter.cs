@@ -32,7 +32,7 @@ namespace AlsaVia.Exchange
 				writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(XmlNamespace), ElementName, XmlNamespace);
 			}
 			ValueWriter.WriteEnum(writer, entry.Key, "Key", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.NameOnly);
-			// The number goes through method_0, a different call from the named Key element above.
+			// The number goes through WriteString, a different call from the named Key element above.
 			ValueWriter.WriteString(writer, entry.Number);
 			if (ElementName != null)
 			{

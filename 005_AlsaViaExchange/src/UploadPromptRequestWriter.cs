@@ -40,7 +40,7 @@ public static UploadPromptRequestWriter GetOrCreate(string elementName, string x
             ValueWriter.WriteNullableString(xmlWriter, setUmPromptTypeObject.ItemData,
                                                 "PromptName",
                                                 "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);
-            // Content is written as AudioData through method_7, unlike the string fields above.
+            // Content is written as AudioData through WriteBytes, unlike the string fields above.
             ValueWriter.WriteBytes(xmlWriter, setUmPromptTypeObject.Content,
                                                 "AudioData",
                                                 "http://schemas.microsoft.com/exchange/services/2006/messages", WriteOptions.Default2);

@@ -30,7 +30,7 @@ namespace AlsaVia.Exchange
 	        }
 	        ValueWriter.WriteNullableString(writer, option.Label, "DisplayName", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 	        if (option.IsEnabled) {
-	            // method_8 differs from the string writer used for DisplayName, so Prompt is
+	            // WriteEnum differs from the string writer used for DisplayName, so Prompt is
 	            // written by a different value path.
 	            ValueWriter.WriteEnum(writer, option.Prompt, "SendPrompt", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
 	        }
