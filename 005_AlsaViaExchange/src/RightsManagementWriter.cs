@@ -32,65 +32,65 @@ namespace AlsaVia.Exchange
             {
                 writer.WriteStartElement(XmlNamespaceRegistry.GetPrefixForNamespace(base.XmlNamespace), base.ElementName, base.XmlNamespace);
             }
-            // The decryption status is written only when bool_0 is set, so an unset int_0 is not
+            // The decryption status is written only when IsOutgoingDecryptionStatusSet is set, so an unset OutgoingDecryptionStatus is not
             // emitted as a value.
-            if (data.bool_0)
+            if (data.IsOutgoingDecryptionStatusSet)
             {
-                ValueWriter.WriteInt(writer, data.int_0, "RightsManagedMessageDecryptionStatus", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                ValueWriter.WriteInt(writer, data.OutgoingDecryptionStatus, "RightsManagedMessageDecryptionStatus", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             }
-            // The template id, name and description strings are passed to method_6 without any
+            // The template id, name and description strings are passed to WriteNullableString without any
             // check here.
-            ValueWriter.WriteNullableString(writer, data.string_0, "RmsTemplateId", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            ValueWriter.WriteNullableString(writer, data.string_1, "TemplateName", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            ValueWriter.WriteNullableString(writer, data.string_2, "TemplateDescription", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            // Each permission follows the same pattern: the even-numbered flag decides presence
-            // and the odd-numbered flag just before it is the value. For example, bool_2 gates
-            // EditAllowed and bool_1 supplies its value.
-            if (data.bool_2)
+            ValueWriter.WriteNullableString(writer, data.OutgoingTemplateId, "RmsTemplateId", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, data.OutgoingTemplateName, "TemplateName", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, data.OutgoingTemplateDescription, "TemplateDescription", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            // Each permission follows the same pattern: the IsOutgoing...Set flag decides presence
+            // and the Outgoing... flag just before it is the value. For example, IsOutgoingEditAllowedSet gates
+            // EditAllowed and OutgoingEditAllowed supplies its value.
+            if (data.IsOutgoingEditAllowedSet)
             {
-                ValueWriter.WriteBoolean(writer, data.bool_1, "EditAllowed", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                ValueWriter.WriteBoolean(writer, data.OutgoingEditAllowed, "EditAllowed", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             }
-            if (data.bool_4)
+            if (data.IsOutgoingReplyAllowedSet)
             {
-                ValueWriter.WriteBoolean(writer, data.bool_3, "ReplyAllowed", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                ValueWriter.WriteBoolean(writer, data.OutgoingReplyAllowed, "ReplyAllowed", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             }
-            if (data.bool_6)
+            if (data.IsOutgoingReplyAllAllowedSet)
             {
-                ValueWriter.WriteBoolean(writer, data.bool_5, "ReplyAllAllowed", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                ValueWriter.WriteBoolean(writer, data.OutgoingReplyAllAllowed, "ReplyAllAllowed", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             }
-            if (data.bool_8)
+            if (data.IsOutgoingForwardAllowedSet)
             {
-                ValueWriter.WriteBoolean(writer, data.bool_7, "ForwardAllowed", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                ValueWriter.WriteBoolean(writer, data.OutgoingForwardAllowed, "ForwardAllowed", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             }
-            if (data.bool_10)
+            if (data.IsOutgoingModifyRecipientsAllowedSet)
             {
-                ValueWriter.WriteBoolean(writer, data.bool_9, "ModifyRecipientsAllowed", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                ValueWriter.WriteBoolean(writer, data.OutgoingModifyRecipientsAllowed, "ModifyRecipientsAllowed", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             }
-            if (data.bool_12)
+            if (data.IsOutgoingExtractAllowedSet)
             {
-                ValueWriter.WriteBoolean(writer, data.bool_11, "ExtractAllowed", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                ValueWriter.WriteBoolean(writer, data.OutgoingExtractAllowed, "ExtractAllowed", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             }
-            if (data.bool_14)
+            if (data.IsOutgoingPrintAllowedSet)
             {
-                ValueWriter.WriteBoolean(writer, data.bool_13, "PrintAllowed", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                ValueWriter.WriteBoolean(writer, data.OutgoingPrintAllowed, "PrintAllowed", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             }
-            if (data.bool_16)
+            if (data.IsOutgoingExportAllowedSet)
             {
-                ValueWriter.WriteBoolean(writer, data.bool_15, "ExportAllowed", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                ValueWriter.WriteBoolean(writer, data.OutgoingExportAllowed, "ExportAllowed", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             }
-            if (data.bool_18)
+            if (data.IsOutgoingProgrammaticAccessAllowedSet)
             {
-                ValueWriter.WriteBoolean(writer, data.bool_17, "ProgrammaticAccessAllowed", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                ValueWriter.WriteBoolean(writer, data.OutgoingProgrammaticAccessAllowed, "ProgrammaticAccessAllowed", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             }
-            // IsOwner follows the same pairing, with bool_20 as the presence flag and bool_19 as
+            // IsOwner follows the same pairing, with IsOutgoingOwnerSet as the presence flag and OutgoingIsOwner as
             // the value.
-            if (data.bool_20)
+            if (data.IsOutgoingOwnerSet)
             {
-                ValueWriter.WriteBoolean(writer, data.bool_19, "IsOwner", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+                ValueWriter.WriteBoolean(writer, data.OutgoingIsOwner, "IsOwner", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             }
             // ContentExpiryDate is written from a string, so no date formatting is applied here.
-            ValueWriter.WriteNullableString(writer, data.string_3, "ContentOwner", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
-            ValueWriter.WriteNullableString(writer, data.string_4, "ContentExpiryDate", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, data.OutgoingContentOwner, "ContentOwner", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
+            ValueWriter.WriteNullableString(writer, data.OutgoingContentExpiryDate, "ContentExpiryDate", "http://schemas.microsoft.com/exchange/services/2006/types", WriteOptions.Default2);
             if (base.ElementName != null)
             {
                 writer.WriteEndElement();
