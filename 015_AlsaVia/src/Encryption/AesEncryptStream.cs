@@ -87,9 +87,9 @@ namespace AlsaVia.IO.Compression
 			return array;
 		}
 
-		protected override void Dispose2()
+		protected override void DisposeOnce()
 		{
-			base.Dispose2();
+			base.DisposeOnce();
 			if (cipher != null)
 			{
 				cipher.Dispose();

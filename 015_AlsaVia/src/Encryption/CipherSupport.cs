@@ -5,23 +5,23 @@ using System.Security.Cryptography;
 namespace AlsaVia.IO.Compression
 {
 	/// <summary>
-	/// Base of 015's encrypting streams: disposing runs Dispose2 once, where a derived stream
+	/// Base of 015's encrypting streams: disposing runs DisposeOnce once, where a derived stream
 	/// writes its trailer and lets go of the inner stream.
 	/// </summary>
-	internal abstract class Stream40 : Stream
+	internal abstract class DisposeOnceStream : Stream
 	{
-		private bool disposed2;
+		private bool disposed;
 
-		protected virtual void Dispose2()
+		protected virtual void DisposeOnce()
 		{
 		}
 
 		protected override void Dispose(bool disposing)
 		{
-			if (disposing && !disposed2)
+			if (disposing && !disposed)
 			{
-				disposed2 = true;
-				Dispose2();
+				disposed = true;
+				DisposeOnce();
 			}
 			base.Dispose(disposing);
 		}

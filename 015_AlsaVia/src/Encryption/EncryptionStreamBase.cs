@@ -11,7 +11,7 @@ namespace AlsaVia.IO.Compression
 	/// a trailer after it. Each part moves through Header, Data, Trailer and Closed in that order,
 	/// never backwards.
 	/// </summary>
-	internal abstract class EncryptionStreamBase : Stream40
+	internal abstract class EncryptionStreamBase : DisposeOnceStream
 	{
 		private enum StreamState
 		{
@@ -308,7 +308,7 @@ namespace AlsaVia.IO.Compression
 			throw new NotSupportedException();
 		}
 
-		protected override void Dispose2()
+		protected override void DisposeOnce()
 		{
 			if (!disposed)
 			{
@@ -335,7 +335,7 @@ namespace AlsaVia.IO.Compression
 					inner.Close();
 				}
 			}
-			base.Dispose2();
+			base.DisposeOnce();
 		}
 	}
 }

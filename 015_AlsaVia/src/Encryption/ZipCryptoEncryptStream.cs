@@ -51,9 +51,9 @@ namespace AlsaVia.IO.Compression
 			return new byte[0];
 		}
 
-		protected override void Dispose2()
+		protected override void DisposeOnce()
 		{
-			base.Dispose2();
+			base.DisposeOnce();
 			if (cipher != null)
 			{
 				cipher.Dispose();
