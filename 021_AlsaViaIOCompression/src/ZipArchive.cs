@@ -332,7 +332,7 @@ namespace AlsaVia.IO.Compression
         /// <summary>
         /// The same routing as ReportEvent, but the worker's progress path is used.
         /// </summary>
-        internal void ReportEvent2<T>(AlsaVia.Threading.EventCallback<T> handler, T e) where T : EventArgs
+        internal void ReportProgressEvent<T>(AlsaVia.Threading.EventCallback<T> handler, T e) where T : EventArgs
         {
             if (_asyncWorker == null || _options.RaiseEventsFromCurrentThread)
                 handler(e);
@@ -735,13 +735,13 @@ namespace AlsaVia.IO.Compression
         private void OnProgressChanged(ArchiveOperation operation, ArchiveOperationStep ev, string archivePath, string filePath, long fileLength, DateTime? fileLastWriteTime, long currentFileProcessedBytes)
         {
             if (HasProgressChangedHandler)
-                ReportEvent2(OnProgressChanged, ZipProgressChangedEventArgs.Create(operation, ev, archivePath, filePath, fileLength, fileLastWriteTime, currentFileProcessedBytes));
+                ReportProgressEvent(OnProgressChanged, ZipProgressChangedEventArgs.Create(operation, ev, archivePath, filePath, fileLength, fileLastWriteTime, currentFileProcessedBytes));
         }
 
         internal void UpdateProgress(ZipProgressChangedEventArgs e, long fileProcessedBytes)
         {
             if (e.CoalesceCurrentFileBytesProcessed(fileProcessedBytes, HasProgressChangedHandler))
-                ReportEvent2(OnProgressChanged, e.Clone());
+                ReportProgressEvent(OnProgressChanged, e.Clone());
         }
 
         private void SetFileAttributes(string filePath, ZipItem item)

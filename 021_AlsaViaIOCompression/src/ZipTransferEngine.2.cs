@@ -237,7 +237,7 @@ namespace AlsaVia.IO.Compression
                     new ZipProgressChangedEventArgs(ToArchiveOperation(_action), step, upload ? entry.DestinationPath : entry.SourcePath,
                         upload ? entry.SourcePath : entry.DestinationPath, entry.Item.IsDirectory ? 0 : entry.Item.Length, entry.Item.LastWriteTime,
                         processedBytes, FilesTotal, FilesProcessed, FilesTransferred, BytesTotal, BytesTransferred);
-                _archive.ReportEvent2(new AlsaVia.Threading.EventCallback<ZipProgressChangedEventArgs>(_archive.OnProgressChanged), e);
+                _archive.ReportProgressEvent(new AlsaVia.Threading.EventCallback<ZipProgressChangedEventArgs>(_archive.OnProgressChanged), e);
             }
         }
 
