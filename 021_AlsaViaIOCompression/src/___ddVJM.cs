@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using AlsaVia.IO.Compression;
 
-internal class ___ddVJM
+internal class ZipExtraData
 {
     private const ushort Zip64FieldId = 0x0001;
     
@@ -19,59 +19,59 @@ internal class ___ddVJM
     
     private bool isDirty = false;
     
-    private List<___ddXJM> unknownFields = null;
+    private List<UnknownExtraField> unknownFields = null;
     
-    private ___ddWJM[] fields = null;
+    private ExtraFieldBase[] fields = null;
     
-    public ___ddFKM ___ddECM
+    public AesExtraField AesField
     {
-        get { return fields[0] as ___ddFKM; }
+        get { return fields[0] as AesExtraField; }
         set { fields[0] = value; }
     }
     
-    public ___ddBKM ___ddELM
+    public NtfsTimesExtraField NtfsField
     {
-        get { return fields[1] as ___ddBKM; }
+        get { return fields[1] as NtfsTimesExtraField; }
         set { fields[1] = value; }
     }
     
-    public ___ddYJM ___ddNFM
+    public Zip64ExtraField Zip64Field
     {
-        get { return fields[2] as ___ddYJM; }
+        get { return fields[2] as Zip64ExtraField; }
         set { fields[2] = value; }
     }
     
-    public ___ddGKM ___ddFLM
+    public AsiUnixExtraField UnixField
     {
-        get { return fields[3] as ___ddGKM; }
+        get { return fields[3] as AsiUnixExtraField; }
         set { fields[3] = value; }
     }
     
-    public ___ddAKM ___ddGLM
+    public AlignmentExtraField AlignmentField
     {
-        get { return fields[4] as ___ddAKM; }
+        get { return fields[4] as AlignmentExtraField; }
         set { fields[4] = value; }
     }
     
-    public ushort ___ddC5
+    public ushort DataLength
     {
         get { return length; }
     }
     
-    private ___ddVJM(___ddZJM header, ushort size)
+    private ZipExtraData(___ddZJM header, ushort size)
     {
         this.header = header;
         this.length = size;
         this.buffer = new byte[size];
         
-        this.unknownFields = new List<___ddXJM>();
+        this.unknownFields = new List<UnknownExtraField>();
         
-        this.fields = new ___ddWJM[5];
+        this.fields = new ExtraFieldBase[5];
     }
 
-    public ___ddVJM(___ddZJM header) : this(header, 0) { }
+    public ZipExtraData(___ddZJM header) : this(header, 0) { }
 
-    public ___ddVJM(___ddZJM header, ___ddSZK stream, ushort size) : this(header, size)
+    public ZipExtraData(___ddZJM header, ___ddSZK stream, ushort size) : this(header, size)
     {
         if (size == 0) return;
         
@@ -97,24 +97,24 @@ internal class ___ddVJM
             
             switch (fieldId)
             {
-                case 0x0001: ___ddNFM = new ___ddYJM(this, ref offset, fieldSize); break;
-                case 0x000A: ___ddELM = new ___ddBKM(this, ref offset, fieldSize); break;
-                case 0x9901: ___ddECM = new ___ddFKM(this, ref offset, fieldSize); break;
+                case 0x0001: Zip64Field = new Zip64ExtraField(this, ref offset, fieldSize); break;
+                case 0x000A: NtfsField = new NtfsTimesExtraField(this, ref offset, fieldSize); break;
+                case 0x9901: AesField = new AesExtraField(this, ref offset, fieldSize); break;
                 // The Unix record also gets the count of bytes left in the block after its header.
                 // It needs that count to decide whether it is the last record.
-                case 0x756E: ___ddFLM = new ___ddGKM(this, ref offset, fieldSize, size - offset); break;
+                case 0x756E: UnixField = new AsiUnixExtraField(this, ref offset, fieldSize, size - offset); break;
                 case 0x5852:
                     Int32 start = offset;
-                    ___ddGLM = new ___ddAKM(this, ref offset, fieldSize);
+                    AlignmentField = new AlignmentExtraField(this, ref offset, fieldSize);
                     // A padding record is kept as typed only when its inner layout parsed fully.
                     // Otherwise the read position goes back to the record start and the bytes are
                     // kept untouched as an unknown record.
-                    if (___ddGLM.___ddY5) continue;
-                    ___ddGLM = null;
+                    if (AlignmentField.IsValid) continue;
+                    AlignmentField = null;
                     offset = start;
-                    unknownFields.Add(new ___ddXJM(this, ref offset, fieldSize));
+                    unknownFields.Add(new UnknownExtraField(this, ref offset, fieldSize));
                     break;
-                default:    unknownFields.Add(new ___ddXJM(this, ref offset, fieldSize)); break;
+                default:    unknownFields.Add(new UnknownExtraField(this, ref offset, fieldSize)); break;
             }
         }
     }
@@ -139,17 +139,17 @@ internal class ___ddVJM
             {
                 // A copied record's stored offset is updated to its new position. A later rebuild
                 // then copies it from the right place in the new buffer.
-                if (fields[i].___ddQCM) fields[i].___ddHKM(result, ref offset);
-                else fields[i].___ddEKM(result, ref offset);
+                if (fields[i].IsModified) fields[i].Serialize(result, ref offset);
+                else fields[i].CopyRaw(result, ref offset);
             }
 
-        for (Int32 i = 0; i < unknownFields.Count; ++i) unknownFields[i].___ddEKM(result, ref offset);
+        for (Int32 i = 0; i < unknownFields.Count; ++i) unknownFields[i].CopyRaw(result, ref offset);
         
         
         buffer = result;
     }
     
-    public void ___ddHLM(___ddSZK stream)
+    public void WriteTo(___ddSZK stream)
     {
         Rebuild();
         
@@ -161,33 +161,33 @@ internal class ___ddVJM
     /// This builds a fresh block for another header. Only the sizes part of the large-size record
     /// carries over, and it is dropped when no size is set. The encryption record is copied.
     /// </summary>
-    public ___ddVJM ___ddKKM(___ddZJM header, Boolean addPadding)
+    public ZipExtraData Clone(___ddZJM header, Boolean addPadding)
     {
-        ___ddVJM result = new ___ddVJM(header, 0);
+        ZipExtraData result = new ZipExtraData(header, 0);
         
-        if (___ddNFM != null)
+        if (Zip64Field != null)
         {
-            result.___ddNFM = ___ddNFM.___ddKKM(result);
-            if (result.___ddNFM != null)
+            result.Zip64Field = Zip64Field.CloneFor(result);
+            if (result.Zip64Field != null)
             {
-                result.length += result.___ddNFM.___ddC5;
+                result.length += result.Zip64Field.Size;
                 result.isDirty = true;
             }
         }
         
-        if (___ddECM != null)
+        if (AesField != null)
         {
-            ___ddFKM aes = ___ddECM;
-            result.___ddECM = new ___ddFKM(result, aes.___ddB2A, aes.___ddPSB, aes.___ddVYH);
-            result.length += result.___ddECM.___ddC5;
+            AesExtraField aes = AesField;
+            result.AesField = new AesExtraField(result, aes.Algorithm, aes.VersionNumber, aes.Compression);
+            result.length += result.AesField.Size;
             result.isDirty = true;
         }
         
         if (addPadding)
         {
             // Padding is always added as a new record, never copied from this block.
-            result.___ddGLM = ___ddAKM.___ddMKM(result);
-            result.length += result.___ddGLM.___ddC5;
+            result.AlignmentField = AlignmentExtraField.Create(result);
+            result.length += result.AlignmentField.Size;
             result.isDirty = true;
         }
         
@@ -198,38 +198,38 @@ internal class ___ddVJM
     /// This replaces this block's encryption record with a copy of the source's, and keeps `length`
     /// in step by taking away the old record's size first.
     /// </summary>
-    public void ___ddMLM(___ddVJM source)
+    public void CopyAesField(ZipExtraData source)
     {
-        if (___ddECM != null) length -= ___ddECM.___ddC5;
+        if (AesField != null) length -= AesField.Size;
         
-        if (source.___ddECM != null)
+        if (source.AesField != null)
         {
-            ___ddFKM aes = source.___ddECM;
-            ___ddECM = new ___ddFKM(this, aes.___ddB2A, aes.___ddPSB, aes.___ddVYH);
-            length += ___ddECM.___ddC5;
+            AesExtraField aes = source.AesField;
+            AesField = new AesExtraField(this, aes.Algorithm, aes.VersionNumber, aes.Compression);
+            length += AesField.Size;
         }
         
         isDirty = true;
     }
     
-    public void ___ddNLM()
+    public void AddNtfsField()
     {
-        ___ddELM = new ___ddBKM(this);
-        length += ___ddELM.___ddC5;
+        NtfsField = new NtfsTimesExtraField(this);
+        length += NtfsField.Size;
         isDirty = true;
     }
     
-    public void ___ddOLM()
+    public void AddZip64Field()
     {
-        ___ddNFM = new ___ddYJM(this);
-        length += ___ddNFM.___ddC5;
+        Zip64Field = new Zip64ExtraField(this);
+        length += Zip64Field.Size;
         isDirty = true;
     }
     
-    public void ___ddMKM()
+    public void AddAlignmentField()
     {
-        ___ddGLM = ___ddAKM.___ddMKM(this);
-        length += ___ddGLM.___ddC5;
+        AlignmentField = AlignmentExtraField.Create(this);
+        length += AlignmentField.Size;
         isDirty = true;
     }
     
@@ -237,89 +237,89 @@ internal class ___ddVJM
     /// This assumes a padding record is present. If the slot is empty it throws a
     /// NullReferenceException.
     /// </summary>
-    public void ___ddPLM()
+    public void RemoveAlignmentField()
     {
-        length -= ___ddGLM.___ddC5;
-        ___ddGLM = null;
+        length -= AlignmentField.Size;
+        AlignmentField = null;
         isDirty = true;
     }
     
-    public void ___ddQLM(EncryptionAlgorithm algorithm, Int32 version, CompressionMethod method)
+    public void SetAesField(EncryptionAlgorithm algorithm, Int32 version, CompressionMethod method)
     {
         // The older Zip 2.0 scheme needs no record in the block, so nothing is added for it.
         if (algorithm == EncryptionAlgorithm.Zip20) return;
         
-        ___ddECM = new ___ddFKM(this, algorithm, version, method);
-        length += ___ddECM.___ddC5;
+        AesField = new AesExtraField(this, algorithm, version, method);
+        length += AesField.Size;
         
         isDirty = true;
     }
 
 
-    public abstract class ___ddWJM
+    public abstract class ExtraFieldBase
     {
-        protected ___ddVJM ___ddHXC = null;
-        public Int32 ___ddNKM = 0;
-        public ushort ___ddC5 = 0;
-        public Boolean ___ddQCM = false;
+        protected ZipExtraData Owner = null;
+        public Int32 Offset = 0;
+        public ushort Size = 0;
+        public Boolean IsModified = false;
         
-        public ___ddWJM(___ddVJM owner, Int32 offset, ushort size, Boolean isModified)
+        public ExtraFieldBase(ZipExtraData owner, Int32 offset, ushort size, Boolean isModified)
         {
-            this.___ddHXC = owner;
-            this.___ddNKM = offset;
-            this.___ddC5 = size;
-            this.___ddQCM = isModified;
+            this.Owner = owner;
+            this.Offset = offset;
+            this.Size = size;
+            this.IsModified = isModified;
         }
         
-        public abstract void ___ddHKM(byte[] data, ref Int32 offset);
+        public abstract void Serialize(byte[] data, ref Int32 offset);
         
-        public virtual void ___ddEKM(byte[] data, ref Int32 offset)
+        public virtual void CopyRaw(byte[] data, ref Int32 offset)
         {
-            Array.Copy(___ddHXC.buffer, this.___ddNKM, data, offset, this.___ddC5);
-            this.___ddNKM = offset;
-            offset += this.___ddC5;
+            Array.Copy(Owner.buffer, this.Offset, data, offset, this.Size);
+            this.Offset = offset;
+            offset += this.Size;
         }
     }
 
-    public class ___ddXJM : ___ddWJM
+    public class UnknownExtraField : ExtraFieldBase
     {
-        public ___ddXJM(___ddVJM owner, ref Int32 offset, ushort size) : base(owner, offset - 4, (ushort)(size + 4), false)
+        public UnknownExtraField(ZipExtraData owner, ref Int32 offset, ushort size) : base(owner, offset - 4, (ushort)(size + 4), false)
         {
             offset += size;
         }
 
-        public override void ___ddHKM(byte[] data, ref Int32 offset)
+        public override void Serialize(byte[] data, ref Int32 offset)
         {
             throw new ZipException("Cannot perform operation on FieldUnknown.", ArchiveProblemType.InternalError);
         }
     }
 
-    public class ___ddYJM : ___ddWJM
+    public class Zip64ExtraField : ExtraFieldBase
     {
         Int64? uncompressedSize = null;
         Int64? compressedSize = null;
         Int64? headerOffset = null;
         UInt32? diskNumber = null;
         
-        public Int64? ___ddSBM
+        public Int64? UncompressedSize
         {
             get { return uncompressedSize; }
-            set { this.___ddQCM = this.___ddHXC.isDirty = true; uncompressedSize = value; UpdateSize(); }
+            set { this.IsModified = this.Owner.isDirty = true; uncompressedSize = value; UpdateSize(); }
         }
         
-        public Int64? ___ddTBM
+        public Int64? CompressedSize
         {
             get { return compressedSize; }
-            set { this.___ddQCM = this.___ddHXC.isDirty = true; compressedSize = value; UpdateSize(); }
+            set { this.IsModified = this.Owner.isDirty = true; compressedSize = value; UpdateSize(); }
         }
         
-        public Int64? ___ddQEM
+        public Int64? LocalHeaderOffset
         {
             get { return headerOffset; }
-            set { this.___ddQCM = this.___ddHXC.isDirty = true; headerOffset = value; UpdateSize(); }
+            set { this.IsModified = this.Owner.isDirty = true; headerOffset = value; UpdateSize(); }
         }
         
-        public UInt32? ___ddSKM
+        public UInt32? DiskStart
         {
             get { return diskNumber; }
         }
@@ -336,16 +336,16 @@ internal class ___ddVJM
             // The owner's total length is adjusted by the change in this record's size. Example:
             // setting the compressed size on an empty record moves it from 4 to 12 bytes and adds
             // 8 to the total.
-            this.___ddHXC.length = (ushort)(this.___ddHXC.length - this.___ddC5 + result);
-            this.___ddC5 = result;
+            this.Owner.length = (ushort)(this.Owner.length - this.Size + result);
+            this.Size = result;
         }
         
-        private ___ddYJM(___ddVJM owner, ushort size) : base(owner, 0, size, true) { }
+        private Zip64ExtraField(ZipExtraData owner, ushort size) : base(owner, 0, size, true) { }
         
-        public ___ddYJM(___ddVJM owner) : this(owner, 4) { }
+        public Zip64ExtraField(ZipExtraData owner) : this(owner, 4) { }
 
 
-        public ___ddYJM(___ddVJM owner, ref Int32 offset, ushort size) : base(owner, offset - 4, (ushort)(size + 4), false)
+        public Zip64ExtraField(ZipExtraData owner, ref Int32 offset, ushort size) : base(owner, offset - 4, (ushort)(size + 4), false)
         {
             ___ddZJM entryHeader = owner.header;
             if (size == 0) return;
@@ -459,7 +459,7 @@ internal class ___ddVJM
         /// The copy keeps only the two sizes; header offset and disk number are left out. Example:
         /// both sizes set gives 4 + 16 = 20 bytes.
         /// </summary>
-        public ___ddVJM.___ddYJM ___ddKKM(___ddVJM owner)
+        public ZipExtraData.Zip64ExtraField CloneFor(ZipExtraData owner)
         {
             ushort result = 4;
             
@@ -468,15 +468,15 @@ internal class ___ddVJM
             
             if (result == 4) return null;
             
-            return new ___ddVJM.___ddYJM(owner, result) { uncompressedSize = this.uncompressedSize, compressedSize = this.compressedSize };
+            return new ZipExtraData.Zip64ExtraField(owner, result) { uncompressedSize = this.uncompressedSize, compressedSize = this.compressedSize };
         }
         
-        public override void ___ddHKM(byte[] data, ref Int32 offset)
+        public override void Serialize(byte[] data, ref Int32 offset)
         {
-            this.___ddNKM = offset;
+            this.Offset = offset;
             
             ___ddVXK.___ddERE(0x0001, data, ref offset);
-            ___ddVXK.___ddERE((ushort)(this.___ddC5 - 4), data, ref offset);
+            ___ddVXK.___ddERE((ushort)(this.Size - 4), data, ref offset);
             
             if (uncompressedSize != null) ___ddVXK.___ddA5B((Int64)uncompressedSize, data, ref offset);
             if (compressedSize != null) ___ddVXK.___ddA5B((Int64)compressedSize, data, ref offset);
@@ -484,11 +484,11 @@ internal class ___ddVJM
             if (headerOffset != null) ___ddVXK.___ddA5B((Int64)headerOffset, data, ref offset);
             if (diskNumber != null) ___ddVXK.___ddPBB((UInt32)diskNumber, data, ref offset);
             
-            this.___ddQCM = false;
+            this.IsModified = false;
         }
     }
 
-    public class ___ddAKM : ___ddWJM
+    public class AlignmentExtraField : ExtraFieldBase
     {
         private const UInt32 Signature = 0x31786252;
         
@@ -496,9 +496,9 @@ internal class ___ddVJM
         
         private ushort emptySpaceLength = 0;
         
-        public Boolean ___ddY5 { get; private set; }
+        public Boolean IsValid { get; private set; }
         
-        public ushort ___ddZKM
+        public ushort EmptySpaceLength
         {
             get
             {
@@ -508,10 +508,10 @@ internal class ___ddVJM
             set
             {
                 if (emptySpaceLength == value) return;
-                if (!___ddHXC.header.___ddPKM) throw new ZipException("Cannot perform operation. Setting EmptySpaceLength is not valid for local headers.",
+                if (!Owner.header.___ddPKM) throw new ZipException("Cannot perform operation. Setting EmptySpaceLength is not valid for local headers.",
                                                                         ArchiveProblemType.InternalError);
                 
-                ___ddQCM = ___ddHXC.isDirty = true;
+                IsModified = Owner.isDirty = true;
                 
                 // The size changes by the difference in space length, plus or minus the 4-byte
                 // inner header when the inner record appears or goes away. Example: 0 to 10 adds
@@ -520,8 +520,8 @@ internal class ___ddVJM
                 if (emptySpaceLength == 0) delta += 4;
                 else if (value == 0) delta -= 4;
                 
-                ___ddC5 = (ushort)(___ddC5 + delta);
-                ___ddHXC.length = (ushort)(___ddHXC.length + delta);
+                Size = (ushort)(Size + delta);
+                Owner.length = (ushort)(Owner.length + delta);
 
                 emptySpaceLength = value;
             }
@@ -531,9 +531,9 @@ internal class ___ddVJM
         /// A new padding record starts at 8 bytes: the 4-byte record header and the 4-byte
         /// signature.
         /// </summary>
-        public ___ddAKM(___ddVJM owner) : base(owner, 0, 4 + 4, true) { ___ddY5 = true; }
+        public AlignmentExtraField(ZipExtraData owner) : base(owner, 0, 4 + 4, true) { IsValid = true; }
         
-        public ___ddAKM(___ddVJM owner, ref Int32 offset, ushort size) : base(owner, offset - 4, (ushort)(size + 4), false)
+        public AlignmentExtraField(ZipExtraData owner, ref Int32 offset, ushort size) : base(owner, offset - 4, (ushort)(size + 4), false)
         {
             byte[] data = owner.buffer;
             
@@ -541,10 +541,10 @@ internal class ___ddVJM
             {
                 // The signature must come first. If it is missing or a later inner id is unknown,
                 // the flag stays or turns false, and the caller keeps the bytes as unknown.
-                if (!___ddY5)
+                if (!IsValid)
                 {
                     if (Signature != ___ddVXK.___ddCRE(data, ref offset)) return;
-                    ___ddY5 = true;
+                    IsValid = true;
                     
                     size -= 4;
                     // A record holding only the signature and fewer than 4 bytes after it stops
@@ -568,7 +568,7 @@ internal class ___ddVJM
                         offset += fieldSize; break;
 
                     default:
-                        ___ddY5 = false;
+                        IsValid = false;
                         return;
                 }
             }
@@ -578,38 +578,38 @@ internal class ___ddVJM
                                                                       ArchiveProblemType.CorruptedArchive));
         }
         
-        public static ___ddVJM.___ddAKM ___ddMKM(___ddVJM owner)
+        public static ZipExtraData.AlignmentExtraField Create(ZipExtraData owner)
         {
-            ___ddVJM.___ddAKM result = new ___ddVJM.___ddAKM(owner);
+            ZipExtraData.AlignmentExtraField result = new ZipExtraData.AlignmentExtraField(owner);
             // The empty space is sized so the whole record is 20 bytes. It starts at 8 bytes,
             // space is 16 - 8 = 8, and 8 + 4 + 8 = 20.
-            result.emptySpaceLength = (ushort)(16 - result.___ddC5);
-            result.___ddC5 += (ushort)(4 + result.emptySpaceLength);
+            result.emptySpaceLength = (ushort)(16 - result.Size);
+            result.Size += (ushort)(4 + result.emptySpaceLength);
             return result;
         }
         
-        public override void ___ddHKM(byte[] data, ref Int32 offset)
+        public override void Serialize(byte[] data, ref Int32 offset)
         {
-            this.___ddNKM = offset;
+            this.Offset = offset;
             
             ___ddVXK.___ddERE(0x5852, data, ref offset);
-            ___ddVXK.___ddERE((ushort)(this.___ddC5 - 4), data, ref offset);
+            ___ddVXK.___ddERE((ushort)(this.Size - 4), data, ref offset);
             ___ddVXK.___ddPBB(Signature, data, ref offset);
             
-            if (this.___ddZKM > 0)
+            if (this.EmptySpaceLength > 0)
             {
                 ___ddVXK.___ddERE(0x0001, data, ref offset);
-                ___ddVXK.___ddERE(this.___ddZKM, data, ref offset);
+                ___ddVXK.___ddERE(this.EmptySpaceLength, data, ref offset);
                 // The padding bytes are skipped, not written. They stay zero only because the
                 // rebuild buffer is newly allocated.
-                offset += this.___ddZKM;
+                offset += this.EmptySpaceLength;
             }
             
-            this.___ddQCM = false;
+            this.IsModified = false;
         }
     }
 
-    public class ___ddBKM : ___ddWJM
+    public class NtfsTimesExtraField : ExtraFieldBase
     {
         private const ushort TimesTag = 0x0001;
         
@@ -619,63 +619,63 @@ internal class ___ddVJM
         
         private Int32 timesLength;
 
-        private List<___ddVJM.___ddXJM> innerFields = null;
+        private List<ZipExtraData.UnknownExtraField> innerFields = null;
         
-        public Boolean ___ddCMM
+        public Boolean HasLastWriteTime
         {
             // Times are 8 bytes each, in order modified, accessed, created. The stored length
             // decides which are present.
             get { return timesLength >= 8; }
         }
         
-        public Boolean ___ddEMM
+        public Boolean HasLastAccessTime
         {
             get { return timesLength >= 16; }
         }
         
-        public Boolean ___ddGMM
+        public Boolean HasCreationTime
         {
             get { return timesLength >= 24; }
         }
 
-        public DateTime? ___ddMMM
+        public DateTime? LastWriteTime
         {
             get { return modified; }
             set
             {
                 // For the other header kind a time can only be replaced if it was already stored.
                 // For this header kind, setting any time grows the record to hold all three.
-                if (!___ddHXC.header.___ddPKM && !___ddCMM) throw new ZipException("Cannot perform operation. Last modification date is not present.",
+                if (!Owner.header.___ddPKM && !HasLastWriteTime) throw new ZipException("Cannot perform operation. Last modification date is not present.",
                                                                                      ArchiveProblemType.InternalError);
-                ___ddQCM = ___ddHXC.isDirty = true;
+                IsModified = Owner.isDirty = true;
                 modified = value;
-                if (___ddHXC.header.___ddPKM) EnsureAllTimes();
+                if (Owner.header.___ddPKM) EnsureAllTimes();
             }
         }
 
-        public DateTime? ___ddGYK
+        public DateTime? LastAccessTime
         {
             get { return accessed; }
             set
             {
-                if (!___ddHXC.header.___ddPKM && !___ddEMM) throw new ZipException("Cannot perform operation. Last access date is not present.",
+                if (!Owner.header.___ddPKM && !HasLastAccessTime) throw new ZipException("Cannot perform operation. Last access date is not present.",
                                                                                     ArchiveProblemType.InternalError);
-                ___ddQCM = ___ddHXC.isDirty = true;
+                IsModified = Owner.isDirty = true;
                 accessed = value;
-                if (___ddHXC.header.___ddPKM) EnsureAllTimes();
+                if (Owner.header.___ddPKM) EnsureAllTimes();
             }
         }
 
-        public DateTime? ___ddHYK
+        public DateTime? CreationTime
         {
             get { return created; }
             set
             {
-                if (!___ddHXC.header.___ddPKM && !___ddGMM) throw new ZipException("Cannot perform operation. Creation date is not present.",
+                if (!Owner.header.___ddPKM && !HasCreationTime) throw new ZipException("Cannot perform operation. Creation date is not present.",
                                                                                      ArchiveProblemType.InternalError);
-                ___ddQCM = ___ddHXC.isDirty = true;
+                IsModified = Owner.isDirty = true;
                 created = value;
-                if (___ddHXC.header.___ddPKM) EnsureAllTimes();
+                if (Owner.header.___ddPKM) EnsureAllTimes();
             }
         }
         
@@ -687,8 +687,8 @@ internal class ___ddVJM
                 // 4-byte inner header plus 24 of times. Otherwise only the missing times are
                 // added.
                 Int32 delta = timesLength < 0 ? 28 : 24 - timesLength;
-                ___ddC5 = (ushort)(___ddC5 + delta);
-                ___ddHXC.length = (ushort)(___ddHXC.length + delta);
+                Size = (ushort)(Size + delta);
+                Owner.length = (ushort)(Owner.length + delta);
                 timesLength = 24;
             }
         }
@@ -698,12 +698,12 @@ internal class ___ddVJM
         /// The new record is 36 bytes: a 4-byte header, 4 reserved bytes, a 4-byte inner header and
         /// 24 bytes of times.
         /// </summary>
-        public ___ddBKM(___ddVJM owner) : base(owner, 0, 4 + 32, true)
+        public NtfsTimesExtraField(ZipExtraData owner) : base(owner, 0, 4 + 32, true)
         {
             timesLength = 24;
         }
         
-        public ___ddBKM(___ddVJM owner, ref Int32 offset, ushort size) : base(owner, offset - 4, (ushort)(size + 4), false)
+        public NtfsTimesExtraField(ZipExtraData owner, ref Int32 offset, ushort size) : base(owner, offset - 4, (ushort)(size + 4), false)
         {
             byte[] data = owner.buffer;
             
@@ -738,14 +738,14 @@ internal class ___ddVJM
                                                                                            new ZipException("Corrupted extra field in ZIP item header.",
                                                                                                             ArchiveProblemType.CorruptedArchive));
                         
-                        if (___ddCMM) modified = ReadTime(data, ref offset);
-                        if (___ddEMM) accessed = ReadTime(data, ref offset);
-                        if (___ddGMM) created = ReadTime(data, ref offset);
+                        if (HasLastWriteTime) modified = ReadTime(data, ref offset);
+                        if (HasLastAccessTime) accessed = ReadTime(data, ref offset);
+                        if (HasCreationTime) created = ReadTime(data, ref offset);
                     break;
 
                     default:
-                        if (innerFields == null) innerFields = new List<___ddXJM>();
-                        innerFields.Add(new ___ddXJM(___ddHXC, ref offset, fieldSize));
+                        if (innerFields == null) innerFields = new List<UnknownExtraField>();
+                        innerFields.Add(new UnknownExtraField(Owner, ref offset, fieldSize));
                     break;
                 }
             }
@@ -759,12 +759,12 @@ internal class ___ddVJM
             return DateTime.FromFileTime(fileTime);
         }
         
-        public override void ___ddHKM(byte[] data, ref Int32 offset)
+        public override void Serialize(byte[] data, ref Int32 offset)
         {
-            this.___ddNKM = offset;
+            this.Offset = offset;
             
             ___ddVXK.___ddERE(0x000A, data, ref offset);
-            ___ddVXK.___ddERE((ushort)(___ddC5 - 4), data, ref offset);
+            ___ddVXK.___ddERE((ushort)(Size - 4), data, ref offset);
             
             // The 4 reserved bytes are written as zero, whatever they held before.
             ___ddVXK.___ddPBB(0, data, ref offset);
@@ -774,14 +774,14 @@ internal class ___ddVJM
                 ___ddVXK.___ddERE(0x0001, data, ref offset);
                 ___ddVXK.___ddERE((ushort)timesLength, data, ref offset);
                 
-                if (___ddCMM) WriteTime(modified, data, ref offset);
-                if (___ddEMM) WriteTime(accessed, data, ref offset);
-                if (___ddGMM) WriteTime(created, data, ref offset);
+                if (HasLastWriteTime) WriteTime(modified, data, ref offset);
+                if (HasLastAccessTime) WriteTime(accessed, data, ref offset);
+                if (HasCreationTime) WriteTime(created, data, ref offset);
             }
             
-            if (innerFields != null) for (Int32 i = 0; i < innerFields.Count; ++i) innerFields[i].___ddEKM(data, ref offset);
+            if (innerFields != null) for (Int32 i = 0; i < innerFields.Count; ++i) innerFields[i].CopyRaw(data, ref offset);
             
-            this.___ddQCM = false;
+            this.IsModified = false;
         }
         
         private static void WriteTime(DateTime? time, byte[] data, ref Int32 offset)
@@ -792,7 +792,7 @@ internal class ___ddVJM
     }
 
 
-    public class ___ddFKM : ___ddWJM
+    public class AesExtraField : ExtraFieldBase
     {
         private const ushort VendorId = 0x4541;
         
@@ -800,35 +800,35 @@ internal class ___ddVJM
         private EncryptionAlgorithm algorithm;
         private CompressionMethod method;
         
-        public ushort ___ddPSB
+        public ushort VersionNumber
         {
             get { return vendorVersion; }
         }
         
-        public EncryptionAlgorithm ___ddB2A
+        public EncryptionAlgorithm Algorithm
         {
             get { return algorithm; }
         }
         
-        public CompressionMethod ___ddVYH
+        public CompressionMethod Compression
         {
             get { return method; }
         }
         
-        private ___ddFKM(___ddVJM owner, ushort size) : base(owner, 0, size, true) { }
+        private AesExtraField(ZipExtraData owner, ushort size) : base(owner, 0, size, true) { }
         
         /// <summary>
         /// A new encryption record is 11 bytes: a 4-byte header and 7 data bytes (version, vendor,
         /// strength, method).
         /// </summary>
-        public ___ddFKM(___ddVJM owner, EncryptionAlgorithm algorithm, Int32 version, CompressionMethod method) : this(owner, 0x0B)
+        public AesExtraField(ZipExtraData owner, EncryptionAlgorithm algorithm, Int32 version, CompressionMethod method) : this(owner, 0x0B)
         {
             this.algorithm = algorithm;
             vendorVersion = (ushort)version;
             this.method = method;
         }
         
-        public ___ddFKM(___ddVJM owner, ref Int32 offset, ushort size) : base(owner, offset - 4, (ushort)(size + 4), false)
+        public AesExtraField(ZipExtraData owner, ref Int32 offset, ushort size) : base(owner, offset - 4, (ushort)(size + 4), false)
         {
             if (size < 7) throw new ZipException("Invalid or corrupted ZIP archive.",
                                                     new ZipException("Corrupted extra field in ZIP item header.",
@@ -855,12 +855,12 @@ internal class ___ddVJM
             offset += (size - 7);
         }
 
-        public override void ___ddHKM(byte[] data, ref Int32 offset)
+        public override void Serialize(byte[] data, ref Int32 offset)
         {
-            this.___ddNKM = offset;
+            this.Offset = offset;
             
             ___ddVXK.___ddERE(0x9901, data, ref offset);
-            ___ddVXK.___ddERE((ushort)(this.___ddC5 - 4), data, ref offset);
+            ___ddVXK.___ddERE((ushort)(this.Size - 4), data, ref offset);
             
             ___ddVXK.___ddERE(vendorVersion, data, ref offset);
             switch (algorithm)
@@ -889,52 +889,52 @@ internal class ___ddVJM
             }
             ___ddVXK.___ddERE((ushort)method, data, ref offset);
             
-            this.___ddQCM = false;
+            this.IsModified = false;
         }
     }
     
     
-    public class ___ddGKM : ___ddWJM
+    public class AsiUnixExtraField : ExtraFieldBase
     {
         private UInt32 crc = 0;
         
-        public Int64? ___ddBLM
+        public Int64? FileSize
         {
-            get { return (___ddXXK.___ddXYK(___ddSMM)) ? (Int64?)___ddVMM : null; }
+            get { return (___ddXXK.___ddXYK(Permissions)) ? (Int64?)SizeDev : null; }
         }
-        public String ___ddCLM
+        public String SymlinkTarget
         {
-            get { return (___ddXXK.___ddWYK(___ddSMM)) ? ___ddWMM : null; }
+            get { return (___ddXXK.___ddWYK(Permissions)) ? Symlink : null; }
         }
         
-        public UInt16 ___ddSMM { get; private set; }
+        public UInt16 Permissions { get; private set; }
         
-        public UInt32 ___ddVMM { get; private set; }
-        public UInt16 ___ddTMM { get; private set; }
-        public UInt16 ___ddUMM { get; private set; }
+        public UInt32 SizeDev { get; private set; }
+        public UInt16 Uid { get; private set; }
+        public UInt16 Gid { get; private set; }
         
-        public String ___ddWMM { get; private set; }
+        public String Symlink { get; private set; }
         
         
-        private ___ddGKM(___ddVJM owner, ushort size) : base(owner, 0, size, true) { }
+        private AsiUnixExtraField(ZipExtraData owner, ushort size) : base(owner, 0, size, true) { }
         
         /// <summary>
         /// The record size is the 4-byte record header, 14 fixed bytes and the link text as the
         /// header encoding writes it.
         /// </summary>
-        public ___ddGKM(___ddVJM owner, Int32 mode, Int32 userId, Int32 groupId, Int32 sizeOrDevice, String linkPath) : this(owner, (ushort)(18 + owner.header.___ddH4E.GetByteCount(linkPath)))
+        public AsiUnixExtraField(ZipExtraData owner, Int32 mode, Int32 userId, Int32 groupId, Int32 sizeOrDevice, String linkPath) : this(owner, (ushort)(18 + owner.header.___ddH4E.GetByteCount(linkPath)))
         {
             if (linkPath.Length + 14 > 65535) throw new ZipException("Cannot perform operation. Symlink path is too long.",
                                                                      ArchiveProblemType.OperationFailure);
             
-            ___ddSMM = (UInt16)mode;
-            ___ddTMM = (UInt16)userId;
-            ___ddUMM = (UInt16)groupId;
-            ___ddVMM = (UInt32)sizeOrDevice;
-            ___ddWMM = linkPath;
+            Permissions = (UInt16)mode;
+            Uid = (UInt16)userId;
+            Gid = (UInt16)groupId;
+            SizeDev = (UInt32)sizeOrDevice;
+            Symlink = linkPath;
         }
 
-        public ___ddGKM(___ddVJM owner, ref Int32 offset, ushort size, Int32 remaining) :
+        public AsiUnixExtraField(ZipExtraData owner, ref Int32 offset, ushort size, Int32 remaining) :
         base(owner, offset - 4, (ushort)(size + 4), false)
         {
             Int32 start = offset;
@@ -942,12 +942,12 @@ internal class ___ddVJM
             
             crc = ___ddVXK.___ddCRE(data, ref offset);
             
-            ___ddSMM = ___ddVXK.___ddTSE(data, ref offset);
+            Permissions = ___ddVXK.___ddTSE(data, ref offset);
             
-            ___ddVMM = ___ddVXK.___ddCRE(data, ref offset);
+            SizeDev = ___ddVXK.___ddCRE(data, ref offset);
             
-            ___ddTMM = ___ddVXK.___ddTSE(data, ref offset);
-            ___ddUMM = ___ddVXK.___ddTSE(data, ref offset);
+            Uid = ___ddVXK.___ddTSE(data, ref offset);
+            Gid = ___ddVXK.___ddTSE(data, ref offset);
             
             
             // A record counts as last in the block when it exactly fills the remaining bytes or
@@ -963,7 +963,7 @@ internal class ___ddVJM
                 // A short record is taken to have 4 more bytes than declared. Stored size and
                 // parsed length both grow by 4, so a later rebuild copies those bytes too.
                 size += 4;
-                this.___ddC5 += 4;
+                this.Size += 4;
             }
             
             ___ddRK crcCalculator = new ___ddRK();
@@ -985,35 +985,35 @@ internal class ___ddVJM
                 // The record is kept at its real length, 4 bytes past the declared size, so the
                 // link text read below includes those bytes.
                 size += 4;
-                this.___ddC5 += 4;
+                this.Size += 4;
             }
             
             // The link text is everything after the 14 fixed bytes. It is decoded with the entry
             // header's text encoding.
-            if (size > 14) ___ddWMM = ___ddVXK.___ddDUE(data, ref offset, size - 14, owner.header.___ddH4E);
-            else ___ddWMM = String.Empty;
+            if (size > 14) Symlink = ___ddVXK.___ddDUE(data, ref offset, size - 14, owner.header.___ddH4E);
+            else Symlink = String.Empty;
         }
         
-        public override void ___ddHKM(byte[] data, ref Int32 offset)
+        public override void Serialize(byte[] data, ref Int32 offset)
         {
-            this.___ddNKM = offset;
+            this.Offset = offset;
             
             ___ddVXK.___ddERE(0x756E, data, ref offset);
-            ___ddVXK.___ddERE((ushort)(this.___ddC5 - 4), data, ref offset);
+            ___ddVXK.___ddERE((ushort)(this.Size - 4), data, ref offset);
             
             // The 4 checksum bytes are skipped for now. They are written last, once the rest of
             // the record is in place, because the checksum is computed over those bytes.
             offset += 4;
             Int32 dataStart = offset;
             
-            ___ddVXK.___ddERE(___ddSMM, data, ref offset);
-            ___ddVXK.___ddPBB(___ddVMM, data, ref offset);
-            ___ddVXK.___ddERE(___ddTMM, data, ref offset);
-            ___ddVXK.___ddERE(___ddUMM, data, ref offset);
+            ___ddVXK.___ddERE(Permissions, data, ref offset);
+            ___ddVXK.___ddPBB(SizeDev, data, ref offset);
+            ___ddVXK.___ddERE(Uid, data, ref offset);
+            ___ddVXK.___ddERE(Gid, data, ref offset);
             
-            if (___ddWMM.Length > 0)
+            if (Symlink.Length > 0)
             {
-                byte[] linkBytes = ___ddHXC.header.___ddH4E.GetBytes(___ddWMM);
+                byte[] linkBytes = Owner.header.___ddH4E.GetBytes(Symlink);
                 Array.Copy(linkBytes, 0, data, offset, linkBytes.Length);
                 offset += linkBytes.Length;
             }
@@ -1026,7 +1026,7 @@ internal class ___ddVJM
             dataStart -= 4;
             ___ddVXK.___ddPBB(crc, data, ref dataStart);
             
-            this.___ddQCM = false;
+            this.IsModified = false;
         }
     }
 }
