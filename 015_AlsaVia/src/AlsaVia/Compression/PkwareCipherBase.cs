@@ -22,9 +22,9 @@ namespace AlsaVia.Compression
             this.key0Crc = new Crc32();
             // The Crc32 objects hold the complemented value, so each key is stored with its bits
             // inverted.
-            this.key0Crc.Value = (long)((ulong)(~this.key0));
+            this.key0Crc.Value = ~this.key0;
             this.key2Crc = new Crc32();
-            this.key2Crc.Value = (long)((ulong)(~this.key2));
+            this.key2Crc.Value = ~this.key2;
             for (int i = 0; i < password.Length; i++)
             {
                 // The password bytes are mixed in with the same update step used on the data.
@@ -42,12 +42,12 @@ namespace AlsaVia.Compression
         protected void UpdateKeys(byte value)
         {
             this.key0Crc.Update(value);
-            this.key0 = (uint)(~(uint)this.key0Crc.Value);
+            this.key0 = ~(uint)this.key0Crc.Value;
             // Only the low byte of key0 goes into key1's linear step; key1's top byte then goes
             // into key2's CRC.
             this.key1 = ((this.key1 + (this.key0 & 255u)) * 134775813u + 1u);
             this.key2Crc.Update((byte)(this.key1 >> 24));
-            this.key2 = (uint)(~(uint)this.key2Crc.Value);
+            this.key2 = ~(uint)this.key2Crc.Value;
         }
 
         protected byte NextKeyByte()

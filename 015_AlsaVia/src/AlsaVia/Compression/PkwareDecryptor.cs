@@ -13,7 +13,7 @@ namespace AlsaVia.Compression
             for (int i = inputCount; i > 0; i--)
             {
                 // Decrypts first, because the key update needs the plaintext byte.
-                byte b = (byte)((uint)inputBuffer[inputOffset++] ^ (uint)base.NextKeyByte());
+                byte b = (byte)(inputBuffer[inputOffset++] ^ base.NextKeyByte());
                 base.UpdateKeys(b);
                 outputBuffer[outputOffset++] = b;
             }

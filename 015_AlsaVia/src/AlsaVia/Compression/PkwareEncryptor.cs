@@ -15,7 +15,7 @@ namespace AlsaVia.Compression
             for (int i = inputCount; i > 0; i--)
             {
                 byte b = inputBuffer[inputOffset++];
-                outputBuffer[outputOffset++] = (byte)((uint)b ^ (uint)base.NextKeyByte());
+                outputBuffer[outputOffset++] = (byte)(b ^ base.NextKeyByte());
                 base.UpdateKeys(b);
             }
             return inputCount;
