@@ -1625,8 +1625,7 @@ namespace AlsaVia.IO.Compression
         public ArchiveOperationResult Delete(TransferFileList set, ArchiveSaveAction action)
         {
             ValidateDelete(set, action);
-            var set2 = CreateFileSetEnumerator(set);
-            return DeleteSet(set2, action);
+            return DeleteSet(CreateFileSetEnumerator(set), action);
         }
 
         private ArchiveOperationResult DeleteSet(FileSetEnumerator set, ArchiveSaveAction action)
@@ -2104,8 +2103,7 @@ namespace AlsaVia.IO.Compression
         public ArchiveOperationResult Add(TransferFileList set, string archiveDirectoryPath, FileCopyType transferMethod, OverwriteMode defaultActionOnExistingFiles)
         {
             ValidateAdd(set, archiveDirectoryPath, transferMethod, defaultActionOnExistingFiles);
-            var set2 = CreateFileSetEnumerator(set);
-            return AddSet(set2, archiveDirectoryPath, transferMethod, defaultActionOnExistingFiles);
+            return AddSet(CreateFileSetEnumerator(set), archiveDirectoryPath, transferMethod, defaultActionOnExistingFiles);
         }
 
         private ArchiveOperationResult AddSet(FileSetEnumerator set, string archiveDirectoryPath, FileCopyType transferMethod, OverwriteMode defaultActionOnExistingFiles)
@@ -2756,8 +2754,7 @@ namespace AlsaVia.IO.Compression
         public ArchiveOperationResult Extract(TransferFileList set, string targetDirectoryPath, FileCopyType transferMethod, OverwriteMode defaultActionOnExistingFiles)
         {
             ValidateExtract(set, targetDirectoryPath, transferMethod, defaultActionOnExistingFiles);
-            var set2 = CreateFileSetEnumerator(set);
-            return ExtractSet(set2, targetDirectoryPath, transferMethod, defaultActionOnExistingFiles);
+            return ExtractSet(CreateFileSetEnumerator(set), targetDirectoryPath, transferMethod, defaultActionOnExistingFiles);
         }
 
         private ArchiveOperationResult ExtractSet(FileSetEnumerator set, string targetDirectoryPath, FileCopyType transferMethod, OverwriteMode defaultActionOnExistingFiles)
@@ -4827,8 +4824,7 @@ namespace AlsaVia.IO.Compression
         public System.Threading.Tasks.Task<ArchiveOperationResult> DeleteAsync(TransferFileList set, ArchiveSaveAction action, object state = null)
         {
             ValidateDelete(set, action); // throws
-            var set2 = CreateFileSetEnumerator(set);
-            return AsyncOperationWrapper<ArchiveOperationResult>(this, AsyncOperationMethod.DeleteSet, state, set2, action);
+            return AsyncOperationWrapper<ArchiveOperationResult>(this, AsyncOperationMethod.DeleteSet, state, CreateFileSetEnumerator(set), action);
         }
 
         /// <summary>
@@ -4914,8 +4910,7 @@ namespace AlsaVia.IO.Compression
         public System.Threading.Tasks.Task<ArchiveOperationResult> AddAsync(TransferFileList set, string archiveDirectoryPath, FileCopyType transferMethod, OverwriteMode defaultActionOnExistingFiles, object state = null)
         {
             ValidateAdd(set, archiveDirectoryPath, transferMethod, defaultActionOnExistingFiles); // throws
-            var set2 = CreateFileSetEnumerator(set);
-            return AsyncOperationWrapper<ArchiveOperationResult>(this, AsyncOperationMethod.AddFileSet, state, set2, archiveDirectoryPath, transferMethod, defaultActionOnExistingFiles);
+            return AsyncOperationWrapper<ArchiveOperationResult>(this, AsyncOperationMethod.AddFileSet, state, CreateFileSetEnumerator(set), archiveDirectoryPath, transferMethod, defaultActionOnExistingFiles);
         }
 
         /// <summary>
@@ -4991,8 +4986,7 @@ namespace AlsaVia.IO.Compression
         public System.Threading.Tasks.Task<ArchiveOperationResult> ExtractAsync(TransferFileList set, string targetDirectoryPath, FileCopyType transferMethod, OverwriteMode defaultActionOnExistingFiles, object state = null)
         {
             ValidateExtract(set, targetDirectoryPath, transferMethod, defaultActionOnExistingFiles); // throws
-            var set2 = CreateFileSetEnumerator(set);
-            return AsyncOperationWrapper<ArchiveOperationResult>(this, AsyncOperationMethod.ExtractFileSet, state, set2, targetDirectoryPath, transferMethod, defaultActionOnExistingFiles);
+            return AsyncOperationWrapper<ArchiveOperationResult>(this, AsyncOperationMethod.ExtractFileSet, state, CreateFileSetEnumerator(set), targetDirectoryPath, transferMethod, defaultActionOnExistingFiles);
         }
 
         /// <summary>
@@ -5047,8 +5041,7 @@ namespace AlsaVia.IO.Compression
         public System.Threading.Tasks.Task<ZipItemCollection> GetItemsAsync(TransferFileList set, ArchiveItemTypes types, object state = null)
         {
             ValidateGetItems(set, types); // throws
-            var set2 = CreateFileSetEnumerator(set);
-            return AsyncOperationWrapper<ZipItemCollection>(this, AsyncOperationMethod.GetItemsSet, state, set2, types);
+            return AsyncOperationWrapper<ZipItemCollection>(this, AsyncOperationMethod.GetItemsSet, state, CreateFileSetEnumerator(set), types);
         }
 
         /// <summary>
