@@ -7,9 +7,9 @@ namespace AlsaVia
     /// </summary>
     internal enum SupportLevel
     {
-        Low,
-        Medium,
-        High,
-        Critical
+        FilesOnly,
+        AllItems,
+        Unknown,
+        Unsupported
     }
 }

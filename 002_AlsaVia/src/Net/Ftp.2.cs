@@ -69,50 +69,50 @@ namespace AlsaVia.Net
             ConnectionMode exists = ConnectionMode.Passive;
             long size = 0L;
             DateTime? modified = null;
-            if (mdtmSupport != SupportLevel.Critical)
+            if (mdtmSupport != SupportLevel.Unsupported)
             {
                 WriteCommand("MDTM " + path);
                 ftpResponse = ReadResponse(0);
                 // Any 2xx reply to MDTM means the path exists. It also proves a file only when
-                // MDTM is at const_0, the level at which it answers for files alone.
+                // MDTM is at FilesOnly, the level at which it answers for files alone.
                 if (ftpResponse.Group == 2)
                 {
-                    if (mdtmSupport == SupportLevel.Low)
+                    if (mdtmSupport == SupportLevel.FilesOnly)
                     {
                         isFile = ConnectionMode.Active;
                     }
                     exists = ConnectionMode.Active;
                     FtpResponseParser.TryParseModifiedTime(ftpResponse.Raw, out modified);
                 }
-                else if (mdtmSupport == SupportLevel.Low)
+                else if (mdtmSupport == SupportLevel.FilesOnly)
                 {
                     isFile = ConnectionMode.Idle;
                 }
-                else if (mdtmSupport == SupportLevel.Medium)
+                else if (mdtmSupport == SupportLevel.AllItems)
                 {
                     exists = ConnectionMode.Idle;
                 }
             }
             // SIZE is skipped once MDTM has already shown that the item is missing.
-            if (exists != ConnectionMode.Idle && sizeSupport != SupportLevel.Critical)
+            if (exists != ConnectionMode.Idle && sizeSupport != SupportLevel.Unsupported)
             {
                 WriteCommand("SIZE " + path);
                 ftpResponse = ReadResponse(0);
                 if (ftpResponse.Group == 2)
                 {
-                    if (sizeSupport == SupportLevel.Low)
+                    if (sizeSupport == SupportLevel.FilesOnly)
                     {
                         isFile = ConnectionMode.Active;
                     }
                     exists = ConnectionMode.Active;
                     size = FtpResponseParser.ParseFileSize(ftpResponse.Raw);
                 }
-                else if (sizeSupport == SupportLevel.Low)
+                else if (sizeSupport == SupportLevel.FilesOnly)
                 {
-                    // SIZE failed at const_0. If MDTM at const_1 succeeded, or nothing has shown
-                    // the item exists, it is not a file. If MDTM at const_0 already said it
+                    // SIZE failed at FilesOnly. If MDTM at AllItems succeeded, or nothing has shown
+                    // the item exists, it is not a file. If MDTM at FilesOnly already said it
                     // exists, the kind is left unknown.
-                    if (mdtmSupport == SupportLevel.Medium || exists != ConnectionMode.Active)
+                    if (mdtmSupport == SupportLevel.AllItems || exists != ConnectionMode.Active)
                     {
                         isFile = ConnectionMode.Idle;
                     }
@@ -121,7 +121,7 @@ namespace AlsaVia.Net
                         isFile = ConnectionMode.Passive;
                     }
                 }
-                else if (sizeSupport == SupportLevel.Medium)
+                else if (sizeSupport == SupportLevel.AllItems)
                 {
                     exists = ConnectionMode.Idle;
                 }
@@ -187,9 +187,9 @@ namespace AlsaVia.Net
         }
 
         /// <summary>
-        /// Probes how a server answers the command for the path ".". The result is const_1 when it
-        /// answers for any item, const_0 when it answers only for files, const_3 when it is
-        /// unsupported, and const_2 when still undecided.
+        /// Probes how a server answers the command for the path ".". The result is AllItems when it
+        /// answers for any item, FilesOnly when it answers only for files, Unsupported when it is
+        /// unsupported, and Unknown when still undecided.
         /// </summary>
         private SupportLevel DetectSupportLevel(string command)
         {
@@ -197,13 +197,13 @@ namespace AlsaVia.Net
             FtpResponse ftpResponse = ReadResponse(0);
             if (ftpResponse.Group == 2)
             {
-                return SupportLevel.Medium;
+                return SupportLevel.AllItems;
             }
-            // This exact text is taken as success (const_1). It is matched ordinally, so case
+            // This exact text is taken as success (AllItems). It is matched ordinally, so case
             // matters.
             if (ftpResponse.Description.Equals("Mailbox Not Found.", StringComparison.Ordinal))
             {
-                return SupportLevel.Medium;
+                return SupportLevel.AllItems;
             }
             if (ftpResponse.Code == 550 || ftpResponse.Code == 451)
             {
@@ -224,36 +224,36 @@ namespace AlsaVia.Net
                             ftpResponse = ReadResponse(0);
                             if (ftpResponse.Group == 2)
                             {
-                                return SupportLevel.Medium;
+                                return SupportLevel.AllItems;
                             }
-                            return SupportLevel.Low;
+                            return SupportLevel.FilesOnly;
                         }
                     }
                 }
-                return SupportLevel.Low;
+                return SupportLevel.FilesOnly;
             }
             // A 553 "cannot read" is read as the command refusing a directory, which gives
             // files-only support.
             if (ftpResponse.Code == 553 && ftpResponse.Description.IndexOf("cannot read", StringComparison.OrdinalIgnoreCase) >= 0)
             {
-                return SupportLevel.Low;
+                return SupportLevel.FilesOnly;
             }
             if (ftpResponse.Code == 500)
             {
-                return SupportLevel.Critical;
+                return SupportLevel.Unsupported;
             }
-            // Any other reply leaves the level undecided (const_2), so detection runs again on the
+            // Any other reply leaves the level undecided (Unknown), so detection runs again on the
             // next call.
-            return SupportLevel.High;
+            return SupportLevel.Unknown;
         }
 
         /// <summary>
-        /// Runs detection only while the level is still const_2, so a server is probed once it has
+        /// Runs detection only while the level is still Unknown, so a server is probed once it has
         /// given a clear answer.
         /// </summary>
         private void EnsureSizeSupportDetected()
         {
-            if (sizeSupport == SupportLevel.High)
+            if (sizeSupport == SupportLevel.Unknown)
             {
                 sizeSupport = DetectSupportLevel("SIZE");
             }
@@ -261,7 +261,7 @@ namespace AlsaVia.Net
 
         private void EnsureMdtmSupportDetected()
         {
-            if (mdtmSupport == SupportLevel.High)
+            if (mdtmSupport == SupportLevel.Unknown)
             {
                 mdtmSupport = DetectSupportLevel("MDTM");
             }
@@ -464,15 +464,15 @@ namespace AlsaVia.Net
             EnsureSizeSupportDetected();
             WriteCommand("SIZE " + path);
             FtpResponse ftpResponse = ReadResponse(0);
-            // A 2xx reply while SIZE is still undecided (const_2 or const_3) reaches the checks
+            // A 2xx reply while SIZE is still undecided (Unknown or Unsupported) reaches the checks
             // below and returns false.
             if (ftpResponse.Group == 2)
             {
-                if (sizeSupport == SupportLevel.Low)
+                if (sizeSupport == SupportLevel.FilesOnly)
                 {
                     return true;
                 }
-                if (sizeSupport == SupportLevel.Medium)
+                if (sizeSupport == SupportLevel.AllItems)
                 {
                     return !IsDirectoryByCwd(path);
                 }
@@ -503,7 +503,7 @@ namespace AlsaVia.Net
             }
             EnsureMdtmSupportDetected();
             EnsureSizeSupportDetected();
-            if (mdtmSupport == SupportLevel.Medium && sizeSupport == SupportLevel.Low)
+            if (mdtmSupport == SupportLevel.AllItems && sizeSupport == SupportLevel.FilesOnly)
             {
                 WriteCommand("MDTM " + path);
                 FtpResponse ftpResponse = ReadResponse(0);
@@ -533,7 +533,7 @@ namespace AlsaVia.Net
 
         /// <summary>
         /// XCopy takes precedence over Recursive when both flags are set. With neither flag, the
-        /// mode is const_1.
+        /// mode is SearchMode.Backward.
         /// </summary>
         private static SearchMode GetSearchMode(FtpMultiFileTransferOptions options)
         {
@@ -594,7 +594,7 @@ namespace AlsaVia.Net
         }
 
         /// <summary>
-        /// Runs under both sessions' locks. method_30 is paired with method_31 in finally blocks so
+        /// Runs under both sessions' locks. EnterOperation is paired with LeaveOperation in finally blocks so
         /// that neither session stays locked, even on failure.
         /// </summary>
         private void CopyToAnotherServerCore(Ftp destination, string sourcePath, string destinationPath)
@@ -616,7 +616,7 @@ namespace AlsaVia.Net
             }
             catch (Exception exception)
             {
-                // Only failures on this session are passed to method_40. The destination's own
+                // Only failures on this session are passed to HandleError. The destination's own
                 // handling is not invoked here.
                 HandleError(exception);
                 throw;
@@ -969,8 +969,8 @@ namespace AlsaVia.Net
                 if (activeTransferMode == FtpTransferMode.Zlib)
                 {
                     Compression2.EncodingCodec codec = new Compression2.EncodingCodec(activeSettings.CompressionLevel);
-                    // The compressor is driven as a state machine. const_0 wants input: a
-                    // zero-length read signals flag_2, which ends the stream. const_1 has output,
+                    // The compressor is driven as a state machine. Start wants input: a
+                    // zero-length read signals CodecMode.Chained, which ends the stream. Middle has output,
                     // which is gathered until the send buffer is full.
                     byte[] input = new byte[49152];
                     int pending = 0;
@@ -1296,7 +1296,7 @@ namespace AlsaVia.Net
         }
 
         /// <summary>
-        /// flag is passed to CommandCompletion.smethod_4 to build the completion for
+        /// flag is passed to CommandCompletion.CreateIdle to build the completion for
         /// ExecuteCommand.
         /// </summary>
         private FtpResponse SendCommand(string command, bool flag)

@@ -54,8 +54,8 @@ namespace AlsaVia.Net
 		private ConnectionMode dataConnectionMode;
 		private FtpNamingFormat namingFormat;
 		private int queueLength;
-		private SupportLevel sizeSupport = SupportLevel.High;
-		private SupportLevel mdtmSupport = SupportLevel.High;
+		private SupportLevel sizeSupport = SupportLevel.Unknown;
+		private SupportLevel mdtmSupport = SupportLevel.Unknown;
 		private FtpExtensions supportedExtensions;
 		private FtpExtensions enabledExtensions = (FtpExtensions)(-1L);
 		private string featureList;
@@ -325,7 +325,7 @@ namespace AlsaVia.Net
 				activeTransferMode = FtpTransferMode.Stream;
 				featureList = null;
 				supportedExtensions = 0;
-				sizeSupport = mdtmSupport = SupportLevel.High;
+				sizeSupport = mdtmSupport = SupportLevel.Unknown;
 			}
 			FtpDataConnection data = dataConnection;
 			dataConnection = null;

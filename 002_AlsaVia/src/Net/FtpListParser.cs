@@ -66,7 +66,7 @@ internal class FtpListParser : FtpListingStream
         if (this.pendingLine is not null)
         {
             // A continuation must start with a space; it is kept only if the joined text parses as
-            // const_4, otherwise the held line is added alone.
+            // FtpItemType2.Vms, otherwise the held line is added alone.
             if (line.Length > 0 && line[0] is ' ')
             {
                 string s = this.pendingLine + line;
@@ -88,7 +88,7 @@ internal class FtpListParser : FtpListingStream
         fi = FtpItem.ParseCore(line, this.listingType, this.ftp?.Settings);
         if (fi is not null)
         {
-            // A List line of type const_0 with a ';' after its first character is held back, since
+            // A List line of type FtpItemType2.NameOnly with a ';' after its first character is held back, since
             // the next line may continue it.
             if (this.listingType is FtpListingType.List
             && fi.ItemType is FtpItemType2.NameOnly
