@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-internal partial class ___ddBKC
+internal partial class DeflateMatchFinder
 {
     private bool ___ddQMC;
 
@@ -27,7 +27,7 @@ internal partial class ___ddBKC
     private int ___ddNTC;
     private int ___ddOMC;
 
-    public ___ddBKC(bool deflate64, int hashBits, int windowBits, int level)
+    public DeflateMatchFinder(bool deflate64, int hashBits, int windowBits, int level)
     {
         // Must be set before the deflate64 property below, which sizes the buffers from this
         // window size.

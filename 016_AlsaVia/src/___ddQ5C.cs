@@ -3,7 +3,7 @@ using AlsaVia.Net;
 /// Turns listing lines into FtpItem entries added to the list; a line may be held back so a
 /// following line that starts with a space can be joined to it.
 /// </summary>
-internal class ___ddQ5C:___ddH5C
+internal class FtpListParser:___ddH5C
 {
     readonly Ftp client;
     readonly ___ddC stats;
@@ -13,12 +13,12 @@ internal class ___ddQ5C:___ddH5C
 
     string      pendingLine=null;
     FtpItem     pendingItem=null;
-    public ___ddQ5C(FtpList list,FtpListingType listingType):base(null,FtpListingType.List,null)
+    public FtpListParser(FtpList list,FtpListingType listingType):base(null,FtpListingType.List,null)
     {
         this.list=list;
         this.listingType=listingType;
     }
-    public ___ddQ5C(FtpList list,FtpListingType listingType,Ftp client,___ddC stats):base(client,listingType,null)
+    public FtpListParser(FtpList list,FtpListingType listingType,Ftp client,___ddC stats):base(client,listingType,null)
     {
         this.list=list;
         this.listingType=listingType;

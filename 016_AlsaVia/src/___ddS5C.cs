@@ -4,12 +4,12 @@ using AlsaVia.IO;
 /// <summary>
 /// This set matches remote paths that are separated by slashes and compared without regard to case.
 /// </summary>
-internal class ___ddS5C : ___ddEAC {
-    public ___ddS5C(TransferFileList set)
+internal class RemotePathFileSet : ___ddEAC {
+    public RemotePathFileSet(TransferFileList set)
         : base(set) {
     }
 
-    public ___ddS5C(string path, SearchMode mode, TransferAction action, bool flag)
+    public RemotePathFileSet(string path, SearchMode mode, TransferAction action, bool flag)
         : base(flag) {
         ___ddLW(path, mode, action);
         // Remote path matching here ignores case.

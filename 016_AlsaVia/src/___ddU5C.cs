@@ -4,7 +4,7 @@ using System.IO;
 using AlsaVia.IO;
 using AlsaVia.Net;
 
-internal class ___ddU5C : BaseFileTransferAdapter
+internal class FtpFileTransferAdapter : BaseFileTransferAdapter
 {
     #region Fields
 
@@ -24,7 +24,7 @@ internal class ___ddU5C : BaseFileTransferAdapter
 
     #region Constructor
 
-    public ___ddU5C(AlsaVia.Net.Ftp ftp, object state)
+    public FtpFileTransferAdapter(AlsaVia.Net.Ftp ftp, object state)
     {
         _ftp = ftp;
         _state = state;

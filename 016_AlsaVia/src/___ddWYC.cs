@@ -6,7 +6,7 @@ using System.Threading;
 /// Stream wrapper that caps read and write speed separately. Times are stored as milliseconds
 /// multiplied by 4294967295, so interval arithmetic keeps fractional milliseconds.
 /// </summary>
-internal class ___ddWYC : ___ddRG, IDisposable
+internal class ThrottledStream : ___ddRG, IDisposable
 {
     const int MaxReadChunkSize = 65536;
     const int MaxWriteChunkSize = 65536;
@@ -221,7 +221,7 @@ internal class ___ddWYC : ___ddRG, IDisposable
         }
     }
 
-    public ___ddWYC(Stream innerStream)
+    public ThrottledStream(Stream innerStream)
     {
         _innerStream = innerStream;
     }

@@ -3,7 +3,7 @@ using System;
 #pragma warning disable CS1591
 #pragma warning disable CS1574
 
-namespace ns6 {
+namespace Metadata {
     /// <summary>
     /// Marker only: the constructor discards its argument and the class exposes no members, so
     /// nothing can read the note back at run time from the attribute instance.

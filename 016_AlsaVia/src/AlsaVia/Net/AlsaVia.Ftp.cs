@@ -682,7 +682,7 @@ namespace AlsaVia.Net
                     this.___ddK0C(AlsaVia.IO.ProgressState.Started, batchInfo);
                 }
                 ___ddPP = new ___ddJ3C(batchInfo.___ddGD, this, ___ddPP, command, remoteOffset, remotePath);
-                ___ddS8C = new ___ddWYC(___ddPP);
+                ___ddS8C = new ThrottledStream(___ddPP);
                 ___ddS8C.___ddXZC = ___ddQ8C;
                 ___ddS8C.___ddYZC = ___ddP8C;
                 this.___ddD3C(command, false, ___ddPP, batchInfo, remoteOffset, FtpTransferState.Uploading);
@@ -877,7 +877,7 @@ namespace AlsaVia.Net
                         this.___ddK0C(AlsaVia.IO.ProgressState.Started, batchInfo);
                     }
                     ___ddPP = new ___ddX1C(batchInfo.___ddGD, this, ___ddPP, command, remoteOffset);
-                    ___ddS8C = new ___ddWYC(___ddPP);
+                    ___ddS8C = new ThrottledStream(___ddPP);
                     ___ddS8C.___ddXZC = ___ddQ8C;
                     ___ddS8C.___ddYZC = ___ddP8C;
                     this.___ddD3C(command, ascii, ___ddPP, batchInfo, remoteOffset, FtpTransferState.Downloading);

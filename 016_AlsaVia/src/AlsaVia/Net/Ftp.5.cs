@@ -397,7 +397,7 @@ namespace AlsaVia.Net
 			}
 
 			string command;
-			___ddQ5C listStream;
+			FtpListParser listStream;
 			FtpItemCollection items = new FtpItemCollection();
 			FtpListingType listingType;
 
@@ -430,7 +430,7 @@ namespace AlsaVia.Net
 					command = command + " " + arguments;
 				}
 
-				listStream = new ___ddQ5C(items, listingType, this, context);
+				listStream = new FtpListParser(items, listingType, this, context);
 			}
 			catch (Exception ex)
 			{
@@ -537,7 +537,7 @@ namespace AlsaVia.Net
 			___ddV.___ddGF(remotePath, traversalMode, ___ddC3C(), "remotePath");
 
 			___ddQAC(LogLevel.Debug, "Batch", "Calling GetItems(string = '{0}', TraversalMode = '{1}').", remotePath, traversalMode);
-			return GetItemsCore(new ___ddS5C(remotePath, traversalMode, TransferAction.Listing, false));
+			return GetItemsCore(new RemotePathFileSet(remotePath, traversalMode, TransferAction.Listing, false));
 		}
 
 		/// <summary>
@@ -559,7 +559,7 @@ namespace AlsaVia.Net
 			}
 
 			___ddQAC(LogLevel.Debug, "Batch", "Calling GetItems(FileSet = '{0}').", set.BasePath);
-			return GetItemsCore(new ___ddS5C(set));
+			return GetItemsCore(new RemotePathFileSet(set));
 		}
 
 		/// <exception cref="ObjectDisposedException"/>
@@ -567,7 +567,7 @@ namespace AlsaVia.Net
 		/// <exception cref="ArgumentNullException"/>
 		/// <exception cref="FtpException"/>
 		/// <exception cref="IOException"/>
-		private FtpItemCollection GetItemsCore(___ddS5C source)
+		private FtpItemCollection GetItemsCore(RemotePathFileSet source)
 		{
 			___ddZ2C();
 
@@ -577,7 +577,7 @@ namespace AlsaVia.Net
 
 				// The AsyncState of ___ddU8C is passed to the batch when present, so progress
 				// reports can carry the caller's state.
-				___ddU5C batch = new ___ddU5C(this, (___ddU8C == null ? null : ((IAsyncResult)___ddU8C).AsyncState));
+				FtpFileTransferAdapter batch = new FtpFileTransferAdapter(this, (___ddU8C == null ? null : ((IAsyncResult)___ddU8C).AsyncState));
 				return batch.___ddV5C(source, Settings.MultiFileLinkMode);
 			}
 			catch (Exception ex)
@@ -892,7 +892,7 @@ namespace AlsaVia.Net
 			___ddMQC.___ddZ0(existingFileMode, "existingFileMode", true);
 
 			___ddQAC(LogLevel.Debug, "Batch", "Calling Upload(FileSet = '{0}', string = '{1}', FileCopyType = '{2}', OverwriteMode = '{3}').", set.BasePath, remoteDirectoryPath, transferMethod, existingFileMode);
-			UploadCore(new ___ddS5C(set), remoteDirectoryPath, transferMethod, Settings.MultiFileMoveMode, Settings.MultiFileLinkMode, existingFileMode);
+			UploadCore(new RemotePathFileSet(set), remoteDirectoryPath, transferMethod, Settings.MultiFileMoveMode, Settings.MultiFileLinkMode, existingFileMode);
 		}
 
 		/// <exception cref="ObjectDisposedException"/>
@@ -922,7 +922,7 @@ namespace AlsaVia.Net
 			___ddMQC.___ddZ0(existingFileMode, "existingFileMode", true);
 			___ddV.___ddBF(localPath, traversalMode, "localPath");
 
-			UploadCore(new ___ddS5C(localPath, traversalMode, TransferAction.Upload, fromOldApi), remoteDirectoryPath, transferMethod, moveMode, linkMode, existingFileMode);
+			UploadCore(new RemotePathFileSet(localPath, traversalMode, TransferAction.Upload, fromOldApi), remoteDirectoryPath, transferMethod, moveMode, linkMode, existingFileMode);
 		}
 
 
@@ -939,7 +939,7 @@ namespace AlsaVia.Net
 			{
 				___ddA3C();
 
-				___ddU5C batch = new ___ddU5C(this, (___ddU8C == null ? null : ((IAsyncResult)___ddU8C).AsyncState));
+				FtpFileTransferAdapter batch = new FtpFileTransferAdapter(this, (___ddU8C == null ? null : ((IAsyncResult)___ddU8C).AsyncState));
 				// Settings.MultiFileMoveMode is passed instead of the moveMode parameter, so the
 				// move mode given by the caller is not used here.
 				batch.___ddRGC(TransferAction.Upload, source, remoteDirectoryPath, transferMethod, Settings.MultiFileMoveMode, linkMode, existingFileMode);
@@ -1073,7 +1073,7 @@ namespace AlsaVia.Net
 			___ddMQC.___ddZ0(existingFileMode, "existingFileMode", true);
 
 			___ddQAC(LogLevel.Debug, "Batch", "Calling Download(FileSet = '{0}', string = '{1}', FileCopyType = '{2}', OverwriteMode = '{3}').", set.BasePath, localDirectoryPath, transferMethod, existingFileMode);
-			DownloadCore(new ___ddS5C(set), localDirectoryPath, transferMethod, Settings.MultiFileMoveMode, Settings.MultiFileLinkMode, existingFileMode);
+			DownloadCore(new RemotePathFileSet(set), localDirectoryPath, transferMethod, Settings.MultiFileMoveMode, Settings.MultiFileLinkMode, existingFileMode);
 		}
 
 
@@ -1104,7 +1104,7 @@ namespace AlsaVia.Net
 			___ddMQC.___ddZ0(existingFileMode, "existingFileMode", true);
 			___ddV.___ddGF(remotePath, traversalMode, ___ddC3C(), "remotePath");
 
-			DownloadCore(new ___ddS5C(remotePath, traversalMode, TransferAction.Download, fromOldApi), localDirectoryPath, transferMethod, moveMode, linkMode, existingFileMode);
+			DownloadCore(new RemotePathFileSet(remotePath, traversalMode, TransferAction.Download, fromOldApi), localDirectoryPath, transferMethod, moveMode, linkMode, existingFileMode);
 		}
 
 		/// <exception cref="ObjectDisposedException"/>
@@ -1120,7 +1120,7 @@ namespace AlsaVia.Net
 			{
 				___ddA3C();
 
-				___ddU5C batch = new ___ddU5C(this, (___ddU8C == null ? null : ((IAsyncResult)___ddU8C).AsyncState));
+				FtpFileTransferAdapter batch = new FtpFileTransferAdapter(this, (___ddU8C == null ? null : ((IAsyncResult)___ddU8C).AsyncState));
 				// Unlike UploadCore, this passes the moveMode parameter through.
 				batch.___ddRGC(TransferAction.Download, source, localDirectoryPath, transferMethod, moveMode, linkMode, existingFileMode);
 			}

@@ -275,7 +275,7 @@ namespace AlsaVia.Net
 
             // The trailing false is the fromOldApi flag. Listings from this entry point are never
             // marked as coming from the older API.
-            return ___ddY0C(false, this, ___ddX0C.GetItems, callback, state, new ___ddS5C(remotePath, traversalMode, TransferAction.List, false));
+            return ___ddY0C(false, this, ___ddX0C.GetItems, callback, state, new RemotePathFileSet(remotePath, traversalMode, TransferAction.List, false));
         }
 
         public Task<FtpItemCollection> GetItemsAsync(string remotePath, SearchMode traversalMode, object state = null)
@@ -287,7 +287,7 @@ namespace AlsaVia.Net
 
             ___ddQAC(LogLevel.Debug, "Batch", "Calling GetItems(string = '{0}', TraversalMode = '{1}').", remotePath, traversalMode);
 
-            return ___ddEKD<FtpItemCollection>(this, ___ddX0C.GetItems, state, new ___ddS5C(remotePath, traversalMode, TransferAction.List, false));
+            return ___ddEKD<FtpItemCollection>(this, ___ddX0C.GetItems, state, new RemotePathFileSet(remotePath, traversalMode, TransferAction.List, false));
         }
 
         internal IAsyncResult BeginGetItems(TransferFileList set, AsyncCallback callback, object state)
@@ -300,7 +300,7 @@ namespace AlsaVia.Net
 
             ___ddQAC(LogLevel.Debug, "Batch", "Calling GetItems(FileSet = '{0}').", set.BasePath);
 
-            return ___ddY0C(false, this, ___ddX0C.GetItems, callback, state, new ___ddS5C(set));
+            return ___ddY0C(false, this, ___ddX0C.GetItems, callback, state, new RemotePathFileSet(set));
         }
 
         public Task<FtpItemCollection> GetItemsAsync(TransferFileList set, object state = null)
@@ -312,7 +312,7 @@ namespace AlsaVia.Net
 
             ___ddQAC(LogLevel.Debug, "Batch", "Calling GetItems(FileSet = '{0}').", set.BasePath);
 
-            return ___ddEKD<FtpItemCollection>(this, ___ddX0C.GetItems, state, new ___ddS5C(set));
+            return ___ddEKD<FtpItemCollection>(this, ___ddX0C.GetItems, state, new RemotePathFileSet(set));
         }
 
         internal FtpItemCollection EndGetItems(IAsyncResult asyncResult)
@@ -466,7 +466,7 @@ namespace AlsaVia.Net
             ___ddQAC(LogLevel.Debug, "Batch", "Calling Upload(FileSet = '{0}', string = '{1}', FileCopyType = '{2}', OverwriteMode = '{3}').",
                 set.BasePath, remoteDirectoryPath, transferMethod, existingFileMode);
 
-            return ___ddY0C(false, this, ___ddX0C.Upload, callback, state, new ___ddS5C(set),
+            return ___ddY0C(false, this, ___ddX0C.Upload, callback, state, new RemotePathFileSet(set),
                 remoteDirectoryPath, transferMethod, Settings.MultiFileMoveMode, Settings.MultiFileLinkMode,
                 existingFileMode);
         }
@@ -485,7 +485,7 @@ namespace AlsaVia.Net
             ___ddQAC(LogLevel.Debug, "Batch", "Calling Upload(FileSet = '{0}', string = '{1}', FileCopyType = '{2}', OverwriteMode = '{3}').",
                 set.BasePath, remoteDirectoryPath, transferMethod, existingFileMode);
 
-            return ___ddEKD<object>(this, ___ddX0C.Upload, state, new ___ddS5C(set), remoteDirectoryPath,
+            return ___ddEKD<object>(this, ___ddX0C.Upload, state, new RemotePathFileSet(set), remoteDirectoryPath,
                 transferMethod, Settings.MultiFileMoveMode, Settings.MultiFileLinkMode, existingFileMode);
         }
 
@@ -505,7 +505,7 @@ namespace AlsaVia.Net
             // have passed.
             global::___ddV.___ddBF(localPath, traversalMode, "localPath");
 
-            return ___ddY0C(false, this, ___ddX0C.Upload, callback, state, new ___ddS5C(localPath, traversalMode, TransferAction.Upload, fromOldApi),
+            return ___ddY0C(false, this, ___ddX0C.Upload, callback, state, new RemotePathFileSet(localPath, traversalMode, TransferAction.Upload, fromOldApi),
                 remoteDirectoryPath, transferMethod, moveMode, linkMode, existingFileMode);
         }
 
@@ -522,7 +522,7 @@ namespace AlsaVia.Net
 
             global::___ddV.___ddBF(localPath, traversalMode, "localPath");
 
-            return ___ddEKD<object>(this, ___ddX0C.Upload, state, new ___ddS5C(localPath, traversalMode, TransferAction.Upload, fromOldApi),
+            return ___ddEKD<object>(this, ___ddX0C.Upload, state, new RemotePathFileSet(localPath, traversalMode, TransferAction.Upload, fromOldApi),
                 remoteDirectoryPath, transferMethod, moveMode, linkMode, existingFileMode);
         }
 
@@ -585,7 +585,7 @@ namespace AlsaVia.Net
             ___ddQAC(LogLevel.Debug, "Batch", "Calling Download(FileSet = '{0}', string = '{1}', FileCopyType = '{2}', OverwriteMode = '{3}').",
                 set.BasePath, localDirectoryPath, transferMethod, existingFileMode);
 
-            return ___ddY0C(false, this, ___ddX0C.Download, callback, state, new ___ddS5C(set),
+            return ___ddY0C(false, this, ___ddX0C.Download, callback, state, new RemotePathFileSet(set),
                 localDirectoryPath, transferMethod, Settings.MultiFileMoveMode, Settings.MultiFileLinkMode,
                 existingFileMode);
         }
@@ -604,7 +604,7 @@ namespace AlsaVia.Net
             ___ddQAC(LogLevel.Debug, "Batch", "Calling Download(FileSet = '{0}', string = '{1}', FileCopyType = '{2}', OverwriteMode = '{3}').",
                 set.BasePath, localDirectoryPath, transferMethod, existingFileMode);
 
-            return ___ddEKD<object>(this, ___ddX0C.Download, state, new ___ddS5C(set), localDirectoryPath,
+            return ___ddEKD<object>(this, ___ddX0C.Download, state, new RemotePathFileSet(set), localDirectoryPath,
                 transferMethod, Settings.MultiFileMoveMode, Settings.MultiFileLinkMode, existingFileMode);
         }
 
@@ -622,7 +622,7 @@ namespace AlsaVia.Net
 
             global::___ddV.___ddGF(remotePath, traversalMode, ___ddC3C(), "remotePath");
 
-            return ___ddY0C(false, this, ___ddX0C.Download, callback, state, new ___ddS5C(remotePath, traversalMode, TransferAction.Download, fromOldApi),
+            return ___ddY0C(false, this, ___ddX0C.Download, callback, state, new RemotePathFileSet(remotePath, traversalMode, TransferAction.Download, fromOldApi),
                 localDirectoryPath, transferMethod, moveMode, linkMode, existingFileMode);
         }
 
@@ -640,7 +640,7 @@ namespace AlsaVia.Net
 
             global::___ddV.___ddGF(remotePath, traversalMode, ___ddC3C(), "remotePath");
 
-            return ___ddEKD<object>(this, ___ddX0C.Download, state, new ___ddS5C(remotePath, traversalMode, TransferAction.Download, fromOldApi),
+            return ___ddEKD<object>(this, ___ddX0C.Download, state, new RemotePathFileSet(remotePath, traversalMode, TransferAction.Download, fromOldApi),
                 localDirectoryPath, transferMethod, moveMode, linkMode, existingFileMode);
         }
 
