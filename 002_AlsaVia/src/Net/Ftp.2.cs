@@ -989,13 +989,13 @@ namespace AlsaVia.Net
                             // bytes instead of 49 152.
                             if (maxLength >= 0L)
                             {
-                                count = (int)Math.Min(maxLength - transferred, (long)count);
+                                count = (int)Math.Min(maxLength - transferred, count);
                             }
                             if (count != 0)
                             {
                                 count = source.Read(input, 0, count);
                             }
-                            transferred += (long)count;
+                            transferred += count;
                             if (count == 0)
                             {
                                 codec.TransformBlock(input, 0, 0, Compression2.CodecMode.Chained);
@@ -1055,7 +1055,7 @@ namespace AlsaVia.Net
                         count2 = sendBufferLength;
                         if (maxLength >= 0L)
                         {
-                            count2 = (int)Math.Min(maxLength - transferred, (long)count2);
+                            count2 = (int)Math.Min(maxLength - transferred, count2);
                         }
                         if (count2 != 0)
                         {
@@ -1069,7 +1069,7 @@ namespace AlsaVia.Net
                             break;
                         }
                         bufferedStream.Write(transferBuffer, 0, count2);
-                        transferred += (long)count2;
+                        transferred += count2;
                         KeepAliveDuringTransfer();
                         if (count2 > 0)
                         {
@@ -1228,7 +1228,7 @@ namespace AlsaVia.Net
                             break;
                         }
                         target.Write(transferBuffer, 0, count);
-                        transferred += (long)count;
+                        transferred += count;
                         KeepAliveDuringTransfer();
                         ReportTransferred(false, transferred, completion, ref lastReported, ref lastTime, ref tickCount);
                         // A listing consumer can stop the transfer early without it being treated

@@ -370,7 +370,7 @@ namespace AlsaVia.Net
 					// A count of -1 means the whole file, and then no range is sent.
 					if (count > -1L)
 					{
-						long end = count + (long)offset;
+						long end = count + offset;
 						// CountBasedRange servers take a length as the last argument. Other
 						// servers take an end position. Example: offset 100 and count 50 sends 100
 						// 150, or 100 50 for CountBasedRange.
@@ -1195,7 +1195,7 @@ namespace AlsaVia.Net
 				// Seeking happens only for a positive offset. An offset of 0 reads from the start.
 				if (offset > 0)
 				{
-					fileStream.Seek((long)offset, SeekOrigin.Begin);
+					fileStream.Seek(offset, SeekOrigin.Begin);
 				}
 				result = Ftp.ComputeStreamChecksum(type, fileStream, count);
 			}

@@ -59,7 +59,7 @@ namespace AlsaVia.Net
                 // the next request asks for 0.
                 if (length > -1L)
                 {
-                    num = (int)Math.Min(length, (long)buffer.Length);
+                    num = (int)Math.Min(length, buffer.Length);
                 }
                 // Read may return fewer bytes than requested. The loop keeps going until a read
                 // returns 0, either at the end of the stream or when a bounded length is used up.
@@ -68,7 +68,7 @@ namespace AlsaVia.Net
                 {
                     // The remaining length is reduced by what was actually read, not by what was
                     // requested, so short reads do not lose bytes from the count.
-                    length -= (long)num;
+                    length -= num;
                 }
                 // This is the only exit from the loop. An empty stream, or a length of 0, produces
                 // the hash of no data.
