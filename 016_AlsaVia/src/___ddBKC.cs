@@ -2,52 +2,52 @@ using System;
 using System.Linq;
 internal partial class DeflateMatchFinder
 {
-    private bool ___ddQMC;
+    private bool _deflate64;
 
-    private int ___ddFTC;
-    private int ___ddGTC;
+    private int _maxMatch;
+    private int _bufferSize;
 
-    private byte[] ___ddYP;
-    private int[] ___ddETB;
+    private byte[] _window;
+    private int[] _prev;
 
-    private readonly int[] ___ddDTC;
+    private readonly int[] _head;
 
-    private readonly int ___ddBTC;
-    private readonly int ___ddCTC;
-    private readonly int ___ddETC;
-    private readonly int ___ddATC;
-    private int ___ddHTC;
+    private readonly int _hashSize;
+    private readonly int _hashMask;
+    private readonly int _hashShift;
+    private readonly int _windowSize;
+    private int _minLookahead;
     private int ___ddJTC;
     private int ___ddKTC;
     private int ___ddMTC;
     private int ___ddLTC;
-    private int ___ddQ5;
-    private int ___ddCCB;
-    private int ___ddABB;
+    private int _position;
+    private int _lookahead;
+    private int _hash;
     private int ___ddNTC;
-    private int ___ddOMC;
+    private int _level;
 
     public DeflateMatchFinder(bool deflate64, int hashBits, int windowBits, int level)
     {
         // Must be set before the deflate64 property below, which sizes the buffers from this
         // window size.
-        ___ddATC = 1 << windowBits;
-        ___ddYNC = level;
-        ___ddZNC = deflate64;
-        ___ddBTC = 1 << hashBits;
-        ___ddCTC = ___ddBTC - 1;
-        ___ddDTC = new int[___ddBTC];
+        _windowSize = 1 << windowBits;
+        Level = level;
+        Deflate64 = deflate64;
+        _hashSize = 1 << hashBits;
+        _hashMask = _hashSize - 1;
+        _head = new int[_hashSize];
         // Shift per byte so that three shifted bytes cover all hash bits. For example, 15 hash
         // bits give (14 / 3) + 1 = 5, and 3 × 5 ≥ 15.
-        ___ddETC = (hashBits - 1) / 3 + 1;
+        _hashShift = (hashBits - 1) / 3 + 1;
     }
 
-    public int ___ddYNC
+    public int Level
     {
-        get { return ___ddOMC; }
+        get { return _level; }
         set
         {
-            ___ddOMC = value;
+            _level = value;
             switch (value)
             {
                 case 1:
@@ -106,32 +106,32 @@ internal partial class DeflateMatchFinder
         }
     }
 
-    public bool ___ddZNC
+    public bool Deflate64
     {
         set
         {
-            ___ddQMC = value;
+            _deflate64 = value;
             if (value)
             {
                 // For deflate64 the buffer holds three windows, and the lookahead is a full window
                 // plus 2 because matches may reach 65538 bytes.
-                ___ddGTC = ___ddATC * 3;
-                ___ddHTC = ___ddATC + 2;
-                ___ddFTC = 65538;
+                _bufferSize = _windowSize * 3;
+                _minLookahead = _windowSize + 2;
+                _maxMatch = 65538;
             }
             else
             {
-                ___ddGTC = ___ddATC * 2;
+                _bufferSize = _windowSize * 2;
                 // 262 is the longest match of 258 plus the 3 bytes a hash needs plus 1.
-                ___ddHTC = 262;
-                ___ddFTC = 258;
+                _minLookahead = 262;
+                _maxMatch = 258;
             }
             // Buffers only ever grow, so switching modes keeps any larger arrays already
             // allocated.
-            if (___ddYP == null || (___ddYP.Length < ___ddGTC))
+            if (_window == null || (_window.Length < _bufferSize))
             {
-                ___ddETB = new int[___ddGTC];
-                ___ddYP = new byte[___ddGTC];
+                _prev = new int[_bufferSize];
+                _window = new byte[_bufferSize];
             }
         }
     }
@@ -143,26 +143,26 @@ internal partial class DeflateMatchFinder
         ___ddYCB(input, ref offset, ref count);
         // Prime the rolling hash with the first two bytes, so each step only has to mix in the
         // third byte.
-        if (___ddCCB >= 3)
-            ___ddABB = ((___ddYP[___ddQ5] << ___ddETC)
-                    ^ ___ddYP[___ddQ5 + 1]);
+        if (_lookahead >= 3)
+            _hash = ((_window[_position] << _hashShift)
+                    ^ _window[_position + 1]);
 
         while (true)
         {
-            if (___ddCCB <= ___ddHTC)
+            if (_lookahead <= _minLookahead)
             {
                 if (count > 0)
                     ___ddYCB(input, ref offset, ref count);
                 else
-                    if (___ddQ5 + ___ddHTC >= ___ddGTC)
+                    if (_position + _minLookahead >= _bufferSize)
                         ___ddWSC();
                 // Returns how many symbols were written, once all input is used up and nothing is
                 // buffered.
-                if (___ddCCB == 0)
+                if (_lookahead == 0)
                     return symbolIndex - initial;
             }
             int matchPos, matchLen;
-            if (___ddCCB >= 3)
+            if (_lookahead >= 3)
                 {
                     matchPos = 0;
                     matchLen = 2;
@@ -172,35 +172,35 @@ internal partial class DeflateMatchFinder
                         // Lazy matching applies to short matches with more data left. The search
                         // is tried again one byte later, and if that finds a match, the skipped
                         // byte goes out as a literal first.
-                        if (matchLen <= ___ddLTC && matchLen < ___ddCCB)
+                        if (matchLen <= ___ddLTC && matchLen < _lookahead)
                         {
-                            ___ddQ5++;
-                            ___ddCCB--;
+                            _position++;
+                            _lookahead--;
                             curLen--;
                             if (___ddXSC(
                                 matchLen >= ___ddMTC ? ___ddJTC >> 2 : ___ddJTC,
                                 ref matchPos, ref matchLen))
                             {
                                 curLen = matchLen;
-                                byte curBYTE = ___ddYP[___ddQ5 - 1];
+                                byte curBYTE = _window[_position - 1];
                                 symbols[symbolIndex++] = curBYTE;
                                 literalFrequencies[curBYTE]++;
                             }
                         }
 
-                        int i = ___ddQ5;
-                        ___ddQ5 += curLen;
-                        ___ddCCB -= curLen;
+                        int i = _position;
+                        _position += curLen;
+                        _lookahead -= curLen;
                         // Hashing reads two bytes ahead, so insertion stops two bytes before the
                         // end of the buffered data.
-                        int end2 = ___ddCCB >= 2 ? ___ddQ5 :
-                            ___ddQ5 - 2 + ___ddCCB;
+                        int end2 = _lookahead >= 2 ? _position :
+                            _position - 2 + _lookahead;
 
                         // Levels 1 to 3 hash only the tail of a match longer than 16 bytes, and
                         // re-prime the hash at the new start.
-                        if (___ddOMC <= 3 && curLen > 16)
+                        if (_level <= 3 && curLen > 16)
                         {
-                            switch (___ddOMC)
+                            switch (_level)
                             {
                                 case 1:
                                     i = end2 - 4;
@@ -212,23 +212,23 @@ internal partial class DeflateMatchFinder
                                     i = end2 - Math.Min(32, curLen >> 1);
                                     break;
                             }
-                            ___ddABB = ((___ddYP[i + 1] << ___ddETC)
-                                ^ ___ddYP[i + 2]);
+                            _hash = ((_window[i + 1] << _hashShift)
+                                ^ _window[i + 2]);
                         }
 
                         while (++i < end2)
                         {
-                            ___ddABB <<= ___ddETC;
-                            ___ddABB ^= ___ddYP[i + 2];
-                            ___ddABB &= ___ddCTC;
+                            _hash <<= _hashShift;
+                            _hash ^= _window[i + 2];
+                            _hash &= _hashMask;
                             // Each position links to the previous head of its hash chain. The head
                             // is stored with the ___ddNTC offset added.
-                            ___ddETB[i] = ___ddDTC[___ddABB];
-                            ___ddDTC[___ddABB] = i + ___ddNTC;
+                            _prev[i] = _head[_hash];
+                            _head[_hash] = i + ___ddNTC;
                         }
                         // A deflate64 match of 258 or more uses code 285, with length minus 3
                         // carried in 16 extra bits.
-                        if (matchLen >= 258 && ___ddQMC)
+                        if (matchLen >= 258 && _deflate64)
                         {
                             symbols[symbolIndex++] = 285;
                             literalFrequencies[285]++;
@@ -258,10 +258,10 @@ internal partial class DeflateMatchFinder
                     }
                 }
             {
-                byte curLiteral = ___ddYP[___ddQ5++];
+                byte curLiteral = _window[_position++];
                 symbols[symbolIndex++] = curLiteral;
                 literalFrequencies[curLiteral]++;
-                ___ddCCB--;
+                _lookahead--;
             }
         }
     }

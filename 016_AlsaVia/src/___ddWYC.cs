@@ -34,13 +34,13 @@ internal class ThrottledStream : ___ddRG, IDisposable
         Write
     }
 
-    public int ___ddXZC
+    public int ReadBytesPerSecond
     {
         get { return _readLimit; }
         set { SetLimit(value, Direction.Read); }
     }
 
-    public int ___ddYZC
+    public int WriteBytesPerSecond
     {
         get { return _writeLimit; }
         set { SetLimit(value, Direction.Write); }

@@ -683,8 +683,8 @@ namespace AlsaVia.Net
                 }
                 ___ddPP = new ___ddJ3C(batchInfo.___ddGD, this, ___ddPP, command, remoteOffset, remotePath);
                 ___ddS8C = new ThrottledStream(___ddPP);
-                ___ddS8C.___ddXZC = ___ddQ8C;
-                ___ddS8C.___ddYZC = ___ddP8C;
+                ___ddS8C.ReadBytesPerSecond = ___ddQ8C;
+                ___ddS8C.WriteBytesPerSecond = ___ddP8C;
                 this.___ddD3C(command, false, ___ddPP, batchInfo, remoteOffset, FtpTransferState.Uploading);
             }
 			catch (System.Exception ex) {
@@ -878,8 +878,8 @@ namespace AlsaVia.Net
                     }
                     ___ddPP = new ___ddX1C(batchInfo.___ddGD, this, ___ddPP, command, remoteOffset);
                     ___ddS8C = new ThrottledStream(___ddPP);
-                    ___ddS8C.___ddXZC = ___ddQ8C;
-                    ___ddS8C.___ddYZC = ___ddP8C;
+                    ___ddS8C.ReadBytesPerSecond = ___ddQ8C;
+                    ___ddS8C.WriteBytesPerSecond = ___ddP8C;
                     this.___ddD3C(command, ascii, ___ddPP, batchInfo, remoteOffset, FtpTransferState.Downloading);
                 }
                 catch (Exception setupError) {
