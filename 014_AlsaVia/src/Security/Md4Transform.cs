@@ -5,7 +5,7 @@ namespace AlsaVia.Security
 
 	/// <summary>
 	/// Compression step of MD4. Each call folds one block of data into the four chaining words
-	/// uint_0 to uint_3.
+	/// stateA to stateD.
 	/// </summary>
 	internal class Md4Transform : MdTransformBase
 	{
@@ -17,19 +17,19 @@ namespace AlsaVia.Security
 		{
 			// The steps work on copies, so the chaining words change only once, through the
 			// additions at the end.
-			uint num = this.uint_0;
-			uint num2 = this.uint_1;
-			uint num3 = this.uint_2;
-			uint num4 = this.uint_3;
-			// Reads four bytes per entry of uint_4, starting at offset. data must hold 4 *
-			// uint_4.Length bytes from offset, and uint_4 needs at least 16 entries because the
+			uint num = this.stateA;
+			uint num2 = this.stateB;
+			uint num3 = this.stateC;
+			uint num4 = this.stateD;
+			// Reads four bytes per entry of blockWords, starting at offset. data must hold 4 *
+			// blockWords.Length bytes from offset, and blockWords needs at least 16 entries because the
 			// steps index words 0 to 15.
-			for (int i = 0; i < this.uint_4.Length; i++)
+			for (int i = 0; i < this.blockWords.Length; i++)
 			{
-				this.uint_4[i] = MdTransformBase.smethod_1(data, offset);
+				this.blockWords[i] = MdTransformBase.ReadUInt32LittleEndian(data, offset);
 				offset += 4;
 			}
-			uint[] array = this.uint_4;
+			uint[] array = this.blockWords;
 			// The result of each step goes back into its first argument, and the roles rotate a,
 			// d, c, b. Reordering any line changes the digest.
 			num = Md4Transform.RoundOne(num, num2, num3, num4, array[0], 3);
@@ -84,10 +84,10 @@ namespace AlsaVia.Security
 			num3 = Md4Transform.RoundThree(num3, num4, num, num2, array[7], 11);
 			num2 = Md4Transform.RoundThree(num2, num3, num4, num, array[15], 15);
 			// Adds the block result into the chain. The sums are meant to wrap modulo 2^32.
-			this.uint_0 += num;
-			this.uint_1 += num2;
-			this.uint_2 += num3;
-			this.uint_3 += num4;
+			this.stateA += num;
+			this.stateB += num2;
+			this.stateC += num3;
+			this.stateD += num4;
 		}
 
 		/// <summary>
@@ -96,7 +96,7 @@ namespace AlsaVia.Security
 		/// </summary>
 		private static uint RoundOne(uint a, uint b, uint c, uint d, uint x, int shift)
 		{
-			return MdTransformBase.smethod_2(a + ((b & c) | (~b & d)) + x, shift);
+			return MdTransformBase.RotateLeft(a + ((b & c) | (~b & d)) + x, shift);
 		}
 
 		/// <summary>
@@ -104,7 +104,7 @@ namespace AlsaVia.Security
 		/// </summary>
 		private static uint RoundTwo(uint a, uint b, uint c, uint d, uint x, int shift)
 		{
-			return MdTransformBase.smethod_2(a + ((b & c) | (b & d) | (c & d)) + x + 1518500249u, shift);
+			return MdTransformBase.RotateLeft(a + ((b & c) | (b & d) | (c & d)) + x + 1518500249u, shift);
 		}
 
 		/// <summary>
@@ -112,7 +112,7 @@ namespace AlsaVia.Security
 		/// </summary>
 		private static uint RoundThree(uint a, uint b, uint c, uint d, uint x, int shift)
 		{
-			return MdTransformBase.smethod_2(a + (b ^ c ^ d) + x + 1859775393u, shift);
+			return MdTransformBase.RotateLeft(a + (b ^ c ^ d) + x + 1859775393u, shift);
 		}
 	}
 }

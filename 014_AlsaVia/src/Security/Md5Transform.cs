@@ -17,18 +17,18 @@ namespace AlsaVia.Security
 		{
 			// The steps work on copies, so the chaining words change only once, through the
 			// additions at the end.
-			uint num = this.uint_0;
-			uint num2 = this.uint_1;
-			uint num3 = this.uint_2;
-			uint num4 = this.uint_3;
-			// Reads four bytes per entry of uint_4 from offset. data must hold 4 * uint_4.Length
+			uint num = this.stateA;
+			uint num2 = this.stateB;
+			uint num3 = this.stateC;
+			uint num4 = this.stateD;
+			// Reads four bytes per entry of blockWords from offset. data must hold 4 * blockWords.Length
 			// bytes past offset, and the steps need at least 16 words.
-			for (int i = 0; i < this.uint_4.Length; i++)
+			for (int i = 0; i < this.blockWords.Length; i++)
 			{
-				this.uint_4[i] = MdTransformBase.smethod_1(data, offset);
+				this.blockWords[i] = MdTransformBase.ReadUInt32LittleEndian(data, offset);
 				offset += 4;
 			}
-			uint[] array = this.uint_4;
+			uint[] array = this.blockWords;
 			// Roles rotate a, d, c, b as each result replaces its first argument. Changing any
 			// word index, shift or constant yields a different digest.
 			num = Md5Transform.RoundOne(num, num2, num3, num4, array[0], 7, 3614090360u);
@@ -99,10 +99,10 @@ namespace AlsaVia.Security
 			num3 = Md5Transform.RoundFour(num3, num4, num, num2, array[2], 15, 718787259u);
 			num2 = Md5Transform.RoundFour(num2, num3, num4, num, array[9], 21, 3951481745u);
 			// Adds the block result into the chain, wrapping modulo 2^32.
-			this.uint_0 += num;
-			this.uint_1 += num2;
-			this.uint_2 += num3;
-			this.uint_3 += num4;
+			this.stateA += num;
+			this.stateB += num2;
+			this.stateC += num3;
+			this.stateD += num4;
 		}
 
 		/// <summary>
@@ -111,7 +111,7 @@ namespace AlsaVia.Security
 		/// </summary>
 		private static uint RoundOne(uint a, uint b, uint c, uint d, uint x, int shift, uint constant)
 		{
-			return b + MdTransformBase.smethod_2(a + ((b & c) | (~b & d)) + x + constant, shift);
+			return b + MdTransformBase.RotateLeft(a + ((b & c) | (~b & d)) + x + constant, shift);
 		}
 
 		/// <summary>
@@ -119,7 +119,7 @@ namespace AlsaVia.Security
 		/// </summary>
 		private static uint RoundTwo(uint a, uint b, uint c, uint d, uint x, int shift, uint constant)
 		{
-			return b + MdTransformBase.smethod_2(a + ((b & d) | (c & ~d)) + x + constant, shift);
+			return b + MdTransformBase.RotateLeft(a + ((b & d) | (c & ~d)) + x + constant, shift);
 		}
 
 		/// <summary>
@@ -127,7 +127,7 @@ namespace AlsaVia.Security
 		/// </summary>
 		private static uint RoundThree(uint a, uint b, uint c, uint d, uint x, int shift, uint constant)
 		{
-			return b + MdTransformBase.smethod_2(a + (b ^ c ^ d) + x + constant, shift);
+			return b + MdTransformBase.RotateLeft(a + (b ^ c ^ d) + x + constant, shift);
 		}
 
 		/// <summary>
@@ -135,7 +135,7 @@ namespace AlsaVia.Security
 		/// </summary>
 		private static uint RoundFour(uint a, uint b, uint c, uint d, uint x, int shift, uint constant)
 		{
-			return b + MdTransformBase.smethod_2(a + (c ^ (b | ~d)) + x + constant, shift);
+			return b + MdTransformBase.RotateLeft(a + (c ^ (b | ~d)) + x + constant, shift);
 		}
 	}
 	

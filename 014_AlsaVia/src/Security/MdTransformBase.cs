@@ -10,13 +10,13 @@ namespace AlsaVia.Security
 	internal abstract class MdTransformBase : IHashTransform
 	{
 		// Chaining words A, B, C and D.
-		protected uint uint_0;
-		protected uint uint_1;
-		protected uint uint_2;
-		protected uint uint_3;
+		protected uint stateA;
+		protected uint stateB;
+		protected uint stateC;
+		protected uint stateD;
 
 		// The current block as sixteen words, filled by ProcessBlock.
-		protected readonly uint[] uint_4 = new uint[16];
+		protected readonly uint[] blockWords = new uint[16];
 
 		private readonly byte[] block = new byte[64];
 
@@ -41,23 +41,23 @@ namespace AlsaVia.Security
 		}
 
 		/// <summary>Reads a little-endian word.</summary>
-		protected static uint smethod_1(byte[] data, int offset)
+		protected static uint ReadUInt32LittleEndian(byte[] data, int offset)
 		{
 			return (uint)(data[offset] | (data[offset + 1] << 8) | (data[offset + 2] << 16) | (data[offset + 3] << 24));
 		}
 
 		/// <summary>Rotates left.</summary>
-		protected static uint smethod_2(uint value, int shift)
+		protected static uint RotateLeft(uint value, int shift)
 		{
 			return (value << shift) | (value >> (32 - shift));
 		}
 
 		public void Reset()
 		{
-			this.uint_0 = 0x67452301;
-			this.uint_1 = 0xEFCDAB89;
-			this.uint_2 = 0x98BADCFE;
-			this.uint_3 = 0x10325476;
+			this.stateA = 0x67452301;
+			this.stateB = 0xEFCDAB89;
+			this.stateC = 0x98BADCFE;
+			this.stateD = 0x10325476;
 			this.blockLength = 0;
 			this.totalLength = 0;
 		}
@@ -92,7 +92,7 @@ namespace AlsaVia.Security
 			}
 			this.Process(padding, 0, padding.Length);
 			byte[] hash = new byte[16];
-			uint[] words = new uint[] { this.uint_0, this.uint_1, this.uint_2, this.uint_3 };
+			uint[] words = new uint[] { this.stateA, this.stateB, this.stateC, this.stateD };
 			for (int i = 0; i < 16; i++)
 			{
 				hash[i] = (byte)(words[i / 4] >> (8 * (i % 4)));
