@@ -13,10 +13,10 @@ namespace AlsaVia.Security
 		// Members
 		//
 
-		private readonly ObjectIdentifier objectIdentifier_0;
+		private readonly ObjectIdentifier contentType;
 
 		// encrypted inner content
-		private byte[] byte_0;
+		private byte[] content;
 
 
 		// Constructors
@@ -52,8 +52,8 @@ namespace AlsaVia.Security
 			}
 
 			// Both values are kept by reference; the byte array is not copied.
-			this.objectIdentifier_0 = contentType;
-			this.byte_0 = content;
+			this.contentType = contentType;
+			this.content = content;
 		}
 
 
@@ -68,7 +68,7 @@ namespace AlsaVia.Security
 		/// type is specified as object identifier.</remarks>
 		public ObjectIdentifier ContentType
 		{
-			get { return this.objectIdentifier_0; }
+			get { return this.contentType; }
 		}
 
 		/// <summary>
@@ -79,7 +79,7 @@ namespace AlsaVia.Security
 		/// is not encrypted yet).</remarks>
 		public byte[] Content
 		{
-			get { return this.byte_0; }
+			get { return this.content; }
 		}
 
 
@@ -89,7 +89,7 @@ namespace AlsaVia.Security
 		/// </summary>
 		internal void SetContent( byte[] content )
 		{
-			this.byte_0 = content;
+			this.content = content;
 		}
 	}
 }
