@@ -1,7 +1,7 @@
 using System.IO;
 
 using AlsaVia;
-using ns21;
+using AlsaVia.IO;
 
 namespace AlsaVia.Security
 {

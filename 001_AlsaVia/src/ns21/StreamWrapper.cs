@@ -1,6 +1,6 @@
 using System.IO;
 
-namespace ns21
+namespace AlsaVia.IO
 {
 	/// <summary>
 	/// A stream that passes every call on to the stream it wraps; derived streams change what they

@@ -1,6 +1,6 @@
 using System;
 using System.Reflection;
-using ns9;
+using AlsaVia.Info.FileEncryption;
 
 #if WINDOWS_STORE
 [assembly: System.Reflection.AssemblyConfiguration("Debug")]
@@ -11,7 +11,7 @@ using ns9;
 #endif
 #endif
 
-namespace ns9
+namespace AlsaVia.Info.FileEncryption
 {
     internal class AssemblyInfoAttribute : Attribute
     {

@@ -1,9 +1,9 @@
-using ns25;
+using AlsaVia.Info.Telnet;
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Runtime.CompilerServices;
 
-namespace ns25
+namespace AlsaVia.Info.Telnet
 {
 	internal class AssemblyInfoAttribute : Attribute
 	{

@@ -1,4 +1,4 @@
-namespace ns13
+namespace AlsaVia.Info.Terminal
 {
 	class AssemblyInfoAttribute : System.Attribute
 	{
