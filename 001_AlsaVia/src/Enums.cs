@@ -15,28 +15,28 @@ namespace AlsaVia
 		Stopped = 3
 	}
 
-	internal enum Stage : int
+	internal enum StorageFileMode : int
 	{
-		First = 1,
-		Second = 2,
-		Third = 3,
-		Fourth = 4,
-		Fifth = 5,
-		Sixth = 6
+		CreateNew = 1,
+		Create = 2,
+		Open = 3,
+		OpenOrCreate = 4,
+		Truncate = 5,
+		Append = 6
 	}
 
-	internal enum Tier
+	internal enum StorageFileAccess
 	{
-		Primary = 1,
-		Secondary = 2,
-		Tertiary = 3
+		Read = 1,
+		Write = 2,
+		ReadWrite = 3
 	}
 
-	internal enum Verbosity
+	internal enum StorageFileShare
 	{
-		Silent = 0,
-		Minimal = 1,
-		Normal = 2,
-		Detailed = 3
+		None = 0,
+		Read = 1,
+		Write = 2,
+		ReadWrite = 3
 	}
 }

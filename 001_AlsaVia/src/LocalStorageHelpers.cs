@@ -173,18 +173,18 @@ namespace AlsaVia
         {
             // By the tables in OpenStream, this replaces any existing file and opens it
             // read-write.
-            return OpenStream(path, Stage.Second, Tier.Tertiary, Verbosity.Minimal);
+            return OpenStream(path, StorageFileMode.Create, StorageFileAccess.ReadWrite, StorageFileShare.Read);
         }
 
         public static StorageFileStream OpenReadOnly(string path)
         {
             // Opens read-only. The file must already exist.
-            return OpenStream(path, Stage.Third, Tier.Primary, Verbosity.Minimal);
+            return OpenStream(path, StorageFileMode.Open, StorageFileAccess.Read, StorageFileShare.Read);
         }
 
         // Opens a file system stream using the default exception factory.
-        public static StorageFileStream OpenStream(string path, Stage mode, Tier access,
-            Verbosity share)
+        public static StorageFileStream OpenStream(string path, StorageFileMode mode, StorageFileAccess access,
+            StorageFileShare share)
         {
             // Not synchronized. Concurrent first calls may each assign, but always the same
             // method.
@@ -195,12 +195,12 @@ namespace AlsaVia
 
         public static StorageFileStream OpenStream(string path, ExceptionFactory exceptionWrapper)
         {
-            return LocalStorageHelpers.OpenStream(path, Stage.Second, Tier.Tertiary, Verbosity.Minimal,
+            return LocalStorageHelpers.OpenStream(path, StorageFileMode.Create, StorageFileAccess.ReadWrite, StorageFileShare.Read,
                 exceptionWrapper);
         }
 
-        public static StorageFileStream OpenStream(string path, Stage mode, Tier access,
-            Verbosity share, ExceptionFactory exceptionWrapper)
+        public static StorageFileStream OpenStream(string path, StorageFileMode mode, StorageFileAccess access,
+            StorageFileShare share, ExceptionFactory exceptionWrapper)
         {
             LocalFileItem localItem = new LocalFileItem(path);
             FileAccessMode fileAccess = FileAccessMode.Read;
@@ -208,11 +208,11 @@ namespace AlsaVia
 
             switch (access)
             {
-                case Tier.Secondary:
-                case Tier.Tertiary:
+                case StorageFileAccess.Write:
+                case StorageFileAccess.ReadWrite:
                     fileAccess = FileAccessMode.ReadWrite;
                     break;
-                case Tier.Primary:
+                case StorageFileAccess.Read:
                     fileAccess = FileAccessMode.Read;
                     break;
             }
@@ -221,18 +221,18 @@ namespace AlsaVia
             // mainly rejects unsupported modes.
             switch (mode)
             {
-                case Stage.First:
+                case StorageFileMode.CreateNew:
                     creationOption = CreationCollisionOption.FailIfExists;
                     break;
-                case Stage.Second:
+                case StorageFileMode.Create:
                     creationOption = CreationCollisionOption.ReplaceExisting;
                     break;
-                case Stage.Third:
-                case Stage.Fifth:
+                case StorageFileMode.Open:
+                case StorageFileMode.Truncate:
                     creationOption = CreationCollisionOption.GenerateUniqueName;
                     break;
-                case Stage.Fourth:
-                case Stage.Sixth:
+                case StorageFileMode.OpenOrCreate:
+                case StorageFileMode.Append:
                     creationOption = CreationCollisionOption.OpenIfExists;
                     break;
                 default:
@@ -247,7 +247,7 @@ namespace AlsaVia
                     System.IO.Path.GetDirectoryName(path));
 
             StorageFile storageFile = null;
-            // For an existing file: Second replaces it, Third to Sixth open it, and First fails.
+            // For an existing file: Create replaces it, Open to Append open it, and CreateNew fails.
             if (localItem.Exists)
             {
                 storageFile = localItem.GetStorageItem() as StorageFile;
@@ -256,14 +256,14 @@ namespace AlsaVia
 
                 switch (mode)
                 {
-                    case Stage.Second:
+                    case StorageFileMode.Create:
                         // The existing file is replaced by a new one.
                         storageFile = null;
                         break;
-                    case Stage.Third:
-                    case Stage.Fourth:
-                    case Stage.Fifth:
-                    case Stage.Sixth:
+                    case StorageFileMode.Open:
+                    case StorageFileMode.OpenOrCreate:
+                    case StorageFileMode.Truncate:
+                    case StorageFileMode.Append:
                         // OK, open existing file.
                         break;
                     default:
@@ -273,18 +273,18 @@ namespace AlsaVia
 
             if (storageFile == null)
             {
-                // For a missing file: First, Second, Fourth and Sixth create it, while Third and
-                // Fifth fail.
+                // For a missing file: CreateNew, Create, OpenOrCreate and Append create it, while Open
+                // and Truncate fail.
                 switch (mode)
                 {
-                    case Stage.First:
+                    case StorageFileMode.CreateNew:
                         creationOption = CreationCollisionOption.FailIfExists;
                         break;
-                    case Stage.Second:
+                    case StorageFileMode.Create:
                         creationOption = CreationCollisionOption.ReplaceExisting;
                         break;
-                    case Stage.Fourth:
-                    case Stage.Sixth:
+                    case StorageFileMode.OpenOrCreate:
+                    case StorageFileMode.Append:
                         creationOption = CreationCollisionOption.OpenIfExists;
                         break;
                     default:

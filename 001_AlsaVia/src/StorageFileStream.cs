@@ -13,26 +13,26 @@ namespace AlsaVia
         private bool _canRead;
         private bool _canWrite;
 
-        public StorageFileStream(IRandomAccessStream randomAccessStream, string fileName, Stage mode, Tier access)
+        public StorageFileStream(IRandomAccessStream randomAccessStream, string fileName, StorageFileMode mode, StorageFileAccess access)
         {
             _fileName = fileName;
             _randomAccessStream = randomAccessStream;
             _stream = randomAccessStream.AsStream();
-            // Sixth starts at the end, so writes append.
-            if (mode == Stage.Sixth)
+            // Append starts at the end, so writes append.
+            if (mode == StorageFileMode.Append)
                 _stream.Seek(0L, SeekOrigin.End);
 
-            // A Tier outside these three leaves both flags false, so the stream can neither read
+            // An access outside these three leaves both flags false, so the stream can neither read
             // nor write.
             switch (access)
             {
-                case Tier.Primary:
+                case StorageFileAccess.Read:
                     _canRead = _randomAccessStream.CanRead;
                     break;
-                case Tier.Secondary:
+                case StorageFileAccess.Write:
                     _canWrite = _randomAccessStream.CanWrite;
                     break;
-                case Tier.Tertiary:
+                case StorageFileAccess.ReadWrite:
                     _canRead = _randomAccessStream.CanRead;
                     _canWrite = _randomAccessStream.CanWrite;
                     break;
