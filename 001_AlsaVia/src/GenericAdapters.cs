@@ -262,7 +262,7 @@ namespace AlsaVia
 				// twice.
 				state = -1;
 				Disposable = Enumerator as IDisposable;
-				if ((object)Disposable != null)
+				if (Disposable != null)
 				{Disposable.Dispose();
 				}
 			}

@@ -139,7 +139,7 @@ namespace AlsaVia.Threading
         {
             object[] array = (object[])state;
             EventCallback<T> callback = (EventCallback<T>)array[0];
-            T arg = (T)((object)array[1]);
+            T arg = (T)array[1];
             System.Threading.ManualResetEvent manualResetEvent = (System.Threading.ManualResetEvent)array[2];
             try
             {
