@@ -441,7 +441,7 @@ namespace AlsaVia.Security.Cryptography
 					mode ==
 					TransformMode.Write)
 				{
-					FlushFinalBlock2();
+					FlushFinalBlock();
 				}
 				base.Dispose(disposing);
 				disposed = true;
@@ -451,7 +451,7 @@ namespace AlsaVia.Security.Cryptography
 		/// <summary>
 		/// Can run only once. Later writes are not blocked, but their bytes are never emitted.
 		/// </summary>
-		public void FlushFinalBlock2()
+		public void FlushFinalBlock()
 		{byte[] finalBlock;
 
 			if (hasFlushedFinalBlock)
