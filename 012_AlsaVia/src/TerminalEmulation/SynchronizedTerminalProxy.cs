@@ -562,7 +562,7 @@ namespace AlsaVia.TerminalEmulation
 				}
 			}
 		}
-		public void Flush2()
+		public void FlushAll()
 		{
 			this.FlushPending();
 			this.FlushRefresh();

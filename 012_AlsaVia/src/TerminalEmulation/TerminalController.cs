@@ -139,7 +139,7 @@ namespace AlsaVia.TerminalEmulation {
                 this.textWriter.Write(this.echoBuffer.ToString());
                 this.echoBuffer.Length = 0;
             }
-            this.terminal.Flush2();
+            this.terminal.FlushAll();
             this.terminal.ScrollDown();
             this.terminal.ClearDisplay();
         }

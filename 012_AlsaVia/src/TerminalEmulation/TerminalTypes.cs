@@ -865,13 +865,13 @@ namespace AlsaVia.TerminalEmulation
 
         /// <summary>
         /// Every character goes through the display one at a time, so escape sequences in the text
-        /// are interpreted rather than shown. A single Flush2 call follows the whole text.
+        /// are interpreted rather than shown. A single FlushAll call follows the whole text.
         /// </summary>
         private void WriteCharacters(StringBuilder text)
         {
             for (int i = 0; i < text.Length; i++)
                 sink.AppendCharacter(text[i]);
-            proxy.Flush2();
+            proxy.FlushAll();
         }
 
 		/// <summary>
