@@ -78,7 +78,7 @@ namespace AlsaVia.TerminalEmulation
             {
                 Monitor.Enter(this.syncRoot, ref flag);
                 // This flag is true only while a character is being passed to the base class.
-                // Step13 and Step16 read it as AutoWrapEnabled.
+                // Char and Step16 read it as AutoWrapEnabled.
                 this.writing = true;
                 this.pending.Append(character);
                 base.WriteCharacter(character);

@@ -8,17 +8,15 @@ namespace AlsaVia.TerminalEmulation
 	/// <summary>
 	/// An event Scripting waits for: text, a regular expression, the prompt, a line, a character,
 	/// a delay or duration, a closed channel or a timeout, or And/Or/Not of other events.
-	/// The kinds are numbered as ScriptEventMatcher and ScriptRunContext evaluate them: Step1 And,
-	/// Step2 Or, Step3 Not, Step4 Timeout, Step5 prompt, Step6 line, Step7 text, Step8 regex,
-	/// Step13 character, Step14 Closed, Step15 Delay, Step19 Duration.
+	/// The kinds are numbered as ScriptEventMatcher and ScriptRunContext evaluate them.
 	/// </summary>
 	public class ScriptEvent
 	{
-		private static readonly ScriptEvent prompt = new ScriptEvent(SequenceKind.Step5) { First = new ScriptEvent(SequenceKind.Step5) };
-		private static readonly ScriptEvent line = new ScriptEvent(SequenceKind.Step6);
-		private static readonly ScriptEvent character = new ScriptEvent(SequenceKind.Step13);
-		private static readonly ScriptEvent closed = new ScriptEvent(SequenceKind.Step14);
-		private static readonly ScriptEvent timeout = new ScriptEvent(SequenceKind.Step4);
+		private static readonly ScriptEvent prompt = new ScriptEvent(SequenceKind.Prompt) { First = new ScriptEvent(SequenceKind.Prompt) };
+		private static readonly ScriptEvent line = new ScriptEvent(SequenceKind.Line);
+		private static readonly ScriptEvent character = new ScriptEvent(SequenceKind.Char);
+		private static readonly ScriptEvent closed = new ScriptEvent(SequenceKind.Closed);
+		private static readonly ScriptEvent timeout = new ScriptEvent(SequenceKind.Timeout);
 
 		private ScriptEvent(SequenceKind id)
 		{
@@ -58,35 +56,35 @@ namespace AlsaVia.TerminalEmulation
 		/// <summary>The text received.</summary>
 		public static ScriptEvent FromString(string text)
 		{
-			return new ScriptEvent(SequenceKind.Step7) { Text = text };
+			return new ScriptEvent(SequenceKind.Text) { Text = text };
 		}
 
 		/// <summary>A match of the regular expression in the received data.</summary>
 		public static ScriptEvent FromRegex(Regex regex)
 		{
-			return new ScriptEvent(SequenceKind.Step8) { Regex = regex };
+			return new ScriptEvent(SequenceKind.Regex) { Regex = regex };
 		}
 
 		/// <summary>No data for the given milliseconds.</summary>
 		public static ScriptEvent Delay(int milliseconds)
 		{
-			return new ScriptEvent(SequenceKind.Step15) { Miliseconds = milliseconds };
+			return new ScriptEvent(SequenceKind.Delay) { Miliseconds = milliseconds };
 		}
 
 		/// <summary>The given milliseconds since the wait began.</summary>
 		public static ScriptEvent Duration(int milliseconds)
 		{
-			return new ScriptEvent(SequenceKind.Step19) { Miliseconds = milliseconds };
+			return new ScriptEvent(SequenceKind.Duration) { Miliseconds = milliseconds };
 		}
 
 		public static ScriptEvent And(ScriptEvent first, ScriptEvent second)
 		{
-			return Combine(SequenceKind.Step1, first, second);
+			return Combine(SequenceKind.And, first, second);
 		}
 
 		public static ScriptEvent Or(ScriptEvent first, ScriptEvent second)
 		{
-			return Combine(SequenceKind.Step2, first, second);
+			return Combine(SequenceKind.Or, first, second);
 		}
 
 		public static ScriptEvent Or(params ScriptEvent[] events)
@@ -103,7 +101,7 @@ namespace AlsaVia.TerminalEmulation
 		{
 			if (scriptEvent == null)
 				throw new ArgumentNullException("scriptEvent");
-			return new ScriptEvent(SequenceKind.Step3) { First = scriptEvent };
+			return new ScriptEvent(SequenceKind.Not) { First = scriptEvent };
 		}
 
 		private static ScriptEvent Combine(SequenceKind id, ScriptEvent first, ScriptEvent second)
@@ -119,18 +117,18 @@ namespace AlsaVia.TerminalEmulation
 		{
 			switch (Id)
 			{
-				case SequenceKind.Step1: return "And(" + First.ToLogString(currentPrompt, currentTimeout) + ", " + Second.ToLogString(currentPrompt, currentTimeout) + ")";
-				case SequenceKind.Step2: return "Or(" + First.ToLogString(currentPrompt, currentTimeout) + ", " + Second.ToLogString(currentPrompt, currentTimeout) + ")";
-				case SequenceKind.Step3: return "Not(" + First.ToLogString(currentPrompt, currentTimeout) + ")";
-				case SequenceKind.Step14: return "Closed";
-				case SequenceKind.Step5: return "Prompt('" + currentPrompt + "')";
-				case SequenceKind.Step6: return "Line";
-				case SequenceKind.Step7: return "FromString('" + Text + "')";
-				case SequenceKind.Step8: return "FromRegex('" + Regex + "')";
-				case SequenceKind.Step13: return "Char";
-				case SequenceKind.Step4: return string.Format(CultureInfo.InvariantCulture, "Timeout({0} ms)", currentTimeout);
-				case SequenceKind.Step15: return string.Format(CultureInfo.InvariantCulture, "Delay({0} ms)", Miliseconds);
-				case SequenceKind.Step19: return string.Format(CultureInfo.InvariantCulture, "Duration({0} ms)", Miliseconds);
+				case SequenceKind.And: return "And(" + First.ToLogString(currentPrompt, currentTimeout) + ", " + Second.ToLogString(currentPrompt, currentTimeout) + ")";
+				case SequenceKind.Or: return "Or(" + First.ToLogString(currentPrompt, currentTimeout) + ", " + Second.ToLogString(currentPrompt, currentTimeout) + ")";
+				case SequenceKind.Not: return "Not(" + First.ToLogString(currentPrompt, currentTimeout) + ")";
+				case SequenceKind.Closed: return "Closed";
+				case SequenceKind.Prompt: return "Prompt('" + currentPrompt + "')";
+				case SequenceKind.Line: return "Line";
+				case SequenceKind.Text: return "FromString('" + Text + "')";
+				case SequenceKind.Regex: return "FromRegex('" + Regex + "')";
+				case SequenceKind.Char: return "Char";
+				case SequenceKind.Timeout: return string.Format(CultureInfo.InvariantCulture, "Timeout({0} ms)", currentTimeout);
+				case SequenceKind.Delay: return string.Format(CultureInfo.InvariantCulture, "Delay({0} ms)", Miliseconds);
+				case SequenceKind.Duration: return string.Format(CultureInfo.InvariantCulture, "Duration({0} ms)", Miliseconds);
 				default: return Id.ToString();
 			}
 		}

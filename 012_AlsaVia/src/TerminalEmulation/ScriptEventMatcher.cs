@@ -7,8 +7,8 @@ namespace AlsaVia.TerminalEmulation
 {
 
     /// <summary>
-    /// Evaluates one node of a script event tree against the terminal screen. Step1 and Step2 nodes
-    /// combine two children, Step3 negates one, and every other kind tests the screen itself and
+    /// Evaluates one node of a script event tree against the terminal screen. And and Or nodes
+    /// combine two children, Not negates one, and every other kind tests the screen itself and
     /// records where it matched.
     /// </summary>
     internal class ScriptEventMatcher
@@ -164,13 +164,13 @@ namespace AlsaVia.TerminalEmulation
             {
                 switch (this.Data.Id)
                 {
-                    case SequenceKind.Step1:
+                    case SequenceKind.And:
                         return this.First.IsMatch &&
                             this.Second.IsMatch;
-                    case SequenceKind.Step2:
+                    case SequenceKind.Or:
                         return this.First.IsMatch ||
                             this.Second.IsMatch;
-                    case SequenceKind.Step3:
+                    case SequenceKind.Not:
                         return !this.First.IsMatch;
                     default: return this.isMatch;
                 }
@@ -180,9 +180,9 @@ namespace AlsaVia.TerminalEmulation
             {
                 switch (this.Data.Id)
                 {
-                    case SequenceKind.Step1:
-                    case SequenceKind.Step2:
-                    case SequenceKind.Step3:
+                    case SequenceKind.And:
+                    case SequenceKind.Or:
+                    case SequenceKind.Not:
                         throw new InvalidOperationException(
                             "Cannot set IsMatch on operation ScriptEvent.");
 
@@ -275,13 +275,13 @@ namespace AlsaVia.TerminalEmulation
                     this.lines[row - this.Data.Position.Y].Remove(i, 1).Insert(i, character);
                     break;
 
-                case SequenceKind.Step1:
-                case SequenceKind.Step2:
+                case SequenceKind.And:
+                case SequenceKind.Or:
                     this.First.ReplaceChar(character, row, column);
                     this.Second.ReplaceChar(character, row, column);
                     break;
 
-                case SequenceKind.Step3:
+                case SequenceKind.Not:
                     this.First.ReplaceChar(character, row, column);
                     break;
             }
@@ -329,7 +329,7 @@ namespace AlsaVia.TerminalEmulation
         }
 
         /// <summary>
-        /// Evaluates the tree and records or clears the match in the run context. Step1 and Step2
+        /// Evaluates the tree and records or clears the match in the run context. And and Or
         /// use the non-short-circuit &amp; and | operators so that both children are always
         /// evaluated and keep their recorded matches current.
         /// </summary>
@@ -340,21 +340,21 @@ namespace AlsaVia.TerminalEmulation
             Match match = null;
             switch (this.Kind)
             {
-                case SequenceKind.Step1:
+                case SequenceKind.And:
                     flag = this.First.Evaluate() &
                         this.Second.Evaluate();
                     break;
 
-                case SequenceKind.Step2:
+                case SequenceKind.Or:
                     flag = this.First.Evaluate() |
                         this.Second.Evaluate();
                     break;
 
-                case SequenceKind.Step3:
+                case SequenceKind.Not:
                     flag = !this.First.Evaluate();
                     break;
 
-                case SequenceKind.Step5:
+                case SequenceKind.Prompt:
                     flag = this.TryMatch(this.Screen.PendingText, out match);
                     this.context.Match.IsPrompt = flag;
                     if (flag)
@@ -366,14 +366,14 @@ namespace AlsaVia.TerminalEmulation
                     }
                     break;
 
-                case SequenceKind.Step6:
+                case SequenceKind.Line:
                     flag = this.Screen.PendingText.EndsWith("\n");
                     this.context.Match.IsLine = flag;
                     break;
 
-                case SequenceKind.Step7:
-                case SequenceKind.Step8:
-                    // Step7 and Step8 latch: once they match, they stay matched. The point is
+                case SequenceKind.Text:
+                case SequenceKind.Regex:
+                    // Text and Regex latch: once they match, they stay matched. The point is
                     // recorded only on the evaluation where the match first happens.
                     var wasMatch = this.IsMatch;
                     if (!this.IsMatch)
@@ -383,7 +383,7 @@ namespace AlsaVia.TerminalEmulation
                     flag = this.IsMatch;
                     if (flag && !wasMatch)
                     {
-                        point = this.Kind == SequenceKind.Step7
+                        point = this.Kind == SequenceKind.Text
                             ? new Point(this.Screen.RightMargin - this.Data.Text.Length, this.Screen.TopMargin)
                             : new Point(this.Screen.RightMargin - match.Length, this.Screen.TopMargin);
                     }
@@ -453,7 +453,7 @@ namespace AlsaVia.TerminalEmulation
                     }
                     break;
 
-                case SequenceKind.Step13:
+                case SequenceKind.Char:
                     if (flag = this.Screen.AutoWrapEnabled)
                     {
                         point = new Point(this.Screen.RightMargin - 1, this.Screen.TopMargin);
@@ -464,7 +464,7 @@ namespace AlsaVia.TerminalEmulation
                     flag = this.IsMatch;
                     break;
 
-                case SequenceKind.Step15:
+                case SequenceKind.Delay:
                     flag = this.Data.Miliseconds <= this.context.ElapsedDelay;
                     break;
 
@@ -495,7 +495,7 @@ namespace AlsaVia.TerminalEmulation
                     }
                     break;
 
-                case SequenceKind.Step19:
+                case SequenceKind.Duration:
                     flag = this.Data.Miliseconds <= (Environment.TickCount - this.context.ProcessStartedAt);
                     break;
             }
@@ -531,15 +531,15 @@ namespace AlsaVia.TerminalEmulation
         }
 
         /// <summary>
-        /// Step5 requires the prompt match to end exactly at the end of the pending text. For
-        /// Step7, Step12 and Step8, a hit also sets the latched IsMatch.
+        /// Prompt requires the prompt match to end exactly at the end of the pending text. For
+        /// Text, Step12 and Regex, a hit also sets the latched IsMatch.
         /// </summary>
         private bool TryMatch(string text, out Match match)
         {
             match = null;
             switch (this.Kind)
             {
-                case SequenceKind.Step5:
+                case SequenceKind.Prompt:
                     match = this.context.Prompt.Match(text);
                     if (match.Success && match.Index + match.Length == text.Length)
                     {
@@ -550,7 +550,7 @@ namespace AlsaVia.TerminalEmulation
                 default:
                     return false;
 
-                case SequenceKind.Step7:
+                case SequenceKind.Text:
                 case SequenceKind.Step12:
                     if (text.IndexOf(this.Data.Text) >= 0)
                     {
@@ -559,7 +559,7 @@ namespace AlsaVia.TerminalEmulation
                     }
                     return false;
 
-                case SequenceKind.Step8:
+                case SequenceKind.Regex:
                     match = this.Data.Regex.Match(text);
                     if (match.Success)
                     {

@@ -40,7 +40,7 @@ namespace AlsaVia.TerminalEmulation
             this.Match = new ScriptMatch();
             this.delays = new List<int>();
             this.durations = new List<int>();
-            // Durations (Step19) and delays (Step15) are gathered from the whole tree, stored
+            // Durations (Duration) and delays (Delay) are gathered from the whole tree, stored
             // without duplicates and sorted, so the Next lookups can do a linear scan.
             this.CollectTimes(scriptEvent);
             this.delays.Sort();
@@ -105,27 +105,27 @@ namespace AlsaVia.TerminalEmulation
         {
             switch (scriptEvent.Id)
             {
-                case SequenceKind.Step19:
+                case SequenceKind.Duration:
                     if (!this.durations.Contains(scriptEvent.Miliseconds))
                     {
                         this.durations.Add(scriptEvent.Miliseconds);
                     }
                     break;
 
-                case SequenceKind.Step15:
+                case SequenceKind.Delay:
                     if (!this.delays.Contains(scriptEvent.Miliseconds))
                     {
                         this.delays.Add(scriptEvent.Miliseconds);
                     }
                     break;
 
-                case SequenceKind.Step1:
-                case SequenceKind.Step2:
+                case SequenceKind.And:
+                case SequenceKind.Or:
                     this.CollectTimes(scriptEvent.First);
                     this.CollectTimes(scriptEvent.Second);
                     break;
 
-                case SequenceKind.Step3:
+                case SequenceKind.Not:
                     this.CollectTimes(scriptEvent.First);
                     break;
             }
@@ -194,7 +194,7 @@ namespace AlsaVia.TerminalEmulation
 
         /// <summary>
         /// Forces the nodes of the given kind to match, then evaluates the tree. The result is also
-        /// recorded as closed (Step14) or timed out (Step4).
+        /// recorded as closed (Closed) or timed out (Timeout).
         /// </summary>
         public bool TryMatchEvent(SequenceKind kind)
         {
@@ -202,11 +202,11 @@ namespace AlsaVia.TerminalEmulation
             var flag = this.EvaluateEvents();
             switch (kind)
             {
-                case SequenceKind.Step14:
+                case SequenceKind.Closed:
                     this.Match.IsClosed = flag;
                     break;
 
-                case SequenceKind.Step4:
+                case SequenceKind.Timeout:
                     this.Match.IsTimeout = flag;
                     break;
             }
@@ -241,20 +241,20 @@ namespace AlsaVia.TerminalEmulation
                             "Forgotten implementation of validate for '{0}' ScriptEvent.",
                             scriptEvent.Id));
 
-                case SequenceKind.Step1:
-                case SequenceKind.Step2:
+                case SequenceKind.And:
+                case SequenceKind.Or:
                     this.Validate(scriptEvent.First);
                     this.Validate(scriptEvent.Second);
                     break;
 
-                case SequenceKind.Step3:
+                case SequenceKind.Not:
                     this.Validate(scriptEvent.First);
                     break;
 
-                case SequenceKind.Step5:
+                case SequenceKind.Prompt:
                     if (this.Prompt != null) break;
                     throw new TerminalException(TerminalExceptionStatus.UnclassifiableError, "Cannot perform operation, please specify the Prompt property first.");
-                case SequenceKind.Step8:
+                case SequenceKind.Regex:
                     if (scriptEvent.Regex != null && scriptEvent.Regex.ToString().Length != 0) break;
                     throw new TerminalException(TerminalExceptionStatus.UnclassifiableError, "Regex must not be null or match empty string.");
                 case SequenceKind.Step10:
@@ -275,22 +275,22 @@ namespace AlsaVia.TerminalEmulation
                         throw new TerminalException(TerminalExceptionStatus.UnclassifiableError, "Text must not be null or empty.");
                     }
                     throw new TerminalException(TerminalExceptionStatus.UnclassifiableError, "Position of the text is outside of bounds of terminal screen.");
-                case SequenceKind.Step7:
+                case SequenceKind.Text:
                 case SequenceKind.Step9:
                 case SequenceKind.Step12:
                     if (scriptEvent.Text != null && scriptEvent.Text.Length != 0) break;
                     throw new TerminalException(TerminalExceptionStatus.UnclassifiableError, "Text must not be null or empty.");
-                case SequenceKind.Step15:
+                case SequenceKind.Delay:
                     if (scriptEvent.Miliseconds <= 0)
                     {
                         throw new TerminalException(TerminalExceptionStatus.UnclassifiableError, "Delay must be greater than 0 miliseconds.");
                     }
                     break;
 
-                case SequenceKind.Step4:
-                case SequenceKind.Step6:
-                case SequenceKind.Step13:
-                case SequenceKind.Step14:
+                case SequenceKind.Timeout:
+                case SequenceKind.Line:
+                case SequenceKind.Char:
+                case SequenceKind.Closed:
                 case SequenceKind.Step16:
                     break;
 
@@ -305,7 +305,7 @@ namespace AlsaVia.TerminalEmulation
                         break;
                     }
                     throw new TerminalException(TerminalExceptionStatus.UnclassifiableError, "Position of the cursor is outside of bounds of terminal screen.");
-                case SequenceKind.Step19:
+                case SequenceKind.Duration:
                     if (scriptEvent.Miliseconds <= 0)
                     {
                         throw new TerminalException(TerminalExceptionStatus.UnclassifiableError, "Duration time must be greater than 0 miliseconds.");

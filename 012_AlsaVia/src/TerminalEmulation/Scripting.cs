@@ -385,7 +385,7 @@ namespace AlsaVia.TerminalEmulation
 
                 // Before throwing, the session gets a chance to match an explicit Closed or
                 // Timeout event. This lets a script treat either one as a normal result.
-                SequenceKind timeOutReason = closed ? SequenceKind.Step14 : SequenceKind.Step4;
+                SequenceKind timeOutReason = closed ? SequenceKind.Closed : SequenceKind.Timeout;
                 LogVerbose (LogLevel.Debug, "WaitFor: ScriptEvent.{0} successfuly evaluated.", new[] { closed ? "Closed" : "Timeout" });
                 if (session.TryMatchEvent (timeOutReason))
                     return session.Match;
@@ -874,15 +874,15 @@ namespace AlsaVia.TerminalEmulation
                 scriptEvent = scriptEvent.First;
 
             switch (scriptEvent.Id) {
-                case SequenceKind.Step1:
-                case SequenceKind.Step2:
+                case SequenceKind.And:
+                case SequenceKind.Or:
                     text = TrimResponse (text, scriptEvent.First);
                     text = TrimResponse (text, scriptEvent.Second);
                     break;
-                case SequenceKind.Step3:
+                case SequenceKind.Not:
                     text = TrimResponse (text, scriptEvent.First);
                     break;
-                case SequenceKind.Step5:
+                case SequenceKind.Prompt:
                     Match prompt = promptRegex.Match (text);
                     // The prompt is cut off only when its first match reaches the very end of the
                     // text. A prompt in the middle is left alone.
@@ -890,7 +890,7 @@ namespace AlsaVia.TerminalEmulation
                         text = text.Substring (0, prompt.Index);
                     }
                     break;
-                case SequenceKind.Step6:
+                case SequenceKind.Line:
                     text = text.TrimEnd (new [] {'\r', '\n'});
                     break;
             }

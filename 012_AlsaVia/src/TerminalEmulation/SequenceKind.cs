@@ -8,24 +8,24 @@ namespace AlsaVia.TerminalEmulation
 	/// </summary>
 	enum SequenceKind
 	{
-		Step1 = 1,
-		Step2,
-		Step3,
-		Step4,
-		Step5,
-		Step6,
-		Step7,
-		Step8,
+		And = 1,
+		Or,
+		Not,
+		Timeout,
+		Prompt,
+		Line,
+		Text,
+		Regex,
 		Step9,
 		Step10,
 		Step11,
 		Step12,
-		Step13,
-		Step14,
-		Step15,
+		Char,
+		Closed,
+		Delay,
 		Step16,
 		Step17,
 		Step18,
-		Step19
+		Duration
 	}
 }
