@@ -167,7 +167,7 @@ namespace AlsaVia.Net {
                         RaiseNotifications();
                     }
                 } else {
-                    // A NOOP before IDLE drains updates already queued. ___ddS1D runs only when
+                    // A NOOP before IDLE drains updates already queued. RaiseNotifications runs only when
                     // there is something to dispatch.
                     ExecuteCommand("NOOP", new object[0x0]);
                     if (notifications.Count > 0x0) {
@@ -505,7 +505,7 @@ namespace AlsaVia.Net {
         }
 
         public void Purge(ImapMessageSet messageSet) {
-            // ___ddL9D marks a set that stands for all messages. Such a set and null both mean a
+            // IsAll marks a set that stands for all messages. Such a set and null both mean a
             // plain EXPUNGE of every deleted message in the folder.
             if (messageSet != null && !messageSet.IsAll) {
                 if (!messageSet.IsUniqueIdSet) {

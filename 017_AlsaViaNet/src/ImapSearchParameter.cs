@@ -183,7 +183,7 @@ public class ImapSearchParameter {
      return;
     }
    }
-   // Dates go through FormatDate, ___ddK2D tokens are added unchanged, and anything else, such as
+   // Dates go through FormatDate, ImapToken tokens are added unchanged, and anything else, such as
    // a size or a message set, is added by its ToString.
    for (int index = 0; index < values.Length; index++) {
     object obj = values[index];
@@ -539,7 +539,7 @@ public class ImapSearchParameter {
   if (messageSet == null) {
    throw new ArgumentNullException("messageSet");
   }
-  // A set whose ___ddY5D is 0 is rejected. A UID set is prefixed with UID. Any other set becomes a
+  // A set whose RangeCount is 0 is rejected. A UID set is prefixed with UID. Any other set becomes a
   // leaf holding only the set.
   if (messageSet.RangeCount == 0) {
    throw new ArgumentException("Message set cannot be empty.", "messageSet");
