@@ -143,7 +143,7 @@ namespace AlsaVia
 			return endInvokeResult;
 		}
 
-		protected virtual void Dispose2(bool disposing)
+		protected virtual void Dispose(bool disposing)
 		{
 			// The first time we are called once the work has finished, dispose of the event wait handle.
 			if (disposing && !IsDisposed &&
@@ -196,7 +196,7 @@ namespace AlsaVia
 
 		public void Dispose()
 		{
-			Dispose2(true);
+			Dispose(true);
 			GC.SuppressFinalize(this);
 		}
 

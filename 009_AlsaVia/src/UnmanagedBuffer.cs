@@ -229,12 +229,12 @@ namespace AlsaVia
 
 		public void Dispose()
 		{
-			Dispose3(true);
+			Dispose(true);
 			GC.SuppressFinalize(this);
 		}
 
 		[System.Security.SecuritySafeCritical]
-		protected virtual void Dispose3(bool diposing)
+		protected virtual void Dispose(bool disposing)
 		{
 			// The pointer is cleared after freeing, so a second Dispose or the finalizer does
 			// nothing.
@@ -252,7 +252,7 @@ namespace AlsaVia
 		~UnmanagedBuffer()
 		{
 			// The finalizer also frees the memory, because the GC cannot reclaim unmanaged memory.
-			Dispose3(false);
+			Dispose(false);
 		}
 	}
 }
