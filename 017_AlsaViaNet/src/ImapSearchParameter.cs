@@ -95,36 +95,36 @@ public class ImapSearchParameter {
 
  /// <summary>
  /// Returns false as soon as any leaf string does not survive a round trip through encoding,
- /// meaning the encoding cannot represent it. flag is only ever cleared here, once any string holds
+ /// meaning the encoding cannot represent it. isAscii is only ever cleared here, once any string holds
  /// a character above 0x7F. The caller must set it to true beforehand.
  /// </summary>
- internal bool IsEncodable(Encoding encoding, ref bool flag) {
+ internal bool IsEncodable(Encoding encoding, ref bool isAscii) {
   switch (type) {
   case ImapSearchParameterType.And:
   case ImapSearchParameterType.Or:
   case ImapSearchParameterType.Not:
    for (int index = 0; index < children.Length; index++) {
-    if (!children[index].IsEncodable(encoding, ref flag)) {
+    if (!children[index].IsEncodable(encoding, ref isAscii)) {
      return false;
     }
    }
    return true;
   case ImapSearchParameterType.Leaf:
-   for (int index1 = 0; index1 < values.Length; index1++) {
-    string str = values[index1] as string;
+   for (int valueIndex = 0; valueIndex < values.Length; valueIndex++) {
+    string str = values[valueIndex] as string;
     if (str != null) {
-     if (flag) {
-      for (int index2 = 0; index2 < str.Length; index2++) {
-       char ch = str[index2];
+     if (isAscii) {
+      for (int charIndex = 0; charIndex < str.Length; charIndex++) {
+       char ch = str[charIndex];
        if (ch > '\x007F') {
-        flag = false;
+        isAscii = false;
         break;
        }
       }
      }
      byte[] bytes = encoding.GetBytes(str);
-     string str1 = encoding.GetString(bytes, 0, bytes.Length);
-     if (str != str1) {
+     string roundTrip = encoding.GetString(bytes, 0, bytes.Length);
+     if (str != roundTrip) {
       return false;
      }
     }
@@ -135,21 +135,21 @@ public class ImapSearchParameter {
   }
  }
 
- internal void AppendTo(IList list, bool flag) {
+ internal void AppendTo(IList list, bool useHeaderSearch) {
   switch (type) {
   case ImapSearchParameterType.And:
    if (children.Length < 2) {
     throw new Exception("Invalid count of arguments.");
    }
    for (int index = 0; index < children.Length; index++) {
-    children[index].AppendTo(list, flag);
+    children[index].AppendTo(list, useHeaderSearch);
    }
    break;
   case ImapSearchParameterType.Or:
    if (children.Length < 2) {
     throw new Exception("Invalid count of arguments.");
    }
-   AppendOr(list, flag, 0, children.Length);
+   AppendOr(list, useHeaderSearch, 0, children.Length);
    break;
   case ImapSearchParameterType.Not:
    if (children.Length != 1) {
@@ -159,18 +159,18 @@ public class ImapSearchParameter {
    // so that NOT applies to the whole subtree.
    if (children[0].Type == ImapSearchParameterType.Leaf && children[0].values.Length == 1) {
     list.Add("NOT");
-    children[0].AppendTo(list, flag);
+    children[0].AppendTo(list, useHeaderSearch);
    } else {
     list.Add("NOT");
     list.Add(ImapToken.OpenParenthesis);
-    children[0].AppendTo(list, flag);
+    children[0].AppendTo(list, useHeaderSearch);
     list.Add(ImapToken.CloseParenthesis);
    }
    break;
   case ImapSearchParameterType.Leaf:
-   // When flag is set, address searches are sent as HEADER FROM value and similar forms. ToString
+   // When useHeaderSearch is set, address searches are sent as HEADER FROM value and similar forms. ToString
    // always passes false, so it shows the short form.
-   if (flag) {
+   if (useHeaderSearch) {
     string name = values[0] as string;
     switch (name) {
     case "FROM":
@@ -206,31 +206,31 @@ public class ImapSearchParameter {
  /// recursively. With 5 children the split is at 2 and gives OR (OR (c0) (c1)) (OR (c2) (OR (c3)
  /// (c4))). Each operand sits between ImapToken.OpenParenthesis and ImapToken.CloseParenthesis.
  /// </summary>
- private void AppendOr(IList list, bool flag, int start, int end) {
+ private void AppendOr(IList list, bool useHeaderSearch, int start, int end) {
   int count = end - start;
   if (count <= 0) {
    throw new Exception("Invalid use of method.");
   }
   if (count == 1) {
-   children[start].AppendTo(list, flag);
+   children[start].AppendTo(list, useHeaderSearch);
    return;
   }
   if (count == 2) {
    list.Add("OR");
    list.Add(ImapToken.OpenParenthesis);
-   children[start].AppendTo(list, flag);
+   children[start].AppendTo(list, useHeaderSearch);
    list.Add(ImapToken.CloseParenthesis);
    list.Add(ImapToken.OpenParenthesis);
-   children[start + 1].AppendTo(list, flag);
+   children[start + 1].AppendTo(list, useHeaderSearch);
    list.Add(ImapToken.CloseParenthesis);
   } else {
    int index = (start + end) / 2;
    list.Add("OR");
    list.Add(ImapToken.OpenParenthesis);
-   this.AppendOr(list, flag, start, index);
+   this.AppendOr(list, useHeaderSearch, start, index);
    list.Add(ImapToken.CloseParenthesis);
    list.Add(ImapToken.OpenParenthesis);
-   this.AppendOr(list, flag, index, end);
+   this.AppendOr(list, useHeaderSearch, index, end);
    list.Add(ImapToken.CloseParenthesis);
   }
  }
