@@ -130,9 +130,9 @@ namespace AlsaVia.Net {
                 }
                 result = false;
                 // The deadline rests on Environment.TickCount, which wraps after about 24.9 days
-                // of uptime. Near the wrap, num can come out negative, and then the loops below
+                // of uptime. Near the wrap, deadline can come out negative, and then the loops below
                 // end at once.
-                int num = Environment.TickCount + duration;
+                int deadline = Environment.TickCount + duration;
                 // Polling with NOOP is used unless IDLE is present in both capability masks,
                 // serverExtensions and enabledExtensions.
                 if ((serverExtensions & enabledExtensions & ImapExtensions.Idle) == 0x0) {
@@ -140,25 +140,25 @@ namespace AlsaVia.Net {
                         ExecuteCommand("NOOP", new object[0x0]);
                         result |= notifications.Count > 0x0;
                         RaiseNotifications();
-                        bool flag = false;
+                        bool lockTaken = false;
                         try {
-                            Monitor.Enter(syncRoot, ref flag);
+                            Monitor.Enter(syncRoot, ref lockTaken);
                             // The flag is read under the syncRoot lock so another thread can end
                             // the wait early. Breaking here skips the final NOOP below.
                             if (isAborting) {
                                 break;
                             }
                         } finally {
-                            if (flag) {
+                            if (lockTaken) {
                                 Monitor.Exit(syncRoot);
                             }
                         }
                         // Each sleep is capped at 5000 ms (0x1388) and never goes below zero. This
                         // keeps the flag checks at least five seconds apart. For example, 12000 ms
                         // left gives sleeps of 5000, 5000 and 2000.
-                        int num2 = Math.Max(0x0, Math.Min(0x1388, num - Environment.TickCount));
-                        Thread.Sleep(num2);
-                    } while (Environment.TickCount < num);
+                        int sleepTime = Math.Max(0x0, Math.Min(0x1388, deadline - Environment.TickCount));
+                        Thread.Sleep(sleepTime);
+                    } while (Environment.TickCount < deadline);
                     // One last NOOP after the deadline catches updates that arrived during the
                     // final sleep, unless the loop was cut short.
                     if (!isAborting) {
@@ -182,10 +182,10 @@ namespace AlsaVia.Net {
                     ProcessResponse(text, imapResponse);
                     result |= (notifications.Count > 0x0);
                     RaiseNotifications();
-                    while (Environment.TickCount < num) {
-                        bool flag2 = false;
+                    while (Environment.TickCount < deadline) {
+                        bool lockTaken = false;
                         try {
-                            Monitor.Enter(syncRoot, ref flag2);
+                            Monitor.Enter(syncRoot, ref lockTaken);
                             if (isAborting) {
                                 // abortTimedOut records that the wait was cut short. The finally block
                                 // always clears it.
@@ -193,7 +193,7 @@ namespace AlsaVia.Net {
                                 break;
                             }
                         } finally {
-                            if (flag2) {
+                            if (lockTaken) {
                                 Monitor.Exit(syncRoot);
                             }
                         }
@@ -303,8 +303,8 @@ namespace AlsaVia.Net {
                     // data is ignored.
                     if (imapResponseLine.Code == text) {
                         ResponseList parsed = ResponseList.Parse(imapResponseLine.Parameters, imapResponse, encoding);
-                        ImapFolder imapFolder2 = ImapFolder.FromListResponse(parsed, text);
-                        imapFolderCollection.FastInternalAdd(imapFolder2);
+                        ImapFolder listedFolder = ImapFolder.FromListResponse(parsed, text);
+                        imapFolderCollection.FastInternalAdd(listedFolder);
                     }
                 }
                 return imapFolderCollection;
@@ -368,11 +368,11 @@ namespace AlsaVia.Net {
                 string arg = BuildCommand(text, new object[] {
                     encodedFolder
                 });
-                ImapResponse imapResponse2 = ReadResponse(text, ExpungeMode.Never, arg, false);
-                if (imapResponse2.Code == ImapResponseCode.Ok) {
+                ImapResponse selectResponse = ReadResponse(text, ExpungeMode.Never, arg, false);
+                if (selectResponse.Code == ImapResponseCode.Ok) {
                     // The server can force read-only access with a READ-ONLY code even when SELECT
                     // was asked for.
-                    readOnly |= (imapResponse2.FindLine("OK", "READ-ONLY") != null);
+                    readOnly |= (selectResponse.FindLine("OK", "READ-ONLY") != null);
                     currentFolder = new ImapFolder(folder, readOnly, true);
                     if (statusLine != null && statusLine.Parameters != null) {
                         ResponseList parsed = ResponseList.Parse(statusLine.Parameters, imapResponse, encoding);
@@ -381,7 +381,7 @@ namespace AlsaVia.Net {
                 }
                 // The response is handled after the folder state is set, so a failure reply raises
                 // here with currentFolder still null.
-                ProcessResponse(text, imapResponse2);
+                ProcessResponse(text, selectResponse);
             } catch (Exception e) {
                 HandleException(e);
                 throw;
@@ -570,7 +570,7 @@ namespace AlsaVia.Net {
                 }
                 // The folder's validity ID is stored as a uint and kept with each fetched set so
                 // that UIDs can be tied to it.
-                uint num = (uint)currentFolder.ValidityId;
+                uint validityId = (uint)currentFolder.ValidityId;
                 string text;
                 // If offset is zero or less and either value is negative, the partial fetch is
                 // turned off. Otherwise the range is "offset.length". A negative length means up
@@ -587,7 +587,7 @@ namespace AlsaVia.Net {
                     }
                 }
                 ImapMessageCollection imapMessageCollection = new ImapMessageCollection();
-                FetchIntoCollection(imapMessageCollection, messageSet, fields, num, fetchOption, text, partOffset);
+                FetchIntoCollection(imapMessageCollection, messageSet, fields, validityId, fetchOption, text, partOffset);
                 FetchBodyParts(imapMessageCollection, fields);
                 result = imapMessageCollection;
             } catch (Exception e) {
@@ -629,26 +629,26 @@ namespace AlsaVia.Net {
                     if (currentFolder == null) {
                         throw new InvalidOperationException("No folder is selected.");
                     }
-                    uint num = (uint)currentFolder.ValidityId;
-                    bool flag = true;
-                    bool flag2 = true;
+                    uint validityId = (uint)currentFolder.ValidityId;
+                    bool isAscii = true;
+                    bool noParameters = true;
                     for (int i = 0x0; i < parameters.Length; i++) {
                         if (parameters[i] != null) {
-                            flag2 = false;
-                            // flag stays true only while every criterion fits without a charset.
+                            noParameters = false;
+                            // isAscii stays true only while every criterion fits without a charset.
                             // Once one needs the current encoding, the CHARSET clause is added.
-                            if (!parameters[i].IsEncodable(encoding, ref flag)) {
+                            if (!parameters[i].IsEncodable(encoding, ref isAscii)) {
                                 throw new ArgumentException("The specified criteria contains characters that cannot be encoded using the current encoding.", "parameters");
                             }
                         }
                     }
                     // If every parameter is null, the result is an empty collection and no SEARCH
                     // is sent.
-                    if (flag2) {
+                    if (noParameters) {
                         result = new ImapMessageCollection();
                     } else {
                         ArrayList arrayList = new ArrayList();
-                        if (!flag) {
+                        if (!isAscii) {
                             arrayList.Add("CHARSET");
                             arrayList.Add(encoding.WebName.ToUpper(CultureInfo.InvariantCulture));
                         }
@@ -658,14 +658,14 @@ namespace AlsaVia.Net {
                             if (messageSet.Kind == CommandPriority.High) {
                                 arrayList.Add("UID");
                             }
-                            arrayList.Add(messageSet.BuildString(num));
+                            arrayList.Add(messageSet.BuildString(validityId));
                         }
                         // Criteria are written a little differently when the greeting says the
                         // server is Microsoft Exchange. serverGreeting must not be null here.
-                        bool flag3 = serverGreeting.IndexOf("The Microsoft Exchange") >= 0x0;
+                        bool isExchange = serverGreeting.IndexOf("The Microsoft Exchange") >= 0x0;
                         for (int j = 0x0; j < parameters.Length; j++) {
                             if (parameters[j] != null) {
-                                parameters[j].AppendTo(arrayList, flag3);
+                                parameters[j].AppendTo(arrayList, isExchange);
                             }
                         }
                         ImapResponse imapResponse;
@@ -675,18 +675,18 @@ namespace AlsaVia.Net {
                             imapResponse = ExecuteCommand("SEARCH", arrayList.ToArray());
                         }
                         ImapMessageCollection imapMessageCollection = new ImapMessageCollection();
-                        ArrayList arrayList2 = new ArrayList();
-                        ImapMessageSet imapMessageSet = new ImapMessageSet(setType, num);
+                        ArrayList subsets = new ArrayList();
+                        ImapMessageSet imapMessageSet = new ImapMessageSet(setType, validityId);
                         foreach (ImapResponseLine imapResponseLine in imapResponse.GetLines()) {
                             if (imapResponseLine.Code == "SEARCH") {
                                 string[] array = imapResponseLine.Parameters.Split(' ');
                                 for (int k = 0x0; k < array.Length; k++) {
-                                    string text2 = array[k];
-                                    if (text2.Length != 0x0) {
-                                        uint num2 = ImapHelpers.ParseUInt(ResponseList.ToText(text2, System.Text.Encoding.ASCII), 0x0);
+                                    string item = array[k];
+                                    if (item.Length != 0x0) {
+                                        uint id = ImapHelpers.ParseUInt(ResponseList.ToText(item, System.Text.Encoding.ASCII), 0x0);
                                         // A zero or unparsable ID is treated as a parse error,
                                         // since message numbers and UIDs start at 1.
-                                        if (num2 == 0x0) {
+                                        if (id == 0x0) {
                                             throw new ImapException("Unable to parse server response.", ImapExceptionStatus.ParsingError);
                                         }
                                         ImapMessageInfo messageInfo;
@@ -694,27 +694,27 @@ namespace AlsaVia.Net {
                                         case ImapListFields.SequenceNumber:
                                             // Sequence numbers above int.MaxValue cannot fit
                                             // ImapMessageInfo, so they are rejected.
-                                            if (num2 > int.MaxValue) {
+                                            if (id > int.MaxValue) {
                                                 throw new ImapException("Unable to parse server response.", ImapExceptionStatus.ParsingError);
                                             }
-                                            messageInfo = new ImapMessageInfo((int)num2, fields);
+                                            messageInfo = new ImapMessageInfo((int)id, fields);
                                             imapMessageCollection.Add(messageInfo);
                                             break;
                                         case ImapListFields.UniqueId:
                                             messageInfo = new ImapMessageInfo(0x0, fields);
-                                            messageInfo.SetField("UID", ImapMessageSet.ComposeUniqueId(num, num2), true);
+                                            messageInfo.SetField("UID", ImapMessageSet.ComposeUniqueId(validityId, id), true);
                                             imapMessageCollection.Add(messageInfo);
                                             break;
                                         default:
-                                            imapMessageSet.AddId(num2);
+                                            imapMessageSet.AddId(id);
                                             // For other field sets, matches are grouped into sets
                                             // of at most 65 IDs (0x40 plus the one just added).
                                             // Each group is fetched separately to keep command
                                             // lines short.
                                             if (imapMessageSet.RangeCount > 0x40) {
                                                 imapMessageSet.Normalize();
-                                                arrayList2.Add(imapMessageSet);
-                                                imapMessageSet = new ImapMessageSet(setType, num);
+                                                subsets.Add(imapMessageSet);
+                                                imapMessageSet = new ImapMessageSet(setType, validityId);
                                             }
                                             break;
                                         }
@@ -726,7 +726,7 @@ namespace AlsaVia.Net {
                         // would be lost.
                         if (imapMessageSet.RangeCount > 0x0) {
                             imapMessageSet.Normalize();
-                            arrayList2.Add(imapMessageSet);
+                            subsets.Add(imapMessageSet);
                             imapMessageSet = null;
                         }
                         // Requests for only numbers or only UIDs are answered from SEARCH alone.
@@ -738,8 +738,8 @@ namespace AlsaVia.Net {
                             result = imapMessageCollection;
                             break;
                         default:
-                            foreach (ImapMessageSet subset in arrayList2) {
-                                FetchIntoCollection(imapMessageCollection, subset, (int)fields, num, true, null, -0x1L);
+                            foreach (ImapMessageSet subset in subsets) {
+                                FetchIntoCollection(imapMessageCollection, subset, (int)fields, validityId, true, null, -0x1L);
                             }
                             FetchBodyParts(imapMessageCollection, (int)fields);
                             imapMessageCollection.__Remove(fields);
@@ -794,8 +794,8 @@ namespace AlsaVia.Net {
                     break;
                 }
                 StringBuilder flagList = ImapHelpers.FormatFlagsWithKeywords(flags, keywords);
-                uint num = (uint)currentFolder.ValidityId;
-                StringBuilder setText = messageSet.BuildString(num);
+                uint validityId = (uint)currentFolder.ValidityId;
+                StringBuilder setText = messageSet.BuildString(validityId);
                 if (messageSet.Kind == CommandPriority.High) {
                     ExecuteCommand("UID STORE", new object[] {
                         setText,
@@ -843,8 +843,8 @@ namespace AlsaVia.Net {
                 if (currentFolder == null) {
                     throw new InvalidOperationException("No folder is selected.");
                 }
-                uint num = (uint)currentFolder.ValidityId;
-                StringBuilder setText = messageSet.BuildString(num);
+                uint sourceValidityId = (uint)currentFolder.ValidityId;
+                StringBuilder setText = messageSet.BuildString(sourceValidityId);
                 ImapResponse imapResponse;
                 if (messageSet.Kind == CommandPriority.High) {
                     imapResponse = ExecuteCommand("UID COPY", new object[] {
@@ -880,7 +880,7 @@ namespace AlsaVia.Net {
                     string targetIds = parsed.GetText(0x2);
                     uint[] sourceUids = ImapHelpers.ParseUidSet(sourceIds);
                     uint[] targetUids = ImapHelpers.ParseUidSet(targetIds);
-                    result = new ImapCopyResult(num, targetValidityId, sourceUids, targetUids);
+                    result = new ImapCopyResult(sourceValidityId, targetValidityId, sourceUids, targetUids);
                 }
             } catch (Exception e) {
                 HandleException(e);
