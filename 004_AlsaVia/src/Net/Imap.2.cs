@@ -81,25 +81,25 @@ namespace AlsaVia.Net
 
                             String value = line.Parameters;
 
-                            var r2 = ResponseList.Parse(value, response, Encoding);
+                            var parsed = ResponseList.Parse(value, response, Encoding);
 
                             // Only a single parenthesised flag list is accepted. Any other shape
                             // is ignored and the folder flags are left unchanged.
-                            if (r2.Count != 1)
+                            if (parsed.Count != 1)
                             {
                                 break;
                             }
 
-                            var r3 = r2.GetRaw(0) as ResponseList;
+                            var flagList = parsed.GetRaw(0) as ResponseList;
 
-                            if (r3 == null)
+                            if (flagList == null)
                             {
                                 break;
                             }
 
                             // \Recent is server-managed and cannot be set, so it is removed from
                             // the folder's flag sets.
-                            ImapMessageFlags flags = ImapHelpers.ParseMessageFlags(r3) & ~ImapMessageFlags.Recent;
+                            ImapMessageFlags flags = ImapHelpers.ParseMessageFlags(flagList) & ~ImapMessageFlags.Recent;
 
                             currentFolder.ParseFlags(code, flags);
                         }
@@ -367,15 +367,15 @@ namespace AlsaVia.Net
                     {
                         // A null result means the string cannot be sent quoted, so it is sent as a
                         // literal.
-                        var o2 = ImapHelpers.QuoteIfNeeded(v);
-                        if (o2 == null)
+                        var quoted = ImapHelpers.QuoteIfNeeded(v);
+                        if (quoted == null)
                         {
                             literal = new MemoryStream(Encoding.GetBytes(v), false);
                             v = null;
                         }
                         else
                         {
-                            v = o2;
+                            v = quoted;
                         }
                     }
                 }
@@ -637,8 +637,8 @@ namespace AlsaVia.Net
 
                 // The first '}' after the '{' must be the last character, or the line does not end
                 // in a well-formed "{n}" literal marker.
-                Int32 num3 = value.IndexOf('}', i + 1);
-                if (num3 != value.Length - 1)
+                Int32 closeBrace = value.IndexOf('}', i + 1);
+                if (closeBrace != value.Length - 1)
                 {
                     throw new ImapException("Server response contains invalid literal.", ImapExceptionStatus.ServerProtocolViolation);
                 }
