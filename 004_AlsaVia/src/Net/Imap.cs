@@ -78,29 +78,29 @@ namespace AlsaVia.Net
 		{
 			add
 			{
-				ImapResponseReadEventHandler imapResponseReadEventHandler = this.responseReadHandler;
-				ImapResponseReadEventHandler imapResponseReadEventHandler2;
+				ImapResponseReadEventHandler current = this.responseReadHandler;
+				ImapResponseReadEventHandler expected;
 				do
 				{
-					imapResponseReadEventHandler2 = imapResponseReadEventHandler;
+					expected = current;
 					// Lock-free subscription: the swap is retried whenever another thread changed
 					// the handler between the read and the CompareExchange.
-					ImapResponseReadEventHandler imapResponseReadEventHandler3 = (ImapResponseReadEventHandler)Delegate.Combine(imapResponseReadEventHandler2, value);
-					imapResponseReadEventHandler = Interlocked.CompareExchange<ImapResponseReadEventHandler>(ref this.responseReadHandler, imapResponseReadEventHandler3, imapResponseReadEventHandler2);
+					ImapResponseReadEventHandler updated = (ImapResponseReadEventHandler)Delegate.Combine(expected, value);
+					current = Interlocked.CompareExchange<ImapResponseReadEventHandler>(ref this.responseReadHandler, updated, expected);
 				}
-				while (imapResponseReadEventHandler != imapResponseReadEventHandler2);
+				while (current != expected);
 			}
 			remove
 			{
-				ImapResponseReadEventHandler imapResponseReadEventHandler = this.responseReadHandler;
-				ImapResponseReadEventHandler imapResponseReadEventHandler2;
+				ImapResponseReadEventHandler current = this.responseReadHandler;
+				ImapResponseReadEventHandler expected;
 				do
 				{
-					imapResponseReadEventHandler2 = imapResponseReadEventHandler;
-					ImapResponseReadEventHandler imapResponseReadEventHandler3 = (ImapResponseReadEventHandler)Delegate.Remove(imapResponseReadEventHandler2, value);
-					imapResponseReadEventHandler = Interlocked.CompareExchange<ImapResponseReadEventHandler>(ref this.responseReadHandler, imapResponseReadEventHandler3, imapResponseReadEventHandler2);
+					expected = current;
+					ImapResponseReadEventHandler updated = (ImapResponseReadEventHandler)Delegate.Remove(expected, value);
+					current = Interlocked.CompareExchange<ImapResponseReadEventHandler>(ref this.responseReadHandler, updated, expected);
 				}
-				while (imapResponseReadEventHandler != imapResponseReadEventHandler2);
+				while (current != expected);
 			}
 		}
 
@@ -108,27 +108,27 @@ namespace AlsaVia.Net
 		{
 			add
 			{
-				ImapCommandSentEventHandler imapCommandSentEventHandler = this.commandSentHandler;
-				ImapCommandSentEventHandler imapCommandSentEventHandler2;
+				ImapCommandSentEventHandler current = this.commandSentHandler;
+				ImapCommandSentEventHandler expected;
 				do
 				{
-					imapCommandSentEventHandler2 = imapCommandSentEventHandler;
-					ImapCommandSentEventHandler imapCommandSentEventHandler3 = (ImapCommandSentEventHandler)Delegate.Combine(imapCommandSentEventHandler2, value);
-					imapCommandSentEventHandler = Interlocked.CompareExchange<ImapCommandSentEventHandler>(ref this.commandSentHandler, imapCommandSentEventHandler3, imapCommandSentEventHandler2);
+					expected = current;
+					ImapCommandSentEventHandler updated = (ImapCommandSentEventHandler)Delegate.Combine(expected, value);
+					current = Interlocked.CompareExchange<ImapCommandSentEventHandler>(ref this.commandSentHandler, updated, expected);
 				}
-				while (imapCommandSentEventHandler != imapCommandSentEventHandler2);
+				while (current != expected);
 			}
 			remove
 			{
-				ImapCommandSentEventHandler imapCommandSentEventHandler = this.commandSentHandler;
-				ImapCommandSentEventHandler imapCommandSentEventHandler2;
+				ImapCommandSentEventHandler current = this.commandSentHandler;
+				ImapCommandSentEventHandler expected;
 				do
 				{
-					imapCommandSentEventHandler2 = imapCommandSentEventHandler;
-					ImapCommandSentEventHandler imapCommandSentEventHandler3 = (ImapCommandSentEventHandler)Delegate.Remove(imapCommandSentEventHandler2, value);
-					imapCommandSentEventHandler = Interlocked.CompareExchange<ImapCommandSentEventHandler>(ref this.commandSentHandler, imapCommandSentEventHandler3, imapCommandSentEventHandler2);
+					expected = current;
+					ImapCommandSentEventHandler updated = (ImapCommandSentEventHandler)Delegate.Remove(expected, value);
+					current = Interlocked.CompareExchange<ImapCommandSentEventHandler>(ref this.commandSentHandler, updated, expected);
 				}
-				while (imapCommandSentEventHandler != imapCommandSentEventHandler2);
+				while (current != expected);
 			}
 		}
 
@@ -136,27 +136,27 @@ namespace AlsaVia.Net
 		{
 			add
 			{
-				ImapStateChangedEventHandler imapStateChangedEventHandler = this.stateChangedHandler;
-				ImapStateChangedEventHandler imapStateChangedEventHandler2;
+				ImapStateChangedEventHandler current = this.stateChangedHandler;
+				ImapStateChangedEventHandler expected;
 				do
 				{
-					imapStateChangedEventHandler2 = imapStateChangedEventHandler;
-					ImapStateChangedEventHandler imapStateChangedEventHandler3 = (ImapStateChangedEventHandler)Delegate.Combine(imapStateChangedEventHandler2, value);
-					imapStateChangedEventHandler = Interlocked.CompareExchange<ImapStateChangedEventHandler>(ref this.stateChangedHandler, imapStateChangedEventHandler3, imapStateChangedEventHandler2);
+					expected = current;
+					ImapStateChangedEventHandler updated = (ImapStateChangedEventHandler)Delegate.Combine(expected, value);
+					current = Interlocked.CompareExchange<ImapStateChangedEventHandler>(ref this.stateChangedHandler, updated, expected);
 				}
-				while (imapStateChangedEventHandler != imapStateChangedEventHandler2);
+				while (current != expected);
 			}
 			remove
 			{
-				ImapStateChangedEventHandler imapStateChangedEventHandler = this.stateChangedHandler;
-				ImapStateChangedEventHandler imapStateChangedEventHandler2;
+				ImapStateChangedEventHandler current = this.stateChangedHandler;
+				ImapStateChangedEventHandler expected;
 				do
 				{
-					imapStateChangedEventHandler2 = imapStateChangedEventHandler;
-					ImapStateChangedEventHandler imapStateChangedEventHandler3 = (ImapStateChangedEventHandler)Delegate.Remove(imapStateChangedEventHandler2, value);
-					imapStateChangedEventHandler = Interlocked.CompareExchange<ImapStateChangedEventHandler>(ref this.stateChangedHandler, imapStateChangedEventHandler3, imapStateChangedEventHandler2);
+					expected = current;
+					ImapStateChangedEventHandler updated = (ImapStateChangedEventHandler)Delegate.Remove(expected, value);
+					current = Interlocked.CompareExchange<ImapStateChangedEventHandler>(ref this.stateChangedHandler, updated, expected);
 				}
-				while (imapStateChangedEventHandler != imapStateChangedEventHandler2);
+				while (current != expected);
 			}
 		}
 
@@ -164,27 +164,27 @@ namespace AlsaVia.Net
 		{
 			add
 			{
-				ImapTransferProgressEventHandler imapTransferProgressEventHandler = this.transferProgressHandler;
-				ImapTransferProgressEventHandler imapTransferProgressEventHandler2;
+				ImapTransferProgressEventHandler current = this.transferProgressHandler;
+				ImapTransferProgressEventHandler expected;
 				do
 				{
-					imapTransferProgressEventHandler2 = imapTransferProgressEventHandler;
-					ImapTransferProgressEventHandler imapTransferProgressEventHandler3 = (ImapTransferProgressEventHandler)Delegate.Combine(imapTransferProgressEventHandler2, value);
-					imapTransferProgressEventHandler = Interlocked.CompareExchange<ImapTransferProgressEventHandler>(ref this.transferProgressHandler, imapTransferProgressEventHandler3, imapTransferProgressEventHandler2);
+					expected = current;
+					ImapTransferProgressEventHandler updated = (ImapTransferProgressEventHandler)Delegate.Combine(expected, value);
+					current = Interlocked.CompareExchange<ImapTransferProgressEventHandler>(ref this.transferProgressHandler, updated, expected);
 				}
-				while (imapTransferProgressEventHandler != imapTransferProgressEventHandler2);
+				while (current != expected);
 			}
 			remove
 			{
-				ImapTransferProgressEventHandler imapTransferProgressEventHandler = this.transferProgressHandler;
-				ImapTransferProgressEventHandler imapTransferProgressEventHandler2;
+				ImapTransferProgressEventHandler current = this.transferProgressHandler;
+				ImapTransferProgressEventHandler expected;
 				do
 				{
-					imapTransferProgressEventHandler2 = imapTransferProgressEventHandler;
-					ImapTransferProgressEventHandler imapTransferProgressEventHandler3 = (ImapTransferProgressEventHandler)Delegate.Remove(imapTransferProgressEventHandler2, value);
-					imapTransferProgressEventHandler = Interlocked.CompareExchange<ImapTransferProgressEventHandler>(ref this.transferProgressHandler, imapTransferProgressEventHandler3, imapTransferProgressEventHandler2);
+					expected = current;
+					ImapTransferProgressEventHandler updated = (ImapTransferProgressEventHandler)Delegate.Remove(expected, value);
+					current = Interlocked.CompareExchange<ImapTransferProgressEventHandler>(ref this.transferProgressHandler, updated, expected);
 				}
-				while (imapTransferProgressEventHandler != imapTransferProgressEventHandler2);
+				while (current != expected);
 			}
 		}
 
@@ -192,27 +192,27 @@ namespace AlsaVia.Net
 		{
 			add
 			{
-				ImapNotificationEventHandler imapNotificationEventHandler = this.notificationHandler;
-				ImapNotificationEventHandler imapNotificationEventHandler2;
+				ImapNotificationEventHandler current = this.notificationHandler;
+				ImapNotificationEventHandler expected;
 				do
 				{
-					imapNotificationEventHandler2 = imapNotificationEventHandler;
-					ImapNotificationEventHandler imapNotificationEventHandler3 = (ImapNotificationEventHandler)Delegate.Combine(imapNotificationEventHandler2, value);
-					imapNotificationEventHandler = Interlocked.CompareExchange<ImapNotificationEventHandler>(ref this.notificationHandler, imapNotificationEventHandler3, imapNotificationEventHandler2);
+					expected = current;
+					ImapNotificationEventHandler updated = (ImapNotificationEventHandler)Delegate.Combine(expected, value);
+					current = Interlocked.CompareExchange<ImapNotificationEventHandler>(ref this.notificationHandler, updated, expected);
 				}
-				while (imapNotificationEventHandler != imapNotificationEventHandler2);
+				while (current != expected);
 			}
 			remove
 			{
-				ImapNotificationEventHandler imapNotificationEventHandler = this.notificationHandler;
-				ImapNotificationEventHandler imapNotificationEventHandler2;
+				ImapNotificationEventHandler current = this.notificationHandler;
+				ImapNotificationEventHandler expected;
 				do
 				{
-					imapNotificationEventHandler2 = imapNotificationEventHandler;
-					ImapNotificationEventHandler imapNotificationEventHandler3 = (ImapNotificationEventHandler)Delegate.Remove(imapNotificationEventHandler2, value);
-					imapNotificationEventHandler = Interlocked.CompareExchange<ImapNotificationEventHandler>(ref this.notificationHandler, imapNotificationEventHandler3, imapNotificationEventHandler2);
+					expected = current;
+					ImapNotificationEventHandler updated = (ImapNotificationEventHandler)Delegate.Remove(expected, value);
+					current = Interlocked.CompareExchange<ImapNotificationEventHandler>(ref this.notificationHandler, updated, expected);
 				}
-				while (imapNotificationEventHandler != imapNotificationEventHandler2);
+				while (current != expected);
 			}
 		}
 
@@ -220,27 +220,27 @@ namespace AlsaVia.Net
 		{
 			add
 			{
-				EventHandler<SslCertificateValidationEventArgs> eventHandler = this.validatingCertificateHandler;
-				EventHandler<SslCertificateValidationEventArgs> eventHandler2;
+				EventHandler<SslCertificateValidationEventArgs> current = this.validatingCertificateHandler;
+				EventHandler<SslCertificateValidationEventArgs> expected;
 				do
 				{
-					eventHandler2 = eventHandler;
-					EventHandler<SslCertificateValidationEventArgs> eventHandler3 = (EventHandler<SslCertificateValidationEventArgs>)Delegate.Combine(eventHandler2, value);
-					eventHandler = Interlocked.CompareExchange<EventHandler<SslCertificateValidationEventArgs>>(ref this.validatingCertificateHandler, eventHandler3, eventHandler2);
+					expected = current;
+					EventHandler<SslCertificateValidationEventArgs> updated = (EventHandler<SslCertificateValidationEventArgs>)Delegate.Combine(expected, value);
+					current = Interlocked.CompareExchange<EventHandler<SslCertificateValidationEventArgs>>(ref this.validatingCertificateHandler, updated, expected);
 				}
-				while (eventHandler != eventHandler2);
+				while (current != expected);
 			}
 			remove
 			{
-				EventHandler<SslCertificateValidationEventArgs> eventHandler = this.validatingCertificateHandler;
-				EventHandler<SslCertificateValidationEventArgs> eventHandler2;
+				EventHandler<SslCertificateValidationEventArgs> current = this.validatingCertificateHandler;
+				EventHandler<SslCertificateValidationEventArgs> expected;
 				do
 				{
-					eventHandler2 = eventHandler;
-					EventHandler<SslCertificateValidationEventArgs> eventHandler3 = (EventHandler<SslCertificateValidationEventArgs>)Delegate.Remove(eventHandler2, value);
-					eventHandler = Interlocked.CompareExchange<EventHandler<SslCertificateValidationEventArgs>>(ref this.validatingCertificateHandler, eventHandler3, eventHandler2);
+					expected = current;
+					EventHandler<SslCertificateValidationEventArgs> updated = (EventHandler<SslCertificateValidationEventArgs>)Delegate.Remove(expected, value);
+					current = Interlocked.CompareExchange<EventHandler<SslCertificateValidationEventArgs>>(ref this.validatingCertificateHandler, updated, expected);
 				}
-				while (eventHandler != eventHandler2);
+				while (current != expected);
 			}
 		}
 
@@ -472,13 +472,13 @@ namespace AlsaVia.Net
 			}
 			set
 			{
-				bool flag = false;
+				bool lockTaken = false;
 				Imap obj = this;
 				try
 				{
 					// The TLS debug members lock on the instance, not on syncRoot. Changes are
 					// pushed to a live connection right away.
-					Monitor.Enter(obj, ref flag);
+					Monitor.Enter(obj, ref lockTaken);
 					this.tlsDebugLevel = value;
 					if (this.connection != null)
 					{
@@ -487,7 +487,7 @@ namespace AlsaVia.Net
 				}
 				finally
 				{
-					if (flag)
+					if (lockTaken)
 					{
 						Monitor.Exit(obj);
 					}
@@ -500,11 +500,11 @@ namespace AlsaVia.Net
 		{
 			add
 			{
-				bool flag = false;
+				bool lockTaken = false;
 				Imap obj = this;
 				try
 				{
-					Monitor.Enter(obj, ref flag);
+					Monitor.Enter(obj, ref lockTaken);
 					this.tlsDebugHandler = (TlsDebugEventHandler)Delegate.Combine(this.tlsDebugHandler, value);
 					if (this.connection != null)
 					{
@@ -513,7 +513,7 @@ namespace AlsaVia.Net
 				}
 				finally
 				{
-					if (flag)
+					if (lockTaken)
 					{
 						Monitor.Exit(obj);
 					}
@@ -521,11 +521,11 @@ namespace AlsaVia.Net
 			}
 			remove
 			{
-				bool flag = false;
+				bool lockTaken = false;
 				Imap obj = this;
 				try
 				{
-					Monitor.Enter(obj, ref flag);
+					Monitor.Enter(obj, ref lockTaken);
 					this.tlsDebugHandler = (TlsDebugEventHandler)Delegate.Remove(this.tlsDebugHandler, value);
 					if (this.connection != null)
 					{
@@ -534,7 +534,7 @@ namespace AlsaVia.Net
 				}
 				finally
 				{
-					if (flag)
+					if (lockTaken)
 					{
 						Monitor.Exit(obj);
 					}
@@ -554,11 +554,11 @@ namespace AlsaVia.Net
 
 		private void LockOperation()
 		{
-			bool flag = false;
+			bool lockTaken = false;
 			object obj = this.syncRoot;
 			try
 			{
-				Monitor.Enter(obj, ref flag);
+				Monitor.Enter(obj, ref lockTaken);
 				// During an asynchronous operation, isBusy is already set by BeginOperationCore.
 				// Only the thread running that operation may enter again; any other thread gets
 				// Pending.
@@ -590,7 +590,7 @@ namespace AlsaVia.Net
 			}
 			finally
 			{
-				if (flag)
+				if (lockTaken)
 				{
 					Monitor.Exit(obj);
 				}
@@ -602,11 +602,11 @@ namespace AlsaVia.Net
 			// Queued notifications are raised before the busy flag is cleared, so handlers run
 			// while no other operation can start.
 			this.RaiseNotifications();
-			bool flag = false;
+			bool lockTaken = false;
 			object obj = this.syncRoot;
 			try
 			{
-				Monitor.Enter(obj, ref flag);
+				Monitor.Enter(obj, ref lockTaken);
 				// An asynchronous operation keeps its busy state here. EndOperationCore clears it.
 				if (this.asyncResult == null)
 				{
@@ -623,7 +623,7 @@ namespace AlsaVia.Net
 			}
 			finally
 			{
-				if (flag)
+				if (lockTaken)
 				{
 					Monitor.Exit(obj);
 				}
@@ -638,16 +638,16 @@ namespace AlsaVia.Net
 			{
 				return;
 			}
-			bool flag = false;
+			bool lockTaken = false;
 			object obj = this.syncRoot;
 			try
 			{
-				Monitor.Enter(obj, ref flag);
+				Monitor.Enter(obj, ref lockTaken);
 				this.transferState = newState;
 			}
 			finally
 			{
-				if (flag)
+				if (lockTaken)
 				{
 					Monitor.Exit(obj);
 				}
@@ -716,11 +716,11 @@ namespace AlsaVia.Net
 
 		protected virtual void Dispose(bool disposing)
 		{
-			bool flag = false;
+			bool lockTaken = false;
 			object obj = this.syncRoot;
 			try
 			{
-				Monitor.Enter(obj, ref flag);
+				Monitor.Enter(obj, ref lockTaken);
 				if (this.state != ImapState.Disposed)
 				{
 					ImapState imapState = this.state;
@@ -737,7 +737,7 @@ namespace AlsaVia.Net
 			}
 			finally
 			{
-				if (flag)
+				if (lockTaken)
 				{
 					Monitor.Exit(obj);
 				}
@@ -772,11 +772,11 @@ namespace AlsaVia.Net
 
 		private void ResetState()
 		{
-			bool flag = false;
+			bool lockTaken = false;
 			object obj = this.syncRoot;
 			try
 			{
-				Monitor.Enter(obj, ref flag);
+				Monitor.Enter(obj, ref lockTaken);
 				if (this.eventDispatcher != null)
 				{
 					this.eventDispatcher.Dispose();
@@ -814,7 +814,7 @@ namespace AlsaVia.Net
 			}
 			finally
 			{
-				if (flag)
+				if (lockTaken)
 				{
 					Monitor.Exit(obj);
 				}
@@ -957,11 +957,11 @@ namespace AlsaVia.Net
 			AsyncResult operation = AsyncResult.End(asyncResult, imap, methodName, commands);
 			if (imap != null)
 			{
-				bool flag = false;
+				bool lockTaken = false;
 				object obj = imap.syncRoot;
 				try
 				{
-					Monitor.Enter(obj, ref flag);
+					Monitor.Enter(obj, ref lockTaken);
 					if (imap.eventDispatcher != null)
 					{
 						imap.eventDispatcher.Dispose();
@@ -973,7 +973,7 @@ namespace AlsaVia.Net
 				}
 				finally
 				{
-					if (flag)
+					if (lockTaken)
 					{
 						Monitor.Exit(obj);
 					}
