@@ -89,9 +89,9 @@ namespace AlsaVia.Net
                 // compared in lower case.
                 if (flag == null || flag.Length < 2) continue;
 
-                string flag2 = flag.Substring(1);
-                string flag3 = flag2.ToLower(CultureInfo.InvariantCulture);
-                switch (flag3)
+                string name = flag.Substring(1);
+                string lowerName = name.ToLower(CultureInfo.InvariantCulture);
+                switch (lowerName)
                 {
                     case "hasnochildren":
                         folder.m_flags |= FolderFlags.HasNoChildren;
@@ -123,8 +123,8 @@ namespace AlsaVia.Net
                     case "spam":
                         // These flags keep their server spelling for Purpose. A flag appearing
                         // later overrides one that came earlier.
-                        folder.m_purpose = flag2;
-                        folder.m_purposeCmp = flag3;
+                        folder.m_purpose = name;
+                        folder.m_purposeCmp = lowerName;
                         break;
                     case "all":
                     case "flagged":
@@ -132,7 +132,7 @@ namespace AlsaVia.Net
                         // The standard special-use names clear Purpose, so the getter maps them to
                         // their alias spellings.
                         folder.m_purpose = null;
-                        folder.m_purposeCmp = flag3;
+                        folder.m_purposeCmp = lowerName;
                         break;
 
                 }
