@@ -105,9 +105,9 @@ namespace Buffering
 
 		public override void WriteByte(byte value)
 		{
-			if (this.writeOffset == 65536)
+			if (this.writeOffset == ChunkSize)
 			{
-				this.writeChunk = new byte[65536];
+				this.writeChunk = new byte[ChunkSize];
 				this.writeOffset = 0;
 				this.chunks.Enqueue(this.writeChunk);
 			}
@@ -120,46 +120,46 @@ namespace Buffering
 		{
 			while (count > 0)
 			{
-				int num = Math.Min(count, 65536 - this.writeOffset);
+				int copied = Math.Min(count, ChunkSize - this.writeOffset);
 				// Zero only when the current chunk is full; 70000 bytes written to an empty stream
 				// fill one chunk and put 4464 bytes in a second.
-				if (num == 0)
+				if (copied == 0)
 				{
-					this.writeChunk = new byte[65536];
+					this.writeChunk = new byte[ChunkSize];
 					this.writeOffset = 0;
 					this.chunks.Enqueue(this.writeChunk);
-					num = Math.Min(count, 65536);
+					copied = Math.Min(count, ChunkSize);
 				}
-				Array.Copy(buffer, offset, this.writeChunk, this.writeOffset, num);
-				offset += num;
-				count -= num;
-				this.writeOffset += num;
-				this.length += (long)num;
+				Array.Copy(buffer, offset, this.writeChunk, this.writeOffset, copied);
+				offset += copied;
+				count -= copied;
+				this.writeOffset += copied;
+				this.length += copied;
 			}
 		}
 
 		public override int Read(byte[] buffer, int offset, int count)
 		{
-			int num = 0;
+			int totalRead = 0;
 			// Requests beyond the unread length return fewer bytes; an empty stream returns 0.
 			while ((count = (int)Math.Min((long)count, this.length)) != 0)
 			{
-				if (this.readOffset == 65536)
+				if (this.readOffset == ChunkSize)
 				{
 					this.readChunk = this.chunks.Dequeue();
 					this.readOffset = 0;
 				}
 				// The reader may share the chunk the writer is filling; the length bound keeps it
 				// behind the written bytes.
-				int num2 = Math.Min(count, 65536 - this.readOffset);
-				Array.Copy(this.readChunk, this.readOffset, buffer, offset, num2);
-				this.readOffset += num2;
-				offset += num2;
-				count -= num2;
-				this.length -= (long)num2;
-				num += num2;
+				int chunkBytes = Math.Min(count, ChunkSize - this.readOffset);
+				Array.Copy(this.readChunk, this.readOffset, buffer, offset, chunkBytes);
+				this.readOffset += chunkBytes;
+				offset += chunkBytes;
+				count -= chunkBytes;
+				this.length -= chunkBytes;
+				totalRead += chunkBytes;
 			}
-			return num;
+			return totalRead;
 		}
 
 		/// <summary>
@@ -167,20 +167,20 @@ namespace Buffering
 		/// </summary>
 		public byte[] ReadAllBytes()
 		{
-			int num = 0;
-			int num2 = (int)this.length;
-			byte[] array = new byte[num2];
-			while (num2 > 0)
+			int offset = 0;
+			int remaining = (int)this.length;
+			byte[] result = new byte[remaining];
+			while (remaining > 0)
 			{
-				int num3 = this.Read(array, num, num2);
-				if (num3 == 0)
+				int read = this.Read(result, offset, remaining);
+				if (read == 0)
 				{
 					throw new InvalidOperationException("Corrupted queue stream.");
 				}
-				num += num3;
-				num2 -= num3;
+				offset += read;
+				remaining -= read;
 			}
-			return array;
+			return result;
 		}
 	}
 }
