@@ -230,10 +230,10 @@ namespace AlsaVia.Net
 
 		public int ReadIntoBuffer()
 		{
-			int num = ReceiveData(buffer, bufferedCount, buffer.Length - bufferedCount);
-			bufferedCount += num;
+			int received = ReceiveData(buffer, bufferedCount, buffer.Length - bufferedCount);
+			bufferedCount += received;
 
-			return num;
+			return received;
 		}
 
 		public string ReadLine(out int bytesRead)
@@ -241,14 +241,14 @@ namespace AlsaVia.Net
 			bytesRead = 0;
 
 			// Check buffer
-			int num = FindLineEnd(buffer, 0, bufferedCount);
-			while (num < 0)
+			int lineEnd = FindLineEnd(buffer, 0, bufferedCount);
+			while (lineEnd < 0)
 			{
 				bytesRead += ReadIntoBuffer();
 
 				// Check buffer again
-				num = FindLineEnd(buffer, 0, bufferedCount);
-				if (num >= 0)
+				lineEnd = FindLineEnd(buffer, 0, bufferedCount);
+				if (lineEnd >= 0)
 				{
 					break;
 				}
@@ -263,23 +263,23 @@ namespace AlsaVia.Net
 				}
 			}
 
-			string result = imap.Encoding.GetString(buffer, 0, num - 2);
-			bufferedCount -= num;
-			Array.Copy(buffer, num, buffer, 0, bufferedCount);
+			string result = imap.Encoding.GetString(buffer, 0, lineEnd - 2);
+			bufferedCount -= lineEnd;
+			Array.Copy(buffer, lineEnd, buffer, 0, bufferedCount);
 
 			return result;
 		}
 
 		public int ReadBytes(byte[] destination, int offset, int count)
 		{
-			int num = Math.Min(count, bufferedCount);
-			if (num > 0)
+			int copied = Math.Min(count, bufferedCount);
+			if (copied > 0)
 			{
-				Array.Copy(buffer, 0, destination, offset, num);
-				bufferedCount -= num;
-				Array.Copy(buffer, num, buffer, 0, bufferedCount);
+				Array.Copy(buffer, 0, destination, offset, copied);
+				bufferedCount -= copied;
+				Array.Copy(buffer, copied, buffer, 0, bufferedCount);
 
-				return num;
+				return copied;
 			}
 
 			// There is not anything in tempbuf
@@ -288,7 +288,7 @@ namespace AlsaVia.Net
 
 		private int ReceiveData(byte[] destination, int offset, int count)
 		{
-			int num;
+			int received;
 			while (true)
 			{
 				// Wait for data unless decompressed output is already available
@@ -304,16 +304,16 @@ namespace AlsaVia.Net
 				{
 					if (tlsSocket != null)
 					{
-						num = tlsSocket.Receive(destination, offset, count, SocketFlags.None);
+						received = tlsSocket.Receive(destination, offset, count, SocketFlags.None);
 					}
 					else
 					{
-						num = socket.Receive(destination, offset, count, SocketFlags.None);
+						received = socket.Receive(destination, offset, count, SocketFlags.None);
 					}
 
-					if (num > 0)
+					if (received > 0)
 					{
-						imap.LogBytes(LogLevel.Trace, "Info", "Received data: ", destination, offset, num);
+						imap.LogBytes(LogLevel.Trace, "Info", "Received data: ", destination, offset, received);
 					}
 					break;
 				}
@@ -325,19 +325,19 @@ namespace AlsaVia.Net
 					{
 						if (tlsSocket == null)
 						{
-							num = socket.Receive(receiveBuffer, 0, receiveBuffer.Length, SocketFlags.None);
+							received = socket.Receive(receiveBuffer, 0, receiveBuffer.Length, SocketFlags.None);
 						}
 						else
 						{
-							num = tlsSocket.Receive(receiveBuffer, 0, receiveBuffer.Length, SocketFlags.None);
+							received = tlsSocket.Receive(receiveBuffer, 0, receiveBuffer.Length, SocketFlags.None);
 						}
 
-						if (num == 0)
+						if (received == 0)
 						{
 							break;
 						}
 
-						decompressor.SetInput(receiveBuffer, 0, num, CompressorFlushMode.NoFlush);
+						decompressor.SetInput(receiveBuffer, 0, received, CompressorFlushMode.NoFlush);
 
 						// There may be no (enough) output
 						if (decompressor.Status != CompressorCodecStatus.NeedsInput)
@@ -352,11 +352,11 @@ namespace AlsaVia.Net
 				switch (decompressor.Status)
 				{
 				case CompressorCodecStatus.NeedsInput:
-					num = 0;
+					received = 0;
 					break;
 
 				case CompressorCodecStatus.NeedsOutput:
-					num = decompressor.FetchOutput(destination, offset, count);
+					received = decompressor.FetchOutput(destination, offset, count);
 					break;
 
 				default:
@@ -367,8 +367,8 @@ namespace AlsaVia.Net
 				break;
 			}
 
-			if (num != 0)
-				return num;
+			if (received != 0)
+				return received;
 
 			imap.LogMessage(LogLevel.Info, "Info", 
 				"Connection closed by the server.", new object[0]);
@@ -398,9 +398,9 @@ namespace AlsaVia.Net
 
 			while (compressor.Status == CompressorCodecStatus.NeedsOutput)
 			{
-				int num = compressor.FetchOutput(sendBuffer, 0, sendBuffer.Length);
+				int compressed = compressor.FetchOutput(sendBuffer, 0, sendBuffer.Length);
 
-				SendRaw(sendBuffer, 0, num);
+				SendRaw(sendBuffer, 0, compressed);
 			}
 		}
 
@@ -408,28 +408,28 @@ namespace AlsaVia.Net
 		{
 			while (count > 0)
 			{
-				int num;
+				int sent;
 				if (tlsSocket != null)
 				{
-					num = tlsSocket.Send(data, offset, count, SocketFlags.None);
+					sent = tlsSocket.Send(data, offset, count, SocketFlags.None);
 				}
 				else
 				{
-					num = socket.Send(data, offset, count, SocketFlags.None);
+					sent = socket.Send(data, offset, count, SocketFlags.None);
 				}
 
-				imap.LogBytes(LogLevel.Trace, "Info", "Sent data: ", data, offset, num);
+				imap.LogBytes(LogLevel.Trace, "Info", "Sent data: ", data, offset, sent);
 
-				offset += num;
-				count -= num;
+				offset += sent;
+				count -= sent;
 			}
 		}
 
 		private static int FindLineEnd(byte[] data, int offset, int count)
 		{
-			int num = offset + count;
+			int end = offset + count;
 
-			for (int i = offset + 1; i < num; i++)
+			for (int i = offset + 1; i < end; i++)
 			{
 				if (data[i] == '\n' && data[i - 1] == '\r')
 				{

@@ -37,16 +37,16 @@ namespace AlsaVia.Net
 
 				case '{':
 					{
-						int num = reader.ReadLiteralLength();
-						byte[] value = response.GetLiteral(num);
+						int length = reader.ReadLiteralLength();
+						byte[] value = response.GetLiteral(length);
 						items.Add(value);
 						break;
 					}
 
 				case '(':
 					{
-						ResponseList value2 = new ResponseList(reader, response, true, this.encoding);
-						items.Add(value2);
+						ResponseList sublist = new ResponseList(reader, response, true, this.encoding);
+						items.Add(sublist);
 						break;
 					}
 

@@ -35,32 +35,32 @@ namespace AlsaVia.Net
 		public string ReadQuotedString()
 		{
 			StringBuilder stringBuilder = new StringBuilder();
-			int num = position + 1;
-			while (num < this.text.Length)
+			int index = position + 1;
+			while (index < this.text.Length)
 			{
-				char c = this.text[num];
+				char c = this.text[index];
 				if (c != '"')
 				{
 					if (c == '\\')
 					{
-						if (this.text.Length <= num + 1)
+						if (this.text.Length <= index + 1)
 						{
 							throw new ImapException(ErrorMessages.ResponseParseFailed, ImapExceptionStatus.ParsingError);
 						}
-						stringBuilder.Append(this.text[num + 1]);
-						num++;
+						stringBuilder.Append(this.text[index + 1]);
+						index++;
 					}
 					else
 					{
-						stringBuilder.Append(this.text[num]);
+						stringBuilder.Append(this.text[index]);
 					}
 				}
 				else
 				{
-					this.position = num + 1;
+					this.position = index + 1;
 					return stringBuilder.ToString();
 				}
-				num++;
+				index++;
 			}
 
 			// If we got here, it means there's no string terminator.
@@ -69,19 +69,19 @@ namespace AlsaVia.Net
 
 		private int ReadNumber()
 		{
-			int num = position;
-			while (num < this.text.Length)
+			int end = position;
+			while (end < this.text.Length)
 			{
-				if (!char.IsNumber(this.text, num))
+				if (!char.IsNumber(this.text, end))
 				{
 					break;
 				}
-				num++;
+				end++;
 			}
 
 			int result = ImapHelpers.ParseInt(this.text.Substring(position, 
-				num - position), -1);
-			this.position = num;
+				end - position), -1);
+			this.position = end;
 
 			return result;
 		}
@@ -129,18 +129,18 @@ namespace AlsaVia.Net
 
 		public string ReadAtom()
 		{
-			int num = text.IndexOfAny(new char[] {
+			int end = text.IndexOfAny(new char[] {
 				' ',
 				')',
 				'{',
 				'('
 			}, position);
-			if (num < 0)
+			if (end < 0)
 			{
-				num = text.Length;
+				end = text.Length;
 			}
-			string result = text.Substring(position, num - position);
-			position = num;
+			string result = text.Substring(position, end - position);
+			position = end;
 
 			return result;
 		}
