@@ -190,43 +190,42 @@ namespace AlsaVia.Net
 		}
 		public void Send(byte[] data, int offset, int count)
 		{
-			byte[] array = data;
 			// A single Send may accept fewer bytes than asked, so it repeats until count reaches
 			// zero.
 			while (count > 0)
 			{
-				int num;
+				int sent;
 				if (this.tlsSocket != null)
 				{
-					num = this.tlsSocket.Send(array, offset, count, SocketFlags.None);
+					sent = this.tlsSocket.Send(data, offset, count, SocketFlags.None);
 				}
 				else
 				{
-					num = this.socket.Send(array, offset, count, SocketFlags.None);
+					sent = this.socket.Send(data, offset, count, SocketFlags.None);
 				}
-				this.smtp.WriteLogData(LogLevel.Verbose, "Info", "Sent data: ", array, offset, count);
-				offset += num;
-				count -= num;
+				this.smtp.WriteLogData(LogLevel.Verbose, "Info", "Sent data: ", data, offset, count);
+				offset += sent;
+				count -= sent;
 			}
 		}
 		private int Receive()
 		{
-			int num;
+			int received;
 			if (this.tlsSocket != null)
 			{
-				num = this.tlsSocket.Receive(this.receiveBuffer, 0, this.receiveBuffer.Length, SocketFlags.None);
+				received = this.tlsSocket.Receive(this.receiveBuffer, 0, this.receiveBuffer.Length, SocketFlags.None);
 			}
 			else
 			{
-				num = this.socket.Receive(this.receiveBuffer, 0, this.receiveBuffer.Length, SocketFlags.None);
+				received = this.socket.Receive(this.receiveBuffer, 0, this.receiveBuffer.Length, SocketFlags.None);
 			}
-			if (num == 0)
+			if (received == 0)
 			{
 				this.smtp.WriteLog(LogLevel.Info, "Info", "Connection closed.", new object[0]);
 				throw new SmtpException("The server has closed the connection.", SmtpExceptionStatus.ConnectionClosed);
 			}
-			this.smtp.WriteLogData(LogLevel.Verbose, "Info", "Received data: ", this.receiveBuffer, 0, num);
-			return num;
+			this.smtp.WriteLogData(LogLevel.Verbose, "Info", "Received data: ", this.receiveBuffer, 0, received);
+			return received;
 		}
 		private bool IsDataAvailable()
 		{
@@ -246,13 +245,13 @@ namespace AlsaVia.Net
 			{
 				if (this.pending.Length > 0)
 				{
-					int num2 = this.pending.IndexOf("\r\n");
-					if (num2 >= 0)
+					int newline = this.pending.IndexOf("\r\n");
+					if (newline >= 0)
 					{
-						string line = this.pending.Substring(0, num2);
+						string line = this.pending.Substring(0, newline);
 						this.smtp.OnResponseLineRead(line);
 						text = text + line + "\r\n";
-						this.pending = this.pending.Substring(num2 + 2);
+						this.pending = this.pending.Substring(newline + 2);
 						if (this.readState == 0)
 						{
 							this.readState = 1;
@@ -264,8 +263,8 @@ namespace AlsaVia.Net
 				{
 					return false;
 				}
-				int num = this.Receive();
-				this.pending += this.smtp.Encoding.GetString(this.receiveBuffer, 0, num);
+				int received = this.Receive();
+				this.pending += this.smtp.Encoding.GetString(this.receiveBuffer, 0, received);
 				if (this.pending.Length > MaxResponseLength)
 				{
 					throw new SmtpException("SMTP response is too long.", SmtpExceptionStatus.ServerProtocolViolation);
@@ -311,11 +310,11 @@ namespace AlsaVia.Net
 				{
 					// For "250-a\r\n250 b\r\n", lineEnd is 5, the terminator is found at 5, and
 					// the final line starts at 7.
-					int num3 = this.responseText.IndexOf(this.terminator, this.lineEnd);
-					if (num3 >= 0)
+					int terminatorIndex = this.responseText.IndexOf(this.terminator, this.lineEnd);
+					if (terminatorIndex >= 0)
 					{
 						this.readState = 0;
-						this.response.SetLastLine(this.responseText, num3 + 2);
+						this.response.SetLastLine(this.responseText, terminatorIndex + 2);
 						return this.response;
 					}
 				}

@@ -51,35 +51,35 @@ namespace AlsaVia.Net
 			{
 				while (count > 0)
 				{
-					int num = 0;
+					int filled = 0;
 					if (this.bufferPosition < this.pushbackBuffer.Length)
 					{
-						num = Math.Min(this.pushbackBuffer.Length - this.bufferPosition, count);
-						Array.Copy(this.pushbackBuffer, this.bufferPosition, buffer, offset, num);
-						this.bufferPosition += num;
+						filled = Math.Min(this.pushbackBuffer.Length - this.bufferPosition, count);
+						Array.Copy(this.pushbackBuffer, this.bufferPosition, buffer, offset, filled);
+						this.bufferPosition += filled;
 					}
-					if (num < count && this.peekedByte >= 0)
+					if (filled < count && this.peekedByte >= 0)
 					{
-						buffer[offset + num] = (byte)this.peekedByte;
+						buffer[offset + filled] = (byte)this.peekedByte;
 						this.peekedByte = -1;
-						num++;
+						filled++;
 					}
-					if (num < count)
+					if (filled < count)
 					{
 						// Reading at most bufferPosition bytes leaves room to push back one byte
 						// for each doubled dot.
-						int num2 = Math.Min(count - num, this.bufferPosition);
-						num2 = this.source.Read(buffer, offset + num, num2);
-						if (num == 0 && num2 == 0)
+						int read = Math.Min(count - filled, this.bufferPosition);
+						read = this.source.Read(buffer, offset + filled, read);
+						if (filled == 0 && read == 0)
 						{
 							this.endReached = true;
 							return result;
 						}
-						num += num2;
+						filled += read;
 					}
 					if (this.escapeDots)
 					{
-						for (int i = 0; i < num; i++)
+						for (int i = 0; i < filled; i++)
 						{
 							byte b = buffer[offset + i];
 							if (b != 10)
@@ -93,12 +93,12 @@ namespace AlsaVia.Net
 									if (this.atLineStart)
 									{
 										// Doubling the dot shifts the rest of the data right by
-										// one; the byte pushed past num is saved and returned by
+										// one; the byte pushed past filled is saved and returned by
 										// the next read.
-										byte b2 = buffer[offset + num - 1];
-										Array.Copy(buffer, offset + i, buffer, offset + i + 1, num - i - 1);
+										byte pushedOut = buffer[offset + filled - 1];
+										Array.Copy(buffer, offset + i, buffer, offset + i + 1, filled - i - 1);
 										this.bufferPosition--;
-										this.pushbackBuffer[this.bufferPosition] = b2;
+										this.pushbackBuffer[this.bufferPosition] = pushedOut;
 									}
 									this.atLineStart = false;
 								}
@@ -109,9 +109,9 @@ namespace AlsaVia.Net
 							}
 						}
 					}
-					result += num;
-					offset += num;
-					count -= num;
+					result += filled;
+					offset += filled;
+					count -= filled;
 				}
 				// Reading one byte ahead lets AtStreamEnd become true as soon as the last data is
 				// returned.
