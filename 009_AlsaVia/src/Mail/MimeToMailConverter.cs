@@ -233,13 +233,13 @@ namespace AlsaVia.Mail
 				}
 				throw new SmtpException(text, ex);
 			}
-			catch (ArgumentException ex2)
+			catch (ArgumentException ex)
 			{
-				if (ex2.Message.StartsWith("The parameter 'address' cannot be an empty string."))
+				if (ex.Message.StartsWith("The parameter 'address' cannot be an empty string."))
 				{
 					text += " Address is empty.";
 				}
-				throw new SmtpException(text, ex2);
+				throw new SmtpException(text, ex);
 			}
 			return result;
 		}
@@ -249,7 +249,6 @@ namespace AlsaVia.Mail
 		}
 		internal void Send()
 		{
-			SmtpRejectedRecipient[] array;
 			try
 			{
 				this.Log(LogLevel.Info, "Info", "Sending via SmtpDeliveryEngine.SystemSmtpClient.", new object[0]);
@@ -266,14 +265,13 @@ namespace AlsaVia.Mail
 				{
 					rejected[i] = new SmtpRejectedRecipient(failures[i].FailedRecipient, failures[i]);
 				}
-				array = rejected;
-				throw new SmtpException("One or more recipients rejected. Call SmtpException.GetRejectedRecipients() to get a collection of rejected email addresses.", SmtpExceptionStatus.OperationFailure, array);
+				throw new SmtpException("One or more recipients rejected. Call SmtpException.GetRejectedRecipients() to get a collection of rejected email addresses.", SmtpExceptionStatus.OperationFailure, rejected);
 			}
 			catch (SNM.SmtpException smtpException)
 			{
-				SmtpException ex2 = this.ConvertException(smtpException);
-				this.LogException(ex2);
-				throw ex2;
+				SmtpException converted = this.ConvertException(smtpException);
+				this.LogException(converted);
+				throw converted;
 			}
 			catch (Exception exception)
 			{

@@ -208,10 +208,10 @@ namespace AlsaVia.Net
 					}
 				}
 			}
-			SmtpRejectedRecipient[] list2 = rejected.Recipients;
-			if (list2.Length > 0)
+			SmtpRejectedRecipient[] rejectedRecipients = rejected.Recipients;
+			if (rejectedRecipients.Length > 0)
 			{
-				throw new SmtpException(SmtpErrorMessages.RecipientsRejectedMessage, SmtpExceptionStatus.OperationFailure, list2);
+				throw new SmtpException(SmtpErrorMessages.RecipientsRejectedMessage, SmtpExceptionStatus.OperationFailure, rejectedRecipients);
 			}
 		}
 
