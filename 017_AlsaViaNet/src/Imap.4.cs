@@ -173,13 +173,13 @@ namespace AlsaVia.Net {
                     if (notifications.Count > 0x0) {
                         RaiseNotifications();
                     }
-                    string text = "IDLE";
-                    string arg = BuildCommand(text, new object[0x0]);
+                    string command = "IDLE";
+                    string arg = BuildCommand(command, new object[0x0]);
                     // The boolean argument is true here and in the poll below, and false on the
                     // DONE read. It appears to tell whether an IDLE continuation is expected
                     // instead of a tagged completion.
-                    ImapResponse imapResponse = ReadResponse(text, ExpungeMode.Always, arg, true);
-                    ProcessResponse(text, imapResponse);
+                    ImapResponse imapResponse = ReadResponse(command, ExpungeMode.Always, arg, true);
+                    ProcessResponse(command, imapResponse);
                     result |= (notifications.Count > 0x0);
                     RaiseNotifications();
                     while (Environment.TickCount < deadline) {
@@ -199,9 +199,9 @@ namespace AlsaVia.Net {
                         }
                         // A null response means nothing arrived in this poll. The 1 ms sleep then
                         // keeps the loop from spinning hot.
-                        imapResponse = ReadResponse(text, ExpungeMode.OnClose, arg, true);
+                        imapResponse = ReadResponse(command, ExpungeMode.OnClose, arg, true);
                         if (imapResponse != null) {
-                            ProcessResponse(text, imapResponse);
+                            ProcessResponse(command, imapResponse);
                             result |= notifications.Count > 0x0;
                             RaiseNotifications();
                         }
@@ -211,8 +211,8 @@ namespace AlsaVia.Net {
                     // DONE must be sent before any other command can run on this connection. The
                     // tagged reply to IDLE is then read and handled like any other.
                     SendLine("DONE");
-                    imapResponse = ReadResponse(text, ExpungeMode.Never, arg, false);
-                    ProcessResponse(text, imapResponse);
+                    imapResponse = ReadResponse(command, ExpungeMode.Never, arg, false);
+                    ProcessResponse(command, imapResponse);
                     result |= notifications.Count > 0x0;
                     RaiseNotifications();
                 }
@@ -285,15 +285,15 @@ namespace AlsaVia.Net {
                 } else if (folder.EndsWith("*")) {
                     folder = folder.Substring(0x0, folder.Length - 0x1) + '%';
                 }
-                string text;
+                string command;
                 if (mode == ImapFolderListMode.Subscribed) {
-                    text = "LSUB";
+                    command = "LSUB";
                 } else if ((serverExtensions & enabledExtensions & ImapExtensions.Xlist) != 0x0) {
-                    text = "XLIST";
+                    command = "XLIST";
                 } else {
-                    text = "LIST";
+                    command = "LIST";
                 }
-                ImapResponse imapResponse = ExecuteCommand(text, new object[] {
+                ImapResponse imapResponse = ExecuteCommand(command, new object[] {
                     "",
                     ImapHelpers.EncodeMailboxName(folder)
                 });
@@ -301,9 +301,9 @@ namespace AlsaVia.Net {
                 foreach (ImapResponseLine imapResponseLine in imapResponse.GetLines()) {
                     // Only untagged lines carrying the command name become folders. Other untagged
                     // data is ignored.
-                    if (imapResponseLine.Code == text) {
+                    if (imapResponseLine.Code == command) {
                         ResponseList parsed = ResponseList.Parse(imapResponseLine.Parameters, imapResponse, encoding);
-                        ImapFolder listedFolder = ImapFolder.FromListResponse(parsed, text);
+                        ImapFolder listedFolder = ImapFolder.FromListResponse(parsed, command);
                         imapFolderCollection.FastInternalAdd(listedFolder);
                     }
                 }
@@ -364,11 +364,11 @@ namespace AlsaVia.Net {
                 // The old selection is cleared first, so a failed SELECT leaves no folder
                 // selected.
                 currentFolder = null;
-                string text = readOnly ? "EXAMINE" : "SELECT";
-                string arg = BuildCommand(text, new object[] {
+                string command = readOnly ? "EXAMINE" : "SELECT";
+                string arg = BuildCommand(command, new object[] {
                     encodedFolder
                 });
-                ImapResponse selectResponse = ReadResponse(text, ExpungeMode.Never, arg, false);
+                ImapResponse selectResponse = ReadResponse(command, ExpungeMode.Never, arg, false);
                 if (selectResponse.Code == ImapResponseCode.Ok) {
                     // The server can force read-only access with a READ-ONLY code even when SELECT
                     // was asked for.
@@ -381,7 +381,7 @@ namespace AlsaVia.Net {
                 }
                 // The response is handled after the folder state is set, so a failure reply raises
                 // here with currentFolder still null.
-                ProcessResponse(text, selectResponse);
+                ProcessResponse(command, selectResponse);
             } catch (Exception e) {
                 HandleException(e);
                 throw;
@@ -571,23 +571,23 @@ namespace AlsaVia.Net {
                 // The folder's validity ID is stored as a uint and kept with each fetched set so
                 // that UIDs can be tied to it.
                 uint validityId = (uint)currentFolder.ValidityId;
-                string text;
+                string partRange;
                 // If offset is zero or less and either value is negative, the partial fetch is
                 // turned off. Otherwise the range is "offset.length". A negative length means up
                 // to int.MaxValue, so offset 100 with length -1 gives "100.2147483647".
                 if (partOffset <= 0x0L && (partLength < 0x0 || partOffset < 0x0L)) {
                     partOffset = -1L;
                     partLength = -1;
-                    text = null;
+                    partRange = null;
                 } else {
                     if (partLength >= 0x0) {
-                        text = string.Format(CultureInfo.InvariantCulture, "{0}.{1}", partOffset, partLength);
+                        partRange = string.Format(CultureInfo.InvariantCulture, "{0}.{1}", partOffset, partLength);
                     } else {
-                        text = string.Format(CultureInfo.InvariantCulture, "{0}.{1}", partOffset, int.MaxValue);
+                        partRange = string.Format(CultureInfo.InvariantCulture, "{0}.{1}", partOffset, int.MaxValue);
                     }
                 }
                 ImapMessageCollection imapMessageCollection = new ImapMessageCollection();
-                FetchIntoCollection(imapMessageCollection, messageSet, fields, validityId, fetchOption, text, partOffset);
+                FetchIntoCollection(imapMessageCollection, messageSet, fields, validityId, fetchOption, partRange, partOffset);
                 FetchBodyParts(imapMessageCollection, fields);
                 result = imapMessageCollection;
             } catch (Exception e) {

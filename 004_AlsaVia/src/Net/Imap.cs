@@ -840,24 +840,24 @@ namespace AlsaVia.Net
 		{
 			bool lockTaken = false;
 			object obj = this.syncRoot;
-			int num;
+			int elapsed;
 			try
 			{
 				Monitor.Enter(obj, ref lockTaken);
 				// Environment.TickCount wraps around after about 24.9 days, but the unchecked int
 				// subtraction still gives the true elapsed time. For example, a start of
 				// int.MaxValue - 10 and a current count of int.MinValue + 20 give 31 ms.
-				num = Environment.TickCount - this.operationStart;
+				elapsed = Environment.TickCount - this.operationStart;
 				// A timeout of zero or less turns this check off. After Abort restarts the timer,
 				// the main timeout is also measured from the moment of the abort.
-				if (this.timeout > 0 && num > this.timeout)
+				if (this.timeout > 0 && elapsed > this.timeout)
 				{
 					throw new ImapException("Timeout exceeded.", ImapExceptionStatus.Timeout);
 				}
 				// Once an abort is requested, the running operation is only given abortTimeout
 				// milliseconds (3000 by default) before this check ends it. abortTimedOut picks
 				// which status is reported.
-				if (this.isAborting && this.abortTimeout > 0 && num > this.abortTimeout)
+				if (this.isAborting && this.abortTimeout > 0 && elapsed > this.abortTimeout)
 				{
 					if (this.abortTimedOut)
 					{
