@@ -218,10 +218,10 @@ namespace AlsaVia.Threading
 		{
 			// Layout is callback, arguments, optional wait handle; RaiseAndWait and RaiseAsync
 			// must post arrays in this order.
-			object[] args2 = (object[])args;
-			EventCallback<T> eventToRaise = (EventCallback<T>)args2[0];
-			T eventArgs = (T)args2[1];
-			ManualResetEvent syncEvent = (ManualResetEvent)args2[2];
+			object[] parts = (object[])args;
+			EventCallback<T> eventToRaise = (EventCallback<T>)parts[0];
+			T eventArgs = (T)parts[1];
+			ManualResetEvent syncEvent = (ManualResetEvent)parts[2];
 
 			try
 			{
@@ -247,12 +247,12 @@ namespace AlsaVia.Threading
 		{
 			// Layout is handler, sender, arguments, optional wait handle, matching the arrays
 			// built by the Handler variants.
-			object[] args2 = (object[])args;
+			object[] parts = (object[])args;
 
-			EventHandler<T> eventToRaise = (EventHandler<T>)args2[0];
-			object sender = args2[1];
-			T eventArgs = (T)args2[2];
-			ManualResetEvent syncEvent = (ManualResetEvent)args2[3];
+			EventHandler<T> eventToRaise = (EventHandler<T>)parts[0];
+			object sender = parts[1];
+			T eventArgs = (T)parts[2];
+			ManualResetEvent syncEvent = (ManualResetEvent)parts[3];
 
 			try
 			{
