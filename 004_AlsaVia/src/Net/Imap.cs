@@ -991,10 +991,10 @@ namespace AlsaVia.Net
 			{
 				// An ImapException is copied into a new one so its status survives. Any other
 				// failure is wrapped with AsyncError status.
-				ImapException ex2 = ex as ImapException;
-				if (ex2 != null)
+				ImapException imapException = ex as ImapException;
+				if (imapException != null)
 				{
-					throw new ImapException(ex2);
+					throw new ImapException(imapException);
 				}
 				throw new ImapException("Asynchronous call exception.", ex, ImapExceptionStatus.AsyncError);
 			}
