@@ -36,7 +36,7 @@ namespace AlsaVia.Net
 
             // Accept-all wins over the hook; the hook is consulted only when the handler reports
             // it is validated.
-            if(eventSource.Settings2.SslAcceptAllCertificates)
+            if(eventSource.SslSettings.SslAcceptAllCertificates)
                 certificateAccepted = TlsCertificateAcceptance.Accept;
             else if (eventSource.IsValidated)
             {
@@ -53,7 +53,7 @@ namespace AlsaVia.Net
                 if (certificateVerifier != null) {
                     certificateAccepted = certificateVerifier.Verify(socket, commonName, certificateChain);
                 } else {
-                    certificateAccepted = eventSource.Settings2.SslServerCertificateVerifier.Verify(socket, commonName, certificateChain);
+                    certificateAccepted = eventSource.SslSettings.SslServerCertificateVerifier.Verify(socket, commonName, certificateChain);
                 }
             }
 

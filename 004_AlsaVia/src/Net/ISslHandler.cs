@@ -9,6 +9,6 @@ namespace AlsaVia.Net
 
         void ValidateCertificate(SslCertificateValidationEventArgs e);
 
-        SslSettings Settings2 { get; }
+        SslSettings SslSettings { get; }
     }
 }
