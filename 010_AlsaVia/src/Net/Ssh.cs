@@ -75,27 +75,27 @@ namespace AlsaVia.Net
 		{
 			add
 			{
-				SshMessageEventHandler delegate2 = this.sshMessageEventHandler;
-				SshMessageEventHandler delegate3;
+				SshMessageEventHandler current = this.sshMessageEventHandler;
+				SshMessageEventHandler comparand;
 				do
 				{
-					delegate3 = delegate2;
-					SshMessageEventHandler delegate4 = (SshMessageEventHandler)Delegate.Combine(delegate3, value);
-					delegate2 = Interlocked.CompareExchange<SshMessageEventHandler>(ref this.sshMessageEventHandler, delegate4, delegate3);
+					comparand = current;
+					SshMessageEventHandler updated = (SshMessageEventHandler)Delegate.Combine(comparand, value);
+					current = Interlocked.CompareExchange<SshMessageEventHandler>(ref this.sshMessageEventHandler, updated, comparand);
 				}
-				while (delegate2 != delegate3);
+				while (current != comparand);
 			}
 			remove
 			{
-				SshMessageEventHandler delegate2 = this.sshMessageEventHandler;
-				SshMessageEventHandler delegate3;
+				SshMessageEventHandler current = this.sshMessageEventHandler;
+				SshMessageEventHandler comparand;
 				do
 				{
-					delegate3 = delegate2;
-					SshMessageEventHandler delegate4 = (SshMessageEventHandler)Delegate.Remove(delegate3, value);
-					delegate2 = Interlocked.CompareExchange<SshMessageEventHandler>(ref this.sshMessageEventHandler, delegate4, delegate3);
+					comparand = current;
+					SshMessageEventHandler updated = (SshMessageEventHandler)Delegate.Remove(comparand, value);
+					current = Interlocked.CompareExchange<SshMessageEventHandler>(ref this.sshMessageEventHandler, updated, comparand);
 				}
-				while (delegate2 != delegate3);
+				while (current != comparand);
 			}
 		}
 
@@ -106,27 +106,27 @@ namespace AlsaVia.Net
 		{
 			add
 			{
-				SshFingerprintEventHandler delegate2 = this.sshFingerprintEventHandler;
-				SshFingerprintEventHandler delegate3;
+				SshFingerprintEventHandler current = this.sshFingerprintEventHandler;
+				SshFingerprintEventHandler comparand;
 				do
 				{
-					delegate3 = delegate2;
-					SshFingerprintEventHandler delegate4 = (SshFingerprintEventHandler)Delegate.Combine(delegate3, value);
-					delegate2 = Interlocked.CompareExchange<SshFingerprintEventHandler>(ref this.sshFingerprintEventHandler, delegate4, delegate3);
+					comparand = current;
+					SshFingerprintEventHandler updated = (SshFingerprintEventHandler)Delegate.Combine(comparand, value);
+					current = Interlocked.CompareExchange<SshFingerprintEventHandler>(ref this.sshFingerprintEventHandler, updated, comparand);
 				}
-				while (delegate2 != delegate3);
+				while (current != comparand);
 			}
 			remove
 			{
-				SshFingerprintEventHandler delegate2 = this.sshFingerprintEventHandler;
-				SshFingerprintEventHandler delegate3;
+				SshFingerprintEventHandler current = this.sshFingerprintEventHandler;
+				SshFingerprintEventHandler comparand;
 				do
 				{
-					delegate3 = delegate2;
-					SshFingerprintEventHandler delegate4 = (SshFingerprintEventHandler)Delegate.Remove(delegate3, value);
-					delegate2 = Interlocked.CompareExchange<SshFingerprintEventHandler>(ref this.sshFingerprintEventHandler, delegate4, delegate3);
+					comparand = current;
+					SshFingerprintEventHandler updated = (SshFingerprintEventHandler)Delegate.Remove(comparand, value);
+					current = Interlocked.CompareExchange<SshFingerprintEventHandler>(ref this.sshFingerprintEventHandler, updated, comparand);
 				}
-				while (delegate2 != delegate3);
+				while (current != comparand);
 			}
 		}
 
@@ -137,27 +137,27 @@ namespace AlsaVia.Net
 		{
 			add
 			{
-				SshAuthnRequestEventHandler delegate2 = this.sshAuthenticationRequestEventHandler;
-				SshAuthnRequestEventHandler delegate3;
+				SshAuthnRequestEventHandler current = this.sshAuthenticationRequestEventHandler;
+				SshAuthnRequestEventHandler comparand;
 				do
 				{
-					delegate3 = delegate2;
-					SshAuthnRequestEventHandler delegate4 = (SshAuthnRequestEventHandler)Delegate.Combine(delegate3, value);
-					delegate2 = Interlocked.CompareExchange<SshAuthnRequestEventHandler>(ref this.sshAuthenticationRequestEventHandler, delegate4, delegate3);
+					comparand = current;
+					SshAuthnRequestEventHandler updated = (SshAuthnRequestEventHandler)Delegate.Combine(comparand, value);
+					current = Interlocked.CompareExchange<SshAuthnRequestEventHandler>(ref this.sshAuthenticationRequestEventHandler, updated, comparand);
 				}
-				while (delegate2 != delegate3);
+				while (current != comparand);
 			}
 			remove
 			{
-				SshAuthnRequestEventHandler delegate2 = this.sshAuthenticationRequestEventHandler;
-				SshAuthnRequestEventHandler delegate3;
+				SshAuthnRequestEventHandler current = this.sshAuthenticationRequestEventHandler;
+				SshAuthnRequestEventHandler comparand;
 				do
 				{
-					delegate3 = delegate2;
-					SshAuthnRequestEventHandler delegate4 = (SshAuthnRequestEventHandler)Delegate.Remove(delegate3, value);
-					delegate2 = Interlocked.CompareExchange<SshAuthnRequestEventHandler>(ref this.sshAuthenticationRequestEventHandler, delegate4, delegate3);
+					comparand = current;
+					SshAuthnRequestEventHandler updated = (SshAuthnRequestEventHandler)Delegate.Remove(comparand, value);
+					current = Interlocked.CompareExchange<SshAuthnRequestEventHandler>(ref this.sshAuthenticationRequestEventHandler, updated, comparand);
 				}
-				while (delegate2 != delegate3);
+				while (current != comparand);
 			}
 		}
 
@@ -185,19 +185,19 @@ namespace AlsaVia.Net
 
 		private void OnBannerReceived(SshMessageEventArgs e)
 		{
-			SshMessageEventHandler delegate2 = this.sshMessageEventHandler;
-			if (delegate2 != null)
+			SshMessageEventHandler current = this.sshMessageEventHandler;
+			if (current != null)
 			{
-				delegate2(this, e);
+				current(this, e);
 			}
 		}
 
 		private void OnFingerprintCheck(SshFingerprintEventArgs e)
 		{
-			SshFingerprintEventHandler delegate2 = this.sshFingerprintEventHandler;
-			if (delegate2 != null)
+			SshFingerprintEventHandler current = this.sshFingerprintEventHandler;
+			if (current != null)
 			{
-				delegate2(this, e);
+				current(this, e);
 				return;
 			}
 			e.Accept = true;
