@@ -19,7 +19,7 @@ namespace AlsaVia
 		}
 
 		/// <summary>True where the Win32 file system calls cannot be used (not Windows).</summary>
-		internal static bool Boolean_0
+		internal static bool IsNotWindows
 		{
 			get { return !OperatingSystem.IsWindows(); }
 		}

@@ -9,13 +9,13 @@ namespace Streams
 	/// ends the packet with a sync flush), Read hands out the output; State is Open once all output
 	/// has been read. .NET's DeflateStream does the work.
 	/// </summary>
-	internal class Class2447 : IStreamTransform
+	internal class DeflateTransform : IStreamTransform
 	{
 		private readonly MemoryStream output;
 		private readonly DeflateStream deflater;
 		private int readPosition;
 
-		public Class2447(int level)
+		public DeflateTransform(int level)
 		{
 			output = new MemoryStream();
 			deflater = new DeflateStream(output, level <= 0 ? CompressionLevel.NoCompression : level < 6 ? CompressionLevel.Fastest : CompressionLevel.Optimal, true);
@@ -57,7 +57,7 @@ namespace Streams
 	/// Read gives the inflated bytes; State is Open once the queued input is used up and all output
 	/// has been read.
 	/// </summary>
-	internal class Class2448 : IStreamTransform
+	internal class InflateTransform : IStreamTransform
 	{
 		private readonly InputQueue input;
 		private readonly DeflateStream inflater;
@@ -65,7 +65,7 @@ namespace Streams
 		private int pendingOffset;
 		private int pendingCount;
 
-		public Class2448()
+		public InflateTransform()
 		{
 			input = new InputQueue();
 			inflater = new DeflateStream(input, CompressionMode.Decompress);

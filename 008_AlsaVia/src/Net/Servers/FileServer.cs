@@ -29,7 +29,7 @@ namespace AlsaVia.Net.Servers
 
             // Users are stored in the dictionary owned by the base server, so this collection is a
             // typed view over it and not a separate store.
-            users = new FileServerUserCollection(base.IDictionary_0);
+            users = new FileServerUserCollection(base.UserDictionary);
         }
 
         /// <summary>
@@ -319,7 +319,7 @@ namespace AlsaVia.Net.Servers
             SshParameters sshparameters = settings.SshParameters;
             DiffieHellmanParametersCache diffieHellmanParametersCache = settings.DiffieHellmanParametersCache;
 
-            foreach (ServerModuleHost host in base.IEnumerable_0)
+            foreach (ServerModuleHost host in base.Hosts)
             {
                 SshSubsystemHost host2 = host as SshSubsystemHost;
                 if (host2 != null)
@@ -371,7 +371,7 @@ namespace AlsaVia.Net.Servers
         /// </summary>
         internal IFileSystem CreateFileSystem()
         {
-            if (!AssemblyVersionHelper.Boolean_0 && settings.UseNativeFilesystem)
+            if (!AssemblyVersionHelper.IsNotWindows && settings.UseNativeFilesystem)
             {
                 return new WindowsFileSystem();
             }

@@ -17,7 +17,7 @@ namespace AlsaVia.Net.Servers
 
         internal override FileServerUser CreateUser(ServerUser serverUser)
         {
-            return FileServerUser.smethod_0(serverUser);
+            return FileServerUser.FromServerUser(serverUser);
         }
 
         public FileServerUser Add(String userName, String password)

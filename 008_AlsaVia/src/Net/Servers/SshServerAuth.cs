@@ -33,7 +33,7 @@ namespace AlsaVia.Net.Servers {
 			}
 			// A method is offered only when the user's allowed methods and the host's enabled
 			// methods both include it.
-			AuthenticationMethods allowed = server.method_0(sshServer, userName, remoteEndPoint);
+			AuthenticationMethods allowed = server.GetAuthenticationMethods(sshServer, userName, remoteEndPoint);
 			List<string> methods = new List<string>();
 			SshAuthnMethod enabled;
 			SshSubsystemHost host = moduleHost as SshSubsystemHost;
@@ -75,7 +75,7 @@ namespace AlsaVia.Net.Servers {
 			if (!IsConnectionService(service)) {
 				return null;
 			}
-			ServerUser user = server.method_1(sshServer, userName, remoteEndPoint, password, null);
+			ServerUser user = server.Authenticate(sshServer, userName, remoteEndPoint, password, null);
 			if (user != null) {
 				return new SshAuthSession(moduleHost, sshServer, user);
 			}
@@ -84,7 +84,7 @@ namespace AlsaVia.Net.Servers {
 
 		/// <summary>
 		/// Reports that any key would be accepted for the service. The actual check happens in
-		/// ConnectWithKey through method_1.
+		/// ConnectWithKey through Authenticate.
 		/// </summary>
 		bool ISshClient.AuthenticateWithKey(string service, string userName, EndPoint remoteEndPoint, SshPublicKey publicKey) {
 			if (!IsConnectionService(service)) {
@@ -97,7 +97,7 @@ namespace AlsaVia.Net.Servers {
 			if (!IsConnectionService(service)) {
 				return null;
 			}
-			ServerUser user = server.method_1(sshServer, userName, remoteEndPoint, null, publicKey);
+			ServerUser user = server.Authenticate(sshServer, userName, remoteEndPoint, null, publicKey);
 			if (user != null) {
 				return new SshAuthSession(moduleHost, sshServer, user);
 			}

@@ -30,7 +30,7 @@ namespace AlsaVia.Net.Servers
         {
             _server = server;
             _serverType = _server.GetType();
-            _serverId = _server.Int32_0;
+            _serverId = _server.Id;
             _sessions = new Dictionary<int, ServerSession>();
             _sshParameters = new SshParameters();
             _privateInstance = new SshAlgorithmProvider(server, this);
@@ -105,21 +105,21 @@ namespace AlsaVia.Net.Servers
             _subsystems.TryGetValue(subsystemName, out subsystem);
             if (subsystem != null)
             {
-                Class2498 channel = new Class2498(_server, subsystem, this, user);
-                _server.method_8(
+                SshSubsystemSession channel = new SshSubsystemSession(_server, subsystem, this, user);
+                _server.LogSession(
                     LogLevel.Debug,
                     _serverType,
                     session.Port,
                     "Starting {0}({1}) subsystem.",
                     subsystem.GetType().Name,
-                    channel.Int32_0);
+                    channel.Id);
                 // The module may return null to refuse the channel. That is logged as a rejection
                 // below.
-                result = subsystem.vmethod_0(channel);
+                result = subsystem.StartChannel(channel);
             }
             if (result == null)
             {
-                _server.method_8(
+                _server.LogSession(
                     LogLevel.Debug,
                     _serverType,
                     session.Port,
@@ -142,15 +142,15 @@ namespace AlsaVia.Net.Servers
             // leaves the value null.
             if (subsystem is TunnelingModule)
             {
-                int id = Class2498.smethod_0();
-                _server.method_8(
+                int id = SshSubsystemSession.NextId();
+                _server.LogSession(
                     LogLevel.Debug,
                     _serverType,
                     session.Port,
                     "Starting {0}({1}) subsystem.",
                     subsystem.GetType().Name,
                     id);
-                return Class2494.smethod_0(
+                return TunnelChannel.Open(
                     _server,
                     user,
                     session,
@@ -159,7 +159,7 @@ namespace AlsaVia.Net.Servers
                     port,
                     callback);
             }
-            _server.method_8(
+            _server.LogSession(
                 LogLevel.Debug,
                 _serverType,
                 session.Port,
@@ -222,20 +222,20 @@ namespace AlsaVia.Net.Servers
             {
                 // Get remote endpoint.
                 endPoint = socket.RemoteEndPoint;
-                _server.method_6(
+                _server.Log(
                     LogLevel.Debug,
                     "Accepted connection from {0}.",
                     endPoint);
 
                 // Let listeners decide whether client should be accepted or rejected.
                 ConnectingEventArgs connectedArgs = new ConnectingEventArgs(endPoint);
-                _server.method_2(connectedArgs);
+                _server.OnConnecting(connectedArgs);
                 // A listener refused the client, so the socket is closed and no session id is
                 // consumed.
                 if (!connectedArgs.Accept)
                 {
                     // Client rejected.
-                    _server.method_6(LogLevel.Debug, "Rejecting connection from {0}.", endPoint);
+                    _server.Log(LogLevel.Debug, "Rejecting connection from {0}.", endPoint);
                     socket.Close();
                     return;
                 }
@@ -270,7 +270,7 @@ namespace AlsaVia.Net.Servers
             }
             catch (Exception x)
             {
-                _server.method_6(
+                _server.Log(
                     LogLevel.Error,
                     "Error while initializing session: {0}",
                     x);
@@ -284,7 +284,7 @@ namespace AlsaVia.Net.Servers
             try
             {
                 // Hook events.
-                _server.method_8(
+                _server.LogSession(
                     LogLevel.Error,
                     _serverType,
                     sessionId,
@@ -310,7 +310,7 @@ namespace AlsaVia.Net.Servers
                     (int)socketError.SocketErrorCode == 10053 ||
                     (int)socketError.SocketErrorCode == 10054))
                 {
-                    _server.method_8(
+                    _server.LogSession(
                         LogLevel.Error,
                         _serverType,
                         sessionId,
@@ -319,7 +319,7 @@ namespace AlsaVia.Net.Servers
                 }
                 else
                 {
-                    _server.method_4(sessionId, _serverType, x);
+                    _server.OnError(sessionId, _serverType, x);
                 }
             }
         }
@@ -336,18 +336,18 @@ namespace AlsaVia.Net.Servers
 
             // Handle any error.
             if (e.Data != null)
-                _server.method_4(sessionId, _serverType, e.Data);
+                _server.OnError(sessionId, _serverType, e.Data);
 
             // Raise client disconnected event.
             var endpoint = session.LocalEndPoint;
-            _server.method_8(
+            _server.LogSession(
                 LogLevel.Error,
                 _serverType,
                 sessionId,
                 "Closed connection from {0}.",
                 endpoint);
             var disconnectedArgs = new DisconnectedEventArgs(endpoint);
-            _server.method_3(disconnectedArgs);
+            _server.OnDisconnected(disconnectedArgs);
         }
 
         private ISshServer CreateSession(Socket socket, int sessionId)
@@ -521,8 +521,8 @@ namespace AlsaVia.Net.Servers
             {
                 private readonly ByteBuffer _buffer;
                 private readonly int _level;
-                private Class2447 _deflater;
-                private Class2448 _inflater;
+                private DeflateTransform _deflater;
+                private InflateTransform _inflater;
                 private bool _headerDone;
 
                 public ZlibCompressor(int level)
@@ -534,7 +534,7 @@ namespace AlsaVia.Net.Servers
                 public ByteBuffer Process(ByteBuffer buffer)
                 {
                     if (_inflater == null)
-                        _inflater = new Class2448();
+                        _inflater = new InflateTransform();
                     if (!_headerDone)
                     {
                         // A zlib stream begins with a two-byte header that carries no deflate
@@ -571,7 +571,7 @@ namespace AlsaVia.Net.Servers
                 public void Respond(IRequestSink sink, ByteBuffer output)
                 {
                     if (_deflater == null)
-                        _deflater = new Class2447(_level);
+                        _deflater = new DeflateTransform(_level);
                     if (!_headerDone)
                     {
                         // 0x78 0x9C is the standard zlib header for the default compression

@@ -16,7 +16,7 @@ namespace AlsaVia.Net.Servers
 	/// file system under the root folder (path checks and transfer events through the file
 	/// server), the shell texts and commands, the encoding, and logging under a channel id.
 	/// </summary>
-	internal class Class2498 : IProtocolSession
+	internal class SshSubsystemSession : IProtocolSession
 	{
 		private static int lastId;
 
@@ -26,22 +26,22 @@ namespace AlsaVia.Net.Servers
 		private readonly ServerUser user;
 		private readonly int id;
 
-		public Class2498(Server server, SshSubsystemModule module, SshSubsystemHost host, ServerUser user)
+		public SshSubsystemSession(Server server, SshSubsystemModule module, SshSubsystemHost host, ServerUser user)
 		{
 			this.server = server;
 			this.module = module;
 			this.host = host;
 			this.user = user;
-			id = smethod_0();
+			id = NextId();
 		}
 
 		/// <summary>The next channel id.</summary>
-		internal static int smethod_0()
+		internal static int NextId()
 		{
 			return Interlocked.Increment(ref lastId);
 		}
 
-		internal int Int32_0
+		internal int Id
 		{
 			get { return id; }
 		}
@@ -126,12 +126,12 @@ namespace AlsaVia.Net.Servers
 
 		void IProtocolSession.ReportException(ISshStream stream, Exception exception)
 		{
-			server.method_8(LogLevel.Error, module.GetType(), id, "Error: {0}", exception);
+			server.LogSession(LogLevel.Error, module.GetType(), id, "Error: {0}", exception);
 		}
 
 		void IProtocolSession.Log(LogLevel level, string format, params object[] args)
 		{
-			server.method_8(level, module.GetType(), id, format, args);
+			server.LogSession(level, module.GetType(), id, format, args);
 		}
 	}
 
@@ -139,7 +139,7 @@ namespace AlsaVia.Net.Servers
 	/// A tunnel ("direct-tcpip" channel): after the TunnelRequested handlers allow it, connects to
 	/// the target and relays bytes between the socket and the SSH channel.
 	/// </summary>
-	internal class Class2494 : ISshChannel
+	internal class TunnelChannel : ISshChannel
 	{
 		private const int WindowSize = 131072;
 
@@ -149,7 +149,7 @@ namespace AlsaVia.Net.Servers
 		private ISshStream channel;
 		private int closed;
 
-		private Class2494(Server server, int id, Socket socket)
+		private TunnelChannel(Server server, int id, Socket socket)
 		{
 			this.server = server;
 			this.id = id;
@@ -160,7 +160,7 @@ namespace AlsaVia.Net.Servers
 		/// Starts connecting to host:port; the callback gets the tunnel, or null when the
 		/// connection fails. False when the tunnel is refused.
 		/// </summary>
-		internal static bool smethod_0(Server server, ServerUser user, ISshServer session, int id, string host, int port, Action<ISshChannel> callback)
+		internal static bool Open(Server server, ServerUser user, ISshServer session, int id, string host, int port, Action<ISshChannel> callback)
 		{
 			TunnelRequestedEventArgs e = new TunnelRequestedEventArgs(user, host, port);
 			FileServer fileServer = server as FileServer;
@@ -172,16 +172,16 @@ namespace AlsaVia.Net.Servers
 				}
 				catch (Exception x)
 				{
-					server.method_8(LogLevel.Error, typeof(TunnelingModule), id, "Error inside custom event handler: {0}.", x);
+					server.LogSession(LogLevel.Error, typeof(TunnelingModule), id, "Error inside custom event handler: {0}.", x);
 					return false;
 				}
 			}
 			if (!e.IsAllowed)
 			{
-				server.method_8(LogLevel.Info, typeof(TunnelingModule), id, "Tunnel to '{0}:{1}' refused.", host, port);
+				server.LogSession(LogLevel.Info, typeof(TunnelingModule), id, "Tunnel to '{0}:{1}' refused.", host, port);
 				return false;
 			}
-			server.method_8(LogLevel.Info, typeof(TunnelingModule), id, "Opening tunnel to '{0}:{1}'.", host, port);
+			server.LogSession(LogLevel.Info, typeof(TunnelingModule), id, "Opening tunnel to '{0}:{1}'.", host, port);
 			ThreadPool.QueueUserWorkItem(delegate
 			{
 				Socket socket = null;
@@ -192,7 +192,7 @@ namespace AlsaVia.Net.Servers
 				}
 				catch (Exception x)
 				{
-					server.method_8(LogLevel.Info, typeof(TunnelingModule), id, "Unable to connect to '{0}:{1}': {2}", host, port, x.Message);
+					server.LogSession(LogLevel.Info, typeof(TunnelingModule), id, "Unable to connect to '{0}:{1}': {2}", host, port, x.Message);
 					if (socket != null)
 						socket.Close();
 					callback(null);
@@ -200,11 +200,11 @@ namespace AlsaVia.Net.Servers
 				}
 				try
 				{
-					callback(new Class2494(server, id, socket));
+					callback(new TunnelChannel(server, id, socket));
 				}
 				catch (Exception x)
 				{
-					server.method_8(LogLevel.Error, typeof(TunnelingModule), id, "Error: {0}", x);
+					server.LogSession(LogLevel.Error, typeof(TunnelingModule), id, "Error: {0}", x);
 					socket.Close();
 				}
 			});
@@ -262,7 +262,7 @@ namespace AlsaVia.Net.Servers
 				{
 					if (Volatile.Read(ref closed) == 0)
 					{
-						server.method_8(LogLevel.Debug, typeof(TunnelingModule), id, "Tunnel closed: {0}", x.Message);
+						server.LogSession(LogLevel.Debug, typeof(TunnelingModule), id, "Tunnel closed: {0}", x.Message);
 						try
 						{
 							channel.SetTimeout(null);

@@ -45,19 +45,19 @@ namespace AlsaVia.Net.Servers.Core
 			listeners = new List<Socket>();
 		}
 
-		internal int Int32_0
+		internal int Id
 		{
 			get { return id; }
 		}
 
 		/// <summary>The users, keyed by name; the typed user collections are views over it.</summary>
-		internal IDictionary<string, ServerUser> IDictionary_0
+		internal IDictionary<string, ServerUser> UserDictionary
 		{
 			get { return users; }
 		}
 
 		/// <summary>The module hosts, one for each bound endpoint.</summary>
-		internal IEnumerable<ServerModuleHost> IEnumerable_0
+		internal IEnumerable<ServerModuleHost> Hosts
 		{
 			get
 			{
@@ -157,7 +157,7 @@ namespace AlsaVia.Net.Servers.Core
 						listeners.Add(listener);
 						listener.Bind(pair.Key);
 						listener.Listen(100);
-						method_6(LogLevel.Info, "Listening on {0}.", listener.LocalEndPoint);
+						Log(LogLevel.Info, "Listening on {0}.", listener.LocalEndPoint);
 						Accept(listener, pair.Value);
 					}
 				}
@@ -186,7 +186,7 @@ namespace AlsaVia.Net.Servers.Core
 			}
 			foreach (ServerModuleHost host in running)
 				host.CloseAllSessions();
-			method_6(LogLevel.Info, "Server stopped.");
+			Log(LogLevel.Info, "Server stopped.");
 		}
 
 		private void CloseListeners()
@@ -225,7 +225,7 @@ namespace AlsaVia.Net.Servers.Core
 			Accept(listener, host);
 			if (error != SocketError.Success || socket == null)
 			{
-				method_6(LogLevel.Warning, "Error while accepting connection: {0}", error);
+				Log(LogLevel.Warning, "Error while accepting connection: {0}", error);
 				return;
 			}
 			host.OnAccepted(socket);
@@ -235,7 +235,7 @@ namespace AlsaVia.Net.Servers.Core
 		/// The authentication methods a user may use: the allowed ones when the user is known (or an
 		/// Authentication handler decides), as changed by the PreAuthentication handlers.
 		/// </summary>
-		internal AuthenticationMethods method_0(ISshServer session, string userName, EndPoint endPoint)
+		internal AuthenticationMethods GetAuthenticationMethods(ISshServer session, string userName, EndPoint endPoint)
 		{
 			AuthenticationMethods allowed = settings.AllowedAuthenticationMethods;
 			PreAuthenticationEventArgs e = new PreAuthenticationEventArgs(userName, endPoint, session.Name, userCollection, allowed);
@@ -254,7 +254,7 @@ namespace AlsaVia.Net.Servers.Core
 		/// accepted, then the Authentication handlers may accept or reject. Returns null when
 		/// refused.
 		/// </summary>
-		internal ServerUser method_1(ISshServer session, string userName, EndPoint endPoint, string password, SshPublicKey key)
+		internal ServerUser Authenticate(ISshServer session, string userName, EndPoint endPoint, string password, SshPublicKey key)
 		{
 			AuthenticationEventArgs e = new AuthenticationEventArgs(userName, endPoint, session.Name, userCollection, password, key);
 			ServerUser user;
@@ -264,7 +264,7 @@ namespace AlsaVia.Net.Servers.Core
 				e.Accept(user);
 			if (!RaiseAuthenticationEvent(Authentication, e, session))
 				e.Reject();
-			method_8(LogLevel.Info, GetType(), session.Port, "Authentication of '{0}' {1}.", userName, e.User != null ? "succeeded" : "failed");
+			LogSession(LogLevel.Info, GetType(), session.Port, "Authentication of '{0}' {1}.", userName, e.User != null ? "succeeded" : "failed");
 			return e.User;
 		}
 
@@ -280,19 +280,19 @@ namespace AlsaVia.Net.Servers.Core
 			}
 			catch (Exception x)
 			{
-				method_8(LogLevel.Error, GetType(), session.Port, "Error inside custom event handler: {0}.", x);
+				LogSession(LogLevel.Error, GetType(), session.Port, "Error inside custom event handler: {0}.", x);
 				return false;
 			}
 		}
 
-		internal void method_2(ConnectingEventArgs e)
+		internal void OnConnecting(ConnectingEventArgs e)
 		{
 			EventHandler<ConnectingEventArgs> handler = Connecting;
 			if (handler != null)
 				handler(this, e);
 		}
 
-		internal void method_3(DisconnectedEventArgs e)
+		internal void OnDisconnected(DisconnectedEventArgs e)
 		{
 			EventHandler<DisconnectedEventArgs> handler = Disconnected;
 			if (handler != null)
@@ -303,14 +303,14 @@ namespace AlsaVia.Net.Servers.Core
 				}
 				catch (Exception x)
 				{
-					method_6(LogLevel.Error, "Error inside custom event handler: {0}.", x);
+					Log(LogLevel.Error, "Error inside custom event handler: {0}.", x);
 				}
 			}
 		}
 
-		internal void method_4(int sessionId, Type moduleType, Exception exception)
+		internal void OnError(int sessionId, Type moduleType, Exception exception)
 		{
-			method_8(LogLevel.Error, moduleType, sessionId, "Error: {0}", exception);
+			LogSession(LogLevel.Error, moduleType, sessionId, "Error: {0}", exception);
 			EventHandler<ErrorEventArgs> handler = ErrorOccurred;
 			if (handler != null)
 			{
@@ -320,17 +320,17 @@ namespace AlsaVia.Net.Servers.Core
 				}
 				catch (Exception x)
 				{
-					method_6(LogLevel.Error, "Error inside custom event handler: {0}.", x);
+					Log(LogLevel.Error, "Error inside custom event handler: {0}.", x);
 				}
 			}
 		}
 
-		internal void method_6(LogLevel level, string format, params object[] args)
+		internal void Log(LogLevel level, string format, params object[] args)
 		{
-			method_8(level, GetType(), 0, format, args);
+			LogSession(level, GetType(), 0, format, args);
 		}
 
-		internal void method_8(LogLevel level, Type type, int sessionId, string format, params object[] args)
+		internal void LogSession(LogLevel level, Type type, int sessionId, string format, params object[] args)
 		{
 			IVerboseLogger writer = logWriter;
 			if (writer == null || level < writer.Level)
@@ -417,7 +417,7 @@ namespace AlsaVia.Net.Servers.Core
 		internal abstract ISshChannel CreateChannel(Protocols.IProtocolSession session);
 
 		/// <summary>Starts the module's channel for one session.</summary>
-		internal virtual ISshChannel vmethod_0(Class2498 session)
+		internal virtual ISshChannel StartChannel(SshSubsystemSession session)
 		{
 			return CreateChannel(session);
 		}
@@ -426,9 +426,9 @@ namespace AlsaVia.Net.Servers.Core
 		/// The shell type for a session: the SCP module always runs the SCP shell, the shell module
 		/// the user's shell type.
 		/// </summary>
-		internal static ShellType smethod_0(Protocols.IProtocolSession session)
+		internal static ShellType GetShellType(Protocols.IProtocolSession session)
 		{
-			Class2498 channel = session as Class2498;
+			SshSubsystemSession channel = session as SshSubsystemSession;
 			if (channel == null)
 				return ShellType.Default;
 			if (channel.Module.Protocol == FileServerProtocol.Scp)
@@ -573,7 +573,7 @@ namespace AlsaVia.Net.Servers
 		}
 
 		/// <summary>A user added through another collection is seen without a root folder.</summary>
-		internal static FileServerUser smethod_0(ServerUser serverUser)
+		internal static FileServerUser FromServerUser(ServerUser serverUser)
 		{
 			FileServerUser user = serverUser as FileServerUser;
 			if (user != null)

@@ -15,7 +15,7 @@ namespace AlsaVia.Net.Servers.Core
 		/// session's type.
 		/// </summary>
 		internal override CSSH.ISshChannel CreateChannel(IProtocolSession session) {
-			ShellType shellType = SshSubsystemModule.smethod_0(session);
+			ShellType shellType = SshSubsystemModule.GetShellType(session);
 			return new ShellChannel(session, shellType);
 		}
 	}
