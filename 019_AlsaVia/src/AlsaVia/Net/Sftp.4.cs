@@ -142,8 +142,8 @@ namespace AlsaVia.Net
 			}
 			catch (Exception exception)
 			{
-				// method_41 is called on any other exception, which is then rethrown unchanged.
-				// Socket and SSH errors are instead converted by method_40 and method_39.
+				// HandleException is called on any other exception, which is then rethrown unchanged.
+				// Socket and SSH errors are instead converted by HandleSocketException and HandleSshException.
 				this.HandleException(exception);
 				throw;
 			}
@@ -183,7 +183,7 @@ namespace AlsaVia.Net
 					tree = this.CreatePathString(path, true);
 				}
 
-				// Empty replies are always allowed when failIfNotFound is true. Only for const_3
+				// Empty replies are always allowed when failIfNotFound is true. Only for EFT0
 				// servers with failIfNotFound false are they not allowed.
 				bool allowEmpty = failIfNotFound || !(this.serverVariant == ServerVariant.EFT0);
 
@@ -264,7 +264,7 @@ namespace AlsaVia.Net
 		{
 			ValidateRemotePath(remotePath);
 
-			// Timestamp changes are refused up front for const_2 and const_11 servers, before any
+			// Timestamp changes are refused up front for WinSSHD3 and JSCAPE servers, before any
 			// request is sent.
 			if ((this.serverVariant == ServerVariant.WinSSHD3) || (this.serverVariant == ServerVariant.JSCAPE))
 			{
@@ -505,8 +505,8 @@ namespace AlsaVia.Net
 				}
 				else
 				{
-					// For const_6, const_2 and const_11 servers, the file is reopened with flag_4
-					// and flag_5 instead of truncating it through the handle. The first handle is
+					// For IsSFTP2, WinSSHD3 and JSCAPE servers, the file is reopened with Create
+					// and Truncate instead of truncating it through the handle. The first handle is
 					// closed before the second one is opened.
 					stream.Close();
 					stream = this.OpenStreamInternal(path, flags | SftpOpenFlags.Create | SftpOpenFlags.Truncate, context);
@@ -532,9 +532,9 @@ namespace AlsaVia.Net
 
 				bool emulateAppend = false;
 
-				// How append is handled depends on the server. const_12 keeps flag_3 as it is.
-				// const_13 drops flag_3 and emulates appending. const_1, const_2 and const_11 keep
-				// flag_3 and also emulate. Any other server kind is sent flag_3 unchanged.
+				// How append is handled depends on the server. mod_sftp keeps Append as it is.
+				// VShell drops Append and emulates appending. WinSSHD, WinSSHD3 and JSCAPE keep
+				// Append and also emulate. Any other server kind is sent Append unchanged.
 				if ((flags & SftpOpenFlags.Append) != 0)
 				{
 					switch (this.serverVariant)
@@ -558,7 +558,7 @@ namespace AlsaVia.Net
 				SftpHandle handle = ssh.OpenHandle(path, flags, true, context);
 				SftpFileStream stream = new SftpFileStream(ssh, handle, flags);
 
-				// The emulation in method_1 is applied after the handle is opened, so the server
+				// The emulation in InitializeLength is applied after the handle is opened, so the server
 				// sees the flags chosen above.
 				if (emulateAppend)
 				{
@@ -837,7 +837,7 @@ namespace AlsaVia.Net
 			try
 			{
 				var socket = this.socket;
-				// Each failure path below first calls method_37 and then returns error code 10054
+				// Each failure path below first calls CloseConnection and then returns error code 10054
 				// instead of throwing. CheckConnectionState maps that code to ConnectionClosed.
 				if (socket != null && socket.GetConnectionState() != SocketState.Connected)
 				{
@@ -930,7 +930,7 @@ namespace AlsaVia.Net
 			catch (SshException e)
 			{
 				// A closed-connection SSH error is turned into the same 10054 result as the checks
-				// above. Any other SSH error is converted by method_39 and thrown.
+				// above. Any other SSH error is converted by HandleSshException and thrown.
 				if (e.Status != SshExceptionStatus.ConnectionClosed)
 				{
 					throw this.HandleSshException(e, null);

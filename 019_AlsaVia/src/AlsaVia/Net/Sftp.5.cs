@@ -24,7 +24,7 @@ namespace AlsaVia.Net
 			ArgumentValidator.ValidateSearchMode(traversalMode, "traversalMode");
 			ArgumentValidator.ValidateFileCopyType(transferMethod, "transferMethod");
 			ArgumentValidator.ValidateOverwriteMode(existingFileMode, "existingFileMode", false);
-			// The remote path is checked against the traversal mode and the value from method_44
+			// The remote path is checked against the traversal mode and the value from GetPathSeparators
 			// before any transfer begins.
 			PathArgumentValidator.ValidatePathWithSeparators(remotePath, traversalMode, GetPathSeparators(), "remotePath");
 			WriteLog(LogLevel.Debug, "Batch", "Calling Download(string = '{0}', string = '{1}', TraversalMode = '{2}', TransferMethod = '{3}', ActionOnExistingFiles = '{4}').", remotePath, localDirectoryPath, traversalMode, transferMethod, existingFileMode);
@@ -62,7 +62,7 @@ namespace AlsaVia.Net
 		public SftpItemCollection GetList(string path)
 		{
 			Regex arg;
-			// method_33 may rewrite the path and yields a Regex; both are passed on together to
+			// SplitListPath may rewrite the path and yields a Regex; both are passed on together to
 			// the listing.
 			path = SplitListPath(path, out arg);
 			return ListDirectory(path, arg, null, CreateListInfo(path));
@@ -372,7 +372,7 @@ namespace AlsaVia.Net
 			}
 			set
 			{
-				// int_0 is increased each time Settings is assigned, so once Settings has been set
+				// useCount is increased each time Settings is assigned, so once Settings has been set
 				// more than once, this obsolete setter always throws.
 				if (this.settings.useCount > 1)
 				{
@@ -520,7 +520,7 @@ namespace AlsaVia.Net
 				int result;
 				lock (this.syncLock)
 				{
-					// method_36 runs under the lock before protocol is read, so the version is
+					// EnsureReady runs under the lock before protocol is read, so the version is
 					// read in the same locked step.
 					this.EnsureReady();
 					result = this.protocol.ServerVersion;

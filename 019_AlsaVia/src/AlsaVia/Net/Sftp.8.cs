@@ -219,7 +219,7 @@ namespace AlsaVia.Net
         internal IAsyncResult BeginGetList(AsyncCallback callback, object state)
         {
             // Listing arguments are positional: path, pattern, context, then the value from
-            // method_48. Null path and pattern list the current directory.
+            // CreateListInfo. Null path and pattern list the current directory.
             return BeginAsyncOperation(false, this, SftpOperation.GetList, callback, state, new object[]
             {
                 null,
@@ -248,7 +248,7 @@ namespace AlsaVia.Net
         internal IAsyncResult BeginGetListForPath(string path, AsyncCallback callback, object state)
         {
             Regex pattern;
-            // method_33 may split the path and give back a pattern in addition to it; both go to
+            // SplitListPath may split the path and give back a pattern in addition to it; both go to
             // the operation, so the path used is the returned one, not the caller's original.
             path = this.SplitListPath(path, out pattern);
             return BeginAsyncOperation(false, this, SftpOperation.GetList, callback, state, new object[]
@@ -483,7 +483,7 @@ namespace AlsaVia.Net
         internal IAsyncResult BeginGetNameListForPath(string path, AsyncCallback callback, object state)
         {
             Regex pattern;
-            // As in the other listings, the path goes through method_33 before it is used.
+            // As in the other listings, the path goes through SplitListPath before it is used.
             path = this.SplitListPath(path, out pattern);
             return BeginAsyncOperation(false, this, SftpOperation.GetNameList, callback, state, new object[]
             {
