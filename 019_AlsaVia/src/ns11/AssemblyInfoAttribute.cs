@@ -1,6 +1,6 @@
 using System;
 
-namespace ns11
+namespace FileTransferAssemblyInfo
 {
     /// <summary>
     /// The constructor argument is accepted and discarded; the attribute carries no data.

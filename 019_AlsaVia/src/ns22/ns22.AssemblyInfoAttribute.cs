@@ -1,6 +1,6 @@
 using System;
 
-namespace ns22 {
+namespace SftpAssemblyInfo {
 	/// <summary>
 	/// The constructor argument is accepted and discarded; the attribute carries no data at
 	/// runtime.
