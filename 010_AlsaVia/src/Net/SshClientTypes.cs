@@ -211,7 +211,7 @@ namespace AlsaVia.Net
 		}
 
 		/// <summary>Starts listening and accepting.</summary>
-		public void method_0()
+		public void Start()
 		{
 			listener.Listen(16);
 			listener.BeginAccept(OnAccept, null);

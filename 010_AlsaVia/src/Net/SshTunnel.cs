@@ -67,7 +67,7 @@ namespace AlsaVia.Net
 			// The listener receives this tunnel, and it delivers accepted local connections to the
 			// tunnel.
 			m_connectionProvider = new LocalPortListener(hostEndpoint, null, this);
-			m_connectionProvider.method_0();
+			m_connectionProvider.Start();
 
 			m_ssh.RegisterTunnel(this, false);
 			m_ssh.LogMessage(LogLevel.Info, "SSH", "Started tunneling from local {0} to remote {1}:{2}.", new object[] { m_hostEndpoint, m_remoteHostName, m_remoteHostPort });
