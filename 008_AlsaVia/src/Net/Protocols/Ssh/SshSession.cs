@@ -639,10 +639,10 @@ namespace AlsaVia.Net.Protocols.Ssh {
                 throw new SshException(true, SftpPacketType.Fstat, "Unsupported protocol version.");
             }
             // The name is everything after the second dash. If there is no second dash, IndexOf
-            // returns -1, num2 becomes 0, and the line is rejected.
-            int num2 = text.IndexOf('-', 4) + 1;
-            if (num2 >= 4 && num2 < text.Length) {
-                this.name = text.Substring(num2);
+            // returns -1, nameStart becomes 0, and the line is rejected.
+            int nameStart = text.IndexOf('-', 4) + 1;
+            if (nameStart >= 4 && nameStart < text.Length) {
+                this.name = text.Substring(nameStart);
                 if (this.name.Length == 0) {
                     throw new SshException(true, SftpPacketType.Version, "Invalid welcome message.");
                 }
@@ -1029,43 +1029,43 @@ namespace AlsaVia.Net.Protocols.Ssh {
         /// </summary>
         void OnTimer(object stateInfo) {
             int tickCount = Environment.TickCount;
-            int num = (tickCount - this.lastActivity) / 1000;
+            int idleSeconds = (tickCount - this.lastActivity) / 1000;
             if (this.state == SessionState.VersionExchange) {
-                if (num >= VersionExchangeTimeout / 1000) {
-                    LogFormat(LogLevel.Warning, "Session initialization timed out after {0} seconds of inactivity.", num);
+                if (idleSeconds >= VersionExchangeTimeout / 1000) {
+                    LogFormat(LogLevel.Warning, "Session initialization timed out after {0} seconds of inactivity.", idleSeconds);
                     Disconnect("Session initialization timed out.", SftpPacketType.Opendir);
                 }
                 return;
             }
             if (keyExchange != null) {
-                if (num >= KeyExchangeTimeout / 1000) {
-                    LogFormat(LogLevel.Warning, "Key exchange timed out after {0} seconds of inactivity.", num);
+                if (idleSeconds >= KeyExchangeTimeout / 1000) {
+                    LogFormat(LogLevel.Warning, "Key exchange timed out after {0} seconds of inactivity.", idleSeconds);
                     Disconnect("Key exchange timed out.", SftpPacketType.Open);
                 }
                 return;
             }
             // The time since the last key exchange also measures how long authentication has been
             // running, since authentication starts right after the first exchange.
-            int num2 = (tickCount - this.keyExchangeTime) / 1000;
+            int secondsSinceKeyExchange = (tickCount - this.keyExchangeTime) / 1000;
             if (this.service == null) {
-                if ((this.authentication != null || this.mode == ChannelType.Direct) && authenticationTimeout >= 10 && num2 >= authenticationTimeout) {
-                    LogFormat(LogLevel.Warning, "Closing session because of incomplete authentication after {0} seconds.", num2);
+                if ((this.authentication != null || this.mode == ChannelType.Direct) && authenticationTimeout >= 10 && secondsSinceKeyExchange >= authenticationTimeout) {
+                    LogFormat(LogLevel.Warning, "Closing session because of incomplete authentication after {0} seconds.", secondsSinceKeyExchange);
                     Disconnect("Closing session because of incomplete authentication.", SftpPacketType.Opendir);
                 }
                 return;
             }
-            if (this.inactivityTimeout >= 10 && num >= this.inactivityTimeout) {
-                LogFormat(LogLevel.Warning, "Closing session because of inactivity after {0} seconds.", num);
+            if (this.inactivityTimeout >= 10 && idleSeconds >= this.inactivityTimeout) {
+                LogFormat(LogLevel.Warning, "Closing session because of inactivity after {0} seconds.", idleSeconds);
                 Disconnect("Closing session because of inactivity.", SftpPacketType.Opendir);
                 return;
             }
             // A rekey is started by time or by byte count, whichever limit is reached first. A
             // limit of 0, or an interval below 10, turns that trigger off.
-            if ((this.rekeyInterval >= 10 && num2 >= this.rekeyInterval) || (this.rekeyByteLimit > 0L && this.bytesSinceRekey >= this.rekeyByteLimit)) {
+            if ((this.rekeyInterval >= 10 && secondsSinceKeyExchange >= this.rekeyInterval) || (this.rekeyByteLimit > 0L && this.bytesSinceRekey >= this.rekeyByteLimit)) {
                 StartKeyExchange();
                 return;
             }
-            if (this.keepAliveInterval >= 10 && num >= this.keepAliveInterval) {
+            if (this.keepAliveInterval >= 10 && idleSeconds >= this.keepAliveInterval) {
                 Log(LogLevel.Info, "Sending keep-alive packet.");
                 SendPacket(new OptionalDataPacket(System.Security.Cryptography.RandomNumberGenerator.GetBytes(4)));
             }
