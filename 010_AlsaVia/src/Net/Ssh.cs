@@ -617,15 +617,15 @@ namespace AlsaVia.Net
 
 		private void Disconnect2()
 		{
-			bool flag = false;
+			bool lockTaken = false;
 			try
 			{
-				Monitor.Enter(this.syncRoot, ref flag);
+				Monitor.Enter(this.syncRoot, ref lockTaken);
 				this.Cleanup(true);
 			}
 			finally
 			{
-				if (flag)
+				if (lockTaken)
 				{
 					Monitor.Exit(this.syncRoot);
 				}
@@ -729,10 +729,10 @@ namespace AlsaVia.Net
 
 		private void Login2(string userName, string password, SshPrivateKey privateKey, ConnectionToken mainAsync)
 		{
-			bool flag = false;
+			bool lockTaken = false;
 			try
 			{
-				Monitor.Enter(this.syncRoot, ref flag);
+				Monitor.Enter(this.syncRoot, ref lockTaken);
 				try
 				{
 					this.CheckManipulate();
@@ -785,7 +785,7 @@ namespace AlsaVia.Net
 			}
 			finally
 			{
-				if (flag)
+				if (lockTaken)
 				{
 					Monitor.Exit(this.syncRoot);
 				}
@@ -809,10 +809,10 @@ namespace AlsaVia.Net
 
 		private void Login2(SshGssApiCredentials credentials, ConnectionToken mainAsync)
 		{
-			bool flag = false;
+			bool lockTaken = false;
 			try
 			{
-				Monitor.Enter(this.syncRoot, ref flag);
+				Monitor.Enter(this.syncRoot, ref lockTaken);
 				try
 				{
 					this.CheckManipulate();
@@ -866,7 +866,7 @@ namespace AlsaVia.Net
 			}
 			finally
 			{
-				if (flag)
+				if (lockTaken)
 				{
 					Monitor.Exit(this.syncRoot);
 				}
@@ -888,10 +888,10 @@ namespace AlsaVia.Net
 				throw new InvalidOperationException("Not authenticated to the server.");
 			}
 			ValidateEnvironment();
-			bool flag = false;
+			bool lockTaken = false;
 			try
 			{
-				Monitor.Enter(this.syncRoot, ref flag);
+				Monitor.Enter(this.syncRoot, ref lockTaken);
 				this.CheckDisposed();
 				if (!this.connecting && this.session == null)
 				{
@@ -914,7 +914,7 @@ namespace AlsaVia.Net
 			}
 			finally
 			{
-				if (flag)
+				if (lockTaken)
 				{
 					Monitor.Exit(this.syncRoot);
 				}
@@ -1169,32 +1169,30 @@ namespace AlsaVia.Net
 
 		private void CloseChildObjects(bool closeProxy)
 		{
-			SshTunnel[] array;
-			SshChannelProxy[] array2;
-			bool flag = false;
+			SshTunnel[] closingTunnels;
+			SshChannelProxy[] closingProxies;
+			bool lockTaken = false;
 			try
 			{
-				Monitor.Enter(this.syncRoot, ref flag);
-				array = this.tunnels.ToArray();
+				Monitor.Enter(this.syncRoot, ref lockTaken);
+				closingTunnels = this.tunnels.ToArray();
 				this.tunnels.Clear();
 				this.tunnels2.Clear();
-				array2 = this.services.ToArray();
+				closingProxies = this.services.ToArray();
 				this.services.Clear();
 			}
 			finally
 			{
-				if (flag)
+				if (lockTaken)
 				{
 					Monitor.Exit(this.syncRoot);
 				}
 			}
-			SshTunnel[] array3 = array;
-			foreach (SshTunnel sshTunnel in array3)
+			foreach (SshTunnel sshTunnel in closingTunnels)
 			{
 				sshTunnel.CloseTunnel(closeProxy);
 			}
-			SshChannelProxy[] array4 = array2;
-			foreach (SshChannelProxy channelProxy in array4)
+			foreach (SshChannelProxy channelProxy in closingProxies)
 			{
 				channelProxy.CloseSocket();
 				this.LogMessage(LogLevel.Information, "SSH", "Closing tunnel {0}.", channelProxy.ConnectionId);
@@ -1212,10 +1210,10 @@ namespace AlsaVia.Net
 
 		internal void RegisterTunnel(SshTunnel tunnel, bool bound)
 		{
-			bool flag = false;
+			bool lockTaken = false;
 			try
 			{
-				Monitor.Enter(this.syncRoot, ref flag);
+				Monitor.Enter(this.syncRoot, ref lockTaken);
 				this.tunnels.Add(tunnel);
 				if (bound)
 				{
@@ -1224,7 +1222,7 @@ namespace AlsaVia.Net
 			}
 			finally
 			{
-				if (flag)
+				if (lockTaken)
 				{
 					Monitor.Exit(this.syncRoot);
 				}
@@ -1233,16 +1231,16 @@ namespace AlsaVia.Net
 
 		internal void UnregisterTunnel(SshTunnel tunnel)
 		{
-			bool flag = false;
+			bool lockTaken = false;
 			try
 			{
-				Monitor.Enter(this.syncRoot, ref flag);
+				Monitor.Enter(this.syncRoot, ref lockTaken);
 				this.tunnels.Remove(tunnel);
 				this.tunnels2.Remove(tunnel);
 			}
 			finally
 			{
-				if (flag)
+				if (lockTaken)
 				{
 					Monitor.Exit(this.syncRoot);
 				}
@@ -1251,15 +1249,15 @@ namespace AlsaVia.Net
 
 		internal void RegisterForwardedPort(SshChannelProxy service)
 		{
-			bool flag = false;
+			bool lockTaken = false;
 			try
 			{
-				Monitor.Enter(this.syncRoot, ref flag);
+				Monitor.Enter(this.syncRoot, ref lockTaken);
 				this.services.Add(service);
 			}
 			finally
 			{
-				if (flag)
+				if (lockTaken)
 				{
 					Monitor.Exit(this.syncRoot);
 				}
@@ -1268,10 +1266,10 @@ namespace AlsaVia.Net
 
 		internal void UnregisterForwardedPort(SshChannelProxy service)
 		{
-			bool flag = false;
+			bool lockTaken = false;
 			try
 			{
-				Monitor.Enter(this.syncRoot, ref flag);
+				Monitor.Enter(this.syncRoot, ref lockTaken);
 				if (!this.services.Remove(service))
 				{
 					return;
@@ -1279,7 +1277,7 @@ namespace AlsaVia.Net
 			}
 			finally
 			{
-				if (flag)
+				if (lockTaken)
 				{
 					Monitor.Exit(this.syncRoot);
 				}
@@ -1872,10 +1870,10 @@ namespace AlsaVia.Net
 			get
 			{
 				string ret;
-				bool flag = false;
+				bool lockTaken = false;
 				try
 				{
-					Monitor.Enter(this.syncRoot, ref flag);
+					Monitor.Enter(this.syncRoot, ref lockTaken);
 					if (this.session == null)
 					{
 						throw new InvalidOperationException("Not connected to the server.");
@@ -1884,7 +1882,7 @@ namespace AlsaVia.Net
 				}
 				finally
 				{
-					if (flag)
+					if (lockTaken)
 					{
 						Monitor.Exit(this.syncRoot);
 					}
@@ -1899,10 +1897,10 @@ namespace AlsaVia.Net
 			get
 			{
 				SshSession ret;
-				bool flag = false;
+				bool lockTaken = false;
 				try
 				{
-					Monitor.Enter(this.syncRoot, ref flag);
+					Monitor.Enter(this.syncRoot, ref lockTaken);
 					if (this.session == null)
 					{
 						throw new InvalidOperationException("Not connected to the server.");
@@ -1911,7 +1909,7 @@ namespace AlsaVia.Net
 				}
 				finally
 				{
-					if (flag)
+					if (lockTaken)
 					{
 						Monitor.Exit(this.syncRoot);
 					}
@@ -1926,10 +1924,10 @@ namespace AlsaVia.Net
 			get
 			{
 				EndPoint ret;
-				bool flag = false;
+				bool lockTaken = false;
 				try
 				{
-					Monitor.Enter(this.syncRoot, ref flag);
+					Monitor.Enter(this.syncRoot, ref lockTaken);
 					if (this.session == null)
 					{
 						throw new InvalidOperationException("Not connected to the server.");
@@ -1938,7 +1936,7 @@ namespace AlsaVia.Net
 				}
 				finally
 				{
-					if (flag)
+					if (lockTaken)
 					{
 						Monitor.Exit(this.syncRoot);
 					}
@@ -1953,10 +1951,10 @@ namespace AlsaVia.Net
 			get
 			{
 				EndPoint ret;
-				bool flag = false;
+				bool lockTaken = false;
 				try
 				{
-					Monitor.Enter(this.syncRoot, ref flag);
+					Monitor.Enter(this.syncRoot, ref lockTaken);
 					if (this.session == null)
 					{
 						throw new InvalidOperationException("Not connected to the server.");
@@ -1965,7 +1963,7 @@ namespace AlsaVia.Net
 				}
 				finally
 				{
-					if (flag)
+					if (lockTaken)
 					{
 						Monitor.Exit(this.syncRoot);
 					}
