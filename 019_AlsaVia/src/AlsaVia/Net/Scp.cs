@@ -123,24 +123,24 @@ namespace AlsaVia.Net
 			add
 			{
 				SshMessageEventHandler handler = this.sshMessageEventHandler;
-				SshMessageEventHandler d2;
+				SshMessageEventHandler comparand;
 				do
 				{
-					d2 = handler;
-					SshMessageEventHandler d3 = (SshMessageEventHandler)Delegate.Combine(d2, value);
-					handler = Interlocked.CompareExchange<SshMessageEventHandler>(ref this.sshMessageEventHandler, d3, d2);
-				} while (handler != d2);
+					comparand = handler;
+					SshMessageEventHandler updated = (SshMessageEventHandler)Delegate.Combine(comparand, value);
+					handler = Interlocked.CompareExchange<SshMessageEventHandler>(ref this.sshMessageEventHandler, updated, comparand);
+				} while (handler != comparand);
 			}
 			remove
 			{
 				SshMessageEventHandler handler = this.sshMessageEventHandler;
-				SshMessageEventHandler d2;
+				SshMessageEventHandler comparand;
 				do
 				{
-					d2 = handler;
-					SshMessageEventHandler d3 = (SshMessageEventHandler)Delegate.Remove(d2, value);
-					handler = Interlocked.CompareExchange<SshMessageEventHandler>(ref this.sshMessageEventHandler, d3, d2);
-				} while (handler != d2);
+					comparand = handler;
+					SshMessageEventHandler updated = (SshMessageEventHandler)Delegate.Remove(comparand, value);
+					handler = Interlocked.CompareExchange<SshMessageEventHandler>(ref this.sshMessageEventHandler, updated, comparand);
+				} while (handler != comparand);
 			}
 		}
 
@@ -153,24 +153,24 @@ namespace AlsaVia.Net
 			add
 			{
 				SshFingerprintEventHandler handler = this.sshFingerprintEventHandler;
-				SshFingerprintEventHandler d2;
+				SshFingerprintEventHandler comparand;
 				do
 				{
-					d2 = handler;
-					SshFingerprintEventHandler d3 = (SshFingerprintEventHandler)Delegate.Combine(d2, value);
-					handler = Interlocked.CompareExchange<SshFingerprintEventHandler>(ref this.sshFingerprintEventHandler, d3, d2);
-				} while (handler != d2);
+					comparand = handler;
+					SshFingerprintEventHandler updated = (SshFingerprintEventHandler)Delegate.Combine(comparand, value);
+					handler = Interlocked.CompareExchange<SshFingerprintEventHandler>(ref this.sshFingerprintEventHandler, updated, comparand);
+				} while (handler != comparand);
 			}
 			remove
 			{
 				SshFingerprintEventHandler handler = this.sshFingerprintEventHandler;
-				SshFingerprintEventHandler d2;
+				SshFingerprintEventHandler comparand;
 				do
 				{
-					d2 = handler;
-					SshFingerprintEventHandler d3 = (SshFingerprintEventHandler)Delegate.Remove(d2, value);
-					handler = Interlocked.CompareExchange<SshFingerprintEventHandler>(ref this.sshFingerprintEventHandler, d3, d2);
-				} while (handler != d2);
+					comparand = handler;
+					SshFingerprintEventHandler updated = (SshFingerprintEventHandler)Delegate.Remove(comparand, value);
+					handler = Interlocked.CompareExchange<SshFingerprintEventHandler>(ref this.sshFingerprintEventHandler, updated, comparand);
+				} while (handler != comparand);
 			}
 		}
 
@@ -190,24 +190,24 @@ namespace AlsaVia.Net
 			add
 			{
 				SshAuthnRequestEventHandler handler = this.sshAuthenticationRequestEventHandler;
-				SshAuthnRequestEventHandler d2;
+				SshAuthnRequestEventHandler comparand;
 				do
 				{
-					d2 = handler;
-					SshAuthnRequestEventHandler d3 = (SshAuthnRequestEventHandler)Delegate.Combine(d2, value);
-					handler = Interlocked.CompareExchange<SshAuthnRequestEventHandler>(ref this.sshAuthenticationRequestEventHandler, d3, d2);
-				} while (handler != d2);
+					comparand = handler;
+					SshAuthnRequestEventHandler updated = (SshAuthnRequestEventHandler)Delegate.Combine(comparand, value);
+					handler = Interlocked.CompareExchange<SshAuthnRequestEventHandler>(ref this.sshAuthenticationRequestEventHandler, updated, comparand);
+				} while (handler != comparand);
 			}
 			remove
 			{
 				SshAuthnRequestEventHandler handler = this.sshAuthenticationRequestEventHandler;
-				SshAuthnRequestEventHandler d2;
+				SshAuthnRequestEventHandler comparand;
 				do
 				{
-					d2 = handler;
-					SshAuthnRequestEventHandler d3 = (SshAuthnRequestEventHandler)Delegate.Remove(d2, value);
-					handler = Interlocked.CompareExchange<SshAuthnRequestEventHandler>(ref this.sshAuthenticationRequestEventHandler, d3, d2);
-				} while (handler != d2);
+					comparand = handler;
+					SshAuthnRequestEventHandler updated = (SshAuthnRequestEventHandler)Delegate.Remove(comparand, value);
+					handler = Interlocked.CompareExchange<SshAuthnRequestEventHandler>(ref this.sshAuthenticationRequestEventHandler, updated, comparand);
+				} while (handler != comparand);
 			}
 		}
 
@@ -220,24 +220,24 @@ namespace AlsaVia.Net
 			add
 			{
 				ScpTransferProgressEventHandler handler = this.scpTransferProgressEventHandler;
-				ScpTransferProgressEventHandler d2;
+				ScpTransferProgressEventHandler comparand;
 				do
 				{
-					d2 = handler;
-					ScpTransferProgressEventHandler d3 = (ScpTransferProgressEventHandler)Delegate.Combine(d2, value);
-					handler = Interlocked.CompareExchange<ScpTransferProgressEventHandler>(ref this.scpTransferProgressEventHandler, d3, d2);
-				} while (handler != d2);
+					comparand = handler;
+					ScpTransferProgressEventHandler updated = (ScpTransferProgressEventHandler)Delegate.Combine(comparand, value);
+					handler = Interlocked.CompareExchange<ScpTransferProgressEventHandler>(ref this.scpTransferProgressEventHandler, updated, comparand);
+				} while (handler != comparand);
 			}
 			remove
 			{
 				ScpTransferProgressEventHandler handler = this.scpTransferProgressEventHandler;
-				ScpTransferProgressEventHandler d2;
+				ScpTransferProgressEventHandler comparand;
 				do
 				{
-					d2 = handler;
-					ScpTransferProgressEventHandler d3 = (ScpTransferProgressEventHandler)Delegate.Remove(d2, value);
-					handler = Interlocked.CompareExchange<ScpTransferProgressEventHandler>(ref this.scpTransferProgressEventHandler, d3, d2);
-				} while (handler != d2);
+					comparand = handler;
+					ScpTransferProgressEventHandler updated = (ScpTransferProgressEventHandler)Delegate.Remove(comparand, value);
+					handler = Interlocked.CompareExchange<ScpTransferProgressEventHandler>(ref this.scpTransferProgressEventHandler, updated, comparand);
+				} while (handler != comparand);
 			}
 		}
 
@@ -249,24 +249,24 @@ namespace AlsaVia.Net
 			add
 			{
 				ScpMultiFileTransferProgressEventHandler handler = this.scpBatchTransferProgressEventHandler;
-				ScpMultiFileTransferProgressEventHandler d2;
+				ScpMultiFileTransferProgressEventHandler comparand;
 				do
 				{
-					d2 = handler;
-					ScpMultiFileTransferProgressEventHandler d3 = (ScpMultiFileTransferProgressEventHandler)Delegate.Combine(d2, value);
-					handler = Interlocked.CompareExchange<ScpMultiFileTransferProgressEventHandler>(ref this.scpBatchTransferProgressEventHandler, d3, d2);
-				} while (handler != d2);
+					comparand = handler;
+					ScpMultiFileTransferProgressEventHandler updated = (ScpMultiFileTransferProgressEventHandler)Delegate.Combine(comparand, value);
+					handler = Interlocked.CompareExchange<ScpMultiFileTransferProgressEventHandler>(ref this.scpBatchTransferProgressEventHandler, updated, comparand);
+				} while (handler != comparand);
 			}
 			remove
 			{
 				ScpMultiFileTransferProgressEventHandler handler = this.scpBatchTransferProgressEventHandler;
-				ScpMultiFileTransferProgressEventHandler d2;
+				ScpMultiFileTransferProgressEventHandler comparand;
 				do
 				{
-					d2 = handler;
-					ScpMultiFileTransferProgressEventHandler d3 = (ScpMultiFileTransferProgressEventHandler)Delegate.Remove(d2, value);
-					handler = Interlocked.CompareExchange<ScpMultiFileTransferProgressEventHandler>(ref this.scpBatchTransferProgressEventHandler, d3, d2);
-				} while (handler != d2);
+					comparand = handler;
+					ScpMultiFileTransferProgressEventHandler updated = (ScpMultiFileTransferProgressEventHandler)Delegate.Remove(comparand, value);
+					handler = Interlocked.CompareExchange<ScpMultiFileTransferProgressEventHandler>(ref this.scpBatchTransferProgressEventHandler, updated, comparand);
+				} while (handler != comparand);
 			}
 		}
 

@@ -119,21 +119,21 @@ namespace AlsaVia.Net {
 		public event SshMessageEventHandler BannerReceived {
 			add {
 				SshMessageEventHandler handler = this.bannerHandler;
-				SshMessageEventHandler handler1;
+				SshMessageEventHandler comparand;
 				do {
-					handler1 = handler;
-					SshMessageEventHandler handler2 = (SshMessageEventHandler)Delegate.Combine(handler1, value);
-					handler = Interlocked.CompareExchange<SshMessageEventHandler>(ref this.bannerHandler, handler2, handler1);
-				} while ((object)handler != (object)handler1);
+					comparand = handler;
+					SshMessageEventHandler updated = (SshMessageEventHandler)Delegate.Combine(comparand, value);
+					handler = Interlocked.CompareExchange<SshMessageEventHandler>(ref this.bannerHandler, updated, comparand);
+				} while ((object)handler != (object)comparand);
 			}
 			remove {
 				SshMessageEventHandler handler = this.bannerHandler;
-				SshMessageEventHandler handler1;
+				SshMessageEventHandler comparand;
 				do {
-					handler1 = handler;
-					SshMessageEventHandler handler2 = (SshMessageEventHandler)Delegate.Remove(handler1, value);
-					handler = Interlocked.CompareExchange<SshMessageEventHandler>(ref this.bannerHandler, handler2, handler1);
-				} while ((object)handler != (object)handler1);
+					comparand = handler;
+					SshMessageEventHandler updated = (SshMessageEventHandler)Delegate.Remove(comparand, value);
+					handler = Interlocked.CompareExchange<SshMessageEventHandler>(ref this.bannerHandler, updated, comparand);
+				} while ((object)handler != (object)comparand);
 			}
 		}
 
@@ -148,21 +148,21 @@ namespace AlsaVia.Net {
 		public event SshFingerprintEventHandler FingerprintCheck {
 			add {
 				SshFingerprintEventHandler handler = this.fingerprintHandler;
-				SshFingerprintEventHandler handler1;
+				SshFingerprintEventHandler comparand;
 				do {
-					handler1 = handler;
-					SshFingerprintEventHandler handler2 = (SshFingerprintEventHandler)Delegate.Combine(handler1, value);
-					handler = Interlocked.CompareExchange<SshFingerprintEventHandler>(ref this.fingerprintHandler, handler2, handler1);
-				} while ((object)handler != (object)handler1);
+					comparand = handler;
+					SshFingerprintEventHandler updated = (SshFingerprintEventHandler)Delegate.Combine(comparand, value);
+					handler = Interlocked.CompareExchange<SshFingerprintEventHandler>(ref this.fingerprintHandler, updated, comparand);
+				} while ((object)handler != (object)comparand);
 			}
 			remove {
 				SshFingerprintEventHandler handler = this.fingerprintHandler;
-				SshFingerprintEventHandler handler1;
+				SshFingerprintEventHandler comparand;
 				do {
-					handler1 = handler;
-					SshFingerprintEventHandler handler2 = (SshFingerprintEventHandler)Delegate.Remove(handler1, value);
-					handler = Interlocked.CompareExchange<SshFingerprintEventHandler>(ref this.fingerprintHandler, handler2, handler1);
-				} while ((object)handler != (object)handler1);
+					comparand = handler;
+					SshFingerprintEventHandler updated = (SshFingerprintEventHandler)Delegate.Remove(comparand, value);
+					handler = Interlocked.CompareExchange<SshFingerprintEventHandler>(ref this.fingerprintHandler, updated, comparand);
+				} while ((object)handler != (object)comparand);
 			}
 		}
 
@@ -177,21 +177,21 @@ namespace AlsaVia.Net {
 		public event SshAuthnRequestEventHandler AuthenticationRequest {
 			add {
 				SshAuthnRequestEventHandler handler = this.authenticationRequestHandler;
-				SshAuthnRequestEventHandler handler1;
+				SshAuthnRequestEventHandler comparand;
 				do {
-					handler1 = handler;
-					SshAuthnRequestEventHandler handler2 = (SshAuthnRequestEventHandler)Delegate.Combine(handler1, value);
-					handler = Interlocked.CompareExchange<SshAuthnRequestEventHandler>(ref this.authenticationRequestHandler, handler2, handler1);
-				} while ((object)handler != (object)handler1);
+					comparand = handler;
+					SshAuthnRequestEventHandler updated = (SshAuthnRequestEventHandler)Delegate.Combine(comparand, value);
+					handler = Interlocked.CompareExchange<SshAuthnRequestEventHandler>(ref this.authenticationRequestHandler, updated, comparand);
+				} while ((object)handler != (object)comparand);
 			}
 			remove {
 				SshAuthnRequestEventHandler handler = this.authenticationRequestHandler;
-				SshAuthnRequestEventHandler handler1;
+				SshAuthnRequestEventHandler comparand;
 				do {
-					handler1 = handler;
-					SshAuthnRequestEventHandler handler2 = (SshAuthnRequestEventHandler)Delegate.Remove(handler1, value);
-					handler = Interlocked.CompareExchange<SshAuthnRequestEventHandler>(ref this.authenticationRequestHandler, handler2, handler1);
-				} while ((object)handler != (object)handler1);
+					comparand = handler;
+					SshAuthnRequestEventHandler updated = (SshAuthnRequestEventHandler)Delegate.Remove(comparand, value);
+					handler = Interlocked.CompareExchange<SshAuthnRequestEventHandler>(ref this.authenticationRequestHandler, updated, comparand);
+				} while ((object)handler != (object)comparand);
 			}
 		}
 
@@ -206,21 +206,21 @@ namespace AlsaVia.Net {
 		public event SftpResponseReadEventHandler ResponseRead {
 			add {
 				SftpResponseReadEventHandler handler = this.responseReadHandler;
-				SftpResponseReadEventHandler handler1;
+				SftpResponseReadEventHandler comparand;
 				do {
-					handler1 = handler;
-					SftpResponseReadEventHandler handler2 = (SftpResponseReadEventHandler)Delegate.Combine(handler1, value);
-					handler = Interlocked.CompareExchange<SftpResponseReadEventHandler>(ref this.responseReadHandler, handler2, handler1);
-				} while ((object)handler != (object)handler1);
+					comparand = handler;
+					SftpResponseReadEventHandler updated = (SftpResponseReadEventHandler)Delegate.Combine(comparand, value);
+					handler = Interlocked.CompareExchange<SftpResponseReadEventHandler>(ref this.responseReadHandler, updated, comparand);
+				} while ((object)handler != (object)comparand);
 			}
 			remove {
 				SftpResponseReadEventHandler handler = this.responseReadHandler;
-				SftpResponseReadEventHandler handler1;
+				SftpResponseReadEventHandler comparand;
 				do {
-					handler1 = handler;
-					SftpResponseReadEventHandler handler2 = (SftpResponseReadEventHandler)Delegate.Remove(handler1, value);
-					handler = Interlocked.CompareExchange<SftpResponseReadEventHandler>(ref this.responseReadHandler, handler2, handler1);
-				} while ((object)handler != (object)handler1);
+					comparand = handler;
+					SftpResponseReadEventHandler updated = (SftpResponseReadEventHandler)Delegate.Remove(comparand, value);
+					handler = Interlocked.CompareExchange<SftpResponseReadEventHandler>(ref this.responseReadHandler, updated, comparand);
+				} while ((object)handler != (object)comparand);
 			}
 		}
 
@@ -238,8 +238,8 @@ namespace AlsaVia.Net {
 				SftpCommandSentEventHandler handler;
 				do {
 					handler = sftpCommandSentEventHandler;
-					SftpCommandSentEventHandler value2 = (SftpCommandSentEventHandler)Delegate.Combine(handler, value);
-					sftpCommandSentEventHandler = Interlocked.CompareExchange<SftpCommandSentEventHandler>(ref this.commandSentHandler, value2, handler);
+					SftpCommandSentEventHandler updated = (SftpCommandSentEventHandler)Delegate.Combine(handler, value);
+					sftpCommandSentEventHandler = Interlocked.CompareExchange<SftpCommandSentEventHandler>(ref this.commandSentHandler, updated, handler);
 				} while ((object)sftpCommandSentEventHandler != (object)handler);
 			}
 			remove {
@@ -247,8 +247,8 @@ namespace AlsaVia.Net {
 				SftpCommandSentEventHandler handler;
 				do {
 					handler = sftpCommandSentEventHandler;
-					SftpCommandSentEventHandler value2 = (SftpCommandSentEventHandler)Delegate.Remove(handler, value);
-					sftpCommandSentEventHandler = Interlocked.CompareExchange<SftpCommandSentEventHandler>(ref this.commandSentHandler, value2, handler);
+					SftpCommandSentEventHandler updated = (SftpCommandSentEventHandler)Delegate.Remove(handler, value);
+					sftpCommandSentEventHandler = Interlocked.CompareExchange<SftpCommandSentEventHandler>(ref this.commandSentHandler, updated, handler);
 				} while ((object)sftpCommandSentEventHandler != (object)handler);
 			}
 		}
@@ -267,8 +267,8 @@ namespace AlsaVia.Net {
 				SftpStateChangedEventHandler handler;
 				do {
 					handler = sftpStateChangedEventHandler;
-					SftpStateChangedEventHandler value2 = (SftpStateChangedEventHandler)Delegate.Combine(handler, value);
-					sftpStateChangedEventHandler = Interlocked.CompareExchange<SftpStateChangedEventHandler>(ref this.stateChangedHandler, value2, handler);
+					SftpStateChangedEventHandler updated = (SftpStateChangedEventHandler)Delegate.Combine(handler, value);
+					sftpStateChangedEventHandler = Interlocked.CompareExchange<SftpStateChangedEventHandler>(ref this.stateChangedHandler, updated, handler);
 				} while ((object)sftpStateChangedEventHandler != (object)handler);
 			}
 			remove {
@@ -276,8 +276,8 @@ namespace AlsaVia.Net {
 				SftpStateChangedEventHandler handler;
 				do {
 					handler = sftpStateChangedEventHandler;
-					SftpStateChangedEventHandler value2 = (SftpStateChangedEventHandler)Delegate.Remove(handler, value);
-					sftpStateChangedEventHandler = Interlocked.CompareExchange<SftpStateChangedEventHandler>(ref this.stateChangedHandler, value2, handler);
+					SftpStateChangedEventHandler updated = (SftpStateChangedEventHandler)Delegate.Remove(handler, value);
+					sftpStateChangedEventHandler = Interlocked.CompareExchange<SftpStateChangedEventHandler>(ref this.stateChangedHandler, updated, handler);
 				} while ((object)sftpStateChangedEventHandler != (object)handler);
 			}
 		}
@@ -301,8 +301,8 @@ namespace AlsaVia.Net {
 				SftpTransferProgressEventHandler handler;
 				do {
 					handler = sftpTransferProgressEventHandler;
-					SftpTransferProgressEventHandler value2 = (SftpTransferProgressEventHandler)Delegate.Combine(handler, value);
-					sftpTransferProgressEventHandler = Interlocked.CompareExchange<SftpTransferProgressEventHandler>(ref this.transferProgressHandler, value2, handler);
+					SftpTransferProgressEventHandler updated = (SftpTransferProgressEventHandler)Delegate.Combine(handler, value);
+					sftpTransferProgressEventHandler = Interlocked.CompareExchange<SftpTransferProgressEventHandler>(ref this.transferProgressHandler, updated, handler);
 				} while ((object)sftpTransferProgressEventHandler != (object)handler);
 			}
 			remove {
@@ -310,8 +310,8 @@ namespace AlsaVia.Net {
 				SftpTransferProgressEventHandler handler;
 				do {
 					handler = sftpTransferProgressEventHandler;
-					SftpTransferProgressEventHandler value2 = (SftpTransferProgressEventHandler)Delegate.Remove(handler, value);
-					sftpTransferProgressEventHandler = Interlocked.CompareExchange<SftpTransferProgressEventHandler>(ref this.transferProgressHandler, value2, handler);
+					SftpTransferProgressEventHandler updated = (SftpTransferProgressEventHandler)Delegate.Remove(handler, value);
+					sftpTransferProgressEventHandler = Interlocked.CompareExchange<SftpTransferProgressEventHandler>(ref this.transferProgressHandler, updated, handler);
 				} while ((object)sftpTransferProgressEventHandler != (object)handler);
 			}
 		}
@@ -332,8 +332,8 @@ namespace AlsaVia.Net {
 				SftpMultiFileTransferProgressEventHandler handler;
 				do {
 					handler = sftpBatchTransferProgressEventHandler;
-					SftpMultiFileTransferProgressEventHandler value2 = (SftpMultiFileTransferProgressEventHandler)Delegate.Combine(handler, value);
-					sftpBatchTransferProgressEventHandler = Interlocked.CompareExchange<SftpMultiFileTransferProgressEventHandler>(ref this.batchTransferProgressHandler, value2, handler);
+					SftpMultiFileTransferProgressEventHandler updated = (SftpMultiFileTransferProgressEventHandler)Delegate.Combine(handler, value);
+					sftpBatchTransferProgressEventHandler = Interlocked.CompareExchange<SftpMultiFileTransferProgressEventHandler>(ref this.batchTransferProgressHandler, updated, handler);
 				} while ((object)sftpBatchTransferProgressEventHandler != (object)handler);
 			}
 			remove {
@@ -341,8 +341,8 @@ namespace AlsaVia.Net {
 				SftpMultiFileTransferProgressEventHandler handler;
 				do {
 					handler = sftpBatchTransferProgressEventHandler;
-					SftpMultiFileTransferProgressEventHandler value2 = (SftpMultiFileTransferProgressEventHandler)Delegate.Remove(handler, value);
-					sftpBatchTransferProgressEventHandler = Interlocked.CompareExchange<SftpMultiFileTransferProgressEventHandler>(ref this.batchTransferProgressHandler, value2, handler);
+					SftpMultiFileTransferProgressEventHandler updated = (SftpMultiFileTransferProgressEventHandler)Delegate.Remove(handler, value);
+					sftpBatchTransferProgressEventHandler = Interlocked.CompareExchange<SftpMultiFileTransferProgressEventHandler>(ref this.batchTransferProgressHandler, updated, handler);
 				} while ((object)sftpBatchTransferProgressEventHandler != (object)handler);
 			}
 		}
@@ -360,21 +360,21 @@ namespace AlsaVia.Net {
 		public event SftpMultiFileTransferProblemDetectedEventHandler BatchTransferProblemDetected {
 			add {
 				SftpMultiFileTransferProblemDetectedEventHandler handler = this.batchTransferProblemHandler;
-				SftpMultiFileTransferProblemDetectedEventHandler handler1;
+				SftpMultiFileTransferProblemDetectedEventHandler comparand;
 				do {
-					handler1 = handler;
-					SftpMultiFileTransferProblemDetectedEventHandler handler2 = (SftpMultiFileTransferProblemDetectedEventHandler)Delegate.Combine(handler1, value);
-					handler = Interlocked.CompareExchange<SftpMultiFileTransferProblemDetectedEventHandler>(ref this.batchTransferProblemHandler, handler2, handler1);
-				} while ((object)handler != (object)handler1);
+					comparand = handler;
+					SftpMultiFileTransferProblemDetectedEventHandler updated = (SftpMultiFileTransferProblemDetectedEventHandler)Delegate.Combine(comparand, value);
+					handler = Interlocked.CompareExchange<SftpMultiFileTransferProblemDetectedEventHandler>(ref this.batchTransferProblemHandler, updated, comparand);
+				} while ((object)handler != (object)comparand);
 			}
 			remove {
 				SftpMultiFileTransferProblemDetectedEventHandler handler = this.batchTransferProblemHandler;
-				SftpMultiFileTransferProblemDetectedEventHandler handler1;
+				SftpMultiFileTransferProblemDetectedEventHandler comparand;
 				do {
-					handler1 = handler;
-					SftpMultiFileTransferProblemDetectedEventHandler handler2 = (SftpMultiFileTransferProblemDetectedEventHandler)Delegate.Remove(handler1, value);
-					handler = Interlocked.CompareExchange<SftpMultiFileTransferProblemDetectedEventHandler>(ref this.batchTransferProblemHandler, handler2, handler1);
-				} while ((object)handler != (object)handler1);
+					comparand = handler;
+					SftpMultiFileTransferProblemDetectedEventHandler updated = (SftpMultiFileTransferProblemDetectedEventHandler)Delegate.Remove(comparand, value);
+					handler = Interlocked.CompareExchange<SftpMultiFileTransferProblemDetectedEventHandler>(ref this.batchTransferProblemHandler, updated, comparand);
+				} while ((object)handler != (object)comparand);
 			}
 		}
 
@@ -389,21 +389,21 @@ namespace AlsaVia.Net {
 		public event SftpListItemReceivedEventHandler ListItemReceived {
 			add {
 				SftpListItemReceivedEventHandler handler = this.listItemReceivedHandler;
-				SftpListItemReceivedEventHandler handler1;
+				SftpListItemReceivedEventHandler comparand;
 				do {
-					handler1 = handler;
-					SftpListItemReceivedEventHandler handler2 = (SftpListItemReceivedEventHandler)Delegate.Combine(handler1, value);
-					handler = Interlocked.CompareExchange<SftpListItemReceivedEventHandler>(ref this.listItemReceivedHandler, handler2, handler1);
-				} while ((object)handler != (object)handler1);
+					comparand = handler;
+					SftpListItemReceivedEventHandler updated = (SftpListItemReceivedEventHandler)Delegate.Combine(comparand, value);
+					handler = Interlocked.CompareExchange<SftpListItemReceivedEventHandler>(ref this.listItemReceivedHandler, updated, comparand);
+				} while ((object)handler != (object)comparand);
 			}
 			remove {
 				SftpListItemReceivedEventHandler handler = this.listItemReceivedHandler;
-				SftpListItemReceivedEventHandler handler1;
+				SftpListItemReceivedEventHandler comparand;
 				do {
-					handler1 = handler;
-					SftpListItemReceivedEventHandler handler2 = (SftpListItemReceivedEventHandler)Delegate.Remove(handler1, value);
-					handler = Interlocked.CompareExchange<SftpListItemReceivedEventHandler>(ref this.listItemReceivedHandler, handler2, handler1);
-				} while ((object)handler != (object)handler1);
+					comparand = handler;
+					SftpListItemReceivedEventHandler updated = (SftpListItemReceivedEventHandler)Delegate.Remove(comparand, value);
+					handler = Interlocked.CompareExchange<SftpListItemReceivedEventHandler>(ref this.listItemReceivedHandler, updated, comparand);
+				} while ((object)handler != (object)comparand);
 			}
 		}
 
@@ -418,21 +418,21 @@ namespace AlsaVia.Net {
 		public event EventHandler<SftpProblemDetectedEventArgs> FileTransferIssue {
 			add {
 				EventHandler<SftpProblemDetectedEventArgs> handler = this.fileTransferIssueHandler;
-				EventHandler<SftpProblemDetectedEventArgs> handler1;
+				EventHandler<SftpProblemDetectedEventArgs> comparand;
 				do {
-					handler1 = handler;
-					EventHandler<SftpProblemDetectedEventArgs> handler2 = (EventHandler<SftpProblemDetectedEventArgs>)Delegate.Combine(handler1, value);
-					handler = Interlocked.CompareExchange<EventHandler<SftpProblemDetectedEventArgs>>(ref this.fileTransferIssueHandler, handler2, handler1);
-				} while ((object)handler != (object)handler1);
+					comparand = handler;
+					EventHandler<SftpProblemDetectedEventArgs> updated = (EventHandler<SftpProblemDetectedEventArgs>)Delegate.Combine(comparand, value);
+					handler = Interlocked.CompareExchange<EventHandler<SftpProblemDetectedEventArgs>>(ref this.fileTransferIssueHandler, updated, comparand);
+				} while ((object)handler != (object)comparand);
 			}
 			remove {
 				EventHandler<SftpProblemDetectedEventArgs> handler = this.fileTransferIssueHandler;
-				EventHandler<SftpProblemDetectedEventArgs> handler1;
+				EventHandler<SftpProblemDetectedEventArgs> comparand;
 				do {
-					handler1 = handler;
-					EventHandler<SftpProblemDetectedEventArgs> handler2 = (EventHandler<SftpProblemDetectedEventArgs>)Delegate.Remove(handler1, value);
-					handler = Interlocked.CompareExchange<EventHandler<SftpProblemDetectedEventArgs>>(ref this.fileTransferIssueHandler, handler2, handler1);
-				} while ((object)handler != (object)handler1);
+					comparand = handler;
+					EventHandler<SftpProblemDetectedEventArgs> updated = (EventHandler<SftpProblemDetectedEventArgs>)Delegate.Remove(comparand, value);
+					handler = Interlocked.CompareExchange<EventHandler<SftpProblemDetectedEventArgs>>(ref this.fileTransferIssueHandler, updated, comparand);
+				} while ((object)handler != (object)comparand);
 			}
 		}
 
@@ -447,21 +447,21 @@ namespace AlsaVia.Net {
 		public event EventHandler<SftpTraversingEventArgs> Traversing {
 			add {
 				EventHandler<SftpTraversingEventArgs> handler = this.traversingHandler;
-				EventHandler<SftpTraversingEventArgs> handler1;
+				EventHandler<SftpTraversingEventArgs> comparand;
 				do {
-					handler1 = handler;
-					EventHandler<SftpTraversingEventArgs> handler2 = (EventHandler<SftpTraversingEventArgs>)Delegate.Combine(handler1, value);
-					handler = Interlocked.CompareExchange<EventHandler<SftpTraversingEventArgs>>(ref this.traversingHandler, handler2, handler1);
-				} while ((object)handler != (object)handler1);
+					comparand = handler;
+					EventHandler<SftpTraversingEventArgs> updated = (EventHandler<SftpTraversingEventArgs>)Delegate.Combine(comparand, value);
+					handler = Interlocked.CompareExchange<EventHandler<SftpTraversingEventArgs>>(ref this.traversingHandler, updated, comparand);
+				} while ((object)handler != (object)comparand);
 			}
 			remove {
 				EventHandler<SftpTraversingEventArgs> handler = this.traversingHandler;
-				EventHandler<SftpTraversingEventArgs> handler1;
+				EventHandler<SftpTraversingEventArgs> comparand;
 				do {
-					handler1 = handler;
-					EventHandler<SftpTraversingEventArgs> handler2 = (EventHandler<SftpTraversingEventArgs>)Delegate.Remove(handler1, value);
-					handler = Interlocked.CompareExchange<EventHandler<SftpTraversingEventArgs>>(ref this.traversingHandler, handler2, handler1);
-				} while ((object)handler != (object)handler1);
+					comparand = handler;
+					EventHandler<SftpTraversingEventArgs> updated = (EventHandler<SftpTraversingEventArgs>)Delegate.Remove(comparand, value);
+					handler = Interlocked.CompareExchange<EventHandler<SftpTraversingEventArgs>>(ref this.traversingHandler, updated, comparand);
+				} while ((object)handler != (object)comparand);
 			}
 		}
 
@@ -476,21 +476,21 @@ namespace AlsaVia.Net {
 		public event EventHandler<SftpTransferProgressChangedEventArgs> TransferProgressChanged {
 			add {
 				EventHandler<SftpTransferProgressChangedEventArgs> handler = this.transferProgressChangedHandler;
-				EventHandler<SftpTransferProgressChangedEventArgs> handler1;
+				EventHandler<SftpTransferProgressChangedEventArgs> comparand;
 				do {
-					handler1 = handler;
-					EventHandler<SftpTransferProgressChangedEventArgs> handler2 = (EventHandler<SftpTransferProgressChangedEventArgs>)Delegate.Combine(handler1, value);
-					handler = Interlocked.CompareExchange<EventHandler<SftpTransferProgressChangedEventArgs>>(ref this.transferProgressChangedHandler, handler2, handler1);
-				} while ((object)handler != (object)handler1);
+					comparand = handler;
+					EventHandler<SftpTransferProgressChangedEventArgs> updated = (EventHandler<SftpTransferProgressChangedEventArgs>)Delegate.Combine(comparand, value);
+					handler = Interlocked.CompareExchange<EventHandler<SftpTransferProgressChangedEventArgs>>(ref this.transferProgressChangedHandler, updated, comparand);
+				} while ((object)handler != (object)comparand);
 			}
 			remove {
 				EventHandler<SftpTransferProgressChangedEventArgs> handler = this.transferProgressChangedHandler;
-				EventHandler<SftpTransferProgressChangedEventArgs> handler1;
+				EventHandler<SftpTransferProgressChangedEventArgs> comparand;
 				do {
-					handler1 = handler;
-					EventHandler<SftpTransferProgressChangedEventArgs> handler2 = (EventHandler<SftpTransferProgressChangedEventArgs>)Delegate.Remove(handler1, value);
-					handler = Interlocked.CompareExchange<EventHandler<SftpTransferProgressChangedEventArgs>>(ref this.transferProgressChangedHandler, handler2, handler1);
-				} while ((object)handler != (object)handler1);
+					comparand = handler;
+					EventHandler<SftpTransferProgressChangedEventArgs> updated = (EventHandler<SftpTransferProgressChangedEventArgs>)Delegate.Remove(comparand, value);
+					handler = Interlocked.CompareExchange<EventHandler<SftpTransferProgressChangedEventArgs>>(ref this.transferProgressChangedHandler, updated, comparand);
+				} while ((object)handler != (object)comparand);
 			}
 		}
 
@@ -505,21 +505,21 @@ namespace AlsaVia.Net {
 		public event EventHandler<SftpDeleteProgressChangedEventArgs> DeleteProgressChanged {
 			add {
 				EventHandler<SftpDeleteProgressChangedEventArgs> handler = this.deleteProgressChangedHandler;
-				EventHandler<SftpDeleteProgressChangedEventArgs> handler1;
+				EventHandler<SftpDeleteProgressChangedEventArgs> comparand;
 				do {
-					handler1 = handler;
-					EventHandler<SftpDeleteProgressChangedEventArgs> handler2 = (EventHandler<SftpDeleteProgressChangedEventArgs>)Delegate.Combine(handler1, value);
-					handler = Interlocked.CompareExchange<EventHandler<SftpDeleteProgressChangedEventArgs>>(ref this.deleteProgressChangedHandler, handler2, handler1);
-				} while ((object)handler != (object)handler1);
+					comparand = handler;
+					EventHandler<SftpDeleteProgressChangedEventArgs> updated = (EventHandler<SftpDeleteProgressChangedEventArgs>)Delegate.Combine(comparand, value);
+					handler = Interlocked.CompareExchange<EventHandler<SftpDeleteProgressChangedEventArgs>>(ref this.deleteProgressChangedHandler, updated, comparand);
+				} while ((object)handler != (object)comparand);
 			}
 			remove {
 				EventHandler<SftpDeleteProgressChangedEventArgs> handler = this.deleteProgressChangedHandler;
-				EventHandler<SftpDeleteProgressChangedEventArgs> handler1;
+				EventHandler<SftpDeleteProgressChangedEventArgs> comparand;
 				do {
-					handler1 = handler;
-					EventHandler<SftpDeleteProgressChangedEventArgs> handler2 = (EventHandler<SftpDeleteProgressChangedEventArgs>)Delegate.Remove(handler1, value);
-					handler = Interlocked.CompareExchange<EventHandler<SftpDeleteProgressChangedEventArgs>>(ref this.deleteProgressChangedHandler, handler2, handler1);
-				} while ((object)handler != (object)handler1);
+					comparand = handler;
+					EventHandler<SftpDeleteProgressChangedEventArgs> updated = (EventHandler<SftpDeleteProgressChangedEventArgs>)Delegate.Remove(comparand, value);
+					handler = Interlocked.CompareExchange<EventHandler<SftpDeleteProgressChangedEventArgs>>(ref this.deleteProgressChangedHandler, updated, comparand);
+				} while ((object)handler != (object)comparand);
 			}
 		}
 

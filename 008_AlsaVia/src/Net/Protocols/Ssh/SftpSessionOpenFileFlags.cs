@@ -48,8 +48,8 @@ namespace AlsaVia.Net.Protocols.Ssh
 				do
 				{
 					compared = handler;
-					EventHandler<SshMessageEventArgs> value2 = (EventHandler<SshMessageEventArgs>)Delegate.Combine(compared, value);
-					handler = Interlocked.CompareExchange(ref messageReceived, value2, compared);
+					EventHandler<SshMessageEventArgs> updated = (EventHandler<SshMessageEventArgs>)Delegate.Combine(compared, value);
+					handler = Interlocked.CompareExchange(ref messageReceived, updated, compared);
 				} while ((Object)handler != (Object)compared);
 			}
 			remove
@@ -59,8 +59,8 @@ namespace AlsaVia.Net.Protocols.Ssh
 				do
 				{
 					compared = handler;
-					EventHandler<SshMessageEventArgs> value2 = (EventHandler<SshMessageEventArgs>)Delegate.Remove(compared, value);
-					handler = Interlocked.CompareExchange(ref messageReceived, value2, compared);
+					EventHandler<SshMessageEventArgs> updated = (EventHandler<SshMessageEventArgs>)Delegate.Remove(compared, value);
+					handler = Interlocked.CompareExchange(ref messageReceived, updated, compared);
 				} while ((Object)handler != (Object)compared);
 			}
 		}
