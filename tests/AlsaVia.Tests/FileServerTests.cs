@@ -56,7 +56,7 @@ public class FileServerTests : IDisposable
 		var settings = new FileServerSettings(server);
 		typeof(FileServer).GetField("settings", BindingFlags.NonPublic | BindingFlags.Instance)!.SetValue(server, settings);
 		typeof(Server).GetField("settings", BindingFlags.NonPublic | BindingFlags.Instance)!.SetValue(server, settings);
-		typeof(FileServer).GetField("users", BindingFlags.NonPublic | BindingFlags.Instance)!.SetValue(server, new FileServerUserCollection(server.UserDictionary));
+		typeof(FileServer).GetField("users", BindingFlags.NonPublic | BindingFlags.Instance)!.SetValue(server, new FileServerUserCollection(server.IDictionary_0));
 		return server;
 	}
 

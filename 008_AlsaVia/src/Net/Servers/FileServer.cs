@@ -29,7 +29,7 @@ namespace AlsaVia.Net.Servers
 
             // Users are stored in the dictionary owned by the base server, so this collection is a
             // typed view over it and not a separate store.
-            users = new FileServerUserCollection(base.UserDictionary);
+            users = new FileServerUserCollection(base.IDictionary_0);
         }
 
         /// <summary>

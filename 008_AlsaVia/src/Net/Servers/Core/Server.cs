@@ -51,7 +51,7 @@ namespace AlsaVia.Net.Servers.Core
 		}
 
 		/// <summary>The users, keyed by name; the typed user collections are views over it.</summary>
-		internal IDictionary<string, ServerUser> UserDictionary
+		internal IDictionary<string, ServerUser> IDictionary_0
 		{
 			get { return users; }
 		}
