@@ -612,10 +612,10 @@ namespace AlsaVia.Net
 		[DualStyle]
 		public void Disconnect()
 		{
-			this.Disconnect2();
+			this.DisconnectCore();
 		}
 
-		private void Disconnect2()
+		private void DisconnectCore()
 		{
 			bool lockTaken = false;
 			try
@@ -642,7 +642,7 @@ namespace AlsaVia.Net
 			{
 				throw new InvalidOperationException("AuthenticationRequest event must be registered first.");
 			}
-			this.Login2(null, null, null, null);
+			this.LoginCore(null, null, null, null);
 		}
 
 		/// <exception cref="InvalidOperationException" />
@@ -655,7 +655,7 @@ namespace AlsaVia.Net
 			{
 				throw new InvalidOperationException("AuthenticationRequest event must be registered first.");
 			}
-			this.Login2(userName, null, null, null);
+			this.LoginCore(userName, null, null, null);
 		}
 
 		/// <exception cref="InvalidOperationException" />
@@ -724,10 +724,10 @@ namespace AlsaVia.Net
 			{
 				throw new ArgumentException("Either private key or password must be specified.");
 			}
-			this.Login2(userName, password, privateKey, null);
+			this.LoginCore(userName, password, privateKey, null);
 		}
 
-		private void Login2(string userName, string password, SshPrivateKey privateKey, ConnectionToken mainAsync)
+		private void LoginCore(string userName, string password, SshPrivateKey privateKey, ConnectionToken mainAsync)
 		{
 			bool lockTaken = false;
 			try
@@ -804,10 +804,10 @@ namespace AlsaVia.Net
 			{
 				throw new ArgumentNullException("credentials");
 			}
-			this.Login2(credentials, null);
+			this.LoginCore(credentials, null);
 		}
 
-		private void Login2(SshGssApiCredentials credentials, ConnectionToken mainAsync)
+		private void LoginCore(SshGssApiCredentials credentials, ConnectionToken mainAsync)
 		{
 			bool lockTaken = false;
 			try
@@ -947,7 +947,7 @@ namespace AlsaVia.Net
 			{
 				throw ArgumentErrors.ArgumentOutOfRange("targetEndPoint", targetEndPoint, "Port is out of range of valid values.");
 			}
-			return this.StartOutgoingTunnel2(localEndPoint, targetEndPoint.Address.ToString(), targetEndPoint.Port);
+			return this.StartOutgoingTunnelCore(localEndPoint, targetEndPoint.Address.ToString(), targetEndPoint.Port);
 		}
 
 		/// <summary>
@@ -999,10 +999,10 @@ namespace AlsaVia.Net
 			{
 				throw ArgumentErrors.ArgumentOutOfRange("targetPort", targetPort, "Port is out of range of valid values.");
 			}
-			return this.StartOutgoingTunnel2(localEndPoint, targetHostName, targetPort);
+			return this.StartOutgoingTunnelCore(localEndPoint, targetHostName, targetPort);
 		}
 
-		private SshTunnel StartOutgoingTunnel2(IPEndPoint localEndPoint, string targetHost, int targetPort)
+		private SshTunnel StartOutgoingTunnelCore(IPEndPoint localEndPoint, string targetHost, int targetPort)
 		{
 			try
 			{
@@ -1044,7 +1044,7 @@ namespace AlsaVia.Net
 			{
 				throw new ArgumentNullException("targetEndPoint");
 			}
-			return this.StartIncomingTunnel2(remoteEndPoint.Address.ToString(), remoteEndPoint.Port, targetEndPoint.Address.ToString(), targetEndPoint.Port);
+			return this.StartIncomingTunnelCore(remoteEndPoint.Address.ToString(), remoteEndPoint.Port, targetEndPoint.Address.ToString(), targetEndPoint.Port);
 		}
 
 		/// <summary>
@@ -1071,7 +1071,7 @@ namespace AlsaVia.Net
 			{
 				throw new ArgumentNullException("targetEndPoint");
 			}
-			return this.StartIncomingTunnel2(remoteAddress, remotePort, targetEndPoint.Address.ToString(), targetEndPoint.Port);
+			return this.StartIncomingTunnelCore(remoteAddress, remotePort, targetEndPoint.Address.ToString(), targetEndPoint.Port);
 		}
 
 		/// <summary>
@@ -1103,7 +1103,7 @@ namespace AlsaVia.Net
 			{
 				throw ArgumentErrors.ArgumentOutOfRange("targetPort", targetPort, "Port is out of range of valid values.");
 			}
-			return this.StartIncomingTunnel2(remoteEndPoint.Address.ToString(), remoteEndPoint.Port, targetHostName, targetPort);
+			return this.StartIncomingTunnelCore(remoteEndPoint.Address.ToString(), remoteEndPoint.Port, targetHostName, targetPort);
 		}
 
 		/// <summary>
@@ -1139,10 +1139,10 @@ namespace AlsaVia.Net
 			{
 				throw ArgumentErrors.ArgumentOutOfRange("targetPort", targetPort, "Port is out of range of valid values.");
 			}
-			return this.StartIncomingTunnel2(remoteAddress, remotePort, targetHostName, targetPort);
+			return this.StartIncomingTunnelCore(remoteAddress, remotePort, targetHostName, targetPort);
 		}
 
-		private SshTunnel StartIncomingTunnel2(string remoteAddress, int remotePort, string targetHost, int targetPort)
+		private SshTunnel StartIncomingTunnelCore(string remoteAddress, int remotePort, string targetHost, int targetPort)
 		{
 			try
 			{
@@ -1307,10 +1307,10 @@ namespace AlsaVia.Net
 			{
 				throw new ArgumentException("String cannot have zero length.", "command");
 			}
-			return this.StartCommand2(command);
+			return this.StartCommandCore(command);
 		}
 
-		private Shell StartCommand2(string command)
+		private Shell StartCommandCore(string command)
 		{
 			try
 			{
@@ -1355,10 +1355,10 @@ namespace AlsaVia.Net
 			{
 				throw new ArgumentException("String cannot have zero length.", "command");
 			}
-			return this.RunCommand2(command);
+			return this.RunCommandCore(command);
 		}
 
-		private string RunCommand2(string command)
+		private string RunCommandCore(string command)
 		{
 			Shell shell = this.StartCommand(command);
 			return shell.ReadAll();
@@ -1386,10 +1386,10 @@ namespace AlsaVia.Net
 				default:
 					throw ArgumentErrors.ArgumentOutOfRange("mode", mode, "Argument is out of range of valid values.");
 			}
-			return StartShell2(mode);
+			return StartShellCore(mode);
 		}
 
-		private Shell StartShell2(ShellMode shellMode)
+		private Shell StartShellCore(ShellMode shellMode)
 		{
 			try
 			{
@@ -1503,10 +1503,10 @@ namespace AlsaVia.Net
 		public Scripting StartScripting(string command, TerminalOptions options, int columns, int rows)
 		{
 			this.CheckAuthenticated();
-			return this.StartScripting2(command, options, columns, rows);
+			return this.StartScriptingCore(command, options, columns, rows);
 		}
 
-		private Scripting StartScripting2(string command, TerminalOptions options, int width, int height)
+		private Scripting StartScriptingCore(string command, TerminalOptions options, int width, int height)
 		{
 			if (options == null)
 			{
@@ -1517,14 +1517,14 @@ namespace AlsaVia.Net
 				options = options.Clone();
 			}
 			options.RemoteCommand = command;
-			Scripting scripting = StartScripting3(options, width, height);
+			Scripting scripting = StartScriptingFromTerminal(options, width, height);
 			return scripting;
 		}
 
-		private Scripting StartScripting3(TerminalOptions options, int width, int height)
+		private Scripting StartScriptingFromTerminal(TerminalOptions options, int width, int height)
 		{
 			TerminalEmulation.ITerminal terminal;
-			terminal = this.StartVirtualTerminal3(options, width, height);
+			terminal = this.StartVirtualTerminalCore(options, width, height);
 			Scripting scripting = terminal.Scripting;
 			return scripting;
 		}
@@ -1576,10 +1576,10 @@ namespace AlsaVia.Net
 		public VirtualTerminal StartVirtualTerminal(TerminalOptions options, int columns, int rows)
 		{
 			this.CheckAuthenticated();
-			return this.StartVirtualTerminal3(options, columns, rows);
+			return this.StartVirtualTerminalCore(options, columns, rows);
 		}
 
-		private VirtualTerminal StartVirtualTerminal3(TerminalOptions options, int width, int height)
+		private VirtualTerminal StartVirtualTerminalCore(TerminalOptions options, int width, int height)
 		{
 			try
 			{
@@ -1995,17 +1995,17 @@ namespace AlsaVia.Net
 		private enum AsyncOperation : int
 		{
 			ConnectCore = 0,
-			Disconnect2 = 1,
-			Login2 = 2,
+			DisconnectCore = 1,
+			LoginCore = 2,
 			LoginGssApi = 3,
-			StartOutgoingTunnel2 = 4,
-			StartIncomingTunnel2 = 5,
-			StartCommand2 = 6,
-			RunCommand2 = 7,
-			StartShell2 = 8,
-			StartScripting2 = 9,
+			StartOutgoingTunnelCore = 4,
+			StartIncomingTunnelCore = 5,
+			StartCommandCore = 6,
+			RunCommandCore = 7,
+			StartShellCore = 8,
+			StartScriptingCore = 9,
 			StartScriptingFromTerminal = 10,
-			StartVirtualTerminal2 = 11
+			StartVirtualTerminalCore = 11
 		}
 
 		private delegate T ResultConverter<out T, U>(U source);
@@ -2019,31 +2019,31 @@ namespace AlsaVia.Net
 				case AsyncOperation.ConnectCore:
 					ssh.Connect2((string)paramArray[0], (int)paramArray[1], (SshParameters)paramArray[2], (ConnectionToken)paramArray[3]);
 					return null;
-				case AsyncOperation.Disconnect2:
-					ssh.Disconnect2();
+				case AsyncOperation.DisconnectCore:
+					ssh.DisconnectCore();
 					return null;
-				case AsyncOperation.Login2:
-					ssh.Login2((string)paramArray[0], (string)paramArray[1], (SshPrivateKey)paramArray[2], (ConnectionToken)paramArray[3]);
+				case AsyncOperation.LoginCore:
+					ssh.LoginCore((string)paramArray[0], (string)paramArray[1], (SshPrivateKey)paramArray[2], (ConnectionToken)paramArray[3]);
 					return null;
 				case AsyncOperation.LoginGssApi:
-					ssh.Login2((SshGssApiCredentials)paramArray[0], (ConnectionToken)paramArray[1]);
+					ssh.LoginCore((SshGssApiCredentials)paramArray[0], (ConnectionToken)paramArray[1]);
 					return null;
-				case AsyncOperation.StartOutgoingTunnel2:
-					return ssh.StartOutgoingTunnel2((IPEndPoint)paramArray[0], (string)paramArray[1], (int)paramArray[2]);
-				case AsyncOperation.StartIncomingTunnel2:
-					return ssh.StartIncomingTunnel2((string)paramArray[0], (int)paramArray[1], (string)paramArray[2], (int)paramArray[3]);
-				case AsyncOperation.StartCommand2:
-					return ssh.StartCommand2((string)paramArray[0]);
-				case AsyncOperation.RunCommand2:
-					return ssh.RunCommand2((string)paramArray[0]);
-				case AsyncOperation.StartShell2:
-					return ssh.StartShell2((ShellMode)paramArray[0]);
-				case AsyncOperation.StartScripting2:
-					return ssh.StartScripting2((string)paramArray[0], (TerminalOptions)paramArray[1], (int)paramArray[2], (int)paramArray[3]);
+				case AsyncOperation.StartOutgoingTunnelCore:
+					return ssh.StartOutgoingTunnelCore((IPEndPoint)paramArray[0], (string)paramArray[1], (int)paramArray[2]);
+				case AsyncOperation.StartIncomingTunnelCore:
+					return ssh.StartIncomingTunnelCore((string)paramArray[0], (int)paramArray[1], (string)paramArray[2], (int)paramArray[3]);
+				case AsyncOperation.StartCommandCore:
+					return ssh.StartCommandCore((string)paramArray[0]);
+				case AsyncOperation.RunCommandCore:
+					return ssh.RunCommandCore((string)paramArray[0]);
+				case AsyncOperation.StartShellCore:
+					return ssh.StartShellCore((ShellMode)paramArray[0]);
+				case AsyncOperation.StartScriptingCore:
+					return ssh.StartScriptingCore((string)paramArray[0], (TerminalOptions)paramArray[1], (int)paramArray[2], (int)paramArray[3]);
 				case AsyncOperation.StartScriptingFromTerminal:
-					return ssh.StartScripting3((TerminalOptions)paramArray[0], (int)paramArray[1], (int)paramArray[2]);
-				case AsyncOperation.StartVirtualTerminal2:
-					return ssh.StartVirtualTerminal3((TerminalOptions)paramArray[0], (int)paramArray[1], (int)paramArray[2]);
+					return ssh.StartScriptingFromTerminal((TerminalOptions)paramArray[0], (int)paramArray[1], (int)paramArray[2]);
+				case AsyncOperation.StartVirtualTerminalCore:
+					return ssh.StartVirtualTerminalCore((TerminalOptions)paramArray[0], (int)paramArray[1], (int)paramArray[2]);
 				default:
 					throw new InvalidOperationException("Invalid asynchronous method.");
 			}
@@ -2325,7 +2325,7 @@ namespace AlsaVia.Net
 		/// <returns><see cref="System.IAsyncResult"/>.</returns>
 		internal IAsyncResult BeginDisconnect(AsyncCallback callback, object state)
 		{
-			return BeginOperation(false, this, AsyncOperation.Disconnect2, callback, state, new object[0]);
+			return BeginOperation(false, this, AsyncOperation.DisconnectCore, callback, state, new object[0]);
 		}
 
 		/// <summary>
@@ -2335,13 +2335,13 @@ namespace AlsaVia.Net
 		/// <returns><see cref="System.Threading.Tasks.Task"/></returns>
 		public Task DisconnectAsync(object state = null)
 		{
-			return CreateTask<object>(this, AsyncOperation.Disconnect2, state, new object[0]);
+			return CreateTask<object>(this, AsyncOperation.DisconnectCore, state, new object[0]);
 		}
 
 		/// <exception cref="SshException"/>
 		internal void EndDisconnect(IAsyncResult asyncResult)
 		{
-			EndOperationChecked(asyncResult, this, "Disconnect", AsyncOperation.Disconnect2);
+			EndOperationChecked(asyncResult, this, "Disconnect", AsyncOperation.DisconnectCore);
 		}
 
 		#endregion Disconnect
@@ -2355,7 +2355,7 @@ namespace AlsaVia.Net
 			{
 				throw new InvalidOperationException("AuthenticationRequest event must be registered first.");
 			}
-			return BeginOperation(false, this, AsyncOperation.Login2, callback, state, new object[]
+			return BeginOperation(false, this, AsyncOperation.LoginCore, callback, state, new object[]
 			{
 				null,
 				null,
@@ -2371,7 +2371,7 @@ namespace AlsaVia.Net
 			{
 				throw new InvalidOperationException("AuthenticationRequest event must be registered first.");
 			}
-			return CreateTask<object>(this, AsyncOperation.Login2, state, new object[]
+			return CreateTask<object>(this, AsyncOperation.LoginCore, state, new object[]
 			{
 				null,
 				null,
@@ -2387,7 +2387,7 @@ namespace AlsaVia.Net
 			{
 				throw new InvalidOperationException("AuthenticationRequest event must be registered first.");
 			}
-			return BeginOperation(false, this, AsyncOperation.Login2, callback, state, new object[]
+			return BeginOperation(false, this, AsyncOperation.LoginCore, callback, state, new object[]
 			{
 				userName,
 				null,
@@ -2403,7 +2403,7 @@ namespace AlsaVia.Net
 			{
 				throw new InvalidOperationException("AuthenticationRequest event must be registered first.");
 			}
-			return CreateTask<object>(this, AsyncOperation.Login2, state, new object[]
+			return CreateTask<object>(this, AsyncOperation.LoginCore, state, new object[]
 			{
 				userName,
 				null,
@@ -2504,7 +2504,7 @@ namespace AlsaVia.Net
 			{
 				throw new ArgumentException("Either private key or password must be specified.");
 			}
-			return BeginOperation(false, this, AsyncOperation.Login2, callback, state, new object[]
+			return BeginOperation(false, this, AsyncOperation.LoginCore, callback, state, new object[]
 			{
 				userName,
 				password,
@@ -2529,7 +2529,7 @@ namespace AlsaVia.Net
 			{
 				throw new ArgumentException("Either private key or password must be specified.");
 			}
-			return CreateTask<object>(this, AsyncOperation.Login2, state, new object[]
+			return CreateTask<object>(this, AsyncOperation.LoginCore, state, new object[]
 			{
 				userName,
 				password,
@@ -2569,7 +2569,7 @@ namespace AlsaVia.Net
 		/// <exception cref="SshException"/>
 		internal void EndLogin(IAsyncResult asyncResult)
 		{
-			EndOperationChecked(asyncResult, this, "Login", AsyncOperation.Login2, AsyncOperation.LoginGssApi);
+			EndOperationChecked(asyncResult, this, "Login", AsyncOperation.LoginCore, AsyncOperation.LoginGssApi);
 		}
 
 		#endregion Login (Authenticate)
@@ -2592,7 +2592,7 @@ namespace AlsaVia.Net
 			{
 				throw ArgumentErrors.ArgumentOutOfRange("targetEndPoint", targetEndPoint, "Port is out of range of valid values.");
 			}
-			return BeginOperation(false, this, AsyncOperation.StartOutgoingTunnel2, callback, state, new object[]
+			return BeginOperation(false, this, AsyncOperation.StartOutgoingTunnelCore, callback, state, new object[]
 			{
 				localEndPoint,
 				targetEndPoint.Address.ToString(),
@@ -2616,7 +2616,7 @@ namespace AlsaVia.Net
 			{
 				throw ArgumentErrors.ArgumentOutOfRange("targetEndPoint", targetEndPoint, "Port is out of range of valid values.");
 			}
-			return CreateTask<SshTunnel>(this, AsyncOperation.StartOutgoingTunnel2, state, new object[]
+			return CreateTask<SshTunnel>(this, AsyncOperation.StartOutgoingTunnelCore, state, new object[]
 			{
 				localEndPoint,
 				targetEndPoint.Address.ToString(),
@@ -2673,7 +2673,7 @@ namespace AlsaVia.Net
 			{
 				throw ArgumentErrors.ArgumentOutOfRange("targetPort", targetPort, "Port is out of range of valid values.");
 			}
-			return BeginOperation(false, this, AsyncOperation.StartOutgoingTunnel2, callback, state, new object[]
+			return BeginOperation(false, this, AsyncOperation.StartOutgoingTunnelCore, callback, state, new object[]
 			{
 				localEndPoint,
 				targetHostName,
@@ -2702,7 +2702,7 @@ namespace AlsaVia.Net
 			{
 				throw ArgumentErrors.ArgumentOutOfRange("targetPort", targetPort, "Port is out of range of valid values.");
 			}
-			return CreateTask<SshTunnel>(this, AsyncOperation.StartOutgoingTunnel2, state, new object[]
+			return CreateTask<SshTunnel>(this, AsyncOperation.StartOutgoingTunnelCore, state, new object[]
 			{
 				localEndPoint,
 				targetHostName,
@@ -2713,7 +2713,7 @@ namespace AlsaVia.Net
 		/// <exception cref="SshException"/>
 		internal SshTunnel EndStartOutgoingTunnel(IAsyncResult asyncResult)
 		{
-			return (SshTunnel)EndOperationChecked(asyncResult, this, "StartOutgoingTunnel", AsyncOperation.StartOutgoingTunnel2);
+			return (SshTunnel)EndOperationChecked(asyncResult, this, "StartOutgoingTunnel", AsyncOperation.StartOutgoingTunnelCore);
 		}
 
 		#endregion StartOutgoingTunnel
@@ -2731,7 +2731,7 @@ namespace AlsaVia.Net
 			{
 				throw new ArgumentNullException("targetEndPoint");
 			}
-			return BeginOperation(false, this, AsyncOperation.StartIncomingTunnel2, callback, state, new object[]
+			return BeginOperation(false, this, AsyncOperation.StartIncomingTunnelCore, callback, state, new object[]
 			{
 				remoteEndPoint.Address.ToString(),
 				remoteEndPoint.Port,
@@ -2751,7 +2751,7 @@ namespace AlsaVia.Net
 			{
 				throw new ArgumentNullException("targetEndPoint");
 			}
-			return CreateTask<SshTunnel>(this, AsyncOperation.StartIncomingTunnel2, state, new object[]
+			return CreateTask<SshTunnel>(this, AsyncOperation.StartIncomingTunnelCore, state, new object[]
 			{
 				remoteEndPoint.Address.ToString(),
 				remoteEndPoint.Port,
@@ -2776,7 +2776,7 @@ namespace AlsaVia.Net
 			{
 				throw new ArgumentNullException("targetEndPoint");
 			}
-			return BeginOperation(false, this, AsyncOperation.StartIncomingTunnel2, callback, state, new object[]
+			return BeginOperation(false, this, AsyncOperation.StartIncomingTunnelCore, callback, state, new object[]
 			{
 				remoteAddress,
 				remotePort,
@@ -2801,7 +2801,7 @@ namespace AlsaVia.Net
 			{
 				throw new ArgumentNullException("targetEndPoint");
 			}
-			return CreateTask<SshTunnel>(this, AsyncOperation.StartIncomingTunnel2, state, new object[]
+			return CreateTask<SshTunnel>(this, AsyncOperation.StartIncomingTunnelCore, state, new object[]
 			{
 				remoteAddress,
 				remotePort,
@@ -2831,7 +2831,7 @@ namespace AlsaVia.Net
 			{
 				throw ArgumentErrors.ArgumentOutOfRange("targetPort", targetPort, "Port is out of range of valid values.");
 			}
-			return BeginOperation(false, this, AsyncOperation.StartIncomingTunnel2, callback, state, new object[]
+			return BeginOperation(false, this, AsyncOperation.StartIncomingTunnelCore, callback, state, new object[]
 			{
 				remoteEndPoint.Address.ToString(),
 				remoteEndPoint.Port,
@@ -2861,7 +2861,7 @@ namespace AlsaVia.Net
 			{
 				throw ArgumentErrors.ArgumentOutOfRange("targetPort", targetPort, "Port is out of range of valid values.");
 			}
-			return CreateTask<SshTunnel>(this, AsyncOperation.StartIncomingTunnel2, state, new object[]
+			return CreateTask<SshTunnel>(this, AsyncOperation.StartIncomingTunnelCore, state, new object[]
 			{
 				remoteEndPoint.Address.ToString(),
 				remoteEndPoint.Port,
@@ -2895,7 +2895,7 @@ namespace AlsaVia.Net
 			{
 				throw ArgumentErrors.ArgumentOutOfRange("targetPort", targetPort, "Port is out of range of valid values.");
 			}
-			return BeginOperation(false, this, AsyncOperation.StartIncomingTunnel2, callback, state, new object[]
+			return BeginOperation(false, this, AsyncOperation.StartIncomingTunnelCore, callback, state, new object[]
 			{
 				remoteAddress,
 				remotePort,
@@ -2929,7 +2929,7 @@ namespace AlsaVia.Net
 			{
 				throw ArgumentErrors.ArgumentOutOfRange("targetPort", targetPort, "Port is out of range of valid values.");
 			}
-			return CreateTask<SshTunnel>(this, AsyncOperation.StartIncomingTunnel2, state, new object[]
+			return CreateTask<SshTunnel>(this, AsyncOperation.StartIncomingTunnelCore, state, new object[]
 			{
 				remoteAddress,
 				remotePort,
@@ -2941,7 +2941,7 @@ namespace AlsaVia.Net
 		/// <exception cref="SshException"/>
 		internal SshTunnel EndStartIncomingTunnel(IAsyncResult asyncResult)
 		{
-			return (SshTunnel)EndOperationChecked(asyncResult, this, "StartIncomingTunnel", AsyncOperation.StartIncomingTunnel2);
+			return (SshTunnel)EndOperationChecked(asyncResult, this, "StartIncomingTunnel", AsyncOperation.StartIncomingTunnelCore);
 		}
 
 		#endregion StartIncomingTunnel
@@ -2960,7 +2960,7 @@ namespace AlsaVia.Net
 			{
 				throw new ArgumentException("String cannot have zero length.", "command");
 			}
-			return BeginOperation(false, this, AsyncOperation.StartCommand2, callback, state, new object[]
+			return BeginOperation(false, this, AsyncOperation.StartCommandCore, callback, state, new object[]
 			{
 				command
 			});
@@ -2978,7 +2978,7 @@ namespace AlsaVia.Net
 			{
 				throw new ArgumentException("String cannot have zero length.", "command");
 			}
-			return CreateTask<Shell>(this, AsyncOperation.StartCommand2, state, new object[]
+			return CreateTask<Shell>(this, AsyncOperation.StartCommandCore, state, new object[]
 			{
 				command
 			});
@@ -2987,7 +2987,7 @@ namespace AlsaVia.Net
 		/// <exception cref="SshException"/>
 		internal Shell EndStartCommand(IAsyncResult asyncResult)
 		{
-			return (Shell)EndOperationChecked(asyncResult, this, "StartCommand", AsyncOperation.StartCommand2);
+			return (Shell)EndOperationChecked(asyncResult, this, "StartCommand", AsyncOperation.StartCommandCore);
 		}
 
 		#endregion StartCommand
@@ -3006,7 +3006,7 @@ namespace AlsaVia.Net
 			{
 				throw new ArgumentException("String cannot have zero length.", "command");
 			}
-			return BeginOperation(false, this, AsyncOperation.RunCommand2, callback, state, new object[]
+			return BeginOperation(false, this, AsyncOperation.RunCommandCore, callback, state, new object[]
 			{
 				command
 			});
@@ -3024,7 +3024,7 @@ namespace AlsaVia.Net
 			{
 				throw new ArgumentException("String cannot have zero length.", "command");
 			}
-			return CreateTask<string>(this, AsyncOperation.RunCommand2, state, new object[]
+			return CreateTask<string>(this, AsyncOperation.RunCommandCore, state, new object[]
 			{
 				command
 			});
@@ -3033,7 +3033,7 @@ namespace AlsaVia.Net
 		/// <exception cref="SshException"/>
 		internal string EndRunCommand(IAsyncResult asyncResult)
 		{
-			return (string)EndOperationChecked(asyncResult, this, "RunCommand", AsyncOperation.RunCommand2);
+			return (string)EndOperationChecked(asyncResult, this, "RunCommand", AsyncOperation.RunCommandCore);
 		}
 
 		#endregion RunCommand
@@ -3051,7 +3051,7 @@ namespace AlsaVia.Net
 				default:
 					throw ArgumentErrors.ArgumentOutOfRange("mode", mode, "Argument is out of range of valid values.");
 			}
-			return BeginOperation(false, this, AsyncOperation.StartShell2, callback, state, new object[]
+			return BeginOperation(false, this, AsyncOperation.StartShellCore, callback, state, new object[]
 			{
 				mode
 			});
@@ -3068,7 +3068,7 @@ namespace AlsaVia.Net
 				default:
 					throw ArgumentErrors.ArgumentOutOfRange("mode", mode, "Argument is out of range of valid values.");
 			}
-			return CreateTask<Shell>(this, AsyncOperation.StartShell2, state, new object[]
+			return CreateTask<Shell>(this, AsyncOperation.StartShellCore, state, new object[]
 			{
 				mode
 			});
@@ -3077,7 +3077,7 @@ namespace AlsaVia.Net
 		/// <exception cref="SshException"/>
 		internal Shell EndStartShell(IAsyncResult asyncResult)
 		{
-			return (Shell)EndOperationChecked(asyncResult, this, "StartShell", AsyncOperation.StartShell2);
+			return (Shell)EndOperationChecked(asyncResult, this, "StartShell", AsyncOperation.StartShellCore);
 		}
 
 		#endregion StartShell
@@ -3155,7 +3155,7 @@ namespace AlsaVia.Net
 		internal IAsyncResult BeginStartScriptingCore(string command, TerminalOptions options, int columns, int rows, AsyncCallback callback, object state)
 		{
 			this.CheckAuthenticated();
-			return BeginOperation(false, this, AsyncOperation.StartScripting2, callback, state, new object[]
+			return BeginOperation(false, this, AsyncOperation.StartScriptingCore, callback, state, new object[]
 			{
 				command,
 				options,
@@ -3169,7 +3169,7 @@ namespace AlsaVia.Net
 		public Task<Scripting> StartScriptingAsync(string command, TerminalOptions options, int columns, int rows, object state = null)
 		{
 			this.CheckAuthenticated();
-			return CreateTask<Scripting>(this, AsyncOperation.StartScripting2, state, new object[]
+			return CreateTask<Scripting>(this, AsyncOperation.StartScriptingCore, state, new object[]
 			{
 				command,
 				options,
@@ -3181,7 +3181,7 @@ namespace AlsaVia.Net
 		/// <exception cref="SshException"/>
 		internal Scripting EndStartScripting(IAsyncResult asyncResult)
 		{
-			return (Scripting)EndOperationChecked(asyncResult, this, "StartScripting", AsyncOperation.StartScripting2);
+			return (Scripting)EndOperationChecked(asyncResult, this, "StartScripting", AsyncOperation.StartScriptingCore);
 		}
 
 		#endregion StartScripting
@@ -3225,7 +3225,7 @@ namespace AlsaVia.Net
 		internal IAsyncResult BeginStartVirtualTerminalCore(TerminalOptions options, int columns, int rows, AsyncCallback callback, object state)
 		{
 			this.CheckAuthenticated();
-			return BeginOperation(false, this, AsyncOperation.StartVirtualTerminal2, callback, state, new object[]
+			return BeginOperation(false, this, AsyncOperation.StartVirtualTerminalCore, callback, state, new object[]
 			{
 				options,
 				columns,
@@ -3238,7 +3238,7 @@ namespace AlsaVia.Net
 		public Task<VirtualTerminal> StartVirtualTerminalAsync(TerminalOptions options, int columns, int rows, object state = null)
 		{
 			this.CheckAuthenticated();
-			return CreateTask<VirtualTerminal>(this, AsyncOperation.StartVirtualTerminal2, state, new object[]
+			return CreateTask<VirtualTerminal>(this, AsyncOperation.StartVirtualTerminalCore, state, new object[]
 			{
 				options,
 				columns,
@@ -3249,7 +3249,7 @@ namespace AlsaVia.Net
 		/// <exception cref="SshException"/>
 		internal VirtualTerminal EndStartVirtualTerminal(IAsyncResult asyncResult)
 		{
-			return (VirtualTerminal)EndOperationChecked(asyncResult, this, "StartVirtualTerminal", AsyncOperation.StartVirtualTerminal2);
+			return (VirtualTerminal)EndOperationChecked(asyncResult, this, "StartVirtualTerminal", AsyncOperation.StartVirtualTerminalCore);
 		}
 
 		#endregion StartVirtualTerminal
