@@ -90,7 +90,7 @@ namespace AlsaVia.Net.Protocols
             }
         }
 
-        int AlsaVia.Net.Protocols.Ssh.ISshChannel.WindowSize2
+        int AlsaVia.Net.Protocols.Ssh.ISshChannel.WindowSize
         {
             get
             {
@@ -169,7 +169,7 @@ namespace AlsaVia.Net.Protocols
             }
         }
 
-        void AlsaVia.Net.Protocols.Ssh.ISshChannel.Start2()
+        void AlsaVia.Net.Protocols.Ssh.ISshChannel.Start()
         {
             // The handler is attached before Start so that a shell which finishes at once still
             // closes the output and ends the sender.
@@ -191,7 +191,7 @@ namespace AlsaVia.Net.Protocols
         {
             // When the shell reads input, the pipe gains space, and the channel is flushed so the
             // client's window is updated.
-            this.channel.Flush3();
+            this.channel.AdjustWindow();
         }
 
         /// <summary>
@@ -228,7 +228,7 @@ namespace AlsaVia.Net.Protocols
                         // A single call may accept only part of the data. The loop keeps sending
                         // the rest until all of it is sent, the channel closes, or a time limit is
                         // reached.
-                        int sent = this.channel.Read2(this.buffer, offset, count);
+                        int sent = this.channel.Send(this.buffer, offset, count);
                         if (sent == count)
                         {
                             break;
@@ -253,9 +253,9 @@ namespace AlsaVia.Net.Protocols
                         }
                         if (sent == 0)
                         {
-                            // When nothing can be sent and the channel reports CanRead2, the wait
+                            // When nothing can be sent and the channel reports IsClosed, the wait
                             // is cut to 5 seconds.
-                            if (elapsed > 5000 && this.channel.CanRead2)
+                            if (elapsed > 5000 && this.channel.IsClosed)
                             {
                                 this.session.Log(AlsaVia.LogLevel.Trace, "Timed out while sending data through half-closed channel.", new object[0]);
                                 cleanUp = true;
@@ -280,7 +280,7 @@ namespace AlsaVia.Net.Protocols
             {
                 if (cleanUp)
                 {
-                    this.channel.Close3();
+                    this.channel.Close();
                     // The current command is copied to a local first because Run clears the field
                     // on another thread.
                     ICommand command = this.currentCommand;
@@ -319,11 +319,11 @@ namespace AlsaVia.Net.Protocols
                         this.shell.Close();
                         // A null value is passed when the shell did not exit, and the shell's exit
                         // code is passed when it did.
-                        this.channel.SetTimeout(null);
+                        this.channel.SendExitStatusAndEof(null);
                     }
                     else
                     {
-                        this.channel.SetTimeout(new int?(this.shell.ExitStatus));
+                        this.channel.SendExitStatusAndEof(new int?(this.shell.ExitStatus));
                     }
                 }
             }
@@ -389,7 +389,7 @@ namespace AlsaVia.Net.Protocols
         /// marked closed, the command and shell are stopped, there is a one-second wait, and then
         /// they are aborted.
         /// </summary>
-        void AlsaVia.Net.Protocols.Ssh.ISshChannel.Close2()
+        void AlsaVia.Net.Protocols.Ssh.ISshChannel.Close()
         {
             bool lockTaken = false;
             Stream stream = null;

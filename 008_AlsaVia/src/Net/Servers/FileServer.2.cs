@@ -894,7 +894,7 @@ namespace AlsaVia.Net.Protocols.Ssh
 			get;
 		}
 
-		int WindowSize2
+		int WindowSize
 		{
 			get;
 		}
@@ -903,13 +903,13 @@ namespace AlsaVia.Net.Protocols.Ssh
 
 		void Attach(ISshStream stream, string command);
 
-		void Start2();
+		void Start();
 
 		void Write(byte[] buffer, int offset, int count);
 
 		void SendEof();
 
-		void Close2();
+		void Close();
 	}
 
 	internal interface ISshAlgorithmRegistry
@@ -959,7 +959,7 @@ namespace AlsaVia.Net.Protocols.Ssh
 
 	internal interface ISshStream
 	{
-		bool CanRead2
+		bool IsClosed
 		{
 			get;
 		}
@@ -974,13 +974,13 @@ namespace AlsaVia.Net.Protocols.Ssh
 			get;
 		}
 
-		int Read2(byte[] buffer, int offset, int count);
+		int Send(byte[] buffer, int offset, int count);
 
-		void Flush3();
+		void AdjustWindow();
 
-		void SetTimeout(int? timeout);
+		void SendExitStatusAndEof(int? exitStatus);
 
-		void Close3();
+		void Close();
 
 		string Name {get;}
 	}

@@ -216,7 +216,7 @@ namespace AlsaVia.Net.Servers
 			get { return "tunneling"; }
 		}
 
-		int ISshChannel.WindowSize2
+		int ISshChannel.WindowSize
 		{
 			get { return WindowSize; }
 		}
@@ -231,7 +231,7 @@ namespace AlsaVia.Net.Servers
 		}
 
 		/// <summary>Relays what the target sends to the client until the target closes.</summary>
-		void ISshChannel.Start2()
+		void ISshChannel.Start()
 		{
 			Thread thread = new Thread(delegate ()
 			{
@@ -246,7 +246,7 @@ namespace AlsaVia.Net.Servers
 						int offset = 0;
 						while (count > 0)
 						{
-							int sent = channel.Read2(buffer, offset, count);
+							int sent = channel.Send(buffer, offset, count);
 							if (Volatile.Read(ref closed) != 0)
 								return;
 							offset += sent;
@@ -255,8 +255,8 @@ namespace AlsaVia.Net.Servers
 								Thread.Sleep(1);
 						}
 					}
-					channel.Close3();
-					channel.SetTimeout(null);
+					channel.Close();
+					channel.SendExitStatusAndEof(null);
 				}
 				catch (Exception x)
 				{
@@ -265,7 +265,7 @@ namespace AlsaVia.Net.Servers
 						server.LogSession(LogLevel.Debug, typeof(TunnelingModule), id, "Tunnel closed: {0}", x.Message);
 						try
 						{
-							channel.SetTimeout(null);
+							channel.SendExitStatusAndEof(null);
 						}
 						catch (Exception)
 						{
@@ -296,14 +296,14 @@ namespace AlsaVia.Net.Servers
 			}
 		}
 
-		void ISshChannel.Close2()
+		void ISshChannel.Close()
 		{
 			if (Interlocked.Exchange(ref closed, 1) == 0)
 			{
 				socket.Close();
 				try
 				{
-					channel.SetTimeout(null);
+					channel.SendExitStatusAndEof(null);
 				}
 				catch (Exception)
 				{

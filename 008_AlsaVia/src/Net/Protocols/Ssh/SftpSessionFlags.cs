@@ -138,7 +138,7 @@ namespace AlsaVia.Net.Protocols
 			get { return (this.name); }
 		}
 
-		Int32 ISshChannel.WindowSize2
+		Int32 ISshChannel.WindowSize
 		{
 			get { return (BufferSize - bufferedBytes); }
 		}
@@ -154,7 +154,7 @@ namespace AlsaVia.Net.Protocols
 			this.stream = stream;
 		}
 
-		void ISshChannel.Start2()
+		void ISshChannel.Start()
 		{
 			OnOpen(this.stream);
 			this.open = true;
@@ -198,7 +198,7 @@ namespace AlsaVia.Net.Protocols
 						this.buffer.Length = 0;
 						lock (this.streamLock)
 						{
-							this.stream.Flush3();
+							this.stream.AdjustWindow();
 						}
 					}
 				}
@@ -279,7 +279,7 @@ namespace AlsaVia.Net.Protocols
 				this.closing = true;
 				try
 				{
-					stream.SetTimeout(null);
+					stream.SendExitStatusAndEof(null);
 				}
 				catch (Exception ex)
 				{
@@ -299,7 +299,7 @@ namespace AlsaVia.Net.Protocols
 			CloseChannel();
 		}
 
-		void ISshChannel.Close2()
+		void ISshChannel.Close()
 		{
 			CloseChannel();
 		}
@@ -313,7 +313,7 @@ namespace AlsaVia.Net.Protocols
 				{
 					if (this.closing)
 						return;
-					int sendedBytes = this.stream.Read2(data, offset, count);
+					int sendedBytes = this.stream.Send(data, offset, count);
 					if (sendedBytes == count)
 						break;
 					offset += sendedBytes;

@@ -117,7 +117,7 @@ internal partial class SshChannel : ISshStream, IChannel
 	/// <summary>Remote Channel number (Peers identifier)</summary>
 	public int Size => remoteChannelId;
 
-	bool ISshStream.CanRead2 => (state & ChannelState.ReceiveClose) == ChannelState.ReceiveClose;
+	bool ISshStream.IsClosed => (state & ChannelState.ReceiveClose) == ChannelState.ReceiveClose;
 	int ISshStream.Available => session.Port;
 	int ISshStream.Size => localChannelId;
 	string IChannel.SubsystemName => subsystem == null ? "none" : subsystem.WorkingDirectory;
@@ -132,7 +132,7 @@ internal partial class SshChannel : ISshStream, IChannel
 	#region -- Exit -------------------------------------------------------
 
 	/// <summary>Sends the exit-status request (if given) and the end of file to the session.</summary>
-	public void SetTimeout(int? exitCode)
+	public void SendExitStatusAndEof(int? exitCode)
 	{
 		lock (lockObject)
 		{
@@ -150,14 +150,14 @@ internal partial class SshChannel : ISshStream, IChannel
 				SendPacket(new ChannelRequestPacket("exit-status", exitCode.Value));
 			SendMessage(MessageType.ChannelFailure);
 		}
-	} // proc SetTimeout
+	} // proc SendExitStatusAndEof
 
 	#endregion
 
 	#region -- Close ------------------------------------------------------
 
 	/// <summary>Finishes the channel.</summary>
-	public void Close3()
+	public void Close()
 	{
 		lock (lockObject)
 		{
@@ -171,7 +171,7 @@ internal partial class SshChannel : ISshStream, IChannel
 			state |= ChannelState.SendClose;
 			SendMessage(MessageType.ChannelSuccess);
 		}
-	} // proc Close3
+	} // proc Close
 
 	#endregion
 
@@ -225,7 +225,7 @@ internal partial class SshChannel : ISshStream, IChannel
 	} // func WriteData
 
 
-	public int Read2(byte[] buffer, int offset, int count)
+	public int Send(byte[] buffer, int offset, int count)
 		=> WriteData(-1, buffer, offset, count);
 
 	/// <summary>Build simple message</summary>
@@ -258,16 +258,16 @@ internal partial class SshChannel : ISshStream, IChannel
 	{
 		// Write in subsystem, may causes an change in the local window size
 		subsystem.Write(buffer, offset, count);
-		Flush3(); // If window space is to small, send window size message
+		AdjustWindow(); // If window space is to small, send window size message
 	}//proc WriteToSubsystem
 
 	/// <summary>Adjust local window size after reading data from subsystem</summary>
-	public void Flush3()
+	public void AdjustWindow()
 	{
 		lock (lockObject)
 		{
-			uint int64;
-			var length = subsystem.WindowSize2;
+			uint adjustment;
+			var length = subsystem.WindowSize;
 			// A window adjust is sent only when the free local window drops below half the
 			// subsystem's size; e.g. size 65536 and window 20000 send an adjust of 45536 and reset
 			// the window to 65536.
@@ -276,16 +276,16 @@ internal partial class SshChannel : ISshStream, IChannel
 			{
 				// The difference is non-negative because length >= localWindowSize was checked
 				// above.
-				int64 = (uint)(length - localWindowSize);
+				adjustment = (uint)(length - localWindowSize);
 				localWindowSize = length;
 			} // if
 			else
-				int64 = 0;
+				adjustment = 0;
 
-			if (int64 > 0)
-				SendPacket(new WindowAdjustPacket(int64));
+			if (adjustment > 0)
+				SendPacket(new WindowAdjustPacket(adjustment));
 		} // lock lockObject
-	} // proc Flush3
+	} // proc AdjustWindow
 
 	#endregion
 
@@ -381,10 +381,10 @@ internal partial class SshChannel : ISshStream, IChannel
 			state |= ChannelState.Receive;
 
 			// Confirm subsystem state and open it
-			subsystem.Start2();
-			// Start2 runs before Flush3 so the first window adjust uses the window size the
+			subsystem.Start();
+			// Start runs before AdjustWindow so the first window adjust uses the window size the
 			// started subsystem reports.
-			Flush3(); // Send first window size
+			AdjustWindow(); // Send first window size
 
 			// Send answer
 			if (wantReply)
@@ -419,8 +419,8 @@ internal partial class SshChannel : ISshStream, IChannel
 			state |= ChannelState.Receive;
 
 			// Confirm subsystem state and open it
-			this.subsystem.Start2();
-			Flush3(); // Send first window size
+			this.subsystem.Start();
+			AdjustWindow(); // Send first window size
 		}//lockObject
 
 		return true;
@@ -494,7 +494,7 @@ internal partial class SshChannel : ISshStream, IChannel
 					if (subsystem == null)
 					{
 						// Without a subsystem, the end-of-data is echoed straight back.
-						SetTimeout(null);
+						SendExitStatusAndEof(null);
 						break;
 					}
 				}
@@ -510,7 +510,7 @@ internal partial class SshChannel : ISshStream, IChannel
 					if (subsystem == null)
 						break;
 				}
-				subsystem.Close2();
+				subsystem.Close();
 				break;
 
 			#endregion > Input --
@@ -590,11 +590,11 @@ internal partial class SshChannel : ISshStream, IChannel
 							// Fix state and call subsystem out
 							lock (lockObject)
 								state |= ChannelState.Receive;
-							subsystem.Start2();
-							Flush3(); // Build window size
+							subsystem.Start();
+							AdjustWindow(); // Build window size
 						}
 						else
-							subsystem.Close2(); // Signal subsystem close
+							subsystem.Close(); // Signal subsystem close
 						break;
 					default:
 						throw new SshException(true, SftpPacketType.Version, "Unexpected packet received.");
@@ -624,7 +624,7 @@ internal partial class SshChannel : ISshStream, IChannel
 				return;
 		}
 
-		subsystem.Close2();
+		subsystem.Close();
 	} // proc Abort
 
 	#endregion

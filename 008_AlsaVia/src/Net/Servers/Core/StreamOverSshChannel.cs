@@ -31,37 +31,37 @@ namespace AlsaVia.Net.Servers.Core
 			get { return (0); }
 		}
 
-		Boolean ISshStream.CanRead2
+		Boolean ISshStream.IsClosed
 		{
 			get { return closed; }
 		}
 		
 		// other methods
 
-		int ISshStream.Read2(byte[] data, int offset, int count)
+		int ISshStream.Send(byte[] data, int offset, int count)
 		{
 			if (closed)
 				throw new InvalidOperationException("Unable to send data over a closed channel.");
 			return pendingRead.CopyData(data, offset, count);
 		}
 		
-		void ISshStream.Flush3()
+		void ISshStream.AdjustWindow()
 		{
 		}
 
-		void ISshStream.SetTimeout(int? timeout)
+		void ISshStream.SendExitStatusAndEof(int? exitStatus)
 		{
 			MarkClosed();
 		}
 
-		void ISshStream.Close3()
+		void ISshStream.Close()
 		{
 			MarkClosed();
 		}
 
 		public override void Close()
 		{
-			channel.Close2();
+			channel.Close();
 			MarkClosed();
 		}
 
