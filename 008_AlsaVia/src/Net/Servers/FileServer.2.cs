@@ -964,12 +964,12 @@ namespace AlsaVia.Net.Protocols.Ssh
 			get;
 		}
 
-		int Available
+		int SessionId
 		{
 			get;
 		}
 
-		int Size
+		int ChannelId
 		{
 			get;
 		}

@@ -113,13 +113,13 @@ internal partial class SshChannel : ISshStream, IChannel
 	#region -- Properties ---------------------------------------------
 
 	/// <summary>Channel number (Identifier)</summary>
-	public int Available => localChannelId;
+	public int LocalChannelId => localChannelId;
 	/// <summary>Remote Channel number (Peers identifier)</summary>
-	public int Size => remoteChannelId;
+	public int RemoteChannelId => remoteChannelId;
 
 	bool ISshStream.IsClosed => (state & ChannelState.ReceiveClose) == ChannelState.ReceiveClose;
-	int ISshStream.Available => session.Port;
-	int ISshStream.Size => localChannelId;
+	int ISshStream.SessionId => session.Port;
+	int ISshStream.ChannelId => localChannelId;
 	string IChannel.SubsystemName => subsystem == null ? "none" : subsystem.WorkingDirectory;
 	ISshChannel IChannel.Subsystem => subsystem;
 	DateTime IChannel.OpenedAtUtc => openedAt;

@@ -138,7 +138,7 @@ internal abstract class SshConnectionService : SshService
 				// Null entries are ids reserved by AllocateChannelId that never got a channel.
 				if (ch != null)
 				{
-					session.Log(LogLevel.Debug, string.Format("Shutting down channel {0}.", ch.Available));
+					session.Log(LogLevel.Debug, string.Format("Shutting down channel {0}.", ch.LocalChannelId));
 					ch.Abort();
 				}
 			}

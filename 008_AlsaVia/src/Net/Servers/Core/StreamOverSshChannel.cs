@@ -21,12 +21,12 @@ namespace AlsaVia.Net.Servers.Core
 			this.pendingRead = new PendingRead();
 		}
 
-		Int32 ISshStream.Available
+		Int32 ISshStream.SessionId
 		{
 			get { return (0); }
 		}
 
-		Int32 ISshStream.Size
+		Int32 ISshStream.ChannelId
 		{
 			get { return (0); }
 		}
