@@ -999,7 +999,7 @@ namespace AlsaVia.Net.Protocols.Ssh
 
 	internal interface ISshServer
 	{
-		int Port
+		int Id
 		{
 			get;
 		}
@@ -1014,7 +1014,7 @@ namespace AlsaVia.Net.Protocols.Ssh
 			get;
 		}
 
-		EndPoint LocalEndPoint
+		EndPoint RemoteEndPoint
 		{
 			get;
 		}

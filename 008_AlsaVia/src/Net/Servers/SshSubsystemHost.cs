@@ -109,7 +109,7 @@ namespace AlsaVia.Net.Servers
                 _server.LogSession(
                     LogLevel.Debug,
                     _serverType,
-                    session.Port,
+                    session.Id,
                     "Starting {0}({1}) subsystem.",
                     subsystem.GetType().Name,
                     channel.Id);
@@ -122,7 +122,7 @@ namespace AlsaVia.Net.Servers
                 _server.LogSession(
                     LogLevel.Debug,
                     _serverType,
-                    session.Port,
+                    session.Id,
                     "Rejected '{0}' subsystem.",
                     subsystemName);
             }
@@ -146,7 +146,7 @@ namespace AlsaVia.Net.Servers
                 _server.LogSession(
                     LogLevel.Debug,
                     _serverType,
-                    session.Port,
+                    session.Id,
                     "Starting {0}({1}) subsystem.",
                     subsystem.GetType().Name,
                     id);
@@ -162,7 +162,7 @@ namespace AlsaVia.Net.Servers
             _server.LogSession(
                 LogLevel.Debug,
                 _serverType,
-                session.Port,
+                session.Id,
                 "Rejected tunneling request to '{0}:{1}'. Tunneling not enabled.",
                 host,
                 port);
@@ -328,7 +328,7 @@ namespace AlsaVia.Net.Servers
         {
             // Remove session.
             ISshServer session = (ISshServer)sender;
-            int sessionId = session.Port;
+            int sessionId = session.Id;
             // The session is removed before logging and raising events, so handlers no longer see
             // it through GetSession.
             lock (_sessionsLock)
@@ -339,7 +339,7 @@ namespace AlsaVia.Net.Servers
                 _server.OnError(sessionId, _serverType, e.Data);
 
             // Raise client disconnected event.
-            var endpoint = session.LocalEndPoint;
+            var endpoint = session.RemoteEndPoint;
             _server.LogSession(
                 LogLevel.Error,
                 _serverType,
@@ -356,7 +356,7 @@ namespace AlsaVia.Net.Servers
             // supplies negotiation lists and auth handlers for every session.
             SshServerTransport result = new SshServerTransport(socket, _serverType, _serverId, sessionId, _privateInstance);
             result.Name = _server.Settings.Banner;
-            result.Port = _server.Settings.MaxAuthenticationAttempts;
+            result.MaxAuthenticationAttempts = _server.Settings.MaxAuthenticationAttempts;
             result.RekeyByteLimit = _server.Settings.MaxSessionTransferredBytes;
             result.RekeyInterval = _server.Settings.MaxSessionDuration;
             return result;

@@ -24,9 +24,9 @@ namespace AlsaVia.Net.Protocols.Ssh
             this.transport = transport;
             this.client = factory.CreateClient(transport);
             this.credentials = credentials;
-            // The attempt limit comes from transport.Port. Zero or a negative value means 32767
+            // The attempt limit comes from transport.MaxAuthenticationAttempts. Zero or a negative value means 32767
             // attempts.
-            this.remainingAttempts = transport.Port;
+            this.remainingAttempts = transport.MaxAuthenticationAttempts;
             if (this.remainingAttempts <= 0)
             {
                 this.remainingAttempts = 32767;

@@ -20,9 +20,9 @@ namespace AlsaVia.Net.Protocols.Ssh
 
 		// constructors & destructor
 
-		internal SshClientTransport(System.Net.Sockets.Socket socket, Type sessionType, Int32 inactivityTimeout, Int32 keepAliveInterval,
+		internal SshClientTransport(System.Net.Sockets.Socket socket, Type ownerType, Int32 ownerId, Int32 sessionId,
 			ISshAlgorithmRegistry algorithmProvider, SshService service, ISshKeyProvider credentials)
-			: base(socket, sessionType, inactivityTimeout, keepAliveInterval, ChannelType.Session)
+			: base(socket, ownerType, ownerId, sessionId, ChannelType.Session)
 		{
 			if (socket == null)
 				throw new ArgumentNullException("socket");
@@ -135,14 +135,14 @@ namespace AlsaVia.Net.Protocols.Ssh
 	internal class SshServerTransport : SshSession
 	{
 		private readonly IAlgorithmProviderFactory provider;
-		private Int32 port;
+		private Int32 maxAuthenticationAttempts;
 		private String name;
 		private SspiCredentialHolder credentialHolder;
 
 		// constructors & destructor
 
-		internal SshServerTransport(System.Net.Sockets.Socket socket, Type sessionType, Int32 inactivityTimeout, Int32 keepAliveInterval, IAlgorithmProviderFactory provider)
-			: base(socket, sessionType, inactivityTimeout, keepAliveInterval, ChannelType.Direct)
+		internal SshServerTransport(System.Net.Sockets.Socket socket, Type ownerType, Int32 ownerId, Int32 sessionId, IAlgorithmProviderFactory provider)
+			: base(socket, ownerType, ownerId, sessionId, ChannelType.Direct)
 		{
 			if (socket == null)
 				throw new ArgumentNullException("socket");
@@ -153,10 +153,10 @@ namespace AlsaVia.Net.Protocols.Ssh
 
 		// public properties
 
-		public Int32 Port
+		public Int32 MaxAuthenticationAttempts
 		{
-			get { return (port); }
-			set { (port) = value; }
+			get { return (maxAuthenticationAttempts); }
+			set { (maxAuthenticationAttempts) = value; }
 		}
 
 		public String Name

@@ -118,7 +118,7 @@ internal partial class SshChannel : ISshStream, IChannel
 	public int RemoteChannelId => remoteChannelId;
 
 	bool ISshStream.IsClosed => (state & ChannelState.ReceiveClose) == ChannelState.ReceiveClose;
-	int ISshStream.SessionId => session.Port;
+	int ISshStream.SessionId => session.Id;
 	int ISshStream.ChannelId => localChannelId;
 	string IChannel.SubsystemName => subsystem == null ? "none" : subsystem.WorkingDirectory;
 	ISshChannel IChannel.Subsystem => subsystem;

@@ -36,7 +36,7 @@ namespace AlsaVia.Net.Protocols.Ssh {
         private readonly int ownerId;
         private readonly ChannelType mode;
         private readonly Timer timer;
-        private readonly int port;
+        private readonly int id;
         private readonly DateTime startedAt;
         private readonly EndPoint localEndPoint;
         private readonly EndPoint remoteEndPoint;
@@ -89,7 +89,7 @@ namespace AlsaVia.Net.Protocols.Ssh {
         internal abstract KeyExchangeBase CreateVerifier(string keyExchangeAlgorithm, string hostKeyAlgorithm);
         internal abstract SshAuthenticationHandler CreateAuthenticator();
 
-        internal SshSession(Socket socket, Type ownerType, int ownerId, int port, ChannelType kind) {
+        internal SshSession(Socket socket, Type ownerType, int ownerId, int id, ChannelType kind) {
             if (socket == null) {
                 throw new ArgumentNullException("socket");
             }
@@ -110,7 +110,7 @@ namespace AlsaVia.Net.Protocols.Ssh {
 
             localEndPoint = transport.LocalEndPoint;
             remoteEndPoint = transport.RemoteEndPoint;
-            this.port = port;
+            this.id = id;
 
             receiveBuffer = new ByteBuffer();
             inboundTransform = new InboundPacketTransform();
@@ -132,9 +132,9 @@ namespace AlsaVia.Net.Protocols.Ssh {
             }
         }
 
-        public int Port {
+        public int Id {
             get {
-                return this.port;
+                return this.id;
             }
         }
 
@@ -150,7 +150,7 @@ namespace AlsaVia.Net.Protocols.Ssh {
             }
         }
 
-        EndPoint ISshServer.LocalEndPoint {
+        EndPoint ISshServer.RemoteEndPoint {
             get {
                 return this.remoteEndPoint;
             }
@@ -301,7 +301,7 @@ namespace AlsaVia.Net.Protocols.Ssh {
                 return;
             }
 
-            w.Write(level, this.ownerType, this.ownerId, "SSH", string.Format("Session {0}: {1}", this.port, message));
+            w.Write(level, this.ownerType, this.ownerId, "SSH", string.Format("Session {0}: {1}", this.id, message));
         }
 
         public void LogFormat(LogLevel level, string format, params object[] arg) {

@@ -264,7 +264,7 @@ namespace AlsaVia.Net.Servers.Core
 				e.Accept(user);
 			if (!RaiseAuthenticationEvent(Authentication, e, session))
 				e.Reject();
-			LogSession(LogLevel.Info, GetType(), session.Port, "Authentication of '{0}' {1}.", userName, e.User != null ? "succeeded" : "failed");
+			LogSession(LogLevel.Info, GetType(), session.Id, "Authentication of '{0}' {1}.", userName, e.User != null ? "succeeded" : "failed");
 			return e.User;
 		}
 
@@ -280,7 +280,7 @@ namespace AlsaVia.Net.Servers.Core
 			}
 			catch (Exception x)
 			{
-				LogSession(LogLevel.Error, GetType(), session.Port, "Error inside custom event handler: {0}.", x);
+				LogSession(LogLevel.Error, GetType(), session.Id, "Error inside custom event handler: {0}.", x);
 				return false;
 			}
 		}
@@ -594,7 +594,7 @@ namespace AlsaVia.Net.Servers
 
 		public int Id
 		{
-			get { return session.Port; }
+			get { return session.Id; }
 		}
 
 		public void Close()
