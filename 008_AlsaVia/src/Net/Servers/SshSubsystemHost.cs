@@ -355,7 +355,7 @@ namespace AlsaVia.Net.Servers
             // The transport receives the session id and the shared algorithm provider, which
             // supplies negotiation lists and auth handlers for every session.
             SshServerTransport result = new SshServerTransport(socket, _serverType, _serverId, sessionId, _privateInstance);
-            result.Name = _server.Settings.Banner;
+            result.Banner = _server.Settings.Banner;
             result.MaxAuthenticationAttempts = _server.Settings.MaxAuthenticationAttempts;
             result.RekeyByteLimit = _server.Settings.MaxSessionTransferredBytes;
             result.RekeyInterval = _server.Settings.MaxSessionDuration;

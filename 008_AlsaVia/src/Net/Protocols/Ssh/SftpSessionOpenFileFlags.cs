@@ -136,7 +136,7 @@ namespace AlsaVia.Net.Protocols.Ssh
 	{
 		private readonly IAlgorithmProviderFactory provider;
 		private Int32 maxAuthenticationAttempts;
-		private String name;
+		private String banner;
 		private SspiCredentialHolder credentialHolder;
 
 		// constructors & destructor
@@ -159,10 +159,10 @@ namespace AlsaVia.Net.Protocols.Ssh
 			set { (maxAuthenticationAttempts) = value; }
 		}
 
-		public String Name
+		public String Banner
 		{
-			get { return (name); }
-			set { (name) = value; }
+			get { return (banner); }
+			set { (banner) = value; }
 		}
 
 		// other methods
@@ -203,7 +203,7 @@ namespace AlsaVia.Net.Protocols.Ssh
 		internal override SshAuthenticationHandler CreateAuthenticator()
 		{
 			var authService = new ServerAuthenticationHandler(this, this.provider, this.credentialHolder);
-			authService.SetBanner(this.name);
+			authService.SetBanner(this.banner);
 			return authService;
 		}
 
