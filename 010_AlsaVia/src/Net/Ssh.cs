@@ -45,7 +45,7 @@ namespace AlsaVia.Net
 		private bool ownsSession;
 		private bool forwardingRequestHandlerRegistered;
 		private List<SshTunnel> tunnels;
-		private List<SshTunnel> tunnels2;
+		private List<SshTunnel> boundTunnels;
 		private List<SshChannelProxy> services;
 		private SshMessageEventHandler sshMessageEventHandler;
 		private SshFingerprintEventHandler sshFingerprintEventHandler;
@@ -410,7 +410,7 @@ namespace AlsaVia.Net
 				this.ServerPort = 0;
 				this.UserName = null;
 				this.tunnels = new List<SshTunnel>();
-				this.tunnels2 = new List<SshTunnel>();
+				this.boundTunnels = new List<SshTunnel>();
 				this.services = new List<SshChannelProxy>();
 				this.forwardingRequestHandlerRegistered = true;
 			}
@@ -1177,7 +1177,7 @@ namespace AlsaVia.Net
 				Monitor.Enter(this.syncRoot, ref lockTaken);
 				closingTunnels = this.tunnels.ToArray();
 				this.tunnels.Clear();
-				this.tunnels2.Clear();
+				this.boundTunnels.Clear();
 				closingProxies = this.services.ToArray();
 				this.services.Clear();
 			}
@@ -1217,7 +1217,7 @@ namespace AlsaVia.Net
 				this.tunnels.Add(tunnel);
 				if (bound)
 				{
-					this.tunnels2.Add(tunnel);
+					this.boundTunnels.Add(tunnel);
 				}
 			}
 			finally
@@ -1236,7 +1236,7 @@ namespace AlsaVia.Net
 			{
 				Monitor.Enter(this.syncRoot, ref lockTaken);
 				this.tunnels.Remove(tunnel);
-				this.tunnels2.Remove(tunnel);
+				this.boundTunnels.Remove(tunnel);
 			}
 			finally
 			{
@@ -1666,16 +1666,16 @@ namespace AlsaVia.Net
 			ProxySocket proxySocket = socket as ProxySocket;
 			if (proxySocket != null)
 			{
-				System.Net.Sockets.Socket socket2 = proxySocket.Socket;
-				if(socket2 == null)
+				System.Net.Sockets.Socket innerSocket = proxySocket.Socket;
+				if(innerSocket == null)
 				{
 					return null;
 				}
-				bool blocking = socket2.Blocking;
+				bool blocking = innerSocket.Blocking;
 				try
 				{
-					socket2.Blocking = false;
-					socket2.Send(new byte[1], 0, SocketFlags.None);
+					innerSocket.Blocking = false;
+					innerSocket.Send(new byte[1], 0, SocketFlags.None);
 				}
 				catch (SocketException ex)
 				{
@@ -1685,7 +1685,7 @@ namespace AlsaVia.Net
 						return ex;
 					}
 				}
-				socket2.Blocking = blocking;
+				innerSocket.Blocking = blocking;
 				return null;
 			}
 			if (socket != null && socket.GetConnectionState() != SocketState.Connected)

@@ -155,7 +155,7 @@ namespace AlsaVia.Net
 				SshSecureChannel sshChannel = null;
 				// The forwarding request is accepted only after the local socket connects, so the
 				// remote side never gets a channel with no local end.
-				var result = socket.BeginConnect(m_hostEndpoint, iasyncResult0 =>
+				var result = socket.BeginConnect(m_hostEndpoint, connectResult =>
 				{
 					try
 					{
@@ -165,7 +165,7 @@ namespace AlsaVia.Net
 						lock(socket)
 						{
 							// End async connection operation
-							socket.EndConnect(iasyncResult0);
+							socket.EndConnect(connectResult);
 
 							// Accept into the SSH channel
 							sshChannel = forwardingRequestEventArgs.Accept();
