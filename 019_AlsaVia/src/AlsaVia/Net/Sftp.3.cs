@@ -729,7 +729,7 @@ namespace AlsaVia.Net
 		/// Returns bare item names. For a single file it returns that name, or an empty array when
 		/// the name is ignored.
 		/// </summary>
-		internal string[] GetNameList2(string path, Regex filter, ChannelContext context)
+		internal string[] GetNameListing(string path, Regex filter, ChannelContext context)
 		{
 			string originalPath = path;
 			try

@@ -112,7 +112,7 @@ namespace AlsaVia.Net
 		[AsyncPattern]
 		public string[] GetNameList()
 		{
-			return GetNameList2(null, null, null);
+			return GetNameListing(null, null, null);
 		}
 
 		[AsyncPattern]
@@ -120,7 +120,7 @@ namespace AlsaVia.Net
 		{
 			Regex arg;
 			path = SplitListPath(path, out arg);
-			return GetNameList2(path, arg, null);
+			return GetNameListing(path, arg, null);
 		}
 
 		[AsyncPattern]
@@ -816,7 +816,7 @@ namespace AlsaVia.Net
 			case SftpOperation.GetRawList:
 				return sftp.GetRawListing((string)args[0], (Regex)args[1], (ChannelContext)args[2]);
 			case SftpOperation.GetNameList:
-				return sftp.GetNameList2((string)args[0], (Regex)args[1], (ChannelContext)args[2]);
+				return sftp.GetNameListing((string)args[0], (Regex)args[1], (ChannelContext)args[2]);
 			case SftpOperation.DeleteFile:
 				sftp.DeleteFileCore((ChannelContext)args[0], (string)args[1], (TransferContext)args[2]);
 				return null;
