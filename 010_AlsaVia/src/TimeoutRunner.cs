@@ -519,39 +519,39 @@ namespace AlsaVia
 			// Returns null if either value is missing.
 			if (value1.HasValue && value2.HasValue)
 			{
-				DateTime p1 = value1.Value;
-				DateTime p2 = value2.Value;
+				DateTime time1 = value1.Value;
+				DateTime time2 = value2.Value;
 				// Converts to UTC only when both kinds are known and differ. An Unspecified value
 				// is compared as it stands.
-				if ((p1.Kind != DateTimeKind.Unspecified) && (p2.Kind != DateTimeKind.Unspecified) && (p1.Kind != p2.Kind))
+				if ((time1.Kind != DateTimeKind.Unspecified) && (time2.Kind != DateTimeKind.Unspecified) && (time1.Kind != time2.Kind))
 				{
-					p1 = p1.ToUniversalTime();
-					p2 = p2.ToUniversalTime();
+					time1 = time1.ToUniversalTime();
+					time2 = time2.ToUniversalTime();
 				}
 				TimeComparisonType cmpGranInf = granularity;
 				switch (cmpGranInf)
 				{
                case TimeComparisonType.Date:
-                  p1 = p1.Date;
-                  p2 = p2.Date;
+                  time1 = time1.Date;
+                  time2 = time2.Date;
                   break;
                // Keeps whole seconds and drops only the fractional part of a second.
                case TimeComparisonType.Second:
-                  p1 = new DateTime (p1.Year, p1.Month, p1.Day, p1.Hour, p1.Minute, p1.Second);
-                  p2 = new DateTime (p2.Year, p2.Month, p2.Day, p2.Hour, p2.Minute, p2.Second);
+                  time1 = new DateTime (time1.Year, time1.Month, time1.Day, time1.Hour, time1.Minute, time1.Second);
+                  time2 = new DateTime (time2.Year, time2.Month, time2.Day, time2.Hour, time2.Minute, time2.Second);
                   break;
                case TimeComparisonType.TwoSeconds:
                   // Clearing bit 0 rounds the second down to an even number, so 37 and 36 compare
                   // equal.
-                  p1 = new DateTime (p1.Year, p1.Month, p1.Day, p1.Hour, p1.Minute, p1.Second & ~1);
-                  p2 = new DateTime (p2.Year, p2.Month, p2.Day, p2.Hour, p2.Minute, p2.Second & ~1);
+                  time1 = new DateTime (time1.Year, time1.Month, time1.Day, time1.Hour, time1.Minute, time1.Second & ~1);
+                  time2 = new DateTime (time2.Year, time2.Month, time2.Day, time2.Hour, time2.Minute, time2.Second & ~1);
                   break;
                case TimeComparisonType.Exact:
                   break;
                default:
                   throw ArgumentErrors.ArgumentOutOfRange ("granularity", granularity, "Invalid enum value.");
 				}
-				return p1.CompareTo(p2);
+				return time1.CompareTo(time2);
 			}
 			return null;
 		}
