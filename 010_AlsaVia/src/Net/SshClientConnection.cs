@@ -182,7 +182,7 @@ namespace AlsaVia.Net
 					lock (globalReplies)
 					{
 						if (globalReplies.Count == 0)
-							throw new TransportException(true, SftpPacketType.Version, "Unexpected request reply.");
+							throw new TransportException(true, DisconnectReason.ProtocolError, "Unexpected request reply.");
 						reply = globalReplies.Dequeue();
 					}
 					reply.Success = type == RequestSuccess;
@@ -195,13 +195,13 @@ namespace AlsaVia.Net
 					return;
 			}
 			if (type < OpenConfirmation || type > Failure)
-				throw new TransportException(true, SftpPacketType.Version, "Unexpected packet received.");
+				throw new TransportException(true, DisconnectReason.ProtocolError, "Unexpected packet received.");
 			uint id = buffer.ReadUInt32();
 			SshSecureChannel channel;
 			lock (channels)
 				channels.TryGetValue(id, out channel);
 			if (channel == null)
-				throw new TransportException(true, SftpPacketType.Version, "Unknown channel.");
+				throw new TransportException(true, DisconnectReason.ProtocolError, "Unknown channel.");
 			switch (type)
 			{
 				case OpenConfirmation:

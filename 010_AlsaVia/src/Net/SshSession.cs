@@ -439,7 +439,7 @@ namespace AlsaVia.Net
 			public override bool ProcessPacket(MessageType messageType, ByteBuffer buffer)
 			{
 				if (inner == null)
-					throw new AlsaVia.Net.Protocols.Ssh.SshException(true, SftpPacketType.Version, "Unexpected packet received.");
+					throw new AlsaVia.Net.Protocols.Ssh.SshException(true, DisconnectReason.ProtocolError, "Unexpected packet received.");
 				return inner.ProcessPacket(messageType, buffer);
 			}
 
@@ -505,7 +505,7 @@ namespace AlsaVia.Net
 						SshAuthnRequestEventArgs e = new SshAuthnRequestEventArgs(name, instruction, requests);
 						owner.OnAuthenticationRequest(e);
 						if (e.Ignored)
-							throw new AlsaVia.Net.Protocols.Ssh.SshException(true, SftpPacketType.Remove, "Authentication failed, the prompts were not answered.");
+							throw new AlsaVia.Net.Protocols.Ssh.SshException(true, DisconnectReason.AuthCancelledByUser, "Authentication failed, the prompts were not answered.");
 						Send(61, b =>
 						{
 							b.WriteUInt32((uint)requests.Length);
@@ -518,11 +518,11 @@ namespace AlsaVia.Net
 						owner.OnBannerReceived(new SshMessageEventArgs(buffer.ReadString()));
 						return true;
 					case Failure:
-						throw new AlsaVia.Net.Protocols.Ssh.SshException(true, SftpPacketType.Remove, "Authentication failed, invalid credentials.");
+						throw new AlsaVia.Net.Protocols.Ssh.SshException(true, DisconnectReason.AuthCancelledByUser, "Authentication failed, invalid credentials.");
 					case Success:
 						return false;
 				}
-				throw new AlsaVia.Net.Protocols.Ssh.SshException(true, SftpPacketType.Version, "Unexpected packet received.");
+				throw new AlsaVia.Net.Protocols.Ssh.SshException(true, DisconnectReason.ProtocolError, "Unexpected packet received.");
 			}
 
 			public override SshService CreateService()

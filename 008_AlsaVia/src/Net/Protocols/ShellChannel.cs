@@ -329,9 +329,9 @@ namespace AlsaVia.Net.Protocols
             }
             catch (AlsaVia.Net.Protocols.Ssh.SshException exception)
             {
-                // An SshException with this packet type is not reported, and all other exceptions
+                // An SshException with this reason is not reported, and all other exceptions
                 // are.
-                if (exception.Reason != AlsaVia.Net.Protocols.Ssh.Packets.SftpPacketType.Fsetstat)
+                if (exception.Reason != AlsaVia.Net.Protocols.Ssh.Packets.DisconnectReason.ConnectionLost)
                 {
                     this.session.ReportException(this.channel, exception);
                 }

@@ -1095,22 +1095,22 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
 		ChannelSignal
 	}
 
-	internal enum SftpPacketType
+	internal enum DisconnectReason
 	{
-		Init = 1,
-		Version,
-		Open,
-		Close,
-		Read,
-		Write,
-		Lstat,
-		Fstat,
-		Setstat,
-		Fsetstat,
-		Opendir,
-		Readdir,
-		Remove,
-		Mkdir,
-		Rmdir
+		HostNotAllowedToConnect = 1,
+		ProtocolError,
+		KeyExchangeFailed,
+		Reserved,
+		MacError,
+		CompressionError,
+		ServiceNotAvailable,
+		ProtocolVersionNotSupported,
+		HostKeyNotVerifiable,
+		ConnectionLost,
+		ByApplication,
+		TooManyConnections,
+		AuthCancelledByUser,
+		NoMoreAuthMethodsAvailable,
+		IllegalUserName
 	}
 }

@@ -215,10 +215,10 @@ namespace AlsaVia.Net.Protocols.Ssh
             {
                 default:
                     // Any message type not listed below ends the session with an error.
-                    throw new SshException(true, SftpPacketType.Version, "Unknown packet received.");
+                    throw new SshException(true, DisconnectReason.ProtocolError, "Unknown packet received.");
                 case MessageType.ChannelOpen:
                 case MessageType.ChannelWindowAdjust:
-                    throw new SshException(true, SftpPacketType.Version, "Unexpected packet received.");
+                    throw new SshException(true, DisconnectReason.ProtocolError, "Unexpected packet received.");
                 case MessageType.ChannelData:
                     {
                         ChannelOpenConfirmationPacket confirmation = new ChannelOpenConfirmationPacket(buffer);
@@ -226,7 +226,7 @@ namespace AlsaVia.Net.Protocols.Ssh
                         SshChannel channel = GetChannel(channelId);
                         if (channel != null)
                         {
-                            throw new SshException(true, SftpPacketType.Version, "Channel is already active.");
+                            throw new SshException(true, DisconnectReason.ProtocolError, "Channel is already active.");
                         }
                         PendingChannelOpen pending;
                         // Checking and removing under one lock means two replies for one id cannot
@@ -235,7 +235,7 @@ namespace AlsaVia.Net.Protocols.Ssh
                         {
                             if (!pendingOpens.TryGetValue(channelId, out pending))
                             {
-                                throw new SshException(true, SftpPacketType.Version, "Unknown channel.");
+                                throw new SshException(true, DisconnectReason.ProtocolError, "Unknown channel.");
                             }
                             pendingOpens.Remove(channelId);
                         }
@@ -253,7 +253,7 @@ namespace AlsaVia.Net.Protocols.Ssh
                         SshChannel existing = GetChannel(failedChannelId);
                         if (existing != null)
                         {
-                            throw new SshException(true, SftpPacketType.Version, "Channel is already active.");
+                            throw new SshException(true, DisconnectReason.ProtocolError, "Channel is already active.");
                         }
                         PendingChannelOpen pending;
                         lock (pendingLock)
@@ -261,11 +261,11 @@ namespace AlsaVia.Net.Protocols.Ssh
                             RemoveChannel(failedChannelId);
                             if (!pendingOpens.TryGetValue(failedChannelId, out pending))
                             {
-                                throw new SshException(true, SftpPacketType.Version, "Unknown channel.");
+                                throw new SshException(true, DisconnectReason.ProtocolError, "Unknown channel.");
                             }
                             pendingOpens.Remove(failedChannelId);
                         }
-                        pending.SetError(new SshException(false, SftpPacketType.Version, failure.ToString()));
+                        pending.SetError(new SshException(false, DisconnectReason.ProtocolError, failure.ToString()));
                         break;
                     }
                 case MessageType.ChannelOpenConfirm:
@@ -291,12 +291,12 @@ namespace AlsaVia.Net.Protocols.Ssh
                         {
                             // A packet too short to hold the id is reported with false as the
                             // first argument, unlike an unknown id.
-                            throw new SshException(false, SftpPacketType.Version, "Error while parsing packet.", innerException);
+                            throw new SshException(false, DisconnectReason.ProtocolError, "Error while parsing packet.", innerException);
                         }
                         SshChannel target = GetChannel(targetChannelId);
                         if (target == null)
                         {
-                            throw new SshException(true, SftpPacketType.Version, "Unknown channel.");
+                            throw new SshException(true, DisconnectReason.ProtocolError, "Unknown channel.");
                         }
                         target.HandlePacket(type, buffer);
                         // The channel is removed only after it has processed the message itself.

@@ -57,7 +57,7 @@ namespace AlsaVia.Net.Protocols.Ssh
                 case MessageType.ChannelData:
                 case MessageType.ChannelExtendedData:
                     {
-                        throw new SshException(true, SftpPacketType.Version, "Unexpected packet received.");
+                        throw new SshException(true, DisconnectReason.ProtocolError, "Unexpected packet received.");
                     }
                 case MessageType.ChannelEof:
                 case MessageType.ChannelClose:
@@ -79,7 +79,7 @@ namespace AlsaVia.Net.Protocols.Ssh
                         {
                             // Only a parse failure here passes false as the first argument; every
                             // other SshException in this handler passes true.
-                            throw new SshException(false, SftpPacketType.Version, "Error while parsing packet.", ex);
+                            throw new SshException(false, DisconnectReason.ProtocolError, "Error while parsing packet.", ex);
                         }
                         SshChannel channel = GetChannel(localChannel);
 
@@ -111,7 +111,7 @@ namespace AlsaVia.Net.Protocols.Ssh
                     }
                     break;
                 default:
-                    throw new SshException(true, SftpPacketType.Version, "Unknown packet received.");
+                    throw new SshException(true, DisconnectReason.ProtocolError, "Unknown packet received.");
             }
         }
 

@@ -59,7 +59,7 @@ namespace AlsaVia.Net.Protocols.Ssh
                         this.transport.SendPacket(new SingleStringListPacket(this.password));
                         return true;
                     }
-                    throw new SshException(true, SftpPacketType.Opendir, "Authentication failed, unsupported keyboard-interactive structure.");
+                    throw new SshException(true, DisconnectReason.ByApplication, "Authentication failed, unsupported keyboard-interactive structure.");
                 }
                 case MessageType.UserAuthBanner:
                     // A failure that arrives after keyboard-interactive has started marks that
@@ -75,7 +75,7 @@ namespace AlsaVia.Net.Protocols.Ssh
                     {
                         if (!failure.PartialSuccess)
                         {
-                            throw new SshException(true, SftpPacketType.Remove, "Authentication failed, invalid credentials.");
+                            throw new SshException(true, DisconnectReason.AuthCancelledByUser, "Authentication failed, invalid credentials.");
                         }
                     }
                     else
@@ -143,21 +143,21 @@ namespace AlsaVia.Net.Protocols.Ssh
                     // message to raise.
                     if ((this.passwordTried && !this.publicKeyTried) && publicKeyAllowed)
                     {
-                        throw new SshException(true, SftpPacketType.Remove, "Authentication failed, public key authentication is required in addition to password.");
+                        throw new SshException(true, DisconnectReason.AuthCancelledByUser, "Authentication failed, public key authentication is required in addition to password.");
                     }
                     if ((this.publicKeyTried && !this.passwordTried) && passwordAllowed)
                     {
-                        throw new SshException(true, SftpPacketType.Remove, "Authentication failed, password authentication is required in addition to public key.");
+                        throw new SshException(true, DisconnectReason.AuthCancelledByUser, "Authentication failed, password authentication is required in addition to public key.");
                     }
                     if (passwordAllowed && !this.passwordTried)
                     {
-                        throw new SshException(true, SftpPacketType.Remove, "Authentication failed, password is required.");
+                        throw new SshException(true, DisconnectReason.AuthCancelledByUser, "Authentication failed, password is required.");
                     }
                     if (publicKeyAllowed && !this.publicKeyTried)
                     {
-                        throw new SshException(true, SftpPacketType.Remove, "Authentication failed, public key is required.");
+                        throw new SshException(true, DisconnectReason.AuthCancelledByUser, "Authentication failed, public key is required.");
                     }
-                    throw new SshException(true, SftpPacketType.Remove, "Authentication failed, none of the announced authentication methods is supported.");
+                    throw new SshException(true, DisconnectReason.AuthCancelledByUser, "Authentication failed, none of the announced authentication methods is supported.");
                 case MessageType.UserAuthInfoRequest:
                 {
                     UserAuthBanner banner = new UserAuthBanner(buffer);
@@ -174,7 +174,7 @@ namespace AlsaVia.Net.Protocols.Ssh
                         ServiceAcceptPacket accept = new ServiceAcceptPacket(buffer);
                         if (accept.ServiceName != "ssh-userauth")
                         {
-                            throw new SshException(true, SftpPacketType.Version, "Service not available.");
+                            throw new SshException(true, DisconnectReason.ProtocolError, "Service not available.");
                         }
                         this.serviceAccepted = true;
                         UserAuthRequest request = new UserAuthRequest(this.userName, this.serviceName);
@@ -183,7 +183,7 @@ namespace AlsaVia.Net.Protocols.Ssh
                     }
                     break;
             }
-            throw new SshException(true, SftpPacketType.Version, "Unexpected packet received.");
+            throw new SshException(true, DisconnectReason.ProtocolError, "Unexpected packet received.");
         }
     }
 }

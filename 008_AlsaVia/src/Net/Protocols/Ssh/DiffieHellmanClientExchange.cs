@@ -82,7 +82,7 @@ namespace AlsaVia.Net.Protocols.Ssh
             if (this.state == 0 && group)
             {
                 if (type != MessageType.KexDhReply)
-                    throw new SshException(true, SftpPacketType.Version, "Unexpected packet received.");
+                    throw new SshException(true, DisconnectReason.ProtocolError, "Unexpected packet received.");
 
                 DhGroupReply msg = new DhGroupReply(reader, type);
                 this.group_params = new DiffieHellmanParameters();
@@ -93,7 +93,7 @@ namespace AlsaVia.Net.Protocols.Ssh
                 // when its top bits are zero. Anything below 1024 is refused.
                 int size = group_params.P.Length * 8;
                 if (size < 1024)
-                    throw new SshException(true, SftpPacketType.Opendir, "Weak Diffie-Hellman key received.");
+                    throw new SshException(true, DisconnectReason.ByApplication, "Weak Diffie-Hellman key received.");
 
                 // The client key can only be generated once the group is known, so the client
                 // value is sent only after the parameters arrive.
@@ -108,14 +108,14 @@ namespace AlsaVia.Net.Protocols.Ssh
                 if (group)
                 {
                     if (type != MessageType.KexGexRequest)
-                        throw new SshException(true, SftpPacketType.Version, "Unexpected packet received.");
+                        throw new SshException(true, DisconnectReason.ProtocolError, "Unexpected packet received.");
 
                     init = new ExtendedKeyExchangeReplyPacket(reader);
                 }
                 else
                 {
                     if (type != MessageType.KexDhReply)
-                        throw new SshException(true, SftpPacketType.Version, "Unexpected packet received.");
+                        throw new SshException(true, DisconnectReason.ProtocolError, "Unexpected packet received.");
 
                     init = new ExtendedKeyExchangeInitPacket(reader);
                 }
@@ -152,11 +152,11 @@ namespace AlsaVia.Net.Protocols.Ssh
 
                 SshPublicKey pubKey = new SshPublicKey(K_S);
                 if (pubKey.KeyAlgorithmId != this.keyAlgorithm)
-                    throw new SshException(true, SftpPacketType.Open, "Unexpected server key algorithm.");
+                    throw new SshException(true, DisconnectReason.KeyExchangeFailed, "Unexpected server key algorithm.");
                 // The signature over H is checked before the transport is asked to accept the host
                 // key.
                 if (!pubKey.VerifySignature(ExchangeHash, signature, SignatureHashAlgorithm.Sha1))
-                    throw new SshException(true, SftpPacketType.Open, "Server signature is not valid.");
+                    throw new SshException(true, DisconnectReason.KeyExchangeFailed, "Server signature is not valid.");
                 
                 this.transport.VerifyServerKey(pubKey);
                 return false;
@@ -177,7 +177,7 @@ namespace AlsaVia.Net.Protocols.Ssh
             catch (Exception ex)
             {
                 // The same message is used when fixed-size key generation fails.
-                throw new SshException(true, SftpPacketType.Open, "Unable to import Diffie-Hellman parameters supplied by the server.", ex);
+                throw new SshException(true, DisconnectReason.KeyExchangeFailed, "Unable to import Diffie-Hellman parameters supplied by the server.", ex);
             }
 
             DhExchangeMessage msg;

@@ -76,7 +76,7 @@ namespace AlsaVia.Net.Protocols.Ssh
                         reply = MessageType.KexDhReply;
                         break;
                     default:
-                        throw new SshException(true, SftpPacketType.Version, "Unexpected packet received.");
+                        throw new SshException(true, DisconnectReason.ProtocolError, "Unexpected packet received.");
                 }
 
                 // The request is kept because its sizes are written into the exchange hash later.
@@ -106,7 +106,7 @@ namespace AlsaVia.Net.Protocols.Ssh
                     transport.SendPacket(msg);
                 }
                 else
-                    throw new SshException(true, SftpPacketType.Version, "Requested key size is not supported.");
+                    throw new SshException(true, DisconnectReason.ProtocolError, "Requested key size is not supported.");
 
                 this.state++;
                 return true;
@@ -116,13 +116,13 @@ namespace AlsaVia.Net.Protocols.Ssh
                 if (group)
                 {
                     if (type != MessageType.KexGexReply)
-                        throw new SshException(true, SftpPacketType.Version, "Unexpected packet received.");
+                        throw new SshException(true, DisconnectReason.ProtocolError, "Unexpected packet received.");
                     init = new KeyExchangeReplyPacket(reader);
                 }
                 else
                 {
                     if (type != MessageType.KexDhInit)
-                        throw new SshException(true, SftpPacketType.Version, "Unexpected packet received.");
+                        throw new SshException(true, DisconnectReason.ProtocolError, "Unexpected packet received.");
                     init = new KeyExchangeInitPacket(reader);
                 }
                 byte[] e, f;

@@ -44,26 +44,26 @@ namespace AlsaVia.Net.Protocols.Ssh {
 
 			// The top length byte must be zero, which limits lengths to 24 bits.
 			if (reader[0] != 0)
-				throw new SshException(true, SftpPacketType.Version, "Broken packet - bad length.");
+				throw new SshException(true, DisconnectReason.ProtocolError, "Broken packet - bad length.");
 
 			// Packet length
 			int length = ((int)reader[1]) * 65536 + ((int)reader[2]) * 256 + ((int)reader[3]);
 			if (length == 0)
-				throw new SshException(false, SftpPacketType.Version, "Broken packet - zero length.");
+				throw new SshException(false, DisconnectReason.ProtocolError, "Broken packet - zero length.");
 
 			// The 4-byte length field is added, so the total framed size must be a multiple of the
 			// cipher block size.
 			length += 4;
 			if (length % cipherBlockSize != 0)
-				throw new SshException(false, SftpPacketType.Version, "Broken packet - not a multiple of block length");
+				throw new SshException(false, DisconnectReason.ProtocolError, "Broken packet - not a multiple of block length");
 
 			// padding length
 			int padding = reader[4];
 			if (padding < 4)
-				throw new SshException(false, SftpPacketType.Version, "Broken packet - insufficient padding.");
+				throw new SshException(false, DisconnectReason.ProtocolError, "Broken packet - insufficient padding.");
 
 			if (length <= padding)
-				throw new SshException(false, SftpPacketType.Version, "Broken packet - padding too long.");
+				throw new SshException(false, DisconnectReason.ProtocolError, "Broken packet - padding too long.");
 
 			// The sequence advances once per packet here, after the header checks pass, so
 			// VerifyMac must not advance it again.
@@ -96,7 +96,7 @@ namespace AlsaVia.Net.Protocols.Ssh {
 				byte[] controlMac = macTransform.GetHash();
 				for (int i = 0; i < macSize; ++i) {
 					if (controlMac[i] != reader[length - macSize + i])
-						throw new SshException(false, SftpPacketType.Read, "Message authentication code does not match.");
+						throw new SshException(false, DisconnectReason.MacError, "Message authentication code does not match.");
 				}
 			}
 

@@ -157,27 +157,27 @@ namespace AlsaVia.Net.Protocols.Ssh
             if (this.keyExchange == null)
             {
                 throw new SshException(
-                    true, true, SftpPacketType.Open, "No common key exchange algorithms.");
+                    true, true, DisconnectReason.KeyExchangeFailed, "No common key exchange algorithms.");
             }
             else if (hostKeyAlgorithm == null)
             {
                 throw new SshException(
-                    true, true, SftpPacketType.Open, "No common host key algorithms.");
+                    true, true, DisconnectReason.KeyExchangeFailed, "No common host key algorithms.");
             }
             else if (this.clientToServerCipher == null || this.serverToClientCipher == null)
             {
                 throw new SshException(
-                    true, true, SftpPacketType.Open, "No common cipher algorithms.");
+                    true, true, DisconnectReason.KeyExchangeFailed, "No common cipher algorithms.");
             }
             else if (this.clientToServerMac == null || this.serverToClientMac == null)
             {
                 throw new SshException(
-                    true, true, SftpPacketType.Open, "No common MAC algorithms.");
+                    true, true, DisconnectReason.KeyExchangeFailed, "No common MAC algorithms.");
             }
             else if (this.clientToServerCompression == null || this.serverToClientCompression == null)
             {
                 throw new SshException(
-                    true, true, SftpPacketType.Open, "No common compression algorithms.");
+                    true, true, DisconnectReason.KeyExchangeFailed, "No common compression algorithms.");
             }
 
             // A guessed first packet from the peer is wrong when the preferred key exchange or
@@ -191,7 +191,7 @@ namespace AlsaVia.Net.Protocols.Ssh
             this.kexHash = this.algorithmRegistry.GetHashAlgorithm(kexAlgorithm);
             if (this.kexHash == null)
             {
-                throw new SshException(false, SftpPacketType.Open, "Wrong key exchange algorithms.");
+                throw new SshException(false, DisconnectReason.KeyExchangeFailed, "Wrong key exchange algorithms.");
             }
 
             // Used only for the log lines, formatted as "cipher/mac", for example
@@ -344,11 +344,11 @@ namespace AlsaVia.Net.Protocols.Ssh
             catch (System.Exception ex)
             {
                 throw new SshException(
-                    false, SftpPacketType.Open, "Key exchange failed.", ex);
+                    false, DisconnectReason.KeyExchangeFailed, "Key exchange failed.", ex);
             }
 
             throw new SshException(
-                true, SftpPacketType.Version, "Unexpected packet received.");
+                true, DisconnectReason.ProtocolError, "Unexpected packet received.");
         }
     }
 }

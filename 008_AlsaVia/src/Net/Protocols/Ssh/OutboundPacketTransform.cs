@@ -43,7 +43,7 @@ namespace AlsaVia.Net.Protocols.Ssh {
 					compression.Respond(packet, writer);
 				}
 				catch (Exception ex) {
-					throw new SshException(false, SftpPacketType.Opendir, "Error while compressing data packet.", ex);
+					throw new SshException(false, DisconnectReason.ByApplication, "Error while compressing data packet.", ex);
 				}
 			}
 			else {
@@ -52,7 +52,7 @@ namespace AlsaVia.Net.Protocols.Ssh {
 
 			int len = writer.Position - begin;
 			if (len >= 35000) {
-				throw new SshException(false, SftpPacketType.Opendir, "Outgoing packet is too long.");
+				throw new SshException(false, DisconnectReason.ByApplication, "Outgoing packet is too long.");
 			}
 
 			// Compute padding

@@ -83,7 +83,7 @@ namespace AlsaVia.Net.Protocols.Ssh
                     return this.ProcessRequest(request);
                 }
             }
-            throw new SshException(true, SftpPacketType.Version, "Unexpected packet.");
+            throw new SshException(true, DisconnectReason.ProtocolError, "Unexpected packet.");
         }
 
         private bool ProcessRequest(UserAuthRequest request)
@@ -106,7 +106,7 @@ namespace AlsaVia.Net.Protocols.Ssh
             // This is checked on every request, not only when the user changes.
             if (!this.client.CanAuthenticate(this.serviceName, this.userName))
             {
-                throw new SshException(true, SftpPacketType.Lstat, "Unsupported service.");
+                throw new SshException(true, DisconnectReason.ServiceNotAvailable, "Unsupported service.");
             }
             // The banner goes out at most once, before the first reply to a request.
             if (!this.bannerSent)
@@ -183,7 +183,7 @@ namespace AlsaVia.Net.Protocols.Ssh
                         // the connection ends.
                         if (sshPublicKey.KeyAlgorithmId != request.PublicKeyAlgorithm)
                         {
-                            throw new SshException(true, SftpPacketType.Version, "Unexpected key algorithm.");
+                            throw new SshException(true, DisconnectReason.ProtocolError, "Unexpected key algorithm.");
                         }
                         byte[] signature = request.Signature;
                         if (!this.client.AuthenticateWithKey(this.serviceName, this.userName, remoteEndPoint, sshPublicKey))
@@ -264,7 +264,7 @@ namespace AlsaVia.Net.Protocols.Ssh
             this.remainingAttempts--;
             if (this.remainingAttempts <= 0)
             {
-                throw new SshException(true, SftpPacketType.Opendir, "Authentication canceled.");
+                throw new SshException(true, DisconnectReason.ByApplication, "Authentication canceled.");
             }
             this.SendFailure();
         }

@@ -7,13 +7,13 @@ namespace AlsaVia.Net.Protocols.Ssh
 {
 	using AlsaVia.Net.Protocols.Ssh.Packets;
 
-	using SftpPacketType = AlsaVia.Net.Protocols.Ssh.Packets.SftpPacketType;
+	using DisconnectReason = AlsaVia.Net.Protocols.Ssh.Packets.DisconnectReason;
 	
 	internal class SshException : System.Exception
 	{
 		private readonly Boolean fatal;
 		private readonly Boolean remote;
-		private readonly SftpPacketType reason;
+		private readonly DisconnectReason reason;
 
 		// constructors & destructor
 
@@ -22,18 +22,18 @@ namespace AlsaVia.Net.Protocols.Ssh
 		{
 		}
 
-		public SshException(Boolean fatal, SftpPacketType reason, String message)
+		public SshException(Boolean fatal, DisconnectReason reason, String message)
 			: this(fatal, reason, message, null)
 		{
 		}
 
-		public SshException(Boolean fatal, Boolean remote, SftpPacketType reason, String message)
+		public SshException(Boolean fatal, Boolean remote, DisconnectReason reason, String message)
 			: this(fatal, reason, message, null)
 		{
 			this.remote = remote;
 		}
 
-		public SshException(Boolean fatal, SftpPacketType reason, String message, System.Exception innerException)
+		public SshException(Boolean fatal, DisconnectReason reason, String message, System.Exception innerException)
 			: base(message, innerException)
 		{
 			this.fatal = fatal;
@@ -52,7 +52,7 @@ namespace AlsaVia.Net.Protocols.Ssh
 			get { return (remote); }
 		}
 
-		public SftpPacketType Reason
+		public DisconnectReason Reason
 		{
 			get { return (reason); }
 		}

@@ -80,9 +80,9 @@ namespace AlsaVia.Net.Protocols.Ssh
 			if (serverKey == null)
 				throw new ArgumentNullException("serverKey");
 			if (this.hostKeyVerifier == null)
-				throw new SshException(false, SftpPacketType.Open, "Server key could not be verified.");
+				throw new SshException(false, DisconnectReason.KeyExchangeFailed, "Server key could not be verified.");
 			if (!this.hostKeyVerifier.VerifyHostKey(serverKey))
-				throw new SshException(false, SftpPacketType.Open, "Server key was rejected.");
+				throw new SshException(false, DisconnectReason.KeyExchangeFailed, "Server key was rejected.");
 		}
 
 
@@ -123,7 +123,7 @@ namespace AlsaVia.Net.Protocols.Ssh
 		internal SshService AcceptService(String serviceName)
 		{
 			if (serviceName != this.service.ServiceName)
-				throw new SshException(true, SftpPacketType.Version, "Service name mismatch.");
+				throw new SshException(true, DisconnectReason.ProtocolError, "Service name mismatch.");
 			return service;
 		}
 
@@ -178,7 +178,7 @@ namespace AlsaVia.Net.Protocols.Ssh
 			SignatureHashAlgorithm sigHashAlg;
 			var privateKey = registry.LoadPrivateKey(hostKeyAlgorithm, out sigHashAlg);
 			if (privateKey == null)
-				throw new SshException(false, SftpPacketType.Opendir, "Server key not found.");
+				throw new SshException(false, DisconnectReason.ByApplication, "Server key not found.");
 			if (algorithm.StartsWith("gss-", StringComparison.Ordinal)) {
 				this.credentialHolder = new SspiCredentialHolder("Kerberos", "host/sftp.example");
 			}
@@ -212,7 +212,7 @@ namespace AlsaVia.Net.Protocols.Ssh
 		internal SshService CreateService(String serviceName, ISshSessionHandle session)
 		{
 			if (serviceName != "ssh-connection")
-				throw new SshException(true, SftpPacketType.Lstat, "Service not supported by the server.");
+				throw new SshException(true, DisconnectReason.ServiceNotAvailable, "Service not supported by the server.");
 
 			return new ChannelOpenHandler(session);
 		}

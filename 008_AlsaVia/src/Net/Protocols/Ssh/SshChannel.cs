@@ -193,7 +193,7 @@ internal partial class SshChannel : ISshStream, IChannel
 				// Sending needs Receive set and SendClose clear; after close was sent, no more
 				// data may follow.
 				if ((state & (ChannelState.Receive | ChannelState.SendClose)) != ChannelState.Receive) // Receive flag is missing or close was sent
-					throw new SshException(false, SftpPacketType.Opendir, "Data cannot be sent in the current channel state.");
+					throw new SshException(false, DisconnectReason.ByApplication, "Data cannot be sent in the current channel state.");
 
 				// With an empty remote window, only the bytes sent so far are returned; the caller
 				// must retry once the window is enlarged.
@@ -300,9 +300,9 @@ internal partial class SshChannel : ISshStream, IChannel
 		{
 			// A subsystem may only be requested on a fresh channel whose state has no flags set.
 			if (state != 0)
-				throw new SshException(true, SftpPacketType.Opendir, "Subsystem cannot be requested in the current state.");
+				throw new SshException(true, DisconnectReason.ByApplication, "Subsystem cannot be requested in the current state.");
 			if (subsystem != null)
-				throw new SshException(true, SftpPacketType.Opendir, "Subsystem was already requested.");
+				throw new SshException(true, DisconnectReason.ByApplication, "Subsystem was already requested.");
 			// Fix subsystem
 			subsystem = newSubsystem;
 		}
@@ -437,7 +437,7 @@ internal partial class SshChannel : ISshStream, IChannel
 	{
 		// Any packet after Abort is a protocol error.
 		if ((state & ChannelState.Closed) == ChannelState.Closed) // Channel is closed.
-			throw new SshException(true, SftpPacketType.Opendir, "Received packet in an unsuitable channel state.");
+			throw new SshException(true, DisconnectReason.ByApplication, "Received packet in an unsuitable channel state.");
 
 		switch (type)
 		{
@@ -458,11 +458,11 @@ internal partial class SshChannel : ISshStream, IChannel
 				{
 					// Data is accepted only while receiving and before end-of-data.
 					if ((state & (ChannelState.Receive | ChannelState.ReceiveEndOfFile)) != ChannelState.Receive) // Not receiving or EOF received
-						throw new SshException(true, SftpPacketType.Version, "Received data in an unsuitable channel state.");
+						throw new SshException(true, DisconnectReason.ProtocolError, "Received data in an unsuitable channel state.");
 					// Data larger than the remaining local window violates flow control and ends
 					// the connection.
 					if (length > localWindowSize)
-						throw new SshException(true, SftpPacketType.Version, "Received too much data, exceeding the local window size.");
+						throw new SshException(true, DisconnectReason.ProtocolError, "Received too much data, exceeding the local window size.");
 
 					localWindowSize -= length;
 					receivedBytes += length;
@@ -480,7 +480,7 @@ internal partial class SshChannel : ISshStream, IChannel
 				// The remote window must fit in 32 bits; it is held as long so the sum can be
 				// checked before it wraps.
 				if (remoteWindowSize > 0xffffffff)
-					throw new SshException(true, SftpPacketType.Version, "Remote window size overflow.");
+					throw new SshException(true, DisconnectReason.ProtocolError, "Remote window size overflow.");
 
 				break;
 
@@ -489,7 +489,7 @@ internal partial class SshChannel : ISshStream, IChannel
 				{
 					// A second end-of-data is rejected.
 					if ((state & ChannelState.ReceiveEndOfFile) == ChannelState.ReceiveEndOfFile)
-						throw new SshException(true, SftpPacketType.Version, "Received EOF in an unsuitable channel state.");
+						throw new SshException(true, DisconnectReason.ProtocolError, "Received EOF in an unsuitable channel state.");
 					state |= ChannelState.ReceiveEndOfFile;
 					if (subsystem == null)
 					{
@@ -505,7 +505,7 @@ internal partial class SshChannel : ISshStream, IChannel
 				lock (lockObject)
 				{
 					if ((state & ChannelState.ReceiveClose) == ChannelState.ReceiveClose)
-						throw new SshException(true, SftpPacketType.Version, "Received EOF in an unsuitable channel state.");
+						throw new SshException(true, DisconnectReason.ProtocolError, "Received EOF in an unsuitable channel state.");
 					state |= ChannelState.ReceiveClose;
 					if (subsystem == null)
 						break;
@@ -597,14 +597,14 @@ internal partial class SshChannel : ISshStream, IChannel
 							subsystem.Close(); // Signal subsystem close
 						break;
 					default:
-						throw new SshException(true, SftpPacketType.Version, "Unexpected packet received.");
+						throw new SshException(true, DisconnectReason.ProtocolError, "Unexpected packet received.");
 				}
 				break;
 
 			#endregion > Requests --
 
 			default:
-				throw new SshException(true, SftpPacketType.Version, "Unknown packet received.");
+				throw new SshException(true, DisconnectReason.ProtocolError, "Unknown packet received.");
 		}
 	} // proc HandlePacket
 

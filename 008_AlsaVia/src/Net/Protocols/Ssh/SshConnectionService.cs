@@ -96,7 +96,7 @@ internal abstract class SshConnectionService : SshService
 		{
 			// Removing an unknown id is a protocol error rather than a silent no-op.
 			if (!channels.ContainsKey(channelId))
-				throw new SshException(true, SftpPacketType.Version, string.Format("Channel {0} does not exist.", channelId));
+				throw new SshException(true, DisconnectReason.ProtocolError, string.Format("Channel {0} does not exist.", channelId));
 			channels.Remove(channelId);
 		}
 	} // proc RemoveChannel
@@ -110,7 +110,7 @@ internal abstract class SshConnectionService : SshService
 		{
 			// A reserved but not yet registered id returns null rather than throwing.
 			if (!channels.TryGetValue(channelId, out value))
-				throw new SshException(true, SftpPacketType.Version, string.Format("Channel {0} does not exist.", channelId));
+				throw new SshException(true, DisconnectReason.ProtocolError, string.Format("Channel {0} does not exist.", channelId));
 		}
 		return value;
 	} // func GetChannel

@@ -403,12 +403,12 @@ namespace AlsaVia.Net.Protocols.Ssh {
                     // The worker thread must not wait here: it is the thread that receives NEWKEYS
                     // and sets keyExchangeDone, so waiting on it would hang until the timeout.
                     if (this.workerThread == Thread.CurrentThread) {
-                        throw new SshException(false, SftpPacketType.Opendir, "Worker thread tried sending a packet not allowed in the current state.");
+                        throw new SshException(false, DisconnectReason.ByApplication, "Worker thread tried sending a packet not allowed in the current state.");
                     }
                     // The wait gets the same limit as the key exchange timeout checked in OnTimer
                     // (120000 ms).
                     if (!this.keyExchangeDone.WaitOne(KeyExchangeTimeout, true)) {
-                        throw new SshException(false, SftpPacketType.Opendir, "Timed out while waiting for a key exchange to complete.");
+                        throw new SshException(false, DisconnectReason.ByApplication, "Timed out while waiting for a key exchange to complete.");
                     }
                 }
             } catch (SshException ex) {
@@ -428,7 +428,7 @@ namespace AlsaVia.Net.Protocols.Ssh {
                     // On other threads, a socket failure is swallowed for fire-and-forget messages
                     // and only rethrown when the caller waits for a reply.
                     if (message.IsReplyExpected) {
-                        throw new SshException(false, SftpPacketType.Fsetstat, "Error while sending packet data.");
+                        throw new SshException(false, DisconnectReason.ConnectionLost, "Error while sending packet data.");
                     }
                 } else {
                     throw;
@@ -442,7 +442,7 @@ namespace AlsaVia.Net.Protocols.Ssh {
                     }
                     LogFormat(LogLevel.Error, "Error while sending packet: {0}", ex3);
                 }
-                throw new SshException(false, SftpPacketType.Opendir, "Error while sending packet.", ex3);
+                throw new SshException(false, DisconnectReason.ByApplication, "Error while sending packet.", ex3);
             }
         }
 
@@ -598,7 +598,7 @@ namespace AlsaVia.Net.Protocols.Ssh {
             // With no LF yet, wait for at least one more byte beyond what is buffered.
             if (!flag) {
                 if (receiveBuffer.Length > 8192) {
-                    throw new SshException(true, SftpPacketType.Version, "Invalid welcome message.");
+                    throw new SshException(true, DisconnectReason.ProtocolError, "Invalid welcome message.");
                 }
                 ReceiveData(receiveBuffer.Length + 1);
                 return;
@@ -636,7 +636,7 @@ namespace AlsaVia.Net.Protocols.Ssh {
             this.state = SessionState.AwaitingKexInit;
 
             if (!text.StartsWith("SSH-1.99") && !text.StartsWith("SSH-2.")) {
-                throw new SshException(true, SftpPacketType.Fstat, "Unsupported protocol version.");
+                throw new SshException(true, DisconnectReason.ProtocolVersionNotSupported, "Unsupported protocol version.");
             }
             // The name is everything after the second dash. If there is no second dash, IndexOf
             // returns -1, nameStart becomes 0, and the line is rejected.
@@ -644,10 +644,10 @@ namespace AlsaVia.Net.Protocols.Ssh {
             if (nameStart >= 4 && nameStart < text.Length) {
                 this.name = text.Substring(nameStart);
                 if (this.name.Length == 0) {
-                    throw new SshException(true, SftpPacketType.Version, "Invalid welcome message.");
+                    throw new SshException(true, DisconnectReason.ProtocolError, "Invalid welcome message.");
                 }
             } else {
-                throw new SshException(true, SftpPacketType.Version, "Invalid welcome message.");
+                throw new SshException(true, DisconnectReason.ProtocolError, "Invalid welcome message.");
             }
 
             // Our KEXINIT is sent right away. StartKeyExchange returns early when NegotiateOnStart
@@ -686,7 +686,7 @@ namespace AlsaVia.Net.Protocols.Ssh {
                 if (ex is SocketException) {
                     throw;
                 }
-                throw new SshException(false, SftpPacketType.Opendir, "Session initialization failure.", ex);
+                throw new SshException(false, DisconnectReason.ByApplication, "Session initialization failure.", ex);
             }
         }
 
@@ -710,10 +710,10 @@ namespace AlsaVia.Net.Protocols.Ssh {
                     // A length above 131072 or below one cipher block is refused before any buffer
                     // is grown for it.
                     if (this.pendingPacketLength > 131072) {
-                        throw new SshException(true, SftpPacketType.Version, string.Format("Packet is too long ({0} bytes).", this.pendingPacketLength));
+                        throw new SshException(true, DisconnectReason.ProtocolError, string.Format("Packet is too long ({0} bytes).", this.pendingPacketLength));
                     }
                     if (this.pendingPacketLength < this.inboundTransform.AlignmentSize) {
-                        throw new SshException(true, SftpPacketType.Version, string.Format("Packet is too short ({0} bytes).", this.pendingPacketLength));
+                        throw new SshException(true, DisconnectReason.ProtocolError, string.Format("Packet is too short ({0} bytes).", this.pendingPacketLength));
                     }
                 }
                 if (this.pendingPacketLength > this.receiveBuffer.Length - this.receiveBuffer.Position) {
@@ -752,7 +752,7 @@ namespace AlsaVia.Net.Protocols.Ssh {
                 try {
                     payload = this.inboundHandler.Process(this.receiveBuffer);
                 } catch (Exception ex) {
-                    throw new SshException(true, SftpPacketType.Write, "Error while decompressing data packet.", ex);
+                    throw new SshException(true, DisconnectReason.CompressionError, "Error while decompressing data packet.", ex);
                 }
             } else {
                 payload = this.receiveBuffer;
@@ -785,7 +785,7 @@ namespace AlsaVia.Net.Protocols.Ssh {
                 case 3:
                 case 4:
                     if (this.keyExchange == null) {
-                        throw new SshException(true, SftpPacketType.Version, "No negotiation in progress.");
+                        throw new SshException(true, DisconnectReason.ProtocolError, "No negotiation in progress.");
                     }
                     this.keyExchange.HandlePacket(messageType, payload);
                     result = true;
@@ -794,10 +794,10 @@ namespace AlsaVia.Net.Protocols.Ssh {
                 case 6:
                 case 7:
                     if (this.authentication == null) {
-                        throw new SshException(true, SftpPacketType.Version, "No authentication in progress.");
+                        throw new SshException(true, DisconnectReason.ProtocolError, "No authentication in progress.");
                     }
                     if (this.keyExchange != null) {
-                        throw new SshException(true, SftpPacketType.Version, "Authentication protocol packet received while negotiation was in progress.");
+                        throw new SshException(true, DisconnectReason.ProtocolError, "Authentication protocol packet received while negotiation was in progress.");
                     }
                     // A false return from the authenticator means authentication has completed.
                     if (!this.authentication.ProcessPacket(messageType, payload)) {
@@ -807,7 +807,7 @@ namespace AlsaVia.Net.Protocols.Ssh {
                     break;
                 default:
                     if (this.service == null) {
-                        throw new SshException(true, SftpPacketType.Version, "No service started yet.");
+                        throw new SshException(true, DisconnectReason.ProtocolError, "No service started yet.");
                     }
                     this.service.HandleMessage(messageType, payload);
                     result = true;
@@ -817,7 +817,7 @@ namespace AlsaVia.Net.Protocols.Ssh {
                 var text = string.Format("Error while processing packet {0}.", messageType);
                 var sshException = ex as SshException;
                 if (sshException == null) {
-                    throw new SshException(false, SftpPacketType.Version, text, ex);
+                    throw new SshException(false, DisconnectReason.ProtocolError, text, ex);
                 }
                 if (sshException.IsFatal) {
                     throw new SshException(sshException);
@@ -840,14 +840,14 @@ namespace AlsaVia.Net.Protocols.Ssh {
                 // A second KEXINIT during a running exchange is a protocol error. remoteKexInit is
                 // cleared only in OnKeyExchangeFinished.
                 if (this.remoteKexInit != null) {
-                    throw new SshException(true, SftpPacketType.Version, "Key exchange is already in progress.");
+                    throw new SshException(true, DisconnectReason.ProtocolError, "Key exchange is already in progress.");
                 }
                 this.remoteKexInit = new KexInitPacket(buffer);
                 this.OnKexInitReceived();
                 break;
             case MessageType.NewKeys:
                 if (this.keyExchange == null) {
-                    throw new SshException(true, SftpPacketType.Version, "No negotiation in progress.");
+                    throw new SshException(true, DisconnectReason.ProtocolError, "No negotiation in progress.");
                 }
                 this.keyExchange.HandlePacket(messageType, buffer);
                 this.OnKeyExchangeFinished();
@@ -856,11 +856,11 @@ namespace AlsaVia.Net.Protocols.Ssh {
                 this.phase = ConnectionPhase.Closed;
                 this.state = SessionState.Disconnecting;
                 new DisconnectPacket(buffer);
-                this.Disconnect("Disconnect requested by the remote side.", SftpPacketType.Opendir);
+                this.Disconnect("Disconnect requested by the remote side.", DisconnectReason.ByApplication);
                 return false;
             case MessageType.Unimplemented:
                 new UnimplementedPacket(buffer);
-                throw new SshException(false, SftpPacketType.Opendir, "Not implemented by the remote end.");
+                throw new SshException(false, DisconnectReason.ByApplication, "Not implemented by the remote end.");
             case MessageType.Debug:
                 new DebugPacket(buffer);
                 break;
@@ -869,17 +869,17 @@ namespace AlsaVia.Net.Protocols.Ssh {
                 // Only Direct sessions accept a service request from the peer. Session mode starts
                 // authentication on its own after the first key exchange.
                 if (this.mode != ChannelType.Direct) {
-                    throw new SshException(true, SftpPacketType.Version, "Only the client can initiate an authentication.");
+                    throw new SshException(true, DisconnectReason.ProtocolError, "Only the client can initiate an authentication.");
                 }
                 if (this.state != SessionState.Established) {
-                    throw new SshException(true, SftpPacketType.Opendir, "Authentication is only allowed over a secure channel.");
+                    throw new SshException(true, DisconnectReason.ByApplication, "Authentication is only allowed over a secure channel.");
                 }
                 if (this.authentication != null) {
-                    throw new SshException(true, SftpPacketType.Version, "Authentication is already in progress.");
+                    throw new SshException(true, DisconnectReason.ProtocolError, "Authentication is already in progress.");
                 }
                 var request = new ServiceRequestPacket(buffer);
                 if (request.ServiceName != "ssh-userauth") {
-                    throw new SshException(true, SftpPacketType.Lstat, "Requested service not supported.");
+                    throw new SshException(true, DisconnectReason.ServiceNotAvailable, "Requested service not supported.");
                 }
                 Log(LogLevel.Info, "Performing authentication.");
                 authentication = this.CreateAuthenticator();
@@ -890,7 +890,7 @@ namespace AlsaVia.Net.Protocols.Ssh {
 
             case MessageType.ServiceAccept:
                 if (this.authentication == null) {
-                    throw new SshException(true, SftpPacketType.Version, "No authentication in progress.");
+                    throw new SshException(true, DisconnectReason.ProtocolError, "No authentication in progress.");
                 }
                 this.authentication.ProcessPacket(messageType, buffer);
                 break;
@@ -1033,14 +1033,14 @@ namespace AlsaVia.Net.Protocols.Ssh {
             if (this.state == SessionState.VersionExchange) {
                 if (idleSeconds >= VersionExchangeTimeout / 1000) {
                     LogFormat(LogLevel.Warning, "Session initialization timed out after {0} seconds of inactivity.", idleSeconds);
-                    Disconnect("Session initialization timed out.", SftpPacketType.Opendir);
+                    Disconnect("Session initialization timed out.", DisconnectReason.ByApplication);
                 }
                 return;
             }
             if (keyExchange != null) {
                 if (idleSeconds >= KeyExchangeTimeout / 1000) {
                     LogFormat(LogLevel.Warning, "Key exchange timed out after {0} seconds of inactivity.", idleSeconds);
-                    Disconnect("Key exchange timed out.", SftpPacketType.Open);
+                    Disconnect("Key exchange timed out.", DisconnectReason.KeyExchangeFailed);
                 }
                 return;
             }
@@ -1050,13 +1050,13 @@ namespace AlsaVia.Net.Protocols.Ssh {
             if (this.service == null) {
                 if ((this.authentication != null || this.mode == ChannelType.Direct) && authenticationTimeout >= 10 && secondsSinceKeyExchange >= authenticationTimeout) {
                     LogFormat(LogLevel.Warning, "Closing session because of incomplete authentication after {0} seconds.", secondsSinceKeyExchange);
-                    Disconnect("Closing session because of incomplete authentication.", SftpPacketType.Opendir);
+                    Disconnect("Closing session because of incomplete authentication.", DisconnectReason.ByApplication);
                 }
                 return;
             }
             if (this.inactivityTimeout >= 10 && idleSeconds >= this.inactivityTimeout) {
                 LogFormat(LogLevel.Warning, "Closing session because of inactivity after {0} seconds.", idleSeconds);
-                Disconnect("Closing session because of inactivity.", SftpPacketType.Opendir);
+                Disconnect("Closing session because of inactivity.", DisconnectReason.ByApplication);
                 return;
             }
             // A rekey is started by time or by byte count, whichever limit is reached first. A
@@ -1075,7 +1075,7 @@ namespace AlsaVia.Net.Protocols.Ssh {
             object obj = null;
             try {
                 Monitor.Enter(obj = this.syncRoot);
-                Disconnect("Session closed.", SftpPacketType.Opendir);
+                Disconnect("Session closed.", DisconnectReason.ByApplication);
             } finally {
                 Monitor.Exit(obj);
             }
@@ -1086,7 +1086,7 @@ namespace AlsaVia.Net.Protocols.Ssh {
         /// afterwards, and then always marks the session closed and closes the transport. A reset
         /// connection (10053) while sending is not treated as an error.
         /// </summary>
-        void Disconnect(string message, SftpPacketType reason) {
+        void Disconnect(string message, DisconnectReason reason) {
             if (this.state != SessionState.Closed) {
                 try {
                     switch (this.state) {
@@ -1142,7 +1142,7 @@ namespace AlsaVia.Net.Protocols.Ssh {
                         if (sshException != null && sshException.IsFatal) {
                             Disconnect(sshException.Message, sshException.Reason);
                         } else if (!(exception is SocketException)) {
-                            Disconnect("Internal server error.", SftpPacketType.Opendir);
+                            Disconnect("Internal server error.", DisconnectReason.ByApplication);
                         }
                     }
                 } catch {

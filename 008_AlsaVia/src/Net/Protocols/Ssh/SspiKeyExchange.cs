@@ -113,13 +113,13 @@ namespace AlsaVia.Net.Protocols.Ssh {
 				}
 
 				// Reached for any unhandled code and for the rejected state checks above.
-				throw new SshException(true, SftpPacketType.Version, "Unexpected packet received.");
+				throw new SshException(true, DisconnectReason.ProtocolError, "Unexpected packet received.");
 			}
 			catch (SspiException sspiEx) {
 				string message = "Error during SSPI key exchange. ";
 				transport.LogFormat(LogLevel.Error, "{0} Exception: {1}", new object[] { message, sspiEx });
 				transport.SendPacket(new KeyExchangeErrorPacket(0, 0, message));
-				throw new SshException(true, SftpPacketType.Opendir, message);
+				throw new SshException(true, DisconnectReason.ByApplication, message);
 			}
 		}
 	}

@@ -112,7 +112,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
 			{
 				// Any read failure, including a truncated buffer, surfaces as one parse error
 				// wrapping the cause.
-				throw new SshException(false, SftpPacketType.Version, "Error while parsing packet.", exception);
+				throw new SshException(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
 			}
 		}
 

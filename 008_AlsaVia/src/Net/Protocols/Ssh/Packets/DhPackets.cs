@@ -16,7 +16,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
 			}
 			catch (Exception exception)
 			{
-				throw new SshException(false, SftpPacketType.Version, "Error while parsing packet.", exception);
+				throw new SshException(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
 			}
 		}
 
@@ -54,7 +54,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
 			}
 			catch (Exception exception)
 			{
-				throw new SshException(false, SftpPacketType.Version, "Error while parsing packet.", exception);
+				throw new SshException(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
 			}
 		}
 
@@ -120,7 +120,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
 			}
 			catch (Exception exception)
 			{
-				throw new SshException(false, SftpPacketType.Version, "Error while parsing packet.", exception);
+				throw new SshException(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
 			}
 		}
 
@@ -183,7 +183,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
 			}
 			catch (Exception exception)
 			{
-				throw new SshException(false, SftpPacketType.Version, "Error while parsing packet.", exception);
+				throw new SshException(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
 			}
 		}
 
@@ -219,7 +219,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
 			}
 			catch (Exception exception)
 			{
-				throw new SshException(false, SftpPacketType.Version, "Error while parsing packet.", exception);
+				throw new SshException(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
 			}
 		}
 
@@ -264,7 +264,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
 			}
 			catch (Exception exception)
 			{
-				throw new SshException(false, SftpPacketType.Version, "Error while parsing packet.", exception);
+				throw new SshException(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
 			}
 		}
 

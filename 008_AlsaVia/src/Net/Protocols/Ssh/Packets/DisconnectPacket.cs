@@ -56,12 +56,12 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
 			catch (Exception exception)
 			{
 				// Any other failure, including a missing reason code, becomes a parse error.
-				SshException sshException = new SshException(false, SftpPacketType.Version, "Error while parsing packet.", exception);
+				SshException sshException = new SshException(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
 				throw sshException;
 			}
 		}
 
-		public DisconnectPacket(SftpPacketType reason, string description)
+		public DisconnectPacket(DisconnectReason reason, string description)
 		: base(MessageType.Disconnect)
 		{
 			this.reasonCode = (int)reason;

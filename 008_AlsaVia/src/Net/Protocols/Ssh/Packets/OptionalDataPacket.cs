@@ -17,7 +17,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
 			}
 			catch (Exception exception)
 			{
-				SshException sshException = new SshException(false, SftpPacketType.Version, "Error while parsing packet.", exception);
+				SshException sshException = new SshException(false, DisconnectReason.ProtocolError, "Error while parsing packet.", exception);
 				throw sshException;
 			}
 		}

@@ -21,7 +21,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets {
 				this.methods = reader.ReadNameList();
 				this.partialSuccess = reader.ReadBoolean();
 			} catch (Exception ex) {
-				throw new SshException(false, SftpPacketType.Version, "Error while parsing packet.", ex);
+				throw new SshException(false, DisconnectReason.ProtocolError, "Error while parsing packet.", ex);
 			}
 		}
 
@@ -102,7 +102,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets {
 				// A negative count is rejected. Because the outer catch wraps it again, the
 				// reported error still carries this exception as its inner cause.
 				if (count < 0)
-					throw new SshException(false, SftpPacketType.Version, "Error while parsing packet.");
+					throw new SshException(false, DisconnectReason.ProtocolError, "Error while parsing packet.");
 				// Each string is read before it is stored, so the list only grows with the data actually present.
 				var list = new List<string>();
 				for (int i = 0; i < count; ++i) {
@@ -110,7 +110,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets {
 				}
 				this.names = list.ToArray();
 			} catch (Exception ex) {
-				throw new SshException(false, SftpPacketType.Version, "Error while parsing packet.", ex);
+				throw new SshException(false, DisconnectReason.ProtocolError, "Error while parsing packet.", ex);
 			}
 		}
 

@@ -48,7 +48,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
             catch (System.Exception ex)
             {
                 throw new SshException(
-                    false, SftpPacketType.Version, "Error while parsing packet.", ex);
+                    false, DisconnectReason.ProtocolError, "Error while parsing packet.", ex);
             }
         }
 
@@ -66,7 +66,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
             if (this.prompts.Length != this.echos.Length)
             {
                 throw new SshException(
-                    false, SftpPacketType.Opendir, "Number of prompts and echos mismatch.");
+                    false, DisconnectReason.ByApplication, "Number of prompts and echos mismatch.");
             }
         }
 

@@ -124,7 +124,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
             catch (System.Exception ex)
             {
                 throw new SshException(
-                    false, SftpPacketType.Version, "Error while parsing packet.", ex);
+                    false, DisconnectReason.ProtocolError, "Error while parsing packet.", ex);
             }
         }
 
