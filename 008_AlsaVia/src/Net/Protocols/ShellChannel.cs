@@ -280,7 +280,7 @@ namespace AlsaVia.Net.Protocols
             {
                 if (cleanUp)
                 {
-                    this.channel.Close();
+                    this.channel.SendEof();
                     // The current command is copied to a local first because Run clears the field
                     // on another thread.
                     ICommand command = this.currentCommand;
@@ -319,11 +319,11 @@ namespace AlsaVia.Net.Protocols
                         this.shell.Close();
                         // A null value is passed when the shell did not exit, and the shell's exit
                         // code is passed when it did.
-                        this.channel.SendExitStatusAndEof(null);
+                        this.channel.SendExitStatusAndClose(null);
                     }
                     else
                     {
-                        this.channel.SendExitStatusAndEof(new int?(this.shell.ExitStatus));
+                        this.channel.SendExitStatusAndClose(new int?(this.shell.ExitStatus));
                     }
                 }
             }

@@ -978,9 +978,9 @@ namespace AlsaVia.Net.Protocols.Ssh
 
 		void AdjustWindow();
 
-		void SendExitStatusAndEof(int? exitStatus);
+		void SendExitStatusAndClose(int? exitStatus);
 
-		void Close();
+		void SendEof();
 
 		string Name {get;}
 	}

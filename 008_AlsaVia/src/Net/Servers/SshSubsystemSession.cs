@@ -255,8 +255,8 @@ namespace AlsaVia.Net.Servers
 								Thread.Sleep(1);
 						}
 					}
-					channel.Close();
-					channel.SendExitStatusAndEof(null);
+					channel.SendEof();
+					channel.SendExitStatusAndClose(null);
 				}
 				catch (Exception x)
 				{
@@ -265,7 +265,7 @@ namespace AlsaVia.Net.Servers
 						server.LogSession(LogLevel.Debug, typeof(TunnelingModule), id, "Tunnel closed: {0}", x.Message);
 						try
 						{
-							channel.SendExitStatusAndEof(null);
+							channel.SendExitStatusAndClose(null);
 						}
 						catch (Exception)
 						{
@@ -303,7 +303,7 @@ namespace AlsaVia.Net.Servers
 				socket.Close();
 				try
 				{
-					channel.SendExitStatusAndEof(null);
+					channel.SendExitStatusAndClose(null);
 				}
 				catch (Exception)
 				{

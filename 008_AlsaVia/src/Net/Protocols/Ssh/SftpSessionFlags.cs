@@ -279,7 +279,7 @@ namespace AlsaVia.Net.Protocols
 				this.closing = true;
 				try
 				{
-					stream.SendExitStatusAndEof(null);
+					stream.SendExitStatusAndClose(null);
 				}
 				catch (Exception ex)
 				{

@@ -131,8 +131,8 @@ internal partial class SshChannel : ISshStream, IChannel
 
 	#region -- Exit -------------------------------------------------------
 
-	/// <summary>Sends the exit-status request (if given) and the end of file to the session.</summary>
-	public void SendExitStatusAndEof(int? exitCode)
+	/// <summary>Sends the exit-status request (if given), then the channel close (message 97, which MessageType names ChannelFailure).</summary>
+	public void SendExitStatusAndClose(int? exitCode)
 	{
 		lock (lockObject)
 		{
@@ -150,14 +150,14 @@ internal partial class SshChannel : ISshStream, IChannel
 				SendPacket(new ChannelRequestPacket("exit-status", exitCode.Value));
 			SendMessage(MessageType.ChannelFailure);
 		}
-	} // proc SendExitStatusAndEof
+	} // proc SendExitStatusAndClose
 
 	#endregion
 
 	#region -- Close ------------------------------------------------------
 
-	/// <summary>Finishes the channel.</summary>
-	public void Close()
+	/// <summary>Sends the end of file (message 96, which MessageType names ChannelSuccess); no data is written after it.</summary>
+	public void SendEof()
 	{
 		lock (lockObject)
 		{
@@ -171,7 +171,7 @@ internal partial class SshChannel : ISshStream, IChannel
 			state |= ChannelState.SendClose;
 			SendMessage(MessageType.ChannelSuccess);
 		}
-	} // proc Close
+	} // proc SendEof
 
 	#endregion
 
@@ -494,7 +494,7 @@ internal partial class SshChannel : ISshStream, IChannel
 					if (subsystem == null)
 					{
 						// Without a subsystem, the end-of-data is echoed straight back.
-						SendExitStatusAndEof(null);
+						SendExitStatusAndClose(null);
 						break;
 					}
 				}

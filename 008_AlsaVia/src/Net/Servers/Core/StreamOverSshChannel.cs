@@ -49,12 +49,12 @@ namespace AlsaVia.Net.Servers.Core
 		{
 		}
 
-		void ISshStream.SendExitStatusAndEof(int? exitStatus)
+		void ISshStream.SendExitStatusAndClose(int? exitStatus)
 		{
 			MarkClosed();
 		}
 
-		void ISshStream.Close()
+		void ISshStream.SendEof()
 		{
 			MarkClosed();
 		}
