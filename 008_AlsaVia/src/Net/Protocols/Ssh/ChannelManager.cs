@@ -216,10 +216,10 @@ namespace AlsaVia.Net.Protocols.Ssh
                 default:
                     // Any message type not listed below ends the session with an error.
                     throw new SshException(true, DisconnectReason.ProtocolError, "Unknown packet received.");
+                case MessageType.GlobalRequest:
                 case MessageType.ChannelOpen:
-                case MessageType.ChannelWindowAdjust:
                     throw new SshException(true, DisconnectReason.ProtocolError, "Unexpected packet received.");
-                case MessageType.ChannelData:
+                case MessageType.ChannelOpenConfirm:
                     {
                         ChannelOpenConfirmationPacket confirmation = new ChannelOpenConfirmationPacket(buffer);
                         int channelId = confirmation.RecipientChannel;
@@ -246,7 +246,7 @@ namespace AlsaVia.Net.Protocols.Ssh
                         pending.SetChannel(channel);
                         break;
                     }
-                case MessageType.ChannelExtendedData:
+                case MessageType.ChannelOpenFailure:
                     {
                         ChannelOpenFailure failure = new ChannelOpenFailure(buffer);
                         int failedChannelId = failure.ChannelNumber;
@@ -268,17 +268,17 @@ namespace AlsaVia.Net.Protocols.Ssh
                         pending.SetError(new SshException(false, DisconnectReason.ProtocolError, failure.ToString()));
                         break;
                     }
-                case MessageType.ChannelOpenConfirm:
-                case MessageType.ChannelOpenFailure:
+                case MessageType.RequestSuccess:
+                case MessageType.RequestFailure:
                     break;
+                case MessageType.ChannelWindowAdjust:
+                case MessageType.ChannelData:
+                case MessageType.ChannelExtendedData:
                 case MessageType.ChannelEof:
                 case MessageType.ChannelClose:
                 case MessageType.ChannelRequest:
                 case MessageType.ChannelSuccess:
                 case MessageType.ChannelFailure:
-                case MessageType.ChannelSubsystem:
-                case MessageType.ChannelExit:
-                case MessageType.ChannelSignal:
                     {
                         int targetChannelId;
                         try
@@ -300,7 +300,7 @@ namespace AlsaVia.Net.Protocols.Ssh
                         }
                         target.HandlePacket(type, buffer);
                         // The channel is removed only after it has processed the message itself.
-                        if (type == MessageType.ChannelFailure)
+                        if (type == MessageType.ChannelClose)
                         {
                             RemoveChannel(targetChannelId);
                         }

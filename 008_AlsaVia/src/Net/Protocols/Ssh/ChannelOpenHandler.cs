@@ -44,7 +44,7 @@ namespace AlsaVia.Net.Protocols.Ssh
         {
             switch (type)
             {
-                case MessageType.ChannelOpen:
+                case MessageType.GlobalRequest:
                     ChannelOpenRequest service = new ChannelOpenRequest(reader);
                     if (service.IsUserAuthService)
                     {
@@ -52,21 +52,21 @@ namespace AlsaVia.Net.Protocols.Ssh
                         session.SendPacket(accept);
                     }
                     break;
+                case MessageType.RequestSuccess:
+                case MessageType.RequestFailure:
                 case MessageType.ChannelOpenConfirm:
                 case MessageType.ChannelOpenFailure:
-                case MessageType.ChannelData:
-                case MessageType.ChannelExtendedData:
                     {
                         throw new SshException(true, DisconnectReason.ProtocolError, "Unexpected packet received.");
                     }
+                case MessageType.ChannelWindowAdjust:
+                case MessageType.ChannelData:
+                case MessageType.ChannelExtendedData:
                 case MessageType.ChannelEof:
                 case MessageType.ChannelClose:
                 case MessageType.ChannelRequest:
                 case MessageType.ChannelSuccess:
                 case MessageType.ChannelFailure:
-                case MessageType.ChannelSubsystem:
-                case MessageType.ChannelExit:
-                case MessageType.ChannelSignal:
                     {
                         // Every packet in this group starts with the recipient's local channel
                         // number, which selects the target channel.
@@ -87,13 +87,13 @@ namespace AlsaVia.Net.Protocols.Ssh
 
                         // The channel handles the failure packet first, then it is unregistered so
                         // later packets with this number no longer reach it.
-                        if (type == MessageType.ChannelFailure)
+                        if (type == MessageType.ChannelClose)
                         {
                             RemoveChannel(localChannel);
                         }
                         break;
                     }
-                case MessageType.ChannelWindowAdjust:
+                case MessageType.ChannelOpen:
                     ChannelOpenPacket open = new ChannelOpenPacket(reader);
                     // Only "session" and "direct-tcpip" get a channel; any other type is answered
                     // with UnknownChannelType and nothing is allocated.

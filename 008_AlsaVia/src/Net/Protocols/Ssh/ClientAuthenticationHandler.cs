@@ -45,7 +45,7 @@ namespace AlsaVia.Net.Protocols.Ssh
             UserAuthFailurePacket failure;
             switch (messageType)
             {
-                case MessageType.UserAuthInfoResponse:
+                case MessageType.UserAuthInfoRequest:
                 {
                     UserAuthInfoRequest infoRequest = new UserAuthInfoRequest(buffer);
                     // An empty prompt set is answered with an empty response list.
@@ -61,7 +61,7 @@ namespace AlsaVia.Net.Protocols.Ssh
                     }
                     throw new SshException(true, DisconnectReason.ByApplication, "Authentication failed, unsupported keyboard-interactive structure.");
                 }
-                case MessageType.UserAuthBanner:
+                case MessageType.UserAuthFailure:
                     // A failure that arrives after keyboard-interactive has started marks that
                     // method as used, so it is not started again.
                     if (this.keyboardInteractiveStarted)
@@ -158,13 +158,13 @@ namespace AlsaVia.Net.Protocols.Ssh
                         throw new SshException(true, DisconnectReason.AuthCancelledByUser, "Authentication failed, public key is required.");
                     }
                     throw new SshException(true, DisconnectReason.AuthCancelledByUser, "Authentication failed, none of the announced authentication methods is supported.");
-                case MessageType.UserAuthInfoRequest:
+                case MessageType.UserAuthBanner:
                 {
                     UserAuthBanner banner = new UserAuthBanner(buffer);
                     this.transport.RaiseMessageReceived(banner.ServiceName);
                     return true;
                 }
-                case MessageType.UserAuthPkOk:
+                case MessageType.UserAuthSuccess:
                     return false;
                 case MessageType.ServiceAccept:
                     // Only the first ServiceAccept is handled. A repeated one falls through to the

@@ -107,7 +107,7 @@ namespace AlsaVia.Net.Protocols.Ssh
                 DhExchangeBase init;
                 if (group)
                 {
-                    if (type != MessageType.KexGexRequest)
+                    if (type != MessageType.KexGexReply)
                         throw new SshException(true, DisconnectReason.ProtocolError, "Unexpected packet received.");
 
                     init = new ExtendedKeyExchangeReplyPacket(reader);

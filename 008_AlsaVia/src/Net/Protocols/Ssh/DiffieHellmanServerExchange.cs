@@ -68,11 +68,11 @@ namespace AlsaVia.Net.Protocols.Ssh
             {
                 switch (type)
                 {
-                    case MessageType.UserAuthRequest:
-                        reply = MessageType.UserAuthFailure;
+                    case MessageType.KexGssGroupRequest:
+                        reply = MessageType.KexGssGroup;
                         break;
                     case MessageType.KexDhInit:
-                    case MessageType.KexGexRequestOld:
+                    case MessageType.KexGexRequest:
                         reply = MessageType.KexDhReply;
                         break;
                     default:
@@ -115,7 +115,7 @@ namespace AlsaVia.Net.Protocols.Ssh
             {
                 if (group)
                 {
-                    if (type != MessageType.KexGexReply)
+                    if (type != MessageType.KexGexInit)
                         throw new SshException(true, DisconnectReason.ProtocolError, "Unexpected packet received.");
                     init = new KeyExchangeReplyPacket(reader);
                 }

@@ -70,14 +70,14 @@ namespace AlsaVia.Net.Protocols.Ssh
         {
             switch (messageType)
             {
-                case MessageType.RequestFailure:
+                case MessageType.UserAuthInfoResponse:
                     if (this.interactiveAuth != null)
                     {
                         StringListPacket response = new StringListPacket(buffer);
                         return this.ProcessInteractiveResponse(response);
                     }
                     break;
-                case MessageType.UserAuthSuccess:
+                case MessageType.UserAuthRequest:
                 {
                     UserAuthRequest request = new UserAuthRequest(buffer);
                     return this.ProcessRequest(request);

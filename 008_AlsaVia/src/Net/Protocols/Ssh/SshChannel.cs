@@ -131,7 +131,7 @@ internal partial class SshChannel : ISshStream, IChannel
 
 	#region -- Exit -------------------------------------------------------
 
-	/// <summary>Sends the exit-status request (if given), then the channel close (message 97, which MessageType names ChannelFailure).</summary>
+	/// <summary>Sends the exit-status request (if given), then the channel close.</summary>
 	public void SendExitStatusAndClose(int? exitCode)
 	{
 		lock (lockObject)
@@ -148,7 +148,7 @@ internal partial class SshChannel : ISshStream, IChannel
 			// The exit-status request must precede the end-of-data message.
 			if (exitCode != null)
 				SendPacket(new ChannelRequestPacket("exit-status", exitCode.Value));
-			SendMessage(MessageType.ChannelFailure);
+			SendMessage(MessageType.ChannelClose);
 		}
 	} // proc SendExitStatusAndClose
 
@@ -156,7 +156,7 @@ internal partial class SshChannel : ISshStream, IChannel
 
 	#region -- Close ------------------------------------------------------
 
-	/// <summary>Sends the end of file (message 96, which MessageType names ChannelSuccess); no data is written after it.</summary>
+	/// <summary>Sends the end of file; no data is written after it.</summary>
 	public void SendEof()
 	{
 		lock (lockObject)
@@ -169,7 +169,7 @@ internal partial class SshChannel : ISshStream, IChannel
 				return;
 
 			state |= ChannelState.SendClose;
-			SendMessage(MessageType.ChannelSuccess);
+			SendMessage(MessageType.ChannelEof);
 		}
 	} // proc SendEof
 
@@ -388,7 +388,7 @@ internal partial class SshChannel : ISshStream, IChannel
 
 			// Send answer
 			if (wantReply)
-				SendMessage(MessageType.ChannelExit);
+				SendMessage(MessageType.ChannelSuccess);
 		}//lockObject
 
 		return true;
@@ -443,9 +443,9 @@ internal partial class SshChannel : ISshStream, IChannel
 		{
 			#region -- Input -------------------------------------
 
-			case MessageType.ChannelClose:
-			case MessageType.ChannelRequest:
-				if (type == MessageType.ChannelRequest)
+			case MessageType.ChannelData:
+			case MessageType.ChannelExtendedData:
+				if (type == MessageType.ChannelExtendedData)
 					buffer.ReadInt32(); // Skip DataTypeCode
 
 				var length = (int)buffer.ReadInt32();
@@ -474,7 +474,7 @@ internal partial class SshChannel : ISshStream, IChannel
 				buffer.Skip(length);
 				break;
 
-			case MessageType.ChannelEof:
+			case MessageType.ChannelWindowAdjust:
 				var offset = buffer.ReadUInt32();
 				remoteWindowSize += offset;
 				// The remote window must fit in 32 bits; it is held as long so the sum can be
@@ -484,7 +484,7 @@ internal partial class SshChannel : ISshStream, IChannel
 
 				break;
 
-			case MessageType.ChannelSuccess:
+			case MessageType.ChannelEof:
 				lock (lockObject)
 				{
 					// A second end-of-data is rejected.
@@ -501,7 +501,7 @@ internal partial class SshChannel : ISshStream, IChannel
 				subsystem.SendEof();
 				break;
 
-			case MessageType.ChannelFailure:
+			case MessageType.ChannelClose:
 				lock (lockObject)
 				{
 					if ((state & ChannelState.ReceiveClose) == ChannelState.ReceiveClose)
@@ -517,7 +517,7 @@ internal partial class SshChannel : ISshStream, IChannel
 
 			#region -- Requests ----------------------------------------
 
-			case MessageType.ChannelSubsystem:
+			case MessageType.ChannelRequest:
 				var request = new ChannelRequestPacket(buffer);
 				switch (request.RequestType)
 				{
@@ -546,7 +546,7 @@ internal partial class SshChannel : ISshStream, IChannel
 							columns = request.Width;
 							rows = request.Height;
 							if (request.WantReply)
-								SendMessage(MessageType.ChannelExit);
+								SendMessage(MessageType.ChannelSuccess);
 							return;
 						}
 						break;
@@ -560,7 +560,7 @@ internal partial class SshChannel : ISshStream, IChannel
 							if (subsystem != null)
 								subsystem.RequestPty(terminalType, columns, rows);
 							if (request.WantReply)
-								SendMessage(MessageType.ChannelExit);
+								SendMessage(MessageType.ChannelSuccess);
 							return;
 						}
 						break;
@@ -568,11 +568,11 @@ internal partial class SshChannel : ISshStream, IChannel
 
 				// Send failure on unknown or error
 				if (request.WantReply)
-					SendMessage(MessageType.ChannelSignal);
+					SendMessage(MessageType.ChannelFailure);
 				break;
 
-			case MessageType.ChannelExit:
-			case MessageType.ChannelSignal:
+			case MessageType.ChannelSuccess:
+			case MessageType.ChannelFailure:
 				// Confirm request
 				PendingRequest nextPacketType = PendingRequest.None;
 				lock (lockObject)
@@ -585,7 +585,7 @@ internal partial class SshChannel : ISshStream, IChannel
 				switch (nextPacketType)
 				{
 					case PendingRequest.Success:
-						if (type == MessageType.ChannelExit)
+						if (type == MessageType.ChannelSuccess)
 						{
 							// Fix state and call subsystem out
 							lock (lockObject)

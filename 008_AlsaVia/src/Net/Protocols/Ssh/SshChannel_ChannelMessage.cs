@@ -63,11 +63,11 @@ partial class SshChannel
 			// -1 selects plain channel data; any other value selects the typed form.
 			if (newDataType == (-1))
 			{
-				MessageType = AlsaVia.Net.Protocols.Ssh.Packets.MessageType.ChannelClose;
+				MessageType = AlsaVia.Net.Protocols.Ssh.Packets.MessageType.ChannelData;
 			}
 			else
 			{
-				MessageType = AlsaVia.Net.Protocols.Ssh.Packets.MessageType.ChannelRequest;
+				MessageType = AlsaVia.Net.Protocols.Ssh.Packets.MessageType.ChannelExtendedData;
 			}
 		}
 

@@ -348,13 +348,13 @@ namespace AlsaVia.Net.Protocols.Ssh {
                         // A message type at or above UserAuthSuccess sent while keyExchange is set
                         // falls out of the lock to the wait below and then loops back to recheck
                         // the state.
-                        if (type < MessageType.UserAuthSuccess || this.keyExchange == null) {
+                        if (type < MessageType.UserAuthRequest || this.keyExchange == null) {
                             int ignoreLength;
                             LogLevel level;
                             this.sendBuffer.Reset();
                             switch (type) {
-                            case MessageType.ChannelClose:
-                            case MessageType.ChannelRequest:
+                            case MessageType.ChannelData:
+                            case MessageType.ChannelExtendedData:
                                 // Once a real cipher is active, ChannelClose and ChannelRequest go
                                 // out behind an ignore packet written into the same buffer, so
                                 // both leave in one Send call. With the "none" cipher nothing is
@@ -1205,43 +1205,43 @@ namespace AlsaVia.Net.Protocols.Ssh {
                 return "SSH_MSG_KEXDH_INIT";
             case MessageType.KexDhReply:
                 return "SSH_MSG_KEXDH_REPLY";
-            case MessageType.UserAuthSuccess:
+            case MessageType.UserAuthRequest:
                 return "SSH_MSG_USERAUTH_REQUEST";
-            case MessageType.UserAuthBanner:
+            case MessageType.UserAuthFailure:
                 return "SSH_MSG_USERAUTH_FAILURE";
-            case MessageType.UserAuthPkOk:
+            case MessageType.UserAuthSuccess:
                 return "SSH_MSG_USERAUTH_SUCCESS";
-            case MessageType.UserAuthInfoRequest:
+            case MessageType.UserAuthBanner:
                 return "SSH_MSG_USERAUTH_BANNER";
-            case MessageType.RequestFailure:
+            case MessageType.UserAuthInfoResponse:
                 return "SSH_MSG_USERAUTH_INFO_RESPONSE";
-            case MessageType.ChannelOpen:
+            case MessageType.GlobalRequest:
                 return "SSH_MSG_GLOBAL_REQUEST";
-            case MessageType.ChannelOpenConfirm:
+            case MessageType.RequestSuccess:
                 return "SSH_MSG_REQUEST_SUCCESS";
-            case MessageType.ChannelOpenFailure:
+            case MessageType.RequestFailure:
                 return "SSH_MSG_REQUEST_FAILURE";
-            case MessageType.ChannelWindowAdjust:
+            case MessageType.ChannelOpen:
                 return "SSH_MSG_CHANNEL_OPEN";
-            case MessageType.ChannelData:
+            case MessageType.ChannelOpenConfirm:
                 return "SSH_MSG_CHANNEL_OPEN_CONFIRMATION";
-            case MessageType.ChannelExtendedData:
+            case MessageType.ChannelOpenFailure:
                 return "SSH_MSG_CHANNEL_OPEN_FAILURE";
-            case MessageType.ChannelEof:
+            case MessageType.ChannelWindowAdjust:
                 return "SSH_MSG_CHANNEL_WINDOW_ADJUST";
-            case MessageType.ChannelClose:
+            case MessageType.ChannelData:
                 return "SSH_MSG_CHANNEL_DATA";
-            case MessageType.ChannelRequest:
+            case MessageType.ChannelExtendedData:
                 return "SSH_MSG_CHANNEL_EXTENDED_DATA";
-            case MessageType.ChannelSuccess:
+            case MessageType.ChannelEof:
                 return "SSH_MSG_CHANNEL_EOF";
-            case MessageType.ChannelFailure:
+            case MessageType.ChannelClose:
                 return "SSH_MSG_CHANNEL_CLOSE";
-            case MessageType.ChannelSubsystem:
+            case MessageType.ChannelRequest:
                 return "SSH_MSG_CHANNEL_REQUEST";
-            case MessageType.ChannelExit:
+            case MessageType.ChannelSuccess:
                 return "SSH_MSG_CHANNEL_SUCCESS";
-            case MessageType.ChannelSignal:
+            case MessageType.ChannelFailure:
                 return "SSH_MSG_CHANNEL_FAILURE";
             }
             // Message numbers that are not mapped above are logged by number, for example

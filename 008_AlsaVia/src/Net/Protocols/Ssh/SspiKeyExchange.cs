@@ -50,7 +50,7 @@ namespace AlsaVia.Net.Protocols.Ssh {
 			// SshException; other exceptions pass through unchanged.
 			try {
 				switch (packetCode) {
-					case MessageType.UserAuthRequest:
+					case MessageType.KexGssGroupRequest:
 						return base.ProcessPacket(packetCode, reader);
 
 					// A reply is only accepted after the init step has set both exchange values

@@ -19,7 +19,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
 		/// <summary>
 		/// The body is a single length-prefixed byte block.
 		/// </summary>
-		public BinaryDataPacket(global::FileSystem.ByteBuffer buffer) : base(MessageType.KexGexRequest)
+		public BinaryDataPacket(global::FileSystem.ByteBuffer buffer) : base(MessageType.KexGexReply)
 		{
 			try
 			{
@@ -32,7 +32,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
 			}
 		}
 
-		public BinaryDataPacket(byte[] data) : base(MessageType.KexGexRequest)
+		public BinaryDataPacket(byte[] data) : base(MessageType.KexGexReply)
 		{
 			// The array is stored as given, not copied.
 			this.data = data;

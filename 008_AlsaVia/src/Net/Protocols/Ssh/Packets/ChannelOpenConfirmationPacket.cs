@@ -48,7 +48,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
 		/// <summary>
 		/// Fields are read in wire order: recipient, sender, window, maximum packet size.
 		/// </summary>
-		public ChannelOpenConfirmationPacket(global::FileSystem.ByteBuffer buffer) : base(MessageType.ChannelData)
+		public ChannelOpenConfirmationPacket(global::FileSystem.ByteBuffer buffer) : base(MessageType.ChannelOpenConfirm)
 		{
 			try
 			{
@@ -65,7 +65,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
 		}
 
 		public ChannelOpenConfirmationPacket(int recipientChannel, int senderChannel, uint windowSize)
-		: base(MessageType.ChannelData)
+		: base(MessageType.ChannelOpenConfirm)
 		{
 			this.recipientChannel = recipientChannel;
 			this.senderChannel = senderChannel;

@@ -69,7 +69,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
 		/// The host and port fields are read only for "direct-tcpip"; for other types they stay
 		/// null and zero.
 		/// </summary>
-		public ChannelOpenPacket(global::FileSystem.ByteBuffer buffer) : base(MessageType.ChannelWindowAdjust)
+		public ChannelOpenPacket(global::FileSystem.ByteBuffer buffer) : base(MessageType.ChannelOpen)
 		{
 			try
 			{
@@ -91,7 +91,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
 		}
 
 		public ChannelOpenPacket(string channelType, int senderChannel, uint windowSize)
-		: base(MessageType.ChannelWindowAdjust)
+		: base(MessageType.ChannelOpen)
 		{
 			this.channelType = channelType;
 			this.senderChannel = senderChannel;

@@ -61,7 +61,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
 		/// Parses a channel request body; which fields follow the reply flag depends on the request
 		/// type, and unknown types read nothing further.
 		/// </summary>
-		public ChannelRequestPacket(global::FileSystem.ByteBuffer buffer) : base(MessageType.ChannelSubsystem)
+		public ChannelRequestPacket(global::FileSystem.ByteBuffer buffer) : base(MessageType.ChannelRequest)
 		{
 			string text;
 			try
@@ -117,7 +117,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
 		}
 
 		public ChannelRequestPacket(string requestType, string argument)
-		: base(MessageType.ChannelSubsystem)
+		: base(MessageType.ChannelRequest)
 		{
 			this.requestType = requestType;
 			this.argument = argument;
@@ -125,7 +125,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
 		}
 
 		public ChannelRequestPacket(string requestType, int numericArgument)
-		: base(MessageType.ChannelSubsystem)
+		: base(MessageType.ChannelRequest)
 		{
 			this.requestType = requestType;
 			this.wantReply = false;

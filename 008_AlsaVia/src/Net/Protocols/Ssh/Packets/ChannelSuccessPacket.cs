@@ -7,7 +7,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
 		/// <summary>
 		/// Carries no body; WriteTo writes nothing after the message type.
 		/// </summary>
-		public ChannelSuccessPacket() : base(MessageType.ChannelOpenFailure)
+		public ChannelSuccessPacket() : base(MessageType.RequestFailure)
 		{
 		}
 

@@ -125,7 +125,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
 		}
 
 		/// <summary>A new-form request for a group of the given size (any size from 1024 to 8192 accepted).</summary>
-		public DhGroupRequest(int preferredSize) : base(MessageType.KexGexRequestOld)
+		public DhGroupRequest(int preferredSize) : base(MessageType.KexGexRequest)
 		{
 			minimumSize = 1024;
 			this.preferredSize = preferredSize;
@@ -210,7 +210,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
 		private readonly string requestName;
 		private readonly bool wantReply;
 
-		public ChannelOpenRequest(ByteBuffer buffer) : base(MessageType.ChannelOpen)
+		public ChannelOpenRequest(ByteBuffer buffer) : base(MessageType.GlobalRequest)
 		{
 			try
 			{
@@ -247,14 +247,14 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
 		private readonly SshChannelError reason;
 		private readonly string description;
 
-		public ChannelOpenFailure(int recipientChannel, SshChannelError reason, string description) : base(MessageType.ChannelExtendedData)
+		public ChannelOpenFailure(int recipientChannel, SshChannelError reason, string description) : base(MessageType.ChannelOpenFailure)
 		{
 			this.recipientChannel = recipientChannel;
 			this.reason = reason;
 			this.description = description;
 		}
 
-		public ChannelOpenFailure(ByteBuffer buffer) : base(MessageType.ChannelExtendedData)
+		public ChannelOpenFailure(ByteBuffer buffer) : base(MessageType.ChannelOpenFailure)
 		{
 			try
 			{

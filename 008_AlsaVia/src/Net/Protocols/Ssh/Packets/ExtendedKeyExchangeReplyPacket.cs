@@ -8,11 +8,11 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
 	/// </summary>
 	internal class ExtendedKeyExchangeReplyPacket : DhExchangeBase
 	{
-		public ExtendedKeyExchangeReplyPacket(ByteBuffer buffer) : base(buffer, MessageType.KexGexRequest)
+		public ExtendedKeyExchangeReplyPacket(ByteBuffer buffer) : base(buffer, MessageType.KexGexReply)
 		{
 		}
 
-		public ExtendedKeyExchangeReplyPacket(byte[] firstBlob, byte[] secondBlob, byte[] thirdBlob) : base(firstBlob, secondBlob, thirdBlob, MessageType.KexGexRequest)
+		public ExtendedKeyExchangeReplyPacket(byte[] firstBlob, byte[] secondBlob, byte[] thirdBlob) : base(firstBlob, secondBlob, thirdBlob, MessageType.KexGexReply)
 		{
 		}
 	}

@@ -8,12 +8,12 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
 	/// </summary>
 	internal class KeyExchangeReplyPacket : DhExchangeMessage
 	{
-		public KeyExchangeReplyPacket(ByteBuffer buffer) : base(buffer, MessageType.KexGexReply)
+		public KeyExchangeReplyPacket(ByteBuffer buffer) : base(buffer, MessageType.KexGexInit)
 		{
 		}
 
 		public KeyExchangeReplyPacket(byte[] data)
-		: base(data, MessageType.KexGexReply)
+		: base(data, MessageType.KexGexInit)
 		{
 		}
 	}

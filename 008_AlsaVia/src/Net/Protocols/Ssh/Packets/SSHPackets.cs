@@ -16,7 +16,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets {
 		/// Any read failure, including a truncated list or a missing boolean, is reported as a
 		/// parse error.
 		/// </summary>
-		public UserAuthFailurePacket(ByteBuffer reader) : base(MessageType.UserAuthBanner) {
+		public UserAuthFailurePacket(ByteBuffer reader) : base(MessageType.UserAuthFailure) {
 			try {
 				this.methods = reader.ReadNameList();
 				this.partialSuccess = reader.ReadBoolean();
@@ -30,7 +30,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets {
 		/// </summary>
 		/// <param name="partialSuccess">Partial success flag.</param>
 		/// <param name="methods">Authentication methods.</param>
-		public UserAuthFailurePacket(bool partialSuccess, params string[] methods) : base(MessageType.UserAuthBanner) {
+		public UserAuthFailurePacket(bool partialSuccess, params string[] methods) : base(MessageType.UserAuthFailure) {
 			// A null method list is sent as an empty name list.
 			if (methods == null) {
 				this.methods = new string[0];
@@ -73,7 +73,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets {
 		/// This message has no body; only its code is written.
 		/// </summary>
 		public UserAuthSuccessPacket()
-			: base(MessageType.UserAuthPkOk) {
+			: base(MessageType.UserAuthSuccess) {
 		}
 
 		/// <summary>
@@ -89,14 +89,14 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets {
 	class StringListPacket : SshMessage {
 		string[] names;
 		protected StringListPacket()
-			: base(MessageType.RequestFailure) {
+			: base(MessageType.UserAuthInfoResponse) {
 		}
 
 		/// <summary>
 		/// Initializes the packet from received data.
 		/// </summary>
 		/// <param name="reader">Byte array received.</param>
-		public StringListPacket(ByteBuffer reader) : base(MessageType.RequestFailure) {
+		public StringListPacket(ByteBuffer reader) : base(MessageType.UserAuthInfoResponse) {
 			try {
 				int count = reader.ReadInt32();
 				// A negative count is rejected. Because the outer catch wraps it again, the
@@ -119,7 +119,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets {
 		/// </summary>
 		/// <param name="methods">Strings to send.</param>
 		public StringListPacket(params string[] methods)
-			: base(MessageType.RequestFailure) {
+			: base(MessageType.UserAuthInfoResponse) {
 			// The array is stored as given, not copied; a null array fails later in WriteBody.
 			this.names = methods;
 		}

@@ -8,7 +8,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
         private string serviceName;
 
         public UserAuthBanner(global::FileSystem.ByteBuffer buffer)
-            : base(MessageType.UserAuthInfoRequest)
+            : base(MessageType.UserAuthBanner)
         {
             try
             {
@@ -24,7 +24,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
         }
 
         public UserAuthBanner(string serviceName)
-            : base(MessageType.UserAuthInfoRequest)
+            : base(MessageType.UserAuthBanner)
         {
             this.serviceName = serviceName;
         }

@@ -17,7 +17,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
         private bool[] echos;
 
         public UserAuthInfoRequest(global::FileSystem.ByteBuffer buffer)
-            : base(MessageType.UserAuthInfoResponse)
+            : base(MessageType.UserAuthInfoRequest)
         {
             try
             {
@@ -54,7 +54,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
 
         public UserAuthInfoRequest(
             string name, string instruction, string[] prompts, bool[] echos)
-            : base(MessageType.UserAuthInfoResponse)
+            : base(MessageType.UserAuthInfoRequest)
         {
             this.name = name;
             this.instruction = instruction;

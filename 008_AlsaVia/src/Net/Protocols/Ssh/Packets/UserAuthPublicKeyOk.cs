@@ -10,7 +10,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
         private byte[] publicKeyBlob;
 
         public UserAuthPublicKeyOk(global::FileSystem.ByteBuffer buffer)
-            : base(MessageType.UserAuthInfoResponse)
+            : base(MessageType.UserAuthPkOk)
         {
             try
             {
@@ -25,7 +25,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
         }
 
         public UserAuthPublicKeyOk(string algorithm, byte[] publicKeyBlob)
-            : base(MessageType.UserAuthInfoResponse)
+            : base(MessageType.UserAuthPkOk)
         {
             this.algorithm = algorithm;
             this.publicKeyBlob = publicKeyBlob;

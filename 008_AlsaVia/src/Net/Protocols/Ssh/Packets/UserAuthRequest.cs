@@ -30,7 +30,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
         /// Each constructor fixes the method name, and WriteBody selects its layout from that name.
         /// </summary>
         public UserAuthRequest(string userName, string serviceName)
-            : base(MessageType.UserAuthSuccess)
+            : base(MessageType.UserAuthRequest)
         {
             this.userName = userName;
             this.serviceName = serviceName;
@@ -38,7 +38,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
         }
 
         public UserAuthRequest(string userName, string serviceName, string password)
-            : base(MessageType.UserAuthSuccess)
+            : base(MessageType.UserAuthRequest)
         {
             this.userName = userName;
             this.serviceName = serviceName;
@@ -47,7 +47,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
         }
 
         public UserAuthRequest(string userName, string serviceName, byte[] gssToken)
-            : base(MessageType.UserAuthSuccess)
+            : base(MessageType.UserAuthRequest)
         {
             this.userName = userName;
             this.serviceName = serviceName;
@@ -56,7 +56,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
         }
 
         public UserAuthRequest(string userName, string serviceName, string[] submethods)
-            : base(MessageType.UserAuthSuccess)
+            : base(MessageType.UserAuthRequest)
         {
             this.userName = userName;
             this.serviceName = serviceName;
@@ -66,7 +66,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
 
         public UserAuthRequest(
             string userName, string serviceName, string publicKeyAlgorithm, byte[] publicKeyBlob, byte[] signature)
-            : base(MessageType.UserAuthSuccess)
+            : base(MessageType.UserAuthRequest)
         {
             this.userName = userName;
             this.serviceName = serviceName;
@@ -82,7 +82,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
         /// parse SshException.
         /// </summary>
         public UserAuthRequest(global::FileSystem.ByteBuffer buffer)
-            : base(MessageType.UserAuthSuccess)
+            : base(MessageType.UserAuthRequest)
         {
             try
             {

@@ -9,7 +9,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
 		/// <summary>
 		/// The count is unsigned, so values above int.MaxValue are written without a sign change.
 		/// </summary>
-		public WindowAdjustPacket(uint bytesToAdd) : base(MessageType.ChannelEof)
+		public WindowAdjustPacket(uint bytesToAdd) : base(MessageType.ChannelWindowAdjust)
 		{
 			this.bytesToAdd = bytesToAdd;
 		}
