@@ -73,8 +73,8 @@ namespace AlsaVia.Net.Protocols.Ssh
 		Receive = 1,
 		ReceiveEndOfFile = 2,
 		ReceiveClose = 4,
-		SendEndOfFile = 8,
-		SendClose = 16,
+		SendClose = 8,
+		SendEndOfFile = 16,
 		Closed = 32
 	}
 

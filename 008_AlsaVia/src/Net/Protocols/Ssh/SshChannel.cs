@@ -136,16 +136,16 @@ internal partial class SshChannel : ISshStream, IChannel
 	{
 		lock (lockObject)
 		{
-			// The end-of-data is sent at most once; later calls do nothing.
-			if ((state & ChannelState.SendEndOfFile) == ChannelState.SendEndOfFile) // Already sent EOF?
+			// The close is sent at most once; later calls do nothing.
+			if ((state & ChannelState.SendClose) == ChannelState.SendClose) // Already sent close?
 				return;
 
 			if ((state & ChannelState.Closed) == ChannelState.Closed)
 				return;
 
-			state |= ChannelState.SendEndOfFile;
+			state |= ChannelState.SendClose;
 
-			// The exit-status request must precede the end-of-data message.
+			// The exit-status request must precede the close message.
 			if (exitCode != null)
 				SendPacket(new ChannelRequestPacket("exit-status", exitCode.Value));
 			SendMessage(MessageType.ChannelClose);
@@ -161,14 +161,14 @@ internal partial class SshChannel : ISshStream, IChannel
 	{
 		lock (lockObject)
 		{
-			// Close is sent at most once and never after the channel was aborted.
-			if ((state & ChannelState.SendClose) == ChannelState.SendClose) // Already sent close
+			// The end of file is sent at most once and never after the channel was aborted.
+			if ((state & ChannelState.SendEndOfFile) == ChannelState.SendEndOfFile) // Already sent EOF
 				return;
 
 			if ((state & ChannelState.Closed) == ChannelState.Closed)
 				return;
 
-			state |= ChannelState.SendClose;
+			state |= ChannelState.SendEndOfFile;
 			SendMessage(MessageType.ChannelEof);
 		}
 	} // proc SendEof
@@ -190,9 +190,9 @@ internal partial class SshChannel : ISshStream, IChannel
 				// exception.
 				if ((state & ChannelState.Closed) == ChannelState.Closed) // Channel is closed
 					return isw + count;
-				// Sending needs Receive set and SendClose clear; after close was sent, no more
+				// Sending needs Receive set and SendEndOfFile clear; after the end of file was sent, no more
 				// data may follow.
-				if ((state & (ChannelState.Receive | ChannelState.SendClose)) != ChannelState.Receive) // Receive flag is missing or close was sent
+				if ((state & (ChannelState.Receive | ChannelState.SendEndOfFile)) != ChannelState.Receive) // Receive flag is missing or EOF was sent
 					throw new SshException(false, DisconnectReason.ByApplication, "Data cannot be sent in the current channel state.");
 
 				// With an empty remote window, only the bytes sent so far are returned; the caller
