@@ -45,11 +45,11 @@ namespace AlsaVia.Net.Protocols.Ssh
             switch (type)
             {
                 case MessageType.GlobalRequest:
-                    ChannelOpenRequest service = new ChannelOpenRequest(reader);
-                    if (service.IsUserAuthService)
+                    GlobalRequestPacket request = new GlobalRequestPacket(reader);
+                    if (request.WantReply)
                     {
-                        ChannelSuccessPacket accept = new ChannelSuccessPacket();
-                        session.SendPacket(accept);
+                        RequestFailurePacket failure = new RequestFailurePacket();
+                        session.SendPacket(failure);
                     }
                     break;
                 case MessageType.RequestSuccess:

@@ -2,12 +2,12 @@ using AlsaVia.Net.Protocols.Ssh;
 
 namespace AlsaVia.Net.Protocols.Ssh.Packets
 {
-	internal class ChannelSuccessPacket : SshMessage
+	internal class RequestFailurePacket : SshMessage
 	{
 		/// <summary>
 		/// Carries no body; WriteTo writes nothing after the message type.
 		/// </summary>
-		public ChannelSuccessPacket() : base(MessageType.RequestFailure)
+		public RequestFailurePacket() : base(MessageType.RequestFailure)
 		{
 		}
 

@@ -204,13 +204,13 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
 		}
 	}
 
-	/// <summary>A global request (name, want-reply, request data); IsUserAuthService is the want-reply flag.</summary>
-	internal class ChannelOpenRequest : SshMessage
+	/// <summary>A global request (name, want-reply, request data); WantReply is the want-reply flag.</summary>
+	internal class GlobalRequestPacket : SshMessage
 	{
 		private readonly string requestName;
 		private readonly bool wantReply;
 
-		public ChannelOpenRequest(ByteBuffer buffer) : base(MessageType.GlobalRequest)
+		public GlobalRequestPacket(ByteBuffer buffer) : base(MessageType.GlobalRequest)
 		{
 			try
 			{
@@ -228,7 +228,7 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
 			get { return requestName; }
 		}
 
-		public bool IsUserAuthService
+		public bool WantReply
 		{
 			get { return wantReply; }
 		}
