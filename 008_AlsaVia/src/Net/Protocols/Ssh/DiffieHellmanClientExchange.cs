@@ -110,14 +110,14 @@ namespace AlsaVia.Net.Protocols.Ssh
                     if (type != MessageType.KexGexReply)
                         throw new SshException(true, DisconnectReason.ProtocolError, "Unexpected packet received.");
 
-                    init = new ExtendedKeyExchangeReplyPacket(reader);
+                    init = new GexReplyPacket(reader);
                 }
                 else
                 {
                     if (type != MessageType.KexDhReply)
                         throw new SshException(true, DisconnectReason.ProtocolError, "Unexpected packet received.");
 
-                    init = new ExtendedKeyExchangeInitPacket(reader);
+                    init = new KeyExchangeReplyPacket(reader);
                 }
 
                 byte[] K_S = init.K_S;
@@ -182,7 +182,7 @@ namespace AlsaVia.Net.Protocols.Ssh
 
             DhExchangeMessage msg;
             if (group)
-                msg = new KeyExchangeReplyPacket(Q_c);
+                msg = new GexInitPacket(Q_c);
             else
                 msg = new KeyExchangeInitPacket(Q_c);
             this.transport.SendPacket(msg);

@@ -117,7 +117,7 @@ namespace AlsaVia.Net.Protocols.Ssh
                 {
                     if (type != MessageType.KexGexInit)
                         throw new SshException(true, DisconnectReason.ProtocolError, "Unexpected packet received.");
-                    init = new KeyExchangeReplyPacket(reader);
+                    init = new GexInitPacket(reader);
                 }
                 else
                 {
@@ -137,9 +137,9 @@ namespace AlsaVia.Net.Protocols.Ssh
                 byte[] signature = hostKey.CreateSignature(ExchangeHash, signatureHash);
                 DhExchangeBase reply_init;
                 if (group)
-                    reply_init = new ExtendedKeyExchangeReplyPacket(K_S, f, signature);
+                    reply_init = new GexReplyPacket(K_S, f, signature);
                 else
-                    reply_init = new ExtendedKeyExchangeInitPacket(K_S, f, signature);
+                    reply_init = new KeyExchangeReplyPacket(K_S, f, signature);
                 transport.SendPacket(reply_init);
                 return false;
             }

@@ -7,13 +7,13 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
 	/// Parsing and writing of the three blobs are left to DhExchangeBase; this type only fixes the
 	/// message type.
 	/// </summary>
-	internal class ExtendedKeyExchangeInitPacket : DhExchangeBase
+	internal class KeyExchangeReplyPacket : DhExchangeBase
 	{
-		public ExtendedKeyExchangeInitPacket(ByteBuffer buffer) : base(buffer, MessageType.KexDhReply)
+		public KeyExchangeReplyPacket(ByteBuffer buffer) : base(buffer, MessageType.KexDhReply)
 		{
 		}
 
-		public ExtendedKeyExchangeInitPacket(byte[] firstBlob, byte[] secondBlob, byte[] thirdBlob) : base(firstBlob, secondBlob, thirdBlob, MessageType.KexDhReply)
+		public KeyExchangeReplyPacket(byte[] firstBlob, byte[] secondBlob, byte[] thirdBlob) : base(firstBlob, secondBlob, thirdBlob, MessageType.KexDhReply)
 		{
 		}
 	}

@@ -4,15 +4,15 @@ using AlsaVia.Net.Protocols.Ssh;
 namespace AlsaVia.Net.Protocols.Ssh.Packets
 {
 	/// <summary>
-	/// Only the message type differs from ExtendedKeyExchangeInitPacket.
+	/// Only the message type differs from KeyExchangeReplyPacket.
 	/// </summary>
-	internal class ExtendedKeyExchangeReplyPacket : DhExchangeBase
+	internal class GexReplyPacket : DhExchangeBase
 	{
-		public ExtendedKeyExchangeReplyPacket(ByteBuffer buffer) : base(buffer, MessageType.KexGexReply)
+		public GexReplyPacket(ByteBuffer buffer) : base(buffer, MessageType.KexGexReply)
 		{
 		}
 
-		public ExtendedKeyExchangeReplyPacket(byte[] firstBlob, byte[] secondBlob, byte[] thirdBlob) : base(firstBlob, secondBlob, thirdBlob, MessageType.KexGexReply)
+		public GexReplyPacket(byte[] firstBlob, byte[] secondBlob, byte[] thirdBlob) : base(firstBlob, secondBlob, thirdBlob, MessageType.KexGexReply)
 		{
 		}
 	}

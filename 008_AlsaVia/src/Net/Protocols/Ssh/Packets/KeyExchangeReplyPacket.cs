@@ -6,13 +6,13 @@ namespace AlsaVia.Net.Protocols.Ssh.Packets
 	/// <summary>
 	/// Only the message type differs from KeyExchangeInitPacket.
 	/// </summary>
-	internal class KeyExchangeReplyPacket : DhExchangeMessage
+	internal class GexInitPacket : DhExchangeMessage
 	{
-		public KeyExchangeReplyPacket(ByteBuffer buffer) : base(buffer, MessageType.KexGexInit)
+		public GexInitPacket(ByteBuffer buffer) : base(buffer, MessageType.KexGexInit)
 		{
 		}
 
-		public KeyExchangeReplyPacket(byte[] data)
+		public GexInitPacket(byte[] data)
 		: base(data, MessageType.KexGexInit)
 		{
 		}
