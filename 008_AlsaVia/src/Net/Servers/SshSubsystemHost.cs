@@ -23,7 +23,7 @@ namespace AlsaVia.Net.Servers
         private SshParameters _sshParameters;
         private DiffieHellmanParametersCache _diffieHellmanParametersCache;
         private readonly Dictionary<int, ServerSession> _sessions;
-        private readonly SshAlgorithmProvider _privateInstance;
+        private readonly SshAlgorithmProvider _algorithmProvider;
         private readonly Dictionary<string, SshSubsystemModule> _subsystems;
         public SshSubsystemHost(Server server) :
             base(server)
@@ -33,7 +33,7 @@ namespace AlsaVia.Net.Servers
             _serverId = _server.Id;
             _sessions = new Dictionary<int, ServerSession>();
             _sshParameters = new SshParameters();
-            _privateInstance = new SshAlgorithmProvider(server, this);
+            _algorithmProvider = new SshAlgorithmProvider(server, this);
             _subsystems = new Dictionary<string, SshSubsystemModule>();
         }
 
@@ -354,7 +354,7 @@ namespace AlsaVia.Net.Servers
         {
             // The transport receives the session id and the shared algorithm provider, which
             // supplies negotiation lists and auth handlers for every session.
-            SshServerTransport result = new SshServerTransport(socket, _serverType, _serverId, sessionId, _privateInstance);
+            SshServerTransport result = new SshServerTransport(socket, _serverType, _serverId, sessionId, _algorithmProvider);
             result.Banner = _server.Settings.Banner;
             result.MaxAuthenticationAttempts = _server.Settings.MaxAuthenticationAttempts;
             result.RekeyByteLimit = _server.Settings.MaxSessionTransferredBytes;
