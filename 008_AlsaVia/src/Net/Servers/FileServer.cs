@@ -321,11 +321,11 @@ namespace AlsaVia.Net.Servers
 
             foreach (ServerModuleHost host in base.Hosts)
             {
-                SshSubsystemHost host2 = host as SshSubsystemHost;
-                if (host2 != null)
+                SshSubsystemHost subsystemHost = host as SshSubsystemHost;
+                if (subsystemHost != null)
                 {
-                    host2.SshOptions = sshparameters;
-                    host2.DiffieHellmanCache = diffieHellmanParametersCache;
+                    subsystemHost.SshOptions = sshparameters;
+                    subsystemHost.DiffieHellmanCache = diffieHellmanParametersCache;
                 }
             }
         }

@@ -2664,7 +2664,7 @@ namespace AlsaVia.Net
 		{
 			Scp scp;
 			ChannelContext asyncResult;
-			ChannelContext asyncResult2;
+			ChannelContext negotiationContext;
 
 			// Constructor
 			public ScpSession(Scp scp, ISocket socket)
@@ -2708,14 +2708,14 @@ namespace AlsaVia.Net
 
 			public void NegotiateWithContext(ChannelContext asyncResult)
 			{
-				this.asyncResult2 = asyncResult;
+				this.negotiationContext = asyncResult;
 				try
 				{
 					base.Negotiate();
 				}
 				finally
 				{
-					this.asyncResult2 = null;
+					this.negotiationContext = null;
 				}
 			}
 
@@ -2731,7 +2731,7 @@ namespace AlsaVia.Net
 				bool handled = false;
 				if (scp.sshFingerprintEventHandler != null)
 				{
-					scp.OnAsyncEvent<SshFingerprintEventArgs>(scp.RaiseFingerprintCheckEvent, e, asyncResult2);
+					scp.OnAsyncEvent<SshFingerprintEventArgs>(scp.RaiseFingerprintCheckEvent, e, negotiationContext);
 					handled = true;
 				}
 				if (HasFingerprintEventHandler)
