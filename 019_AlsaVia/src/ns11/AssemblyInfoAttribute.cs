@@ -1,6 +1,6 @@
 using System;
 
-namespace FileTransferAssemblyInfo
+namespace AlsaVia.Info.FileTransfer
 {
     /// <summary>
     /// The constructor argument is accepted and discarded; the attribute carries no data.

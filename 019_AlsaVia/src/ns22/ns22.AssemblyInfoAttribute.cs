@@ -1,6 +1,6 @@
 using System;
 
-namespace SftpAssemblyInfo {
+namespace AlsaVia.Info.Sftp {
 	/// <summary>
 	/// The constructor argument is accepted and discarded; the attribute carries no data at
 	/// runtime.
