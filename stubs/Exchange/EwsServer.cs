@@ -152,10 +152,14 @@ namespace AlsaVia.Stubs
 			{
 				byte[] data = Encoding.UTF8.GetBytes("<s:Envelope xmlns:s=\"" + S + "\"><s:Body><s:Fault><faultcode>s:Client</faultcode><faultstring>"
 					+ System.Security.SecurityElement.Escape(e.Message) + "</faultstring></s:Fault></s:Body></s:Envelope>");
-				response.StatusCode = 500;
-				response.ContentType = "text/xml; charset=utf-8";
-				response.OutputStream.Write(data, 0, data.Length);
-				response.Close();
+				try
+				{
+					response.StatusCode = 500;
+					response.ContentType = "text/xml; charset=utf-8";
+					response.OutputStream.Write(data, 0, data.Length);
+					response.Close();
+				}
+				catch (Exception) { } // the listener was stopped or the client went away: nobody to answer
 			}
 		}
 
