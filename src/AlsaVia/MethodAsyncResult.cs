@@ -179,7 +179,7 @@ namespace AlsaVia
 		/// Releases the resources used by the asynchronous invocation.
 		/// </summary>
 		/// <param name="disposing">true if called from Dispose; otherwise, false</param>
-		protected virtual void Dispose2(bool disposing)
+		protected virtual void Dispose(bool disposing)
 		{
 			if (disposing && !this.IsDisposed &&
 				(Interlocked.CompareExchange(ref this.ended, 0, 0) != 0 || this.waitHandle.WaitOne(0)))
@@ -226,7 +226,7 @@ namespace AlsaVia
 		/// </summary>
 		public void Dispose()
 		{
-			this.Dispose2(true);
+			this.Dispose(true);
 			GC.SuppressFinalize(this);
 		}
 
