@@ -582,7 +582,8 @@ namespace AlsaVia.Net
         /// <summary>
         /// Members are numbered by position, starting at zero. Inserting or removing a member
         /// anywhere shifts the value of every member after it. The first 26 are the operations of
-        /// 017's Imap.6–9 (InvokeMethod runs them), the GetMessage ones ExecuteOperation's.
+        /// 017's Imap.Async* files and Imap.LegacyExtensions (InvokeMethod runs them), the GetMessage
+        /// ones ExecuteOperation's.
         /// </summary>
         private enum ImapCommand
         {

@@ -5,8 +5,8 @@ using System.Threading.Tasks;
 
 namespace AlsaVia.Net
 {
-	// Members of Imap that neither core file holds (017's Imap.6 held copies over its own base, left out of it).
-	// Login(ImapAuthentication) stands here moved from 004's Imap.4, which is left out (017's Imap.4 lacks it).
+	// Members of Imap that neither core file holds (017's Imap.AsyncConnectAndProperties held copies over its own base, left out of it).
+	// Login(ImapAuthentication) stands here moved from 004's Imap.LoginFoldersSearch.Decompiled, which is left out (017's Imap.LoginFoldersSearch lacks it).
 	public partial class Imap
 	{
 		[MethodStyle]
@@ -90,7 +90,7 @@ namespace AlsaVia.Net
 				if (value == null)
 					throw new ArgumentNullException("value", "Value cannot be null.");
 				this.settings = value;
-				// Counted for the Options setter (017's Imap.6), which refuses once Settings was assigned.
+				// Counted for the Options setter (017's Imap.AsyncConnectAndProperties), which refuses once Settings was assigned.
 				this.settings.usageCount++;
 			}
 		}
@@ -122,8 +122,8 @@ namespace AlsaVia.Net
 			set { this.timeout = value; }
 		}
 
-		// GSSAPI and NTLM logins run over Windows SSPI (004's Imap.4 holds that exchange, 017's
-		// Imap.3 another copy); neither is built, so those mechanisms are refused here.
+		// GSSAPI and NTLM logins run over Windows SSPI (004's Imap.LoginFoldersSearch.Decompiled holds that exchange,
+		// 017's Imap.OtherCore.FetchAndAuthentication another copy); neither is built, so those mechanisms are refused here.
 		private ImapResponse AuthenticateWithSspi(ImapAuthentication method, string userName, string password, GssApiProvider provider)
 		{
 			throw new ImapException("SSPI authentication is not supported on non-Windows systems.", ImapExceptionStatus.OperationFailure);
@@ -151,8 +151,8 @@ namespace AlsaVia.Net
 
 		private const int FullMessageFlag = 0x20000000;
 	
-		// Runs the operation an asynchronous method queued (the ImapCommand values Imap.5 uses) through
-		// the synchronous methods of 017's Imap.5; the others go to 017's Imap.6 InvokeMethod.
+		// Runs the operation an asynchronous method queued (the ImapCommand values Imap.AsyncGetMessage uses)
+		// through the synchronous methods of Imap.StoreAndGetMessage; the others go to InvokeMethod (Imap.AsyncConnectAndProperties).
 		private static object ExecuteOperation(object obj, Enum id, object[] args)
 		{
 			Imap imap = (Imap)obj;
@@ -195,7 +195,7 @@ namespace AlsaVia.Net
 			}
 		}
 
-		// Starts an operation and hands its result to a task (AsyncCompletion in Imap.5 ends it).
+		// Starts an operation and hands its result to a task (AsyncCompletion in Imap.AsyncGetMessage ends it).
 		private static Task<T> StartTask<T>(Imap imap, ImapCommand command, object state, object[] args)
 		{
 			AsyncCompletion<T, object> completion = new AsyncCompletion<T, object>();
