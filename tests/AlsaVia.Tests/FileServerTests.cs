@@ -152,8 +152,9 @@ public class FileServerTests : IDisposable
 	[Fact]
 	public void SftpPathOutsideRootIsRefused()
 	{
-		// "/.." stays at the root, so the host's /etc/hostname is not reachable; a handler can refuse paths too.
-		server.PathAccessAuthorization += (s, e) => { if (e.Path.Contains("secret")) e.Deny(); };
+		// "/.." stays at the root, so the host's /etc/hostname is not reachable; a handler can refuse paths too,
+		// and denying an operation that was not asked for leaves the refusal standing.
+		server.PathAccessAuthorization += (s, e) => { if (e.Path.Contains("secret")) { e.Deny(); e.Deny(FileSystemOperation.Delete); } };
 		File.WriteAllText(Path.Combine(root, "secret.txt"), "no");
 		string target = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
 		Assert.NotEqual(0, Sftp($"get /../../../../etc/hostname {target}\n").Code);

@@ -85,9 +85,12 @@ namespace AlsaVia.Net.Servers
 		/// </param>
 		public void Deny(FileSystemOperation operation)
 		{
-			// This denies when any given flag overlaps the request. Otherwise it allows, which
-			// overrides an earlier deny.
-			this.isAllowed = ((operation & this.requestedOperations) == (FileSystemOperation)0);
+			// This denies when any given flag overlaps the request. Otherwise it leaves the decision
+			// as it stands.
+			if ((operation & this.requestedOperations) != (FileSystemOperation)0)
+			{
+				this.isAllowed = false;
+			}
 		}
 
 		private readonly FileServerUser user;
