@@ -156,6 +156,7 @@ public class ExchangeTests : IDisposable
 		using MsExchange client = Open();
 		MsExchangeItemId id = client.StoreMessage(MsExchangeFolderId.Drafts, Mail("Photos", "Two of them"));
 		MsExchangeAttachmentId attachmentId = client.AddAttachment(id, "notes.txt", new MemoryStream(Encoding.UTF8.GetBytes("first line")), "text/plain");
+		Assert.Null(attachmentId.ChangeKey); // the server's AttachmentId has no ChangeKey
 		Attachment attachment = client.GetAttachment(attachmentId);
 		Assert.Equal("notes.txt", attachment.FileName);
 		Assert.Equal("text/plain", attachment.ContentType);
@@ -183,6 +184,7 @@ public class ExchangeTests : IDisposable
 		Assert.EndsWith("-", id.Value);
 		MsExchangeItemId copy = new MsExchangeItemId(id.Value, id.ChangeKey);
 		Assert.Equal(id.GetNativeValue(), copy.GetNativeValue());
+		Assert.Null(new MsExchangeItemId(id.GetNativeValue()).ChangeKey);
 		Assert.Equal("Ids", client.GetMessageInfo(copy).Subject);
 		MsExchangeFolderId folder = client.GetFolderId(MsExchangeSpecialFolder.Inbox);
 		Assert.Equal("Inbox", client.GetFolderInfo(new MsExchangeFolderId(folder.Value)).Name);

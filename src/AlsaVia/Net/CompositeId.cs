@@ -64,7 +64,7 @@ namespace AlsaVia.Net {
                 }
 
                 dashedId = string.Format("{0}-", Base32Codec.EncodeBase32(DecodedRemoteId, Base32Codec.Base32Options.None));
-                dashedChangeKey = string.Format("{0}-", Base32Codec.EncodeBase32(DecodedChangeKey, Base32Codec.Base32Options.AllowNull));
+                dashedChangeKey = (changeKey != null) ? string.Format("{0}-", Base32Codec.EncodeBase32(DecodedChangeKey, Base32Codec.Base32Options.AllowNull)) : null;
             } else {
                 dashedId = id;
                 dashedChangeKey = changeKey;
