@@ -45,6 +45,17 @@ internal class FtpListParser:___ddH5C
         pendingLine=null;
         pendingItem=null;
     }
+    // Adds the line still held back once the listing has ended.
+    public void AddPendingItem()
+    {
+        if(pendingLine!=null)AddItem(pendingLine,pendingItem);
+    }
+    // At the end of a listing read from the server the held line is added too.
+    protected override void Dispose(bool disposing)
+    {
+        base.Dispose(disposing);
+        if(disposing)AddPendingItem();
+    }
     public override void ___ddTK(string line)
     {
         if(line.Length==0)return;

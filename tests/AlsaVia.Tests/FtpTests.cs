@@ -97,6 +97,15 @@ namespace AlsaVia.Tests
 			Assert.Equal(new[] { "a.bin", "sub" }, ftp.GetNameList().OrderBy(n => n));
 		}
 
+		// A name with ';' (VMS) is held back in case the next line continues it; as the last line
+		// it is still an entry.
+		[Fact]
+		public void ListKeepsHeldBackLastLine()
+		{
+			var list = new FtpList(new[] { "A.TXT;1", "B.TXT;2" }, FtpListingType.List);
+			Assert.Equal(new[] { "A.TXT;1", "B.TXT;2" }, list.Cast<FtpItem>().Select(i => i.Name));
+		}
+
 		[Fact]
 		public void UploadsDownloadsWithResumeAndAppends()
 		{

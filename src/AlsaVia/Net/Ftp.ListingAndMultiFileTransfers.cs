@@ -668,6 +668,7 @@ namespace AlsaVia.Net
                 listingCompletion.SetPaths(SizedItem.CreateFile(null, null, -1L), null, null);
 
                 DownloadStreamCore(command, true, sequencer, 0L, null, listingCompletion);
+                sequencer.Dispose();
                 success = true;
 
                 return items;

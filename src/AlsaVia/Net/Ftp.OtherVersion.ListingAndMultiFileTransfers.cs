@@ -469,6 +469,7 @@ namespace AlsaVia.Net
 				listContext.___ddF(___ddB.___ddE(null, null, -1L), null, null);
 
 				DownloadFile(command, true, listStream, 0, (string)null, listContext);
+				listStream.Dispose();
 
 				completed = true;
 

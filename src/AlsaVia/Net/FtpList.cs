@@ -48,6 +48,7 @@ namespace AlsaVia.Net
 			{
 				ftpListParser.AddListItem(rawList[num]);
 			}
+			ftpListParser.AddPendingItem();
 		}
 
 		protected override void CheckItem(FileItem item)

@@ -169,7 +169,7 @@ namespace AlsaVia.Net
 
         private void FlushRemaining()
         {
-            if (!this.aborted)
+            if (!this.aborted && base.Length > 0L)
             {
                 this.ProcessLine(base.GetBuffer(), 0, (int)base.Length);
                 base.SetLength(0L);
