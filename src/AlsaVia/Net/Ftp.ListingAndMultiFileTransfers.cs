@@ -535,6 +535,8 @@ namespace AlsaVia.Net
             // of returning a partial list.
             DownloadStreamCore(command, true, sequencer, 0, null,
                 CreatePathCompletion(null));
+            // Disposing passes on a last line that the server sent without a newline.
+            sequencer.Dispose();
 
             return (String[])list.ToArray(typeof(String));
         }
