@@ -45,16 +45,11 @@ internal class FtpListParser:___ddH5C
         pendingLine=null;
         pendingItem=null;
     }
-    // Adds the line still held back once the listing has ended.
-    public void AddPendingItem()
-    {
-        if(pendingLine!=null)AddItem(pendingLine,pendingItem);
-    }
-    // At the end of a listing read from the server the held line is added too.
+    // At the end of a listing the held line is added too.
     protected override void Dispose(bool disposing)
     {
         base.Dispose(disposing);
-        if(disposing)AddPendingItem();
+        if(disposing && pendingLine!=null)AddItem(pendingLine,pendingItem);
     }
     public override void ___ddTK(string line)
     {

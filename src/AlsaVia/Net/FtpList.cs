@@ -48,7 +48,8 @@ namespace AlsaVia.Net
 			{
 				ftpListParser.AddListItem(rawList[num]);
 			}
-			ftpListParser.AddPendingItem();
+			// Disposing adds a last line still held back for a continuation.
+			ftpListParser.Dispose();
 		}
 
 		protected override void CheckItem(FileItem item)

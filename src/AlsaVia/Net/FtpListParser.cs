@@ -57,22 +57,15 @@ internal class FtpListParser : FtpListingStream
         this.pendingItem = null;
     }
 
-    /// <summary>Adds the line still held back once the listing has ended.</summary>
-    public void AddPendingItem()
-    {
-        if (this.pendingLine is not null)
-            this.AddItem(this.pendingLine, this.pendingItem);
-    }
-
     /// <summary>
-    /// At the end of a listing read from the server: the base passes on a final line that had no
-    /// newline, then the line still held back is added.
+    /// At the end of a listing: the base passes on a final line that had no newline, then the line
+    /// still held back is added.
     /// </summary>
     protected override void Dispose(bool disposing)
     {
         base.Dispose(disposing);
-        if (disposing)
-            this.AddPendingItem();
+        if (disposing && this.pendingLine is not null)
+            this.AddItem(this.pendingLine, this.pendingItem);
     }
 
     public override void AddListItem(string line)
