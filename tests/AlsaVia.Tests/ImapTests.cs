@@ -135,23 +135,17 @@ public class ImapTests
 
 		ImapMessagePart part = Assert.Single(info.GetParts(), p => p.FileName == "notes.txt");
 		Assert.Equal("attached text", Encoding.ASCII.GetString(imap.GetMessagePart(info.UniqueId, part.Id)));
-	}
 
-	[Fact]
-	public void ListBody_KeepsTheFirstPlainAndHtmlPart()
-	{
-		using Imap imap = Connect();
-		string folder = NewFolder(imap);
-		string raw822 = "From: sender@example.org\r\nSubject: Two of each\r\nMIME-Version: 1.0\r\n"
+		// Of two plain and two html alternatives, the listed body keeps the first of each.
+		raw822 = "From: sender@example.org\r\nSubject: Two of each\r\nMIME-Version: 1.0\r\n"
 			+ "Content-Type: multipart/alternative; boundary=\"b1\"\r\n\r\n"
 			+ "--b1\r\nContent-Type: text/plain\r\n\r\nfirst plain\r\n--b1\r\nContent-Type: text/html\r\n\r\n<p>first html</p>\r\n"
 			+ "--b1\r\nContent-Type: text/plain\r\n\r\nsecond plain\r\n--b1\r\nContent-Type: text/html\r\n\r\n<p>second html</p>\r\n--b1--\r\n";
 		imap.StoreMessage(folder, new MemoryStream(Encoding.ASCII.GetBytes(raw822)), ImapMessageFlags.None);
 		imap.SelectFolder(folder);
-
-		ImapMessageInfo info = imap.GetMessageList(ImapListFields.Body)[0];
-		Assert.Equal("first plain", info.BodyText.TrimEnd());
-		Assert.Equal("<p>first html</p>", info.BodyHtml.TrimEnd());
+		ImapMessageInfo alternatives = imap.GetMessageList(ImapListFields.Body)[1];
+		Assert.Equal("first plain", alternatives.BodyText.TrimEnd());
+		Assert.Equal("<p>first html</p>", alternatives.BodyHtml.TrimEnd());
 	}
 
 	[Fact]
