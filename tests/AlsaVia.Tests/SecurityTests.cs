@@ -44,6 +44,14 @@ namespace AlsaVia.Tests
 			Assert.False(back.Validate(Name("CN=other.test")));
 			Assert.Null(back.GetAlternativeHostnames());
 
+			// The signature BIT STRING (03 82 01 01 00 + 256 bytes, last) in BER constructed form of two segments validates too.
+			int at = der.Length - 261;
+			byte[] ber = [.. der[..at], 0x23, 0x82, 0x01, 0x08, 0x03, 0x81, 0x81, 0x00, .. der[(at + 5)..(at + 133)], 0x03, 0x81, 0x81, 0x00, .. der[(at + 133)..]];
+			int length = (der[2] << 8 | der[3]) + 7;
+			ber[2] = (byte)(length >> 8);
+			ber[3] = (byte)length;
+			Assert.True(new SysCertificationRequest(ber).Validate(subject));
+
 			string dir = TempDir();
 			File.WriteAllBytes(Path.Combine(dir, "req.der"), der);
 			string output = Openssl("req -inform DER -in req.der -verify -noout -subject", dir);

@@ -125,10 +125,10 @@ namespace AlsaVia.Security
 				// GetBuffer may be longer than the data written, so the length passed on is the
 				// stream's length, not the array's.
 				byte[] i = this.buffer.GetBuffer();
-				// The joined segments start with the count byte; it is set here and then read
-				// again by WriteContent while the owner's buffer is still empty.
+				// Each segment starts with its count byte; the last segment's count is kept and
+				// only the bit data after it is stored.
 				this.owner.UnusedBits = (int)i[0];
-				this.owner.WriteContent(i, 0, (int)this.buffer.Length);
+				this.owner.buffer.Write(i, 1, (int)this.buffer.Length - 1);
 			}
 			void IAsn1Component.WriteTo(Asn1Writer writer)
 			{
