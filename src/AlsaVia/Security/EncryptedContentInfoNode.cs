@@ -48,9 +48,12 @@ namespace AlsaVia.Security
 
 			result.contentType = this.contentType;
 			result.algorithmIdentifier = this.algorithmIdentifier;
-			// Throws NullReferenceException when content is null; only the content bytes are
-			// copied, type and algorithm are shared.
-			result.content = new Asn1OctetString( this.content.Content, true );
+
+			if ( this.content != null )
+			{
+				// Only the content bytes are copied, type and algorithm are shared.
+				result.content = new Asn1OctetString( this.content.Content, true );
+			}
 
 			return result;
 		}
