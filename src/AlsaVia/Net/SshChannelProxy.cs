@@ -135,7 +135,7 @@ namespace AlsaVia.Net
         /// </summary>
         private void processSshData()
         {
-            if (this.sshChannel.Available > 0 || this.receivedEof)
+            if (this.sshChannel.Available > 0 || this.receivedEof || this.socketSendStart < this.socketSendEnd)
             {
                 // Everything buffered has been sent, so the window is rewound to the start and the
                 // next Receive gets the full 16384 bytes.
@@ -145,8 +145,12 @@ namespace AlsaVia.Net
                     this.socketSendEnd = 0;
                 }
 
-                // Appends after the unsent bytes; a full buffer means a zero-length read here.
-                this.socketSendEnd += this.sshChannel.Receive(this.socketBuffer, this.socketSendEnd, this.socketBuffer.Length - this.socketSendEnd);
+                // Appends after the unsent bytes; a full buffer means a zero-length read here. The
+                // remainder of a partial send alone goes out without waiting for channel data.
+                if (this.sshChannel.Available > 0 || this.receivedEof)
+                {
+                    this.socketSendEnd += this.sshChannel.Receive(this.socketBuffer, this.socketSendEnd, this.socketBuffer.Length - this.socketSendEnd);
+                }
 
                 if (socket.Connected)
                 {
