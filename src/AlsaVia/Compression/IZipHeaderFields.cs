@@ -7,12 +7,12 @@ namespace AlsaVia.Compression
 	/// </summary>
 	internal interface IZipHeaderFields
 	{
-		bool IsEncrypted
+		bool IsCentralHeader
 		{
 			get;
 		}
 
-		uint Crc32
+		uint LocalHeaderOffset
 		{
 			get;
 		}
@@ -30,7 +30,7 @@ namespace AlsaVia.Compression
 			get;
 		}
 
-		ushort VersionNeeded
+		ushort DiskStart
 		{
 			get;
 		}

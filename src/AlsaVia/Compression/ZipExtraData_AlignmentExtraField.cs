@@ -79,8 +79,8 @@ namespace AlsaVia.Compression {
           if (this.emptySpaceLength == value) {
             return;
           }
-          // Padding can only be changed when the header's IsEncrypted is set.
-          if (!this.owner.header.IsEncrypted) {
+          // Padding can only be changed in a central header.
+          if (!this.owner.header.IsCentralHeader) {
             throw new ZipException("Cannot perform operation. Setting EmptySpaceLength is not valid for local headers.", ArchiveProblemType.InternalError);
           }
           this.owner.needsRebuild = true;

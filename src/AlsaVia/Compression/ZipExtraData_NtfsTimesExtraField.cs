@@ -98,15 +98,15 @@ namespace AlsaVia.Compression {
           return this.lastWriteTime;
         }
         set {
-          // Without IsEncrypted, only times already present can be changed, because the record's
+          // In a local header, only times already present can be changed, because the record's
           // size cannot grow.
-          if (!this.owner.header.IsEncrypted && !this.HasLastWriteTime) {
+          if (!this.owner.header.IsCentralHeader && !this.HasLastWriteTime) {
             throw new ZipException("Cannot perform operation. Last modification date is not present.", ArchiveProblemType.InternalError);
           }
           this.owner.needsRebuild = true;
           this.isDirty = true;
           this.lastWriteTime = value;
-          if (this.owner.header.IsEncrypted) {
+          if (this.owner.header.IsCentralHeader) {
             this.EnsureAllTimes();
           }
         }
@@ -117,13 +117,13 @@ namespace AlsaVia.Compression {
           return this.lastAccessTime;
         }
         set {
-          if (!this.owner.header.IsEncrypted && !this.HasLastAccessTime) {
+          if (!this.owner.header.IsCentralHeader && !this.HasLastAccessTime) {
             throw new ZipException("Cannot perform operation. Last access date is not present.", ArchiveProblemType.InternalError);
           }
           this.owner.needsRebuild = true;
           this.isDirty = true;
           this.lastAccessTime = value;
-          if (this.owner.header.IsEncrypted) {
+          if (this.owner.header.IsCentralHeader) {
             this.EnsureAllTimes();
           }
         }
@@ -134,13 +134,13 @@ namespace AlsaVia.Compression {
           return this.creationTime;
         }
         set {
-          if (!this.owner.header.IsEncrypted && !this.HasCreationTime) {
+          if (!this.owner.header.IsCentralHeader && !this.HasCreationTime) {
             throw new ZipException("Cannot perform operation. Creation date is not present.", ArchiveProblemType.InternalError);
           }
           this.owner.needsRebuild = true;
           this.isDirty = true;
           this.creationTime = value;
-          if (this.owner.header.IsEncrypted) {
+          if (this.owner.header.IsCentralHeader) {
             this.EnsureAllTimes();
           }
         }

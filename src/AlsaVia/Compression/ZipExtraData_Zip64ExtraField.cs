@@ -30,9 +30,9 @@ namespace AlsaVia.Compression {
           return;
         }
         byte[] buffer = owner.data;
-        // On this side, a length of 28, 24 or 4 is read as a fixed layout. Any other length is
-        // read according to which header values hold the 0xFFFFFFFF or 0xFFFF marker.
-        if (headerFields.IsEncrypted) {
+        // For a central header, a length of 28, 24 or 4 is read as a fixed layout. Any other length
+        // is read according to which header values hold the 0xFFFFFFFF or 0xFFFF marker.
+        if (headerFields.IsCentralHeader) {
           // Read Zip64 sizes set.
           if (length == 28) {
             uncompressedSize = ByteBufferHelper.ReadInt64(buffer, ref position);
@@ -47,28 +47,28 @@ namespace AlsaVia.Compression {
             diskStart = ByteBufferHelper.ReadUInt32(buffer, ref position);
           } else {
             // Unknown sizes set, we assume they are valid for this entry.
-            if (headerFields.CompressedSize == uint.MaxValue) {
+            if (headerFields.UncompressedSize == uint.MaxValue) {
               if (length < 8) {
                 throw new ZipException("Invalid or corrupted ZIP archive.", new ZipException("Corrupted extra field in ZIP item header.", ArchiveProblemType.CorruptedArchive));
               }
               uncompressedSize = ByteBufferHelper.ReadInt64(buffer, ref position);
               length -= 8;
             }
-            if (headerFields.Crc32 == uint.MaxValue) {
+            if (headerFields.CompressedSize == uint.MaxValue) {
               if (length < 8) {
                 throw new ZipException("Invalid or corrupted ZIP archive.", new ZipException("Corrupted extra field in ZIP item header.", ArchiveProblemType.CorruptedArchive));
               }
               compressedSize = ByteBufferHelper.ReadInt64(buffer, ref position);
               length -= 8;
             }
-            if (headerFields.UncompressedSize == uint.MaxValue) {
+            if (headerFields.LocalHeaderOffset == uint.MaxValue) {
               if (length < 8) {
                 throw new ZipException("Invalid or corrupted ZIP archive.", new ZipException("Corrupted extra field in ZIP item header.", ArchiveProblemType.CorruptedArchive));
               }
               localHeaderOffset = ByteBufferHelper.ReadInt64(buffer, ref position);
               length -= 8;
             }
-            if (headerFields.VersionNeeded == ushort.MaxValue) {
+            if (headerFields.DiskStart == ushort.MaxValue) {
               if (length < 4) {
                 throw new ZipException("Invalid or corrupted ZIP archive.", new ZipException("Corrupted extra field in ZIP item header.", ArchiveProblemType.CorruptedArchive));
               }
@@ -87,13 +87,13 @@ namespace AlsaVia.Compression {
             compressedSize = ByteBufferHelper.ReadInt64(buffer, ref position);
           } else if (length == 8) {
             long value = ByteBufferHelper.ReadInt64(buffer, ref position);
-            if (headerFields.CompressedSize == uint.MaxValue && headerFields.Crc32 != uint.MaxValue) {
+            if (headerFields.UncompressedSize == uint.MaxValue && headerFields.CompressedSize != uint.MaxValue) {
               uncompressedSize = value;
-            } else if (headerFields.CompressedSize != uint.MaxValue && headerFields.Crc32 == uint.MaxValue) {
+            } else if (headerFields.UncompressedSize != uint.MaxValue && headerFields.CompressedSize == uint.MaxValue) {
               compressedSize = value;
-            } else if (headerFields.CompressedSize == uint.MaxValue && headerFields.Crc32 == uint.MaxValue) {
+            } else if (headerFields.UncompressedSize == uint.MaxValue && headerFields.CompressedSize == uint.MaxValue) {
               throw new ZipException("Invalid or corrupted ZIP archive.", new ZipException("Corrupted extra field in ZIP item header.", ArchiveProblemType.CorruptedArchive));
-            } else if ((long)headerFields.CompressedSize != value && (long)headerFields.Crc32 != value) {
+            } else if ((long)headerFields.UncompressedSize != value && (long)headerFields.CompressedSize != value) {
               throw new ZipException("Invalid or corrupted ZIP archive.", new ZipException("Corrupted extra field in ZIP item header.", ArchiveProblemType.CorruptedArchive));
             }
           } else if (length != 0) {
