@@ -2556,7 +2556,7 @@ namespace AlsaVia.IO.Compression
 
                 // A target path ending in the separator means a directory, so the entry name is
                 // appended.
-                if (targetPath[targetPath.Length - 1] == Options.dirChars[0])
+                if (targetPath[targetPath.Length - 1] == Path.DirectorySeparatorChar)
                     targetPath += item.Name;
 
                 return ExtractInternal(item, targetPath);
