@@ -306,6 +306,9 @@ namespace AlsaVia.TerminalEmulation
 			// zero.
 			if (_state == DecoderState.SkippingCharacters && _skipCount > 0) {
 				_skipCount--;
+				if (_skipCount == 0) {
+					_state = DecoderState.Ground;
+				}
 				return true;
 			}
 
