@@ -312,6 +312,15 @@ namespace AlsaVia.TerminalEmulation
 				return true;
 			}
 
+			// After Pick's ESC ETX, characters up to and including the terminator (NUL) are
+			// consumed; this comes before the NUL case below, which would drop the terminator.
+			if (_state == DecoderState.AwaitingTerminator) {
+				if (character == _terminator) {
+					_state = DecoderState.Ground;
+				}
+				return true;
+			}
+
 			// Pass-through leaves text untouched but still lets ESC start a sequence, so SGR 10
 			// can turn it off.
 			if (_passThrough && _state == DecoderState.Ground && character != '\u001b') {
