@@ -135,7 +135,8 @@ namespace AlsaVia.Net
         /// </summary>
         private void processSshData()
         {
-            if (this.sshChannel.Available > 0 || this.receivedEof || this.socketSendStart < this.socketSendEnd)
+            bool channelHasData = this.sshChannel.Available > 0 || this.receivedEof;
+            if (channelHasData || this.socketSendStart < this.socketSendEnd)
             {
                 // Everything buffered has been sent, so the window is rewound to the start and the
                 // next Receive gets the full 16384 bytes.
@@ -147,7 +148,7 @@ namespace AlsaVia.Net
 
                 // Appends after the unsent bytes; a full buffer means a zero-length read here. The
                 // remainder of a partial send alone goes out without waiting for channel data.
-                if (this.sshChannel.Available > 0 || this.receivedEof)
+                if (channelHasData)
                 {
                     this.socketSendEnd += this.sshChannel.Receive(this.socketBuffer, this.socketSendEnd, this.socketBuffer.Length - this.socketSendEnd);
                 }
