@@ -213,7 +213,7 @@ internal partial class SshChannel : ISshStream, IChannel
 				message.SetData(dataType, buffer, offset, num);
 				session.SendPacket(message);
 				// The window is reduced only after the packet was handed to the session.
-				remoteWindowSize -= num;
+				System.Threading.Interlocked.Add(ref remoteWindowSize, -num);
 			}
 
 			isw += num;
@@ -476,7 +476,7 @@ internal partial class SshChannel : ISshStream, IChannel
 
 			case MessageType.ChannelWindowAdjust:
 				var offset = buffer.ReadUInt32();
-				remoteWindowSize += offset;
+				System.Threading.Interlocked.Add(ref remoteWindowSize, offset);
 				// The remote window must fit in 32 bits; it is held as long so the sum can be
 				// checked before it wraps.
 				if (remoteWindowSize > 0xffffffff)
